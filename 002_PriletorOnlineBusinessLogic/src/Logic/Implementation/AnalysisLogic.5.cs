@@ -1,0 +1,492 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Threading.Tasks;
+using Priletor.Online.BusinessLogic.Converters;
+using Priletor.Online.BusinessLogic.Exceptions;
+using Priletor.Online.BusinessLogic.Extensions;
+using Priletor.Online.BusinessLogic.Logic.Abstract;
+using Priletor.Online.Common;
+using Priletor.Online.Common.Enums;
+using Priletor.Online.Common.FieldMaps;
+using Priletor.Online.Common.Utils;
+using Priletor.Online.DataAccess.Queries.Abstract;
+using Priletor.Online.DirectQueryLib.Utils;
+using Priletor.Online.Models;
+using Priletor.Online.Models.AnalysisModels;
+using Priletor.Online.Models.AuditTrailModels;
+using Priletor.Online.Models.ResultModels;
+using CalroTec;
+using Newtonsoft.Json;
+using System.Transactions;
+
+namespace Priletor.Online.BusinessLogic.Logic.Implementation
+{
+    public partial class AnalysisLogic : IAnalysisLogic
+    {
+        /// <summary>
+        /// Applies one operation to every listed analysis as a single unit. All checks run before
+        /// anything is written. Statements are queued in one bulk batch, run in one transaction,
+        /// and only then is each sample's workflow advanced.
+        /// </summary>
+        public async Task BulkOperationAsync(BulkAnalysesOperationModel model)
+        {
+            // A null model, or an operation title that matches no AnalysisOperations value, is
+            // rejected before any query runs.
+            if (model == null || !EnumUtils.TryGetByTitle(model.Operation, out AnalysisOperations operation))
+            {
+                throw new LogicValidationException("Operation is not allowed.");
+            }
+
+            // With null or empty Items the method does nothing: no query, no transaction and no
+            // workflow transition.
+            if (model.Items != null && model.Items.Any())
+            {
+                // Sample ids are de-duplicated and sorted. The (sample, analysis) pairs below keep
+                // the request order and any duplicates.
+                var ids = model.Items.Select(i => i.SampleId).Distinct().OrderBy(id => id);
+                var parameters = model.Items.Select(x => ValueTuple.Create(x.SampleId, x.AnalysisId));
+
+                var analysesFullInfo = await _analysisQueries.GetAnalysesSyncInfoAsync(ids, null, parameters);
+                var analysesSyncModels = AnalysisConverter.ToAnalysisSyncModel(analysesFullInfo, FieldMapType.Sync);
+
+                // Access rules are checked for the whole request before any write is queued. Only
+                // the first rejection's message is reported, even if there are several.
+                var rejections = (await _accessRightLogic.CheckAnalysesOperationAvailability(model)).ToList();
+
+                if (rejections.Any())
+                {
+                    throw new LogicValidationException(rejections.First().Message);
+                }
+
+                var analysesToBulkUpdate = new Dictionary<ValueTuple<string, string>, AnalysisSyncModel>();
+                foreach (var item in model.Items)
+                {
+                    // The analysis is found first by sample id, then by analysis id within that
+                    // sample. A pair missing from the loaded data aborts the whole batch, so
+                    // nothing partial is queued.
+                    var analysisSync = analysesSyncModels.ContainsKey(item.SampleId)
+                        ? analysesSyncModels[item.SampleId].FirstOrDefault(a => a.GetAnalysisId(FieldMapType.Sync) == item.AnalysisId)
+                        : null;
+                    if (analysisSync == null)
+                    {
+                        throw new ObjectNotFoundException($"The Analysis \"{item.SampleId}|{item.AnalysisId}\" not found.");
+                    }
+
+                    // This is an optimistic concurrency check. The stored modification date must
+                    // equal the one the client last saw, unless ForceUpdate is exactly true; a
+                    // null ForceUpdate counts as not forced.
+                    if ((analysisSync.GetModDate(FieldMapType.Sync) != item.OriginModified) && model.ForceUpdate != true)
+                    {
+                        throw new OverwritingException($"The Analysis \"{item.SampleId}|{item.AnalysisId}\" was changed by another user.");
+                    }
+
+                    // Dictionary.Add throws on a repeated key, so the same (sample, analysis) pair
+                    // listed twice fails the request.
+                    analysesToBulkUpdate.Add(ValueTuple.Create(item.SampleId, item.AnalysisId), analysisSync);
+                }
+
+                // The bulk batch only collects statements. Nothing reaches the database until it
+                // is executed inside the transaction below.
+                IQBulk qb = new QBulk(_applicationContext.ConnectionInfo.IsOracle);
+                var resultKeys = new List<ResultKeyModel>();
+
+                // Every item either lands in the dictionary or throws, so this holds whenever
+                // Items is non-empty.
+                if (analysesToBulkUpdate.Any())
+                {
+                    IEnumerable<string> analysisIds;
+                    IEnumerable<IDictionary<string, object>> analysisListMetadata;
+
+                    switch (operation)
+                    {
+                        case AnalysisOperations.Validated:
+                            _analysisQueries.BulkOperationValidate(qb, analysesToBulkUpdate.Keys);
+                            break;
+
+                        case AnalysisOperations.Invalidated:
+                            _analysisQueries.BulkOperationInvalidate(qb, analysesToBulkUpdate.Keys);
+                            break;
+
+                        case AnalysisOperations.Reordered:
+                            _analysisQueries.BulkOperationReorder(qb, analysesToBulkUpdate.Keys);
+
+                            // Analysis codes are de-duplicated so list metadata and narrative
+                            // texts are fetched once per code, however many samples share it.
+                            analysisIds = analysesToBulkUpdate.Select(x => x.Key.Item2).Distinct();
+
+                            analysisListMetadata = (
+                                await _analysesListQueries.GetAnalysisListDataByCodesAsync(analysisIds,
+                                    new[]
+                                    {
+                                        AnlListField.AnalysisResultTypeCode,
+                                        AnlListField.CustomScript
+                                    })
+                            );
+
+                            // Keyed by the analysis list Id. ToDictionary throws if the metadata
+                            // query returns the same Id twice.
+                            var defaultResultValues =
+                                analysisListMetadata.ToDictionary(
+                                    y => y[AnlListMapping.Map[AnlListField.Id].QueryAlias].ToString(),
+                                    z => new
+                                    {
+                                        Result = z[AnlListMapping.Map[AnlListField.AnalysisResultTypeCode].QueryAlias]?.ToString(),
+                                        Analyte = z[AnlListMapping.Map[AnlListField.CustomScript].QueryAlias]?.ToString()
+                                    });
+
+                            var samples = analysesToBulkUpdate.Select(x => new ResultKeyModel
+                            {
+                                AnalysisId = x.Key.Item2,
+                                SampleId = x.Key.Item1
+                            }).ToArray();
+
+                            var specifications =
+                                (await _resultSpecificationQueries.GetSpecificationsAsync<TotalSpecModel>(samples)).ToArray();
+
+                            var ntExistsByAnalysisMD = await _resultQueries.GetNarrativeText(analysisIds);
+
+                            foreach (var sampleAnalysis in analysesToBulkUpdate)
+                            {
+                                var sampNo = sampleAnalysis.Key.Item1;
+                                var aCode = sampleAnalysis.Key.Item2;
+                                var aType = aCode.ToAnalysisType();
+                                var analyte = defaultResultValues[aCode].Analyte;
+                                // The specification must match the sample exactly and match the
+                                // analysis code and analyte case-insensitively. The first match
+                                // wins.
+                                var specification =
+                                    specifications.Where(x => x.SampleId == sampNo)
+                                        .ToArray()
+                                        .Where(x => x.AnalysisCode?.ToLower() == aCode.ToLower())
+                                        .ToArray()
+                                        .FirstOrDefault(x => x.Analyte?.ToLower() == analyte.ToLower());
+                                // Only Numeric and Free analyses get a default result written when
+                                // reordered. Any other type is reordered without one.
+                                switch (aType)
+                                {
+                                    case AnalysisType.Numeric:
+                                        var result = defaultResultValues[aCode].Result;
+                                        // The violation pair is passed in swapped order below:
+                                        // Item2 goes before Item1.
+                                        var violation =
+                                            ResultViolationConverter.ToViolation(specification, result);
+
+                                        var resultToBeUpdated = _resultLogic.ApplyInsertDefaultResultScript(qb,
+                                            sampNo,
+                                            aCode,
+                                            analyte,
+                                            result,
+                                            violation.Item2,
+                                            violation.Item1,
+                                            specification.Mdl,
+                                            specification.Pql,
+                                            specification.Unit,
+                                            specification.Method);
+
+                                        // Keys returned for numeric results are collected so their
+                                        // checksums are regenerated inside the same transaction.
+                                        if (resultToBeUpdated != null)
+                                        {
+                                            resultKeys.Add(resultToBeUpdated);
+                                        }
+                                        break;
+                                    case AnalysisType.Free:
+                                        // The narrative text is matched by analysis code only, not
+                                        // by sample. When no row matches, the default text is
+                                        // null.
+                                        var narrativeText = (string)ntExistsByAnalysisMD
+                                            .FirstOrDefault(x => (string)x[ResultMapping.Map[ResultField.AnalysisId].QueryAlias] == aCode)?[ResultMapping.Map[ResultField.NarrativeText].QueryAlias];
+                                        _resultLogic.ApplyInsertDefaultResultScript(qb,
+                                            sampNo,
+                                            aCode,
+                                            null,
+                                            narrativeText,
+                                            null,
+                                            0,
+                                            null,
+                                            null,
+                                            null,
+                                            specification.Method);
+                                        break;
+                                }
+                            }
+                            break;
+
+                        case AnalysisOperations.Scratched:
+                            _analysisQueries.BulkOperationScratch(qb, analysesToBulkUpdate.Keys);
+                            break;
+                    }
+
+                    // The audit configuration is loaded for this object type once and shared by
+                    // every entry in the batch.
+                    const string objectType = "ANALYSIS";
+
+                    var auditTrailLogBox = _auditTrailLogBoxFactory.Get(model.Reason);
+                    var configuration = await _auditTrailQueries.GetConfigurationForObjectType(objectType);
+                    var auditLogs = auditTrailLogBox.Add(configuration, false);
+                    // One timestamp is taken so that all date audit entries in this batch carry
+                    // the same value.
+                    var currentDate = DateTime.UtcNow;
+
+                    foreach (var analysisToUpdate in analysesToBulkUpdate)
+                    {
+                        var sHem = analysisToUpdate.Key.Item1;
+                        var sAnC = analysisToUpdate.Key.Item2;
+                        var analysisSync = analysisToUpdate.Value;
+                        switch (operation)
+                        {
+                            // Each changed field is logged twice. The first entry carries the
+                            // user's reason. The second is a Completed entry with a fixed reason.
+                            // The boolean flags passed to Add differ between the two.
+                            case AnalysisOperations.Validated:
+                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, reason: model.Reason?.Reason)
+                                    .AddStringValues(null, _applicationContext.UserName, $"AH_{sHem}_AVUS"), false, true, true);
+                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC,
+                                        type: AuditTrailType.Completed, reason: "Analysis validated")
+                                    .AddStringValues(null, _applicationContext.UserName, $"AH_{sHem}_AVUS"), true, false, true);
+                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, reason: model.Reason?.Reason)
+                                    .AddDateValues(null, currentDate, $"AH_{sHem}_AVDA"), false, true, true);
+                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC,
+                                        type: AuditTrailType.Completed, reason: "Analysis validated")
+                                    .AddDateValues(null, currentDate, $"AH_{sHem}_AVDA"), true, false, true);
+                                break;
+                            case AnalysisOperations.Invalidated:
+                                // Invalidation records the previous validating user and date from
+                                // the loaded sync model as old values, with null as the new value.
+                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, reason: model.Reason?.Reason)
+                                    .AddStringValues(analysisSync.GetValUser(FieldMapType.Sync), null, $"AH_{sHem}_AVUS"), false, true, true);
+                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC,
+                                        type: AuditTrailType.Completed, reason: "Analysis invalidated")
+                                    .AddStringValues(analysisSync.GetValUser(FieldMapType.Sync), null, $"AH_{sHem}_AVUS"), true, false, true);
+                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, reason: model.Reason?.Reason)
+                                    .AddDateValues(analysisSync.GetValDate(FieldMapType.Sync), null, $"AH_{sHem}_AVDA"), false, true, true);
+                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC,
+                                        type: AuditTrailType.Completed, reason: "Analysis invalidated")
+                                    .AddDateValues(analysisSync.GetValDate(FieldMapType.Sync), null, $"AH_{sHem}_AVDA"), true, false, true);
+                                break;
+                            case AnalysisOperations.Reordered:
+
+                                // The current status name comes from the state loaded before the
+                                // change, and "Analysis pending" is passed as the previous value.
+                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, reason: model.Reason?.Reason)
+                                    .AddStringValues(currentValue: GetAnalysisStatusNameFromValue(analysisSync.GetAStatus(FieldMapType.Sync)),
+                                        previousValue: "Analysis pending", id: $"AH_{sHem}_ASTA"), false, true, true);
+                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC,
+                                            type: AuditTrailType.Completed, reason: "Analysis reordered")
+                                        .AddStringValues(currentValue: GetAnalysisStatusNameFromValue(analysisSync.GetAStatus(FieldMapType.Sync)),
+                                            previousValue: "Analysis pending", id: $"AH_{sHem}_ASTA"),
+                                    true, false, true);
+                                // A Free analysis gets one text entry if it has any result row.
+                                // Other types are audited per result field below.
+                                if (sAnC.ToAnalysisType() == AnalysisType.Free)
+                                {
+                                    if (analysisSync.Results.FirstOrDefault(r => r.IsResult) != null)
+                                    {
+                                        auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, reason: model.Reason?.Reason)
+                                            .AddStringValues(currentValue: "Text result entered", id: $"AH_{sHem}"), false, true, true);
+                                        auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC,
+                                                    type: AuditTrailType.Completed, reason: "Analysis reordered")
+                                                .AddStringValues(currentValue: "Text result entered", id: $"AH_{sHem}"),
+                                            true, false, true);
+                                    }
+                                }
+                                else
+                                {
+                                    var results = analysisSync.Results.Where(r => r.IsResult);
+
+                                    foreach (var r in results)
+                                    {
+                                        // Empty primary results, secondary results and qualifiers
+                                        // are not audited. Each non-empty one gets its own reason
+                                        // entry and Completed entry.
+                                        if (!string.IsNullOrEmpty(r.GetResult(FieldMapType.Sync)))
+                                        {
+                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.Sync),
+                                                    reason: model.Reason?.Reason)
+                                                .AddStringValues(r.GetResult(FieldMapType.Sync),
+                                                    id: $"R1_{sHem}_{r.GetAnalyte(FieldMapType.Sync)}"), false, true, true);
+                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.Sync),
+                                                        type: AuditTrailType.Completed, reason: "Analysis reordered")
+                                                    .AddStringValues(r.GetResult(FieldMapType.Sync),
+                                                        id: $"R1_{sHem}_{r.GetAnalyte(FieldMapType.Sync)}"),
+                                                true, false, true);
+                                        }
+
+                                        if (!string.IsNullOrEmpty(r.GetSecondaryResult(FieldMapType.Sync)))
+                                        {
+                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.Sync),
+                                                    reason: model.Reason?.Reason)
+                                                .AddStringValues(r.GetSecondaryResult(FieldMapType.Sync),
+                                                    id: $"R2_{sHem}_{r.GetAnalyte(FieldMapType.Sync)}"), false, true, true);
+                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.Sync),
+                                                        type: AuditTrailType.Completed, reason: "Analysis reordered")
+                                                    .AddStringValues(r.GetSecondaryResult(FieldMapType.Sync),
+                                                        id: $"R2_{sHem}_{r.GetAnalyte(FieldMapType.Sync)}"),
+                                                true, false, true);
+                                        }
+
+                                        if (!string.IsNullOrEmpty(r.GetQualifier(FieldMapType.Sync)))
+                                        {
+                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.Sync),
+                                                    reason: model.Reason?.Reason)
+                                                .AddStringValues(r.GetQualifier(FieldMapType.Sync),
+                                                    id: $"RQ_{sHem}_{r.GetAnalyte(FieldMapType.Sync)}"), false, true, true);
+                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.Sync),
+                                                        type: AuditTrailType.Completed, reason: "Analysis reordered")
+                                                    .AddStringValues(r.GetQualifier(FieldMapType.Sync),
+                                                        id: $"RQ_{sHem}_{r.GetAnalyte(FieldMapType.Sync)}"),
+                                                true, false, true);
+                                        }
+
+                                        // This check awaits one query per result row, so large
+                                        // batches issue many round trips here.
+                                        if (await _replicateQueries.IsReplicateConfigExists(sHem, sAnC, r.GetAnalyte(FieldMapType.Sync)))
+                                        {
+                                            var replicateAudit = new AuditTrailRawModel
+                                            {
+                                                ObjectType = "SAMPLE|ANALYSIS|REPLICATE",
+                                                ObjectId = $"{sHem}|{sAnC}|{r.GetAnalyte(FieldMapType.Sync)}|General",
+                                                AuditType = AuditTrailType.Completed.ToString("F"),
+                                                Reason = "Replicate configuration was deleted",
+                                                Hsec = _applicationContext.Hsec,
+                                                UserId = _applicationContext.UserName,
+                                                CheckSumVersion = _applicationContext.ConnectionInfo.ChecksumVersion,
+                                                ChangeDateTime = DateTime.UtcNow
+                                            };
+                                            // Logs the deletion of the replicate configuration as
+                                            // a change from the configuration to an empty string.
+                                            replicateAudit.AddStringValues("Replicate configuration", string.Empty, "Replicate configuration");
+                                            auditLogs.Add(replicateAudit, true, false, true);
+
+                                            // A separate Explanation record is added only when the
+                                            // user gave a reason. It is cloned so it keeps the
+                                            // same object id, values and time.
+                                            if (model.Reason?.Reason != null)
+                                            {
+                                                var reasonRecord = (AuditTrailRawModel)replicateAudit.Clone();
+                                                reasonRecord.Reason = model.Reason.Reason;
+                                                reasonRecord.AuditType = AuditTrailType.Explanation.ToString("F");
+                                                auditLogs.Add(reasonRecord, true, false, true);
+                                            }
+                                        }
+                                    }
+                                }
+                                break;
+                            case AnalysisOperations.Scratched:
+
+                                // These status audit ids are built from the analysis code, whereas
+                                // the reorder ids above use the sample id.
+                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, reason: model.Reason?.Reason)
+                                    .AddStringValues(currentValue: GetAnalysisStatusNameFromValue(analysisSync.GetAStatus(FieldMapType.Sync)),
+                                        previousValue: "Scratched", id: $"AH_{sAnC}_ASTA"), false, true, true);
+                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC,
+                                            type: AuditTrailType.Completed, reason: "Analysis scratched")
+                                        .AddStringValues(currentValue: GetAnalysisStatusNameFromValue(analysisSync.GetAStatus(FieldMapType.Sync)),
+                                            previousValue: "Scratched", id: $"AH_{sAnC}_ASTA"),
+                                    true, false, true);
+                                if (sAnC.ToAnalysisType() == AnalysisType.Free)
+                                {
+                                    if (analysisSync.Results.FirstOrDefault(r => r.IsResult) != null)
+                                    {
+                                        auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, reason: model.Reason?.Reason)
+                                            .AddStringValues(currentValue: "Text result entered", id: $"AH_{sAnC}"), false, true, true);
+                                        auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC,
+                                                    type: AuditTrailType.Completed, reason: "Analysis scratched")
+                                                .AddStringValues(currentValue: "Text result entered", id: $"AH_{sAnC}"),
+                                            true, false, true);
+                                    }
+                                }
+                                else
+                                {
+                                    foreach (var r in analysisSync.Results.Where(r => r.IsResult))
+                                    {
+                                        if (!string.IsNullOrEmpty(r.GetResult(FieldMapType.Sync)))
+                                        {
+                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.Sync),
+                                                    reason: model.Reason?.Reason)
+                                                .AddStringValues(r.GetResult(FieldMapType.Sync),
+                                                    id: $"R1_{sAnC}_{r.GetAnalyte(FieldMapType.Sync)}"), false, true, true);
+                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.Sync),
+                                                        type: AuditTrailType.Completed, reason: "Analysis scratched")
+                                                    .AddStringValues(r.GetResult(FieldMapType.Sync),
+                                                        id: $"R1_{sAnC}_{r.GetAnalyte(FieldMapType.Sync)}"),
+                                                true, false, true);
+                                        }
+
+                                        if (!string.IsNullOrEmpty(r.GetSecondaryResult(FieldMapType.Sync)))
+                                        {
+                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.Sync),
+                                                    reason: model.Reason?.Reason)
+                                                .AddStringValues(r.GetSecondaryResult(FieldMapType.Sync),
+                                                    id: $"R2_{sAnC}_{r.GetAnalyte(FieldMapType.Sync)}"), false, true, true);
+                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.Sync),
+                                                        type: AuditTrailType.Completed, reason: "Analysis scratched")
+                                                    .AddStringValues(r.GetSecondaryResult(FieldMapType.Sync),
+                                                        id: $"R2_{sAnC}_{r.GetAnalyte(FieldMapType.Sync)}"),
+                                                true, false, true);
+                                        }
+
+                                        if (!string.IsNullOrEmpty(r.GetQualifier(FieldMapType.Sync)))
+                                        {
+                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.Sync),
+                                                    reason: model.Reason?.Reason)
+                                                .AddStringValues(r.GetQualifier(FieldMapType.Sync),
+                                                    id: $"RQ_{sAnC}_{r.GetAnalyte(FieldMapType.Sync)}"), false, true, true);
+                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.Sync),
+                                                        type: AuditTrailType.Completed, reason: "Analysis scratched")
+                                                    .AddStringValues(r.GetQualifier(FieldMapType.Sync),
+                                                        id: $"RQ_{sAnC}_{r.GetAnalyte(FieldMapType.Sync)}"),
+                                                true, false, true);
+                                        }
+                                    }
+                                }
+                                break;
+                        }
+                    }
+
+                    // Audit entries are written into the same bulk batch, so they commit or roll
+                    // back together with the data changes.
+                    _auditTrailLogBoxFactory.Save(qb, _applicationContext.ConnectionInfo.IsOracle,
+                        _applicationContext.ConnectionInfo.TimeZoneInMinutes);
+                }
+
+                // ReadCommitted isolation with a 30-minute timeout. Async flow is enabled so the
+                // ambient transaction survives the awaits inside the block.
+                using (var ts = new TransactionScope(TransactionScopeOption.Required, new TransactionOptions { IsolationLevel = System.Transactions.IsolationLevel.ReadCommitted, Timeout = new TimeSpan(0, 30, 0) }, TransactionScopeAsyncFlowOption.Enabled))
+                {
+                    await _queryExecutor.ExecuteAsync(qb);
+                    // Checksums are updated inside the transaction, so a failure here also
+                    // discards the queued changes and the audit entries.
+                    await _checksumGenerator.UpdateChecksums(resultKeys);
+
+                    // Without Complete, disposing the scope rolls everything back.
+                    ts.Complete();
+                }
+
+                // Workflow transitions run after the commit, once per distinct sample. A failure
+                // here does not undo the saved changes.
+                var sampleIds = model.Items.Select(x => x.SampleId).Distinct();
+                foreach (var sampleId in sampleIds)
+                {
+                    var wfData = new Dictionary<string, object>
+                    {
+                        { "SAMPNO", sampleId }
+                    };
+                    // A missing user id is passed as 0 through GetValueOrDefault.
+                    StateManager.PerformAutomaticTransition(
+                        _applicationContext.ConnectionInfo.RawConnectionString,
+                        _applicationContext.ConnectionInfo.IsOracle,
+                        "Sample",
+                        wfData,
+                        _applicationContext.UserId.GetValueOrDefault(),
+                        _applicationContext.Hsec,
+                        _applicationContext.ConnectionInfo.ChecksumVersion,
+                        _applicationContext.ConnectionInfo.TimeZoneInMinutes
+                        );
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,19 @@
+namespace Priletor.Online.Common.Utils
+{
+	public class NullFilterable<T> where T : class
+	{
+		public bool IsNull { get; set; }
+		public T Value { get; set; }
+
+		public static implicit operator NullFilterable<T>(T value)
+		{
+			var instance = new NullFilterable<T>() { Value = value, IsNull = (value == null) };
+			return instance;
+		}
+
+		public static implicit operator T(NullFilterable<T> instant)
+		{
+			return instant?.Value;
+		}
+	}
+}

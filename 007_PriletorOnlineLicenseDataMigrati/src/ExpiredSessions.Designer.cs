@@ -1,0 +1,27 @@
+using System.CodeDom.Compiler;
+using System.Data.Entity.Migrations.Infrastructure;
+using System.Resources;
+
+namespace Priletor.Online.License.Data.Migrations
+{
+    [GeneratedCode("EntityFramework.Migrations", "6.2.0-61023")]
+    public sealed partial class ExpiredSessions : IMigrationMetadata
+    {
+        private readonly ResourceManager Resources = new ResourceManager(typeof(ExpiredSessions));
+        
+        string IMigrationMetadata.Id
+        {
+            get { return "201805211343351_ExpiredSessions"; }
+        }
+        
+        string IMigrationMetadata.Source
+        {
+            get { return null; }
+        }
+        
+        string IMigrationMetadata.Target
+        {
+            get { return Resources.GetString("Target"); }
+        }
+    }
+}

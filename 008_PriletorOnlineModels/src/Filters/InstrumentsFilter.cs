@@ -1,0 +1,81 @@
+using System.Collections.Generic;
+using System.Linq;
+using Priletor.Online.Common.Enums;
+using Priletor.Online.Common.Filters;
+
+namespace Priletor.Online.Models.Filters
+{
+    /// <summary>
+    /// Filter for instrument lists. Only the set members become conditions, joined together.
+    /// </summary>
+    public class InstrumentsFilter
+    {
+        /// <summary>
+        /// Код инструмента
+        /// </summary>
+        public string Code { get; set; }
+
+        /// <summary>
+        /// Название инструмента
+        /// </summary>
+        public string Name { get; set; }
+
+        /// <summary>
+        /// Местоположение инструмента
+        /// </summary>
+        public string Location { get; set; }
+
+        /// <summary>
+        /// Включать коды инструментов
+        /// </summary>
+        public IEnumerable<string> IncludeCodes { get; set; }
+
+        /// <summary>
+        /// Null strings add no condition; an empty string still adds a Like condition.
+        /// </summary>
+        public IEnumerable<(InstrumentFields field, FilterEntry operatorValue)> GetFilters()
+        {
+            List<(InstrumentFields field, FilterEntry operatorValue)> f = new List<(InstrumentFields field, FilterEntry operatorValue)>();
+
+            if (Code != null)
+            {
+                f.Add((InstrumentFields.CODE, new FilterEntry()
+                {
+                    EqualOrLikeFilterValue = Code,
+                    FilterType = FilterType.Like
+                }));
+            }
+
+            if (Name != null)
+            {
+                f.Add((InstrumentFields.INS_DESCR, new FilterEntry()
+                {
+                    EqualOrLikeFilterValue = Name,
+                    FilterType = FilterType.Like
+                }));
+            }
+
+            if (Location != null)
+            {
+                f.Add((InstrumentFields.LOCATIONS, new FilterEntry()
+                {
+                    EqualOrLikeFilterValue = Location,
+                    FilterType = FilterType.Like
+                }));
+            }
+
+            // An empty IncludeCodes is skipped, as an empty In would match nothing. With Code also
+            // set, CODE gets both Like and In entries.
+            if (IncludeCodes != null && IncludeCodes.Any())
+            {
+                f.Add((InstrumentFields.CODE, new FilterEntry()
+                {
+                    InOrNotInFilterValue = IncludeCodes,
+                    FilterType = FilterType.In
+                }));
+            }
+
+            return f;
+        }
+    }
+}

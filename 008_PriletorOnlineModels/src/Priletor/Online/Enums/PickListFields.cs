@@ -1,0 +1,16 @@
+using Priletor.Online.Common.Utils;
+
+namespace Priletor.Online.Enums
+{
+    public enum PickListFields
+    {
+        [Title("Title")]
+        Title,
+
+        [Title("PlName")]
+        PlName,
+
+        [Title("ItemsNumber")]
+        ItemsNumber
+    }
+}

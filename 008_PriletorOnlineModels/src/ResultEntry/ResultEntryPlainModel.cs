@@ -1,0 +1,9 @@
+namespace Priletor.Online.Models.ResultEntry
+{
+    /// <summary>
+    /// Plain result entry model with no members.
+    /// </summary>
+    public class ResultEntryPlainModel
+    {
+    }
+}

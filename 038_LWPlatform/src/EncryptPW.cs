@@ -1,0 +1,8 @@
+namespace LWPlatform
+{
+    public class EncryptPW
+    {
+        public EncryptPW()
+        { }
+    }
+}
