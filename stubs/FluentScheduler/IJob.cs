@@ -1,0 +1,8 @@
+// Stand-in for the FluentScheduler library: the job contract, one Execute call per run.
+namespace FluentScheduler
+{
+    public interface IJob
+    {
+        void Execute();
+    }
+}
