@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using Dapper;
-using Priletor.LW21.CoreLib.DB;
-using LWModel.MiscDefs;
 using Microsoft.Win32;
 using Oracle.ManagedDataAccess.Client;
 

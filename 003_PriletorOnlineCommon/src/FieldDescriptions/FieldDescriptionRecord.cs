@@ -56,6 +56,18 @@ namespace Priletor.Online.Common.FieldDescriptions
             };
         }
 
+        /// <summary>
+        /// The form the sample and result tables use: a Type gives a typed field, otherwise a
+        /// String whose IsText asks for the character-set check; StringMaxLength may be left out.
+        /// </summary>
+        public FieldDescriptionRecord(bool IsNullable, int? StringMaxLength = null, bool IsText = false, FieldType Type = FieldType.String)
+        {
+            this.IsNullable = IsNullable;
+            this.Type = Type;
+            Length = StringMaxLength;
+            CheckCharSet = IsText;
+        }
+
         public bool IsNullable { get; private set; }
 
         public FieldType Type { get; private set; }

@@ -7,35 +7,35 @@ namespace Priletor.Online.Common.FieldMaps
     /// </summary>
     public class FieldMapRecord
     {
-        public FieldMapRecord(string webName, string mobileName,  string queryAlias, string columnName, string relativeCol = null)
+        public FieldMapRecord(string lwResult, string result,  string lwApponitment, string appointment, string lwSample = null)
         {
             // The four required names must be non-empty so every table lookup on them returns a
             // usable name; RelativeCol alone may be null.
-            if (string.IsNullOrEmpty(webName))
+            if (string.IsNullOrEmpty(lwResult))
             {
-                throw new ArgumentException("webName");
+                throw new ArgumentException("lwResult");
             }
 
-            if (string.IsNullOrEmpty(mobileName))
+            if (string.IsNullOrEmpty(result))
             {
-                throw new ArgumentException("mobileName");
+                throw new ArgumentException("result");
             }
 
-            if (string.IsNullOrEmpty(queryAlias))
+            if (string.IsNullOrEmpty(lwApponitment))
             {
-                throw new ArgumentException("queryAlias");
+                throw new ArgumentException("lwApponitment");
             }
 
-            if (string.IsNullOrEmpty(columnName))
+            if (string.IsNullOrEmpty(appointment))
             {
-                throw new ArgumentException("columnName");
+                throw new ArgumentException("appointment");
             }
 
-            WebName = webName;
-            MobileName = mobileName;
-            QueryAlias = queryAlias;
-            ColumnName = columnName;
-            RelativeCol = relativeCol;
+            WebName = lwResult;
+            MobileName = result;
+            QueryAlias = lwApponitment;
+            ColumnName = appointment;
+            RelativeCol = lwSample;
         }
 
         /// <summary>

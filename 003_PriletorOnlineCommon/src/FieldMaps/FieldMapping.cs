@@ -8,7 +8,7 @@ namespace Priletor.Online.Common.FieldMaps
     /// Two-way lookup between enum keys and field names. Direct maps key to a target name; back
     /// maps a source name to its key.
     /// </summary>
-    public class FieldMapping<TKey> : IFieldMapping<TKey>
+    public class FieldMapping<TKey> : IMapping<string, TKey?>
         where TKey : struct
     {
         private readonly IDictionary<string, TKey> _backMapping;

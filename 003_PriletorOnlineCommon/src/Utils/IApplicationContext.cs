@@ -1,5 +1,4 @@
 using Priletor.Online.Common.DBConnection;
-using Priletor.Online.Common.Dto;
 
 namespace Priletor.Online.Common.Utils
 {
