@@ -18,5 +18,21 @@ namespace Enterprise.Tests.Common
 		{
 			Assert.Equal(expected, code.ToAnalysisType());
 		}
+
+		[Theory]
+		[InlineData("Plain text", CharSetType.ASCII, true)]
+		[InlineData("Caf\u00e9", CharSetType.ASCII, false)]
+		[InlineData("Caf\u00e9", CharSetType.Latin1, true)]
+		[InlineData("\u03a9 ohm", CharSetType.Latin1, false)]
+		public void CharacterSetCheckFollowsTheConfiguredSet(string value, CharSetType charSet, bool expected)
+		{
+			Assert.Equal(expected, value.CheckCharSet(charSet));
+		}
+
+		[Fact]
+		public void SplitByLeavesTheRestInTheLastChunk()
+		{
+			Assert.Equal(new[] { "abc", "def", "g" }, "abcdefg".SplitBy(3));
+		}
 	}
 }
