@@ -174,12 +174,18 @@ namespace Priletor.Online.SIMC.Models.Enums
     public enum DocumentObjectAssociationType
     {
         /// <summary>
-        /// XmlEnum sets the text written for each member, so documents carry IMPORTED or LINKED
-        /// rather than the member names; any other value fails to deserialize.
+        /// XmlEnum sets the text written for each member, so documents carry IMPORTED, LINKED and
+        /// so on rather than the member names; any other value fails to deserialize.
         /// </summary>
         [XmlEnum("IMPORTED")]
         Imported,
         [XmlEnum("LINKED")]
-        Linked
+        Linked,
+        [XmlEnum("SPEC")]
+        Spec,
+        [XmlEnum("URL")]
+        URL,
+        [XmlEnum("ATTACH")]
+        Attach
     }
 }

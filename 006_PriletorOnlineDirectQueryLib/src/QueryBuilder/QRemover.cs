@@ -51,7 +51,7 @@ namespace Priletor.Online.DirectQueryLib.QueryBuilder
                 if (values.Any())
                 {
                     string listParam = QueryUtils.Param(DynamicParameters, columnName, values, IsOracle, true);
-                    Expressions.Add("NULLIF(" + columnName + ", '') IS NULL OR " + columnName + " IN " + listParam);
+                    Expressions.Add("(NULLIF(" + columnName + ", '') IS NULL OR " + columnName + " IN " + listParam + ")");
                     return;
                 }
                 Expressions.Add("NULLIF(" + columnName + ", '') IS NULL");

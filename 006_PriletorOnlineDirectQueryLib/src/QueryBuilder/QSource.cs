@@ -119,7 +119,7 @@ namespace Priletor.Online.DirectQueryLib.QueryBuilder
             }
             // Trims the final line break AppendLine added. With no rendered items the length is 0
             // and this assignment throws.
-            builder.Length -= 2;
+            builder.Length -= Environment.NewLine.Length;
             return builder.ToString();
         }
 

@@ -360,7 +360,7 @@ WHEN NOT MATCHED THEN
             var filterStatements = new List<string>();
             foreach (string filteredFieldName in filters.Keys)
             {
-                if (filters[filteredFieldName].FilterType == FilterType.Equality && filters[filteredFieldName].EqualOrLikeFilterValue != null)
+                if (filters[filteredFieldName].FilterType == FilterType.Equal && filters[filteredFieldName].EqualOrLikeFilterValue != null)
                 {
                     string filterVariableName = string.Format("f{0}{1}{2}", filteredFieldName, ticks, plusTicks).ToUpperInvariant();
                     if (dynamicParameters.ParameterNames.Any(x => dynamicParameters.Get<object>(x) == filters[filteredFieldName].EqualOrLikeFilterValue))
