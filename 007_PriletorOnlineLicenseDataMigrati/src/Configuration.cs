@@ -18,8 +18,8 @@ namespace Priletor.Online.License.Data.Migrations
         {
             // AddOrUpdate keyed on Id updates rows 1 and 2 on reruns instead of duplicating, and
             // resets CountValue to 0.
-            context.LicenseTypes.AddOrUpdate(x => x.Id, new LicenseType { Id = 1, Name = LicenseTypeKind.Named.GetTitle(), Description = LicenseTypeKind.Named.GetTitle2(), CountValue = 0 } );
-            context.LicenseTypes.AddOrUpdate(x => x.Id, new LicenseType { Id = 2, Name = LicenseTypeKind.Concurrent.GetTitle(), Description = LicenseTypeKind.Concurrent.GetTitle2(), CountValue = 0 } );
+            context.LicenseTypes.AddOrUpdate(x => x.Id, new LicenseType { Id = 1, Name = LicenseTypeKind.WebDashboard.GetTitle(), Description = LicenseTypeKind.WebDashboard.GetTitle2(), CountValue = 0 } );
+            context.LicenseTypes.AddOrUpdate(x => x.Id, new LicenseType { Id = 2, Name = LicenseTypeKind.CollectionApp.GetTitle(), Description = LicenseTypeKind.CollectionApp.GetTitle2(), CountValue = 0 } );
 
             context.SaveChanges();
         }

@@ -33,7 +33,7 @@ namespace Priletor.Online.License.Service.Converters
         /// Builds the log row for an ended session; EndedOn is stamped here in UTC, so converting
         /// twice gives different end times.
         /// </summary>
-        public static SessionLog ToLog(this Session session, int? endedBy)
+        public static SessionLog ToLog(this Session session, int? endedBy = null)
         {
             // A null session yields a null log, which callers must not add to the log table.
             if (session == null)
