@@ -54,7 +54,7 @@ namespace CalroTec.Logic
             _hSec = hSec;
         }
 
-        public AuditTrailLog GetLog(WFEntityType entityType, string objectId, bool isNewEntity)
+        public AuditTrailLog GetLog(WFEntityType entityType, string objectId, bool isNewEntity = false)
         {
             return GetLog(entityType, objectId, isNewEntity, _silentReason);
         }
