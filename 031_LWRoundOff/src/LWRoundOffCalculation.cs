@@ -6,6 +6,7 @@ using System.Text;
 using System.Xml.Linq;
 
 using Microsoft.Practices.EnterpriseLibrary.Data;
+using JalvoNix;
 
 namespace LWRoundOff
 {
