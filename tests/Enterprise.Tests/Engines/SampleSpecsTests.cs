@@ -1,0 +1,81 @@
+using System.Data;
+using System.Data.SqlClient;
+using ElroVel;
+using Microsoft.Practices.EnterpriseLibrary.Data;
+using Xunit;
+
+namespace Enterprise.Tests.Engines
+{
+	/// <summary>
+	/// The spec check as 010 CalculationsProxy runs it: SPECMASTER and USE_62_PLATFORM come from
+	/// the repository, the limits from a table the caller builds, one result per SampleSpecs.
+	/// </summary>
+	public class SampleSpecsTests
+	{
+		private static Result Check(string result, params object[][] limits)
+		{
+			var specs = new DataTable();
+			foreach (string column in new[] { "SPECNAME", "ANALYSISCODE", "ANALYTENAME", "NUMVALUE1", "NUMVALUE2", "TEXTVALUE" })
+				specs.Columns.Add(column);
+			foreach (object[] limit in limits)
+				specs.Rows.Add(limit[0], "ICP", "LEAD", limit[1], null, null);
+
+			var sampleResult = new Result { SAMPNO = "S1", ACODE = "ICP", ANALYTE = "LEAD", RESULT = result };
+			var sampleSpecs = new SampleSpecs(new GenericDatabase("Data Source=nowhere", SqlClientFactory.Instance));
+			sampleSpecs.TheResultList.Add(sampleResult);
+			Assert.True(sampleSpecs.Validate(specs));
+			return sampleResult;
+		}
+
+		private static void WithSpecMaster(System.Action checks)
+		{
+			var specMaster = new DataTable("SPECMASTER");
+			foreach (string column in new[] { "SPECNAME", "SPECTYPE", "PRIORITY", "SEVERITY", "VIOLTYPE" })
+				specMaster.Columns.Add(column);
+			specMaster.Rows.Add("LSPEC", "GT", "1", "H", "1");
+			specMaster.Rows.Add("LWARN", "GT", "1", "H", "2");
+			specMaster.Rows.Add("USPEC", "LT", "1", "H", "4");
+			var sysMgr = new DataTable("SYSMGR");
+			sysMgr.Columns.Add("SYSMGROPT");
+			sysMgr.Columns.Add("SYSMGRBVAL");
+			sysMgr.Rows.Add("USE_62_PLATFORM", "-1");
+			DataSet repository = SpecificationEngineDataRepository.Instance().TheSpecificationDataRepository;
+			repository.Tables.Add(specMaster);
+			repository.Tables.Add(sysMgr);
+			try
+			{
+				checks();
+			}
+			finally
+			{
+				repository.Tables.Remove(specMaster);
+				repository.Tables.Remove(sysMgr);
+			}
+		}
+
+		[Fact]
+		public void ResultOutsideTheLimitsIsFlaggedWithItsViolation()
+		{
+			WithSpecMaster(() =>
+			{
+				Result high = Check("12", new object[] { "LSPEC", "2" }, new object[] { "USPEC", "10" });
+				Assert.Equal(4, high.VIOLTYPE);
+				Assert.Equal("10", high.VIOLVALUE);
+				Assert.Equal(ValidateSampleSpecs.Severity.H, high.EnumSeverity);
+
+				Assert.Equal(0, Check("5", new object[] { "LSPEC", "2" }, new object[] { "USPEC", "10" }).VIOLTYPE);
+			});
+		}
+
+		[Fact]
+		public void TiedViolationsAreSettledByTheLimitBandTheResultFallsIn()
+		{
+			WithSpecMaster(() =>
+			{
+				// Below both LWARN 4 and LSPEC 2, same priority and severity: LSPEC wins.
+				Assert.Equal(1, Check("1", new object[] { "LSPEC", "2" }, new object[] { "LWARN", "4" }).VIOLTYPE);
+				Assert.Equal(2, Check("3", new object[] { "LSPEC", "2" }, new object[] { "LWARN", "4" }).VIOLTYPE);
+			});
+		}
+	}
+}
