@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Text;
 using LWSIMCServer.LWPricingEngine;
+using Priletor.Online.SIMC.Models;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data;
 using System.Data.SqlClient;
