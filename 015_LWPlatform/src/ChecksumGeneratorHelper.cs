@@ -10,5 +10,13 @@ namespace LWPlatform
         {
         }
         #endregion Constructor
+
+        #region Methods
+        /// <summary> <para> Converts a text to its MD5 hash, 32 lower-case hex digits. </para> </summary>
+        internal static string GetMd5Hash(string input)
+        {
+            return EncryptPW.GetMd5Hash(input);
+        }
+        #endregion Methods
     }
 }

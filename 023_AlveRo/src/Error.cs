@@ -1,5 +1,5 @@
 using System.Data.SqlClient;
-namespace AlveRo
+namespace LWPlatform
 {
     /// <summary>
     /// This Class is for all Error and Log Variables
@@ -21,7 +21,11 @@ namespace AlveRo
         /// </summary>
         public enum SECURITY_LEVEL
         {
-            LOW, MEDIUM, HIGH
+            LOW, MEDIUM, HIGH,
+            ADMIN, AUDIT, C, CRITICAL, Critical, DB, ERROR, FACILITY, FINALUSER, GENERAL, H, High, IMPORTANT,
+            INFORMATION, INTERNAL_USER, L, LOW_WARNING, Level1, Level2, Low, LowPriority, M, MAJOR, MED, MINIMAL,
+            Medium, MediumPriority, NORMAL, None, PUBLIC, SECURITY_HIGH, SEC_INFORMATION, SYSADMIN, SYSTEM,
+            TopLevel, USER, WARNING, Warning, confidential
         }
 
         /// <summary>
@@ -29,7 +33,21 @@ namespace AlveRo
         /// </summary>
         public enum LOG_TYPE
         {
-            SECURITY, DATABASE, APPLICATION, PLATFORM, LICENSE, LEGACY_APPLICATION, LEGACY_MIDDLETIER, DEBUG_MODE
+            SECURITY, DATABASE, APPLICATION, PLATFORM, LICENSE, LEGACY_APPLICATION, LEGACY_MIDDLETIER, DEBUG_MODE,
+            APP, App, Application, BOTH, CAUTION, CLIENT, CONFIG_INFO_POINT, CRITICAL, Configuration, Crash, DAL,
+            DB, Database, Debug, ENV_CLT, ERR, ERROR, ERROR_FILE, EXCEPTION, Error, External, F, FATAL, FATAL_ERROR,
+            FILE, FILEANDDB, Fatal, File, GENERAL, General, INFO, INFORMATION, Information, Internal, LOG,
+            LOGICERROR, LOGS, LW_ERROR, Log, MEM, NL, NONE, NORMAL, PROGRAMMING, Page, Platform, ROLLING_FILE,
+            SECURITY_ERROR, SERVER, SYSTEM, Transact, UNHANDLED_EXCEPTION, USER, WRITETOFILE, Warning, error, info,
+            warning
+        }
+
+        /// <summary>
+        /// Text ids for Localize.GetLocalText; MESSAGE (0) looks a string up by its default text.
+        /// </summary>
+        public enum LANG
+        {
+            MESSAGE
         }
         
         /// <summary>

@@ -1,7 +1,6 @@
 namespace LWPlatform
 {
     using PRILETOR.LWALSContract;
-    using LWErrorHandler;
     using Microsoft.Practices.EnterpriseLibrary.Data;
     using System;
     using System.Configuration;
