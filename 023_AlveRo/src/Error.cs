@@ -36,8 +36,8 @@ namespace LWPlatform
             SECURITY, DATABASE, APPLICATION, PLATFORM, LICENSE, LEGACY_APPLICATION, LEGACY_MIDDLETIER, DEBUG_MODE,
             APP, App, Application, BOTH, CAUTION, CLIENT, CONFIG_INFO_POINT, CRITICAL, Configuration, Crash, DAL,
             DB, Database, Debug, ENV_CLT, ERR, ERROR, ERROR_FILE, EXCEPTION, Error, External, F, FATAL, FATAL_ERROR,
-            FILE, FILEANDDB, Fatal, File, GENERAL, General, INFO, INFORMATION, Information, Internal, LOG,
-            LOGICERROR, LOGS, LW_ERROR, Log, MEM, NL, NONE, NORMAL, PROGRAMMING, Page, Platform, ROLLING_FILE,
+            FILE, FILEANDDB, Fatal, File, GENERAL, General, HIGH, INFO, INFORMATION, Information, Internal, LOG,
+            LOGICERROR, LOGS, LOW, LW_ERROR, Log, MEDIUM, MEM, NL, NONE, NORMAL, PROGRAMMING, Page, Platform, ROLLING_FILE,
             SECURITY_ERROR, SERVER, SYSTEM, Transact, UNHANDLED_EXCEPTION, USER, WRITETOFILE, Warning, error, info,
             warning
         }
