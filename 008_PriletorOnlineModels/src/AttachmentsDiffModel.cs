@@ -25,6 +25,6 @@ namespace Priletor.Online.Models
         public string Id { get; set; }
         public string Description { get; set; }
         public string Type { get; set; }
-        public Common.Enums.AttachmentSourceType AttachmentSourceType { get; set; }
+        public Priletor.Online.Common.Enums.AttachmentSourceType AttachmentSourceType { get; set; }
     }
 }

@@ -118,7 +118,7 @@ namespace Priletor.Online.Models
 
         public string ReplicatesCalculationMethod { get; set; }
 
-        public Enums.ReplicateSelection MethodAppliedOnReplicates { get; set; }
+        public Priletor.Online.Enums.ReplicateSelection MethodAppliedOnReplicates { get; set; }
 
         public IEnumerable<EditAttachmentModel> AttachmentsAdded { get; set; }
 

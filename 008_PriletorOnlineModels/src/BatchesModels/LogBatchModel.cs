@@ -50,7 +50,7 @@ namespace Priletor.Online.Models.BatchesModels
         /// Public so the serializer also sees it; XmlSerializer emits public fields as elements
         /// unless marked otherwise.
         /// </summary>
-        public Enums.LogBatchParameterTypeEnum type;
+        public Priletor.Online.Enums.LogBatchParameterTypeEnum type;
         public bool _switch { get; set; }
     }
 

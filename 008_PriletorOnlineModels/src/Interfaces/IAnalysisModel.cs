@@ -36,6 +36,6 @@ namespace Priletor.Online.Models.Interfaces
 
         bool IsNewSample { get; set; }
         string SampleId { get; set; }
-        Common.Enums.AnalysisType AnalysisType { get; }
+        Priletor.Online.Common.Enums.AnalysisType AnalysisType { get; }
     }
 }

@@ -32,7 +32,7 @@ namespace Priletor.Online.Models.ResultModels
 
         public string MDL { get; set; }
 
-        public Enums.ResultViolationType? ViolationType { get; set; }
+        public Priletor.Online.Enums.ResultViolationType? ViolationType { get; set; }
 
         public string ViolationValue { get; set; }
 

@@ -33,7 +33,7 @@ namespace Priletor.Online.Models.ResultModels
 
         public UpdateValueField<string> ResultModifiedUser { get; set; }
 
-        public UpdateValueField<Enums.ResultViolationType> ViolationType { get; set; }
+        public UpdateValueField<Priletor.Online.Enums.ResultViolationType> ViolationType { get; set; }
 
         public UpdateValueField<string> ViolationValue { get; set; }
 

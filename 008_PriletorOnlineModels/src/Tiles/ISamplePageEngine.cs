@@ -60,7 +60,7 @@ namespace Priletor.Online.Models.Tiles
 
         bool IncludeTotal { get; set; }
 
-        Common.Enums.Fullness Fullness { get; set; }
+        Priletor.Online.Common.Enums.Fullness Fullness { get; set; }
 
         string GroupFilterField { get; set; }
 

@@ -1,7 +1,7 @@
 namespace Priletor.Online.Models.Tiles
 {
     using System;
-    using Common.Enums;
+    using Priletor.Online.Common.Enums;
     using System.Collections.Generic;
     using System.ComponentModel.DataAnnotations;
 

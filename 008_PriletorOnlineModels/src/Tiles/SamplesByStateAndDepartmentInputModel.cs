@@ -1,6 +1,6 @@
 using System;
 using Priletor.Online.Models.Tiles;
-using Priletor.Online.Models.Interface;
+using Priletor.Online.Models.Interfaces;
 using Newtonsoft.Json;
 
 namespace Priletor.Online.Models.Tiles

@@ -1,6 +1,6 @@
 using System;
 using Priletor.Online.Models.Tiles;
-using Priletor.Online.Models.Interface;
+using Priletor.Online.Models.Interfaces;
 
 namespace Priletor.Online.Models.Tiles
 {

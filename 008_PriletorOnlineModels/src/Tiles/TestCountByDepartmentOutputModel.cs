@@ -1,5 +1,5 @@
 using Priletor.Online.Models.Tiles;
-using Priletor.Online.Models.Interface;
+using Priletor.Online.Models.Interfaces;
 using Newtonsoft.Json;
 
 namespace Priletor.Online.Models.Tiles

@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel.DataAnnotations;
 using Priletor.Online.Models.Tiles;
-using Priletor.Online.Models.Interface;
+using Priletor.Online.Models.Interfaces;
 using Newtonsoft.Json;
 
 namespace Priletor.Online.Models.Tiles

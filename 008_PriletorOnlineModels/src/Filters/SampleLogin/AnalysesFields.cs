@@ -1,5 +1,7 @@
 namespace Priletor.Online.Models.Filters.SampleLogin
 {
+    using Common = Priletor.Online.Common;
+
     /// <summary>
     /// Sample-login analysis columns. MethodReference is titled "analysis_aref" and
     /// ReplicatesSelectionMethod is titled "methodAppliedOnReplicates".

@@ -1,7 +1,7 @@
 using System;
 using Priletor.Online.Common.Utils;
 using Priletor.Online.Models.Tiles.SummaryTileModels;
-using Priletor.Online.Models.Interface;
+using Priletor.Online.Models.Interfaces;
 using Newtonsoft.Json;
 
 namespace Priletor.Online.Models.Tiles.SummaryTileModels

@@ -1,6 +1,5 @@
 using Priletor.Online.Models.Tiles.SummaryTileModels;
 using Priletor.Online.Common.Utils;
-using Priletor.Online.Common.MessageTablesProvider;
 using Priletor.Online.Models.Tiles;
 using Newtonsoft.Json;
 
