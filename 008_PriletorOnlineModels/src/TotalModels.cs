@@ -30,6 +30,11 @@ namespace Priletor.Online.Models
         public AuditTrailReasonModel Reason { get; set; }
 
         /// <summary>
+        /// Lets the save overwrite a sample that another user changed since it was loaded.
+        /// </summary>
+        public bool? ForceUpdate { get; set; }
+
+        /// <summary>
         /// Each save model overrides the getter to gather the errors of its samples.
         /// </summary>
         public virtual IEnumerable<EntityValidationModel> Errors { get; set; }
@@ -41,15 +46,18 @@ namespace Priletor.Online.Models
     /// validation.
     /// </summary>
     public class TotalSampleModel<TAnl, TRes, TSpec>
-        where TAnl : TotalAnalysisModel<TRes, TSpec>
-        where TRes : TotalResultModel<TSpec>
-        where TSpec : TotalSpecModel
     {
         public string SampleId { get; set; }
 
         public bool IsNew { get; set; }
 
         public string LocationCode { get; set; }
+
+        public long? CollectionGroupId { get; set; }
+
+        public string LogBatchGroupId { get; set; }
+
+        public string NotCollectedReason { get; set; }
 
         public IDictionary<string, object> SampleFields { get; set; } = new Dictionary<string, object>();
 

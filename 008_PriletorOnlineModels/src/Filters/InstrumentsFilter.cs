@@ -39,7 +39,7 @@ namespace Priletor.Online.Models.Filters
 
             if (Code != null)
             {
-                f.Add((InstrumentFields.CODE, new FilterEntry()
+                f.Add((InstrumentFields.Code, new FilterEntry()
                 {
                     EqualOrLikeFilterValue = Code,
                     FilterType = FilterType.Like
@@ -48,7 +48,7 @@ namespace Priletor.Online.Models.Filters
 
             if (Name != null)
             {
-                f.Add((InstrumentFields.INS_DESCR, new FilterEntry()
+                f.Add((InstrumentFields.Name, new FilterEntry()
                 {
                     EqualOrLikeFilterValue = Name,
                     FilterType = FilterType.Like
@@ -57,7 +57,7 @@ namespace Priletor.Online.Models.Filters
 
             if (Location != null)
             {
-                f.Add((InstrumentFields.LOCATIONS, new FilterEntry()
+                f.Add((InstrumentFields.Location, new FilterEntry()
                 {
                     EqualOrLikeFilterValue = Location,
                     FilterType = FilterType.Like
@@ -65,10 +65,10 @@ namespace Priletor.Online.Models.Filters
             }
 
             // An empty IncludeCodes is skipped, as an empty In would match nothing. With Code also
-            // set, CODE gets both Like and In entries.
+            // set, Code gets both Like and In entries.
             if (IncludeCodes != null && IncludeCodes.Any())
             {
-                f.Add((InstrumentFields.CODE, new FilterEntry()
+                f.Add((InstrumentFields.Code, new FilterEntry()
                 {
                     InOrNotInFilterValue = IncludeCodes,
                     FilterType = FilterType.In

@@ -90,11 +90,11 @@ namespace Priletor.Online.Models.Filters.SampleLogin
             if (Invoicable.HasValue)
             {
                 // The flag is sent as 1 or 0 for an equality match, not as a boolean.
-                f.Add((AnalysesFields.Invoicable, new FilterEntry { EqualOrLikeFilterValue = Invoicable.Value ? 1 : 0, FilterType = FilterType.Equals }));
+                f.Add((AnalysesFields.Invoicable, new FilterEntry { EqualOrLikeFilterValue = Invoicable.Value ? 1 : 0, FilterType = FilterType.Equal }));
             }
             if (Reportable.HasValue)
             {
-                f.Add((AnalysesFields.Reportable, new FilterEntry { EqualOrLikeFilterValue = Reportable.Value ? 1 : 0, FilterType = FilterType.Equals }));
+                f.Add((AnalysesFields.Reportable, new FilterEntry { EqualOrLikeFilterValue = Reportable.Value ? 1 : 0, FilterType = FilterType.Equal }));
             }
             if (!string.IsNullOrEmpty(MethodReference))
             {
