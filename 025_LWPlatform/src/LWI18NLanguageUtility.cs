@@ -1,4 +1,3 @@
-using LWUtilityClass;
 using System;
 using System.Windows.Forms;
 using System.Data;
@@ -10,7 +9,6 @@ using System.Text;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data.OleDb;
-using LWServiceApp;
 
 namespace LWPlatform
 {
