@@ -2,9 +2,6 @@ using System.Windows.Forms;
 using System.Data.SqlClient;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Collections;
-using LWErrorHandler;
-using LWUtilityClass;
-using LWI18N;
 
 
 namespace LWPlatform
