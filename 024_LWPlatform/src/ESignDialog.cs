@@ -120,6 +120,7 @@ namespace LWPlatform
             reasonForEsign = ReasonForESign;
             lblComment.Text = Localize.GetLocalText(0,"ESignature required for") + " " + reasonForEsign;
             Conn = new OleDbConnection(ConnectionString);
+            strConnString = ConnectionString;
             bISWrapperCalling = true;
             ConfigureAuthPanel();
         }
