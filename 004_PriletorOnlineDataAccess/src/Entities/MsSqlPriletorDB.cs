@@ -1,5 +1,5 @@
 using Priletor.Online.Common;
-using Priletor.Online.Common.DBModel;
+using DBConnection = Priletor.Online.Common.DBConnection;
 using Priletor.Online.Common.Exceptions;
 using Priletor.Online.Common.Utils;
 using System;

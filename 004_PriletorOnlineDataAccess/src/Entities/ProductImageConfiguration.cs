@@ -2,7 +2,6 @@ using System.ComponentModel.DataAnnotations.Schema;
 using System.Data.Entity;
 using System.Data.Entity.ModelConfiguration;
 using Priletor.Online.Common;
-using Priletor.Online.DataAccess.EF;
 using Priletor.Online.Models;
 using Priletor.Online.Models.Common;
 

@@ -1,0 +1,24 @@
+using System;
+
+namespace Priletor.Online.DataAccess.Entities
+{
+    /// <summary>
+    /// An analysis code of a view template. Mapped to CIM_ViewTemplateAnalysesCodes by
+    /// ViewTemplateAnalysesCodeConfiguration.
+    /// </summary>
+    public class ViewTemplateAnalysesCode
+    {
+        public int Id { get; set; }
+        public int ViewTemplateId { get; set; }
+        public string ACode { get; set; }
+        public int OrderNumber { get; set; }
+        public bool ForSampleLogin { get; set; }
+        public DateTime CreatedOn { get; set; }
+        public int? CreatedBy { get; set; }
+        public DateTime? UpdatedOn { get; set; }
+        public int? UpdatedBy { get; set; }
+
+        // Foreign keys
+        public virtual ViewTemplate ViewTemplate { get; set; }
+    }
+}
