@@ -6,7 +6,7 @@ namespace Priletor.Online.DataAccess.Repositories.Abstract
     /// <summary>
     /// Records of recently viewed objects, keyed by either a numeric or a string id.
     /// </summary>
-    public interface ILastViewedRepository : IBaseRepository<LastViewedModel>
+    public interface ILastViewedRepository
     {
         Task LastViewedObjectUpdate(int? objectId, string objectStringId, string objectType);
         /// <summary>

@@ -1,13 +1,11 @@
 using Priletor.Online.Common.Enums;
 using Priletor.Online.Common.Paging;
 using Priletor.Online.Common.Utils;
-using Priletor.Online.DataAccess.Converters;
 using Priletor.Online.DataAccess.Entities;
 using Priletor.Online.DataAccess.Entities.Helpers;
 using Priletor.Online.DataAccess.Filters;
 using Priletor.Online.DataAccess.Repositories.Abstract;
 using Priletor.Online.DataAccess.Repositories.Abstract.Inventory;
-using Priletor.Online.DataAccess.SqlConverters.Common;
 using Priletor.Online.DataAccess.SqlConverters.Inventory;
 using Priletor.Online.DataAccess.SqlConverters.Upload;
 using Priletor.Online.Models;
@@ -121,6 +119,35 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.Inventory
             }
 
             return query;
+        }
+
+        /// <summary>
+        /// Products are only searched; these members of IBaseRepository always throw
+        /// NotSupportedException.
+        /// </summary>
+        public Task<ProductModel> GetByIdAsync(int id)
+        {
+            throw new NotSupportedException();
+        }
+
+        public Task<IEnumerable<ProductModel>> GetAllAsync()
+        {
+            throw new NotSupportedException();
+        }
+
+        public Task Update(ProductModel model)
+        {
+            throw new NotSupportedException();
+        }
+
+        public Task Delete(int id)
+        {
+            throw new NotSupportedException();
+        }
+
+        public Task<ProductModel> Create(ProductModel model)
+        {
+            throw new NotSupportedException();
         }
 
         #endregion

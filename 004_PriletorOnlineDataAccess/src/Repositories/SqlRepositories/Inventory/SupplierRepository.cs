@@ -36,6 +36,30 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.Inventory
             }
         }
 
+        /// <summary>
+        /// Only GetAllAsync is supported; the other members of IBaseRepository always throw
+        /// NotSupportedException.
+        /// </summary>
+        public Task<SupplierModel> GetByIdAsync(int id)
+        {
+            throw new NotSupportedException();
+        }
+
+        public Task Update(SupplierModel model)
+        {
+            throw new NotSupportedException();
+        }
+
+        public Task Delete(int id)
+        {
+            throw new NotSupportedException();
+        }
+
+        public Task<SupplierModel> Create(SupplierModel model)
+        {
+            throw new NotSupportedException();
+        }
+
         #endregion
     }
 }

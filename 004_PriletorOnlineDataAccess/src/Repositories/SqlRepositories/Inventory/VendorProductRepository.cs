@@ -11,7 +11,7 @@ using System;
 using System.Data.Entity;
 using System.Linq;
 using System.Threading.Tasks;
-using static Priletor.Online.Common.Enums;
+using Priletor.Online.Common.Enums;
 
 namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.Inventory
 {

@@ -17,6 +17,9 @@ using Priletor.Online.Models;
 
 namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.Mixtures
 {
+    // The sibling namespace SqlRepositories.Inventory would hide the entity type otherwise.
+    using Inventory = Priletor.Online.DataAccess.Entities.Inventory;
+
     public class MixtureRepository : BaseRepository<Inventory>, IMixtureRepository
     {
         private readonly IApplicationContext _applicationContext;

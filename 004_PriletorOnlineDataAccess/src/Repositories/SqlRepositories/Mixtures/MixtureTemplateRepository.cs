@@ -5,7 +5,6 @@ using Priletor.Online.DataAccess.Entities;
 using Priletor.Online.DataAccess.Enums;
 using Priletor.Online.DataAccess.Filters;
 using Priletor.Online.DataAccess.SqlConverters.Mixtures;
-using Priletor.Online.DataAccess.SqlConverters.ProductsInventory;
 using Priletor.Online.Models;
 using Priletor.Online.DataAccess.SqlConverters.Inventory;
 using System.Collections.Generic;
@@ -16,10 +15,12 @@ using System.Linq;
 using System.Threading.Tasks;
 using Priletor.Online.DataAccess.Repositories.Abstract;
 using Priletor.Online.DataAccess.Repositories.Abstract.Mixtures;
-using Priletor.Online.DataAccess.Entities.SearchEntities.Mixtures;
 
 namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.Mixtures
 {
+    // The sibling namespace SqlRepositories.Inventory would hide the entity type otherwise.
+    using Inventory = Priletor.Online.DataAccess.Entities.Inventory;
+
     public class MixtureTemplateRepository : InitRepository, IMixtureTemplateRepository
     {
         public MixtureTemplateRepository(IApplicationContext appContext, IContextFactory contextFactory)

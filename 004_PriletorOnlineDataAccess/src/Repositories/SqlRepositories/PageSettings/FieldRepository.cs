@@ -13,7 +13,6 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.PageSettings
     using Priletor.Online.DataAccess.Repositories.Abstract;
     using Priletor.Online.DataAccess.Repositories.Abstract.PageSettings;
     using Priletor.Online.DataAccess.Utils;
-    using Models.AdminModels.Explorer;
     using Models.PageModels;
 
     /// <summary>

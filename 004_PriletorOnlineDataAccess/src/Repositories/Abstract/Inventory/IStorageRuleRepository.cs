@@ -1,0 +1,11 @@
+using Priletor.Online.DataAccess.Entities;
+
+namespace Priletor.Online.DataAccess.Repositories.Abstract.Inventory
+{
+    /// <summary>
+    /// Storage rules, read as entities.
+    /// </summary>
+    public interface IStorageRuleRepository : IBaseRep<StorageRule>
+    {
+    }
+}
