@@ -1,6 +1,7 @@
 using Priletor.Online.Common.Paging;
 using Priletor.Online.Common.Utils;
 using Priletor.Online.DataAccess.Entities.Helpers;
+using Priletor.Online.DataAccess.Entities;
 using Priletor.Online.DataAccess.Enums;
 using Priletor.Online.DataAccess.Filters;
 using Priletor.Online.DataAccess.Repositories.Abstract;
