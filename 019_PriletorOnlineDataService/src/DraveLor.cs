@@ -2,7 +2,6 @@ using FluentScheduler;
 using Priletor.Online.Common.DBConnection;
 using Priletor.Online.DataAccess;
 using Priletor.Online.DataAccess.Configuration;
-using Priletor.Online.DataAccess.Connections;
 using Priletor.Online.Data.Service.Jobs;
 using Priletor.Online.Data.Service.DI;
 using Priletor.Online.Data.Service.Services;

@@ -11,7 +11,7 @@ namespace Priletor.Online.Data.Service
         /// Resolves under the all-users application data folder. With daily rolling, Serilog
         /// inserts the day before ".txt", giving one file per day.
         /// </summary>
-        private static readonly string logFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), Data.Service.Properties.Settings.Default.LogPath, "Log-.txt");
+        private static readonly string logFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), Properties.Settings.Default.LogPath, "Log-.txt");
 
         /// <summary>
         /// The main entry point for the application.

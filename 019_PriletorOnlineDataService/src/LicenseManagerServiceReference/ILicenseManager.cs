@@ -1,5 +1,6 @@
 namespace Priletor.Online.Data.Service.LicenseManagerServiceReference {
     using System;
+    using Priletor.Online.License.Service.Contracts;
 
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [System.ServiceModel.ServiceContractAttribute(Namespace="http://localhost:3215/", ConfigurationName="LicenseManagerServiceReference.ILicenseManager")]

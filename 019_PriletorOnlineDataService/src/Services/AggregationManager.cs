@@ -113,29 +113,29 @@ namespace Priletor.Online.Data.Service.Services
                 {
                     case AggregationJobSortFields.DatabaseName:
                         // Any SortOrder other than Ascending sorts descending.
-                        return sortOrder == SortOrder.Ascending ? query.OrderBy(md => md.DatabaseName) : query.OrderByDescending(md => md.DatabaseName);
+                        return sortOrder == SortOrder.Asc ? query.OrderBy(md => md.DatabaseName) : query.OrderByDescending(md => md.DatabaseName);
                     case AggregationJobSortFields.UserFriendlyName:
-                        return sortOrder == SortOrder.Ascending ? query.OrderBy(md => md.AggregationJob.UserFriendlyName) : query.OrderByDescending(md => md.AggregationJob.UserFriendlyName);
+                        return sortOrder == SortOrder.Asc ? query.OrderBy(md => md.AggregationJob.UserFriendlyName) : query.OrderByDescending(md => md.AggregationJob.UserFriendlyName);
                     case AggregationJobSortFields.Description:
-                        return sortOrder == SortOrder.Ascending ? query.OrderBy(md => md.AggregationJob.Description) : query.OrderByDescending(md => md.AggregationJob.Description);
+                        return sortOrder == SortOrder.Asc ? query.OrderBy(md => md.AggregationJob.Description) : query.OrderByDescending(md => md.AggregationJob.Description);
                     case AggregationJobSortFields.JobStatusId:
                         // Sorts by status name, not id, so the order follows the text the user
                         // sees.
-                        return sortOrder == SortOrder.Ascending ? query.OrderBy(md => md.JobStatus.Name) : query.OrderByDescending(md => md.JobStatus.Name);
+                        return sortOrder == SortOrder.Asc ? query.OrderBy(md => md.JobStatus.Name) : query.OrderByDescending(md => md.JobStatus.Name);
                     case AggregationJobSortFields.LastUpdate:
-                        return sortOrder == SortOrder.Ascending ? query.OrderBy(md => md.LastUpdate) : query.OrderByDescending(md => md.LastUpdate);
+                        return sortOrder == SortOrder.Asc ? query.OrderBy(md => md.LastUpdate) : query.OrderByDescending(md => md.LastUpdate);
                     case AggregationJobSortFields.StartJob:
-                        return sortOrder == SortOrder.Ascending ? query.OrderBy(md => md.StartJob) : query.OrderByDescending(md => md.StartJob);
+                        return sortOrder == SortOrder.Asc ? query.OrderBy(md => md.StartJob) : query.OrderByDescending(md => md.StartJob);
                     case AggregationJobSortFields.EndJob:
-                        return sortOrder == SortOrder.Ascending ? query.OrderBy(md => md.EndJob) : query.OrderByDescending(md => md.EndJob);
+                        return sortOrder == SortOrder.Asc ? query.OrderBy(md => md.EndJob) : query.OrderByDescending(md => md.EndJob);
                     case AggregationJobSortFields.Duration:
-                        return sortOrder == SortOrder.Ascending ? query.OrderBy(md => md.Duration) : query.OrderByDescending(md => md.Duration);
+                        return sortOrder == SortOrder.Asc ? query.OrderBy(md => md.Duration) : query.OrderByDescending(md => md.Duration);
                     case AggregationJobSortFields.NextStart:
-                        return sortOrder == SortOrder.Ascending ? query.OrderBy(md => md.NextStart) : query.OrderByDescending(md => md.NextStart);
+                        return sortOrder == SortOrder.Asc ? query.OrderBy(md => md.NextStart) : query.OrderByDescending(md => md.NextStart);
                     case AggregationJobSortFields.RunInterval:
-                        return sortOrder == SortOrder.Ascending ? query.OrderBy(md => md.RunInterval) : query.OrderByDescending(md => md.RunInterval);
+                        return sortOrder == SortOrder.Asc ? query.OrderBy(md => md.RunInterval) : query.OrderByDescending(md => md.RunInterval);
                     case AggregationJobSortFields.ErrorMessage:
-                        return sortOrder == SortOrder.Ascending ? query.OrderBy(md => md.ErrorMessage) : query.OrderByDescending(md => md.ErrorMessage);
+                        return sortOrder == SortOrder.Asc ? query.OrderBy(md => md.ErrorMessage) : query.OrderByDescending(md => md.ErrorMessage);
                 }
             }
             // Default order, also reached when a recognized field has no case above.
