@@ -76,6 +76,12 @@ namespace System.Data.SqlServerCe
             throw NoEngine();
         }
 
+        /// <summary>Entity Framework asks for this first, before it opens the connection.</summary>
+        protected override DbProviderFactory DbProviderFactory
+        {
+            get { throw NoEngine(); }
+        }
+
         private NotSupportedException NoEngine()
         {
             string source = DataSource;
