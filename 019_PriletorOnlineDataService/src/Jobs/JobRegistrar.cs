@@ -69,7 +69,7 @@ namespace Priletor.Online.Data.Service.Jobs
             {
                 var connectionInfo = new ConnectionInfo(databaseInfo);
                 var eventLogLogic = NinjectKernel.Get<IEventLogLogic>();
-                eventLogLogic.Add(connectionInfo, $"Jobs registration", EventType.JobRegistered, EventLevel.Warning, new EnvironmentInfo(databaseInfo));
+                eventLogLogic.Add(connectionInfo, $"Jobs registration", EventType.DataService_JobsRegistration, EventLevel.Warning, new EnvironmentInfo(databaseInfo));
             }
             catch (Exception ex)
             {

@@ -161,7 +161,7 @@ namespace Priletor.Online.Data.Service.Jobs
 
                 if (lastUpdateDate == null)
                 {
-                    eventLogLogic.Add(connectionInfo, $"First run: {GetType().Name} started on {databaseInfo.DatabaseName} database.", EventType.JobFirstRun, EventLevel.Warning, new Models.JobExecutionInfo {
+                    eventLogLogic.Add(connectionInfo, $"First run: {GetType().Name} started on {databaseInfo.DatabaseName} database.", EventType.DataService_FirstRun, EventLevel.Warning, new Models.JobExecutionInfo {
                         EnvironmentInfo = new Models.EnvironmentInfo(databaseInfo),
                         StartDate = startDate,
                         LastUpdateDate = lastUpdateDate });
@@ -171,7 +171,7 @@ namespace Priletor.Online.Data.Service.Jobs
                     // Stored values lose their Kind; it is restored as UTC before the time-zone
                     // shift below.
                     lastUpdateDate = DateTime.SpecifyKind(lastUpdateDate.Value, DateTimeKind.Utc);
-                    eventLogLogic.Add(connectionInfo, $"Job run: {GetType().Name} started on {databaseInfo.DatabaseName} database.", EventType.JobRun, EventLevel.Information, new Models.JobExecutionInfo
+                    eventLogLogic.Add(connectionInfo, $"Job run: {GetType().Name} started on {databaseInfo.DatabaseName} database.", EventType.DataService_JobRun, EventLevel.Information, new Models.JobExecutionInfo
                     {
                         EnvironmentInfo = new Models.EnvironmentInfo(databaseInfo),
                         StartDate = startDate,
