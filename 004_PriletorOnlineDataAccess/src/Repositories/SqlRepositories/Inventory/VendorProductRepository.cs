@@ -1,6 +1,7 @@
 using Priletor.Online.Common.Paging;
 using Priletor.Online.Common.Utils;
 using Priletor.Online.DataAccess.Entities.Helpers;
+using Priletor.Online.DataAccess.Entities;
 using Priletor.Online.DataAccess.Enums;
 using Priletor.Online.DataAccess.Filters;
 using Priletor.Online.DataAccess.Repositories.Abstract;
@@ -11,7 +12,7 @@ using System;
 using System.Data.Entity;
 using System.Linq;
 using System.Threading.Tasks;
-using static Priletor.Online.Common.Enums;
+using Priletor.Online.Common.Enums;
 
 namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.Inventory
 {
