@@ -1,5 +1,3 @@
-using LWPlatform.Engine.Utility;
-
 namespace LWPlatform
 {
     class CustomSampleRules

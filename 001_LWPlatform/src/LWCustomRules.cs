@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using System.Data;
-using LWPlatform.Engine.Utility;
-using LWPlatform.Objects;
 namespace LWPlatform
 {
    public class LWCustomRules

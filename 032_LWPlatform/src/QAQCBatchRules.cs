@@ -1,6 +1,3 @@
-using LWErrorHandler;
-using LWObjects;
-using LWUtilityClass;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System;
 using System.Collections.Generic;
@@ -8,7 +5,7 @@ using System.Data;
 using System.Data.Common;
 using System.Linq;
 using System.Text;
-using static LWErrorHandler.Error;
+using static LWPlatform.Error;
 
 namespace LWPlatform
 {

@@ -1,5 +1,4 @@
-using LWErrorHandler;
-using static LWErrorHandler.Error;
+using static LWPlatform.Error;
 
 namespace LWPlatform
 {
