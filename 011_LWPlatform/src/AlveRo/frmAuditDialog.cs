@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.Windows.Forms;
+using LWPlatform;
 
 namespace AlveRo
 {

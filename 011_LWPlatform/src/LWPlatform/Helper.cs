@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Windows.Forms;
 using System.Data;
-using Infragistics.Documents.Excel;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
 namespace LWPlatform

@@ -10,6 +10,7 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using AlveRo;
 
 namespace LWPlatform
 {
