@@ -14,7 +14,7 @@ namespace Priletor.Online.Models
         public string Code { get; set; }
 
         /// <summary>
-        /// Display mode of the column, defaulting to Text.
+        /// Display mode of the column, defaulting to Plain (shown as text).
         /// </summary>
         public DisplayMode DataType { get; set; }
 
@@ -37,7 +37,7 @@ namespace Priletor.Online.Models
         public ResultEntryHeaderItem()
         {
             Name = new AliasItemNameModel();
-            DataType = DisplayMode.Text;
+            DataType = DisplayMode.Plain;
         }
 
         /// <summary>

@@ -26,6 +26,10 @@ namespace Priletor.Online.Common.Enums
         [Title("assignedInstrument", "ASSIGN_INST"), FieldDescriptor(IsNulable = true, Type = FieldType.String, Length = 24)]
         AssignedInstrument = 6,
         [Title("assignedAnalyst", "ASSIGN_ANL"), FieldDescriptor(IsNulable = true, Type = FieldType.String, Length = 12)]
-        AssignedAnalyst = 7
+        AssignedAnalyst = 7,
+        /// <summary>
+        /// A field name that is not editable; update scripts skip it.
+        /// </summary>
+        UNKNOWN = -1
     }
 }

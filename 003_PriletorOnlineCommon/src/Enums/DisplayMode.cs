@@ -18,6 +18,10 @@ namespace Priletor.Online.Common.Enums
         [Title("plain-lookup", "text", "list")] PlainLookup,
         [Title("due-date", "date", "dueDate")] DueDate,
         [Title("date-without-time", "date-without-time", "date-without-time")] DateWithoutTime,
-        [Title("time", "time", "time")] Time
+        [Title("time", "time", "time")] Time,
+        /// <summary>
+        /// A user field with no field setting, which is not shown.
+        /// </summary>
+        [Title("hidden", "hidden", "hidden")] Hidden
     }
 }

@@ -10,6 +10,11 @@ namespace Priletor.Online.Common.FieldMaps
     public static class AnalysisMapping
     {
         /// <summary>
+        /// Alias the queries give the ANALYSIS table.
+        /// </summary>
+        public const string TablePrefix = "a";
+
+        /// <summary>
         /// Each record lists, in order, the outward field name, the database column, a second
         /// record name and the column again; some records add a fifth name, which for Aowner and
         /// Areadowner differs from the column (ANLOWNER, ANLREADOWNER), so the fifth name cannot be

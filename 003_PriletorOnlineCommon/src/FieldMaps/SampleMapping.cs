@@ -10,6 +10,11 @@ namespace Priletor.Online.Common.FieldMaps
     public static class SampleMapping
     {
         /// <summary>
+        /// Alias the queries give the SAMPLE table.
+        /// </summary>
+        public const string TablePrefix = "s";
+
+        /// <summary>
         /// The field is readonly, so the reference cannot be replaced, but entries can still be
         /// added or changed through the dictionary. A repeated SampleField key throws during type
         /// initialisation, which makes the whole class unusable. Only some entries pass lwSample,

@@ -11,6 +11,14 @@ namespace Priletor.Online.Common.Filters
         Range,
         In,
         NotIn,
-        Larger
+        Larger,
+        /// <summary>
+        /// The field's date is earlier than the given value.
+        /// </summary>
+        DateLessThen,
+        /// <summary>
+        /// The field starts with the given text.
+        /// </summary>
+        StartContains
     }
 }

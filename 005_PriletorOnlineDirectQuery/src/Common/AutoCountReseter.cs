@@ -26,7 +26,7 @@ namespace Priletor.Online.DirectQuery.Common
 
             string query;
 
-            if (provider == DbProvider.SQLServer)
+            if (provider == DbProvider.MsSql)
             {
                 // Single quotes are doubled so the name stays inside the quoted literal. A null
                 // name yields an empty literal.
@@ -66,7 +66,7 @@ namespace Priletor.Online.DirectQuery.Common
                 connection.Open();
             }
 
-            if (provider == DbProvider.SQLServer)
+            if (provider == DbProvider.MsSql)
             {
                 var query = $"DBCC CHECKIDENT ('{tableName?.Replace("'", "''")}', RESEED, 0)";
 

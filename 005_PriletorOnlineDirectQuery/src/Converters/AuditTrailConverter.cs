@@ -26,7 +26,7 @@ namespace Priletor.Online.DirectQuery.Converters
                 Limit = take,
                 ObjectType = objectType,
                 ObjectId = objectId,
-                ChangedItem = filter?.StateHistory == true ? SamplePropertyNames.PropertyNames[SampleField.Status] : filter?.ChangedItem,
+                ChangedItem = filter?.StateHistory == true ? SamplePropertyNames.PropertyNames[SampleField.Sstatus] : filter?.ChangedItem,
                 NewValue = filter?.NewValue,
                 OldValue = filter?.OldValue,
                 DateModifiedFrom = filter?.DateModified?.From,

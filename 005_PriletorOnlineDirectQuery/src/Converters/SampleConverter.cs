@@ -89,7 +89,7 @@ namespace Priletor.Online.DirectQuery.Converters
         /// </summary>
         public static IEnumerable<IDictionary<string, object>> ToDatamartOutputModel(this IEnumerable<IDictionary<string, object>> data, IEnumerable<FieldModel> fields, IEnumerable<string> excludedProperties, bool isOracle)
         {
-            var displayModes = new[] {DisplayMode.Unknown.GetTitle().ToLower(), DisplayMode.Boolean.GetTitle().ToLower(), DisplayMode.DateTime.GetTitle().ToLower()};
+            var displayModes = new[] {DisplayMode.User.GetTitle().ToLower(), DisplayMode.Boolean.GetTitle().ToLower(), DisplayMode.Date.GetTitle().ToLower()};
 
             return data.Select(dic => new Dictionary<string, object>(dic.Where(kv => !excludedProperties.Any(p => p.Equals(kv.Key, StringComparison.InvariantCultureIgnoreCase)))
                 .ToDictionary(pair => fields.FirstOrDefault(f => f.FieldName.Equals(pair.Key, StringComparison.InvariantCultureIgnoreCase))?.FieldName ?? pair.Key?.ToLower(),
@@ -145,17 +145,17 @@ namespace Priletor.Online.DirectQuery.Converters
             switch (columnType)
             {
                 case ColumnType.Datetime:
-                case ColumnType.SQLDateTime:
+                case ColumnType.Date:
                     return JointType.Date;
-                case ColumnType.Boolean:
+                case ColumnType.Smallint:
                 case ColumnType.Bit:
                     return JointType.Boolean;
                 case ColumnType.Int:
-                case ColumnType.UnsignedInteger:
+                case ColumnType.Number:
                 case ColumnType.Float:
-                    return JointType.Numeric;
+                    return JointType.Real;
                 default:
-                    return JointType.String;
+                    return JointType.Text;
             }
         }
 
@@ -167,12 +167,12 @@ namespace Priletor.Online.DirectQuery.Converters
         {
             if (model == null)
             {
-                return JointType.String;
+                return JointType.Text;
             }
 
             if (!EnumUtils.TryGetByTitle(model.DataType, out ColumnType columnType))
             {
-                columnType = ColumnType.Unknown;
+                columnType = ColumnType.Undefined;
             }
 
             return columnType.ToJointType();
@@ -183,18 +183,18 @@ namespace Priletor.Online.DirectQuery.Converters
             switch (columnType)
             {
                 case ColumnType.Datetime:
-                case ColumnType.SQLDateTime:
-                    return ResultDataType.DateTime;
-                case ColumnType.Boolean:
+                case ColumnType.Date:
+                    return ResultDataType.Date;
+                case ColumnType.Smallint:
                 case ColumnType.Bit:
                     return ResultDataType.Boolean;
                 case ColumnType.Int:
-                case ColumnType.UnsignedInteger:
+                case ColumnType.Number:
                 case ColumnType.Float:
                     // Numeric columns have no separate result type and are reported as Unknown.
                     return ResultDataType.Unknown;
-                case ColumnType.String:
-                case ColumnType.DbolObjTitle:
+                case ColumnType.Varchar:
+                case ColumnType.NVarchar:
                 case ColumnType.Text:
                 case ColumnType.Char:
                     return ResultDataType.String;

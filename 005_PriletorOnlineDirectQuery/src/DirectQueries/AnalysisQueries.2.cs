@@ -1,15 +1,9 @@
 using Dapper;
-using Priletor.Online.Common.Helpers;
 using Priletor.Online.Common.Utils;
 using Priletor.Online.DirectQuery.DirectQueries.Abstract;
-using Priletor.Online.DirectQuery.TransportModels;
-using Priletor.Online.DirectQuery.TransportModels.Conditions;
 using Priletor.Online.DirectQuery.Utils;
-using Priletor.Online.Models.Constants;
 using Priletor.Online.Models.Filters;
-using Priletor.Online.Models.Filters.Fluent;
 using Priletor.Online.Models.Filters.SampleLogin;
-using Priletor.Online.Models.QueryResultModels;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Linq;
@@ -24,20 +18,20 @@ namespace Priletor.Online.DirectQuery.DirectQueries
         /// </summary>
         readonly Dictionary<AnalysesFields, string> _analysisFieldsMap = new Dictionary<AnalysesFields, string>
         {
-            {AnalysesFields.AnalysisCode, "ACODE"},
-            {AnalysesFields.Name, "ANAME"},
+            {AnalysesFields.Code, "ACODE"},
+            {AnalysesFields.Description, "ANAME"},
             {AnalysesFields.Department, "ADEPT"},
-            {AnalysesFields.Method, "AREF"},
-            {AnalysesFields.HoldingTime, "CHOLDMINS"},
+            {AnalysesFields.MethodReference, "AREF"},
+            {AnalysesFields.HoldTime, "CHOLDMINS"},
             {AnalysesFields.Price, "APRICE"},
-            {AnalysesFields.NonInventory, "NONINV"},
-            {AnalysesFields.FlipperAnalysis, "NONREP"},
-            {AnalysesFields.Unit, "AUNIT"},
-            {AnalysesFields.SpecificityCode, "SIFORM"},
+            {AnalysesFields.Invoicable, "NONINV"},
+            {AnalysesFields.Reportable, "NONREP"},
+            {AnalysesFields.ReportingUnit, "AUNIT"},
+            {AnalysesFields.SpecialInformationForm, "SIFORM"},
             {AnalysesFields.WorkUnit, "WORKUNIT"},
-            {AnalysesFields.ReplicateMethod, "REPLICATEMETHOD"},
-            {AnalysesFields.NoOfReplicates, "NOOFREPLICATES"},
-            {AnalysesFields.ReplicateSelection, "REPSELECTION"},
+            {AnalysesFields.ReplicatesMethod, "REPLICATEMETHOD"},
+            {AnalysesFields.ReplicatesNumber, "NOOFREPLICATES"},
+            {AnalysesFields.ReplicatesSelectionMethod, "REPSELECTION"},
             {AnalysesFields.ModDate, "MODDATE"},
         };
 

@@ -20,10 +20,6 @@ namespace Priletor.Online.DirectQuery.DirectQueries
 {
   public partial class AnalysisQueries : IAnalysisQueries
   {
-    private readonly IConnectionFactory _connectionFactory;
-    private readonly IApplicationContext _applicationContext;
-    private const string AnalysisSpec = "SAMP_ANALYSIS";
-
     public AnalysisQueries(IConnectionFactory connectionFactory)
     {
       _connectionFactory = connectionFactory;
@@ -334,12 +330,12 @@ SELECT
   CASE WHEN a.AREADOWNER IN (SELECT GROUPNAME FROM CIM_USERGROUPS WHERE USERID = @UserId) THEN 1 ELSE 0 END AS UserIsAnalysisReadOwner,
   CASE WHEN (NULLIF(RTRIM(a.AOWNER), '') IS NULL AND NULLIF(RTRIM(a.AREADOWNER), '') IS NULL AND (SELECT SYSMGRBVAL FROM SYSMGR WHERE SYSMGROPT = 'ANALYSIS_OWNERSHIP_PESSIMISTIC') = 0) THEN 1 ELSE 0 END AS UserIsAnalysisOptimisticOwner,
 
-  (SELECT CASE WHEN SYSMGRBVAL = -1 THEN 1 ELSE 0 END FROM SYSMGR WHERE SYSMGROPT = '" + SettingsType.AnalystByTestIsActive.GetTitle() + @"') AS AnalystByTestIsActive,
-  (SELECT CASE WHEN SYSMGRBVAL = -1 THEN 1 ELSE 0 END FROM SYSMGR WHERE SYSMGROPT = '" + SettingsType.AnalystByMethodIsActive.GetTitle() + @"') AS AnalystByMethodIsActive,
-  CASE WHEN EXISTS (SELECT ats.ACODE FROM ANLTESTS ats WHERE ats.INITIALS = @UserName AND (ats.ACODE = a.ACODE OR ats.ACODE = 'ALLTESTS') AND (NOT EXISTS (SELECT 1 FROM SYSMGR WHERE SYSMGROPT = '" + SettingsType.AnalystWithExpDate.GetTitle() + "' AND SYSMGRBVAL = -1) OR ats.EXPDATE >= " + QueryUtils.GetCurrentDateInTimezone(_applicationContext.ConnectionInfo.TimeZoneInMinutes, _applicationContext.ConnectionInfo.IsOracle) + @")) THEN 1 ELSE 0 END AS UserIsAnalystByTest,
-  CASE WHEN EXISTS (SELECT 1 FROM ANALYSTS WHERE INITIALS = @UserName AND STATUS = 1) OR NOT EXISTS (SELECT 1 FROM SYSMGR WHERE SYSMGROPT = '" + SettingsType.AnalystByStatusIsActive.GetTitle() + @"' AND SYSMGRBVAL = -1) THEN 1 ELSE 0 END AS UserIsAnalystByStatus,
-  CASE WHEN EXISTS (SELECT 1 FROM CIM_AnlMethods anlM WHERE anlM.Method IN (SELECT DISTINCT AREF FROM ANALYSIS WHERE SAMPNO = a.SAMPNO AND ACODE = a.ACODE) AND anlM.INITIALS = @UserName AND (NOT EXISTS (SELECT 1 FROM SYSMGR WHERE SYSMGROPT = '" + SettingsType.AnalystWithExpDate.GetTitle() + "' AND SYSMGRBVAL = -1) OR anlM.EXPDATE >= " + QueryUtils.GetCurrentDateInTimezone(_applicationContext.ConnectionInfo.TimeZoneInMinutes, _applicationContext.ConnectionInfo.IsOracle) + @")) THEN 1 ELSE 0 END AS UserIsAnalystByMethod,
-  CASE WHEN NULLIF(a.AREF, '') IS NULL AND NOT EXISTS (SELECT 1 FROM SYSMGR WHERE SYSMGROPT = '" + SettingsType.AnalyticalMethodRequired.GetTitle() + @"' AND SYSMGRBVAL = -1) THEN 1 ELSE 0 END AS UserIsAnalystByMethodPessimistic
+  (SELECT CASE WHEN SYSMGRBVAL = -1 THEN 1 ELSE 0 END FROM SYSMGR WHERE SYSMGROPT = '" + SettingsType.AnalystsFilteringByTest.GetTitle() + @"') AS AnalystByTestIsActive,
+  (SELECT CASE WHEN SYSMGRBVAL = -1 THEN 1 ELSE 0 END FROM SYSMGR WHERE SYSMGROPT = '" + SettingsType.AnalystsFilteringByMethod.GetTitle() + @"') AS AnalystByMethodIsActive,
+  CASE WHEN EXISTS (SELECT ats.ACODE FROM ANLTESTS ats WHERE ats.INITIALS = @UserName AND (ats.ACODE = a.ACODE OR ats.ACODE = 'ALLTESTS') AND (NOT EXISTS (SELECT 1 FROM SYSMGR WHERE SYSMGROPT = '" + SettingsType.AnalystsFilteringByDate.GetTitle() + "' AND SYSMGRBVAL = -1) OR ats.EXPDATE >= " + QueryUtils.GetCurrentDateInTimezone(_applicationContext.ConnectionInfo.TimeZoneInMinutes, _applicationContext.ConnectionInfo.IsOracle) + @")) THEN 1 ELSE 0 END AS UserIsAnalystByTest,
+  CASE WHEN EXISTS (SELECT 1 FROM ANALYSTS WHERE INITIALS = @UserName AND STATUS = 1) OR NOT EXISTS (SELECT 1 FROM SYSMGR WHERE SYSMGROPT = '" + SettingsType.AnalystsFilteringByStatus.GetTitle() + @"' AND SYSMGRBVAL = -1) THEN 1 ELSE 0 END AS UserIsAnalystByStatus,
+  CASE WHEN EXISTS (SELECT 1 FROM CIM_AnlMethods anlM WHERE anlM.Method IN (SELECT DISTINCT AREF FROM ANALYSIS WHERE SAMPNO = a.SAMPNO AND ACODE = a.ACODE) AND anlM.INITIALS = @UserName AND (NOT EXISTS (SELECT 1 FROM SYSMGR WHERE SYSMGROPT = '" + SettingsType.AnalystsFilteringByDate.GetTitle() + "' AND SYSMGRBVAL = -1) OR anlM.EXPDATE >= " + QueryUtils.GetCurrentDateInTimezone(_applicationContext.ConnectionInfo.TimeZoneInMinutes, _applicationContext.ConnectionInfo.IsOracle) + @")) THEN 1 ELSE 0 END AS UserIsAnalystByMethod,
+  CASE WHEN NULLIF(a.AREF, '') IS NULL AND NOT EXISTS (SELECT 1 FROM SYSMGR WHERE SYSMGROPT = '" + SettingsType.FilteringByMethodPessimistic.GetTitle() + @"' AND SYSMGRBVAL = -1) THEN 1 ELSE 0 END AS UserIsAnalystByMethodPessimistic
 
   --CASE WHEN " + QueryUtils.GetCurrentDateInTimezone(_applicationContext.ConnectionInfo.TimeZoneInMinutes, _applicationContext.ConnectionInfo.IsOracle) + @" < (SELECT MAX(EXPDATE) FROM (SELECT FIRST_VALUE(ats.EXPDATE) OVER (ORDER BY CASE WHEN ats.ACODE = 'ALLTESTS' THEN 1 ELSE 0 END) AS EXPDATE FROM ANLTESTS ats WHERE ats.INITIALS = @UserName AND (ats.ACODE = a.ACODE OR ats.ACODE = 'ALLTESTS')) ats1 GROUP BY ats1.EXPDATE) THEN 1 ELSE 0 END AS UserIsAnalystByExpDate
 FROM
@@ -351,7 +347,7 @@ FROM
   FROM
   (
     SELECT
-      CASE WHEN t3.Name = '" + UserInterfaceItems.AnalysesRead.GetTitle() + @"' THEN FIRST_VALUE(t3.AccessTypeId) OVER (PARTITION BY Id ORDER BY Id DESC) END AS RoleAnalysisRead,
+      CASE WHEN t3.Name = '" + UserInterfaceItems.AnalysesDetails.GetTitle() + @"' THEN FIRST_VALUE(t3.AccessTypeId) OVER (PARTITION BY Id ORDER BY Id DESC) END AS RoleAnalysisRead,
       CASE WHEN t3.Name = '" + UserInterfaceItems.AnalysesEdit.GetTitle() + @"' THEN FIRST_VALUE(t3.AccessTypeId) OVER (PARTITION BY Id ORDER BY Id DESC) END AS RoleAnalysisEdit,
       CASE WHEN t3.Name = '" + UserInterfaceItems.AnalysesEnter.GetTitle() + @"' THEN FIRST_VALUE(t3.AccessTypeId) OVER (PARTITION BY Id ORDER BY Id DESC) END AS RoleAnalysisEnter
     FROM
@@ -370,7 +366,7 @@ FROM
         GROUP BY p.UserInterfaceItemId
       ) t2
         LEFT JOIN CIM_UserInterfaceItems uii ON uii.Id = t2.UserInterfaceItemId
-      WHERE uii.Name = '" + UserInterfaceItems.AnalysesRead.GetTitle() + "' OR uii.Name = '" + UserInterfaceItems.AnalysesEdit.GetTitle() + "' OR uii.Name = '" + UserInterfaceItems.AnalysesEnter.GetTitle() +
+      WHERE uii.Name = '" + UserInterfaceItems.AnalysesDetails.GetTitle() + "' OR uii.Name = '" + UserInterfaceItems.AnalysesEdit.GetTitle() + "' OR uii.Name = '" + UserInterfaceItems.AnalysesEnter.GetTitle() +
 @"'
     ) t3
   ) t4
@@ -428,7 +424,7 @@ FROM
 
         // The test code picks the query: narrative-entry tests read their text results, other
         // tests read their numeric results.
-        var query = analysisCode.ToAnalysisType() == AnalysisType.NarrativeEntry ? sqlNarrativeResultHistory : sqlResultHistory;
+        var query = analysisCode.ToAnalysisType() == AnalysisType.Narrative ? sqlNarrativeResultHistory : sqlResultHistory;
         query = IsOracle ? query.ConvertToOracle() : query;
 
         var dict = new Dictionary<string, string>
@@ -439,7 +435,7 @@ FROM
 
         // Paging is ordered by newest collection date, then newest end date, and starts at offset
         // 0, so take gives the most recent results.
-        query = query.WrapPaging(dict, IsOracle, useColumnAliases: true);
+        query = QueryUtils.WrapPaging(query, dict, IsOracle);
 
         var dynParams = new DynamicParameters();
         dynParams.Add("locationCode", locationCode);

@@ -18,9 +18,6 @@ namespace Priletor.Online.DirectQuery.DirectQueries
 {
     public partial class AnalysisQueries : IAnalysisQueries
     {
-        private readonly IConnectionFactory _connectionFactory;
-        private readonly IApplicationContext _applicationContext;
-
         private string ApplyContextFilter(string sql, ResultHistoryFilter filter, DynamicParameters @params)
         {
             if (filter == null)

@@ -24,19 +24,13 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Threading.Tasks;
-using TaskHelpers = Priletor.Online.DirectQuery.DirectQueryHelpers.TaskHelpers;
 using ConfigurationConstants = Priletor.Online.Common.Utils.ConfigurationConstants;
 using System.Linq.Expressions;
-using RightModel = Priletor.Online.AccountManager.Models.Account.Actions.RightModel;
-using StateModel = Priletor.Online.AccountManager.Models.Account.States.StateModel;
 
 namespace Priletor.Online.DirectQuery.DirectQueries
 {
 	public partial class AnalysisQueries : IAnalysisQueries
 	{
-		private readonly IConnectionFactory _connectionFactory;
-		private readonly IApplicationContext _applicationContext;
-
 		/// <summary>
 		/// Invalidates Analysis
 		/// </summary>
@@ -162,12 +156,8 @@ namespace Priletor.Online.DirectQuery.DirectQueries
 		/// <returns>analysisOrigin object</returns>
 		public async Task<IDictionary<string, object>> GetOriginAsync(string sampleId, string analysisId, IEnumerable<string> addFields = null)
 		{
-			var reader = _connectionFactory.AnalysisOriginReader(_applicationContext.ConnectionInfo);
-
-			var parameters = QueryUtils.CreateParams(QueryUtils.UserAndHsec(_applicationContext, _connectionFactory));
-			applyTimezone(parameters);
-
-			return await reader.ReadRecordAsync(sampleId, analysisId, null, parameters);
+			// The origin record is read by GetInfoAsync, with the same time-zone normalising.
+			return await GetInfoAsync(addFields, analysisId, sampleId);
 		}
 
 		private void AlignDate(IDictionary<string, object> dict, string fieldName)
@@ -185,32 +175,32 @@ namespace Priletor.Online.DirectQuery.DirectQueries
 		{
 			// isNew chooses between appending the row when it is missing and updating only a
 			// matching row.
-			var builder = new QUpdater(dynamicParameters, IsOracle, ExplorerTable.ANALYSIS.GetTitle(), isNew ? MergeType.AppendIfMissing : MergeType.UpdateMatch);
+			var builder = new QUpdater(dynamicParameters, IsOracle, ExplorerTable.Analysis.GetTitle(), isNew ? MergeType.Insert : MergeType.Update);
 
-			builder.AddChange(GetTitle(ExplorerTable.ALLANALYSIS, AnalysesField.HSEC), _applicationContext.Hsec, false);
-			builder.AddChange(GetTitle(ExplorerTable.ALLANALYSIS, AnalysesField.MOD_USER), _applicationContext.UserName, false);
-			builder.AddExpression(GetTitle(ExplorerTable.ALLANALYSIS, AnalysesField.MOD_DATE),
+			builder.AddChange(AnalysisMapping.Map[AnalysisField.Hsec].ColumnName, _applicationContext.Hsec, false);
+			builder.AddChange(AnalysisMapping.Map[AnalysisField.Amoduser].ColumnName, _applicationContext.UserName, false);
+			builder.AddExpression(AnalysisMapping.Map[AnalysisField.Amoddate].ColumnName,
 			QueryUtils.GetCurrentDateInTimezone(_applicationContext.ConnectionInfo.TimeZoneInMinutes, _applicationContext.ConnectionInfo.IsOracle));
 
 			// The returned parameter names are reused inside the sub-selects below, so defaults
 			// and REPORT are looked up for the same sample and analysis.
-			var paramSampleId = builder.AddKey(GetTitle(ExplorerTable.ALLANALYSIS, AnalysesField.SAMP_NO), sampleId);
-			var paramAnalysisId = builder.AddKey(GetTitle(ExplorerTable.ALLANALYSIS, AnalysesField.ACODE), analysisId);
+			var paramSampleId = builder.AddKey(AnalysisMapping.Map[AnalysisField.Sampno].ColumnName, sampleId);
+			var paramAnalysisId = builder.AddKey(AnalysisMapping.Map[AnalysisField.Acode].ColumnName, analysisId);
 
 			// The key columns are also written as changes so that an appended row gets SAMPNO and
 			// ACODE.
-			builder.AddChange(GetTitle(ExplorerTable.ALLANALYSIS, AnalysesField.SAMP_NO), sampleId, false);
-			builder.AddChange(GetTitle(ExplorerTable.ALLANALYSIS, AnalysesField.ACODE), analysisId, false);
+			builder.AddChange(AnalysisMapping.Map[AnalysisField.Sampno].ColumnName, sampleId, false);
+			builder.AddChange(AnalysisMapping.Map[AnalysisField.Acode].ColumnName, analysisId, false);
 
 			if (useMapping)
 			{
-				var mapping = new FieldMapping<AnalysisField>(FieldMapType.AllAnalysis, FieldMapType.Analysis, AnalysisMapping.Map);
+				var mapping = new FieldMapping<AnalysisField>(FieldMapType.QueryAlias, FieldMapType.ColumnName, AnalysisMapping.Map);
 
 				var analysisFields = new List<AnalysisField>
 				{
-					AnalysisField.HSEC,
-					AnalysisField.MOD_USER,
-					AnalysisField.MOD_DATE,
+					AnalysisField.Hsec,
+					AnalysisField.Amoduser,
+					AnalysisField.Amoddate,
 				};
 
 				foreach (var field in fieldValues)
@@ -231,12 +221,12 @@ namespace Priletor.Online.DirectQuery.DirectQueries
 				{
 					var analysisListRequestTables = new List<AnalysisField>
 					{
-						AnalysisField.SECTION,
-						AnalysisField.CP,
-						AnalysisField.RESTYPE1,
-						AnalysisField.RESTYPE2,
-						AnalysisField.QUALITIES,
-						AnalysisField.SEQUENCE,
+						AnalysisField.Adept,
+						AnalysisField.Price,
+						AnalysisField.RltType,
+						AnalysisField.Rlt2Type,
+						AnalysisField.QualType,
+						AnalysisField.Siform,
 					};
 
 					foreach (var analysisField in analysisListRequestTables)
@@ -245,16 +235,16 @@ namespace Priletor.Online.DirectQuery.DirectQueries
 						// did not supply, looked up by query alias, so caller values always win.
 						if (!fieldValues.ContainsKey(AnalysisMapping.Map[analysisField].QueryAlias))
 						{
-							builder.AddExpression(AnalysisMapping.Map[analysisField].ColumnName, $"(SELECT {AnalysisMapping.Map[analysisField].ColumnName} FROM {ExplorerTable.ANALYSES_LIST.GetTitle()} WHERE ACODE = {paramAnalysisId})", false);
+							builder.AddExpression(AnalysisMapping.Map[analysisField].ColumnName, $"(SELECT {AnalysisMapping.Map[analysisField].ColumnName} FROM ANL_LIST WHERE ACODE = {paramAnalysisId})", false);
 						}
 					}
 
-					if (!fieldValues.ContainsKey(AnalysisMapping.Map[AnalysisField.REPORT].QueryAlias))
+					if (!fieldValues.ContainsKey(AnalysisMapping.Map[AnalysisField.Anum].QueryAlias))
 					{
 						// For a new row without a REPORT value, the number is one past the
 						// sample's highest ANUM. For example, a highest ANUM of 3 gives 4, and a
 						// sample with no analyses gives COALESCE(NULL,0)+1 = 1.
-						builder.AddExpression(AnalysisMapping.Map[AnalysisField.REPORT].ColumnName, $"(SELECT COALESCE(MAX(ANUM),0)+1 FROM ANALYSIS WHERE SAMPNO = {paramSampleId})", false);
+						builder.AddExpression(AnalysisMapping.Map[AnalysisField.Anum].ColumnName, $"(SELECT COALESCE(MAX(ANUM),0)+1 FROM ANALYSIS WHERE SAMPNO = {paramSampleId})", false);
 					}
 				}
 			}
@@ -262,8 +252,8 @@ namespace Priletor.Online.DirectQuery.DirectQueries
 			{
 				// On the unmapped path every update clears the approval date and user, even when
 				// fieldValues is empty.
-				builder.AddChange(AnalysesField.APPROVED_DATE.GetTitle(), null);
-				builder.AddChange(AnalysesField.APPROVED_USER.GetTitle(), null);
+				builder.AddChange(AnalysisMapping.Map[AnalysisField.Avaldate].ColumnName, null);
+				builder.AddChange(AnalysisMapping.Map[AnalysisField.Avaluser].ColumnName, null);
 
 				foreach (var field in fieldValues)
 				{
@@ -304,7 +294,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
 
 		public string GenerateUpdateStatusScript(DynamicParameters dynamicParameters, string sampleId, string analysisId, AnalysisStatus analysisStatus)
 		{
-			var builder = new QUpdater(dynamicParameters, IsOracle, "ANALYSIS", MergeType.UpdateMatch);
+			var builder = new QUpdater(dynamicParameters, IsOracle, "ANALYSIS", MergeType.Update);
 
 			builder.AddChange("ASTATUS", (int)analysisStatus, false);
 			builder.AddExpression("AMODDATE", QueryUtils.GetCurrentDateInTimezone(_applicationContext.ConnectionInfo.TimeZoneInMinutes, _applicationContext.ConnectionInfo.IsOracle));
@@ -468,7 +458,7 @@ WHERE al.ACODE = @aCode";
 			var qb = new QBuilder(qParams, _applicationContext.ConnectionInfo.IsOracle);
 
 			var source = qb.AddSource("ANL_LIST", "a");
-			var aCodeField = source.GetField("ACODE", "AnalysisCode", isNullable: false).Select().Sort(sortOrder.GetTitle());
+			var aCodeField = source.GetField("ACODE", "AnalysisCode", nullIfEmpty: false).Select().Sort(sortOrder.GetTitle());
 
 			// Available ACODEs filter
 			if (filter is null)
@@ -525,7 +515,7 @@ WHERE al.ACODE = @aCode";
 			var qb = new QBuilder(qParams, _applicationContext.ConnectionInfo.IsOracle);
 
 			var source = qb.AddSource("CIM_Departments", "d");
-			var aCodeField = source.GetField("Department", "Name", isNullable: false).Select().Sort(sortOrder.GetTitle());
+			var aCodeField = source.GetField("Department", "Name", nullIfEmpty: false).Select().Sort(sortOrder.GetTitle());
 
 			// Custom filter
 			if (!string.IsNullOrEmpty(filter?.Name))
@@ -573,31 +563,9 @@ WHERE al.ACODE = @aCode";
 
 		public async Task<IEnumerable<JObject>> GetAvailableAnalysesList(PageRequest<AnalysesFilter> request, IEnumerable<SpecMasterModel> specs = null)
 		{
-			// Working on a fork keeps the timezone and reader parameters from changing the shared
-			// connection info.
-			var forkConnectionInfo = _applicationContext.ConnectionInfo.Fork();
-			forkConnectionInfo.OnBeforeQuery();
-
-			applyTimezone(forkConnectionInfo.ReaderParams);
-
-			var isOracle = _applicationContext.ConnectionInfo.IsOracle;
-
-			// it is always available in this method
-			request.Conditions.IsAvailable = true;
-
-			var readerParams = QueryUtils.CreateParams(
-				QueryUtils.User(_applicationContext),
-				QueryUtils.Hsec(_connectionFactory.GetApplicationContext()),
-				new PSpecNames(request.Conditions.Specifications),
-				new PAllAnalysesWithMethodCodesFilter(request, _applicationContext.Matrices, query => QueryUtils.ConvertToOracle(query, _applicationContext.ConnectionInfo.IsOracleTimestampConvertible)));
-
-			var stateReader = _connectionFactory.AnalysesStateForReadersReader(_applicationContext.ConnectionInfo);
-			// The state is read first and passed to the records reader, which uses the state
-			// reader's connection info.
-			var state = await stateReader.ReadRecordAsync<StateModel>(filterParams: readerParams).ConfigureAwait(false);
-
-			var reader = _connectionFactory.AnalysesWithMethodCodesReader(stateReader.ConnectionInfo, specs);
-			return await reader.ReadRecordsAsync<JObject>(request, state, filterParams: readerParams);
+			// The available analyses are read by GetAnalysesTask, which loads the specifications
+			// itself and applies the availability, ownership and code-limiting clauses.
+			return await GetAnalysesTask(request);
 		}
 	}
 }

@@ -23,9 +23,6 @@ namespace Priletor.Online.DirectQuery.DirectQueries
 {
     public partial class AnalysisQueries : IAnalysisQueries
     {
-        private readonly IConnectionFactory _connectionFactory;
-        private readonly IApplicationContext _applicationContext;
-
         // ReSharper disable once InconsistentNaming
         public string SqlSampleDynamicSpecificationResult(IEnumerable<SpecMasterModel> specifications, bool takeAcode = true)
         {
@@ -70,11 +67,6 @@ namespace Priletor.Online.DirectQuery.DirectQueries
             resultSql = resultSql.Replace("@distinct", joinDistinctAliases);
             resultSql = resultSql.Replace("@select", joinSpecAliases);
             return resultSql;
-        }
-
-        public async Task<IEnumerable<SpecMasterModel>> GetSpecTask()
-        {
-            return await _connectionFactory.GetConnection(_applicationContext.ConnectionInfo).QueryAsync<SpecMasterModel>(@"SELECT SPECID as SpecId,concat('SPECMT.',SPECNAME) as FieldName,SPECNAME as SpecName,SPECTYPE as SpecType FROM SPECMT");
         }
 
         /// <summary>
@@ -125,7 +117,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
         {
             // Rejecting non-group codes up front means the SGTESTS filter below never runs for
             // plain analyses.
-            if (groupAnalysisCode.ToAnalysisType() != AnalysisType.Group)
+            if (groupAnalysisCode.ToAnalysisType() != AnalysisType.Groups)
             {
                 throw new ArgumentException("Only group analyses allowed for this query.");
             }
@@ -139,15 +131,15 @@ namespace Priletor.Online.DirectQuery.DirectQueries
 
             foreach (var field in fields)
             {
-                if (field == AnalysesFields.AvailableInSampleLogin)
+                if (field == AnalysesFields.Invoicable)
                 {
                     // The stored flag is inverted: a stored 0 means available, so the query
                     // returns 1 for available and 0 otherwise.
-                    query.AddSelect("(CASE WHEN " + _analysisFieldsMap[field] + " = 0 THEN 1 ELSE 0 END) AS " + AnalysesFields.AvailableInSampleLogin.GetTitle());
+                    query.AddSelect("(CASE WHEN " + _analysisFieldsMap[field] + " = 0 THEN 1 ELSE 0 END) AS " + AnalysesFields.Invoicable.GetTitle());
                 }
-                else if (field == AnalysesFields.AvailableInResultEntry)
+                else if (field == AnalysesFields.Reportable)
                 {
-                    query.AddSelect("(CASE WHEN " + _analysisFieldsMap[field] + " = 0 THEN 1 ELSE 0 END) AS " + AnalysesFields.AvailableInResultEntry.GetTitle());
+                    query.AddSelect("(CASE WHEN " + _analysisFieldsMap[field] + " = 0 THEN 1 ELSE 0 END) AS " + AnalysesFields.Reportable.GetTitle());
                 }
                 else
                 {
@@ -187,8 +179,8 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                 {
                     // The analysis type is derived from the code in each row, so the lookup fails
                     // if the analysis code field is left out of the field map.
-                    jProperty.Add("analysisType", jProperty[AnalysisMapping.Map[AnalysisField.AnalysisCode].WebName].ToString().ToAnalysisType().GetTitle());
-                    foreach (var field in new[] { AnalysesFields.AvailableInSampleLogin, AnalysesFields.AvailableInResultEntry })
+                    jProperty.Add("analysisType", jProperty[AnalysisMapping.Map[AnalysisField.Acode].WebName].ToString().ToAnalysisType().GetTitle());
+                    foreach (var field in new[] { AnalysesFields.Invoicable, AnalysesFields.Reportable })
                     {
                         //hardcode
                         if (jProperty.ContainsKey(field.GetTitle()))

@@ -6,6 +6,7 @@ using Priletor.Online.Common.Paging;
 using Priletor.Online.Common.Utils;
 using Priletor.Online.DirectQuery.DirectQueries.Abstract;
 using Priletor.Online.DirectQuery.Filters;
+using Priletor.Online.DirectQuery.Utils;
 using Priletor.Online.DirectQueryLib.Enums;
 using Priletor.Online.DirectQueryLib.QueryBuilder;
 using Priletor.Online.DirectQueryLib.Utils;
@@ -23,9 +24,6 @@ namespace Priletor.Online.DirectQuery.DirectQueries
 {
 	public partial class AnalysisQueries : IAnalysisQueries
 	{
-		private readonly IConnectionFactory _connectionFactory;
-		private readonly IApplicationContext _applicationContext;
-
 		public async Task<IDictionary<string, List<JObject>>> GetAvailableGroupAnalyseDictionariesTask(IEnumerable<string> groupAnalysisCodes)
 		{
 			var parameters = new DynamicParameters();
@@ -34,7 +32,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
 
 			if (groupAnalysisCodes != null && groupAnalysisCodes.Any())
 			{
-				if (groupAnalysisCodes.Any(groupAnalysisCode => StringExtensions.ToAnalysisType(groupAnalysisCode) != AnalysisType.Grp))
+				if (groupAnalysisCodes.Any(groupAnalysisCode => StringExtensions.ToAnalysisType(groupAnalysisCode) != AnalysisType.Groups))
 				{
 					throw new ArgumentException("Only group analyses allowed for this query.");
 				}
@@ -48,7 +46,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
 			}
 
 			var sgTestsSource = query.AddSource("SGTESTS", "s");
-			var analysesSource = query.AddSource(QJoin.LeftOuterJoin, "ANL_LIST", "a", string.Format("s.SGACODE = a.ACODE AND s.ACODE  {0}", clause));
+			var analysesSource = query.AddSource(QJoin.Left, "ANL_LIST", "a", string.Format("s.SGACODE = a.ACODE AND s.ACODE  {0}", clause));
 
 			var fields = _analysisFieldsMap.Keys.ToList();
 			foreach (var field in fields)
@@ -60,11 +58,11 @@ namespace Priletor.Online.DirectQuery.DirectQueries
 						AnalysesFields.Reportable.GetTitle()));
 					continue;
 				}
-				if (field == AnalysesFields.Orderable)
+				if (field == AnalysesFields.Invoicable)
 				{
 					query.AddSelect(string.Format("(CASE WHEN {0} = 0 THEN 1 ELSE 0 END) AS {1}",
 						_analysisFieldsMap[field],
-						AnalysesFields.Orderable.GetTitle()));
+						AnalysesFields.Invoicable.GetTitle()));
 					continue;
 				}
 
@@ -112,10 +110,10 @@ namespace Priletor.Online.DirectQuery.DirectQueries
 					foreach (var analysis in analysesCollection.Value)
 					{
 						analysis.Add("analysisType", 
-							analysis[AnalysisMapping.Map[AnalysisField.AnalysisType].WebName].ToString()
+							analysis[AnalysisMapping.Map[AnalysisField.Acode].WebName].ToString()
 								.ToAnalysisType()
 								.GetTitle());
-						foreach (var field in new[] {AnalysesFields.Reportable, AnalysesFields.Orderable})
+						foreach (var field in new[] {AnalysesFields.Reportable, AnalysesFields.Invoicable})
 						{
 							if (!analysis.ContainsKey(field.GetTitle())) continue;
 							var val = analysis[field.GetTitle()].ToString();
@@ -128,138 +126,50 @@ namespace Priletor.Online.DirectQuery.DirectQueries
 			}
 		}
 
+		/// <summary>
+		/// Every mapped analysis column, under its query alias, for the analyses of the given
+		/// samples, or for exactly the given sample and analysis pairs when they are passed. Only
+		/// analyses the user may see are read.
+		/// </summary>
 		public async Task<IEnumerable<IDictionary<string, object>>> GetAnalysesSyncInfoAsync(
 			IEnumerable<string> sampleIds, SampleSyncFilter sampleSyncFilter = null,
-			IEnumerable<(string SampleId, string AnalysisId)> sampleAnalysisId = null)
+			IEnumerable<(string sampleId, string analysisId)> sampleAnalysisId = null)
 		{
 			var parameters = new DynamicParameters();
 			var query = new QBuilder(parameters, IsOracle);
-			QSource source;
+			var source = query.AddSource("ANALYSIS", "a");
+
+			foreach (var fieldMap in AnalysisMapping.Map.Where(x => x.Key != AnalysisField.Comment))
+			{
+				source.GetField(fieldMap.Value.ColumnName, fieldMap.Value.QueryAlias).Select();
+			}
 
 			if (sampleAnalysisId != null)
 			{
-				var sampleAnalysys = QueryUtils.GetSampleAnalisisBySampleId(sampleAnalysisId, IsOracle);
-				source = query.AddSource(QJoin.InnerJoin, $"ANALYSIS ({sampleAnalysys})", "E", "S.SAMPLEID = E.SAMPLEID");
+				if (!sampleAnalysisId.Any())
+				{
+					return Enumerable.Empty<IDictionary<string, object>>();
+				}
+
+				query.GetFilter().AddExpression(GenerateWhereStatement(parameters, sampleAnalysisId, "a"));
 			}
 			else
 			{
-				parameters.Add("psampleids", sampleIds);
-				source = query.AddSource(QJoin.InnerJoin, "ANALYSIS", "E", "S.SAMPLEID = E.SAMPLEID AND S.SAMPLEID IN @psampleids");
+				query.GetFilter().AddIn(source.GetField("SAMPNO"), sampleIds);
 			}
 
-			var resultsSource = query.AddSource(QJoin.LeftOuterJoin, "analysisresult", "R", "E.sampleid = R.sampleid AND E.analysisid = R.analysisid AND R.state not in ('C','T') and R.superseded = 0");
-
-			var paramName = "analysetypeid";
-			var analysisMap = _analysisFieldsMap.ToDictionary(key => (key.Key == AnalysesFields.AnalysisType)
-				? "TYPE"
-				: key.Key.GetTitle(false), value => value.Value);
-
-			var syncAnalysisFieldJson = "sync_" + AnalysesFields.AnalysisIdString.GetTitle(false).ToLower();
-			var syncAnalysisTypeJson = "sync_" +AnalysesFields.AnalysisType.GetTitle(false).ToLower();
-			var sampleIdJson = "sync_" + QueryFields.SampleId.GetTitle(false).ToLower();
-			var qtestnumJson = "sync_" + AnalysesFields.QtestNum.GetTitle(false).ToLower();
-			
-			sampleSyncFilter.Traverse(
-				(sample, analysis, sqlStatements) =>
-				{
-					var parametersPair = new List<KeyValuePair<string, object>>();
-
-					foreach (var sampleSyncItem in sample)
-					{
-						if (sampleSyncItem.Value.DontSend) continue;
-						var sampleValue = $"'{sampleSyncItem.Key}'";
-						if (analysis == null)
-						{
-							switch (sampleSyncItem.Key)
-							{
-								case "TURNAROUNDTIME":
-									continue;
-								case "SAMPLEID":
-									{
-										sampleValue = $"REPLACE(S.{sampleSyncItem.Value.MappedField}, '{SLExportCommon.PRIMARY_SEP}', '')";
-										break;
-									}
-								case "TIMEZONEINMINUTES":
-									{
-										sampleValue = $"({_applicationContext.ConnectionInfo.TimeZoneInMinutes})";
-										break;
-									}
-								case "SAMPLETYPE":
-									{
-										var sampleTypesInfoSnippet = query.AddSource(QJoin.InnerJoin, "SAMPLETYPE", "ST", string.Format("ST.{0} = S.{1}", SampleTypeMapping.Map[SampleTypeField.SampleType].DBName, SampleMapping.Map[SampleField.SampleType].DBName));
-										sampleTypesInfoSnippet.GetField(SampleMapping.Map[SampleField.SampleType].DBName, ConstraintsWebDB.SAMPLE_TYPE, false, false).Select();
-										sampleTypesInfoSnippet.GetField(SampleTypeMapping.Map[SampleTypeField.Description].DBName, ConstraintsWebDB.SAMPLE_DESCRIPTION, false, false).Select();
-										break;
-									}
-								default:
-									break;
-							}
-							var sampleParamName = $"p{sampleSyncItem.Key}_{sampleSyncItem.Value.GetHashCode()}0";
-							if (IsOracle)
-							{
-								sampleValue = QueryUtils.ConvertToOracle(sampleValue);
-							}
-							query.AddSelect($"{sampleValue} AS {sampleParamName}");
-							parametersPair.Add(new KeyValuePair<string, object>(sampleParamName, $"{sampleSyncItem.Key}"));
-						}
-						else
-						{
-							if (sampleSyncItem.Key == sampleIdJson) continue;
-							var sampleParamName = $"p{sampleSyncItem.Key}_{sampleSyncItem.Value.GetHashCode()}0";
-							var mapedValue = GetAnalysisSyncSql(source, sampleSyncItem, paramName);
-							query.AddSelect($"{mapedValue} AS {sampleParamName}");
-							parametersPair.Add(new KeyValuePair<string, object>(sampleParamName, $"{sampleSyncItem.Key}"));
-						}
-					}
-
-					if (analysis == null) return Task.CompletedTask;
-					foreach (var analysisSyncItem in analysis)
-					{
-						if (analysisSyncItem.Value.DontSend) continue;
-						var mapedValue = GetAnalysisSyncSql(source, analysisSyncItem, paramName);
-						var analysisParamName = string.Format("p{0}_{1}", analysisSyncItem.Key, analysisSyncItem.Value.GetHashCode());
-						query.AddSelect(string.Format("{0} AS {1}", mapedValue, analysisParamName));
-						parametersPair.Add(new KeyValuePair<string, object>(analysisParamName, string.Format("{0}", analysisSyncItem.Key)));
-					}
-					if (!parameters.ParameterNames.Contains(paramName))
-					{
-						parameters.Add(paramName, QtestnumMethodEnum.QtestnumFilled.GetHashCode());
-					}
-
-					var sampleIdSyncItem = analysis.Values.FirstOrDefault(f => f.ModelName == sampleIdJson);
-					if (sampleIdSyncItem != null)
-					{
-						const string condition = @"(((E.type = 2 and E.qctype != 'N') or e.typecount = 0) or r.resultid is not null)";
-						var expression = sqlStatements.QueryStatements[0].Clauses.FirstOrDefault(exp => exp.Contains(sampleIdSyncItem.MappedField)) ?? sqlStatements.WhereClauses[0].ToString().Trim();
-						parametersPair.Add(string.IsNullOrEmpty(expression) 
-											    ? new KeyValuePair<string, object>(condition, 1)
-											    : new KeyValuePair<string, object>($"{expression} AND {condition}", 1));
-					}
-					else
-					{
-						parametersPair.Add(new KeyValuePair<string, object>($"(((((((((E.type NOT IN (0, 2) OR (E.type = 2 AND E.qctype = 'N')) AND {qtestnumJson} = " +
-												  $"{QtestnumMethodEnum.QtestnumFilled.GetHashCode()}) OR ((E.type NOT IN (0, 2) OR (E.type = 2 AND E.qctype = 'N')) AND {qtestnumJson} = " +
-												  $"{QtestnumMethodEnum.QtestnumCanceled.GetHashCode()}) OR ((E.type = 0 OR (E.type = 2 AND E.qctype != 'N')) AND E.typecount = 1 AND {qtestnumJson} = " +
-												  $"{QtestnumMethodEnum.QtestnumCanceledTypeZero.GetHashCode()})) AND {syncAnalysisFieldJson} = E.{AnalysesFields.AnalysisIdString.GetTitle(false)}) " +
-												  $"OR ((E.type = 2 OR (E.type = 0 AND E.typecount = 0)) AND {qtestnumJson} = {QtestnumMethodEnum.QtestnumCanceledTypeZero.GetHashCode()} AND " +
-												  $"{syncAnalysisTypeJson} = E.deltatype)) OR ((E.type = 3 OR e.typecount = 0) AND {qtestnumJson} = {QtestnumMethodEnum.QtestnumInError.GetHashCode()} AND " +
-												  $"{syncAnalysisFieldJson} = E.{QueryFields.AnalysisId.GetTitle(false)})) OR (((E.type = 2 and e.qctype != 'N') or e.typecount = 0) and {syncAnalysisFieldJson} = -1 AND {qtestnumJson} = {QtestnumMethodEnum.QtestnumInError.GetHashCode()})) " +
-												  $"OR (R.resultid IS NOT NULL AND {qtestnumJson} = {QtestnumMethodEnum.QtestnumFilled.GetHashCode()}))", true));
-					}
-
-					return Task.CompletedTask;
-				});
+			query.GetFilter().AddExpression(OwnershipsQGen.GetAnlOwnSql("a", "@UserId"));
+			parameters.Add("@UserId", _applicationContext.UserId);
 
 			using (var connection = _connectionFactory.GetConnection(_applicationContext.ConnectionInfo))
 			{
-				IDictionary<string, object>[] response;
+				var sql = query.ToString();
+				var rows = await connection.QueryAsync(IsOracle ? sql.ConvertToOracle() : sql, parameters);
 
 				if (IsOracle)
-					response = (await connection.QueryAsync(query.ToString(), parameters)).Select(s => NormalizeRecord((IDictionary<string, object>)s)).ToArray();
-				else
-					response = (await connection.QueryAsync(query.ToString(), parameters)).Select(k => (IDictionary<string, object>)k).ToArray();
+					return rows.Select(s => (IDictionary<string, object>)NormalizeRecord((IDictionary<string, object>)s)).ToArray();
 
-				return response;
+				return rows.Select(k => (IDictionary<string, object>)k).ToArray();
 			}
 		}
 
@@ -291,7 +201,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
 
 					if (matrixSetting != 0)
 					{
-						query.AddSource(QJoin.LeftOuterJoin, "ANL_MATRIX", "am", $"a.ACODE = am.ACODE");
+						query.AddSource(QJoin.Left, "ANL_MATRIX", "am", $"a.ACODE = am.ACODE");
 						dynamicParameters.Add("matrices", matrices);
 						matrixClause = " AND am.MATRIX IN @matrices";
 					}

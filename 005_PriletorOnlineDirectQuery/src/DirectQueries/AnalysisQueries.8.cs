@@ -1,6 +1,5 @@
 using Dapper;
 using Priletor.Online.Common.Enums;
-using Priletor.Online.Common.Extensions;
 using Priletor.Online.Common.Paging;
 using Priletor.Online.Common.Utils;
 using Priletor.Online.DirectQuery.Converters;
@@ -14,11 +13,7 @@ using Priletor.Online.Enums;
 using Priletor.Online.Models.AnalysisModels;
 using Priletor.Online.Models.PageModels;
 using Priletor.Online.Models.ResultModels;
-using Priletor.Online.Models.Attributes;
-using Priletor.Online.Models.Code;
 using Priletor.Online.Models.Filters.SampleLogin;
-using Priletor.Online.Models.TestModels;
-using Priletor.Online.Common.Extensions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -36,6 +31,9 @@ namespace Priletor.Online.DirectQuery.DirectQueries
     /// </summary>
     public partial class AnalysisQueries : IAnalysisQueries
     {
+        public Task<PageResponse<AnalysisModel>> GetPageBySampleId(string sampleId, int skip, int take, AnalysisFilter filter, string sortField, SortOrder sortOrder)
+            => GetWithResultAsync(filter, sortField, sortOrder, sampleId, skip, take);
+
         /// <summary>
         /// Выполняет получение анализов с результатами.
         /// </summary>
@@ -50,7 +48,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
             // An unknown or null sort field title falls back to ordering by A.ANUM through the
             // default branch below.
             if (!EnumUtils.TryGetByTitle<AnalysisSortFields>(sortField, out AnalysisSortFields sortFieldEnum))
-                sortFieldEnum = AnalysisSortFields.IdNum;
+                sortFieldEnum = AnalysisSortFields.Anum;
 
             using (var conn = _connectionFactory.GetConnection(_applicationContext.ConnectionInfo))
             {
@@ -184,7 +182,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                 var orderSb = new StringBuilder();
                 switch (sortFieldEnum)
                 {
-                    case AnalysisSortFields.AnalysisCode:
+                    case AnalysisSortFields.Code:
                         orderSb.Append("A.ACODE");
                         break;
 
@@ -192,7 +190,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                         orderSb.Append("AL.ANAME");
                         break;
 
-                    case AnalysisSortFields.Source:
+                    case AnalysisSortFields.RltSource:
                         orderSb.Append("A.RLTSOURCE");
                         break;
 
@@ -211,7 +209,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                         break;
 
                     case AnalysisSortFields.Result:
-                        if (sortOrder == SortOrder.Descending)
+                        if (sortOrder == SortOrder.Desc)
                         {
                             // Rows with no sort value whose code starts with '$' are given rank 2,
                             // so they sit among ranked results instead of where NULLs fall;
@@ -232,7 +230,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                         orderSb.Append("A.ASTATUS");
                         break;
 
-                    case AnalysisSortFields.Replicate:
+                    case AnalysisSortFields.HasReplicates:
                         orderSb.Append("rRepl.SAMPNO");
                         break;
 
@@ -243,7 +241,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                 // A.ANUM is always appended as a final key in the same direction so that rows with
                 // equal sort values keep a stable order across pages; skip and take depend on
                 // this.
-                if (sortOrder == SortOrder.Descending)
+                if (sortOrder == SortOrder.Desc)
                 {
                     orderSb.Append(" DESC , A.ANUM DESC ");
                 }
@@ -324,22 +322,22 @@ namespace Priletor.Online.DirectQuery.DirectQueries
 
             var analysis = b.AddSource("ANALYSIS", "a");
 
-            var analyslist = b.AddSource(QJoin.LeftOuter, "ANL_LIST", "al", "a.ACODE = al.ACODE");
+            var analyslist = b.AddSource(QJoin.Left, "ANL_LIST", "al", "a.ACODE = al.ACODE");
             analyslist.GetField("REPALL").Select();
 			analyslist.GetField("ADDCOMPS").Select();
 
 
-            var sample = b.AddSource(QJoin.LeftOuter, "SAMPLE", "s", "a.SAMPNO = s.SAMPNO");
+            var sample = b.AddSource(QJoin.Left, "SAMPLE", "s", "a.SAMPNO = s.SAMPNO");
             sample.GetField("LOCCODE").Select();
 
             // если анализ типа "Nontarget analyte"
-            if (analysisId.ToAnalysisType() == AnalysisType.AnalysisNT)
+            if (analysisId.ToAnalysisType() == AnalysisType.Narrative)
             {
-                b.AddSource(QJoin.LeftOuter, "(SELECT SAMPNO, ACODE FROM NTRLTS R GROUP BY SAMPNO, ACODE)", "r", "r.SAMPNO = a.SAMPNO AND r.ACODE = a.ACODE");
+                b.AddSource(QJoin.Left, "(SELECT SAMPNO, ACODE FROM NTRLTS R GROUP BY SAMPNO, ACODE)", "r", "r.SAMPNO = a.SAMPNO AND r.ACODE = a.ACODE");
             }
             else
             {
-                b.AddSource(QJoin.LeftOuter, "(SELECT SAMPNO, ACODE FROM RESULT R GROUP BY SAMPNO, ACODE)", "r", "r.SAMPNO = a.SAMPNO AND r.ACODE = a.ACODE");
+                b.AddSource(QJoin.Left, "(SELECT SAMPNO, ACODE FROM RESULT R GROUP BY SAMPNO, ACODE)", "r", "r.SAMPNO = a.SAMPNO AND r.ACODE = a.ACODE");
             }
 
             // This flag only reports whether any result row exists for the analysis.
@@ -350,12 +348,12 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                 // Titles that do not map to an editable field are ignored.
                 if (EnumUtils.TryGetByTitle<AnalysisEditableField>(nextAddField, out AnalysisEditableField addField))
                 {
-                    if (addField == AnalysisEditableField.UserComment)
+                    if (addField == AnalysisEditableField.Comment)
                     {
                         // The comment is linked by an identifier built from the sample number,
                         // '_|_' and the analysis code; the underscores are escaped so LIKE matches
                         // them literally and not as single-character wildcards.
-                        var userComment = b.AddSource(QJoin.LeftOuter, "LABOBJCOMMENTS", "c", "c.OBJTYPE = 'SAMP_ANALYSIS' AND c.OBJID LIKE CONCAT(CONCAT(s.SAMPNO, '\\_|\\_'), a.ACODE) ESCAPE '\\'");
+                        var userComment = b.AddSource(QJoin.Left, "LABOBJCOMMENTS", "c", "c.OBJTYPE = 'SAMP_ANALYSIS' AND c.OBJID LIKE CONCAT(CONCAT(s.SAMPNO, '\\_|\\_'), a.ACODE) ESCAPE '\\'");
                         // The alias is quoted so that its case is kept in the result on Oracle.
                         userComment.GetField(addField.GetTitle2(), $"\"{addField.GetTitle()}\"").Select();
                     }
@@ -378,9 +376,9 @@ namespace Priletor.Online.DirectQuery.DirectQueries
             {
                 analysis.GetField(AnalysisEditableField.EndDate.GetTitle2(), AnalysisEditableField.EndDate.GetTitle()).Select();
             }
-            if (!addFields.Contains(AnalysisEditableField.Specification.GetTitle()))
+            if (!addFields.Contains(AnalysisEditableField.DueDate.GetTitle()))
             {
-                analysis.GetField(AnalysisEditableField.Specification.GetTitle2(), AnalysisEditableField.Specification.GetTitle()).Select();
+                analysis.GetField(AnalysisEditableField.DueDate.GetTitle2(), AnalysisEditableField.DueDate.GetTitle()).Select();
             }
             analysis.GetField("ASTATUS").Select();
             analysis.GetField("AVALUSER").Select();

@@ -51,12 +51,12 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                     var spedDynExpression =
                         SqlSampleDynamicSpecificationResult(specifications, true) + WhereClauseDynamicSpecification;
 
-                    qBuilder.AddSource(QJoin.INNER_JOIN, "ANALYTES", "antsT",
+                    qBuilder.AddSource(QJoin.Inner, "ANALYTES", "antsT",
                         "a.ACODE = antsT.ACODE AND a.ANAME = antsT.ANLNAME");
-                    qBuilder.AddSource(QJoin.INNER_JOIN, "RESULT", "r", 
+                    qBuilder.AddSource(QJoin.Inner, "RESULT", "r", 
                         "r.ANALYTE = antsT.ANLNAME and r.ACODE = antsT.ACODE");
 
-                    var source = qBuilder.AddSource(QJoin.INNER_JOIN, $"({spedDynExpression})", "RSO",
+                    var source = qBuilder.AddSource(QJoin.Inner, $"({spedDynExpression})", "RSO",
                         "RSO.ANALYTENAME = r.Analyte AND RSO.ANALYSISCODE = a.ACODE");
 
                     foreach (var t in specifications)
@@ -72,21 +72,21 @@ namespace Priletor.Online.DirectQuery.DirectQueries
             {
                 // Both flags are derived by testing the mapped column for zero; a row whose column
                 // is 0 gets 1, any other value gets 0.
-                if (f == AnalysesFields.InProcess)
+                if (f == AnalysesFields.Invoicable)
                 {
                     qBuilder.AddSelect(
-                        $"(CASE WHEN {_analysisFieldsMap[f]} = 0 THEN 1 ELSE 0 END) AS {AnalysesFields.InProcess.GetTitle()}");
+                        $"(CASE WHEN {_analysisFieldsMap[f]} = 0 THEN 1 ELSE 0 END) AS {AnalysesFields.Invoicable.GetTitle()}");
                 }
-                else if (f == AnalysesFields.HasComment)
+                else if (f == AnalysesFields.Reportable)
                 {
                     qBuilder.AddSelect(
-                        $"(CASE WHEN {_analysisFieldsMap[f]} = 0 THEN 1 ELSE 0 END) AS {AnalysesFields.HasComment.GetTitle()}");
+                        $"(CASE WHEN {_analysisFieldsMap[f]} = 0 THEN 1 ELSE 0 END) AS {AnalysesFields.Reportable.GetTitle()}");
                 }
                 else
                 {
                     // On Oracle the priority column is cast to NUMBER(10,0) so it is read back as
                     // an integer.
-                    if (IsOracle && f == AnalysesFields.AnlPriority)
+                    if (IsOracle && f == AnalysesFields.HoldTime)
                     {
                         qBuilder.AddSelect($"CAST(a.{_analysisFieldsMap[f]} AS NUMBER(10,0)) AS {f.GetTitle()}");
                     }
@@ -221,9 +221,9 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                 foreach (var row in rows)
                 {
                     row.Add("analysisType",
-                        row[AnalysisMapping.Map[AnalysisField.Code].WebName].ToString().ToAnalysisType().GetTitle());
+                        row[AnalysisMapping.Map[AnalysisField.Acode].WebName].ToString().ToAnalysisType().GetTitle());
                         
-                    foreach (var analysisField in new[] {AnalysesFields.InProcess, AnalysesFields.HasComment})
+                    foreach (var analysisField in new[] {AnalysesFields.Invoicable, AnalysesFields.Reportable})
                     {
                         if (row.ContainsKey(analysisField.GetTitle()))
                         {
@@ -235,12 +235,12 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                         }
                     }
 
-                    var createdDate = row[AnalysesFields.Created.GetTitle()];
+                    var createdDate = row[AnalysesFields.ModDate.GetTitle()];
                     if (!(createdDate is null))
                     {
                         // The stored date is shifted by the connection's time-zone offset and
                         // marked UTC; with an offset of 120 minutes, 10:00 becomes 08:00 UTC.
-                        row[AnalysesFields.Created.GetTitle()] = DateTime.SpecifyKind(
+                        row[AnalysesFields.ModDate.GetTitle()] = DateTime.SpecifyKind(
                             createdDate.ToObject<DateTime>()
                                 .AddMinutes(-1 * _applicationContext.ConnectionInfo.TimeZoneInMinutes),
                             DateTimeKind.Utc);

@@ -1,12 +1,7 @@
 using Dapper;
 using Priletor.Online.Common.Utils;
 using Priletor.Online.DirectQuery.DirectQueries.Abstract;
-using Priletor.Online.Models.DirectQueries;
-using Priletor.Online.Models.DirectQueryObjects;
-using Priletor.Online.Models.DirectQueryObjects.Views;
 using Priletor.Online.Models.Enums;
-using Priletor.Online.Models.Paging;
-using Priletor.Online.Models.ViewModels.DataColumns;
 
 namespace Priletor.Online.DirectQuery.DirectQueries
 {

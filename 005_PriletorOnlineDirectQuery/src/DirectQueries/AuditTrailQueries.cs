@@ -40,7 +40,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
             this.connectionFactory = connectionFactory;
         }
 
-        private bool IsOracle => applicationContext.ConnectionInfo.Provider == Common.DBConnection.DbProvider.Oracle;
+        private bool IsOracle => applicationContext.ConnectionInfo.Provider == Priletor.Online.Common.DBConnection.DbProvider.Oracle;
 
         /// <summary>
         /// Oracle pages with ROWNUM around the ordered inner query, so numbering follows the sort.
@@ -587,7 +587,7 @@ WHERE OBJTYPE = 'SAMPLE' AND SIFLDNAME = @propertyName AND OBJID = @objectId";
             if (!EnumUtils.TryGetByTitle<AuditTrailSortFields>(sortField, out var field))
             {
                 field = AuditTrailSortFields.ChangeDateTime;
-                sortOrder = Common.Enums.SortOrder.Descending;
+                sortOrder = Priletor.Online.Common.Enums.SortOrder.Desc;
             }
 
             if (field == AuditTrailSortFields.ChangedBy)
@@ -606,7 +606,7 @@ WHERE OBJTYPE = 'SAMPLE' AND SIFLDNAME = @propertyName AND OBJID = @objectId";
             QueryUtils.Param(container, @params, p => p.Offset, IsOracle, false);
             QueryUtils.Param(container, @params, p => p.Limit, IsOracle, false);
 
-            return $"{sortField}" + $" {(sortOrder == SortOrder.Ascending ? "ASC" : "DESC")}" + (IsOracle ? "" : " OFFSET @Offset ROWS FETCH NEXT @Limit ROWS ONLY");
+            return $"{sortField}" + $" {(sortOrder == SortOrder.Asc ? "ASC" : "DESC")}" + (IsOracle ? "" : " OFFSET @Offset ROWS FETCH NEXT @Limit ROWS ONLY");
         }
 
         private string GetAuditTrailFilter(DynamicParameters container, AuditTrailParams @params)

@@ -44,7 +44,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
             }
             // Left join keeps samples that have no user-field row; their user-field columns come
             // back null.
-            var userfields = builder.AddSource(QJoin.LeftJoin, "SUSERFLDS", "uf", "s.SAMPNO = uf.SAMPNO");
+            var userfields = builder.AddSource(QJoin.Left, "SUSERFLDS", "uf", "s.SAMPNO = uf.SAMPNO");
             foreach (var column in bartenderColumns.UserFieldColumns)
                 userfields.GetField(column).Select();
 
@@ -67,19 +67,19 @@ namespace Priletor.Online.DirectQuery.DirectQueries
             analysis.GetField("ACODE").Select();
             analysis.GetField("ADUEDATE").Select();
             analysis.GetField("ADEPT").Select();
-            var anlList = builder.AddSource(QJoin.LeftJoin, "ANL_LIST", "al", "a.ACODE = al.ACODE");
+            var anlList = builder.AddSource(QJoin.Left, "ANL_LIST", "al", "a.ACODE = al.ACODE");
             anlList.GetField("ANAME").Select();
-            var bottleList = builder.AddSource(QJoin.LeftJoin, "BOTTLELIST", "bl", "a.ACODE = bl.ACODE");
+            var bottleList = builder.AddSource(QJoin.Left, "BOTTLELIST", "bl", "a.ACODE = bl.ACODE");
             // An analysis code starting with '@' and having no bottle mapping is treated as a
             // container code itself. The same CASE expression is repeated in the two joins below,
             // so all three must be changed together.
             builder.AddSelect("CASE WHEN bl.BOTTLECODE IS NULL AND a.ACODE LIKE '@%' THEN a.ACODE ELSE bl.BOTTLECODE END AS BOTTLECODE");
-            var anlb = builder.AddSource(QJoin.LeftJoin, "ANL_LIST", "alb",
+            var anlb = builder.AddSource(QJoin.Left, "ANL_LIST", "alb",
                 "CASE WHEN bl.BOTTLECODE IS NULL AND a.ACODE LIKE '@%' THEN a.ACODE ELSE bl.BOTTLECODE END = alb.ACODE");
             anlb.GetField("ANAME", "BOTTLEDESC").Select();
             // The container is matched on both the resolved bottle code and the sample, so a
             // container from another sample with the same code is never picked up.
-            var cont = builder.AddSource(QJoin.LeftJoin, "CONTAINER_HEADER", "ch",
+            var cont = builder.AddSource(QJoin.Left, "CONTAINER_HEADER", "ch",
                 "CASE WHEN bl.BOTTLECODE IS NULL AND a.ACODE LIKE '@%' THEN a.ACODE ELSE bl.BOTTLECODE END = ch.CONT_CODE AND a.SAMPNO = ch.OBJID");
             cont.GetField("CONT_ID").Select();
             builder.GetFilter().AddIn(analysis.GetField("SAMPNO"), samples);
@@ -90,7 +90,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
             // group holds several rows, department and due date come from the first row only.
             switch (groupBy)
             {
-                case BartenderGrouping.ADept:
+                case BartenderGrouping.PerDepartment:
                     return data.GroupBy(x => new { x.SAMPNO, x.ADEPT }).Select(x => new BartenderAnalysisModel
                     {
                         SampNo = x.Key.SAMPNO,
@@ -102,7 +102,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                         BottleType = string.Empty,
                         ContainerId = string.Empty,
                     });
-                case BartenderGrouping.Analysis:
+                case BartenderGrouping.PerAnalysis:
                     return data.GroupBy(x => new { x.SAMPNO, x.ACODE }).Select(x => new BartenderAnalysisModel
                     {
                         SampNo = x.Key.SAMPNO,
@@ -116,7 +116,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                     });
                 // Only this grouping fills the bottle and container fields; the others leave them
                 // empty, since one label may then cover several containers.
-                case BartenderGrouping.Container:
+                case BartenderGrouping.PerBottleType:
                     return data.GroupBy(x => new { x.SAMPNO, x.BOTTLECODE, x.BOTTLEDESC, x.CONT_ID }).Select(x => new BartenderAnalysisModel
                     {
                         SampNo = x.Key.SAMPNO,
@@ -175,11 +175,11 @@ namespace Priletor.Online.DirectQuery.DirectQueries
             samp.GetField("INVADD3", "BAD3").Select();
             samp.GetField("INVADD4", "BAD4").Select();
             samp.GetField("INVADD5", "BAD5").Select();
-            var comm = builder.AddSource(QJoin.LeftJoin, "LABOBJCOMMENTS", "loc", "s.SAMPNO = loc.OBJID AND loc.OBJTYPE = 'SAMPLE' AND loc.COMMENTNUMB = 1");
+            var comm = builder.AddSource(QJoin.Left, "LABOBJCOMMENTS", "loc", "s.SAMPNO = loc.OBJID AND loc.OBJTYPE = 'SAMPLE' AND loc.COMMENTNUMB = 1");
             // This field is requested but never selected, so the comment text is not in the
             // output.
             comm.GetField("COMMENTTEXT");
-            var userfields = builder.AddSource(QJoin.LeftJoin, "SUSERFLDS", "uf", "s.SAMPNO = uf.SAMPNO");
+            var userfields = builder.AddSource(QJoin.Left, "SUSERFLDS", "uf", "s.SAMPNO = uf.SAMPNO");
             // User fields are aliased USR1, USR2 and so on in the order given, so label templates
             // depend on the caller's order, not on the column names.
             int index = 0;

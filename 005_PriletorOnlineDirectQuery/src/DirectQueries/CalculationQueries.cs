@@ -108,7 +108,7 @@ FROM
             // The inner join keeps only analyses that have both a formula and a row for this
             // sample; a sample with no such analyses yields an empty list.
             query.AddSource($"({getCalculationsFormulas})", "calc");
-            var results = query.AddSource(QJoin.InnerJoin, $"({getSampleResults})", "sam",
+            var results = query.AddSource(QJoin.Inner, $"({getSampleResults})", "sam",
                 "calc.AnalysisCode = sam.SampleAnalysisCode");
 
             query.GetFilter().AddEqual(results.GetField("SampleId"), sampleId);
@@ -136,12 +136,12 @@ FROM
             var query = new QBuilder(parameters, _applicationContext.ConnectionInfo.IsOracle);
 
             var calc = query.AddSource($"({getCalculationsFormulas})", "calc");
-            var xlp = query.AddSource(QJoin.InnerJoin, $"({getXlParams})", "xlp",
+            var xlp = query.AddSource(QJoin.Inner, $"({getXlParams})", "xlp",
                 "calc.AnalysisCode = xlp.SampleAnalysisCode");
 
             // The two conditions are ORed; with the inner join on equal codes they pick the same
             // rows either way.
-            var where = query.GetFilter().AddFilter(QJumper.OR);
+            var where = query.GetFilter().AddFilter(QJumper.Or);
             where.AddIn(calc.GetField("AnalysisCode"), analysisCodes);
             where.AddIn(xlp.GetField("SampleAnalysisCode"), analysisCodes);
 

@@ -30,13 +30,13 @@ namespace Priletor.Online.DirectQuery.DirectQueries
         /// built in GenerateSearchQuery.
         /// </summary>
         public async Task<IEnumerable<CollectionGroupInfoModel>> Search(int skip, int take,
-            CollectionGroupFilter filter = null, Models.Enums.CollectionGroupFields? sortField = Models.Enums.CollectionGroupFields.CreatedOn,
-            Common.Enums.SortOrder sortOrder = Common.Enums.SortOrder.Asc)
+            CollectionGroupFilter filter = null, Models.Enums.CollectionGroupFields? sortField = Models.Enums.CollectionGroupFields.CreatedDate,
+            Priletor.Online.Common.Enums.SortOrder sortOrder = Priletor.Online.Common.Enums.SortOrder.Asc)
         {
             using (var connection = _connectionFactory.GetConnection(_applicationContext.ConnectionInfo))
             {
                 connection.Open();
-                var isOracle = _applicationContext.ConnectionInfo.Provider == Common.DBConnection.DbProvider.Oracle;
+                var isOracle = _applicationContext.ConnectionInfo.Provider == Priletor.Online.Common.DBConnection.DbProvider.Oracle;
 
                 var parameters = new DynamicParameters();
                 parameters.Add("Offset", skip);
@@ -58,7 +58,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
             using (var connection = _connectionFactory.GetConnection(_applicationContext.ConnectionInfo))
             {
                 connection.Open();
-                var isOracle = _applicationContext.ConnectionInfo.Provider == Common.DBConnection.DbProvider.Oracle;
+                var isOracle = _applicationContext.ConnectionInfo.Provider == Priletor.Online.Common.DBConnection.DbProvider.Oracle;
 
                 var parameters = new DynamicParameters();
                 var sql = GenerateGetByIdQuery(parameters, isOracle, id);
@@ -88,8 +88,8 @@ namespace Priletor.Online.DirectQuery.DirectQueries
             {
                 var sql = new QBuilder(dynamicParameters, _applicationContext.ConnectionInfo.IsOracle);
                 var sampleTable = sql.AddSource("SAMPLE", "s");
-                var collectionGroupSampleTable = sql.AddSource(QJoin.left, "CIM_CollectionGroupSamples", "cgs", "s.SAMPNO = cgs.SampNo");
-                var userTable = sql.AddSource(QJoin.left, "CIM_CollectionGroups", "cg", "cgs.CollectionGroupId = cg.Id");
+                var collectionGroupSampleTable = sql.AddSource(QJoin.Left, "CIM_CollectionGroupSamples", "cgs", "s.SAMPNO = cgs.SampNo");
+                var userTable = sql.AddSource(QJoin.Left, "CIM_CollectionGroups", "cg", "cgs.CollectionGroupId = cg.Id");
 
                 var sampleId = sampleTable.GetField("SAMPNO", "SampleId").Select();
                 sampleTable.GetField("CURRENT_STATE", "CurrentState").Select();
@@ -214,7 +214,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
             // In Merge mode, keyed on SampNo, a sample that already has a row is updated rather
             // than duplicated, so each sample belongs to at most one group. insertOnly skips that
             // check.
-            var updater = new QUpdater(dynamicParameters, _applicationContext.ConnectionInfo.IsOracle, "CIM_CollectionGroupSamples", insertOnly ? MergeType.Insert : MergeType.Merge);
+            var updater = new QUpdater(dynamicParameters, _applicationContext.ConnectionInfo.IsOracle, "CIM_CollectionGroupSamples", insertOnly ? MergeType.Insert : MergeType.Insert | MergeType.Update);
 
             var groupIdParameter = QueryUtils.Param(dynamicParameters, "сollectionGroupId", groupId, _applicationContext.ConnectionInfo.IsOracle);
             // The next SampOrder is one past the highest in the target group. For example,
@@ -316,7 +316,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
             var mainTable = sql.AddSource("CIM_CollectionGroups", "cg");
             sql.AddSelect("cg.*");
 
-            var collectionGroupSamplesTable = sql.AddSource(QJoin.left, $@"(SELECT
+            var collectionGroupSamplesTable = sql.AddSource(QJoin.Left, $@"(SELECT
       cgs.CollectionGroupId,
       SUM(1) AS TotalSamples,
       SUM(CASE WHEN ds.CURRENT_STATE = 'SAMP_READY_TO_COLLECT' THEN 1 ELSE 0 END) AS PendingSamples,
@@ -364,7 +364,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
             return outerQuery.ToString();
         }
         private string GenerateSearchQuery(DynamicParameters dynamicParameters, bool isOracle, CollectionGroupFilter filter = null,
-            Models.Enums.CollectionGroupFields? sortField = Models.Enums.CollectionGroupFields.CreatedOn, Common.Enums.SortOrder sortOrder = Common.Enums.SortOrder.Asc)
+            Models.Enums.CollectionGroupFields? sortField = Models.Enums.CollectionGroupFields.CreatedDate, Priletor.Online.Common.Enums.SortOrder sortOrder = Priletor.Online.Common.Enums.SortOrder.Asc)
         {
             // The inner query joins each group to its per-group sample counts. The left join keeps
             // groups that have no samples.
@@ -372,7 +372,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
             var mainTable = innerQuery.AddSource("CIM_CollectionGroups", "cg");
             innerQuery.AddSelect("cg.*");
 
-            var collectionGroupSamplesTable = innerQuery.AddSource(QJoin.left, $@"(SELECT
+            var collectionGroupSamplesTable = innerQuery.AddSource(QJoin.Left, $@"(SELECT
       cgs.CollectionGroupId,
       SUM(1) AS TotalSamples,
       SUM(CASE WHEN ds.CURRENT_STATE = 'SAMP_READY_TO_COLLECT' THEN 1 ELSE 0 END) AS PendingSamples,
@@ -448,7 +448,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
              
             }
             // With no sort field, groups are ordered newest first. The method's default parameter
-            // asks for CreatedOn ascending instead.
+            // asks for CreatedDate ascending instead.
             if (sortField != null)
             {
                 switch (sortField)
@@ -462,14 +462,14 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                     case Models.Enums.CollectionGroupFields.Description:
                         descrtiption.Sort(sortOrder.GetTitle());
                         break;
-                    // Sorting by OwnerId orders by the owner's initials, not by the numeric id.
-                    case Models.Enums.CollectionGroupFields.OwnerId:
+                    // Sorting by Owner orders by the owner's initials, not by the numeric id.
+                    case Models.Enums.CollectionGroupFields.Owner:
                         owner.Sort(sortOrder.GetTitle());
                         break;
-                    case Models.Enums.CollectionGroupFields.CreatedOn:
+                    case Models.Enums.CollectionGroupFields.CreatedDate:
                         createdOn.Sort(sortOrder.GetTitle());
                         break;
-                    case Models.Enums.CollectionGroupFields.UpdatedOn:
+                    case Models.Enums.CollectionGroupFields.UpdatedDate:
                         updatedOn.Sort(sortOrder.GetTitle());
                         break;
                     case Models.Enums.CollectionGroupFields.PendingSamples:
@@ -487,14 +487,14 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                     // Any enum value not listed above falls back to newest first, ignoring
                     // sortOrder.
                     default:
-                        createdOn.Sort(Common.Enums.SortOrder.Desc.GetTitle());
+                        createdOn.Sort(Priletor.Online.Common.Enums.SortOrder.Desc.GetTitle());
                         break;
                 }
                 
             }
             else
             {
-                createdOn.Sort(Common.Enums.SortOrder.Desc.GetTitle());
+                createdOn.Sort(Priletor.Online.Common.Enums.SortOrder.Desc.GetTitle());
             }
             // Total-count wrapping comes before paging.
             query.WrapTotal();

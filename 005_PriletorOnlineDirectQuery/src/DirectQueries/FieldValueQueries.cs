@@ -253,7 +253,7 @@ ORDER BY t.aDept ASC
 		{
 			// The QualityAssurance page gets its values from the analysis field map; every other
 			// page uses ExplorerCustomField.
-			if (page == CustomizablePage.QualityAssurance)
+			if (page == CustomizablePage.WqManagerAnalysis)
 			{
 				return await GetDistinctWqm(field, skip, take, filter);
 			}
@@ -273,7 +273,7 @@ ORDER BY t.aDept ASC
 			ExplorerCustomField fieldEnum = default;
 			// The return value is ignored, so an unknown title leaves fieldEnum at its default,
 			// and a default with no case of its own throws NotSupportedException.
-			EnumUtils.TryGetByTitle<ExplorerCustomField>(field, ref fieldEnum);
+			EnumUtils.TryGetByTitle<ExplorerCustomField>(field, out fieldEnum);
 
 			using (var connection = connectionFactory.GetConnection(applicationContext.ConnectionInfo))
 			{
@@ -294,39 +294,39 @@ ORDER BY t.aDept ASC
 						case ExplorerCustomField.ExtendedLogBatch:
 							sql = GetQueryFromBase(parameters, sqlExtendedLogBatch, filter.Value, "t.logBatch", filter.IsNull);
 							break;
-						case ExplorerCustomField.QaQcBatch:
+						case ExplorerCustomField.QaqcBatch:
 							sql = GetQueryFromBase(parameters, sqlQaQcBatch, filter.Value, "t.qaqcBatch", filter.IsNull);
 							break;
-						case ExplorerCustomField.SamplingBy:
-						case ExplorerCustomField.UserName:
-						case ExplorerCustomField.ApprovedBy:
-						case ExplorerCustomField.ReviewedBy:
+						case ExplorerCustomField.SampleCollector:
+						case ExplorerCustomField.LoginUser:
+						case ExplorerCustomField.ValUser:
+						case ExplorerCustomField.ModUser:
 						case ExplorerCustomField.PreLoginBy:
 							sql = GetQueryFromBase(parameters, sqlUsers, filter.Value, "t.userName", filter.IsNull);
 							break;
-						case ExplorerCustomField.GroupName:
-						case ExplorerCustomField.Who:
+						case ExplorerCustomField.Owner:
+						case ExplorerCustomField.SReadOwner:
 							sql = GetQueryFromBase(parameters, sqlGroups, filter.Value, "t.groupName", filter.IsNull);
 							break;
-						case ExplorerCustomField.Department:
+						case ExplorerCustomField.AnalysisDepartment:
 							// The department SQL uses @UserId, so this parameter has to be set or
 							// the ownership clause cannot bind.
 							parameters.Add("UserId", applicationContext.UserId);
 							sql = GetQueryFromBase(parameters, sqlDepartments, filter.Value, "t.department", filter.IsNull);
 							break;
-						case ExplorerCustomField.aCode:
+						case ExplorerCustomField.AnalysisCode:
 							sql = GetQueryFromBase(parameters, sqlAnalysisCodes, filter.Value, "t.aCode", false);
 							break;
 						case ExplorerCustomField.SampleId:
 							sql = GetQueryFromBase(parameters, sqlSampleId, filter.Value, "t.sampleId", false);
 							break;
-						case ExplorerCustomField.resultMethod:
+						case ExplorerCustomField.ResultMethod:
 							sql = GetQueryFromBase(parameters, sqlResultMethod, filter.Value, "t.aRef", filter.IsNull);
 							break;
-						case ExplorerCustomField.sampleAref:
+						case ExplorerCustomField.SampleARef:
 							sql = GetQueryFromBase(parameters, sqlSampleARef, filter.Value, "t.aRef", filter.IsNull);
 							break;
-						case ExplorerCustomField.sampleRref:
+						case ExplorerCustomField.SampleRRef:
 							sql = GetQueryFromBase(parameters, sqlSampleRRef, filter.Value, "t.rRef", filter.IsNull);
 							break;
 						case ExplorerCustomField.CollectionGroupId:
@@ -344,7 +344,7 @@ ORDER BY t.aDept ASC
 						case ExplorerCustomField.PreLoginGroupCategory:
 							sql = GetQueryFromBase(parameters, sqlPreLoginGroupCategory, filter.Value, "t.PreLogGroupCategory", filter.IsNull);
 							break;
-                        case ExplorerCustomField.Disciplines:
+                        case ExplorerCustomField.SampleDepartment:
                             parameters.Add("userId", applicationContext.UserId);
                             sql = GetQueryFromBase(parameters, sqlSampleDepartments, filter.Value, "t.PLITEM", filter.IsNull);
                             break;
@@ -383,7 +383,7 @@ ORDER BY t.aDept ASC
 			var result = new List<IdValueModel>();
 
 			ExplorerCustomField fieldEnum = default;
-			EnumUtils.TryGetByTitle<ExplorerCustomField>(field, ref fieldEnum);
+			EnumUtils.TryGetByTitle<ExplorerCustomField>(field, out fieldEnum);
 
 			using (var connection = connectionFactory.GetConnection(applicationContext.ConnectionInfo))
 			{
@@ -404,37 +404,37 @@ ORDER BY t.aDept ASC
 						case ExplorerCustomField.ExtendedLogBatch:
 							sql = ApplyInclusionFilter(parameters, sqlExtendedLogBatch, filter.Values, "t.logBatch");
 							break;
-						case ExplorerCustomField.QaQcBatch:
+						case ExplorerCustomField.QaqcBatch:
 							sql = ApplyInclusionFilter(parameters, sqlQaQcBatch, filter.Values, "t.qaqcBatch");
 							break;
-						case ExplorerCustomField.SamplingBy:
-						case ExplorerCustomField.UserName:
-						case ExplorerCustomField.ApprovedBy:
-						case ExplorerCustomField.ReviewedBy:
+						case ExplorerCustomField.SampleCollector:
+						case ExplorerCustomField.LoginUser:
+						case ExplorerCustomField.ValUser:
+						case ExplorerCustomField.ModUser:
 						case ExplorerCustomField.PreLoginBy:
 							sql = ApplyInclusionFilter(parameters, sqlUsers, filter.Values, "t.userName");
 							break;
-						case ExplorerCustomField.GroupName:
-						case ExplorerCustomField.Who:
+						case ExplorerCustomField.Owner:
+						case ExplorerCustomField.SReadOwner:
 							sql = ApplyInclusionFilter(parameters, sqlGroups, filter.Values, "t.groupName");
 							break;
-						case ExplorerCustomField.Department:
+						case ExplorerCustomField.AnalysisDepartment:
 							parameters.Add("UserId", applicationContext.UserId);
 							sql = ApplyInclusionFilter(parameters, sqlDepartments, filter.Values, "t.department");
 							break;
-						case ExplorerCustomField.aCode:
+						case ExplorerCustomField.AnalysisCode:
 							sql = ApplyInclusionFilter(parameters, sqlAnalysisCodes, filter.Values, "t.aCode");
 							break;
 						case ExplorerCustomField.SampleId:
 							sql = ApplyInclusionFilter(parameters, sqlSampleId, filter.Values, "t.sampleId");
 							break;
-						case ExplorerCustomField.resultMethod:
+						case ExplorerCustomField.ResultMethod:
 							sql = ApplyInclusionFilter(parameters, sqlResultMethod, filter.Values, "t.aRef");
 							break;
-						case ExplorerCustomField.sampleAref:
+						case ExplorerCustomField.SampleARef:
 							sql = ApplyInclusionFilter(parameters, sqlSampleARef, filter.Values, "t.aRef");
 							break;
-						case ExplorerCustomField.sampleRref:
+						case ExplorerCustomField.SampleRRef:
 							sql = ApplyInclusionFilter(parameters, sqlSampleRRef, filter.Values, "t.rRef");
 							break;
 						case ExplorerCustomField.CollectionGroupId:
@@ -449,7 +449,7 @@ ORDER BY t.aDept ASC
 						case ExplorerCustomField.PreLoginGroupCategory:
 							sql = ApplyInclusionFilter(parameters, sqlPreLoginGroupCategory, filter.Values, "t.PreLogGroupCategory");
 							break;
-						case ExplorerCustomField.Disciplines:
+						case ExplorerCustomField.SampleDepartment:
 							parameters.Add("userId", applicationContext.UserId);
 							sql = ApplyInclusionFilter(parameters, sqlSampleDepartments, filter.Values, "t.PLITEM");
 							break;
@@ -483,9 +483,9 @@ ORDER BY t.aDept ASC
 		private async Task<IEnumerable<IdValueModel>> GetDistinctWqm(string field, int skip, int take, FieldValueFilter filter)
 		{
 			IEnumerable<IdValueModel> _results = new List<IdValueModel>();
-			switch ((new FieldMapping<AnalysisField>(FieldMapType.Filter, AnalysisMapping.Map)[field]))
+			switch ((new FieldMapping<AnalysisField>(FieldMapType.WebName, AnalysisMapping.Map)[field]))
 			{
-				case AnalysisField.Department:
+				case AnalysisField.Adept:
 					{
 						using (var connection = connectionFactory.GetConnection(applicationContext.ConnectionInfo))
 						{

@@ -356,7 +356,7 @@ ORDER BY
 
             // Only a descending sort on the code field adds anything. Every call with that sort
             // appends another " DESC" to the stored sort text.
-            if (string.Equals(sortField, LocationSortFields.Code.GetTitle(), StringComparison.InvariantCultureIgnoreCase) && sortOrder == SortOrder.Desc)
+            if (string.Equals(sortField, LocationSortFields.Name.GetTitle(), StringComparison.InvariantCultureIgnoreCase) && sortOrder == SortOrder.Desc)
                 this.sortOfQuery += " DESC";
 
             using (IDbConnection connection = connectionFactory.GetConnection(applicationContext.ConnectionInfo))

@@ -175,7 +175,7 @@ WHERE
         /// <summary>
         /// <see cref="ILocationListQueries.GetAvailableLocationsList"/>
         /// </summary>
-        public async Task<IEnumerable<IDictionary<string, object>>> GetAvailableLocationsList(IEnumerable<LocationFields> columns, PageRequest<LocationsFilter> request, bool ignoreOwnershipsAndCodeLimiting = false, FieldMapType mapDirection = FieldMapType.Direct)
+        public async Task<IEnumerable<IDictionary<string, object>>> GetAvailableLocationsList(IEnumerable<LocationFields> columns, PageRequest<LocationsFilter> request, bool ignoreOwnershipsAndCodeLimiting = false, FieldMapType mapDirection = FieldMapType.WebName)
         {
             // With no columns there is nothing to select, so no query runs. The caller receives an
             // empty sequence.
@@ -199,8 +199,8 @@ WHERE
                 // The user fields and the first comment (COMMENTNUMB 0) are left-joined on the
                 // holder-type column. Locations without user fields or comments are still
                 // returned, with null cells.
-                var userFldsSource = query.AddSource(QJoin.LEFT, "USERFLDS", "uf", $"l.{LocationMapping.Map[LocationFields.HolderType].ColumnName} = uf.{LocationMapping.Map[LocationFields.HolderType].ColumnName}");
-                var commentSource = query.AddSource(QJoin.LEFT, "LABOBJCOMMENTS", "c", $"OBJID = l.{LocationMapping.Map[LocationFields.HolderType].ColumnName} AND OBJTYPE = 'LOCATION' AND COMMENTNUMB = 0");
+                var userFldsSource = query.AddSource(QJoin.Left, "USERFLDS", "uf", $"l.{LocationMapping.Map[LocationFields.Code].ColumnName} = uf.{LocationMapping.Map[LocationFields.Code].ColumnName}");
+                var commentSource = query.AddSource(QJoin.Left, "LABOBJCOMMENTS", "c", $"OBJID = l.{LocationMapping.Map[LocationFields.Code].ColumnName} AND OBJTYPE = 'LOCATION' AND COMMENTNUMB = 0");
                 foreach (var field in columns)
                 {
                     locListSource.GetField(LocationMapping.Map[field].ColumnName, LocationMapping.Map[field][mapDirection]).Select();
@@ -247,18 +247,18 @@ WHERE
                     var sortField = LocationMapping.Map.Keys.FirstOrDefault(x => LocationMapping.Map[x][mapDirection] == request.SortField);
                     if (!columns.Contains(sortField))
                     {
-                        sortField = LocationFields.HolderType;
+                        sortField = LocationFields.Code;
                     }
                     // The sort field is fetched by its mapped name rather than its column name,
                     // which relies on the builder resolving it to a selected alias.
                     var sortEntry = locListSource.GetField(LocationMapping.Map[sortField][mapDirection]);
-                    if (request.SortOrder == SortOrder.Ascending)
+                    if (request.SortOrder == SortOrder.Asc)
                     {
                         sortEntry.Sort("ASC");
                     }
                     else
                     {
-                        sortEntry.Sort(SortOrder.Descending.GetTitle());
+                        sortEntry.Sort(SortOrder.Desc.GetTitle());
                     }
                     //Paging
                     parameters.Add("Offset", request.Skip);
@@ -309,7 +309,7 @@ WHERE
                         result_i.Remove("sortValue");
                     }
                     //0/1 to bool conversion
-                    foreach (var field in new[] { LocationFields.IsActive, LocationFields.IsPrinted, LocationFields.IsQueued, LocationFields.IsOnHold })
+                    foreach (var field in new[] { LocationFields.DoInv, LocationFields.DoSpec, LocationFields.DoVal, LocationFields.DCopy })
                     {
                         if (result_i.ContainsKey(LocationMapping.Map[field][mapDirection]))
                         {
@@ -319,13 +319,13 @@ WHERE
                         }
                     }
                     //Timezone conversion
-                    if (result_i[LocationMapping.Map[LocationFields.Modified][mapDirection]] is DateTime modifiedValue)
+                    if (result_i[LocationMapping.Map[LocationFields.Moddate][mapDirection]] is DateTime modifiedValue)
                     {
                         // Stored modification times are shifted back by the connection's time-zone
                         // offset and marked UTC. For example, with TimeZoneInMinutes = 120, a
                         // stored 14:00 is returned as 12:00 UTC. Values that are not DateTime,
                         // including nulls, are left unchanged.
-                        result_i[LocationMapping.Map[LocationFields.Modified][mapDirection]] = DateTime.SpecifyKind(modifiedValue.AddMinutes(-1 * _applicationContext.ConnectionInfo.TimeZoneInMinutes), DateTimeKind.Utc);
+                        result_i[LocationMapping.Map[LocationFields.Moddate][mapDirection]] = DateTime.SpecifyKind(modifiedValue.AddMinutes(-1 * _applicationContext.ConnectionInfo.TimeZoneInMinutes), DateTimeKind.Utc);
                     }
                 }
                 return result;

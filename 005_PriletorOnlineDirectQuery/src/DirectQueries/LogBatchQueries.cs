@@ -129,7 +129,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                 var sortField = batchName;
                 switch (logBatchSortFields)
                 {
-                    case LogBatchSortFields.BatchName:
+                    case LogBatchSortFields.Name:
                         sortField = batchName;
                         break;
                     case LogBatchSortFields.SamplesCount:
@@ -141,10 +141,10 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                 }
 
                 // Any order other than Asc sorts descending.
-                if (request.SortOrder == Common.Enums.SortOrder.Asc)
+                if (request.SortOrder == Priletor.Online.Common.Enums.SortOrder.Asc)
                     sortField.Sort("ASC");
                 else
-                    sortField.Sort(Common.Enums.SortOrder.Desc.GetTitle());
+                    sortField.Sort(Priletor.Online.Common.Enums.SortOrder.Desc.GetTitle());
 
                 // The total is wrapped before paging so it counts all filtered rows, not just the
                 // current page.
@@ -446,14 +446,14 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                 // below can only narrow it further.
                 qFilter.AddEqual(logBatchField, request.Filter.LogBatchDetails);
                 if (!string.IsNullOrEmpty(request?.Filter?.LogBatch))
-                    qFilter.AddFilterEntry(logBatchField,new Common.Filters.FilterEntry()
-                    { FilterType = Common.Filters.FilterType.StartContains, EqualOrLikeFilterValue = request.Filter.LogBatch});
+                    qFilter.AddFilterEntry(logBatchField,new Priletor.Online.Common.Filters.FilterEntry()
+                    { FilterType = Priletor.Online.Common.Filters.FilterType.StartContains, EqualOrLikeFilterValue = request.Filter.LogBatch});
                 if (!string.IsNullOrEmpty(request?.Filter?.SampleId))
-                    qFilter.AddFilterEntry(sampleIdField, new Common.Filters.FilterEntry()
-                    { FilterType = Common.Filters.FilterType.StartContains, EqualOrLikeFilterValue = request.Filter.SampleId});
+                    qFilter.AddFilterEntry(sampleIdField, new Priletor.Online.Common.Filters.FilterEntry()
+                    { FilterType = Priletor.Online.Common.Filters.FilterType.StartContains, EqualOrLikeFilterValue = request.Filter.SampleId});
                 if (!string.IsNullOrEmpty(request?.Filter?.LocationCode))
-                    qFilter.AddFilterEntry(locationCodeField, new Common.Filters.FilterEntry()
-                    { FilterType = Common.Filters.FilterType.StartContains, EqualOrLikeFilterValue = request.Filter.LocationCode });
+                    qFilter.AddFilterEntry(locationCodeField, new Priletor.Online.Common.Filters.FilterEntry()
+                    { FilterType = Priletor.Online.Common.Filters.FilterType.StartContains, EqualOrLikeFilterValue = request.Filter.LocationCode });
                 if (request?.Filter?.CollectedDate != null)
                     qFilter.AddBetween(collectedField, request?.Filter?.CollectedDate.From, request?.Filter?.CollectedDate.To);
                 if (request?.Filter?.SubmittedDate != null)
@@ -461,11 +461,11 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                 if (request?.Filter?.ModifiedDate != null)
                     qFilter.AddBetween(modifiedField, request?.Filter?.ModifiedDate.From, request?.Filter?.ModifiedDate.To);
                 if (!string.IsNullOrEmpty(request?.Filter?.LoginUser))
-                    qFilter.AddFilterEntry(logUserField, new Common.Filters.FilterEntry()
-                    { FilterType = Common.Filters.FilterType.StartContains, EqualOrLikeFilterValue = request.Filter.LoginUser });
+                    qFilter.AddFilterEntry(logUserField, new Priletor.Online.Common.Filters.FilterEntry()
+                    { FilterType = Priletor.Online.Common.Filters.FilterType.StartContains, EqualOrLikeFilterValue = request.Filter.LoginUser });
                 if (!string.IsNullOrEmpty(request?.Filter?.CurrentState))
-                    qFilter.AddFilterEntry(currentStateField, new Common.Filters.FilterEntry()
-                    { FilterType = Common.Filters.FilterType.EqualTo, EqualOrLikeFilterValue = request.Filter.CurrentState });
+                    qFilter.AddFilterEntry(currentStateField, new Priletor.Online.Common.Filters.FilterEntry()
+                    { FilterType = Priletor.Online.Common.Filters.FilterType.Equal, EqualOrLikeFilterValue = request.Filter.CurrentState });
 
                 if (request != null)
                 {
@@ -482,7 +482,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                             : null;
                         if (field != null)
                         {
-                            field.Sort(request.SortOrder == Common.Enums.SortOrder.Asc ? "ASC" : Common.Enums.SortOrder.Desc.GetTitle());
+                            field.Sort(request.SortOrder == Priletor.Online.Common.Enums.SortOrder.Asc ? "ASC" : Priletor.Online.Common.Enums.SortOrder.Desc.GetTitle());
                         }    
                     }
                     else

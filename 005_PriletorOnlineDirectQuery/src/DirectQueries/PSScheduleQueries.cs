@@ -75,7 +75,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
             var queryBuilder = new QBuilder(parameters, applicationContext.ConnectionInfo.IsOracle);
 
             var source = queryBuilder.AddSource("PSPRIORITY", "p");
-            var priority = source.GetField("PSLPRIORITY", null, false, false).Select().Sort(Common.Enums.SortOrder.Ascending.GetTitle());
+            var priority = source.GetField("PSLPRIORITY", null, false, false).Select().Sort(Priletor.Online.Common.Enums.SortOrder.Asc.GetTitle());
 
             var priorityAbbreviation = source.GetField("PSPRIORITYABREV", "PSPriorityAbreviation", false, false).Select();
 

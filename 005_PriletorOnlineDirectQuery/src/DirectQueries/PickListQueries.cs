@@ -446,7 +446,7 @@ WHERE
         public async Task<PageResponse<PickListItemModel>> GetPageAsync(string sampNo, string aCode, int skip, int take, PickListItemFilter filter, PickListItemField? sortField, SortOrder sortOrder) {
             // Quantity-type analyses have no pick-list values, so an empty page is returned
             // without querying.
-            if (aCode != null && aCode.ToAnalysisType() == AnalysisType.Quantity) {
+            if (aCode != null && aCode.ToAnalysisType() == AnalysisType.BottleContainer) {
                 return new PageResponse<PickListItemModel>(skip, take) {
                     PageItems = new List<PickListItemModel>(),
                     TotalCount = 0
@@ -499,10 +499,10 @@ WHERE
 			// The textual swap redirects every list lookup to the other column. This includes the
 			// CTE part already prepended on SQL Server, so the swap must come after the query is
 			// composed.
-			if (filter != null && filter.PickListField != PickListField.Standard) {
-                if (filter.PickListField == PickListField.AutoCalculation) {
+			if (filter != null && filter.PickListField != PickListField.Result) {
+                if (filter.PickListField == PickListField.SecondaryResult) {
                     query = query.Replace("RLT_TYPE", "RLT2_TYPE");
-                } else if (filter.PickListField == PickListField.QualityControl) {
+                } else if (filter.PickListField == PickListField.Qualifier) {
                     query = query.Replace("RLT_TYPE", "QUAL_TYPE");
                 }
             }
@@ -599,7 +599,7 @@ WHERE
         /// <param name="analysesCodes">Коды аналитических линий</param>
         public async Task<Dictionary<string, IEnumerable<PickListItemModel>>> GetPicklistsForAnalyses(
             IEnumerable<string> analysesCodes,
-            Common.Enums.PickListField field) {
+            Priletor.Online.Common.Enums.PickListField field) {
             // Empty input returns an empty dictionary, so no empty IN list is ever built. A null
             // argument throws here.
             if (!analysesCodes.Any()) {
@@ -611,15 +611,15 @@ WHERE
                 // parameters to the same DynamicParameters.
                 var sql = applicationContext.ConnectionInfo.IsOracle
                     ? getPicklistsForAnalysesRequestOracle.Replace("a.ACODE IN :analysesCodes", QueryUtils.SplitInExpression("a.ACODE", "analysesCodes", analysesCodes,
-                        parameters, exactParameter: true))
-                    : getPicklistsForAnalysesRequestMsSql.Replace("a.ACODE IN @analysesCodes", QueryUtils.SplitInExpression("a.ACODE", "analysesCodes", analysesCodes, parameters));
+                        parameters, true))
+                    : getPicklistsForAnalysesRequestMsSql.Replace("a.ACODE IN @analysesCodes", QueryUtils.SplitInExpression("a.ACODE", "analysesCodes", analysesCodes, parameters, false));
 
 				// Only one swap applies, because the field has a single value.
-				if (field == Common.Enums.PickListField.QualityControl) {
+				if (field == Priletor.Online.Common.Enums.PickListField.Qualifier) {
 					sql = sql.Replace("RLT_TYPE", "QUAL_TYPE");
 				}
 
-				if (field == Common.Enums.PickListField.AutoCalculation) {
+				if (field == Priletor.Online.Common.Enums.PickListField.SecondaryResult) {
 					sql = sql.Replace("RLT_TYPE", "RLT2_TYPE");
 				}
 

@@ -203,7 +203,7 @@ ORDER BY PriorNum";
         {
             var rawModel = ReplicateConverter.ConvertToRaw(model, _applicationContext.ConnectionInfo.TimeZoneInMinutes);
 
-            var updater = new QUpdater(dynamicParameters, IsOracle, ExplorerTable.REPLICATEGRAPHCONFIG.GetTitle(),
+            var updater = new QUpdater(dynamicParameters, IsOracle, ExplorerTable.ReplicateGraphConfig.GetTitle(),
                 MergeType.Insert);
 
             // The key columns identify the row. They are also added as changes below so that the

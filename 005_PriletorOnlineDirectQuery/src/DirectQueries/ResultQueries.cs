@@ -99,7 +99,7 @@ VALUES ({1});";
         {
             StringBuilder queries = new StringBuilder();
             List<string> oracleQuery = new List<string>();
-            models.Foreach(model =>
+            models.ToList().ForEach(model =>
             {
                 var fields = new List<string>()
                 {
@@ -171,7 +171,7 @@ VALUES ({1});";
         {
             StringBuilder queries = new StringBuilder();
             List<string> oracleQuery = new List<string>();
-            models.Foreach(model =>
+            models.ToList().ForEach(model =>
             {
                 var fields = new List<string>();
                 var values = new List<string>();
@@ -357,11 +357,11 @@ VALUES ({1});";
 
             if (useMapping)
             {
-                FieldMapping<ResultField> mapping = new FieldMapping<ResultField>(FieldMapType.QueryStringKey, FieldMapType.DatabaseColumnName, ResultMapping.Map);
+                FieldMapping<ResultField> mapping = new FieldMapping<ResultField>(FieldMapType.WebName, FieldMapType.ColumnName, ResultMapping.Map);
                 foreach (var fieldValue in fieldValues)
                 {
                     var dataValue = mapping[fieldValue.Key];
-                    if (dataValue.HasValue && dataValue.Value != ResultField.SampleId)
+                    if (dataValue.HasValue && dataValue.Value != ResultField.Sampno)
                     {
                         updater.AddChange(ResultMapping.Map[dataValue.Value].ColumnName, fieldValue.Value);
                     }
@@ -375,9 +375,9 @@ VALUES ({1});";
                     {
                         updater.AddChange(ResultMapping.Map[ResultField.DilutionFactor].ColumnName, 1);
                     }
-                    if (!fieldValues.Keys.Contains(ResultMapping.Map[ResultField.ChecksumVersion].QueryAlias))
+                    if (!fieldValues.Keys.Contains(ResultMapping.Map[ResultField.Checksumversion].QueryAlias))
                     {
-                        updater.AddChange(ResultMapping.Map[ResultField.ChecksumVersion].ColumnName, _applicationContext.ConnectionInfo.ChecksumVersion);
+                        updater.AddChange(ResultMapping.Map[ResultField.Checksumversion].ColumnName, _applicationContext.ConnectionInfo.ChecksumVersion);
                     }
                     if (!fieldValues.Keys.Contains(ResultMapping.Map[ResultField.ResultPart].QueryAlias))
                     {
@@ -444,16 +444,16 @@ VALUES ({1});";
         public string GenerateUpdateNarrativeScript(DynamicParameters dynamicParameters, string sampleId, string analysisId, IDictionary<string, object> fieldValues, string checksum, bool useMapping)
         {
             var updater = new QUpdater(dynamicParameters, IsOracle,
-                ExplorerTable.NarrativeResult.GetTitle(),
+                ExplorerTable.Ntrlts.GetTitle(),
                 MergeType.Update);
 
             if (useMapping)
             {
-                FieldMapping<ResultField> mapping = new FieldMapping<ResultField>(FieldMapType.QueryStringKey, FieldMapType.DatabaseColumnName, ResultMapping.Map);
+                FieldMapping<ResultField> mapping = new FieldMapping<ResultField>(FieldMapType.WebName, FieldMapType.ColumnName, ResultMapping.Map);
                 foreach (var fieldValue in fieldValues)
                 {
                     var dataValue = mapping[fieldValue.Key];
-                    if (dataValue.HasValue && new[] { ResultField.Narative_Result, ResultField.Modified }.Contains(dataValue.Value))
+                    if (dataValue.HasValue && new[] { ResultField.Ntresult, ResultField.ResultModDate }.Contains(dataValue.Value))
                     {
                         updater.AddChange(ResultMapping.Map[dataValue.Value].ColumnName, fieldValue.Value);
                     }
@@ -507,7 +507,7 @@ VALUES ({1});";
                 dynamicParameters,
                 IsOracle,
                 ExplorerTable.Result.GetTitle(),
-                MergeType.Merge);
+                MergeType.Insert | MergeType.Update);
 
             updater.AddKey("SAMPNO", model.Sampno);
             updater.AddKey("ACODE",  model.Acode);
@@ -563,11 +563,11 @@ GROUP BY r2.SAMPNO, r2.ACODE, r2.ANALYTE
                                             source.GetField(ResultEditableField.Analyte      .GetTitle2(), "Analyte").Select();
                                             source.GetField(ResultEditableField.Result       .GetTitle2(), "Result").Select();
                                             source.GetField(ResultEditableField.SecondaryResult.GetTitle2(), "SecondaryResult").Select();
-                                            source.GetField(ResultEditableField.MDL          .GetTitle2(), "MDL").Select();
-                                            source.GetField(ResultEditableField.PQL          .GetTitle2(), "PQL").Select();
+                                            source.GetField(ResultEditableField.Mdl          .GetTitle2(), "MDL").Select();
+                                            source.GetField(ResultEditableField.Pql          .GetTitle2(), "PQL").Select();
                                             source.GetField(ResultEditableField.Unit         .GetTitle2(), "Unit").Select();
                                             source.GetField(ResultEditableField.DilutionFactor.GetTitle2(), "DilutionFactor").Select();
-                                            source.GetField(ResultEditableField.Qualify      .GetTitle2(), "Qualify").Select();
+                                            source.GetField(ResultEditableField.Qualifier      .GetTitle2(), "Qualify").Select();
                                             source.GetField("VIOLTYPE"                         , "ViolationType").Select();
                                             source.GetField("VIOLVALUE"                        , "ViolationValue").Select();
                                             source.GetField(ResultEditableField.StartDate    .GetTitle2(), "StartDate").Select();
@@ -649,7 +649,7 @@ GROUP BY r2.SAMPNO, r2.ACODE, r2.ANALYTE
             var result = new List<string>();
             if (isNarrative)
             {
-                var remover = new QRemover(dynamicParameters, IsOracle, ExplorerTable.NarrativeResult.GetTitle());
+                var remover = new QRemover(dynamicParameters, IsOracle, ExplorerTable.Ntrlts.GetTitle());
                 
                 remover.AddKey("SAMPNO", sampleId);
                 remover.AddKey("ACODE", analysisId);
@@ -1027,8 +1027,8 @@ WHERE
             var dynamicParameters = new DynamicParameters();
             var builder = new QBuilder(dynamicParameters, _applicationContext.ConnectionInfo.IsOracle);
             var source = builder.AddSource("NTTEXT", "ntt");
-            var FIELD_AnalysisId        = source.GetField(ResultMapping.Map[ResultField.AnalysisCode].ColumnName     ,ResultMapping.Map[ResultField.AnalysisCode].QueryAlias).Select();
-          /**/                            source.GetField(ResultMapping.Map[ResultField.Narative_Result].ColumnName,ResultMapping.Map[ResultField.Narative_Result].QueryAlias).Select();
+            var FIELD_AnalysisId        = source.GetField(ResultMapping.Map[ResultField.Acode].ColumnName     ,ResultMapping.Map[ResultField.Acode].QueryAlias).Select();
+          /**/                            source.GetField(ResultMapping.Map[ResultField.Ntresult].ColumnName,ResultMapping.Map[ResultField.Ntresult].QueryAlias).Select();
             builder
                  .GetFilter()
                     .AddIn(FIELD_AnalysisId, analysesCodes);

@@ -54,24 +54,24 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                     { ResultSpecsFields.ObjectType.GetTitle(), "SAMPLE" },
                     { ResultSpecsFields.ObjectId.GetTitle(), sampleId },
                     { ResultSpecsFields.AnalyteName.GetTitle(), analyte },
-                    { ResultSpecsFields.HierarchySecurityCode.GetTitle(), applicationContext.Hsec },
-                    { ResultSpecsFields.ValueType.GetTitle(), "INDVALUE" },
+                    { ResultSpecsFields.Hsec.GetTitle(), applicationContext.Hsec },
+                    { ResultSpecsFields.ResultPart.GetTitle(), "INDVALUE" },
                 };
 
             var result = string.Empty;
             var parameters = GetCommonFields();
             // The value is added before the null check. A null limit only skips the insert; the
             // dictionary is discarded either way.
-            parameters.Add(ResultSpecsFields.NumericValue1.GetTitle(), model.LowerSpecification);
-            parameters.Add(ResultSpecsFields.SpecificationType.GetTitle(), "LSPEC");
+            parameters.Add(ResultSpecsFields.NumValue1.GetTitle(), model.LowerSpecification);
+            parameters.Add(ResultSpecsFields.SpecName.GetTitle(), "LSPEC");
             if (model.LowerSpecification != null)
             {
                 string q0 = QueryUtils.Insert("RESULTSPECS", parameters, dynamicParameters, applicationContext.ConnectionInfo.IsOracle);
                 result += $"{q0};";
             }
             parameters = GetCommonFields();
-            parameters.Add(ResultSpecsFields.NumericValue1.GetTitle(), model.LowerWarning);
-            parameters.Add(ResultSpecsFields.SpecificationType.GetTitle(), "LWARN");
+            parameters.Add(ResultSpecsFields.NumValue1.GetTitle(), model.LowerWarning);
+            parameters.Add(ResultSpecsFields.SpecName.GetTitle(), "LWARN");
             if (model.LowerWarning != null)
             {
                 string q1 = QueryUtils.Insert("RESULTSPECS", parameters, dynamicParameters, applicationContext.ConnectionInfo.IsOracle);
@@ -81,23 +81,23 @@ namespace Priletor.Online.DirectQuery.DirectQueries
             // Target is the only limit stored in TEXTVALUE. The other four are stored in
             // NUMVALUE1, and the readers below take them from the same columns.
             parameters.Add(ResultSpecsFields.TextValue.GetTitle(), model.Target);
-            parameters.Add(ResultSpecsFields.SpecificationType.GetTitle(), "TARGET");
+            parameters.Add(ResultSpecsFields.SpecName.GetTitle(), "TARGET");
             if (model.Target != null)
             {
                 string q2 = QueryUtils.Insert("RESULTSPECS", parameters, dynamicParameters, applicationContext.ConnectionInfo.IsOracle);
                 result += $"{q2};";
             }
             parameters = GetCommonFields();
-            parameters.Add(ResultSpecsFields.NumericValue1.GetTitle(), model.UpperWarning);
-            parameters.Add(ResultSpecsFields.SpecificationType.GetTitle(), "UWARN");
+            parameters.Add(ResultSpecsFields.NumValue1.GetTitle(), model.UpperWarning);
+            parameters.Add(ResultSpecsFields.SpecName.GetTitle(), "UWARN");
             if (model.UpperWarning != null)
             {
                 string q3 = QueryUtils.Insert("RESULTSPECS", parameters, dynamicParameters, applicationContext.ConnectionInfo.IsOracle);
                 result += $"{q3};";
             }
             parameters = GetCommonFields();
-            parameters.Add(ResultSpecsFields.NumericValue1.GetTitle(), model.UpperSpecification);
-            parameters.Add(ResultSpecsFields.SpecificationType.GetTitle(), "USPEC");
+            parameters.Add(ResultSpecsFields.NumValue1.GetTitle(), model.UpperSpecification);
+            parameters.Add(ResultSpecsFields.SpecName.GetTitle(), "USPEC");
             if (model.UpperSpecification != null)
             {
                 string q4 = QueryUtils.Insert("RESULTSPECS", parameters, dynamicParameters, applicationContext.ConnectionInfo.IsOracle);
@@ -559,7 +559,7 @@ LEFT JOIN SAMPLE S ON tResultsKeys.SampleId = S.SAMPNO
                 // LEFT JOIN keeps keys with no limits. Here location and analysis-wide rows are
                 // skipped entirely under SAMP_SPEC_TABLE_ONLY, with no check on whether the sample
                 // has the analysis. The ANALYSIS branch does not test OBJECTID.
-                queryDataset.AddSource(QJoin.LEFT, "RESULTSPECS", "rs",
+                queryDataset.AddSource(QJoin.Left, "RESULTSPECS", "rs",
                     @"
                     (rs.OBJECTTYPE = 'SAMPLE' AND t.SampleId = rs.OBJECTID OR
                     COALESCE((SELECT SYSMGRVAL FROM SYSMGR WHERE SYSMGROPT = 'SAMP_SPEC_SOURCE'), '1') <> 'SAMP_SPEC_TABLE_ONLY' AND (rs.OBJECTTYPE = 'LOCATION' AND t.LocationCode = rs.OBJECTID OR rs.OBJECTTYPE = 'ANALYSIS')

@@ -61,7 +61,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
             );
         }
 
-        public async Task<IEnumerable<SamplePreLoginGroupHeaderModel>> GetPreLoginGroups(int skip, int take, SamplePreLoginGroupHeaderFilter filter = null, SamplePreLoginGroupHeaderFields? sortField = SamplePreLoginGroupHeaderFields.ModifyDate, SortOrder sortOrder = SortOrder.DESC)
+        public async Task<IEnumerable<SamplePreLoginGroupHeaderModel>> GetPreLoginGroups(int skip, int take, SamplePreLoginGroupHeaderFilter filter = null, SamplePreLoginGroupHeaderFields? sortField = SamplePreLoginGroupHeaderFields.ModDate, SortOrder sortOrder = SortOrder.Desc)
         {
             using var connection = _connectionFactory.GetConnection(_applicationContext.ConnectionInfo);
             // The connection is opened explicitly here, while the other methods leave opening to
@@ -145,17 +145,17 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                     case SamplePreLoginGroupHeaderFields.ModUser:
                         modUser.Sort(sortOrder.GetTitle());
                         break;
-                    case SamplePreLoginGroupHeaderFields.ModifyDate:
+                    case SamplePreLoginGroupHeaderFields.ModDate:
                         modDate.Sort(sortOrder.GetTitle());
                         break;
                     default:
-                        modDate.Sort(SortOrder.DESC.GetTitle());
+                        modDate.Sort(SortOrder.Desc.GetTitle());
                         break;
                 }
             }
             else
             {
-                modDate.Sort(SortOrder.DESC.GetTitle());
+                modDate.Sort(SortOrder.Desc.GetTitle());
             }
             
             // add wrappers
@@ -195,7 +195,9 @@ namespace Priletor.Online.DirectQuery.DirectQueries
 
             string conditionalOrderBy = string.Empty;
             //Bind new table to get last accessed date
-            string objType = EntityType.DocumentConfiguration.GetTitle() + "-" + (filter?.Referer?.GetTitle() ?? SampleLoginTemplateReferers.View.GetTitle());
+            // Same object type as the sample login logic writes: the template entity, "-" and the
+            // referer's name.
+            string objType = EntityType.SampleLoginTemplate.GetTitle() + "-" + (filter?.Referer?.ToString() ?? SampleLoginTemplateReferers.SampleLogin.ToString());
             // With ShowLastViewed, an inner join keeps only templates this user has viewed.
             // Otherwise a left join keeps every template, and LastViewed may be null.
             sqlGetDataStore += (filter != null && filter.ShowLastViewed ? " JOIN " : " LEFT JOIN") +
@@ -228,7 +230,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
             var sqlAddConfig = new DynamicParameters();
             // AddOrReplace upserts on the columns marked as keys: KEY1, KEY2 and KEY3. Saving
             // under an existing name overwrites that row.
-            var query = new QUpdater(sqlAddConfig, _applicationContext.ConnectionInfo.IsOracle, "DATASTORE", MergeType.AddOrReplace);
+            var query = new QUpdater(sqlAddConfig, _applicationContext.ConnectionInfo.IsOracle, "DATASTORE", MergeType.Insert | MergeType.Update);
             query.AddChange("KEY1", "WSLTEST", true, true);
             query.AddChange("KEY2", "USERFLDS", true, true);
             // Names are stored in upper case, so "abc" and "ABC" refer to the same template.
@@ -279,7 +281,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
             using var connection = _connectionFactory.GetConnection(_applicationContext.ConnectionInfo);
 
             var sqlSaveConfig = new DynamicParameters();
-            var query = new QUpdater(sqlSaveConfig, _applicationContext.ConnectionInfo.IsOracle, "SAMPRELOGINGRP", MergeType.AddOrReplace);
+            var query = new QUpdater(sqlSaveConfig, _applicationContext.ConnectionInfo.IsOracle, "SAMPRELOGINGRP", MergeType.Insert | MergeType.Update);
             query.AddChange("PreLogGroupName", preloginGroupName, true, true);
             // When xml is null or empty, PreLogGroupXML is left out of the statement, so a save
             // can update description or category without touching the stored XML.
@@ -303,13 +305,13 @@ namespace Priletor.Online.DirectQuery.DirectQueries
 
             switch (reportType)
             {
-                 case CrystalReportTypes.Labels:
+                 case CrystalReportTypes.Receipt:
                     sqlGetDataStore += " AND KEY3 = 'RECEIPTS'";
                     break;
-                case CrystalReportTypes.Routesheets:
+                case CrystalReportTypes.Routesheet:
                     sqlGetDataStore += " AND KEY3 = 'ROUTESHEETS'";
                     break;
-                case CrystalReportTypes.Worksheets:
+                case CrystalReportTypes.Worksheet:
                     sqlGetDataStore += " AND KEY3 = 'WORKSHEETS'";
                     break;
                 // For any other report type there is no KEY3 condition, so the first DATA found

@@ -4,13 +4,14 @@ using System.Data;
 using System.Linq;
 using System.Threading.Tasks;
 using Dapper;
+using Priletor.Online.Common.Constants;
 using Priletor.Online.Common.DBConnection;
 using Priletor.Online.Common.Enums;
 using Priletor.Online.Common.FieldMaps;
 using Priletor.Online.Common.Utils;
 using Priletor.Online.DirectQuery.Converters;
 using Priletor.Online.DirectQuery.DirectQueries.Abstract;
-using Priletor.Online.DirectQuery.Models;
+using Priletor.Online.Enums;
 using Priletor.Online.DirectQuery.Utils;
 using Priletor.Online.DirectQueryLib.Enums;
 using Priletor.Online.DirectQueryLib.QueryBuilder;
@@ -168,7 +169,7 @@ WHERE Id IN (
         public async Task UpdateAsync(string sampNo, IDictionary<string, object> fieldValues = null, FieldMapping<SampleField> mapper = null)
         {
             var parameters = new DynamicParameters();
-            var sampleMapping = mapper ?? new FieldMapping<SampleField>(FieldMapType.Explorer, FieldMapType.UserEditable, SampleMapping.Map);
+            var sampleMapping = mapper ?? new FieldMapping<SampleField>(FieldMapType.WebName, FieldMapType.ColumnName, SampleMapping.Map);
 
             var sqlUpdt = SampleQueryGenerator.GenerateUpdateScript(parameters, sampNo, fieldValues,
                 applicationContext.Hsec, applicationContext.UserName, applicationContext.ConnectionInfo.IsOracle, applicationContext.ConnectionInfo.TimeZoneInMinutes, sampleMapping);
@@ -375,7 +376,7 @@ FROM
     JOIN CIM_PageFields pf ON f.Id = pf.FieldId
     JOIN CIM_Pages p ON pf.PageId = p.Id
 WHERE
-    UPPER(p.NAME) = UPPER('{CustomizablePage.SampleInformation.GetTitle()}')
+    UPPER(p.NAME) = UPPER('{CustomizablePage.TemplateSampleDetails.GetTitle()}')
     AND UPPER(f.TABLENAME) = 'SUSERFLDS'
     AND f.ISUSERFIELD = 1
 ";
@@ -427,7 +428,7 @@ WHERE
             var mailList = await _mailQueries.GetAsync(connection, result.SampNo, EntityType.Sample.GetTitle());
 
             // Special fields for this sample are returned in FIELDNUM order.
-            var specQuery = SpecialFieldsQueries.GetSpecFieldsSql(nameof(FieldTable.Sample).ToUpper())
+            var specQuery = SpecialFieldsQueries.GetSpecFieldsSql(nameof(ExplorerTable.Sample).ToUpper())
                             + $" AND OBJID = {(applicationContext.ConnectionInfo.IsOracle ? ":" : "@")}objectId ORDER BY ls.FIELDNUM";
             var specFields = await connection.QueryAsync<SpecFieldModel>(specQuery, new { @objectId = result.SampNo });
             var qaTicketRespons = await connection.QueryAsync<string>(sqlQaQcBatches, new { id = result.SampNo });
@@ -507,10 +508,10 @@ FROM
   FROM
   (
     SELECT
-      CASE WHEN t3.Name = '{UserInterfaceItems.SampleModule2.GetTitle()}' THEN FIRST_VALUE(t3.AccessTypeId) OVER (PARTITION BY Id ORDER BY Id DESC) END AS RoleSampleRead,
-      CASE WHEN t3.Name = '{UserInterfaceItems.SampleModule5.GetTitle()}' THEN FIRST_VALUE(t3.AccessTypeId) OVER (PARTITION BY Id ORDER BY Id DESC) END AS RoleSampleEdit,
-      CASE WHEN t3.Name = '{UserInterfaceItems.AnalysisModule2.GetTitle()}' THEN FIRST_VALUE(t3.AccessTypeId) OVER (PARTITION BY Id ORDER BY Id DESC) END AS RoleAnalysisRead,
-      CASE WHEN t3.Name = '{UserInterfaceItems.AnalysisModule5.GetTitle()}' THEN FIRST_VALUE(t3.AccessTypeId) OVER (PARTITION BY Id ORDER BY Id DESC) END AS RoleAnalysisEdit
+      CASE WHEN t3.Name = '{UserInterfaceItems.SamplesDetails.GetTitle()}' THEN FIRST_VALUE(t3.AccessTypeId) OVER (PARTITION BY Id ORDER BY Id DESC) END AS RoleSampleRead,
+      CASE WHEN t3.Name = '{UserInterfaceItems.SamplesEdit.GetTitle()}' THEN FIRST_VALUE(t3.AccessTypeId) OVER (PARTITION BY Id ORDER BY Id DESC) END AS RoleSampleEdit,
+      CASE WHEN t3.Name = '{UserInterfaceItems.AnalysesDetails.GetTitle()}' THEN FIRST_VALUE(t3.AccessTypeId) OVER (PARTITION BY Id ORDER BY Id DESC) END AS RoleAnalysisRead,
+      CASE WHEN t3.Name = '{UserInterfaceItems.AnalysesEdit.GetTitle()}' THEN FIRST_VALUE(t3.AccessTypeId) OVER (PARTITION BY Id ORDER BY Id DESC) END AS RoleAnalysisEdit
     FROM
     (
       SELECT uii.Id, uii.Name, uii.ParentId, uii.UserInterfaceItemTypeId, t2.AccessTypeId FROM
@@ -528,10 +529,10 @@ FROM
       ) t2
         LEFT JOIN CIM_UserInterfaceItems uii ON uii.Id = t2.UserInterfaceItemId
       WHERE
-        uii.Name = '{UserInterfaceItems.SampleModule2.GetTitle()}'
-        OR uii.Name = '{UserInterfaceItems.SampleModule5.GetTitle()}'
-        OR uii.Name = '{UserInterfaceItems.AnalysisModule2.GetTitle()}'
-        OR uii.Name = '{UserInterfaceItems.AnalysisModule5.GetTitle()}'
+        uii.Name = '{UserInterfaceItems.SamplesDetails.GetTitle()}'
+        OR uii.Name = '{UserInterfaceItems.SamplesEdit.GetTitle()}'
+        OR uii.Name = '{UserInterfaceItems.AnalysesDetails.GetTitle()}'
+        OR uii.Name = '{UserInterfaceItems.AnalysesEdit.GetTitle()}'
     ) t3
   ) t4
 ) t5
@@ -586,10 +587,10 @@ FROM
   FROM
   (
     SELECT
-      CASE WHEN t3.Name = '{UserInterfaceItems.SampleModule2.GetTitle()}' THEN FIRST_VALUE(t3.AccessTypeId) OVER (PARTITION BY Id ORDER BY Id DESC) END AS RoleSampleRead,
-      CASE WHEN t3.Name = '{UserInterfaceItems.SampleModule5.GetTitle()}' THEN FIRST_VALUE(t3.AccessTypeId) OVER (PARTITION BY Id ORDER BY Id DESC) END AS RoleSampleEdit,
-      CASE WHEN t3.Name = '{UserInterfaceItems.AnalysisModule2.GetTitle()}' THEN FIRST_VALUE(t3.AccessTypeId) OVER (PARTITION BY Id ORDER BY Id DESC) END AS RoleAnalysisRead,
-      CASE WHEN t3.Name = '{UserInterfaceItems.AnalysisModule5.GetTitle()}' THEN FIRST_VALUE(t3.AccessTypeId) OVER (PARTITION BY Id ORDER BY Id DESC) END AS RoleAnalysisEdit
+      CASE WHEN t3.Name = '{UserInterfaceItems.SamplesDetails.GetTitle()}' THEN FIRST_VALUE(t3.AccessTypeId) OVER (PARTITION BY Id ORDER BY Id DESC) END AS RoleSampleRead,
+      CASE WHEN t3.Name = '{UserInterfaceItems.SamplesEdit.GetTitle()}' THEN FIRST_VALUE(t3.AccessTypeId) OVER (PARTITION BY Id ORDER BY Id DESC) END AS RoleSampleEdit,
+      CASE WHEN t3.Name = '{UserInterfaceItems.AnalysesDetails.GetTitle()}' THEN FIRST_VALUE(t3.AccessTypeId) OVER (PARTITION BY Id ORDER BY Id DESC) END AS RoleAnalysisRead,
+      CASE WHEN t3.Name = '{UserInterfaceItems.AnalysesEdit.GetTitle()}' THEN FIRST_VALUE(t3.AccessTypeId) OVER (PARTITION BY Id ORDER BY Id DESC) END AS RoleAnalysisEdit
     FROM
     (
       SELECT uii.Id, uii.Name, uii.ParentId, uii.UserInterfaceItemTypeId, t2.AccessTypeId FROM
@@ -607,10 +608,10 @@ FROM
       ) t2
         LEFT JOIN CIM_UserInterfaceItems uii ON uii.Id = t2.UserInterfaceItemId
       WHERE
-        uii.Name = '{UserInterfaceItems.SampleModule2.GetTitle()}'
-        OR uii.Name = '{UserInterfaceItems.SampleModule5.GetTitle()}'
-        OR uii.Name = '{UserInterfaceItems.AnalysisModule2.GetTitle()}'
-        OR uii.Name = '{UserInterfaceItems.AnalysisModule5.GetTitle()}'
+        uii.Name = '{UserInterfaceItems.SamplesDetails.GetTitle()}'
+        OR uii.Name = '{UserInterfaceItems.SamplesEdit.GetTitle()}'
+        OR uii.Name = '{UserInterfaceItems.AnalysesDetails.GetTitle()}'
+        OR uii.Name = '{UserInterfaceItems.AnalysesEdit.GetTitle()}'
     ) t3
   ) t4
 ) t5
@@ -643,11 +644,11 @@ FROM
         {
             var parameters = new DynamicParameters();
             var queryBuilder = new QBuilder(parameters, IsOracle);
-            var sampleSrc = queryBuilder.AddSource(FieldTable.Sample.GetTitle(), SampleMapping.TablePrefix);
+            var sampleSrc = queryBuilder.AddSource(ExplorerTable.Sample.GetTitle(), SampleMapping.TablePrefix);
 
             // The inner join to ANALYSIS lets the ownership expression reference analysis owners.
             // A sample with no analyses therefore returns nothing here.
-            queryBuilder.AddSource(QJoin.Inner, FieldTable.Analysis.GetTitle(), AnalysisMapping.TablePrefix, $"{SampleMapping.TablePrefix}.SAMPNO = {AnalysisMapping.TablePrefix}.SAMPNO");
+            queryBuilder.AddSource(QJoin.Inner, ExplorerTable.Analysis.GetTitle(), AnalysisMapping.TablePrefix, $"{SampleMapping.TablePrefix}.SAMPNO = {AnalysisMapping.TablePrefix}.SAMPNO");
 
             if (changedFieldNames != null)
             {
@@ -660,11 +661,11 @@ FROM
                         // NULL.
                         if (editableEnum == SampleEditableField.Comment)
                         {
-                            var commentsLabsObjSrc = queryBuilder.AddSource(QJoin.Inner, FieldTable.LabObjComments.GetTitle(), "c", $"{SampleMapping.TablePrefix}.SAMPNO = c.OBJID");
+                            var commentsLabsObjSrc = queryBuilder.AddSource(QJoin.Inner, ExplorerTable.LabObjComments.GetTitle(), "c", $"{SampleMapping.TablePrefix}.SAMPNO = c.OBJID");
                             commentsLabsObjSrc.GetField(editableEnum.GetTitle2(), $"\"{editableEnum.GetTitle()}\"").Select();
-                            var objTypeColumn = commentsLabsObjSrc.GetField(LabObjCommentsMapping.Objtype);
+                            var objTypeColumn = commentsLabsObjSrc.GetField("OBJTYPE");
                             var conditionGroup = queryBuilder.GetFilter().AddFilter(QJumper.And);
-                            conditionGroup.AddEqual(objTypeColumn, ObjectType.Sample.GetTitle());
+                            conditionGroup.AddEqual(objTypeColumn, LabObjType.Sample);
                             conditionGroup.AddIsNull(objTypeColumn);
                         }
                         else
@@ -679,7 +680,7 @@ FROM
             sampleSrc.GetField("PSSTATUS").Select();
             sampleSrc.GetField("MODDATE").Select();
 
-            queryBuilder.GetFilter().AddEqual(sampleSrc.GetField(SampleMapping.Sampno), id);
+            queryBuilder.GetFilter().AddEqual(sampleSrc.GetField(SampleMapping.Map[SampleField.Sampno].ColumnName), id);
             queryBuilder.GetFilter().AddExpression(OwnershipsQGen.GetSmpOwnSql(SampleMapping.TablePrefix, AnalysisMapping.TablePrefix, "@UserId"));
 
             parameters.Add("@UserId", applicationContext.UserId);
@@ -713,9 +714,9 @@ FROM
         {
             var parameters = new DynamicParameters();
             var queryBuilder = new QBuilder(parameters, IsOracle);
-            var sampleSrc = queryBuilder.AddSource(FieldTable.Sample.GetTitle(), SampleMapping.TablePrefix);
+            var sampleSrc = queryBuilder.AddSource(ExplorerTable.Sample.GetTitle(), SampleMapping.TablePrefix);
 
-            fields = fields ?? new[] { SampleField.Pass };
+            fields = fields ?? new[] { SampleField.Sampno };
             foreach (var field in fields)
             {
                 sampleSrc.GetField(
@@ -723,7 +724,7 @@ FROM
                     SampleMapping.Map[field].QueryAlias
                 ).Select();
             }
-            queryBuilder.GetFilter().AddIn(sampleSrc.GetField(SampleMapping.Sampno), sampleId);
+            queryBuilder.GetFilter().AddIn(sampleSrc.GetField(SampleMapping.Map[SampleField.Sampno].ColumnName), sampleId);
             queryBuilder.GetFilter().AddExpression(OwnershipsQGen.GetSmpOwnSql(SampleMapping.TablePrefix, "@UserId", includeReadonlySamples));
 
             parameters.Add("@UserId", applicationContext.UserId);
@@ -753,10 +754,10 @@ FROM
         }
 
         /// <summary>
-        /// Builds the payload a mobile collector syncs. The sample query and the analysis query
-        /// share one parameter set and are sent as a single command joined by
-        /// QIncludeCommand.Include. Null FromModified or Modified bounds are passed on to
-        /// AddBetween unchanged.
+        /// Builds the sample part of the payload a mobile collector syncs: the vital sample
+        /// columns, plus the SAMPLE columns flagged vital in CIM_FIELDS, for the given samples the
+        /// user may see. The analyses come from IAnalysisQueries.GetAnalysesSyncInfoAsync. Row
+        /// keys are upper-cased so callers see the same casing whichever provider ran the query.
         /// </summary>
         public async Task<IEnumerable<IDictionary<string, object>>> GetSampleSyncInfoAsync(
             IEnumerable<string> sampleIds, SampleSyncFilter sampleSyncFilter = null)
@@ -774,143 +775,25 @@ FROM
                 tempFields = await connection.QueryAsync<FieldModel>(@"SELECT DISTINCT COLUMNNAME AS COLUMNNAME FROM CIM_FIELDS WHERE ISVITALFIELD = 1 AND TABLENAME = 'SAMPLE'");
             }
 
-            var vitalSampleFields = new[] { SampleField.Sampno, SampleField.Locdescr, SampleField.Loccode, SampleField.Logbatch, SampleField.Coldate, SampleField.Moddate, SampleField.Project, SampleField.Owner, SampleField.SReadOwner, SampleField.Passcode, SampleField.PassUser, SampleField.Passtime };
-            var fieldMaps = SampleMapping.Map.Where(pair => vitalSampleFields.Contains(pair.Key) || tempFields.Any(f => f.FieldName == pair.Value.QueryAlias));
-            var sampleSrc = sampleQueryBuilder.AddSource(FieldTable.Sample.GetTitle(), SampleMapping.TablePrefix);
+            var vitalSampleFields = new[] { SampleField.Sampno, SampleField.Locdescr, SampleField.Loccode, SampleField.LogBatch, SampleField.Collected, SampleField.Moddate, SampleField.Project, SampleField.Owner, SampleField.Sreadowner, SampleField.CurrentState, SampleField.SampleCollector, SampleField.Submitted };
+            var fieldMaps = SampleMapping.Map.Where(pair => vitalSampleFields.Contains(pair.Key) || tempFields.Any(f => string.Equals(f.ColumnName, pair.Value.ColumnName, StringComparison.OrdinalIgnoreCase)));
+            var sampleSrc = sampleQueryBuilder.AddSource(ExplorerTable.Sample.GetTitle(), SampleMapping.TablePrefix);
 
             foreach (var fieldMap in fieldMaps)
             {
                 sampleSrc.GetField(fieldMap.Value.ColumnName, fieldMap.Value.QueryAlias).Select();
             }
 
-            sampleQueryBuilder.GetFilter().AddIn(sampleSrc.GetField(SampleMapping.Sampno), sampleIds);
-            sampleQueryBuilder.GetFilter().AddBetween(sampleSrc.GetField(SampleMapping.Modded), sampleSyncFilter?.FromModified, sampleSyncFilter?.Modified);
-
-            var analysisQueryBuilder = new QBuilder(parameters, applicationContext.ConnectionInfo.IsOracle);
-
-            var analysisSrc = analysisQueryBuilder.AddSource(FieldTable.Analysis.GetTitle(), AnalysisMapping.TablePrefix);
-            // SAMPNO is left out of the analysis columns. The analysis rows are tied to their
-            // sample through the filter below.
-            var analysisFieldMaps = AnalysisMapping.Map.Where(pair => pair.Value.QueryAlias.ToLower() != AnalysisMapping.SampnoQueryAlias.ToLower());
-
-            foreach (var fieldMap in analysisFieldMaps)
-            {
-                analysisSrc.GetField(fieldMap.Value.ColumnName, fieldMap.Value.QueryAlias).Select();
-            }
-
-            // Correlates each analysis row with the sample row from the sample query.
-            analysisQueryBuilder.GetFilter().AddEqual(analysisSrc.GetField(AnalysisMapping.Sampno), $"{SampleMapping.ColumnFullName}.{SampleMapping.Map[SampleField.Sampno].ColumnName}");
-            analysisQueryBuilder.GetFilter().AddBetween(analysisSrc.GetField(AnalysisMapping.Modded), sampleSyncFilter?.FromModified, sampleSyncFilter?.Modified);
-
-            // The spec info key is built from the "s" and "a" expressions joined by '||'.
-            // QueryUtils.Concat emits the provider's concatenation syntax.
-            var specInfoSrc = analysisQueryBuilder.AddSource(QJoin.Left, FieldTable.LabObjSpecInfo.GetTitle(), LabObjSpecInfoMapping.TableAlias,
-                $"{QueryUtils.Concat(applicationContext.ConnectionInfo.IsOracle, "s", "'||'", "a")} = {LabObjSpecInfoMapping.TableAlias}.{LabObjSpecInfoMapping.Objid} AND {LabObjSpecInfoMapping.TableAlias}.{LabObjSpecInfoMapping.Objtype} = '{ObjectType.SampleAnalysis.GetTitle()}'");
-
-            // When sampleSyncFilter.Fields is set, only columns whose mapping lists a requested
-            // field as a dependency are selected. A null filter selects them all.
-            var specInfoColumns = SampleAnalysisMapping.SpecInfoMap.Values.Where(x => sampleSyncFilter?.Fields == null || sampleSyncFilter.Fields.Any(f => SampleAnalysisMapping.Map[x].Dependencies.Contains(f)));
-            foreach (var field in specInfoColumns)
-            {
-                specInfoSrc.GetField(SampleAnalysisMapping.Map[field].ColumnName, field.GetTitle()).Select();
-            }
-
-            // A spec map row matches either the analysis's Ms value, with NULL read as 1, or any
-            // analyte key built from the same parts plus spa.ANALYTE.
-            var LabObjSpecMapSrc = analysisQueryBuilder.AddSource(QJoin.Left, FieldTable.LabObjSpecMap.GetTitle(), LabObjSpecMapMapping.TableAlias,
-                $"({LabObjSpecMapMapping.TableAlias}.{LabObjSpecMapMapping.Specid} = {QueryUtils.IsNull(analysisSrc.GetField(AnalysisMapping.Ms).ConvertToExpression(applicationContext.ConnectionInfo.IsOracle ? QFieldType.Number : QFieldType.Int), "1")} AND {LabObjSpecMapMapping.TableAlias}.{LabObjSpecMapMapping.Objtype} = '{ObjectType.SampleAnalysis.GetTitle()}') OR Exists(SELECT 1 FROM {FieldTable.SpecAnalytes.GetTitle()} spa WHERE {QueryUtils.Concat(applicationContext.ConnectionInfo.IsOracle, "s", "'||'", "a", "'||'", "spa.ANALYTE")} = {LabObjSpecMapMapping.TableAlias}.{LabObjSpecMapMapping.Objid} AND {LabObjSpecMapMapping.TableAlias}.{LabObjSpecMapMapping.Objtype} = '{ObjectType.SampleAnalysis.GetTitle()}')");
-
-            var specSrc = analysisQueryBuilder.AddSource(QJoin.Left, FieldTable.Specifications.GetTitle(), SpecificationsMapping.TablePrefix, $"{SpecificationsMapping.TablePrefix}.{SpecificationsMapping.Specid} = {LabObjSpecMapMapping.TableAlias}.{LabObjSpecMapMapping.Specid}");
-
-            var specificationsColumns = SampleAnalysisMapping.SpecificationsMap.Values.Where(x => sampleSyncFilter?.Fields == null || sampleSyncFilter.Fields.Any(f => SampleAnalysisMapping.Map[x].Dependencies.Contains(f)));
-            foreach (var field in specificationsColumns)
-            {
-                specSrc.GetField(SampleAnalysisMapping.Map[field].ColumnName, field.GetTitle()).Select();
-            }
-
-            // The derived table keeps one row per result key (sample, analysis code, replicate,
-            // step, lower and upper stat spec), together with its latest MODDATE. Only samples
-            // with a non-null MODDATE take part.
-            var specTblAlias = SpecificationsMapping.TablePrefix + "Table";
-            var specTblSrc = analysisQueryBuilder.AddSource(QJoin.Left,
-                $@"(
-                    SELECT  
-                        SR1.{ResultMapping.Sampno} AS SAMPNO, 
-                        SR1.{ResultMapping.Acode} AS ACODE, 
-                        SR1.{ResultMapping.Replnum} AS REPLNUM, 
-                        SR1.{ResultMapping.Stepno} AS STEPNO, 
-                        SR1.{ResultMapping.LowerStatSpec} AS RLOWERSTATSPEC, 
-                        SR1.{ResultMapping.UpperStatSpec} AS RUPPERSTATSPEC, 
-                        ""maxDate"" = MAX(SR1.{ResultMapping.Moddate}) 
-                    FROM   
-                        " + FieldTable.Result.GetTitle() + $@" SR1 
-                    WHERE  
-                        SR1.{ResultMapping.Moddate} IS NOT NULL   
-                        AND SR1.{ResultMapping.Acode} IS NOT NULL  
-                        AND SR1.{ResultMapping.Replnum} IS NOT NULL 
-                        AND SR1.{ResultMapping.Stepno} IS NOT NULL   
-                        AND  " + $@" SR1.{ResultMapping.Sampno} IN 
-                    ( 
-                        SELECT  
-                        {FieldTable.Sample.GetTitle()}.{SampleMapping.Sampno} 
-                        FROM    
-                        {FieldTable.Sample.GetTitle()} 
-                        WHERE  
-                        {FieldTable.Sample.GetTitle()}.{SampleMapping.Modded} IS NOT NULL   
-                        AND {FieldTable.Sample.GetTitle()}.{SampleMapping.Sampno} IS NOT NULL """ + @"
-                    )   
-                    GROUP BY   
-                        SR1.SAMPNO,  
-                        SR1.ACODE,  
-                        SR1.REPLNUM,  
-                        SR1.STEPNO,  
-                        SR1.RLOWERSTATSPEC,  
-                        SR1.RUPPERSTATSPEC 
-                )", specTblAlias,
-                $"{QueryUtils.Concat(applicationContext.ConnectionInfo.IsOracle, SpecificationsMapping.TablePrefix + "." + SpecificationsMapping.Map[SpecificationsField.StepNo].ColumnName, "'_|_'", SpecificationsMapping.TablePrefix + "." + SpecificationsMapping.Map[SpecificationsField.AcodeSpec].ColumnName, "'_|_'", SpecificationsMapping.TablePrefix + "." + SpecificationsMapping.Map[SpecificationsField.SpecidSpec].ColumnName, "'_|_'", SpecificationsMapping.TablePrefix + "." + SpecificationsMapping.Map[SpecificationsField.CriticalmInspecSpec].ColumnName, "'_|_'", SpecificationsMapping.TablePrefix + "." + SpecificationsMapping.Map[SpecificationsField.RollmInspecSpec].ColumnName)}" + $@"={QueryUtils.Concat(applicationContext.ConnectionInfo.IsOracle, specTblAlias + "." + ResultMapping.Stepno, "'_|_'", specTblAlias + "." + ResultMapping.Acode, "'_|_'", specTblAlias + "." + ResultMapping.Sampno, "'_|_'", specTblAlias + "." + ResultMapping.Replnum, "'_|_'", specTblAlias + "." + ResultMapping.LowerStatSpec, "'_|_'", specTblAlias + "." + ResultMapping.UpperStatSpec)}");
-
-            var resultSpecSrc = analysisQueryBuilder.AddSource(
-                QJoin.Left,
-                FieldTable.Result.GetTitle(),
-                ResultMapping.TablePrefix,
-                $@"
-                    {ResultMapping.TablePrefix}.{ResultMapping.Map[ResultField.Sampno].ColumnName} = {specTblAlias}.{ResultMapping.Map[ResultField.Sampno].ColumnName} 
-                    AND {ResultMapping.TablePrefix}.{ResultMapping.Map[ResultField.Acode].ColumnName} = {specTblAlias}.{ResultMapping.Map[ResultField.Acode].ColumnName}
-                    AND {ResultMapping.TablePrefix}.{ResultMapping.Map[ResultField.Replnum].ColumnName} = {specTblAlias}.{ResultMapping.Map[ResultField.Replnum].ColumnName}
-                    AND {ResultMapping.TablePrefix}.{ResultMapping.Map[ResultField.Stepno].ColumnName} = {specTblAlias}.{ResultMapping.Map[ResultField.Stepno].ColumnName}
-                    AND {ResultMapping.TablePrefix}.{ResultMapping.Map[ResultField.LowerStatSpec].ColumnName} = {specTblAlias}.{ResultMapping.Map[ResultField.LowerStatSpec].ColumnName}
-                    AND {ResultMapping.TablePrefix}.{ResultMapping.Map[ResultField.UpperStatSpec].ColumnName} = {specTblAlias}.{ResultMapping.Map[ResultField.UpperStatSpec].ColumnName}
-                "
-            );
-
-            foreach (var item in SampleAnalysisMapping.ResultSpecMap.Values)
-            {
-                resultSpecSrc.GetField(SampleAnalysisMapping.Map[item].ColumnName, item.GetTitle()).Select();
-            }
-
-            var LabReceiptDetailSrc = analysisQueryBuilder.AddSource(QJoin.Left, FieldTable.LabReceiptDetail.GetTitle(), LabReceiptDetailMapping.TablePrefix,
-                $"{LabReceiptDetailMapping.TablePrefix}.{LabReceiptDetailMapping.Sampno} = '||' and {LabReceiptDetailMapping.TablePrefix}.{LabReceiptDetailMapping.Acode}");
-
-            var orderPrice = LabReceiptDetailSrc.GetField(LabReceiptDetailMapping.Order);
-            // The average order price treats missing prices as 0 and becomes a grouping expression
-            // of the analysis query.
-            var exprString = $"AVG({QueryUtils.IsNull(orderPrice.ConvertToExpression(applicationContext.ConnectionInfo.IsOracle, QFieldType.Float), "0")})";
-            var qExp = analysisSrc.GetCustomField(exprString, ReceiveAnalysisMapping.Udlorderprice);
-            analysisQueryBuilder.AddGroup(qExp);
-
-            foreach (var item in ReceiveAnalysisMapping.Map.Values)
-            {
-                analysisSrc.GetField(item.ColumnName, item.QueryAlias).Select();
-            }
+            sampleQueryBuilder.GetFilter().AddIn(sampleSrc.GetField(SampleMapping.Map[SampleField.Sampno].ColumnName), sampleIds);
+            sampleQueryBuilder.GetFilter().AddExpression(OwnershipsQGen.GetSmpOwnSql(SampleMapping.TablePrefix, "@UserId"));
+            parameters.Add("@UserId", applicationContext.UserId);
 
             using (var connection = connectionFactory.GetConnection(applicationContext.ConnectionInfo))
             {
                 connection.Open();
 
-                var query = $"{sampleQueryBuilder.ToString()}{Environment.NewLine}{QIncludeCommand.Include}{analysisQueryBuilder.ToString()}";
-                // The whole text is upper-cased before conversion. Any string literal or parameter
-                // name in it is upper-cased too, so those have to remain valid in upper case.
-                var finalQuery = IsOracle ? query.ToUpper().ConvertToOracle() : query.ToUpper();
+                var query = sampleQueryBuilder.ToString();
+                var finalQuery = IsOracle ? query.ConvertToOracle() : query;
 
                 var data = await connection.QueryAsync(finalQuery, parameters);
 

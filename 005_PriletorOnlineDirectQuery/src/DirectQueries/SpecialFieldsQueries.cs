@@ -29,7 +29,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
 			_queryExecutor = queryExecutor;
 		}
 
-		private bool IsOracle => _applicationContext.ConnectionInfo.Provider == Common.DBConnection.DbProvider.Oracle;
+		private bool IsOracle => _applicationContext.ConnectionInfo.Provider == Priletor.Online.Common.DBConnection.DbProvider.Oracle;
 		private string ParamPreefix => IsOracle ? ":" : "@"; 
 		private string DateExpression => QueryUtils.GetCurrentDateInTimezone(_applicationContext.ConnectionInfo.TimeZoneInMinutes, _applicationContext.ConnectionInfo.IsOracle);
 		private string SelectUserInitials => $@"SELECT INITIALS FROM USERHEAD WHERE UNUMBER = {ParamPreefix}UserId";
@@ -119,16 +119,16 @@ WHERE SINFOFRM = {paramFormName} AND FIELDNUM <> 0");
 			{
 				var qu = new QUpdater(dynamicParameters, IsOracle, "LABOBJSPECINFO");
 
-				qu.AddChange("OBJID", objId, addParameter: false);
-				qu.AddChange("OBJTYPE", objType, addParameter: false);
-				qu.AddChange("SIFLDNAME", item.FieldName, addParameter: false);
-				qu.AddChange("FORMNO", item.FormNo, addParameter: false);
-				qu.AddChange("SIFORMNAME", item.FormName, addParameter: false);
-				qu.AddChange("FIELDNUM", item.FieldNumber, addParameter: false);
-				qu.AddChange("FLDVALUE", item.FieldValue, addParameter: false);
-				qu.AddChange("FLDPROMPT", item.FieldPrompt, addParameter: false);
+				qu.AddChange("OBJID", objId);
+				qu.AddChange("OBJTYPE", objType);
+				qu.AddChange("SIFLDNAME", item.FieldName);
+				qu.AddChange("FORMNO", item.FormNo);
+				qu.AddChange("SIFORMNAME", item.FormName);
+				qu.AddChange("FIELDNUM", item.FieldNumber);
+				qu.AddChange("FLDVALUE", item.FieldValue);
+				qu.AddChange("FLDPROMPT", item.FieldPrompt);
 				qu.AddExpression("MODDATE", DateExpression, false);
-				qu.AddChange("MODUSER", _applicationContext.UserId, addParameter: false);				
+				qu.AddChange("MODUSER", _applicationContext.UserId);				
 				qBulk.Add(qu.ToString());
 			}
 		}
@@ -149,9 +149,9 @@ WHERE SINFOFRM = {paramFormName} AND FIELDNUM <> 0");
 				// Update only, keyed on object, type and field name; a field with no existing row
 				// is not added.
 				var qu = new QUpdater(dynamicParameters, IsOracle, "LABOBJSPECINFO", mergeType: MergeType.Update);
-				qu.AddChange("FLDVALUE", item.Value, addParameter: false);
+				qu.AddChange("FLDVALUE", item.Value);
 				qu.AddExpression("MODDATE", DateExpression, false);
-				qu.AddChange("MODUSER", _applicationContext.UserId, addParameter: false);
+				qu.AddChange("MODUSER", _applicationContext.UserId);
 
 				qu.AddKey("OBJID", objId);
 				qu.AddKey("OBJTYPE", objType);
@@ -178,23 +178,23 @@ WHERE SINFOFRM = {paramFormName} AND FIELDNUM <> 0");
 			{
 				// Merge keyed on OBJID, OBJTYPE, SIFLDNAME and FORMNO, so the same field in
 				// another form instance is a separate row and is inserted when missing.
-				var qu = new QUpdater(dynamicParameters, IsOracle, "LABOBJSPECINFO", mergeType: MergeType.Merge);
+				var qu = new QUpdater(dynamicParameters, IsOracle, "LABOBJSPECINFO", mergeType: MergeType.Insert | MergeType.Update);
 
 				qu.AddKey("OBJID", item.ObjectId);
 				qu.AddKey("OBJTYPE", item.ObjectType);
 				qu.AddKey("SIFLDNAME", item.FieldName);
 				qu.AddKey("FORMNO", item.FormNo);
 
-				qu.AddChange("OBJID", item.ObjectId, addParameter: false);
-				qu.AddChange("OBJTYPE", item.ObjectType, addParameter: false);
-				qu.AddChange("SIFLDNAME", item.FieldName, addParameter: false);
-				qu.AddChange("FORMNO", item.FormNo, addParameter: false);
-				qu.AddChange("SIFORMNAME", item.FormName, addParameter: false);
-				qu.AddChange("FIELDNUM", item.FieldNumber, addParameter: false);
-				qu.AddChange("FLDVALUE", item.FieldValue, addParameter: false);
-				qu.AddChange("FLDPROMPT", item.FieldPrompt, addParameter: false);
+				qu.AddChange("OBJID", item.ObjectId);
+				qu.AddChange("OBJTYPE", item.ObjectType);
+				qu.AddChange("SIFLDNAME", item.FieldName);
+				qu.AddChange("FORMNO", item.FormNo);
+				qu.AddChange("SIFORMNAME", item.FormName);
+				qu.AddChange("FIELDNUM", item.FieldNumber);
+				qu.AddChange("FLDVALUE", item.FieldValue);
+				qu.AddChange("FLDPROMPT", item.FieldPrompt);
 				qu.AddExpression("MODDATE", DateExpression, false);
-				qu.AddChange("MODUSER", _applicationContext.UserId, addParameter: false);
+				qu.AddChange("MODUSER", _applicationContext.UserId);
 
 				qBulk.Add(qu.ToString());
 			}
@@ -383,10 +383,10 @@ WHERE
 
 				var updater = new QUpdater(batch.DynamicParameters, IsOracle, "GROUPSIPROMPTS");
 				updater.AddKey("GRPID", grpId);
-				updater.AddChange("GRPID", grpId, addParameter: false);
-				updater.AddChange("PROMPTNO", max++, addParameter: false);				
-				updater.AddChange("SIFORM", sBlock.FormName, addParameter: false);
-				updater.AddChange("SIPROMPT", sBlock.Prompt, addParameter: false);			
+				updater.AddChange("GRPID", grpId);
+				updater.AddChange("PROMPTNO", max++);				
+				updater.AddChange("SIFORM", sBlock.FormName);
+				updater.AddChange("SIPROMPT", sBlock.Prompt);			
 
 				batch.Add(updater.ToString());
 			}
@@ -490,7 +490,7 @@ WHERE
 				// Prompts are matched by group and PROMPTNO, so the number sent must be the stored
 				// one; only the prompt text changes.
 				updater.AddKey("PROMPTNO", block.PromptNo);
-				updater.AddChange("SIPROMPT", block.Prompt, addParameter: false);			
+				updater.AddChange("SIPROMPT", block.Prompt);			
 
 				batch.Add(updater.ToString());
 			}

@@ -160,7 +160,7 @@ FROM
     JOIN CIM_PageFields pf ON f.Id = pf.FieldId
     JOIN CIM_Pages p ON pf.PageId = p.Id
 WHERE
-    UPPER(p.NAME) = UPPER('" + EnumExtensions.GetTitle(Common.Enums.CustomizablePage.OnlineUserFields) + @"')
+    UPPER(p.NAME) = UPPER('" + EnumExtensions.GetTitle(Priletor.Online.Common.Enums.CustomizablePage.TemplateSampleDetails) + @"')
     AND UPPER(f.TABLENAME) = 'SUSERFLDS'
     AND f.ISUSERFIELD = 1
 ";

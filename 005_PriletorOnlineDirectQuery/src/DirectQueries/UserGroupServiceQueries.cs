@@ -91,7 +91,7 @@ SELECT DISTINCT T2.USERID AS USERID, T2.PERMITGROUP AS GROUPNAME FROM
                         connection.Execute(deleteUserGroups);
 
                         // Any provider other than MSSQL is treated as Oracle.
-                        connection.Execute(connectionInfo.Provider == DbProvider.MSSQL ? msSqlInsertUserGroups : oracleInsertUserGroups);
+                        connection.Execute(connectionInfo.Provider == DbProvider.MsSql ? msSqlInsertUserGroups : oracleInsertUserGroups);
                     }
                     finally
                     {

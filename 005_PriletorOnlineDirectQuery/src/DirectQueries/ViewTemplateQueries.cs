@@ -84,17 +84,17 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                 // Page value.
                 query.GetFilter().AddIn(qPages.GetField("Name"), new[]
                 {
-                    CustomizablePage.ResultBottle.GetTitle(),
-                    CustomizablePage.ResultMulti.GetTitle(),
-                    CustomizablePage.ResultNarrative.GetTitle(),
-                    CustomizablePage.SampleLoginPage.GetTitle(),
-                    CustomizablePage.ResultSingle.GetTitle(),
-                    CustomizablePage.AnalysisDetails.GetTitle(),
-                    CustomizablePage.SampleDetails.GetTitle(),
-                    CustomizablePage.AnalysisMobileHeader.GetTitle(),
-                    CustomizablePage.AnalysisTabletHeader.GetTitle(),
-                    CustomizablePage.SampleMobileHeader.GetTitle(),
-                    CustomizablePage.SampleTabletHeader.GetTitle(),
+                    CustomizablePage.TemplateResultBottle.GetTitle(),
+                    CustomizablePage.TemplateResultMulti.GetTitle(),
+                    CustomizablePage.TemplateResultNarrative.GetTitle(),
+                    CustomizablePage.TemplateSampleLogin.GetTitle(),
+                    CustomizablePage.TemplateResultSingle.GetTitle(),
+                    CustomizablePage.TemplateAnalysisDetails.GetTitle(),
+                    CustomizablePage.TemplateSampleDetails.GetTitle(),
+                    CustomizablePage.TemplateAnalysisMobile.GetTitle(),
+                    CustomizablePage.TemplateAnalysisTablet.GetTitle(),
+                    CustomizablePage.TemplateSampleMobile.GetTitle(),
+                    CustomizablePage.TemplateSampleTablet.GetTitle(),
                 });
 
                 var sql = query.ToString();
@@ -102,38 +102,38 @@ namespace Priletor.Online.DirectQuery.DirectQueries
 
                 // Rows are matched to their enum by title, the same text used in the filter. A
                 // page missing from the table is skipped and does not throw.
-                var resultBottle = rs.FirstOrDefault(x => x.Name == CustomizablePage.ResultBottle.GetTitle());
-                if (resultBottle != null) resultBottle.Page = CustomizablePage.ResultBottle;
+                var resultBottle = rs.FirstOrDefault(x => x.Name == CustomizablePage.TemplateResultBottle.GetTitle());
+                if (resultBottle != null) resultBottle.Page = CustomizablePage.TemplateResultBottle;
 
-                var resultMulti = rs.FirstOrDefault(x => x.Name == CustomizablePage.ResultMulti.GetTitle());
-                if (resultMulti != null) resultMulti.Page = CustomizablePage.ResultMulti;
+                var resultMulti = rs.FirstOrDefault(x => x.Name == CustomizablePage.TemplateResultMulti.GetTitle());
+                if (resultMulti != null) resultMulti.Page = CustomizablePage.TemplateResultMulti;
 
-                var resultNarrative = rs.FirstOrDefault(x => x.Name == CustomizablePage.ResultNarrative.GetTitle());
-                if (resultNarrative != null) resultNarrative.Page = CustomizablePage.ResultNarrative;
+                var resultNarrative = rs.FirstOrDefault(x => x.Name == CustomizablePage.TemplateResultNarrative.GetTitle());
+                if (resultNarrative != null) resultNarrative.Page = CustomizablePage.TemplateResultNarrative;
 
-                var sampleLoginPage = rs.FirstOrDefault(x => x.Name == CustomizablePage.SampleLoginPage.GetTitle());
-                if (sampleLoginPage != null) sampleLoginPage.Page = CustomizablePage.SampleLoginPage;
+                var sampleLoginPage = rs.FirstOrDefault(x => x.Name == CustomizablePage.TemplateSampleLogin.GetTitle());
+                if (sampleLoginPage != null) sampleLoginPage.Page = CustomizablePage.TemplateSampleLogin;
 
-                var resultSingle = rs.FirstOrDefault(x => x.Name == CustomizablePage.ResultSingle.GetTitle());
-                if (resultSingle != null) resultSingle.Page = CustomizablePage.ResultSingle;
+                var resultSingle = rs.FirstOrDefault(x => x.Name == CustomizablePage.TemplateResultSingle.GetTitle());
+                if (resultSingle != null) resultSingle.Page = CustomizablePage.TemplateResultSingle;
 
-                var analysisDetails = rs.FirstOrDefault(x => x.Name == CustomizablePage.AnalysisDetails.GetTitle());
-                if (analysisDetails != null) analysisDetails.Page = CustomizablePage.AnalysisDetails;
+                var analysisDetails = rs.FirstOrDefault(x => x.Name == CustomizablePage.TemplateAnalysisDetails.GetTitle());
+                if (analysisDetails != null) analysisDetails.Page = CustomizablePage.TemplateAnalysisDetails;
 
-                var sampleDetails = rs.FirstOrDefault(x => x.Name == CustomizablePage.SampleDetails.GetTitle());
-                if (sampleDetails != null) sampleDetails.Page = CustomizablePage.SampleDetails;
+                var sampleDetails = rs.FirstOrDefault(x => x.Name == CustomizablePage.TemplateSampleDetails.GetTitle());
+                if (sampleDetails != null) sampleDetails.Page = CustomizablePage.TemplateSampleDetails;
 
-                var analysisMobileHeader = rs.FirstOrDefault(x => x.Name == CustomizablePage.AnalysisMobileHeader.GetTitle());
-                if (analysisMobileHeader != null) analysisMobileHeader.Page = CustomizablePage.AnalysisMobileHeader;
+                var analysisMobileHeader = rs.FirstOrDefault(x => x.Name == CustomizablePage.TemplateAnalysisMobile.GetTitle());
+                if (analysisMobileHeader != null) analysisMobileHeader.Page = CustomizablePage.TemplateAnalysisMobile;
 
-                var analysisTabletHeader = rs.FirstOrDefault(x => x.Name == CustomizablePage.AnalysisTabletHeader.GetTitle());
-                if (analysisTabletHeader != null) analysisTabletHeader.Page = CustomizablePage.AnalysisTabletHeader;
+                var analysisTabletHeader = rs.FirstOrDefault(x => x.Name == CustomizablePage.TemplateAnalysisTablet.GetTitle());
+                if (analysisTabletHeader != null) analysisTabletHeader.Page = CustomizablePage.TemplateAnalysisTablet;
 
-                var sampleMobileHeader = rs.FirstOrDefault(x => x.Name == CustomizablePage.SampleMobileHeader.GetTitle());
-                if (sampleMobileHeader != null) sampleMobileHeader.Page = CustomizablePage.SampleMobileHeader;
+                var sampleMobileHeader = rs.FirstOrDefault(x => x.Name == CustomizablePage.TemplateSampleMobile.GetTitle());
+                if (sampleMobileHeader != null) sampleMobileHeader.Page = CustomizablePage.TemplateSampleMobile;
 
-                var sampleTabletHeader = rs.FirstOrDefault(x => x.Name == CustomizablePage.SampleTabletHeader.GetTitle());
-                if (sampleTabletHeader != null) sampleTabletHeader.Page = CustomizablePage.SampleTabletHeader;
+                var sampleTabletHeader = rs.FirstOrDefault(x => x.Name == CustomizablePage.TemplateSampleTablet.GetTitle());
+                if (sampleTabletHeader != null) sampleTabletHeader.Page = CustomizablePage.TemplateSampleTablet;
                 return rs;
             }
         }
@@ -209,7 +209,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                 var res = (await connection.QueryAsync<DepartmentNameModel>(sql, qParameters)).ToList();
                 return new PageResponse<DepartmentNameModel> (skip, take)
                 {
-                    TotalCount = res.Any() ? (decimal?)res.First().Total : 0,
+                    TotalCount = res.Any() ? res.First().Total : 0,
                     PageItems = res
                 };
             }

@@ -23,8 +23,8 @@ namespace Priletor.Online.DirectQuery.DirectQueries
 		private readonly SortOrder _sortOrder;
 		private readonly int? _userId;
 		private readonly FieldMapRecord colPaused = SampleMapping.Map[SampleField.Paused];
-		private readonly FieldMapRecord colOkToCollect = SampleMapping.Map[SampleField.OkToCollect];
-		private readonly FieldMapRecord violation = ResultMapping.Map[ResultField.Violation];
+		private readonly FieldMapRecord colOkToCollect = SampleMapping.Map[SampleField.Oktocollect];
+		private readonly FieldMapRecord violation = ResultMapping.Map[ResultField.ViolationType];
 		private readonly FieldMapRecord comment = SampleMapping.Map[SampleField.Comment];
 		private readonly NullFilterable<string> _sampleDepartment;
 		private readonly WorkloadQueueAnalysesFilter _additionalFilter;
@@ -247,7 +247,7 @@ WHERE
 			FillSource(SamplesSource, "SAMPLE");
 			ApplyAdditionalFilter(SamplesSource);
 
-			UserFieldsSource = innerBuilder.AddSource(QJoin.LeftOuter, "SUSERFLDS", "uf", "s.SAMPNO = uf.SAMPNO");
+			UserFieldsSource = innerBuilder.AddSource(QJoin.Left, "SUSERFLDS", "uf", "s.SAMPNO = uf.SAMPNO");
 			FillSource(UserFieldsSource, "SUSERFLDS");
 
 			innerBuilder.AddSelect(hasViolations + " AS hasViolations");
@@ -266,7 +266,7 @@ WHERE
 
 			// Only the first comment (COMMENTNUMB = 1) of the sample is joined, so each analysis
 			// row stays single.
-			var commentSource = innerBuilder.AddSource(QJoin.LeftOuter, "LABOBJCOMMENTS", "c", "s.SAMPNO = c.OBJID AND c.OBJTYPE = 'SAMPLE' and c.COMMENTNUMB = 1");
+			var commentSource = innerBuilder.AddSource(QJoin.Left, "LABOBJCOMMENTS", "c", "s.SAMPNO = c.OBJID AND c.OBJTYPE = 'SAMPLE' and c.COMMENTNUMB = 1");
 			// On Oracle the alias is double-quoted to keep its letter case. Every later reference
 			// to this column on Oracle must use the same quoted form.
 			if(IsOracle)
@@ -284,15 +284,15 @@ WHERE
 			// and DueWarnHours 48, a date 10 h ahead is Due, 30 h ahead is Warning, 50 h ahead is
 			// Far, and 1 h ago is Overdue.
 			var overAllDueState =
-				"CASE WHEN overAllDueDate is null THEN " + $"{(int) DueStatusEnum.None}" + " ELSE\r\n" +
+				"CASE WHEN overAllDueDate is null THEN " + $"{(int) DueStatusEnum.NoValue}" + " ELSE\r\n" +
 				$"                    CASE WHEN overAllDueDate >= {(IsOracle ? ":DueWarnHours" : "@DueWarnHours")} THEN " +
-				$"{(int) DueStatusEnum.Far}" + " ELSE\r\n" +
+				$"{(int) DueStatusEnum.MoreDueWarnHours}" + " ELSE\r\n" +
 				$"                        CASE WHEN overAllDueDate < {(IsOracle ? ":Now" : "@Now")} THEN " +
 				$"{(int) DueStatusEnum.Overdue}" + " ELSE\r\n" +
 				$"                            CASE WHEN overAllDueDate < {(IsOracle ? ":DueHours" : "@DueHours")} AND overAllDueDate >= {(IsOracle ? ":Now" : "@Now")} THEN " +
-				$"{(int) DueStatusEnum.Due}" + " ELSE\r\n" +
+				$"{(int) DueStatusEnum.DueHours}" + " ELSE\r\n" +
 				$"                                CASE WHEN overAllDueDate < {(IsOracle ? ":DueWarnHours" : "@DueWarnHours")} AND overAllDueDate >= {(IsOracle ? ":Now" : "@Now")} THEN " +
-				$"{(int) DueStatusEnum.Warning}" +
+				$"{(int) DueStatusEnum.DueWarnHours}" +
 				" \r\n                                END \r\n" +
 				"                            END \r\n" +
 				"                        END\r\n" +
@@ -321,7 +321,7 @@ WHERE
 					// Grouping by state is replaced by the StateMaster sort order so groups follow
 					// the configured state order, not alphabetical order. The group count
 					// partitions on that same column.
-					if (_groupField.Equals(SampleMapping.Map[SampleField.State].WebName))
+					if (_groupField.Equals(SampleMapping.Map[SampleField.CurrentState].WebName))
 					{
 						_groupField = "stateSortOrder";
 						InnerSource.GetField(_groupField.Value).Sort(_groupOrder.GetTitle());
@@ -351,7 +351,7 @@ WHERE
 				{
 					// State sorting is mapped to stateSortOrder for the same reason as state
 					// grouping.
-					if (_sortField.Equals(SampleMapping.Map[SampleField.State].WebName))
+					if (_sortField.Equals(SampleMapping.Map[SampleField.CurrentState].WebName))
 					{
 						_sortField = "stateSortOrder";
 						InnerSource.GetField(_sortField).Sort(_sortOrder.GetTitle());
@@ -387,13 +387,13 @@ WHERE
 			// These joins use inner columns (sampleCollector, analysis_assign_anl, currentState)
 			// exposed through qinr.*. A collector or analyst with no user record yields NULL
 			// photos and a false active flag.
-			AddSource(QJoin.LeftOuter, "USERHEAD", "uh1", "uh1.INITIALS = sampleCollector");
-			AddSource(QJoin.LeftOuter, "CIM_UserExtensions", "ue1", "uh1.UNUMBER = ue1.Id");
-			AddSource(QJoin.LeftOuter, "CIM_Uploads", "up1", "ue1.UploadId = up1.Id");
-			AddSource(QJoin.LeftOuter, "USERHEAD", "uh", "uh.INITIALS = analysis_assign_anl");
-			AddSource(QJoin.LeftOuter, "CIM_UserExtensions", "ue", "uh.UNUMBER = ue.Id");
-			AddSource(QJoin.LeftOuter, "CIM_Uploads", "up", "ue.UploadId = up.Id");
-			AddSource(QJoin.LeftOuter, "StateMaster", "stM", "stM.StateName = currentState");
+			AddSource(QJoin.Left, "USERHEAD", "uh1", "uh1.INITIALS = sampleCollector");
+			AddSource(QJoin.Left, "CIM_UserExtensions", "ue1", "uh1.UNUMBER = ue1.Id");
+			AddSource(QJoin.Left, "CIM_Uploads", "up1", "ue1.UploadId = up1.Id");
+			AddSource(QJoin.Left, "USERHEAD", "uh", "uh.INITIALS = analysis_assign_anl");
+			AddSource(QJoin.Left, "CIM_UserExtensions", "ue", "uh.UNUMBER = ue.Id");
+			AddSource(QJoin.Left, "CIM_Uploads", "up", "ue.UploadId = up.Id");
+			AddSource(QJoin.Left, "StateMaster", "stM", "stM.StateName = currentState");
 		}
 
 		/// <summary>
@@ -431,7 +431,7 @@ WHERE
 						if (value != null)
 						{
 							if (transformFilter.Contains(filteredField.FieldName))
-								value = IsOracle ? (value.ToString().Equals("true", StringComparison.InvariantCultureIgnoreCase) ? "-1" : "0") : value.Cast<bool>();
+								value = IsOracle ? (value.ToString().Equals("true", StringComparison.InvariantCultureIgnoreCase) ? "-1" : "0") : TypeUtils.Cast<bool>(value);
 							if (needComputed.Contains(filteredField.FieldName))
 							{
 								switch (filteredField.FieldName)
@@ -466,20 +466,20 @@ WHERE
 							EnumUtils.TryGetByTitle(filteredField.DisplayMode, out DisplayMode mode);
 							switch (mode)
 							{
-								case DisplayMode.DateFromTo:
-								case DisplayMode.DateInLastMonth:
+								case DisplayMode.Date:
+								case DisplayMode.DueDate:
 									// Values of the wrong shape for the display mode are skipped
 									// and add no filter.
 									var dateRange = value as DateRange;
 									if (dateRange == null) continue;
 									innerBuilder.GetFilter().AddBetween(f, dateRange.StartDate, dateRange.EndDate);
 									continue;
-								case DisplayMode.NumberOrStringrange:
+								case DisplayMode.Range:
 									var range = value as Range<object>;
 									if (range == null) continue;
 									innerBuilder.GetFilter().AddBetween(f, range.From, range.To);
 									continue;
-								case DisplayMode.DropDown:
+								case DisplayMode.Lookup:
 									var items = value as IEnumerable<object>;
 									if (items == null) continue;
 									if (items == null || !items.Any()) items = new string[] {value.ToString()};
@@ -507,8 +507,8 @@ WHERE
 		{
 			// The queue lists only analyses with data entry not done on samples in the
 			// analysis-pending state that pass the user's sample ownership check.
-			innerBuilder.GetFilter().AddEqual(AnalysesSource.GetField(AnalysisMapping.Map[AnalysisField.DataEntryDone].ColumnName), 0);
-			innerBuilder.GetFilter().AddEqual(SamplesSource.GetField(SampleMapping.Map[SampleField.State].ColumnName), "SAMP_ANALYSIS_PENDING");
+			innerBuilder.GetFilter().AddEqual(AnalysesSource.GetField(AnalysisMapping.Map[AnalysisField.Astatus].ColumnName), 0);
+			innerBuilder.GetFilter().AddEqual(SamplesSource.GetField(SampleMapping.Map[SampleField.CurrentState].ColumnName), "SAMP_ANALYSIS_PENDING");
 			var userIdParam = innerBuilder.GetFilter().AddParameterValue("userId", _userId);
 			innerBuilder.GetFilter().AddExpression(OwnershipsQGen.GetSmpOwnSql("s", "a", userIdParam));
 		}
@@ -522,7 +522,7 @@ WHERE
 			// sample fields.
 			if (!string.IsNullOrEmpty(_sampleDepartment))
 			{
-				FieldModel departmentField = fields.FirstOrDefault(x => x.ColumnName.Equals(SampleMapping.Map[SampleField.OrganizationalUnit].ColumnName));
+				FieldModel departmentField = fields.FirstOrDefault(x => x.ColumnName.Equals(SampleMapping.Map[SampleField.Department].ColumnName));
 				if (departmentField != null)
 				{
 					QField f = source.GetField(departmentField.ColumnName, departmentField.FieldName);
@@ -546,7 +546,7 @@ WHERE
 						string odSql = $"{_overAllDueDateSQL} <= {now}";
 						innerBuilder.GetFilter().AddExpression(odSql);
 						break;
-					case DueStatusEnum.Due:
+					case DueStatusEnum.DueHours:
 						// Example: with DueHours 24, a due date 10 h ahead matches and one 30 h
 						// ahead does not.
 						string dsql = IsOracle
@@ -554,13 +554,13 @@ WHERE
 							: $"DATEDIFF(hour, {now}, {_overAllDueDateSQL}) < {_additionalFilter.DueHours} AND {now} < {_overAllDueDateSQL}";
 						innerBuilder.GetFilter().AddExpression(dsql);
 						break;
-					case DueStatusEnum.Warning:
+					case DueStatusEnum.DueWarnHours:
 						string vsql = IsOracle
 							? $"(extract(hour from {_overAllDueDateSQL} - {now}) + 24 * extract(day from {_overAllDueDateSQL} - {now})) < {_additionalFilter.DueWarnHours} and {now} < {_overAllDueDateSQL}"
 							: $"DATEDIFF(hour, {now}, {_overAllDueDateSQL}) < {_additionalFilter.DueWarnHours} AND {now} < {_overAllDueDateSQL}";
 						innerBuilder.GetFilter().AddExpression(vsql);
 						break;
-					case DueStatusEnum.Far:
+					case DueStatusEnum.MoreDueWarnHours:
 						// Far has no "after now" guard, but a negative hour difference can never
 						// reach a non-negative DueWarnHours.
 						string fsql = IsOracle
@@ -568,7 +568,7 @@ WHERE
 							: $"DATEDIFF(hour, {now}, {_overAllDueDateSQL}) >= {_additionalFilter.DueWarnHours}";
 						innerBuilder.GetFilter().AddExpression(fsql);
 						break;
-					case DueStatusEnum.None:
+					case DueStatusEnum.NoValue:
 						innerBuilder.GetFilter().AddExpression($"{_overAllDueDateSQL} IS NULL");
 						break;
 					default:
@@ -577,7 +577,7 @@ WHERE
 
 			if (!string.IsNullOrEmpty(_additionalFilter?.AssignedAnalyst))
 			{
-				FieldModel analyst = fields.FirstOrDefault(x => x.ColumnName.Equals(AnalysisMapping.Map[AnalysisField.Assignee].ColumnName));
+				FieldModel analyst = fields.FirstOrDefault(x => x.ColumnName.Equals(AnalysisMapping.Map[AnalysisField.AssignAnl].ColumnName));
 				if (analyst != null)
 				{
 					QField f = source.GetField(analyst.ColumnName, analyst.FieldName);
@@ -587,7 +587,7 @@ WHERE
 
 			if (_additionalFilter?.Acode != null && _additionalFilter.Acode.Any())
 			{
-				FieldModel acode = fields.FirstOrDefault(x => x.ColumnName.Equals(AnalysisMapping.Map[AnalysisField.Analysis].ColumnName));
+				FieldModel acode = fields.FirstOrDefault(x => x.ColumnName.Equals(AnalysisMapping.Map[AnalysisField.Acode].ColumnName));
 				if (acode != null)
 				{
 					QField f = source.GetField(acode.ColumnName, acode.FieldName);
@@ -596,7 +596,7 @@ WHERE
 			}
 			if (!string.IsNullOrEmpty(_additionalFilter?.AnalysisDepartment))
 			{
-				FieldModel dep = fields.FirstOrDefault(x => x.ColumnName.Equals(AnalysisMapping.Map[AnalysisField.OrganizationalUnit].ColumnName));
+				FieldModel dep = fields.FirstOrDefault(x => x.ColumnName.Equals(AnalysisMapping.Map[AnalysisField.Adept].ColumnName));
 				if (dep != null)
 				{
 					QField f = source.GetField(dep.ColumnName, dep.FieldName);
@@ -606,7 +606,7 @@ WHERE
 
 			if (!string.IsNullOrEmpty(_additionalFilter?.AssignedInstrument))
 			{
-				FieldModel instrument = fields.FirstOrDefault(x => x.ColumnName.Equals(AnalysisMapping.Map[AnalysisField.InstrumentId].ColumnName));
+				FieldModel instrument = fields.FirstOrDefault(x => x.ColumnName.Equals(AnalysisMapping.Map[AnalysisField.AssignInst].ColumnName));
 				if (instrument != null)
 				{
 					QField f = source.GetField(instrument.ColumnName, instrument.FieldName);
@@ -624,7 +624,7 @@ WHERE
 					var acodeParam = innerfilter.AddParameterValue("acode", item.Acode);
 					var sampNoParam = innerfilter.AddParameterValue("asampno", item.SampNo);
 					innerfilter.AddExpression(
-						$"a.{AnalysisMapping.Map[AnalysisField.Analysis].ColumnName}={acodeParam} AND a.{AnalysisMapping.Map[AnalysisField.SampleNumber].ColumnName}={sampNoParam}"
+						$"a.{AnalysisMapping.Map[AnalysisField.Acode].ColumnName}={acodeParam} AND a.{AnalysisMapping.Map[AnalysisField.Sampno].ColumnName}={sampNoParam}"
 					);
 				}
 			}
@@ -634,9 +634,9 @@ WHERE
 		{
 			if (!HasSort())
 			{
-				InnerSource.GetField("dueStatus").Sort(SortOrder.Ascending.GetTitle());
-				InnerSource.GetField(SampleMapping.Map[SampleField.DueDate].QueryAlias).Sort(SortOrder.Descending.GetTitle());
-				InnerSource.GetField(AnalysisMapping.Map[AnalysisField.Analysis].QueryAlias).Sort(SortOrder.Ascending.GetTitle());
+				InnerSource.GetField("dueStatus").Sort(SortOrder.Asc.GetTitle());
+				InnerSource.GetField(SampleMapping.Map[SampleField.DueDate].QueryAlias).Sort(SortOrder.Desc.GetTitle());
+				InnerSource.GetField(AnalysisMapping.Map[AnalysisField.Acode].QueryAlias).Sort(SortOrder.Asc.GetTitle());
 			}
 		}
 	}

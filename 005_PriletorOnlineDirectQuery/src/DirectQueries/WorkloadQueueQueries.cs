@@ -11,7 +11,6 @@ using Priletor.Online.Common.Utils;
 using Priletor.Online.DirectQuery.DirectQueries.Abstract;
 using Priletor.Online.Models;
 using Priletor.Online.Models.PageModels;
-using Priletor.Online.Models.SystemManager;
 
 namespace Priletor.Online.DirectQuery.DirectQueries
 {
@@ -119,7 +118,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
 
         private DateTime GetRetainDate()
         {
-            var output = _systemManagerQueries.GetOptionValue(EnumExtensions.GetTitle(SettingsType.DATARETEN))?.SYSMGRLVAL;
+            var output = _systemManagerQueries.GetOptionValue(EnumExtensions.GetTitle(SettingsType.RetainWindow))?.SYSMGRLVAL;
 
             // When the option is absent or has no value, a retention of 24 hours is used.
             var retainTime = output ?? 24;

@@ -61,8 +61,8 @@ namespace Priletor.Online.DirectQuery.DirectQueries
             _analysesCompletedCountSql = "(SELECT COUNT(1) FROM ANALYSIS a WHERE a.SAMPNO = s.SAMPNO AND NULLIF(a.ASTATUS, 0) != 0) AS analysesCompletedCount";
             _anlDoneTimeSQL = "(SELECT MAX(ASDATE) FROM ANALYSIS WHERE SAMPNO = s.SAMPNO)";
             colPaused = SampleMapping.Map[SampleField.Paused];
-            colOkToCollect = SampleMapping.Map[SampleField.OkToCollect];
-            violation = ResultMapping.Map[ResultField.ViolType];
+            colOkToCollect = SampleMapping.Map[SampleField.Oktocollect];
+            violation = ResultMapping.Map[ResultField.ViolationType];
             comment = SampleMapping.Map[SampleField.Comment];
             // The overall due date is the earlier of the sample and analysis due dates, and is
             // NULL if either is missing.
@@ -285,7 +285,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                                 if (booleanFields.Contains(fieldModel.FieldName))
                                 {
                                     if (!IsOracle)
-                                        value = value.Cast<bool>();
+                                        value = TypeUtils.Cast<bool>(value);
                                     else
                                         value = value.ToString().Equals("true", StringComparison.InvariantCultureIgnoreCase) ? "-1" : "0";
                                 }
@@ -297,18 +297,18 @@ namespace Priletor.Online.DirectQuery.DirectQueries
 
                                 switch (displayMode)
                                 {
-                                    case DisplayMode.DateRange:
-                                    case DisplayMode.DateTimeRange:
+                                    case DisplayMode.Date:
+                                    case DisplayMode.DueDate:
                                         // A value of the wrong shape for a range or multiselect
                                         // field is skipped, so that field adds no condition.
                                         if (!(value is DateRange range)) continue;
                                         innerBuilder.GetFilter().AddBetween(newField, range.StartDate, range.EndDate);
                                         continue;
-                                    case DisplayMode.NumberRange:
+                                    case DisplayMode.Range:
                                         if (!(value is Range<object> range2)) continue;
                                         innerBuilder.GetFilter().AddBetween(newField, range2.From, range2.To);
                                         continue;
-                                    case DisplayMode.Multiselect:
+                                    case DisplayMode.Lookup:
                                         if (!(value is IEnumerable<object> values)) continue;
                                         // An empty list is replaced by the value's own text, so IN
                                         // never receives an empty list, which would be invalid
@@ -317,7 +317,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                                             values = new[] { value.ToString() };
                                         innerBuilder.GetFilter().AddIn(newField, values);
                                         continue;
-                                    case DisplayMode.ExactMatch:
+                                    case DisplayMode.Boolean:
                                         innerBuilder.GetFilter().AddEqual(newField, value.ToString());
                                         continue;
                                 }
@@ -365,7 +365,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                 // Blank IDs were dropped in the constructor; duplicates are removed here so the IN
                 // list holds each sample once.
                 var sampleIds = _sampleIds.Distinct();
-                innerBuilder.GetFilter().AddIn(SamplesSource.GetField(SampleMapping.Map[SampleField.SampleNumber].ColumnName), sampleIds);
+                innerBuilder.GetFilter().AddIn(SamplesSource.GetField(SampleMapping.Map[SampleField.Sampno].ColumnName), sampleIds);
             }
         }
 
@@ -374,7 +374,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
             // Voided samples are always excluded, and visibility is limited to samples the user
             // owns according to OwnershipsQGen.
             var retainDateParamName = innerBuilder.GetFilter().AddParameterValue("retainDate", _retainDate);
-            innerBuilder.GetFilter().AddEqual(SamplesSource.GetField(SampleMapping.Map[SampleField.Voidit].ColumnName), 0);
+            innerBuilder.GetFilter().AddEqual(SamplesSource.GetField(SampleMapping.Map[SampleField.Disabled].ColumnName), 0);
             // With no invalid states the list becomes a single empty-string literal, so the NOT IN
             // clause stays valid SQL and excludes only samples whose state equals that literal.
             var invalidStatesSql = _inValidSampleStates == null || _inValidSampleStates.Count == 0
@@ -394,7 +394,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
             if (!HasSort())
             {
                 InnerSource.GetField("stateSortOrder").Sort(SortOrder.Asc.GetTitle());
-                InnerSource.GetField(SampleMapping.Map[SampleField.SampleNumber].QueryAlias).Sort(SortOrder.Desc.GetTitle());
+                InnerSource.GetField(SampleMapping.Map[SampleField.Sampno].QueryAlias).Sort(SortOrder.Desc.GetTitle());
             }
         }
     }

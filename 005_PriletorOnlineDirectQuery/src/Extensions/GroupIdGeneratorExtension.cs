@@ -33,7 +33,7 @@ union SELECT MAX(TO_NUMBER (grpId)) as Maksimum  from GROUPMEMBERS where REGEXP_
             this._groupMembersQueries = groupMembersQueries;
         }
 
-        private bool IsOracle => this._applicationContext.ConnectionInfo.Provider == Common.DBConnection.DbProvider.ORACLE;
+        private bool IsOracle => this._applicationContext.ConnectionInfo.Provider == Priletor.Online.Common.DBConnection.DbProvider.Oracle;
 
         /// <summary>
         /// Same maximum for other servers; TRY_PARSE skips ids that are not numeric.

@@ -21,10 +21,10 @@ namespace Priletor.Online.DirectQuery.Utils
             if (fieldValues != null && fieldValues.Count > 0)
             {
                 // Build Query
-                QUpdater queryAnalysis = new QUpdater(dynamicParameters, isOracle, ExplorerTable.AnalysisResults.GetTitle(), MergeType.Insert);
+                QUpdater queryAnalysis = new QUpdater(dynamicParameters, isOracle, ExplorerTable.Analysis.GetTitle(), MergeType.Insert);
                 // Defaults to mapping Pascal-case property names to database column names when no
                 // mapper is supplied.
-                analysisMapper = analysisMapper ?? new FieldMapping<AnalysisField>(FieldMapType.Pascal, FieldMapType.Database, AnalysisMapping.Map);
+                analysisMapper = analysisMapper ?? new FieldMapping<AnalysisField>(FieldMapType.WebName, FieldMapType.ColumnName, AnalysisMapping.Map);
 
                 // Main Analysis Table
                 foreach (KeyValuePair<string, object> fieldValue in fieldValues)
@@ -32,7 +32,7 @@ namespace Priletor.Online.DirectQuery.Utils
                     AnalysisField? propName = analysisMapper[fieldValue.Key];
                     // Keys with no mapping are skipped silently, and the Library field is never
                     // written to the results table.
-                    if (propName.HasValue && propName != AnalysisField.Library)
+                    if (propName.HasValue && propName != AnalysisField.Comment)
                     {
                         object value = fieldValue.Value;
                         queryAnalysis.AddChange(analysisMapper[propName.Value], value);

@@ -309,10 +309,10 @@ GROUP BY
         /// </summary>
         public static string GenerateUpdateScript(DynamicParameters dynamicParameters, string sampNo, IDictionary<string, object> fieldValues, long hsec, string userName, bool isOracle, int timeZoneInMinutes, FieldMapping<SampleField> sampleMapper = null)
         {
-            var query = new QUpdater(dynamicParameters, isOracle, ExplorerTable.SAMPLE.GetTitle(), MergeType.Update);
+            var query = new QUpdater(dynamicParameters, isOracle, ExplorerTable.Sample.GetTitle(), MergeType.Update);
 
             sampleMapper = sampleMapper ??
-                           new FieldMapping<SampleField>(FieldMapType.FieldTitle, FieldMapType.FieldName, SampleMapping.Map);
+                           new FieldMapping<SampleField>(FieldMapType.WebName, FieldMapType.ColumnName, SampleMapping.Map);
 
             if (fieldValues != null)
             {
@@ -325,18 +325,18 @@ GROUP BY
 
                     // These fields are never written by this update. SAMPNO is set only through
                     // the key, and TIMEZONE is excluded here but not in the insert.
-                    if (sampleField != SampleField.REVIEWER &&
-                        sampleField != SampleField.CLIENT &&
-                        sampleField != SampleField.COLLRECDATE &&
-                        sampleField != SampleField.SAMPNO &&
-                        sampleField != SampleField.DID &&
-                        sampleField != SampleField.TIMEZONE)
+                    if (sampleField != SampleField.Moduser &&
+                        sampleField != SampleField.Customer &&
+                        sampleField != SampleField.Moddate &&
+                        sampleField != SampleField.Sampno &&
+                        sampleField != SampleField.Hsec &&
+                        sampleField != SampleField.Originaltime)
                     {
                         var value = pair.Value;
-                        if (sampleField == SampleField.ENTRYDATE ||
-                            sampleField == SampleField.REPDATE ||
-                            sampleField == SampleField.RESULTSDATE ||
-                            sampleField == SampleField.ALERT)
+                        if (sampleField == SampleField.DoInv ||
+                            sampleField == SampleField.Dospec ||
+                            sampleField == SampleField.DoVal ||
+                            sampleField == SampleField.DCopy)
                         {
                             // These fields are stored as -1 for true and 0 for false. For example,
                             // true becomes -1 and "False" becomes 0. A value that cannot be read
@@ -373,10 +373,10 @@ GROUP BY
             if (fieldValues == null || fieldValues.Count <= 0)
                 return null;
 
-            var query = new QUpdater(dynamicParameters, isOracle, ExplorerTable.SAMPLE.GetTitle(), MergeType.Insert);
+            var query = new QUpdater(dynamicParameters, isOracle, ExplorerTable.Sample.GetTitle(), MergeType.Insert);
 
             sampleMapper = sampleMapper ??
-                          new FieldMapping<SampleField>(FieldMapType.FieldTitle, FieldMapType.FieldName, SampleMapping.Map);
+                          new FieldMapping<SampleField>(FieldMapType.WebName, FieldMapType.ColumnName, SampleMapping.Map);
 
             foreach (var pair in fieldValues)
             {
@@ -385,18 +385,18 @@ GROUP BY
                 if (sampleField == null)
                     continue;
 
-                if (sampleField != SampleField.REVIEWER &&
-                    sampleField != SampleField.CLIENT &&
-                    sampleField != SampleField.COLLRECDATE &&
-                    sampleField != SampleField.SAMPNO &&
-                    sampleField != SampleField.DID &&
-                    sampleField != SampleField.LOGUSER)
+                if (sampleField != SampleField.Moduser &&
+                    sampleField != SampleField.Customer &&
+                    sampleField != SampleField.Moddate &&
+                    sampleField != SampleField.Sampno &&
+                    sampleField != SampleField.Hsec &&
+                    sampleField != SampleField.LoginUser)
                 {
                     var value = pair.Value;
-                    if (sampleField == SampleField.ENTRYDATE ||
-                        sampleField == SampleField.REPDATE ||
-                        sampleField == SampleField.RESULTSDATE ||
-                        sampleField == SampleField.ALERT)
+                    if (sampleField == SampleField.DoInv ||
+                        sampleField == SampleField.Dospec ||
+                        sampleField == SampleField.DoVal ||
+                        sampleField == SampleField.DCopy)
                     {
                         value = Convert.ToBoolean(value) ? -1 : 0;
                     }

@@ -9,7 +9,7 @@ namespace Priletor.Online.DirectQuery.Utils
     public static class UserFieldsQueryGenerator
     {
         /// <summary>
-        /// Returns null for null or empty input. Without insertOnly this uses MergeType.Save, keyed
+        /// Returns null for null or empty input. Without insertOnly this uses MergeType.Insert | MergeType.Update, keyed
         /// on SAMPNO.
         /// </summary>
         public static string GenerateSaveScript(DynamicParameters dynamicParameters, string sampleId, IDictionary<string, object> userFields, long hSec, bool isOracle, bool insertOnly = false)
@@ -17,7 +17,7 @@ namespace Priletor.Online.DirectQuery.Utils
             if (userFields == null || userFields.Count == 0)
                 return null;
 
-            var query = new QUpdater(dynamicParameters, isOracle, Enums.ExplorerTable.SAMPLEUSERFIELDS.GetTitle(), insertOnly ? MergeType.Insert : MergeType.Save);
+            var query = new QUpdater(dynamicParameters, isOracle, Enums.ExplorerTable.UserFields.GetTitle(), insertOnly ? MergeType.Insert : MergeType.Insert | MergeType.Update);
 
             foreach (var pair in userFields)
                 query.AddChange(pair.Key, pair.Value);

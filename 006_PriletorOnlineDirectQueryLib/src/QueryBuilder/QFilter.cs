@@ -113,6 +113,12 @@ namespace Priletor.Online.DirectQueryLib.QueryBuilder
                 case FilterType.Larger:
                     AddLarger(field, filter.EqualOrLikeFilterValue, false);
                     return;
+                case FilterType.DateLessThen:
+                    AddLess(field, filter.EqualOrLikeFilterValue, true);
+                    return;
+                case FilterType.StartContains:
+                    AddLike(field, filter.EqualOrLikeFilterValue.ToString(), true);
+                    return;
                 default:
                     return;
             }
@@ -215,26 +221,26 @@ namespace Priletor.Online.DirectQueryLib.QueryBuilder
             AddExpression(column + " IS NULL OR " + column + " NOT IN " + param);
         }
 
-        public void AddLike(QField field, string pattern)
+        public void AddLike(QField field, string pattern, bool startsOnly = false)
         {
             OnFieldFilter?.Invoke(field);
             // The name is reserved first so the pattern's parameter does not clash with other
             // parameters using the same alias.
             string paramName = QueryUtils.GetVacantParamName(DynamicParameters, field.FieldAlias, pattern, IsOracle);
             string column = field.SourceAlias + "." + field.FieldName;
-            string expression = QueryUtils.Like(DynamicParameters, paramName, column, pattern, IsOracle, true, true);
+            string expression = QueryUtils.Like(DynamicParameters, paramName, column, pattern, IsOracle, true, true, startsOnly);
             AddExpression(expression);
         }
 
         /// <summary>
         /// The pattern is written straight into the SQL text rather than passed as a parameter;
-        /// left and right choose which sides get wildcards.
+        /// left and right choose which sides get wildcards, and not negates the match.
         /// </summary>
-        public void AddLikeInline(QField field, string pattern, bool left = true, bool right = true)
+        public void AddLikeInline(QField field, string pattern, bool left = true, bool right = true, bool not = false)
         {
             OnFieldFilter?.Invoke(field);
             string expression = QueryUtils.Like(field.SourceAlias + "." + field.FieldName, pattern, IsOracle, true, true, left, right);
-            AddExpression(expression);
+            AddExpression(not ? "NOT " + expression : expression);
         }
 
         public void AddIsNull(QField field, bool nullIfEmpty = false)

@@ -253,7 +253,7 @@ WHEN NOT MATCHED THEN
             }
         }
 
-        public static string Like(this DynamicParameters container, string paramName, string matchExp, string pattern, bool isOracle, bool toUpper = true, bool checkCharSet = true)
+        public static string Like(this DynamicParameters container, string paramName, string matchExp, string pattern, bool isOracle, bool toUpper = true, bool checkCharSet = true, bool startsOnly = false)
         {
             if (string.IsNullOrEmpty(pattern))
             {
@@ -272,12 +272,15 @@ WHEN NOT MATCHED THEN
 
             string escapeExpression = escapeMade ? "ESCAPE '!'" : "";
 
+            // startsOnly drops the leading wildcard, so the value must match from the start.
+            string leading = startsOnly ? "''" : "'%'";
+
             if (toUpper)
             {
-                return Concat(isOracle, "UPPER(" + matchExp + ") LIKE '%'", paramName, "'%' " + escapeExpression);
+                return Concat(isOracle, "UPPER(" + matchExp + ") LIKE " + leading, paramName, "'%' " + escapeExpression);
             }
 
-            return Concat(isOracle, matchExp + " LIKE '%'", paramName, "'%' " + escapeExpression);
+            return Concat(isOracle, matchExp + " LIKE " + leading, paramName, "'%' " + escapeExpression);
         }
 
         /// <summary>
@@ -556,7 +559,7 @@ WHEN NOT MATCHED THEN
             return value;
         }
 
-        public static string GetCurrentDateInTimezone(int timeZoneInMinutes, bool isOracle = false)
+        public static string GetCurrentDateInTimezone(this int timeZoneInMinutes, bool isOracle = false)
         {
             if (isOracle)
             {
@@ -568,7 +571,7 @@ WHEN NOT MATCHED THEN
             }
         }
 
-        public static string ConvertToOracle(string mssqlQuery)
+        public static string ConvertToOracle(this string mssqlQuery)
         {
             if (string.IsNullOrEmpty(mssqlQuery))
             {

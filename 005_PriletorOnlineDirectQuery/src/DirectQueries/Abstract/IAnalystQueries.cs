@@ -1,11 +1,9 @@
 using Priletor.Online.Common.Paging;
 using Priletor.Online.DirectQuery.Filters;
-using Priletor.Online.DirectQueryLib.ExecuteResultParsers;
 using Priletor.Online.Models;
 using Priletor.Online.Common.Enums;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Priletor.Online.Common.Enums.AccessRight;
 
 namespace Priletor.Online.DirectQuery.DirectQueries.Abstract
 {

@@ -14,10 +14,10 @@ namespace Priletor.Online.DirectQuery.DirectQueries.Abstract
     public interface ICollectionGroupQueries
     {
         /// <summary>
-        /// A null filter is the default, and sorting defaults to GroupId ascending. Passing a null
+        /// A null filter is the default, and sorting defaults to Id ascending. Passing a null
         /// sortField is allowed by the nullable type.
         /// </summary>
-        Task<IEnumerable<CollectionGroupInfoModel>> Search(int skip, int take, CollectionGroupFilter filter = null, CollectionGroupFields? sortField = CollectionGroupFields.GroupId,
+        Task<IEnumerable<CollectionGroupInfoModel>> Search(int skip, int take, CollectionGroupFilter filter = null, CollectionGroupFields? sortField = CollectionGroupFields.Id,
             SortOrder sortOrder = SortOrder.Asc);
 
         Task<CollectionGroupInfoModel> GetByIdAsync(long id);

@@ -21,7 +21,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries.Abstract
         /// <param name="page">Page</param>
         /// <returns>Values</returns>
         Task<IEnumerable<IdValueModel>> GetDistinct(string field, int skip, int take, FieldValueFilter filter, 
-            CustomizablePage page = CustomizablePage.None);
+            CustomizablePage page = CustomizablePage.Explorer);
 
         /// <summary>
         /// Gets values by searching by multiple fields with finding intersection
@@ -33,6 +33,6 @@ namespace Priletor.Online.DirectQuery.DirectQueries.Abstract
         /// <param name="page">Page</param>
         /// <returns>Values from intersection</returns>
         Task<IEnumerable<IdValueModel>> GetIntersection(string field, int skip, int take, FieldValuesFilter filter, 
-            CustomizablePage page = CustomizablePage.None);
+            CustomizablePage page = CustomizablePage.Explorer);
     }
 }

@@ -42,12 +42,12 @@ namespace Priletor.Online.DirectQuery.DirectQueries.Abstract
         /// <summary>
         /// Returns rows as column-name dictionaries for the requested columns. The ownership and
         /// code limiting is applied unless ignoreOwnershipsAndCodeLimiting is true. mapDirection
-        /// defaults to FieldMapType.None.
+        /// defaults to FieldMapType.WebName.
         /// </summary>
         Task<IEnumerable<IDictionary<string, object>>> GetAvailableLocationsList(
             IEnumerable<LocationFields> columns,
             PageRequest<LocationsFilter> request,
             bool ignoreOwnershipsAndCodeLimiting = false,
-            FieldMapType mapDirection = FieldMapType.None);
+            FieldMapType mapDirection = FieldMapType.WebName);
     }
 }

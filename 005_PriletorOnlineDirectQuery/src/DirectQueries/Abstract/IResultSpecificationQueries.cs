@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Priletor.Online.Models.AnalysisModels;
+using Priletor.Online.Models;
 using Priletor.Online.Models.ResultModels;
 
 namespace Priletor.Online.DirectQuery.DirectQueries.Abstract

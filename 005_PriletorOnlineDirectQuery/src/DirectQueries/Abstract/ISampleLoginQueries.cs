@@ -20,7 +20,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries.Abstract
         /// Paged with skip and take. The filter may be null, and by default rows sort by
         /// description in ascending order.
         /// </summary>
-        Task<IEnumerable<SamplePreLoginGroupHeaderModel>> GetPreLoginGroups(int skip, int take, SamplePreLoginGroupHeaderFilter filter = null, SamplePreLoginGroupHeaderFields? sortField = SamplePreLoginGroupHeaderFields.Description, SortOrder sortOrder = SortOrder.Ascending);
+        Task<IEnumerable<SamplePreLoginGroupHeaderModel>> GetPreLoginGroups(int skip, int take, SamplePreLoginGroupHeaderFilter filter = null, SamplePreLoginGroupHeaderFields? sortField = SamplePreLoginGroupHeaderFields.Description, SortOrder sortOrder = SortOrder.Asc);
         Task<string> GetPreLoginGroupConfiguration(string preloginGroupName);
         Task SaveSampleLoginConfiguration(string templateName, string xml);
         Task DeletePreLoginGroupAsync(string preloginGroupName);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Priletor.Online.Models;
+using CalroTec.Models;
 using Priletor.Online.Models.SystemManagerModels;
 
 namespace Priletor.Online.DirectQuery.DirectQueries.Abstract

@@ -50,8 +50,8 @@ namespace Priletor.Online.Models.Filters.SampleLogin
             var f = new List<(LocationFields, FilterEntry)>();
             if (!string.IsNullOrEmpty(Code))
             {
-                // Code is matched against the Name field of a location, not a separate code field.
-                f.Add((LocationFields.Name, new FilterEntry { EqualOrLikeFilterValue = Code, FilterType = FilterType.Like }));
+                // Code is matched against the location code (LOCCODE).
+                f.Add((LocationFields.Code, new FilterEntry { EqualOrLikeFilterValue = Code, FilterType = FilterType.Like }));
             }
             if (!string.IsNullOrEmpty(Description))
             {
@@ -67,30 +67,30 @@ namespace Priletor.Online.Models.Filters.SampleLogin
             }
             if (!string.IsNullOrEmpty(InvoiceName))
             {
-                f.Add((LocationFields.InvoiceName, new FilterEntry { EqualOrLikeFilterValue = InvoiceName, FilterType = FilterType.Like }));
+                f.Add((LocationFields.Invname, new FilterEntry { EqualOrLikeFilterValue = InvoiceName, FilterType = FilterType.Like }));
             }
             if (!string.IsNullOrEmpty(ReportName))
             {
-                f.Add((LocationFields.ReportName, new FilterEntry { EqualOrLikeFilterValue = ReportName, FilterType = FilterType.Like }));
+                f.Add((LocationFields.Repname, new FilterEntry { EqualOrLikeFilterValue = ReportName, FilterType = FilterType.Like }));
             }
             if (!string.IsNullOrEmpty(InvoicingAddress1))
             {
-                f.Add((LocationFields.InvoicingAddress1, new FilterEntry { EqualOrLikeFilterValue = InvoicingAddress1, FilterType = FilterType.Like }));
+                f.Add((LocationFields.Invadd1, new FilterEntry { EqualOrLikeFilterValue = InvoicingAddress1, FilterType = FilterType.Like }));
             }
             if (!string.IsNullOrEmpty(ReportingAddress1))
             {
-                f.Add((LocationFields.ReportingAddress1, new FilterEntry { EqualOrLikeFilterValue = ReportingAddress1, FilterType = FilterType.Like }));
+                f.Add((LocationFields.Repadd1, new FilterEntry { EqualOrLikeFilterValue = ReportingAddress1, FilterType = FilterType.Like }));
             }
             if (IncludeCodes != null && IncludeCodes.Any())
             {
-                // IncludeCodes also targets Name, so it adds a second entry for that field next to
+                // IncludeCodes also targets Code, so it adds a second entry for that field next to
                 // any Like match on Code.
-                f.Add((LocationFields.Name, new FilterEntry { InOrNotInFilterValue = IncludeCodes, FilterType = FilterType.In }));
+                f.Add((LocationFields.Code, new FilterEntry { InOrNotInFilterValue = IncludeCodes, FilterType = FilterType.In }));
             }
             if (ModDate.HasValue)
             {
-                // ModDate is compared against DateChanged as a DateLessThen filter.
-                f.Add((LocationFields.DateChanged, new FilterEntry { FilterType = FilterType.DateLessThen, EqualOrLikeFilterValue = ModDate.Value }));
+                // ModDate is compared against Moddate as a DateLessThen filter.
+                f.Add((LocationFields.Moddate, new FilterEntry { FilterType = FilterType.DateLessThen, EqualOrLikeFilterValue = ModDate.Value }));
             }
             return f;
         }

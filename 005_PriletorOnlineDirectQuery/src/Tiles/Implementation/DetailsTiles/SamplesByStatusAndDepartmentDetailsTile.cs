@@ -61,7 +61,7 @@ WHERE
         private void PrepareSql(SamplesByStateAndDepartmentDetailsInputModel param)
         {
             param.RetainDate = DateTime.UtcNow
-                .AddHours(-(_systemManagerQueries.GetOptionValue(SettingsType.SampleRetainPeriod.GetTitle())
+                .AddHours(-(_systemManagerQueries.GetOptionValue(SettingsType.RetainWindow.GetTitle())
                         ?.SYSMGRLVAL ?? 24));
             
             if (string.IsNullOrEmpty(param.Department))

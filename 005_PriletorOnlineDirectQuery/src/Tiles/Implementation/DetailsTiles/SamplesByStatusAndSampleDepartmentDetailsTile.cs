@@ -60,7 +60,7 @@ WHERE
             // The retain period is read in hours, with 24 when the option is missing; 24 hours
             // gives a cut-off of now minus one day in UTC.
             param.RetainDate = DateTime.UtcNow
-                .AddHours(-(_systemManagerQueries.GetOptionValue(SettingsType.SampleRetainPeriod.GetTitle())
+                .AddHours(-(_systemManagerQueries.GetOptionValue(SettingsType.RetainWindow.GetTitle())
                                 ?.SYSMGRLVAL ?? 24));
 
             if (string.IsNullOrEmpty(param.Department))

@@ -51,7 +51,7 @@ WHERE
         {
             // With the 24-hour default, a retired sample completed 25 hours ago is excluded.
             param.RetainDate = DateTime.UtcNow
-                .AddHours(-(_systemManagerQueries.GetOptionValue(SettingsType.SampleRetainPeriod.GetTitle())
+                .AddHours(-(_systemManagerQueries.GetOptionValue(SettingsType.RetainWindow.GetTitle())
                         ?.SYSMGRLVAL ?? 24));
         }
     }

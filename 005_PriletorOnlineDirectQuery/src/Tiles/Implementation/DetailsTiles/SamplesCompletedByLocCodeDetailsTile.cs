@@ -65,7 +65,7 @@ WHERE
             // The cut-off is the retain period in hours before now, in UTC, with 24 hours when the
             // option is missing.
             param.RetainDate = DateTime.UtcNow
-                .AddHours(-(_systemManagerQueries.GetOptionValue(SettingsType.SampleRetainPeriod.GetTitle())
+                .AddHours(-(_systemManagerQueries.GetOptionValue(SettingsType.RetainWindow.GetTitle())
                         ?.SYSMGRLVAL ?? 24));
         }
     }

@@ -65,7 +65,7 @@ WHERE
             // The retain cut-off uses the configured period in hours, with 24 as the default, so
             // samples completed before it are hidden.
             param.RetainDate = DateTime.UtcNow
-                .AddHours(-(_systemManagerQueries.GetOptionValue(SettingsType.SampleRetainPeriod.GetTitle())
+                .AddHours(-(_systemManagerQueries.GetOptionValue(SettingsType.RetainWindow.GetTitle())
                         ?.SYSMGRLVAL ?? 24));
         }
     }

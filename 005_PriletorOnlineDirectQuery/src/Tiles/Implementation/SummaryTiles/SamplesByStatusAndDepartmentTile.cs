@@ -5,7 +5,7 @@ using Priletor.Online.Common.Utils;
 using Priletor.Online.DirectQuery.DirectQueries.Abstract;
 using Priletor.Online.DirectQuery.Utils;
 using Priletor.Online.Models.Tiles;
-using static Priletor.Online.Common.Enums;
+using Priletor.Online.Common.Enums;
 
 namespace Priletor.Online.DirectQuery.Tiles.Implementation.SummaryTiles
 {
@@ -56,7 +56,7 @@ GROUP BY T.Status
 
             // Retention defaults to 24 hours. RetainDate is written onto the caller's param object
             // before the query runs.
-            int retainDateOption = _systemManagerQueries.GetOptionValue(SettingsType.RETENTION.GetTitle())?.SYSMGRLVAL ?? 24;
+            int retainDateOption = _systemManagerQueries.GetOptionValue(SettingsType.RetainWindow.GetTitle())?.SYSMGRLVAL ?? 24;
             param.RetainDate = DateTime.UtcNow.AddHours(-retainDateOption);
             return base.ExecuteQuery(connection, param);
         }

@@ -8,7 +8,7 @@ using Priletor.Online.DirectQuery.Utils;
 using Priletor.Online.Models.Tiles;
 using Priletor.Online.Models.Tiles.SummaryTileModels;
 using Newtonsoft.Json;
-using static Priletor.Online.Common.Enums;
+using Priletor.Online.Common.Enums;
 
 namespace Priletor.Online.DirectQuery.Tiles.Implementation.SummaryTiles
 {
@@ -99,7 +99,7 @@ ORDER BY
             // The retention window in hours, 24 if the option is missing. Retired samples
             // completed before now minus this window drop out of the counts, e.g. 48 hours at
             // 10:00 UTC keeps retired samples completed after 10:00 UTC two days earlier.
-            int retainDateOption = _systemManagerQueries.GetOptionValue(SettingsType.RETENTION.GetTitle())?.SYSMGRLVAL ?? 24;
+            int retainDateOption = _systemManagerQueries.GetOptionValue(SettingsType.RetainWindow.GetTitle())?.SYSMGRLVAL ?? 24;
             value.RetainDate = DateTime.UtcNow.AddHours(-retainDateOption);
             using (var connection = ConnectionFactory.GetConnection(ApplicationContext.ConnectionInfo))
             {

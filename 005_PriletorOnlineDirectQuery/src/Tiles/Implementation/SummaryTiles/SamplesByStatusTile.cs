@@ -6,7 +6,7 @@ using Priletor.Online.DirectQuery.Utils;
 using Priletor.Online.Models.Tiles;
 using Priletor.Online.Models.Tiles.SummaryTileModels;
 using Newtonsoft.Json;
-using static Priletor.Online.Common.Enums;
+using Priletor.Online.Common.Enums;
 
 namespace Priletor.Online.DirectQuery.Tiles.Implementation.SummaryTiles
 {
@@ -68,7 +68,7 @@ ORDER BY
 
             // Hours to keep retired samples, 24 if the option is unset. A sample whose
             // COMPLETEDATE is exactly at the cutoff is excluded, because the SQL uses >.
-            int retainDateOption = _systemManagerQueries.GetOptionValue(SettingsType.RETENTION.GetTitle())?.SYSMGRLVAL ?? 24;
+            int retainDateOption = _systemManagerQueries.GetOptionValue(SettingsType.RetainWindow.GetTitle())?.SYSMGRLVAL ?? 24;
             value.RetainDate = DateTime.UtcNow.AddHours(-retainDateOption);
             using (var connection = ConnectionFactory.GetConnection(ApplicationContext.ConnectionInfo))
             {

@@ -7,7 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using static Priletor.Online.Common.Enums;
+using Priletor.Online.Common.Enums;
 
 namespace Priletor.Online.DirectQuery.Tiles.Implementation.SummaryTiles
 {
@@ -196,7 +196,7 @@ ORDER BY t3.DateResult";
       // Get rid of milliseconds
       param.ChangeOnTo = param.ChangeOnTo.AddTicks(-(param.ChangeOnTo.Ticks % TimeSpan.TicksPerSecond));
       // Retention defaults to 24 hours. Samples with no COMPLETEDATE are always kept.
-      int retainDateOption = _systemManagerQueries.GetOptionValue(SettingsType.RETENTION.GetTitle())?.SYSMGRLVAL ?? 24;
+      int retainDateOption = _systemManagerQueries.GetOptionValue(SettingsType.RetainWindow.GetTitle())?.SYSMGRLVAL ?? 24;
       param.RetainDate = DateTime.UtcNow.AddHours(-retainDateOption);
       // ToList runs the query while the connection is still open.
       return base.ExecuteQuery(connection, param).ToList();

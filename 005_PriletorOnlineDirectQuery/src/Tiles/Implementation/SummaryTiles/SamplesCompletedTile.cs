@@ -7,7 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using static Priletor.Online.Common.Enums;
+using Priletor.Online.Common.Enums;
 
 namespace Priletor.Online.DirectQuery.Tiles.Implementation.SummaryTiles
 {
@@ -181,7 +181,7 @@ ORDER BY t3.DateResult";
             param.ChangeOnTo = param.ChangeOnTo.AddTicks(-(param.ChangeOnTo.Ticks % TimeSpan.TicksPerSecond));
             // The retention window in hours, 24 if not configured. It is measured from the current
             // UTC time, not from the requested range.
-            int retainDateOption = _systemManagerQueries.GetOptionValue(SettingsType.RETENTION.GetTitle())?.SYSMGRLVAL ?? 24;
+            int retainDateOption = _systemManagerQueries.GetOptionValue(SettingsType.RetainWindow.GetTitle())?.SYSMGRLVAL ?? 24;
             param.RetainDate = DateTime.UtcNow.AddHours(-retainDateOption);
             return base.ExecuteQuery(connection, param).ToList();
         }

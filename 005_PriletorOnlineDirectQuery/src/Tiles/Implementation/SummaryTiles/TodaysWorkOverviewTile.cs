@@ -9,7 +9,6 @@ using Newtonsoft.Json;
 
 using Priletor.Online.Common.Utils;
 using Priletor.Online.Models.Tiles;
-using Priletor.Online.Models.UserRoles;
 
 using Priletor.Online.DirectQuery.DirectQueries.Abstract;
 using Priletor.Online.DirectQuery.Tiles.Abstract;

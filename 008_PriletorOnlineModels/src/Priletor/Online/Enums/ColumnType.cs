@@ -43,6 +43,12 @@ namespace Priletor.Online.Enums
         Float,
 
         [Title("text")]
-        Text
+        Text,
+        [Title("bit")]
+        Bit,
+        [Title("char")]
+        Char,
+        [Title("image")]
+        Image
     }
 }

@@ -143,5 +143,10 @@ namespace Priletor.Online.Enums
 
         [Title("preLoginGroupCategory")]
         PreLoginGroupCategory,
+        /// <summary>
+        /// The user who pre-logged the sample in.
+        /// </summary>
+        [Title("preLoginBy")]
+        PreLoginBy,
     }
 }

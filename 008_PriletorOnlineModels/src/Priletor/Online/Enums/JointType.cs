@@ -17,6 +17,8 @@ namespace Priletor.Online.Enums
         Real,
 
         [Title("date")]
-        Date
+        Date,
+        [Title("bool")]
+        Boolean
     }
 }

@@ -20,6 +20,15 @@ namespace Priletor.Online.Enums
         Int,
 
         [Title("FLOAT")]
-        Float
+        Float,
+        [Title("BOOLEAN")]
+        Boolean,
+        [Title("IMAGE")]
+        Image,
+        /// <summary>
+        /// A column whose values have no result type of their own, such as numbers.
+        /// </summary>
+        [Title("UNKNOWN")]
+        Unknown
     }
 }

@@ -1,4 +1,5 @@
 using Dapper;
+using Priletor.Online.DirectQueryLib.Enums;
 using Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.ExplorerQueries.ExplorerFilters;
 using Priletor.Online.DirectQuery.Utils;
 
@@ -26,7 +27,7 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
 
         protected override BaseExplorerFilter CreateTypedFilter()
         {
-            return new BaseExplorerFilter(dynamicParameters, isOracle);
+            return new BaseExplorerFilter(dynamicParameters, isOracle, QJumper.And);
         }
     }
 }

@@ -88,12 +88,12 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
             var builder = new QBuilder(dynamicParameters, IsOracle);
 
             var baseDatamartTableAlias = "smp";
-            var sampleSource = builder.AddSource(table:DataBase.Sample, alias: baseDatamartTableAlias);
-            var userFieldsSource = builder.AddSource(QJoin.LEFT, table:DataBase.SUSERFLDS, alias:"uf", jumper: $"{baseDatamartTableAlias}.{DataBase.FldSampNumber} = uf.{DataBase.FldSampNumber}");
+            var sampleSource = builder.AddSource(source: ExplorerTable.Sample.GetTitle(), alias: baseDatamartTableAlias);
+            var userFieldsSource = builder.AddSource(QJoin.Left, source: ExplorerTable.UserFields.GetTitle(), alias:"uf", joinExpression: $"{baseDatamartTableAlias}.{SampleMapping.Map[SampleField.Sampno].ColumnName} = uf.{SampleMapping.Map[SampleField.Sampno].ColumnName}");
 
             SubstitutionDatamartFields(sampleSource, userFieldsSource);
 
-            builder.AddSelect($"{baseDatamartTableAlias}.{DataBase.FldSampNumber}");
+            builder.AddSelect($"{baseDatamartTableAlias}.{SampleMapping.Map[SampleField.Sampno].ColumnName}");
 
             // This is 1 when any result row for the sample has a replicate number above zero, and
             // 0 otherwise.
@@ -103,11 +103,11 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
             {
                 // The sampling date is not read from SAMPLE. It is computed as the latest analysis
                 // sampling date, which is why SubstitutionDatamartFields skips this column.
-                var samplingDateField = fields.Any(x => x.ColumnName == SampleMapping.Map[SampleField.SamplingDate].ColumnName);
+                var samplingDateField = fields.Any(x => x.ColumnName == SampleMapping.Map[SampleField.Collected].ColumnName);
 
                 if (samplingDateField)
                 {
-                    builder.AddSelect($@"(SELECT MAX(ASDATE) FROM ANALYSIS a WHERE a.SAMPNO = smp.SAMPNO) AS {SampleMapping.Map[SampleField.SamplingDate].QueryAlias}");
+                    builder.AddSelect($@"(SELECT MAX(ASDATE) FROM ANALYSIS a WHERE a.SAMPNO = smp.SAMPNO) AS {SampleMapping.Map[SampleField.Collected].QueryAlias}");
                 }
             }
 
@@ -123,8 +123,8 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
 
             AddSelect("dms.*");
 
-            collectionGroupSamplesSource = AddSource(QJoin.LEFT, table: "CIM_CollectionGroupSamples",
-                alias: "lccgs", jumper: "lccgs.SampNo = dms.SAMPNO");
+            collectionGroupSamplesSource = AddSource(QJoin.Left, source: "CIM_CollectionGroupSamples",
+                alias: "lccgs", joinExpression: "lccgs.SampNo = dms.SAMPNO");
 
             if (!skipOwnerships)
             {
@@ -141,7 +141,7 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
 
             if (tileQuery != null)
             {
-                AddSource(QJoin.INNER, $"({tileQuery})", "t1", "t1.SAMPNO = dms.SAMPNO");
+                AddSource(QJoin.Inner, $"({tileQuery})", "t1", "t1.SAMPNO = dms.SAMPNO");
 
                 // The viewed columns come from the tile query when one is given. ShowLastViewed
                 // takes priority over ShowTopViewed.
@@ -160,7 +160,7 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
                 // has no user argument.
                 var lastViewedQBuilder = new LastViewedSamples(dynamicParameters, isOracle, applicationContext.UserId);
 
-                AddSource(QJoin.INNER, lastViewedQBuilder, "lasts", "lasts.ObjectStringId = dms.SAMPNO");
+                AddSource(QJoin.Inner, lastViewedQBuilder, "lasts", "lasts.ObjectStringId = dms.SAMPNO");
 
                 AddSelect("lasts.ViewedOn AS ViewedOn");
             }
@@ -168,7 +168,7 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
             {
                 var topViewedQBuilder = new TopViewedSamples(dynamicParameters, isOracle);
 
-                var topsSource = AddSource(QJoin.INNER, topViewedQBuilder, "tops", "tops.ObjectStringId = dms.SAMPNO");
+                var topsSource = AddSource(QJoin.Inner, topViewedQBuilder, "tops", "tops.ObjectStringId = dms.SAMPNO");
 
                 var viewsCountField = topsSource.GetField("ViewsCount");
 
@@ -191,9 +191,9 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
 
             if (!string.IsNullOrEmpty(paramObject.GroupFilterField))
             {
-                if (paramObject.GroupFilterField.Equals(ExplorerCustomField.Batch.GetTitle()))
+                if (paramObject.GroupFilterField.Equals(ExplorerCustomField.QaqcBatch.GetTitle()))
                 {
-                    var batchFilter = Filter.AddFilter(QJumper.OR);
+                    var batchFilter = Filter.AddFilter(QJumper.Or);
 
                     // A null group value selects the samples that belong to no batch at all.
                     if (paramObject.GroupFilterValue == null)
@@ -205,12 +205,12 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
                         return;
                     }
 
-                    var batchNameParam = QueryUtils.Param(dynamicParameters, ExplorerCustomField.Batch.GetTitle(), paramObject.GroupFilterValue, isOracle, true);
+                    var batchNameParam = QueryUtils.Param(dynamicParameters, ExplorerCustomField.QaqcBatch.GetTitle(), paramObject.GroupFilterValue, isOracle, true);
                     batchFilter.AddExpression($@"EXISTS(SELECT 1 FROM BATSAMPS bs INNER JOIN BATHEAD bh ON bs.BATNAME = bh.BATNAME WHERE bs.BSAMPNO = dms.SAMPNO AND bs.BATNAME = {batchNameParam})");
                 }
-                else if (paramObject.GroupFilterField.Equals(ExplorerCustomField.AddToCollection.GetTitle()))
+                else if (paramObject.GroupFilterField.Equals(ExplorerCustomField.CollectionGroupId.GetTitle()))
                 {
-                    var cimFilter = Filter.AddFilter(QJumper.OR);
+                    var cimFilter = Filter.AddFilter(QJumper.Or);
 
                     // A null group value selects the samples that belong to no collection group.
                     if (paramObject.GroupFilterValue == null)
@@ -219,12 +219,12 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
                         return;
                     }
 
-                    var cimParam = QueryUtils.Param(dynamicParameters, ExplorerCustomField.AddToCollection.GetTitle(), paramObject.GroupFilterValue, isOracle, true);
+                    var cimParam = QueryUtils.Param(dynamicParameters, ExplorerCustomField.CollectionGroupId.GetTitle(), paramObject.GroupFilterValue, isOracle, true);
                     cimFilter.AddExpression($@"EXISTS(SELECT 1 FROM CIM_CollectionGroupSamples cgs WHERE cgs.SAMPNO = dms.SAMPNO AND cgs.CollectionGroupId = {cimParam})");
                 }
                 else
                 {
-                    var argsFilter = Filter.AddFilter(QJumper.OR);
+                    var argsFilter = Filter.AddFilter(QJumper.Or);
 
                     // The field name is written straight into the SQL text rather than passed as a
                     // parameter, so only plain identifiers are accepted. Any other name turns into
@@ -251,16 +251,16 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
         {
             foreach (var field in fields)
             {
-                if (field.TableName == DataBase.Sample)
+                if (field.TableName == ExplorerTable.Sample.GetTitle())
                 {
                     // SSTATUS keeps its column name as its alias. Every other SAMPLE column is
                     // aliased by its field name, and later filters look fields up by that name.
                     var fieldName = field.ColumnName == "SSTATUS" ? field.ColumnName : field.FieldName;
 
-                    if (field.ColumnName != SampleMapping.Map[SampleField.SamplingDate].ColumnName)
+                    if (field.ColumnName != SampleMapping.Map[SampleField.Collected].ColumnName)
                         sampleSource.GetField(field.ColumnName, fieldName).Select();
                 }
-                else if (field.TableName == DataBase.SUSERFLDS)
+                else if (field.TableName == ExplorerTable.UserFields.GetTitle())
                 {
                     var sampleDatamartField = userFieldsSource.GetField(field.ColumnName, field.FieldName);
 
@@ -272,25 +272,25 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
         {
             var customFields = new ExplorerCustomField[]
             {
-                ExplorerCustomField.Department,
+                ExplorerCustomField.AnalysisDepartment,
                 ExplorerCustomField.AnalysisStatus,
-                ExplorerCustomField.OverallDueDate,
+                ExplorerCustomField.AnalysisDueDate,
                 ExplorerCustomField.AnalysisCode,
-                ExplorerCustomField.ARef,
-                ExplorerCustomField.ARefDaughter
+                ExplorerCustomField.SampleARef,
+                ExplorerCustomField.SampleRRef
             };
 
             // The batch header columns can only be filtered while the list is grouped by batch.
-            if (paramObject.GroupFilterField != null && paramObject.GroupFilterField.Equals(ExplorerCustomField.Batch.GetTitle()))
+            if (paramObject.GroupFilterField != null && paramObject.GroupFilterField.Equals(ExplorerCustomField.QaqcBatch.GetTitle()))
             {
                 customFields = customFields.Union(new[]
                 {
-                    ExplorerCustomField.BatchName,
-                    ExplorerCustomField.BatchNumber,
-                    ExplorerCustomField.BatchTest,
-                    ExplorerCustomField.BatchDate,
-                    ExplorerCustomField.BatchUser,
-                    ExplorerCustomField.BatchQASample
+                    ExplorerCustomField.QaQcBatchName,
+                    ExplorerCustomField.QaQcBatchNumber,
+                    ExplorerCustomField.QaQcBatchTest,
+                    ExplorerCustomField.QaQcBatchDate,
+                    ExplorerCustomField.QaQcBatchUser,
+                    ExplorerCustomField.QaQcSample
                 }).ToArray();
             }
 
@@ -330,11 +330,11 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
             // Tables listed here are either handled elsewhere or cannot be filtered through their
             // datamart alias.
             foreach (var field in fields.Where(f => f.TableName != ExplorerTable.Sample.GetTitle() &&
-                                                  f.TableName != ExplorerTable.StaticFields.GetTitle() &&
-                                                  f.TableName != ExplorerTable.TestFields.GetTitle() &&
-                                                  f.TableName != ExplorerTable.CustomFields.GetTitle() &&
-                                                  f.TableName != ExplorerTable.CIMGroupSample.GetTitle() &&
-                                                  f.TableName != ExplorerTable.CIMVirtualFields.GetTitle()))
+                                                  f.TableName != ExplorerTable.BatHead.GetTitle() &&
+                                                  f.TableName != ExplorerTable.Analysis.GetTitle() &&
+                                                  f.TableName != ExplorerTable.Result.GetTitle() &&
+                                                  f.TableName != ExplorerTable.CollectionGroupSamples.GetTitle() &&
+                                                  f.TableName != ExplorerTable.CollectionGroups.GetTitle()))
             {
                 EnumUtils.TryGetByTitle(field.DisplayMode, out DisplayMode displayMode);
                 EnumUtils.TryGetByTitle(field.DataType, out ColumnType columnType);
@@ -360,7 +360,7 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
             if (paramObject.AdditionalFilter != null &&
                 paramObject.AdditionalFilter.ContainsKey("sampleIdSelection"))
             {
-                var sampleIdField = fields.FirstOrDefault(f => f.TableName == ExplorerTable.SampleTest.GetTitle() && f.FieldName == ExplorerCustomField.SampleId.GetTitle());
+                var sampleIdField = fields.FirstOrDefault(f => f.TableName == ExplorerTable.Sample.GetTitle() && f.FieldName == ExplorerCustomField.SampleId.GetTitle());
 
                 if (sampleIdField != null)
                 {
@@ -368,7 +368,7 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
 
                     var datamartField = source.GetField(sampleIdField.FieldName);
 
-                    AddFilterValue(builder, filter, datamartField, DisplayMode.LIST, columnType, paramObject.AdditionalFilter["sampleIdSelection"]);
+                    AddFilterValue(builder, filter, datamartField, DisplayMode.Lookup, columnType, paramObject.AdditionalFilter["sampleIdSelection"]);
                 }
             }
         }
@@ -394,7 +394,7 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
 
             switch (explorerField)
             {
-                case ExplorerCustomField.Ofx:
+                case ExplorerCustomField.Status:
                     if (filterValue is JArray filterArray)
                     {
                         var arrayValue = filterArray.Select(x => (int)x).ToArray();
@@ -414,7 +414,7 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
                     }
                     // A non-array SampleId value falls back to the generic filter.
                     return false;
-                case ExplorerCustomField.Department:
+                case ExplorerCustomField.AnalysisDepartment:
                     if (filterValue is JArray filterdepArray)
                     {
                         var arrayValue = filterdepArray.Select(x => (int?)x).ToArray();
@@ -423,9 +423,9 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
                         // ORed with the listed ids.
                         if (arrayValue.Any())
                         {
-                            var casadSource = builder.AddSource(QJoin.INNER, "CIM_AggrSampleADept", "casad", "casad.Sampno = dms.SAMPNO");
+                            var casadSource = builder.AddSource(QJoin.Inner, "CIM_AggrSampleADept", "casad", "casad.Sampno = dms.SAMPNO");
                             var deptField = casadSource.GetField("DepartmentId", "casad");
-                            var argsFilter = filter.AddFilter(QJumper.OR);
+                            var argsFilter = filter.AddFilter(QJumper.Or);
                             if (arrayValue.Any(x => x.HasValue))
                             {
                                 argsFilter.AddIn(deptField, arrayValue.Where(x => x.HasValue).Select(x => x.Value));
@@ -455,7 +455,7 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
                         }
                     }
                     return true;
-                case ExplorerCustomField.OverallDueDate:
+                case ExplorerCustomField.AnalysisDueDate:
                     {
                         // Either bound may be missing, and the SQL form is chosen from the bounds
                         // that are present. Both parameters are always registered, even when only
@@ -496,7 +496,7 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
                         }
                     }
                     return true;
-                case ExplorerCustomField.ARef:
+                case ExplorerCustomField.SampleARef:
                     if (filterValue is JArray filterAsAr)
                     {
                         var arrayValue = filterAsAr.Select(x => (string)x).ToArray();
@@ -505,10 +505,10 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
                             // An inner join to ANALYSIS repeats the sample once for each matching
                             // analysis, and DISTINCT collapses those rows again. Empty strings and
                             // nulls both map to AREF IS NULL.
-                            var casarSource = builder.AddSource(QJoin.INNER, DataBase.Analysis, "casar", "casar.Sampno = dms.SAMPNO");
+                            var casarSource = builder.AddSource(QJoin.Inner, ExplorerTable.Analysis.GetTitle(), "casar", "casar.Sampno = dms.SAMPNO");
                             var arefField = casarSource.GetField("AREF", "casar");
 
-                            var argsFilter = filter.AddFilter(QJumper.OR);
+                            var argsFilter = filter.AddFilter(QJumper.Or);
                             if (arrayValue.Any(x => !string.IsNullOrEmpty(x)))
                             {
                                 argsFilter.AddIn(arefField, arrayValue.Where(x => !string.IsNullOrEmpty(x)));
@@ -520,7 +520,7 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
                         }
                     }
                     return true;
-                case ExplorerCustomField.ARefDaughter:
+                case ExplorerCustomField.SampleRRef:
                     if (filterValue is JArray filterAsArDaughter)
                     {
                         var arrayValue = filterAsArDaughter.Select(x => (string)x).ToArray();
@@ -528,10 +528,10 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
                         {
                             // This works like ARef, but it matches result rows instead of analysis
                             // rows.
-                            var casarSource = builder.AddSource(QJoin.INNER, "RESULT", "casrr", "casrr.Sampno = dms.SAMPNO");
+                            var casarSource = builder.AddSource(QJoin.Inner, "RESULT", "casrr", "casrr.Sampno = dms.SAMPNO");
                             var arefField = casarSource.GetField("AREF", "casrr");
 
-                            var argsFilter = filter.AddFilter(QJumper.OR);
+                            var argsFilter = filter.AddFilter(QJumper.Or);
                             if (arrayValue.Any(x => !string.IsNullOrEmpty(x)))
                             {
                                 argsFilter.AddIn(arefField, arrayValue.Where(x => !string.IsNullOrEmpty(x)));
@@ -543,10 +543,10 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
                         }
                     }
                     return true;
-                case ExplorerCustomField.BatchName:
+                case ExplorerCustomField.QaQcBatchName:
                     // The batch header join is only added while the list is grouped by batch.
                     // Otherwise this falls back to the generic filter.
-                    if (paramObject.GroupFilterField == null || !paramObject.GroupFilterField.Equals(ExplorerCustomField.Batch.GetTitle()))
+                    if (paramObject.GroupFilterField == null || !paramObject.GroupFilterField.Equals(ExplorerCustomField.QaqcBatch.GetTitle()))
                     {
                         return false;
                     }
@@ -559,35 +559,35 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
                     var batchNameField = batHeadSource.GetField("BATNAME", "batchName");
                     filter.AddFilter(batchNameField, displayMode, columnType, filterValue);
                     return true;
-                case ExplorerCustomField.BatchNumber:
+                case ExplorerCustomField.QaQcBatchNumber:
                     if (batHeadSource == null)
                         AddBatHeadTable(builder);
 
                     var batchNumberField = batHeadSource.GetField("BATNUMB", "batchNumber");
                     filter.AddFilter(batchNumberField, displayMode, columnType, filterValue);
                     return true;
-                case ExplorerCustomField.BatchTest:
+                case ExplorerCustomField.QaQcBatchTest:
                     if (batHeadSource == null)
                         AddBatHeadTable(builder);
 
                     var batchTestField = batHeadSource.GetField("BATTEST", "batchTest");
                     filter.AddFilter(batchTestField, displayMode, columnType, filterValue);
                     return true;
-                case ExplorerCustomField.BatchDate:
+                case ExplorerCustomField.QaQcBatchDate:
                     if (batHeadSource == null)
                         AddBatHeadTable(builder);
 
                     var batchDateField = batHeadSource.GetField("BATDATE", "batchDate");
                     filter.AddFilter(batchDateField, displayMode, columnType, filterValue);
                     return true;
-                case ExplorerCustomField.BatchUser:
+                case ExplorerCustomField.QaQcBatchUser:
                     if (batHeadSource == null)
                         AddBatHeadTable(builder);
 
                     var batchUserField = batHeadSource.GetField("BATUSER", "batchUser");
                     filter.AddFilter(batchUserField, displayMode, columnType, filterValue);
                     return true;
-                case ExplorerCustomField.BatchQASample:
+                case ExplorerCustomField.QaQcSample:
                     if (batHeadSource == null)
                         AddBatHeadTable(builder);
 
@@ -603,8 +603,8 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
         {
             // Both joins are inner joins, so any batch field filter also drops samples that are
             // not in a batch.
-            builder.AddSource(QJoin.INNER, "BATSAMPS", "bS", "bS.BSAMPNO = dms.SAMPNO");
-            batHeadSource = builder.AddSource(QJoin.INNER, "BATHEAD", "bH", "bS.BATNAME = bH.BATNAME");
+            builder.AddSource(QJoin.Inner, "BATSAMPS", "bS", "bS.BSAMPNO = dms.SAMPNO");
+            batHeadSource = builder.AddSource(QJoin.Inner, "BATHEAD", "bH", "bS.BATNAME = bH.BATNAME");
         }
     }
 }

@@ -133,7 +133,7 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
             // Only one branch runs, so the batch fields are set only when grouping by batch and
             // the collection group fields only when grouping by collection group id; fields of the
             // other branch stay null.
-            if (groupBy == ExplorerCustomField.DatamartGroupBy.GetTitle())
+            if (groupBy == ExplorerCustomField.QaqcBatch.GetTitle())
             {
                 // A left join keeps samples that are in no batch; they form a group whose value is
                 // null, which the checked-group filter below matches with IS NULL.
@@ -146,12 +146,12 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
                 // The batch name is selected twice, once as groupValue for the generic group
                 // handling and once under its own title for display and sorting.
                 groupBase = logBatchBatchSource.GetField("BATNAME", FieldNameGroupValue).Select().Group();
-                batchName = logBatchBatchSource.GetField("BATNAME", ExplorerCustomField.BatchName.GetTitle()).Select().Group();
-                batchNumber = logBatchBatchSource.GetField("BATNUMB", ExplorerCustomField.BatchNumber.GetTitle(), false).Select().Group();
-                batchTest = logBatchBatchSource.GetField("BATTEST", ExplorerCustomField.BatchTest.GetTitle()).Select().Group();
-                batchDate = logBatchBatchSource.GetField("BATDATE", ExplorerCustomField.BatchDate.GetTitle(), false).Select().Group();
-                batchUser = logBatchBatchSource.GetField("BATUSER", ExplorerCustomField.BatchUser.GetTitle()).Select().Group();
-                qaSample = logBatchBatchSource.GetField("QASAMP", ExplorerCustomField.QASample.GetTitle()).Select().Group();
+                batchName = logBatchBatchSource.GetField("BATNAME", ExplorerCustomField.QaQcBatchName.GetTitle()).Select().Group();
+                batchNumber = logBatchBatchSource.GetField("BATNUMB", ExplorerCustomField.QaQcBatchNumber.GetTitle(), false).Select().Group();
+                batchTest = logBatchBatchSource.GetField("BATTEST", ExplorerCustomField.QaQcBatchTest.GetTitle()).Select().Group();
+                batchDate = logBatchBatchSource.GetField("BATDATE", ExplorerCustomField.QaQcBatchDate.GetTitle(), false).Select().Group();
+                batchUser = logBatchBatchSource.GetField("BATUSER", ExplorerCustomField.QaQcBatchUser.GetTitle()).Select().Group();
+                qaSample = logBatchBatchSource.GetField("QASAMP", ExplorerCustomField.QaQcSample.GetTitle()).Select().Group();
 
                 foreach (var item in new[]
                              {
@@ -203,8 +203,8 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
                             var columnType = default(ColumnType);
                             // When a title is not found, displayMode and columnType keep their
                             // default enum values.
-                            EnumUtils.TryGetByTitle(fieldModel.DisplayMode, ref displayMode);
-                            EnumUtils.TryGetByTitle(fieldModel.DataType, ref columnType);
+                            EnumUtils.TryGetByTitle(fieldModel.DisplayMode, out displayMode);
+                            EnumUtils.TryGetByTitle(fieldModel.DataType, out columnType);
 
                             if (paramObject.ContextFilter != null && paramObject.ContextFilter.ContainsKey(item))
                             {
@@ -257,16 +257,16 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
                 collectionGroupDescription = collectionGroupSamplesSource.GetField("Description", ExplorerCustomField.CollectionGroupDescription.GetTitle()).Select().Group();
                 // Owner and creator are shown by user initials through joins on UNUMBER; each join
                 // uses its own aliases so the two can sit in one query.
-                collectionGroupOwner = query.AddWithInitialsUserExtension("cgs", "OwnerId", "cgous", "cgoex", "cgoup", "UNUMBER")
+                collectionGroupOwner = query.AddWithInitialsUserExtension("cgs", "OwnerId", "cgous", "cgoex", "cgoup", "UNUMBER", true)
                     .GetField("Initials", ExplorerCustomField.CollectionGroupOwner.GetTitle()).Select().Group();
                 // The raw owner id is selected and grouped next to its initials, so the id stays
                 // in the result without being filtered on.
                 collectionGroupSamplesSource.GetField("OwnerId", "CollectionGroupOwnerId", false).Select().Group();
-                collectionGroupCreatedUser = query.AddWithInitialsUserExtension("cgs", "CreatedBy", "cgcus", "cgcex", "cgcup", "UNUMBER")
+                collectionGroupCreatedUser = query.AddWithInitialsUserExtension("cgs", "CreatedBy", "cgcus", "cgcex", "cgcup", "UNUMBER", true)
                     .GetField("Initials", ExplorerCustomField.CollectionGroupCreatedUser.GetTitle()).Select().Group();
                 collectionGroupSamplesSource.GetField("CreatedBy", "CollectionGroupCreatedBy", false).Select().Group();
-                collectionGroupCreatedDate = collectionGroupSamplesSource.GetField("CreatedOn", ExplorerCustomField.CollectionGroupCreatedDate.GetTitle(), false).Select().Group();
-                collectionGroupUpdatedDate = collectionGroupSamplesSource.GetField("UpdatedOn", ExplorerCustomField.CollectionGroupUpdatedDate.GetTitle(), false).Select().Group();
+                collectionGroupCreatedDate = collectionGroupSamplesSource.GetField("CreatedOn", ExplorerCustomField.CollectionGroupCreatedOn.GetTitle(), false).Select().Group();
+                collectionGroupUpdatedDate = collectionGroupSamplesSource.GetField("UpdatedOn", ExplorerCustomField.CollectionGroupUpdatedOn.GetTitle(), false).Select().Group();
                 collectionGroupPendingSamples = collectionGroupSamplesSource.GetField("PendingCount", ExplorerCustomField.CollectionGroupPendingSamples.GetTitle(), false).Select().Group();
                 collectionGroupCollectedSamples = collectionGroupSamplesSource.GetField("CollectedCount", ExplorerCustomField.CollectionGroupCollectedSamples.GetTitle(), false).Select().Group();
                 collectionGroupNotCollectedSamples = collectionGroupSamplesSource.GetField("NotCollectedCount", ExplorerCustomField.CollectionGroupNotCollectedSamples.GetTitle(), false).Select().Group();
@@ -334,8 +334,8 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
                         {
                             var displayMode = default(DisplayMode);
                             var columnType = default(ColumnType);
-                            EnumUtils.TryGetByTitle(fieldModel.DisplayMode, ref displayMode);
-                            EnumUtils.TryGetByTitle(fieldModel.DataType, ref columnType);
+                            EnumUtils.TryGetByTitle(fieldModel.DisplayMode, out displayMode);
+                            EnumUtils.TryGetByTitle(fieldModel.DataType, out columnType);
 
                             if (paramObject.ContextFilter != null && paramObject.ContextFilter.ContainsKey(item))
                             {
@@ -393,8 +393,8 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
             {
                 var displayMode = default(DisplayMode);
                 var columnType = default(ColumnType);
-                EnumUtils.TryGetByTitle(groupField.DisplayMode, ref displayMode);
-                EnumUtils.TryGetByTitle(groupField.DataType, ref columnType);
+                EnumUtils.TryGetByTitle(groupField.DisplayMode, out displayMode);
+                EnumUtils.TryGetByTitle(groupField.DataType, out columnType);
                 // The batchName context filter is applied to groupBase, the group value, whatever
                 // groupBy is, and must hold a JSON object.
                 var groups = (JObject)paramObject.ContextFilter.FirstOrDefault(x => x.Key.Equals(FilterBatchName)).Value;
@@ -442,7 +442,7 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
                         {
                             // With no null present the original list is passed unchanged; the long
                             // copy above is used only to find and drop the null.
-                            query.Filter.AddIn<object>(groupBase, paramObject.CheckedGroups);
+                            query.Filter.AddIn(groupBase, paramObject.CheckedGroups);
                         }
                     }
                     else
@@ -467,7 +467,7 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
                         }
                         else
                         {
-                            query.Filter.AddIn<object>(groupBase, paramObject.CheckedGroups);
+                            query.Filter.AddIn(groupBase, paramObject.CheckedGroups);
                         }
                     }
                 }
@@ -491,9 +491,9 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
                 this.AddUserExtension("gr2", FieldNameGroupValue, "logus", "logex", "logup", "INITIALS");
             }
 
-            if (groupBy == ExplorerCustomField.DatamartGroupBy.GetTitle())
+            if (groupBy == ExplorerCustomField.QaqcBatch.GetTitle())
             {
-                this.AddUserExtension("gr2", ExplorerCustomField.BatchUser.GetTitle(), "qaqcus", "qaqcex", "qaqcup", "INITIALS");
+                this.AddUserExtension("gr2", ExplorerCustomField.QaQcBatchUser.GetTitle(), "qaqcus", "qaqcex", "qaqcup", "INITIALS");
             }
 
             if (paramObject.ContextFilter != null)
@@ -504,9 +504,9 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
                     // gives a lower bound, to alone an upper bound, and neither adds no filter.
                     var samplesCountRange = JsonConvert.DeserializeObject<Range<float?>>(((JObject)paramObject.ContextFilter[FieldNameSamplesCount]).ToString());
 
-                    // bypassAlias reads the column by the name the inner query gave it, since
+                    // The column is read through gr2 by the name the inner query gave it, since
                     // these columns exist only as output aliases of "gr".
-                    var field = groupsDbName.GetField(FieldNameSamplesCount, bypassAlias: true);
+                    var field = groupsDbName.GetField(FieldNameSamplesCount);
 
                     if (samplesCountRange.From.HasValue && samplesCountRange.To.HasValue)
                     {
@@ -528,7 +528,7 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
                     // The last modified range follows the same rules as the count range, with
                     // nullable DateTime bounds.
                     var range = JsonConvert.DeserializeObject<Range<DateTime?>>(((JObject)rangeValue).ToString());
-                    var lastModifiedField = groupsDbName.GetField(FieldNameLastModified, bypassAlias: true);
+                    var lastModifiedField = groupsDbName.GetField(FieldNameLastModified);
 
                     if (range.From.HasValue && range.To.HasValue)
                     {
@@ -549,21 +549,21 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
             // by batch.
             if (FilterBatchName.Equals(paramObject.SortField, StringComparison.InvariantCultureIgnoreCase))
             {
-                groupsDbName.GetField(FieldNameGroupValue, bypassAlias: true).Sort(paramObject.SortDirection);
+                groupsDbName.GetField(FieldNameGroupValue).Sort(paramObject.SortDirection);
             }
             else if (new[] { FieldNameLastModified, FieldNameSamplesCount }.Contains(paramObject.SortField, StringComparer.InvariantCultureIgnoreCase))
             {
                 // Only whitelisted names reach the sort, and a sort field is whitelisted only
                 // under its own groupBy, so other values cannot name a column that is not there.
-                groupsDbName.GetField(paramObject.SortField, bypassAlias: true).Sort(paramObject.SortDirection.Trim());
+                groupsDbName.GetField(paramObject.SortField).Sort(paramObject.SortDirection.Trim());
             }
             else if (
-                groupBy == ExplorerCustomField.DatamartGroupBy.GetTitle() && 
+                groupBy == ExplorerCustomField.QaqcBatch.GetTitle() && 
                 new[] { FilterBatchNumber, FilterBatchTest, FilterBatchDate, FilterBatchUser, FilterQaSample }
                 .Contains(paramObject.SortField, StringComparer.InvariantCultureIgnoreCase)
             )
             {
-                groupsDbName.GetField(paramObject.SortField, bypassAlias: true).Sort(paramObject.SortDirection.Trim());
+                groupsDbName.GetField(paramObject.SortField).Sort(paramObject.SortDirection.Trim());
             }
             else if (
                 groupBy == FilterCollectionGroupId &&
@@ -577,13 +577,13 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
             {
                 // The log batch field is missing from this list, so a sort on it falls through to
                 // the default.
-                groupsDbName.GetField(paramObject.SortField, bypassAlias: true).Sort(paramObject.SortDirection.Trim());
+                groupsDbName.GetField(paramObject.SortField).Sort(paramObject.SortDirection.Trim());
             }
             else
             {
                 // Anything else sorts by group value ascending, which keeps paging stable across
                 // requests.
-                groupsDbName.GetField(FieldNameGroupValue, bypassAlias: true).Sort(SortOrder.Asc.GetTitle());
+                groupsDbName.GetField(FieldNameGroupValue).Sort(SortOrder.Asc.GetTitle());
             }
 
             // The total is wrapped before paging so it counts every group that passed the filters,

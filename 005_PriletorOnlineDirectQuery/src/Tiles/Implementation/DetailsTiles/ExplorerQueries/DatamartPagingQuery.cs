@@ -96,7 +96,7 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
                     string innerSourceSql = "(SELECT BATCH_INDEX AS BatchIndex, BATCH_SAMPNO FROM BATCHSAMPS WHERE BATCH_NAME = " + logBatchName + ")";
                     // An inner join keeps only samples that belong to the chosen batch, ordered by
                     // their position in it.
-                    QSource innerJoinSource = AddSource(QJoin.INNER, innerSourceSql, "idx", "dmf.SAMPNO = idx.BATCH_SAMPNO");
+                    QSource innerJoinSource = AddSource(QJoin.Inner, innerSourceSql, "idx", "dmf.SAMPNO = idx.BATCH_SAMPNO");
                     innerJoinSource.GetField("BatchIndex").Select().Sort("ASC");
                     // Samples with the same batch index are ordered newest submitted first.
                     mainSource.GetField("Submitted").Sort(SortOrder.Desc.GetTitle());
@@ -112,7 +112,7 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
                 // samples whose state has no StateMaster row.
                 if (paramObject.SortField.Equals(SampleMapping.Map[SampleField.CurrentState].WebName))
                 {
-                    QSource joinSource = AddSource(QJoin.INNER, "StateMaster", "stM", "stM.StateName = currentState");
+                    QSource joinSource = AddSource(QJoin.Inner, "StateMaster", "stM", "stM.StateName = currentState");
                     joinSource.GetField("SortOrder").Select().Sort(SafeSortDirection(paramObject.SortDirection));
                 }
 

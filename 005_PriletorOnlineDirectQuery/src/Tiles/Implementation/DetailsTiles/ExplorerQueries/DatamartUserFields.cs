@@ -76,9 +76,9 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
                 mainSource.GetField("sortValue").Sort("ASC");
                 // Each extension is an inner join, so a row whose login, modifier or validator
                 // user has no extension or upload is dropped.
-                this.AddUserExtension("page", ExplorerCustomField.UserFieldLogin.GetTitle(), "logus", "logex", "logup");
-                this.AddUserExtension("page", ExplorerCustomField.UserFieldModifier.GetTitle(), "modus", "modex", "modup");
-                this.AddUserExtension("page", ExplorerCustomField.UserFieldValidator.GetTitle(), "valus", "valex", "valup");
+                this.AddUserExtension("page", ExplorerCustomField.LoginUser.GetTitle(), "logus", "logex", "logup");
+                this.AddUserExtension("page", ExplorerCustomField.ModUser.GetTitle(), "modus", "modex", "modup");
+                this.AddUserExtension("page", ExplorerCustomField.ValUser.GetTitle(), "valus", "valex", "valup");
                 // This is also an inner join, so samples in no QA/QC batch drop out of the page.
                 this.AddQaQcBatchExtension("page", "SAMPNO");
             }

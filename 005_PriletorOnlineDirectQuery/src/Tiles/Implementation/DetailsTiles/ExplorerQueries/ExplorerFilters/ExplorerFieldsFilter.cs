@@ -24,7 +24,7 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
         private readonly QSource SourceMain;
         private readonly IEnumerable<FieldModel> Fields;
 
-        public ExplorerFieldsFilter(ISamplePageEngine paramObject, QSource sourceMain, IEnumerable<FieldModel> fields, DynamicParameters dynamicParameters, bool isOracle) : base(dynamicParameters, isOracle, QJumper.None)
+        public ExplorerFieldsFilter(ISamplePageEngine paramObject, QSource sourceMain, IEnumerable<FieldModel> fields, DynamicParameters dynamicParameters, bool isOracle) : base(dynamicParameters, isOracle, QJumper.And)
         {
             ParamObject = paramObject;
             SourceMain = sourceMain;
@@ -56,7 +56,7 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
             DisplayMode displayMode;
             ColumnType columnType;
             // Fields from the Batcode and Sample tables are skipped in this loop.
-            foreach (FieldModel model in Fields.Where(f => f.TableName != ExplorerTable.Batcode.GetTitle()
+            foreach (FieldModel model in Fields.Where(f => f.TableName != ExplorerTable.Batches.GetTitle()
                                                            && f.TableName != ExplorerTable.Sample.GetTitle()))
             {
                 // TryGetByTitle leaves the default enum value when a title is unknown, and the
@@ -90,14 +90,14 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
             // An alias that is not a known custom field gets the enum default; the check is only
             // for SampleState.
             EnumUtils.TryGetByTitle(field.FieldAlias, out customField);
-            if (customField == ExplorerCustomField.SampleState)
+            if (customField == ExplorerCustomField.Status)
             {
                 if (filterValue is JArray)
                 {
                     // Sample state filters use numeric state indexes, either as a list for IN or
                     // as a single value.
                     int[] stateIndexes = ((JArray) filterValue).Select(x => (int) x).ToArray();
-                    AddIn<int>(field, stateIndexes);
+                    AddIn(field, stateIndexes);
                 }
                 else
                 {

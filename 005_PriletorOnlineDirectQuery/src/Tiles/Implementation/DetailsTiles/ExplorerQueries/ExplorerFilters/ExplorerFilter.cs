@@ -22,7 +22,7 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
         private readonly ISamplePageEngine ParamObject;
         private readonly string mainTableAlias;
         
-        public RootLogBatchFilter(QField logBatchField, ISamplePageEngine paramObject, DynamicParameters dynamicParameters, bool isOracle, string alias = "main") : base(dynamicParameters, isOracle, QJumper.OR)
+        public RootLogBatchFilter(QField logBatchField, ISamplePageEngine paramObject, DynamicParameters dynamicParameters, bool isOracle, string alias = "main") : base(dynamicParameters, isOracle, QJumper.Or)
         {
             LogBatchField = logBatchField;
             ParamObject = paramObject;
@@ -62,7 +62,7 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
         private readonly ISamplePageEngine ParamObject;
         private readonly string mainTableAlias;
         
-        public RootQaqcBatchFilter(ISamplePageEngine paramObject, DynamicParameters dynamicParameters, bool isOracle, string alias = "main") : base(dynamicParameters, isOracle, QJumper.OR)
+        public RootQaqcBatchFilter(ISamplePageEngine paramObject, DynamicParameters dynamicParameters, bool isOracle, string alias = "main") : base(dynamicParameters, isOracle, QJumper.Or)
         {
             ParamObject = paramObject;
             mainTableAlias = alias; 
@@ -118,7 +118,7 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
                 // Null entries are kept, because a null in the list means "also match empty".
                 IEnumerable<object> jArray = ((Newtonsoft.Json.Linq.JArray)filterValue).Select(x => ((Newtonsoft.Json.Linq.JValue)x).Value);
 
-                if (displayMode == Online.Common.Enums.DisplayMode.Dashboard)
+                if (displayMode == Online.Common.Enums.DisplayMode.Group)
                 {
                     // In dashboard mode the list is handed to OwnerGroupsFilter, and every entry
                     // is cast to string.
@@ -132,7 +132,7 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
                 {
                     // Values and the null check go into a single OR group, so a row matches a
                     // listed value or an empty column.
-                    var filterOR = base.AddFilter(QJumper.OR);
+                    var filterOR = base.AddFilter(QJumper.Or);
 
                     if (jArray.Any(x => x != null))
                     {
@@ -141,7 +141,7 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
 
                     if (jArray.Any(x => x == null))
                     {
-                        filterOR.AddIsNull(field, columnType == Priletor.Online.Enums.ColumnType.Boolean);
+                        filterOR.AddIsNull(field, columnType == Priletor.Online.Enums.ColumnType.Smallint);
                     }
                 }
             }
@@ -149,9 +149,9 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
             {
                 // Only the range display modes read the object as From/To; any other object is
                 // read as a value with a null flag.
-                if (displayMode == Online.Common.Enums.DisplayMode.DateRange ||
-                           displayMode == Online.Common.Enums.DisplayMode.NumberRange ||
-                           displayMode == Online.Common.Enums.DisplayMode.BooleanRange)
+                if (displayMode == Online.Common.Enums.DisplayMode.Date ||
+                           displayMode == Online.Common.Enums.DisplayMode.Range ||
+                           displayMode == Online.Common.Enums.DisplayMode.DueDate)
                 {
                     AddFilterByRange(field, (Newtonsoft.Json.Linq.JObject)filterValue);
                 }
@@ -193,7 +193,7 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
             NullFilterable<object> nullFilterable = Newtonsoft.Json.JsonConvert.DeserializeObject<NullFilterable<object>>(jObject.ToString());
                                 // With IsNull set, the value and the null check are joined with OR
                                 // (value or empty); otherwise with AND (value and not empty).
-                                var filterOR = this.AddFilter(nullFilterable.IsNull ? QJumper.OR : QJumper.AND);
+                                var filterOR = this.AddFilter(nullFilterable.IsNull ? QJumper.Or : QJumper.And);
 
                                 if (nullFilterable.Value != null)
                                 {
@@ -202,11 +202,11 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
 
                                 if (nullFilterable.IsNull)
                                 {
-                                    filterOR.AddIsNull(field, columnType == Priletor.Online.Enums.ColumnType.Boolean);
+                                    filterOR.AddIsNull(field, columnType == Priletor.Online.Enums.ColumnType.Smallint);
                                 }
                                 else
                                 {
-                                    filterOR.AddIsNotNull(field, columnType == Online.Enums.ColumnType.Boolean);
+                                    filterOR.AddIsNotNull(field, columnType == Online.Enums.ColumnType.Smallint);
                                 }
         }
         /// <summary>
