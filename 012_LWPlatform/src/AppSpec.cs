@@ -1,4 +1,3 @@
-using LWErrorHandler;
 using System;
 using System.Xml;
 using System.Windows.Forms;

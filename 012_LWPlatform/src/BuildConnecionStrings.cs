@@ -3,7 +3,6 @@ using System.Linq;
 using System.Data;
 using System.ServiceModel;
 using PRILETOR.LWServiceDataContracts;
-using LWErrorHandler;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
 namespace LWPlatform
@@ -135,27 +134,27 @@ namespace LWPlatform
                 PRILETOR.LWServiceDataContracts.LWError myLWError = faultEx.Detail;
                 if (myLWError != null)
                 {
-                    LWErrorHandler.LWErrorHandler.LogErrorToDB(myLWError.ErrorMessage, Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.USER.ToString(), myLWError.ApplicationName, myLWError.AssemblyName, myLWError.AssemblyVersion, myLWError.ClassName, myLWError.MethodName);
+                    LWErrorHandler.LogErrorToDB(myLWError.ErrorMessage, Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.USER.ToString(), myLWError.ApplicationName, myLWError.AssemblyName, myLWError.AssemblyVersion, myLWError.ClassName, myLWError.MethodName);
                 }
             }
             catch (FaultException ex)//specific to WCF
             {
-                LWErrorHandler.LWErrorHandler.LogErrorToDB(ex, Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.USER.ToString());
+                LWErrorHandler.LogErrorToDB(ex, Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.USER.ToString());
 
             }
             catch (CommunicationObjectFaultedException comFaultEx)
             {
-                LWErrorHandler.LWErrorHandler.LogErrorToDB(comFaultEx, Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.USER.ToString());
+                LWErrorHandler.LogErrorToDB(comFaultEx, Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.USER.ToString());
 
             }
             catch (CommunicationException comEx)
             {
-                LWErrorHandler.LWErrorHandler.LogErrorToDB(comEx, Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.USER.ToString());
+                LWErrorHandler.LogErrorToDB(comEx, Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.USER.ToString());
             }
             catch (Exception ex)
             {
                 // Unexpected errors are logged to a file rather than the database.
-                LWErrorHandler.LWErrorHandler.LogErrorToFile(ex, Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.USER.ToString());
+                LWErrorHandler.LogErrorToFile(ex, Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.USER.ToString());
                 return dt;
             }
             finally

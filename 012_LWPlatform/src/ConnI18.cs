@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using Microsoft.Win32;
-using PRILETOR.Utilities.LWErrorHandler;
-using PRILETOR.Utilities.LWUtilityClass;
 
 namespace LWPlatform
 {

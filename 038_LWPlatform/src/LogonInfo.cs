@@ -901,8 +901,18 @@ namespace LWPlatform
     }
 
     
+    /// <summary>
+    /// Session types are bit flags: LogonForm ORs the allowed modes into one mask and tests the
+    /// user's type against it. The numbers are the USERHEAD.USER_CLASS codes (2, 4, 8, 16; 8 is
+    /// the default class), so each class name shares its value with the mode it needs.
+    /// </summary>
+    [Flags]
     public enum SessionType
     {
+        /// <summary>
+        /// No mode.
+        /// </summary>
+        None = 0,
         /// <summary>
         ///  Old Explorer Method of Launching LIMS
         /// </summary>
@@ -918,6 +928,24 @@ namespace LWPlatform
         /// <summary>
         /// Automation session.
         /// </summary>
-        AUTOMATION = 0x0010
+        AUTOMATION = 0x0010,
+
+        // The mode names LogonForm passes in ("READ ONLY", "LOGIN", "FULL", "AUTOMATION").
+        ReadOnly = EXPLORER,
+        Login = LOGIN,
+        Full = DESKTOP,
+        Automation = AUTOMATION,
+
+        // User classes read from USER_CLASS by the desktop logon.
+        REPORT = EXPLORER,
+        NONBENCH = LOGIN,
+        ANALYTIC = DESKTOP,
+        ADMIN = AUTOMATION,
+
+        // User classes read from USER_CLASS by the web logon.
+        PUBLIC = EXPLORER,
+        NODELOCKED = LOGIN,
+        FLOATER = DESKTOP,
+        ALSONLY = AUTOMATION
     }    
 }
