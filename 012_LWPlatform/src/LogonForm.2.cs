@@ -4,6 +4,7 @@ using System.Data;
 using System.ServiceModel;
 using System.Windows.Forms;
 using PRILETOR.LWServiceDataContracts;
+using PRILETOR.LWActivityMonitor;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
 namespace LWPlatform

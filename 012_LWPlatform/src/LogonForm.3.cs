@@ -11,7 +11,6 @@ using System.Reflection;
 using System.DirectoryServices;
 using System.Linq;
 
-using PRILETOR.Session;
 using PRILETOR.LWALSContract;
 using PRILETOR.LWServiceDataContracts;
 using System.Security.Cryptography;

@@ -6,13 +6,8 @@ using System.ServiceModel;
 using System.IO;
 using System.Reflection;
 
-using PRILETOR.LWPlatform.Utility;
 using PRILETOR.LWServiceDataContracts;
-using PRILETOR.LWConnector;
 using PRILETOR.LWALSContract;
-using PRILETOR.LWLicenseManagement;
-using PRILETOR.LWSessionManagement;
-using PRILETOR.LWActivityMonitor.Services;
 
 namespace LWPlatform
 {
@@ -94,14 +89,14 @@ namespace LWPlatform
 
                                 // Only the part before the first '|' is sent as the workstation
                                 // ID. For example "WS01|abc" becomes "WS01".
-                                string[] workstationIDSplit = LWSessionManagement.LWSessionManagement.WorkStationID.Split('|');
+                                string[] workstationIDSplit = LWSessionManagement.WorkStationID.Split('|');
                                 if (workstationIDSplit.Length > 0)
                                 {
                                     theLWUser.WorkstationID = workstationIDSplit[0];
                                 }
                                 else
                                 {
-                                    theLWUser.WorkstationID = LWSessionManagement.LWSessionManagement.WorkStationID;
+                                    theLWUser.WorkstationID = LWSessionManagement.WorkStationID;
                                 }
 
                                 // theLWUser is passed by ref, so the service may fill in or
@@ -150,7 +145,7 @@ namespace LWPlatform
                     // detail nothing is logged.
                     if (lwErrorException != null)
                     {
-                        LWErrorHandler.LWErrorHandler.LogErrorToDB(lwErrorException.ErrorMessage, Error.SECURITY_LEVEL.Medium.ToString(),
+                        LWErrorHandler.LogErrorToDB(lwErrorException.ErrorMessage, Error.SECURITY_LEVEL.Medium.ToString(),
                                                  Error.LOG_TYPE.Error.ToString(), lwErrorException.ApplicationName, lwErrorException.AssemblyName,
                                                  lwErrorException.AssemblyVersion, lwErrorException.ClassName,
                                                  "Method:" + lwErrorException.MethodName + ", ServiceName:Authentication, ExceptionType:FaultException<LWError>");
@@ -203,7 +198,7 @@ namespace LWPlatform
             {
                 // Any other failure, such as a bad registry value, ends up here. It is logged to
                 // file and the user is shown the no-databases message, whatever the actual cause.
-                LWErrorHandler.LWErrorHandler.LogErrorToFile(Localize.GetLocalText(13055, "No Priletor databases available for user.") + " " + Localize.GetLocalText(0, "Exception") + ":" +  ex.Message, Error.SECURITY_LEVEL.Medium.ToString(), Error.LOG_TYPE.File.ToString(), Assembly.GetExecutingAssembly().GetName().Name, Assembly.GetExecutingAssembly().GetName().Name, Assembly.GetEntryAssembly().GetName().Version.ToString(), this.GetType().Name, MethodInfo.GetCurrentMethod().Name);
+                LWErrorHandler.LogErrorToFile(Localize.GetLocalText(13055, "No Priletor databases available for user.") + " " + Localize.GetLocalText(0, "Exception") + ":" +  ex.Message, Error.SECURITY_LEVEL.Medium.ToString(), Error.LOG_TYPE.File.ToString(), Assembly.GetExecutingAssembly().GetName().Name, Assembly.GetExecutingAssembly().GetName().Name, Assembly.GetEntryAssembly().GetName().Version.ToString(), this.GetType().Name, MethodInfo.GetCurrentMethod().Name);
 
                 System.Windows.Forms.MessageBox.Show(Localize.GetLocalText(13055, "No Priletor databases available for user."), Localize.GetLocalText(9391, "PRILETOR"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
@@ -233,7 +228,7 @@ namespace LWPlatform
             }
             catch (System.Exception ex)
             {
-                LWErrorHandler.LWErrorHandler.LogErrorToFile(ex, Error.SECURITY_LEVEL.Low.ToString(), Error.LOG_TYPE.Warning.ToString());
+                LWErrorHandler.LogErrorToFile(ex, Error.SECURITY_LEVEL.Low.ToString(), Error.LOG_TYPE.Warning.ToString());
             }
         }
 
@@ -259,7 +254,7 @@ namespace LWPlatform
                 {
                     // The same rule as for sign-on: only the text before the first '|' identifies
                     // the workstation.
-                    string[] workstationIDSplit = LWSessionManagement.LWSessionManagement.WorkStationID.Split('|');
+                    string[] workstationIDSplit = LWSessionManagement.WorkStationID.Split('|');
 
                     // Get registry propertyies
                     theLWRegistry = theAuthenticationProxy.GetRegistryDetail(databaseName);
@@ -271,7 +266,7 @@ namespace LWPlatform
                     }
                     else
                     {
-                        theLWWorkstationException = theAuthenticationProxy.GetWorkstationException(LWSessionManagement.LWSessionManagement.WorkStationID);
+                        theLWWorkstationException = theAuthenticationProxy.GetWorkstationException(LWSessionManagement.WorkStationID);
                     }
 
                     // Get user exception properties
@@ -295,7 +290,7 @@ namespace LWPlatform
                     lwErrorException = ex.Detail;
                     if (lwErrorException != null)
                     {
-                        LWErrorHandler.LWErrorHandler.LogErrorToDB(lwErrorException.ErrorMessage, Error.SECURITY_LEVEL.Medium.ToString(),
+                        LWErrorHandler.LogErrorToDB(lwErrorException.ErrorMessage, Error.SECURITY_LEVEL.Medium.ToString(),
                                                  Error.LOG_TYPE.Error.ToString(), lwErrorException.ApplicationName, lwErrorException.AssemblyName,
                                                  lwErrorException.AssemblyVersion, lwErrorException.ClassName,
                                                  "Method:" + lwErrorException.MethodName + ", ServiceName:Authentication, ExceptionType:FaultException<LWError>");
@@ -373,7 +368,7 @@ namespace LWPlatform
                 if (!Directory.Exists(LWAuthenticateUtility.FixPath(AppSpec.ControlFilePath)))
                 {
                     MessageBox.Show(Localize.GetLocalText(0, "Path does not exist"), Localize.GetLocalText(0, "Logon Form"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
-                    LWErrorHandler.LWErrorHandler.LogErrorToFile(Localize.GetLocalText(0, "Path does not exist"), Error.SECURITY_LEVEL.Medium.ToString(), Error.LOG_TYPE.Information.ToString(), System.Windows.Forms.Application.ProductName, Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().FullName, "LogonForm.cs", "LogonForm");
+                    LWErrorHandler.LogErrorToFile(Localize.GetLocalText(0, "Path does not exist"), Error.SECURITY_LEVEL.Medium.ToString(), Error.LOG_TYPE.Information.ToString(), System.Windows.Forms.Application.ProductName, Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().FullName, "LogonForm.cs", "LogonForm");
                     isControlFileExist = false;
                 }
                 else
@@ -386,7 +381,7 @@ namespace LWPlatform
                         if (!File.Exists(Convert.ToString(dirs[0])))
                         {
                             MessageBox.Show("Control file not found", "Logon Form", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
-                            LWErrorHandler.LWErrorHandler.LogErrorToFile("Control file not found", Error.SECURITY_LEVEL.Medium.ToString(), Error.LOG_TYPE.Information.ToString(), System.Windows.Forms.Application.ProductName, Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().FullName, "LogonForm.cs", "LogonForm");
+                            LWErrorHandler.LogErrorToFile("Control file not found", Error.SECURITY_LEVEL.Medium.ToString(), Error.LOG_TYPE.Information.ToString(), System.Windows.Forms.Application.ProductName, Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().FullName, "LogonForm.cs", "LogonForm");
                             isControlFileExist = false;
                         }   
                     }
@@ -394,7 +389,7 @@ namespace LWPlatform
                     {
                         // No matching file in an existing folder counts as a missing control file.
                         MessageBox.Show("Control file not found", "Logon Form", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
-                        LWErrorHandler.LWErrorHandler.LogErrorToFile("Control file not found", Error.SECURITY_LEVEL.Medium.ToString(), Error.LOG_TYPE.Information.ToString(), System.Windows.Forms.Application.ProductName, Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().FullName, "LogonForm.cs", "LogonForm");
+                        LWErrorHandler.LogErrorToFile("Control file not found", Error.SECURITY_LEVEL.Medium.ToString(), Error.LOG_TYPE.Information.ToString(), System.Windows.Forms.Application.ProductName, Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().FullName, "LogonForm.cs", "LogonForm");
                         isControlFileExist = false;
                     }
                 }
@@ -515,7 +510,7 @@ namespace LWPlatform
             {
                 // Any exception while connecting is logged as a warning and reported only as
                 // false. The caller gets no exception.
-                LWErrorHandler.LWErrorHandler.LogErrorToFile(ex.Message, Error.SECURITY_LEVEL.Medium.ToString(), Error.LOG_TYPE.Warning.ToString(), System.Windows.Forms.Application.ProductName, Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().FullName, "LogonForm.cs", "InitializeSingletonObject");
+                LWErrorHandler.LogErrorToFile(ex.Message, Error.SECURITY_LEVEL.Medium.ToString(), Error.LOG_TYPE.Warning.ToString(), System.Windows.Forms.Application.ProductName, Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().FullName, "LogonForm.cs", "InitializeSingletonObject");
                 return false;
             }
 

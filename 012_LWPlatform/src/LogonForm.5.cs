@@ -7,14 +7,8 @@ using System.Windows.Forms;
 using System.ServiceModel;
 using System.Reflection;
 
-using LWUtilityClass;
-using PRILETOR.LWServiceConnector;
-using PRILETOR.LWServiceInterface;
-using LWSessionManagement;
 using PRILETOR.LWALSContract;
 using PRILETOR.LWServiceDataContracts;
-using PRILETOR.AuthZ;
-using LWErrorHandler;
 
 namespace LWPlatform
 {
@@ -39,7 +33,7 @@ namespace LWPlatform
             {
                 // The expiry reminder is shown only on a fresh logon from the logon form, not when
                 // this workstation already has a running session.
-                if (!theSessionProxy.IsSessionRunning(LWSessionManagement.LWSessionManagement.WorkStationID, ref theLWUser) && LogonInfo.IsLogonForm)
+                if (!theSessionProxy.IsSessionRunning(LWSessionManagement.WorkStationID, out theLWUser) && LogonInfo.IsLogonForm)
                 {
                     DateTime lwExpDate = DateTime.Parse(LogonInfo.CtlExpiryDate);
                     // Whole days between today's date and the expiry date, with time of day
@@ -51,8 +45,8 @@ namespace LWPlatform
                     // most five times as expiry nears, not on every logon.
                     if (expiresInDays == 30 || expiresInDays == 15 || expiresInDays == 7 || expiresInDays == 3 || expiresInDays == 1)
                     {
-                        strMessage = LWI18N.Localize.GetLocalText(0, "Your PRILETOR license is about to expire in " + expiresInDays + " day(s). Please contact support@vendor.example to renew it.");
-                        MessageBox.Show(this, strMessage, LWI18N.Localize.GetLocalText(0, "PRILETOR") + " - " + LWI18N.Localize.GetLocalText(0, "License"), MessageBoxButtons.OK, MessageBoxIcon.Information);
+                        strMessage = Localize.GetLocalText(0, "Your PRILETOR license is about to expire in " + expiresInDays + " day(s). Please contact support@vendor.example to renew it.");
+                        MessageBox.Show(this, strMessage, Localize.GetLocalText(0, "PRILETOR") + " - " + Localize.GetLocalText(0, "License"), MessageBoxButtons.OK, MessageBoxIcon.Information);
                     }
                 }
 
@@ -63,7 +57,7 @@ namespace LWPlatform
                 // current session type, with Full as the default.
                 if (lstMode.Count == 0)
                 {
-                    if (!theSessionProxy.IsWorkstationSessionRunning(LWSessionManagement.LWSessionManagement.WorkStationID))
+                    if (!theSessionProxy.IsWorkstationSessionRunning(LWSessionManagement.WorkStationID))
                     {
                         lstMode.Add((SessionType)Enum.Parse(typeof(SessionType), modeDictionary["FULL"]));
                     }
@@ -132,7 +126,7 @@ namespace LWPlatform
                 // was filled with one entry above.
                 strLicenseRequired = strLicenseRequired.Substring(0, strLicenseRequired.LastIndexOf("/"));
 
-                strLicenseRequired = strLicenseRequired + " " + LWI18N.Localize.GetLocalText(0, "license required");
+                strLicenseRequired = strLicenseRequired + " " + Localize.GetLocalText(0, "license required");
 
                 if (LogonInfo.Session_Type != SessionType.Full)
                 {
@@ -142,8 +136,8 @@ namespace LWPlatform
                     // any seat is counted.
                     if ((combinedMode & LogonInfo.Session_Type) != LogonInfo.Session_Type)
                     {
-                        MessageBox.Show(this, strLicenseRequired, LWI18N.Localize.GetLocalText(0, "PRILETOR"), MessageBoxButtons.OK, MessageBoxIcon.Information);
-                        LWErrorHandler.LWErrorHandler.LogErrorToFile(LWI18N.Localize.GetLocalText(0, "PRILETOR") + "-" + strLicenseRequired, Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.INFO.ToString(), Application.ProductName, Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().FullName, "LogonForm.cs", "CheckLicense");
+                        MessageBox.Show(this, strLicenseRequired, Localize.GetLocalText(0, "PRILETOR"), MessageBoxButtons.OK, MessageBoxIcon.Information);
+                        LWErrorHandler.LogErrorToFile(Localize.GetLocalText(0, "PRILETOR") + "-" + strLicenseRequired, Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.INFO.ToString(), Application.ProductName, Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().FullName, "LogonForm.cs", "CheckLicense");
                         return false;
                     }
                 }
@@ -172,7 +166,7 @@ namespace LWPlatform
                 // and iSiteLicensesUsed stays 0. Any configured site seat then counts as free.
                 try
                 {
-                    iSiteLicensesUsed = theLicenseProxy.GetSiteSessionAllocatedCount(LWSessionManagement.LWSessionManagement.WorkStationID, strDatabaseName, LogonInfo.Session_Type.ToString(), LogonInfo.UserSite);
+                    iSiteLicensesUsed = theLicenseProxy.GetSiteSessionAllocatedCount(LWSessionManagement.WorkStationID, strDatabaseName, LogonInfo.Session_Type.ToString(), LogonInfo.UserSite);
                 }
                 catch (FaultException<LWError> fex)
                 {
@@ -180,14 +174,14 @@ namespace LWPlatform
 
                     if (theLWError != null)
                     {
-                        LWErrorHandler.LWErrorHandler.LogErrorToDB(theLWError.ErrorMessage, Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.ERROR.ToString(), theLWError.ApplicationName, theLWError.AssemblyName, theLWError.AssemblyVersion, theLWError.ClassName, "Method:" + theLWError.MethodName + ", ServiceName:License, ExceptionType:FaultException<LWError>");
+                        LWErrorHandler.LogErrorToDB(theLWError.ErrorMessage, Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.ERROR.ToString(), theLWError.ApplicationName, theLWError.AssemblyName, theLWError.AssemblyVersion, theLWError.ClassName, "Method:" + theLWError.MethodName + ", ServiceName:License, ExceptionType:FaultException<LWError>");
                     }
                 }
                 catch (FaultException faultEx)
                 {
                     if (theConnectPlatformService.ReConnectedLicenseServiceIfFaulted(theLicenseProxy))
                     {
-                        iSiteLicensesUsed = theLicenseProxy.GetSiteSessionAllocatedCount(LWSessionManagement.LWSessionManagement.WorkStationID, strDatabaseName, LogonInfo.Session_Type.ToString(), LogonInfo.UserSite);
+                        iSiteLicensesUsed = theLicenseProxy.GetSiteSessionAllocatedCount(LWSessionManagement.WorkStationID, strDatabaseName, LogonInfo.Session_Type.ToString(), LogonInfo.UserSite);
                     }
                     else
                     {
@@ -198,7 +192,7 @@ namespace LWPlatform
                 {
                     if (theConnectPlatformService.ReConnectedLicenseServiceIfFaulted(theLicenseProxy))
                     {
-                        iSiteLicensesUsed = theLicenseProxy.GetSiteSessionAllocatedCount(LWSessionManagement.LWSessionManagement.WorkStationID, strDatabaseName, LogonInfo.Session_Type.ToString(), LogonInfo.UserSite);
+                        iSiteLicensesUsed = theLicenseProxy.GetSiteSessionAllocatedCount(LWSessionManagement.WorkStationID, strDatabaseName, LogonInfo.Session_Type.ToString(), LogonInfo.UserSite);
                     }
                     else
                     {
@@ -209,7 +203,7 @@ namespace LWPlatform
                 {
                     if (theConnectPlatformService.ReConnectedLicenseServiceIfFaulted(theLicenseProxy))
                     {
-                        iSiteLicensesUsed = theLicenseProxy.GetSiteSessionAllocatedCount(LWSessionManagement.LWSessionManagement.WorkStationID, strDatabaseName, LogonInfo.Session_Type.ToString(), LogonInfo.UserSite);
+                        iSiteLicensesUsed = theLicenseProxy.GetSiteSessionAllocatedCount(LWSessionManagement.WorkStationID, strDatabaseName, LogonInfo.Session_Type.ToString(), LogonInfo.UserSite);
                     }
                     else
                     {
@@ -221,20 +215,20 @@ namespace LWPlatform
                 // leaves iFloatingLicensesUsed at 0.
                 try
                 {
-                    iFloatingLicensesUsed = theLicenseProxy.GetSiteSessionAllocatedCount(LWSessionManagement.LWSessionManagement.WorkStationID, strDatabaseName, LogonInfo.Session_Type.ToString(), "FLOATING");
+                    iFloatingLicensesUsed = theLicenseProxy.GetSiteSessionAllocatedCount(LWSessionManagement.WorkStationID, strDatabaseName, LogonInfo.Session_Type.ToString(), "FLOATING");
                 }
                 catch (FaultException<LWError> fex)
                 {
                     if (theConnectPlatformService.ReConnectedLicenseServiceIfFaulted(theLicenseProxy))
                     {
-                        iFloatingLicensesUsed = theLicenseProxy.GetSiteSessionAllocatedCount(LWSessionManagement.LWSessionManagement.WorkStationID, strDatabaseName, LogonInfo.Session_Type.ToString(), "FLOATING");
+                        iFloatingLicensesUsed = theLicenseProxy.GetSiteSessionAllocatedCount(LWSessionManagement.WorkStationID, strDatabaseName, LogonInfo.Session_Type.ToString(), "FLOATING");
                     }
                     else
                     {
                         LWError theLWError = fex.Detail as LWError;
                         if (theLWError != null)
                         {
-                            LWErrorHandler.LWErrorHandler.LogErrorToDB(theLWError.ErrorMessage, Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.ERROR.ToString(), theLWError.ApplicationName, theLWError.AssemblyName, theLWError.AssemblyVersion, theLWError.ClassName, "Method:" + theLWError.MethodName + ", ServiceName:License, ExceptionType:FaultException<LWError>");
+                            LWErrorHandler.LogErrorToDB(theLWError.ErrorMessage, Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.ERROR.ToString(), theLWError.ApplicationName, theLWError.AssemblyName, theLWError.AssemblyVersion, theLWError.ClassName, "Method:" + theLWError.MethodName + ", ServiceName:License, ExceptionType:FaultException<LWError>");
                         }
                     }
                 }
@@ -242,7 +236,7 @@ namespace LWPlatform
                 {
                     if (theConnectPlatformService.ReConnectedLicenseServiceIfFaulted(theLicenseProxy))
                     {
-                        iFloatingLicensesUsed = theLicenseProxy.GetSiteSessionAllocatedCount(LWSessionManagement.LWSessionManagement.WorkStationID, strDatabaseName, LogonInfo.Session_Type.ToString(), "FLOATING");
+                        iFloatingLicensesUsed = theLicenseProxy.GetSiteSessionAllocatedCount(LWSessionManagement.WorkStationID, strDatabaseName, LogonInfo.Session_Type.ToString(), "FLOATING");
                     }
                     else
                     {
@@ -253,7 +247,7 @@ namespace LWPlatform
                 {
                     if (theConnectPlatformService.ReConnectedLicenseServiceIfFaulted(theLicenseProxy))
                     {
-                        iFloatingLicensesUsed = theLicenseProxy.GetSiteSessionAllocatedCount(LWSessionManagement.LWSessionManagement.WorkStationID, strDatabaseName, LogonInfo.Session_Type.ToString(), "FLOATING");
+                        iFloatingLicensesUsed = theLicenseProxy.GetSiteSessionAllocatedCount(LWSessionManagement.WorkStationID, strDatabaseName, LogonInfo.Session_Type.ToString(), "FLOATING");
                     }
                     else
                     {
@@ -264,7 +258,7 @@ namespace LWPlatform
                 {
                     if (theConnectPlatformService.ReConnectedLicenseServiceIfFaulted(theLicenseProxy))
                     {
-                        iFloatingLicensesUsed = theLicenseProxy.GetSiteSessionAllocatedCount(LWSessionManagement.LWSessionManagement.WorkStationID, strDatabaseName, LogonInfo.Session_Type.ToString(), "FLOATING");
+                        iFloatingLicensesUsed = theLicenseProxy.GetSiteSessionAllocatedCount(LWSessionManagement.WorkStationID, strDatabaseName, LogonInfo.Session_Type.ToString(), "FLOATING");
                     }
                     else
                     {
@@ -292,7 +286,7 @@ namespace LWPlatform
                     LogonInfo.SessionConsumedBySite = "FLOATING";
                     intRetVal = LWLicense.CheckApplicationLicense(strAppName, strDatabaseName, strOptionCode);
                 }
-                else if (!string.IsNullOrEmpty(LogonInfo.UserSite) && !theSessionProxy.IsSessionRunning(LWSessionManagement.LWSessionManagement.WorkStationID, ref theLWUser))
+                else if (!string.IsNullOrEmpty(LogonInfo.UserSite) && !theSessionProxy.IsSessionRunning(LWSessionManagement.WorkStationID, out theLWUser))
                 {
                     intRetVal = 5;
                 }
@@ -310,33 +304,33 @@ namespace LWPlatform
                 switch (intRetVal)
                 {
                     case 0:
-                        MessageBox.Show(this, LWI18N.Localize.GetLocalText(0, "License not available"), LWI18N.Localize.GetLocalText(0, "PRILETOR") + " - " + LWI18N.Localize.GetLocalText(0, "License"), MessageBoxButtons.OK, MessageBoxIcon.Information);
-                        LWErrorHandler.LWErrorHandler.LogErrorToFile(LWI18N.Localize.GetLocalText(0, "PRILETOR") + "-" + LWI18N.Localize.GetLocalText(0, "License not available"), Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.INFO.ToString(), Application.ProductName, Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().FullName, "LogonForm.cs", "CheckLicense");
+                        MessageBox.Show(this, Localize.GetLocalText(0, "License not available"), Localize.GetLocalText(0, "PRILETOR") + " - " + Localize.GetLocalText(0, "License"), MessageBoxButtons.OK, MessageBoxIcon.Information);
+                        LWErrorHandler.LogErrorToFile(Localize.GetLocalText(0, "PRILETOR") + "-" + Localize.GetLocalText(0, "License not available"), Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.INFO.ToString(), Application.ProductName, Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().FullName, "LogonForm.cs", "CheckLicense");
                         boolRetVal = false;
                         break;
                     case 1:
-                        MessageBox.Show(this, LWI18N.Localize.GetLocalText(0, "License has expired"), LWI18N.Localize.GetLocalText(0, "PRILETOR") + " - " + LWI18N.Localize.GetLocalText(0, "License"), MessageBoxButtons.OK, MessageBoxIcon.Information);
-                        LWErrorHandler.LWErrorHandler.LogErrorToFile(LWI18N.Localize.GetLocalText(0, "PRILETOR") + "-" + LWI18N.Localize.GetLocalText(0, "License has expired"), Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.INFO.ToString(), Application.ProductName, Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().FullName, "LogonForm.cs", "CheckLicense");
+                        MessageBox.Show(this, Localize.GetLocalText(0, "License has expired"), Localize.GetLocalText(0, "PRILETOR") + " - " + Localize.GetLocalText(0, "License"), MessageBoxButtons.OK, MessageBoxIcon.Information);
+                        LWErrorHandler.LogErrorToFile(Localize.GetLocalText(0, "PRILETOR") + "-" + Localize.GetLocalText(0, "License has expired"), Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.INFO.ToString(), Application.ProductName, Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().FullName, "LogonForm.cs", "CheckLicense");
                         boolRetVal = false;
                         break;
                     case 2:
-                        MessageBox.Show(this, LWI18N.Localize.GetLocalText(0, "The maximum number of licenses are currently in use"), LWI18N.Localize.GetLocalText(0, "PRILETOR") + " - " + LWI18N.Localize.GetLocalText(0, "License"), MessageBoxButtons.OK, MessageBoxIcon.Information);
-                        LWErrorHandler.LWErrorHandler.LogErrorToFile(LWI18N.Localize.GetLocalText(0, "PRILETOR") + "-" + LWI18N.Localize.GetLocalText(0, "The maximum number of licenses are currently in use"), Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.INFO.ToString(), Application.ProductName, Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().FullName, "LogonForm.cs", "CheckLicense");
+                        MessageBox.Show(this, Localize.GetLocalText(0, "The maximum number of licenses are currently in use"), Localize.GetLocalText(0, "PRILETOR") + " - " + Localize.GetLocalText(0, "License"), MessageBoxButtons.OK, MessageBoxIcon.Information);
+                        LWErrorHandler.LogErrorToFile(Localize.GetLocalText(0, "PRILETOR") + "-" + Localize.GetLocalText(0, "The maximum number of licenses are currently in use"), Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.INFO.ToString(), Application.ProductName, Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().FullName, "LogonForm.cs", "CheckLicense");
                         boolRetVal = false;
                         break;
                     case 3:
-                        MessageBox.Show(this, LWI18N.Localize.GetLocalText(0, "License not available") + ": " + strOptionCode, LWI18N.Localize.GetLocalText(0, "PRILETOR") + " - " + LWI18N.Localize.GetLocalText(0, "License"), MessageBoxButtons.OK, MessageBoxIcon.Information);
-                        LWErrorHandler.LWErrorHandler.LogErrorToFile(LWI18N.Localize.GetLocalText(0, "PRILETOR application") + "-" + LWI18N.Localize.GetLocalText(0, "License not available"), Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.INFO.ToString(), Application.ProductName, Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().FullName, "LogonForm.cs", "CheckLicense");
+                        MessageBox.Show(this, Localize.GetLocalText(0, "License not available") + ": " + strOptionCode, Localize.GetLocalText(0, "PRILETOR") + " - " + Localize.GetLocalText(0, "License"), MessageBoxButtons.OK, MessageBoxIcon.Information);
+                        LWErrorHandler.LogErrorToFile(Localize.GetLocalText(0, "PRILETOR application") + "-" + Localize.GetLocalText(0, "License not available"), Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.INFO.ToString(), Application.ProductName, Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().FullName, "LogonForm.cs", "CheckLicense");
                         boolRetVal = false;
                         break;
                     case 4:
-                        MessageBox.Show(this, LWI18N.Localize.GetLocalText(0, "License has expired") + ": " + strOptionCode, LWI18N.Localize.GetLocalText(0, "PRILETOR") + " - " + LWI18N.Localize.GetLocalText(0, "License"), MessageBoxButtons.OK, MessageBoxIcon.Information);
-                        LWErrorHandler.LWErrorHandler.LogErrorToFile(LWI18N.Localize.GetLocalText(0, "PRILETOR application") + "-" + LWI18N.Localize.GetLocalText(0, "License has expired"), Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.INFO.ToString(), Application.ProductName, Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().FullName, "LogonForm.cs", "CheckLicense");
+                        MessageBox.Show(this, Localize.GetLocalText(0, "License has expired") + ": " + strOptionCode, Localize.GetLocalText(0, "PRILETOR") + " - " + Localize.GetLocalText(0, "License"), MessageBoxButtons.OK, MessageBoxIcon.Information);
+                        LWErrorHandler.LogErrorToFile(Localize.GetLocalText(0, "PRILETOR application") + "-" + Localize.GetLocalText(0, "License has expired"), Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.INFO.ToString(), Application.ProductName, Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().FullName, "LogonForm.cs", "CheckLicense");
                         boolRetVal = false;
                         break;
                     case 5:
-                        MessageBox.Show(this, LWI18N.Localize.GetLocalText(0, "The maximum number of licenses are currently in use"), LWI18N.Localize.GetLocalText(0, "PRILETOR") + " - " + LWI18N.Localize.GetLocalText(0, "License"), MessageBoxButtons.OK, MessageBoxIcon.Information);
-                        LWErrorHandler.LWErrorHandler.LogErrorToFile(LWI18N.Localize.GetLocalText(0, "PRILETOR application") + "-" + LWI18N.Localize.GetLocalText(0, "The maximum number of licenses are currently in use"), Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.INFO.ToString(), Application.ProductName, Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().FullName, "LogonForm.cs", "CheckLicense");
+                        MessageBox.Show(this, Localize.GetLocalText(0, "The maximum number of licenses are currently in use"), Localize.GetLocalText(0, "PRILETOR") + " - " + Localize.GetLocalText(0, "License"), MessageBoxButtons.OK, MessageBoxIcon.Information);
+                        LWErrorHandler.LogErrorToFile(Localize.GetLocalText(0, "PRILETOR application") + "-" + Localize.GetLocalText(0, "The maximum number of licenses are currently in use"), Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.INFO.ToString(), Application.ProductName, Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().FullName, "LogonForm.cs", "CheckLicense");
                         boolRetVal = false;
                         break;
                 }
@@ -346,7 +340,7 @@ namespace LWPlatform
                 LWError theLWError = lwEx.Detail as LWError;
                 if (theLWError != null)
                 {
-                    LWErrorHandler.LWErrorHandler.LogErrorToDB(theLWError.ErrorMessage, Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.ERROR.ToString(), theLWError.ApplicationName, theLWError.AssemblyName, theLWError.AssemblyVersion, theLWError.ClassName, "Method:" + theLWError.MethodName + ", ServiceName:Session, ExceptionType:FaultException<LWError>");
+                    LWErrorHandler.LogErrorToDB(theLWError.ErrorMessage, Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.ERROR.ToString(), theLWError.ApplicationName, theLWError.AssemblyName, theLWError.AssemblyVersion, theLWError.ClassName, "Method:" + theLWError.MethodName + ", ServiceName:Session, ExceptionType:FaultException<LWError>");
                 }
             }
             catch (FaultException faultEx)
@@ -421,38 +415,38 @@ namespace LWPlatform
                 switch (intRetVal)
                 {
                     case 0:
-                        MessageBox.Show(this, LWI18N.Localize.GetLocalText(0, "License not available"), LWI18N.Localize.GetLocalText(0, "PRILETOR"), MessageBoxButtons.OK, MessageBoxIcon.Information);
-                        LWErrorHandler.LWErrorHandler.LogErrorToFile(LWI18N.Localize.GetLocalText(0, "PRILETOR") + "-" + LWI18N.Localize.GetLocalText(0, "License not available"), Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.INFO.ToString(), Application.ProductName, Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().FullName, "LogonForm.cs", "CheckLicense");
+                        MessageBox.Show(this, Localize.GetLocalText(0, "License not available"), Localize.GetLocalText(0, "PRILETOR"), MessageBoxButtons.OK, MessageBoxIcon.Information);
+                        LWErrorHandler.LogErrorToFile(Localize.GetLocalText(0, "PRILETOR") + "-" + Localize.GetLocalText(0, "License not available"), Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.INFO.ToString(), Application.ProductName, Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().FullName, "LogonForm.cs", "CheckLicense");
                         boolRetVal = false;
                         break;
 
                     case 1:
-                        MessageBox.Show(this, LWI18N.Localize.GetLocalText(0, "License has expired"), LWI18N.Localize.GetLocalText(0, "PRILETOR"), MessageBoxButtons.OK, MessageBoxIcon.Information);
-                        LWErrorHandler.LWErrorHandler.LogErrorToFile(LWI18N.Localize.GetLocalText(0, "PRILETOR") + "-" + LWI18N.Localize.GetLocalText(0, "License has expired"), Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.INFO.ToString(), Application.ProductName, Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().FullName, "LogonForm.cs", "CheckLicense");
+                        MessageBox.Show(this, Localize.GetLocalText(0, "License has expired"), Localize.GetLocalText(0, "PRILETOR"), MessageBoxButtons.OK, MessageBoxIcon.Information);
+                        LWErrorHandler.LogErrorToFile(Localize.GetLocalText(0, "PRILETOR") + "-" + Localize.GetLocalText(0, "License has expired"), Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.INFO.ToString(), Application.ProductName, Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().FullName, "LogonForm.cs", "CheckLicense");
                         boolRetVal = false;
                         break;
 
                     case 2:
-                        MessageBox.Show(this, LWI18N.Localize.GetLocalText(0, "The maximum number of licenses are currently in use"), LWI18N.Localize.GetLocalText(0, "PRILETOR"), MessageBoxButtons.OK, MessageBoxIcon.Information);
-                        LWErrorHandler.LWErrorHandler.LogErrorToFile(LWI18N.Localize.GetLocalText(0, "PRILETOR") + "-" + LWI18N.Localize.GetLocalText(0, "The maximum number of licenses are currently in use"), Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.INFO.ToString(), Application.ProductName, Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().FullName, "LogonForm.cs", "CheckLicense");
+                        MessageBox.Show(this, Localize.GetLocalText(0, "The maximum number of licenses are currently in use"), Localize.GetLocalText(0, "PRILETOR"), MessageBoxButtons.OK, MessageBoxIcon.Information);
+                        LWErrorHandler.LogErrorToFile(Localize.GetLocalText(0, "PRILETOR") + "-" + Localize.GetLocalText(0, "The maximum number of licenses are currently in use"), Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.INFO.ToString(), Application.ProductName, Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().FullName, "LogonForm.cs", "CheckLicense");
                         boolRetVal = false;
                         break;
 
                     case 3:
-                        MessageBox.Show(this, LWI18N.Localize.GetLocalText(0, "License not available") + ": " + strOptionCode, LWI18N.Localize.GetLocalText(0, "PRILETOR application"), MessageBoxButtons.OK, MessageBoxIcon.Information);
-                        LWErrorHandler.LWErrorHandler.LogErrorToFile(LWI18N.Localize.GetLocalText(0, "PRILETOR application") + "-" + LWI18N.Localize.GetLocalText(0, "License not available"), Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.INFO.ToString(), Application.ProductName, Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().FullName, "LogonForm.cs", "CheckLicense");
+                        MessageBox.Show(this, Localize.GetLocalText(0, "License not available") + ": " + strOptionCode, Localize.GetLocalText(0, "PRILETOR application"), MessageBoxButtons.OK, MessageBoxIcon.Information);
+                        LWErrorHandler.LogErrorToFile(Localize.GetLocalText(0, "PRILETOR application") + "-" + Localize.GetLocalText(0, "License not available"), Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.INFO.ToString(), Application.ProductName, Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().FullName, "LogonForm.cs", "CheckLicense");
                         boolRetVal = false;
                         break;
 
                     case 4:
-                        MessageBox.Show(this, LWI18N.Localize.GetLocalText(0, "License has expired") + ": " + strOptionCode, LWI18N.Localize.GetLocalText(0, "PRILETOR application"), MessageBoxButtons.OK, MessageBoxIcon.Information);
-                        LWErrorHandler.LWErrorHandler.LogErrorToFile(LWI18N.Localize.GetLocalText(0, "PRILETOR application") + "-" + LWI18N.Localize.GetLocalText(0, "License has expired"), Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.INFO.ToString(), Application.ProductName, Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().FullName, "LogonForm.cs", "CheckLicense");
+                        MessageBox.Show(this, Localize.GetLocalText(0, "License has expired") + ": " + strOptionCode, Localize.GetLocalText(0, "PRILETOR application"), MessageBoxButtons.OK, MessageBoxIcon.Information);
+                        LWErrorHandler.LogErrorToFile(Localize.GetLocalText(0, "PRILETOR application") + "-" + Localize.GetLocalText(0, "License has expired"), Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.INFO.ToString(), Application.ProductName, Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().FullName, "LogonForm.cs", "CheckLicense");
                         boolRetVal = false;
                         break;
 
                     case 5:
-                        MessageBox.Show(this, LWI18N.Localize.GetLocalText(0, "The maximum number of licenses are currently in use"), LWI18N.Localize.GetLocalText(0, "PRILETOR application"), MessageBoxButtons.OK, MessageBoxIcon.Information);
-                        LWErrorHandler.LWErrorHandler.LogErrorToFile(LWI18N.Localize.GetLocalText(0, "PRILETOR application") + "-" + LWI18N.Localize.GetLocalText(0, "The maximum number of licenses are currently in use"), Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.INFO.ToString(), Application.ProductName, Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().FullName, "LogonForm.cs", "CheckLicense");
+                        MessageBox.Show(this, Localize.GetLocalText(0, "The maximum number of licenses are currently in use"), Localize.GetLocalText(0, "PRILETOR application"), MessageBoxButtons.OK, MessageBoxIcon.Information);
+                        LWErrorHandler.LogErrorToFile(Localize.GetLocalText(0, "PRILETOR application") + "-" + Localize.GetLocalText(0, "The maximum number of licenses are currently in use"), Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.INFO.ToString(), Application.ProductName, Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().FullName, "LogonForm.cs", "CheckLicense");
                         boolRetVal = false;
                         break;
                 }
@@ -498,7 +492,7 @@ namespace LWPlatform
                 LWError theLWError = lwEx.Detail as LWError;
                 if (theLWError != null)
                 {
-                    LWErrorHandler.LWErrorHandler.LogErrorToDB(theLWError.ErrorMessage, Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.ERROR.ToString(), theLWError.ApplicationName, theLWError.AssemblyName, theLWError.AssemblyVersion, theLWError.ClassName, "Method:" + theLWError.MethodName + ", ServiceName:Session, ExceptionType:FaultException<LWError>");
+                    LWErrorHandler.LogErrorToDB(theLWError.ErrorMessage, Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.ERROR.ToString(), theLWError.ApplicationName, theLWError.AssemblyName, theLWError.AssemblyVersion, theLWError.ClassName, "Method:" + theLWError.MethodName + ", ServiceName:Session, ExceptionType:FaultException<LWError>");
                 }
             }
             catch (FaultException faultEx)

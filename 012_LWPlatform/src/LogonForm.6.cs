@@ -4,10 +4,9 @@ using System.Data.SqlClient;
 using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using PRILETOR.LWErrorHandler;
 using PRILETOR.LWServiceDataContracts;
 using PRILETOR.LWALSContract;
-using PRILETOR.LWLicenseManagement;
+using PRILETOR.LWActivityMonitor;
 using System.Data.Common;
 using System.ServiceModel;
 
@@ -51,7 +50,7 @@ namespace LWPlatform
                     }
                     else
                     {
-                        LWErrorHandler.LWErrorHandler.LogErrorToFile(Localize.GetLocalText(0, "Last selected database not found"), Error.SECURITY_LEVEL.LOW_WARNING.ToString(), Error.LOG_TYPE.WRITETOFILE.ToString(), Application.ProductName, Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().FullName, "LogonForm.cs", "AuthenticateWithoutLogonForm");
+                        LWErrorHandler.LogErrorToFile(Localize.GetLocalText(0, "Last selected database not found"), Error.SECURITY_LEVEL.LOW_WARNING.ToString(), Error.LOG_TYPE.WRITETOFILE.ToString(), Application.ProductName, Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().FullName, "LogonForm.cs", "AuthenticateWithoutLogonForm");
                         // A missing last database is only logged as a warning. Single sign-on and
                         // authentication below still run, with an empty database name.
                         LogonInfo.IsUserValidated = false;
@@ -63,11 +62,11 @@ namespace LWPlatform
                 // "PRILETOR", bSingleSignOn keeps whatever value it had before.
                 if (strAuthenticationType != "PRILETOR")
                 {
-                    object objSingleSignOn;
+                    object objSingleSignOn = null;
                     // A workstation-specific setting, looked up for the chosen database, takes
                     // precedence over the registry setting. Null means this workstation has no
                     // exception of its own.
-                    GetWorkStationExceptionSingleSignOn(out objSingleSignOn, selectedDataBase);
+                    GetWorkStationExceptionSingleSignOn(ref objSingleSignOn, selectedDataBase);
                     if (objSingleSignOn == null)
                     {
                         if (theLWRegistry != null)
@@ -131,7 +130,7 @@ namespace LWPlatform
                     LWError LWFaultException = FaultEx.Detail;
                     if (LWFaultException != null)
                     {
-                        LWErrorHandler.LWErrorHandler.LogErrorToDB(LWFaultException.ErrorMessage, Error.SECURITY_LEVEL.LOW_WARNING.ToString(),
+                        LWErrorHandler.LogErrorToDB(LWFaultException.ErrorMessage, Error.SECURITY_LEVEL.LOW_WARNING.ToString(),
                             Error.LOG_TYPE.NONE.ToString(), LWFaultException.ApplicationName, LWFaultException.AssemblyName, LWFaultException.AssemblyVersion, LWFaultException.ClassName,
                             "Method:" + LWFaultException.MethodName + ", ServiceName:Authentication, ExceptionType:FaultException<LWError>");
                     }
@@ -172,7 +171,7 @@ namespace LWPlatform
             }
             catch (Exception Ex)
             {
-                LWErrorHandler.LWErrorHandler.LogErrorToFile(Ex, Error.SECURITY_LEVEL.LOW_WARNING.ToString(), Error.LOG_TYPE.FILEANDDB.ToString());
+                LWErrorHandler.LogErrorToFile(Ex, Error.SECURITY_LEVEL.LOW_WARNING.ToString(), Error.LOG_TYPE.FILEANDDB.ToString());
             }
 
             // The cursor is reset between the two phases, so a failure in the first phase does not
@@ -231,7 +230,7 @@ namespace LWPlatform
                 catch (Exception Ex)
                 {
 
-                    LWErrorHandler.LWErrorHandler.LogErrorToFile(Ex, Error.SECURITY_LEVEL.LOW_WARNING.ToString() + " AuthWithoutLogonForm", Error.LOG_TYPE.NONE.ToString());
+                    LWErrorHandler.LogErrorToFile(Ex, Error.SECURITY_LEVEL.LOW_WARNING.ToString() + " AuthWithoutLogonForm", Error.LOG_TYPE.NONE.ToString());
                 }
 
 
@@ -256,13 +255,13 @@ namespace LWPlatform
                             return;
                         }
 
-                        LWErrorHandler.LWErrorHandler.WriteErrorFromFileToDB(AppDomain.CurrentDomain.BaseDirectory);
+                        LWErrorHandler.WriteErrorFromFileToDB(AppDomain.CurrentDomain.BaseDirectory);
                     }
 
                 }
                 else
                 {
-                    LWErrorHandler.LWErrorHandler.LogErrorToFile("Error while authenticating user!", Error.SECURITY_LEVEL.LOW_WARNING.ToString(), Error.LOG_TYPE.NONE.ToString(), Application.ProductName, Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().FullName, this.Name, "AthenticateWithoutLogonform");
+                    LWErrorHandler.LogErrorToFile("Error while authenticating user!", Error.SECURITY_LEVEL.LOW_WARNING.ToString(), Error.LOG_TYPE.NONE.ToString(), Application.ProductName, Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().FullName, this.Name, "AthenticateWithoutLogonform");
                 }
             }
             catch(System.ServiceModel.FaultException<LWError> FaultEx)
@@ -276,7 +275,7 @@ namespace LWPlatform
                     LWError LWFaultException = FaultEx.Detail;
                     if (LWFaultException != null)
                     {
-                        LWErrorHandler.LWErrorHandler.LogErrorToDB(LWFaultException.ErrorMessage, Error.SECURITY_LEVEL.LOW_WARNING.ToString(),
+                        LWErrorHandler.LogErrorToDB(LWFaultException.ErrorMessage, Error.SECURITY_LEVEL.LOW_WARNING.ToString(),
                             Error.LOG_TYPE.NONE.ToString(), LWFaultException.ApplicationName, LWFaultException.AssemblyName, LWFaultException.AssemblyVersion, LWFaultException.ClassName,
                             "Method:" + LWFaultException.MethodName + ", ServiceName:Authentication, ExceptionType:FaultException<LWError>");
                     }
@@ -317,7 +316,7 @@ namespace LWPlatform
             }
             catch (Exception Ex)
             {
-                LWErrorHandler.LWErrorHandler.LogErrorToFile(Ex, Error.SECURITY_LEVEL.LOW_WARNING.ToString() + " AuthWOForm", Error.LOG_TYPE.NONE.ToString());
+                LWErrorHandler.LogErrorToFile(Ex, Error.SECURITY_LEVEL.LOW_WARNING.ToString() + " AuthWOForm", Error.LOG_TYPE.NONE.ToString());
             }
         }
 
@@ -373,7 +372,7 @@ namespace LWPlatform
                         // running on this workstation.
                         if (!AddSession())
                         {
-                            LWErrorHandler.LWErrorHandler.LogErrorToDB("ErrorAddingSession", Error.SECURITY_LEVEL.LOW_WARNING.ToString(),
+                            LWErrorHandler.LogErrorToDB("ErrorAddingSession", Error.SECURITY_LEVEL.LOW_WARNING.ToString(),
                             Error.LOG_TYPE.NONE.ToString(), Environment.UserName, DatabaseName, LWSessionManagement.WorkStationID, "6.4",
                             "IsUserLoggedOn", "Method:");
 
@@ -404,7 +403,7 @@ namespace LWPlatform
                                 LoginButton_Click(this, null);
                                 this.TopMost = true;
 
-                                LWErrorHandler.LWErrorHandler.LogErrorToDB("ErrorAddingSession: Dangling Session", Error.SECURITY_LEVEL.LOW_WARNING.ToString(),
+                                LWErrorHandler.LogErrorToDB("ErrorAddingSession: Dangling Session", Error.SECURITY_LEVEL.LOW_WARNING.ToString(),
                                 Error.LOG_TYPE.NONE.ToString(), Environment.UserName, DatabaseName, LWSessionManagement.WorkStationID, "6.4",
                                 "IsUserLoggedOn", "Method:");
 
@@ -414,7 +413,7 @@ namespace LWPlatform
                     }
                     else
                     {
-                        LWErrorHandler.LWErrorHandler.LogErrorToDB("IsUserLoggedOn: IsUserValidated: False" + LWSessionManagement.WorkStationID + ":" + theLWUser.UserInitials, Error.SECURITY_LEVEL.LOW_WARNING.ToString(),
+                        LWErrorHandler.LogErrorToDB("IsUserLoggedOn: IsUserValidated: False" + LWSessionManagement.WorkStationID + ":" + theLWUser.UserInitials, Error.SECURITY_LEVEL.LOW_WARNING.ToString(),
                         Error.LOG_TYPE.NONE.ToString(), Environment.UserName, DatabaseName, LWSessionManagement.WorkStationID, "6.4",
                         "IsUserLoggedOn", "Method:");
                     }
@@ -448,7 +447,7 @@ namespace LWPlatform
                 LWError LWFaultException = FaultEx.Detail;
                 if (LWFaultException != null)
                 {
-                    LWErrorHandler.LWErrorHandler.LogErrorToDB(LWFaultException.ErrorMessage, Error.SECURITY_LEVEL.LOW_WARNING.ToString(),
+                    LWErrorHandler.LogErrorToDB(LWFaultException.ErrorMessage, Error.SECURITY_LEVEL.LOW_WARNING.ToString(),
                         Error.LOG_TYPE.NONE.ToString(), LWFaultException.ApplicationName, LWFaultException.AssemblyName, LWFaultException.AssemblyVersion, LWFaultException.ClassName,
                         "Method:" + LWFaultException.MethodName + ", ServiceName:Session, ExceptionType:FaultException<LWError>");
                 }
@@ -490,7 +489,7 @@ namespace LWPlatform
             }
             catch (Exception Ex)
             {
-                LWErrorHandler.LWErrorHandler.LogErrorToFile(Ex, Error.SECURITY_LEVEL.LOW_WARNING.ToString() + " IsUserLoggedOn", Error.LOG_TYPE.NONE.ToString());
+                LWErrorHandler.LogErrorToFile(Ex, Error.SECURITY_LEVEL.LOW_WARNING.ToString() + " IsUserLoggedOn", Error.LOG_TYPE.NONE.ToString());
                 return false;
             }
             return false;
@@ -532,7 +531,7 @@ namespace LWPlatform
                 LWError LWFaultException = FaultEx.Detail;
                 if (LWFaultException != null)
                 {
-                    LWErrorHandler.LWErrorHandler.LogErrorToDB(LWFaultException.ErrorMessage, Error.SECURITY_LEVEL.LOW_WARNING.ToString(),
+                    LWErrorHandler.LogErrorToDB(LWFaultException.ErrorMessage, Error.SECURITY_LEVEL.LOW_WARNING.ToString(),
                         Error.LOG_TYPE.NONE.ToString(), LWFaultException.ApplicationName, LWFaultException.AssemblyName, LWFaultException.AssemblyVersion, LWFaultException.ClassName,
                         "Method:" + LWFaultException.MethodName + ", ServiceName:Authentication, ExceptionType:FaultException<LWError>");
                 }
@@ -551,7 +550,7 @@ namespace LWPlatform
             }
             catch (Exception Ex)
             {
-                LWErrorHandler.LWErrorHandler.LogErrorToDB(Ex, Error.SECURITY_LEVEL.LOW_WARNING.ToString() + " CleanUpClient", Error.LOG_TYPE.NONE.ToString());
+                LWErrorHandler.LogErrorToDB(Ex, Error.SECURITY_LEVEL.LOW_WARNING.ToString() + " CleanUpClient", Error.LOG_TYPE.NONE.ToString());
             }
             
             // Each proxy has its own try block, so a failure while closing one still lets the next
@@ -569,7 +568,7 @@ namespace LWPlatform
                 LWError LWFaultException = FaultEx.Detail;
                 if (LWFaultException != null)
                 {
-                    LWErrorHandler.LWErrorHandler.LogErrorToDB(LWFaultException.ErrorMessage, Error.SECURITY_LEVEL.LOW_WARNING.ToString(),
+                    LWErrorHandler.LogErrorToDB(LWFaultException.ErrorMessage, Error.SECURITY_LEVEL.LOW_WARNING.ToString(),
                         Error.LOG_TYPE.NONE.ToString(), LWFaultException.ApplicationName, LWFaultException.AssemblyName, LWFaultException.AssemblyVersion, LWFaultException.ClassName,
                         "Method:" + LWFaultException.MethodName + ", ServiceName:Session, ExceptionType:FaultException<LWError>");
                 }
@@ -588,7 +587,7 @@ namespace LWPlatform
             }
             catch (Exception Ex)
             {
-                LWErrorHandler.LWErrorHandler.LogErrorToDB(Ex, Error.SECURITY_LEVEL.LOW_WARNING.ToString() + " Cleeanupclient2", Error.LOG_TYPE.NONE.ToString());
+                LWErrorHandler.LogErrorToDB(Ex, Error.SECURITY_LEVEL.LOW_WARNING.ToString() + " Cleeanupclient2", Error.LOG_TYPE.NONE.ToString());
             }
             
             try
@@ -604,7 +603,7 @@ namespace LWPlatform
                 LWError LWFaultException = FaultEx.Detail;
                 if (LWFaultException != null)
                 {
-                    LWErrorHandler.LWErrorHandler.LogErrorToDB(LWFaultException.ErrorMessage, Error.SECURITY_LEVEL.LOW_WARNING.ToString(),
+                    LWErrorHandler.LogErrorToDB(LWFaultException.ErrorMessage, Error.SECURITY_LEVEL.LOW_WARNING.ToString(),
                         Error.LOG_TYPE.NONE.ToString(), LWFaultException.ApplicationName, LWFaultException.AssemblyName, LWFaultException.AssemblyVersion, LWFaultException.ClassName,
                         "Method:" + LWFaultException.MethodName + ", ServiceName:License, ExceptionType:FaultException<LWError>");
                 }
@@ -623,7 +622,7 @@ namespace LWPlatform
             }
             catch (Exception Ex)
             {
-                LWErrorHandler.LWErrorHandler.LogErrorToDB(Ex, Error.SECURITY_LEVEL.LOW_WARNING.ToString() + " ClieanUpClient3", Error.LOG_TYPE.NONE.ToString());
+                LWErrorHandler.LogErrorToDB(Ex, Error.SECURITY_LEVEL.LOW_WARNING.ToString() + " ClieanUpClient3", Error.LOG_TYPE.NONE.ToString());
             }
         }
 
@@ -673,7 +672,7 @@ namespace LWPlatform
                     LWError LWFaultException = FaultEx.Detail;
                     if (LWFaultException != null)
                     {
-                        LWErrorHandler.LWErrorHandler.LogErrorToDB(LWFaultException.ErrorMessage, Error.SECURITY_LEVEL.LOW_WARNING.ToString(),
+                        LWErrorHandler.LogErrorToDB(LWFaultException.ErrorMessage, Error.SECURITY_LEVEL.LOW_WARNING.ToString(),
                             Error.LOG_TYPE.NONE.ToString(), LWFaultException.ApplicationName, LWFaultException.AssemblyName, LWFaultException.AssemblyVersion, LWFaultException.ClassName,
                             "Method:" + LWFaultException.MethodName + ", ServiceName:Authentication, ExceptionType:FaultException<LWError>");
                     }
@@ -714,7 +713,7 @@ namespace LWPlatform
             }
             catch (Exception Ex)
             {
-                LWErrorHandler.LWErrorHandler.LogErrorToFile(Ex, Error.SECURITY_LEVEL.LOW_WARNING.ToString() + " FillDatabaseList", Error.LOG_TYPE.NONE.ToString());
+                LWErrorHandler.LogErrorToFile(Ex, Error.SECURITY_LEVEL.LOW_WARNING.ToString() + " FillDatabaseList", Error.LOG_TYPE.NONE.ToString());
             }
 
             // The last database can only be selected after the list box has been filled, because
@@ -765,7 +764,7 @@ namespace LWPlatform
                     LWError LWFaultException = FaultEx.Detail;
                     if (LWFaultException != null)
                     {
-                        LWErrorHandler.LWErrorHandler.LogErrorToDB(LWFaultException.ErrorMessage, Error.SECURITY_LEVEL.LOW_WARNING.ToString(),
+                        LWErrorHandler.LogErrorToDB(LWFaultException.ErrorMessage, Error.SECURITY_LEVEL.LOW_WARNING.ToString(),
                             Error.LOG_TYPE.NONE.ToString(), LWFaultException.ApplicationName, LWFaultException.AssemblyName, LWFaultException.AssemblyVersion, LWFaultException.ClassName,
                             "Method:" + LWFaultException.MethodName + ", ServiceName:Authentication, ExceptionType:FaultException<LWError>");
                     }
@@ -806,7 +805,7 @@ namespace LWPlatform
             }
             catch (Exception Ex)
             {
-                LWErrorHandler.LWErrorHandler.LogErrorToFile(Ex, Error.SECURITY_LEVEL.LOW_WARNING.ToString() + " GetLastDB", Error.LOG_TYPE.NONE.ToString());
+                LWErrorHandler.LogErrorToFile(Ex, Error.SECURITY_LEVEL.LOW_WARNING.ToString() + " GetLastDB", Error.LOG_TYPE.NONE.ToString());
             }
         }
         #endregion

@@ -2,14 +2,8 @@ using System.Windows.Forms;
 using System.Data.SqlClient;
 using System.DirectoryServices;
 using Microsoft.Win32;
-using PRILETOR.LWI18N;
 using PRILETOR.LWServiceDataContracts;
-using PRILETOR.LWServiceConnector;
-using PRILETOR.LWSessionManagement;
-using PRILETOR.LWErrorHandler;
-using PRILETOR.LWAlsContract;
 using PRILETOR.LWActivityMonitor;
-using PRILETOR.LWLicenseManagement;
 
 
 

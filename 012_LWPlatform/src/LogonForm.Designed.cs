@@ -13,7 +13,6 @@ namespace LWPlatform
     using System.Text;
     using System.Windows.Forms;
     using PRILETOR.LWALSContract;
-    using PRILETOR.LWServiceConnector;
     using PRILETOR.LWServiceDataContracts;
     using Microsoft.Practices.EnterpriseLibrary.Data;
 

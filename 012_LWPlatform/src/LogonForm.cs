@@ -8,22 +8,10 @@ using System.Configuration;
 using System.Linq;
 using System.Collections.Generic;
 
-using PRILETOR.LWServiceContext;
-using PRILETOR.LWSingletonObject;
-using PRILETOR.LWSessionManagement;
-using PRILETOR.LWUtilityClass;
 using PRILETOR.LWActivityMonitor;
-using PRILETOR.LWErrorHandler;
-using PRILETOR.LWPropertyBag;
-using PRILETOR.LWAuthenticate;
 using PRILETOR.LWServiceDataContracts;
-using PRILETOR.LWI18N;
-using PRILETOR.LWServiceConnector;
 using PRILETOR.LWALSContract;
-using PRILETOR.LWLicenseManager;
-using static PRILETOR.LWLicenseManager.LWLicense;
 using System.Diagnostics.Eventing.Reader;
-using LWErrorHandler;
 using System.ServiceModel;
 
 namespace LWPlatform
@@ -231,7 +219,7 @@ namespace LWPlatform
                         LWError theLWError = ex.Detail;
                         if (theLWError != null)
                         {
-                            LWErrorHandler.LWErrorHandler.LogErrorToDB(theLWError.ErrorMessage, Error.SECURITY_LEVEL.LOW.ToString(),
+                            LWErrorHandler.LogErrorToDB(theLWError.ErrorMessage, Error.SECURITY_LEVEL.LOW.ToString(),
                                 Error.LOG_TYPE.ERROR.ToString(), theLWError.ApplicationName,
                                 theLWError.AssemblyName, theLWError.AssemblyVersion,
                                 theLWError.ClassName, "Method:" + theLWError.MethodName +
@@ -283,7 +271,7 @@ namespace LWPlatform
                 {
                     // This is the last resort for any other error from the connection-string call.
                     // It logs to the database and lets sign-on go on.
-                    LWErrorHandler.LWErrorHandler.LogErrorToDB(ex, Error.SECURITY_LEVEL.LOW.ToString(), Error.LOG_TYPE.ERROR.ToString());
+                    LWErrorHandler.LogErrorToDB(ex, Error.SECURITY_LEVEL.LOW.ToString(), Error.LOG_TYPE.ERROR.ToString());
                 }
 
                 // Get corresponding UserName from the given password
@@ -292,7 +280,7 @@ namespace LWPlatform
                 {
                     // This path logs to file, not to the database, so it works even when the
                     // connection string was not obtained.
-                    LWErrorHandler.LWErrorHandler.LogErrorToFile("Error while authenticating user!", Error.SECURITY_LEVEL.LOW.ToString(),
+                    LWErrorHandler.LogErrorToFile("Error while authenticating user!", Error.SECURITY_LEVEL.LOW.ToString(),
     Error.LOG_TYPE.ERROR.ToString(), Application.ProductName, System.Reflection.Assembly.GetExecutingAssembly().FullName,
     System.Reflection.Assembly.GetExecutingAssembly().FullName, Name, "LogonForm");
 
@@ -346,7 +334,7 @@ namespace LWPlatform
                             LWError theLWError = ex.Detail;
                             if (theLWError != null)
                             {
-                                LWErrorHandler.LWErrorHandler.LogErrorToDB(theLWError.ErrorMessage, Error.SECURITY_LEVEL.LOW.ToString(),
+                                LWErrorHandler.LogErrorToDB(theLWError.ErrorMessage, Error.SECURITY_LEVEL.LOW.ToString(),
                                     Error.LOG_TYPE.ERROR.ToString(), theLWError.ApplicationName,
                                     theLWError.AssemblyName, theLWError.AssemblyVersion,
                                     theLWError.ClassName, "Method:" + theLWError.MethodName +
@@ -396,7 +384,7 @@ namespace LWPlatform
                     }
                     catch (Exception ex)
                     {
-                        LWErrorHandler.LWErrorHandler.LogErrorToDB(ex, Error.SECURITY_LEVEL.LOW.ToString(), Error.LOG_TYPE.ERROR.ToString());
+                        LWErrorHandler.LogErrorToDB(ex, Error.SECURITY_LEVEL.LOW.ToString(), Error.LOG_TYPE.ERROR.ToString());
                     }
                 }
             }
@@ -404,7 +392,7 @@ namespace LWPlatform
             {
                 // Any error not handled above ends up here. It is written to file with the
                 // ERROR_FILE log type, so it is recorded even when the database is unreachable.
-                LWErrorHandler.LWErrorHandler.LogErrorToFile(ex, Error.SECURITY_LEVEL.LOW.ToString(), Error.LOG_TYPE.ERROR_FILE.ToString());
+                LWErrorHandler.LogErrorToFile(ex, Error.SECURITY_LEVEL.LOW.ToString(), Error.LOG_TYPE.ERROR_FILE.ToString());
             }
         }
 
@@ -489,7 +477,7 @@ namespace LWPlatform
                 {
                     // If restoring the language fails, the error is logged and sign-on goes on
                     // with the current SelectedLanguageID.
-                    LWErrorHandler.LWErrorHandler.LogErrorToFile(ex, Error.SECURITY_LEVEL.LOW.ToString(), Error.LOG_TYPE.ERROR.ToString());
+                    LWErrorHandler.LogErrorToFile(ex, Error.SECURITY_LEVEL.LOW.ToString(), Error.LOG_TYPE.ERROR.ToString());
                 }
 
                 // Proxy call
@@ -509,7 +497,7 @@ namespace LWPlatform
                 {
                     // If this fetch throws, the exception is logged and execution goes on, so the
                     // lookups below run with the previous connection string.
-                    LWErrorHandler.LWErrorHandler.LogErrorToFile(ex, Error.SECURITY_LEVEL.LOW.ToString(), Error.LOG_TYPE.ERROR.ToString());
+                    LWErrorHandler.LogErrorToFile(ex, Error.SECURITY_LEVEL.LOW.ToString(), Error.LOG_TYPE.ERROR.ToString());
                 }
 
                 // Assigning LogonID to UserName whose name is misleading
@@ -550,7 +538,7 @@ namespace LWPlatform
                         LWError theLWError = ex.Detail;
                         if (theLWError != null)
                         {
-                            LWErrorHandler.LWErrorHandler.LogErrorToDB(theLWError.ErrorMessage, Error.SECURITY_LEVEL.LOW.ToString(),
+                            LWErrorHandler.LogErrorToDB(theLWError.ErrorMessage, Error.SECURITY_LEVEL.LOW.ToString(),
                                 Error.LOG_TYPE.ERROR.ToString(), theLWError.ApplicationName,
                                 theLWError.AssemblyName, theLWError.AssemblyVersion,
                                 theLWError.ClassName, "Method:" + theLWError.MethodName +
@@ -600,7 +588,7 @@ namespace LWPlatform
                 }
                 catch (Exception ex)
                 {
-                    LWErrorHandler.LWErrorHandler.LogErrorToDB(ex, Error.SECURITY_LEVEL.LOW.ToString(), Error.LOG_TYPE.ERROR.ToString());
+                    LWErrorHandler.LogErrorToDB(ex, Error.SECURITY_LEVEL.LOW.ToString(), Error.LOG_TYPE.ERROR.ToString());
                 }
 
                 // Proxy call
@@ -646,7 +634,7 @@ namespace LWPlatform
                         LWError theLWError = ex.Detail;
                         if (theLWError != null)
                         {
-                            LWErrorHandler.LWErrorHandler.LogErrorToDB(theLWError.ErrorMessage, Error.SECURITY_LEVEL.LOW.ToString(),
+                            LWErrorHandler.LogErrorToDB(theLWError.ErrorMessage, Error.SECURITY_LEVEL.LOW.ToString(),
                                 Error.LOG_TYPE.ERROR.ToString(), theLWError.ApplicationName,
                                 theLWError.AssemblyName, theLWError.AssemblyVersion,
                                 theLWError.ClassName, "Method:" + theLWError.MethodName +
@@ -696,14 +684,14 @@ namespace LWPlatform
                 }
                 catch (Exception ex)
                 {
-                    LWErrorHandler.LWErrorHandler.LogErrorToDB(ex, Error.SECURITY_LEVEL.LOW.ToString(), Error.LOG_TYPE.ERROR.ToString());
+                    LWErrorHandler.LogErrorToDB(ex, Error.SECURITY_LEVEL.LOW.ToString(), Error.LOG_TYPE.ERROR.ToString());
                 }
             }
             catch (Exception ex)
             {
                 // This is the outer handler for the whole constructor. It writes to file so that
                 // errors raised before the connection string is known are still recorded.
-                LWErrorHandler.LWErrorHandler.LogErrorToFile(ex, Error.SECURITY_LEVEL.LOW.ToString(), Error.LOG_TYPE.ERROR_FILE.ToString());
+                LWErrorHandler.LogErrorToFile(ex, Error.SECURITY_LEVEL.LOW.ToString(), Error.LOG_TYPE.ERROR_FILE.ToString());
             }
         }
 
@@ -809,7 +797,7 @@ namespace LWPlatform
                         LWError theLWError = ex.Detail;
                         if (theLWError != null)
                         {
-                            LWErrorHandler.LWErrorHandler.LogErrorToDB(theLWError.ErrorMessage, Error.SECURITY_LEVEL.LOW.ToString(),
+                            LWErrorHandler.LogErrorToDB(theLWError.ErrorMessage, Error.SECURITY_LEVEL.LOW.ToString(),
                                 Error.LOG_TYPE.ERROR.ToString(), theLWError.ApplicationName,
                                 theLWError.AssemblyName, theLWError.AssemblyVersion,
                                 theLWError.ClassName, "Method:" + theLWError.MethodName +
@@ -861,7 +849,7 @@ namespace LWPlatform
                 {
                     // Errors not related to communication are logged to the database, and sign-on
                     // still goes on.
-                    LWErrorHandler.LWErrorHandler.LogErrorToDB(ex, Error.SECURITY_LEVEL.LOW.ToString(), Error.LOG_TYPE.ERROR.ToString());
+                    LWErrorHandler.LogErrorToDB(ex, Error.SECURITY_LEVEL.LOW.ToString(), Error.LOG_TYPE.ERROR.ToString());
                 }
                 
                 // Proxy call
@@ -906,7 +894,7 @@ namespace LWPlatform
                         LWError theLWError = ex.Detail;
                         if (theLWError != null)
                         {
-                            LWErrorHandler.LWErrorHandler.LogErrorToDB(theLWError.ErrorMessage, Error.SECURITY_LEVEL.LOW.ToString(),
+                            LWErrorHandler.LogErrorToDB(theLWError.ErrorMessage, Error.SECURITY_LEVEL.LOW.ToString(),
                                 Error.LOG_TYPE.ERROR.ToString(), theLWError.ApplicationName,
                                 theLWError.AssemblyName, theLWError.AssemblyVersion,
                                 theLWError.ClassName, "Method:" + theLWError.MethodName +
@@ -956,14 +944,14 @@ namespace LWPlatform
                 }
                 catch (Exception ex)
                 {
-                    LWErrorHandler.LWErrorHandler.LogErrorToDB(ex, Error.SECURITY_LEVEL.LOW.ToString(), Error.LOG_TYPE.ERROR.ToString());
+                    LWErrorHandler.LogErrorToDB(ex, Error.SECURITY_LEVEL.LOW.ToString(), Error.LOG_TYPE.ERROR.ToString());
                 }
             }
             catch (Exception ex)
             {
                 // The outer catch logs to file with the ERROR_FILE log type and leaves the form
                 // built. Callers see the result only through LogonInfo.
-                LWErrorHandler.LWErrorHandler.LogErrorToFile(ex, Error.SECURITY_LEVEL.LOW.ToString(), Error.LOG_TYPE.ERROR_FILE.ToString());
+                LWErrorHandler.LogErrorToFile(ex, Error.SECURITY_LEVEL.LOW.ToString(), Error.LOG_TYPE.ERROR_FILE.ToString());
             }
         }
 

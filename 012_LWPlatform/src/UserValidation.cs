@@ -45,6 +45,7 @@ namespace LWPlatform
         {
             theSessionProxy = LogonInfo.TheSessionProxy;
             theAuthenticationProxy = LogonInfo.TheAuthenticationProxy;
+            theConnectPlatformService = ConnectPlatformService.CreateInstance();
         }
 
         /// <summary>

@@ -787,7 +787,7 @@ namespace LWPlatform
                     // duplicate login skips the logout log entry and the timer stop.
                     if (Session != null)
                     {
-                        Session.UpdateSecurityLogTable(SessionEnum.EVENT_TYPE.Logout.ToString());
+                        Session.UpdateSecurityLogTable(SessionEnum.EVENT_TYPE.LOGOFF.ToString());
                         Session.ActiveNotifyTimeTimerStop();
                         Session = null;
                     }
