@@ -3,12 +3,13 @@ using System.Data;
 using System.Windows.Forms;
 using System.Reflection;
 using LWServiceConnector;
-using LWServiceDataContracts = PRILETOR.LWServiceDataContracts;
-using LWServiceContracts = PRILETOR.LWServiceContracts;
 using PRILETOR.LWCommonLibrary;
 
 namespace LWPlatform
 {
+    using LWServiceDataContracts = PRILETOR.LWServiceDataContracts;
+    using LWServiceContracts = PRILETOR.LWServiceContracts;
+
     /// <summary>
     /// Summary description for LWMessage.
     /// </summary>
@@ -212,7 +213,7 @@ namespace LWPlatform
                 proxyUser.DatabaseName = LogonInfo.DatabaseName;
                 // Only "ORACLE", in any case, selects Oracle. Every other database type value is
                 // sent as SQL Server.
-                proxyUser.DatabaseType = LogonInfo.DatabaseType.ToUpperInvariant().Equals("ORACLE") ? LWServiceDataContracts.LWDatabaseType.ORACLE : LWServiceDataContracts.LWDatabaseType.SQLSERVER;
+                proxyUser.DatabaseType = LogonInfo.DatabaseType.ToUpperInvariant().Equals("ORACLE") ? LWServiceDataContracts.LWDatabaseType.Oracle : LWServiceDataContracts.LWDatabaseType.SQLServer;
                 proxyUser.LanguageID = LogonInfo.SelectedLanguageID;
                 proxyUser.WorkstationID = LogonInfo.WorkStationName;
                 proxyUser.ValidatedUserData(LogonInfo.IsUserValidated, string.Empty, LogonInfo.UserID, LogonInfo.ConnectionString);

@@ -11,11 +11,12 @@ using PRILETOR.LWCommonLibrary;
 using PRILETOR.LWServiceContracts;
 using PRILETOR.LWServiceDataContracts;
 using LWServiceConnector;
-using LWServiceContracts = PRILETOR.LWServiceContracts;
-using LWServiceDataContracts = PRILETOR.LWServiceDataContracts;
 
 namespace LWPlatform
 {
+    using LWServiceContracts = PRILETOR.LWServiceContracts;
+    using LWServiceDataContracts = PRILETOR.LWServiceDataContracts;
+
     public class MessageQueue
     {
         public enum MESSAGE_TYPE { EMAIL,DESKTOP,REPORT_REQUEST,TRANSITION_NOTIFICATION,SCANDAEMON }
@@ -1084,7 +1085,7 @@ namespace LWPlatform
                     theLWUser.UserInitials = LogonInfo.UserInitials;
                     theLWUser.Password = LogonInfo.Password;
                     theLWUser.DatabaseName = LogonInfo.DatabaseName;
-                    theLWUser.DatabaseType = LogonInfo.DatabaseType.ToUpperInvariant().Equals("ORACLE") ? LWServiceDataContracts.LWDatabaseType.Oracle : LWServiceDataContracts.LWDatabaseType.Sqlserver;
+                    theLWUser.DatabaseType = LogonInfo.DatabaseType.ToUpperInvariant().Equals("ORACLE") ? LWServiceDataContracts.LWDatabaseType.Oracle : LWServiceDataContracts.LWDatabaseType.SQLServer;
                     theLWUser.LanguageID = LogonInfo.SelectedLanguageID;
                     theLWUser.WorkstationID = LogonInfo.WorkStationName;
                     theLWUser.ValidatedUserData(LogonInfo.IsUserValidated, string.Empty, LogonInfo.UserID, LogonInfo.ConnectionString);

@@ -5,13 +5,8 @@ using System.Xml;
 using System.Collections;
 using System.Runtime.Remoting;
 using System.Windows.Forms;
-using Error;
-using LWAppSupport;
 using LWPlatform;
-using LWActivityController;
-using LWErrorHandler;
-using LWServiceContracts;
-using LWMessaging;
+using static LWPlatform.Error;
 
 
 namespace LWPlatform
