@@ -2,8 +2,6 @@ namespace LWPlatform
 {
     using PRILETOR.LWServiceContracts;
     using PRILETOR.LWServiceDataContracts;
-    using LWErrorHandler;
-    using LWI18N;
     using LWServiceConnector;
     using Microsoft.Practices.EnterpriseLibrary.Data;
     using System;
@@ -522,12 +520,12 @@ namespace LWPlatform
             // logged-on user's.
             if (!String.IsNullOrEmpty(strConnectionString))
             {
-                MessageQueueCOMWrapper.CreateNewMessage(MessageQueue.MESSAGE_TYPE.Email.ToString(), LogonInfo.UserInitials, LogonInfo.UserInitials,
+                MessageQueueCOMWrapper.CreateNewMessage(MessageQueue.MESSAGE_TYPE.EMAIL.ToString(), LogonInfo.UserInitials, LogonInfo.UserInitials,
                 strMessage, "", "", "", System.Convert.ToString(LogonInfo.UserID), strConnectionString);
             }
             else
             {
-                MessageQueue.CreateNewMessage(MessageQueue.MESSAGE_TYPE.Email.ToString(), LogonInfo.UserInitials, LogonInfo.UserInitials,
+                MessageQueue.CreateNewMessage(MessageQueue.MESSAGE_TYPE.EMAIL.ToString(), LogonInfo.UserInitials, LogonInfo.UserInitials,
                 strMessage, "", "", "", System.Convert.ToString(LogonInfo.UserID));
             }
         }
