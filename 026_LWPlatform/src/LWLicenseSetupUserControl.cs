@@ -1,4 +1,3 @@
-using LWErrorHandler;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System;
 using System.Collections.Generic;
