@@ -9,7 +9,6 @@ using System.Data.SqlTypes;
 using System.Data.Common;
 using System.Runtime.InteropServices;
 using Microsoft.Practices.EnterpriseLibrary.Data; 
-using Error;
 
 namespace LWPlatform
 {
@@ -17,9 +16,6 @@ namespace LWPlatform
     using System.Web;
     using System.ServiceModel;
     using PRILETOR.LWServiceDataContracts;
-    using LWErrorHandler;
-    using PRILETOR.LWAuthenticationDataContracts;
-    using PRILETOR.LWUtilityFunctions;
     using PRILETOR.LWALSContract;
     
     public class LWSessionManagement
@@ -176,9 +172,9 @@ namespace LWPlatform
 
                 if (errorMsg != null)
                 {
-                    LWErrorHandler.LWErrorHandler.LogErrorToDB(errorMsg.ErrorMessage,
-                                                               (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                                               (Error.Error.LOG_TYPE.DB).ToString(),
+                    LWErrorHandler.LogErrorToDB(errorMsg.ErrorMessage,
+                                                               (Error.SECURITY_LEVEL.DB).ToString(),
+                                                               (Error.LOG_TYPE.DB).ToString(),
                                                                errorMsg.ApplicationName,
                                                                errorMsg.AssemblyName,
                                                                errorMsg.AssemblyVersion,
@@ -189,29 +185,29 @@ namespace LWPlatform
             }
             catch (FaultException ex)
             {
-                LogError(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                (Error.Error.LOG_TYPE.DB).ToString(),
+                LogError(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                (Error.LOG_TYPE.DB).ToString(),
                                 "LWSessionManagement",
                                 "Method:LWSessionManagement(), ServiceName:Session, ExceptionType:FaultException");
             }
             catch (CommunicationObjectFaultedException ex)
             {
-                LogError(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                               (Error.Error.LOG_TYPE.DB).ToString(),
+                LogError(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                               (Error.LOG_TYPE.DB).ToString(),
                                "LWSessionManagement",
                                "Method:LWSessionManagement(), ServiceName:Session, ExceptionType:CommunicationObjectFaultedException");
             }
             catch (CommunicationException ex)
             {
-                LogError(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                (Error.Error.LOG_TYPE.DB).ToString(),
+                LogError(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                (Error.LOG_TYPE.DB).ToString(),
                                 "LWSessionManagement",
                                 "Method:LWSessionManagement(), ServiceName:Session, ExceptionType:CommunicationException");
             }
             catch (Exception ex)
             {
-                LWErrorHandler.LWErrorHandler.LogErrorToFile(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                                           (Error.Error.LOG_TYPE.DB).ToString());
+                LWErrorHandler.LogErrorToFile(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                                           (Error.LOG_TYPE.DB).ToString());
             }
         }
 
@@ -264,9 +260,9 @@ namespace LWPlatform
 
                     if (errorMsg != null)
                     {
-                        LWErrorHandler.LWErrorHandler.LogErrorToDB(errorMsg.ErrorMessage,
-                                                                   (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                                                   (Error.Error.LOG_TYPE.DB).ToString(),
+                        LWErrorHandler.LogErrorToDB(errorMsg.ErrorMessage,
+                                                                   (Error.SECURITY_LEVEL.DB).ToString(),
+                                                                   (Error.LOG_TYPE.DB).ToString(),
                                                                    errorMsg.ApplicationName,
                                                                    errorMsg.AssemblyName,
                                                                    errorMsg.AssemblyVersion,
@@ -284,8 +280,8 @@ namespace LWPlatform
                 }
                 else
                 {
-                    LogError(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                    (Error.Error.LOG_TYPE.DB).ToString(),
+                    LogError(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                    (Error.LOG_TYPE.DB).ToString(),
                                     "LWSessionManagement",
                                     "Method:CheckDanglingSession, ServiceName:Session, ExceptionType:FaultException");
                 }
@@ -298,8 +294,8 @@ namespace LWPlatform
                 }
                 else
                 {
-                    LogError(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                   (Error.Error.LOG_TYPE.DB).ToString(),
+                    LogError(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                   (Error.LOG_TYPE.DB).ToString(),
                                    "LWSessionManagement",
                                    "Method:CheckDanglingSession, ServiceName:Session, ExceptionType:CommunicationObjectFaultedException");
                 }
@@ -312,8 +308,8 @@ namespace LWPlatform
                 }
                 else
                 {
-                    LogError(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                    (Error.Error.LOG_TYPE.DB).ToString(),
+                    LogError(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                    (Error.LOG_TYPE.DB).ToString(),
                                     "LWSessionManagement",
                                     "Method:CheckDanglingSession, ServiceName:Session, ExceptionType:CommunicationException");
                 }
@@ -348,9 +344,9 @@ namespace LWPlatform
 
                     if (errorMsg != null)
                     {
-                        LWErrorHandler.LWErrorHandler.LogErrorToDB(errorMsg.ErrorMessage,
-                                                                   (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                                                   (Error.Error.LOG_TYPE.DB).ToString(),
+                        LWErrorHandler.LogErrorToDB(errorMsg.ErrorMessage,
+                                                                   (Error.SECURITY_LEVEL.DB).ToString(),
+                                                                   (Error.LOG_TYPE.DB).ToString(),
                                                                    errorMsg.ApplicationName,
                                                                    errorMsg.AssemblyName,
                                                                    errorMsg.AssemblyVersion,
@@ -368,8 +364,8 @@ namespace LWPlatform
                 }
                 else
                 {
-                    LogError(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                    (Error.Error.LOG_TYPE.DB).ToString(),
+                    LogError(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                    (Error.LOG_TYPE.DB).ToString(),
                                     "LWSessionManagement",
                                     "Method:LogonInfo_GetActiveSessions, ServiceName:Session, ExceptionType:FaultException");
                 }
@@ -382,8 +378,8 @@ namespace LWPlatform
                 }
                 else
                 {
-                    LogError(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                   (Error.Error.LOG_TYPE.DB).ToString(),
+                    LogError(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                   (Error.LOG_TYPE.DB).ToString(),
                                    "LWSessionManagement",
                                    "Method:LogonInfo_GetActiveSessions, ServiceName:Session, ExceptionType:CommunicationObjectFaultedException");
                 }
@@ -396,16 +392,16 @@ namespace LWPlatform
                 }
                 else
                 {
-                    LogError(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                    (Error.Error.LOG_TYPE.DB).ToString(),
+                    LogError(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                    (Error.LOG_TYPE.DB).ToString(),
                                     "LWSessionManagement",
                                     "Method:LogonInfo_GetActiveSessions, ServiceName:Session, ExceptionType:CommunicationException");
                 }
             }
             catch (Exception ex)
             { 
-                LWErrorHandler.LWErrorHandler.LogErrorToFile(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                                                    (Error.Error.LOG_TYPE.DB).ToString());
+                LWErrorHandler.LogErrorToFile(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                                                    (Error.LOG_TYPE.DB).ToString());
                 LogonInfo.ActiveSessions = 0;
             }
         }      
@@ -445,9 +441,9 @@ namespace LWPlatform
 
                     if (errorMsg != null)
                     {
-                        LWErrorHandler.LWErrorHandler.LogErrorToDB(errorMsg.ErrorMessage,
-                                                                   (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                                                   (Error.Error.LOG_TYPE.DB).ToString(),
+                        LWErrorHandler.LogErrorToDB(errorMsg.ErrorMessage,
+                                                                   (Error.SECURITY_LEVEL.DB).ToString(),
+                                                                   (Error.LOG_TYPE.DB).ToString(),
                                                                    errorMsg.ApplicationName,
                                                                    errorMsg.AssemblyName,
                                                                    errorMsg.AssemblyVersion,
@@ -465,8 +461,8 @@ namespace LWPlatform
                 }
                 else
                 {
-                    LogError(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                    (Error.Error.LOG_TYPE.DB).ToString(),
+                    LogError(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                    (Error.LOG_TYPE.DB).ToString(),
                                     "LWSessionManagement",
                                     "Method:activeNotifyTimeTimer_Tick, ServiceName:Session, ExceptionType:FaultException");
                 }
@@ -479,8 +475,8 @@ namespace LWPlatform
                 }
                 else
                 {
-                    LogError(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                   (Error.Error.LOG_TYPE.DB).ToString(),
+                    LogError(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                   (Error.LOG_TYPE.DB).ToString(),
                                    "LWSessionManagement",
                                    "Method:activeNotifyTimeTimer_Tick, ServiceName:Session, ExceptionType:CommunicationObjectFaultedException");
                 }
@@ -493,16 +489,16 @@ namespace LWPlatform
                 }
                 else
                 {
-                    LogError(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                    (Error.Error.LOG_TYPE.DB).ToString(),
+                    LogError(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                    (Error.LOG_TYPE.DB).ToString(),
                                     "LWSessionManagement",
                                     "Method:activeNotifyTimeTimer_Tick, ServiceName:Session, ExceptionType:CommunicationException");
                 }
             }
             catch (Exception ex)
             {
-                LWErrorHandler.LWErrorHandler.LogErrorToFile(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                                                    (Error.Error.LOG_TYPE.DB).ToString());
+                LWErrorHandler.LogErrorToFile(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                                                    (Error.LOG_TYPE.DB).ToString());
             }
         }
 
@@ -559,8 +555,8 @@ namespace LWPlatform
             }
             catch (Exception ex)
             {
-                LWErrorHandler.LWErrorHandler.LogErrorToFile(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                                                    (Error.Error.LOG_TYPE.DB).ToString());
+                LWErrorHandler.LogErrorToFile(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                                                    (Error.LOG_TYPE.DB).ToString());
             }
             // On any database error, or when CreateDatabase returns null, the result is 0.
             return interval;
@@ -597,8 +593,8 @@ namespace LWPlatform
             }
             catch (Exception ex)
             {
-                LWErrorHandler.LWErrorHandler.LogErrorToFile(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                                                    (Error.Error.LOG_TYPE.DB).ToString());
+                LWErrorHandler.LogErrorToFile(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                                                    (Error.LOG_TYPE.DB).ToString());
             }
             // The value is in minutes. It is 0 only if a query throws or CreateDatabase returns
             // null.
@@ -672,9 +668,9 @@ namespace LWPlatform
 
                     if (errorMsg != null)
                     {
-                        LWErrorHandler.LWErrorHandler.LogErrorToDB(errorMsg.ErrorMessage,
-                                                                   (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                                                   (Error.Error.LOG_TYPE.DB).ToString(),
+                        LWErrorHandler.LogErrorToDB(errorMsg.ErrorMessage,
+                                                                   (Error.SECURITY_LEVEL.DB).ToString(),
+                                                                   (Error.LOG_TYPE.DB).ToString(),
                                                                    errorMsg.ApplicationName,
                                                                    errorMsg.AssemblyName,
                                                                    errorMsg.AssemblyVersion,
@@ -692,8 +688,8 @@ namespace LWPlatform
                 }
                 else
                 {
-                    LogError(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                    (Error.Error.LOG_TYPE.DB).ToString(),
+                    LogError(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                    (Error.LOG_TYPE.DB).ToString(),
                                     "LWSessionManagement",
                                     "Method:SessionDangling, ServiceName:Session, ExceptionType:FaultException");
                 }
@@ -706,8 +702,8 @@ namespace LWPlatform
                 }
                 else
                 {
-                    LogError(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                   (Error.Error.LOG_TYPE.DB).ToString(),
+                    LogError(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                   (Error.LOG_TYPE.DB).ToString(),
                                    "LWSessionManagement",
                                    "Method:SessionDangling, ServiceName:Session, ExceptionType:CommunicationObjectFaultedException");
                 }
@@ -720,16 +716,16 @@ namespace LWPlatform
                 }
                 else
                 {
-                    LogError(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                    (Error.Error.LOG_TYPE.DB).ToString(),
+                    LogError(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                    (Error.LOG_TYPE.DB).ToString(),
                                     "LWSessionManagement",
                                     "Method:SessionDangling, ServiceName:Session, ExceptionType:CommunicationException");
                 }
             }
             catch (Exception ex)
             {
-                LWErrorHandler.LWErrorHandler.LogErrorToFile(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                                                    (Error.Error.LOG_TYPE.DB).ToString());
+                LWErrorHandler.LogErrorToFile(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                                                    (Error.LOG_TYPE.DB).ToString());
             }
 
             // This is reached when the service reports no applications on this workstation, or
@@ -739,12 +735,16 @@ namespace LWPlatform
 
         /// <summary>
         /// Returns true while the licence expiry date is today or later. DateTime.MinValue is read
-        /// as no expiry date set.
+        /// as no expiry date set. A control file that can't be read gives false.
         /// </summary>
         public static bool TimeBomb(string FileName)
         {
-            // This call fills LWLicense.TimeBomb from the given file before it is read.
-            LWLicense.LWSerialInfoEx(FileName, true);
+            // This call fills LWLicense.TimeBomb from the given file before it is read. When it
+            // fails, TimeBomb still holds an earlier file's date or MinValue, so it is not read.
+            if (!LWLicense.LWSerialInfoEx(FileName, true))
+            {
+                return false;
+            }
             if (LWLicense.TimeBomb >= DateTime.Today || LWLicense.TimeBomb == DateTime.MinValue)
             {
                 return true;
@@ -871,9 +871,9 @@ namespace LWPlatform
 
                             if (errorMsg != null)
                             {
-                                LWErrorHandler.LWErrorHandler.LogErrorToDB(errorMsg.ErrorMessage,
-                                                                           (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                                                           (Error.Error.LOG_TYPE.DB).ToString(),
+                                LWErrorHandler.LogErrorToDB(errorMsg.ErrorMessage,
+                                                                           (Error.SECURITY_LEVEL.DB).ToString(),
+                                                                           (Error.LOG_TYPE.DB).ToString(),
                                                                            errorMsg.ApplicationName,
                                                                            errorMsg.AssemblyName,
                                                                            errorMsg.AssemblyVersion,
@@ -891,8 +891,8 @@ namespace LWPlatform
                         }
                         else
                         {
-                            LogError(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                            (Error.Error.LOG_TYPE.DB).ToString(),
+                            LogError(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                            (Error.LOG_TYPE.DB).ToString(),
                                             "LWSessionManagement",
                                             "Method:AddSession, ServiceName:License, ExceptionType:FaultException");
                         }
@@ -905,8 +905,8 @@ namespace LWPlatform
                         }
                         else
                         {
-                            LogError(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                           (Error.Error.LOG_TYPE.DB).ToString(),
+                            LogError(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                           (Error.LOG_TYPE.DB).ToString(),
                                            "LWSessionManagement",
                                            "Method:AddSession, ServiceName:License, ExceptionType:CommunicationObjectFaultedException");
                         }
@@ -919,8 +919,8 @@ namespace LWPlatform
                         }
                         else
                         {
-                            LogError(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                            (Error.Error.LOG_TYPE.DB).ToString(),
+                            LogError(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                            (Error.LOG_TYPE.DB).ToString(),
                                             "LWSessionManagement",
                                             "Method:AddSession, ServiceName:License, ExceptionType:CommunicationException");
                         }
@@ -928,7 +928,7 @@ namespace LWPlatform
 
                     // The logon record is written after the licence seat is booked, so the count
                     // read inside includes this seat only if the service already counts it.
-                    UpdateSecurityLogTable(Error.SessionEnum.EVENT_TYPE.USER_LOGON.ToString());
+                    UpdateSecurityLogTable(SessionEnum.EVENT_TYPE.USER_LOGON.ToString());
 
                     if (AppName.Equals("LWEXP_DOTNET") || AppName.Equals("LWDESKTOP_DOTNET"))
                     {
@@ -967,9 +967,9 @@ namespace LWPlatform
 
                     if (errorMsg != null)
                     {
-                        LWErrorHandler.LWErrorHandler.LogErrorToDB(errorMsg.ErrorMessage,
-                                                                   (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                                                   (Error.Error.LOG_TYPE.DB).ToString(),
+                        LWErrorHandler.LogErrorToDB(errorMsg.ErrorMessage,
+                                                                   (Error.SECURITY_LEVEL.DB).ToString(),
+                                                                   (Error.LOG_TYPE.DB).ToString(),
                                                                    errorMsg.ApplicationName,
                                                                    errorMsg.AssemblyName,
                                                                    errorMsg.AssemblyVersion,
@@ -987,8 +987,8 @@ namespace LWPlatform
                 }
                 else
                 {
-                    LogError(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                    (Error.Error.LOG_TYPE.DB).ToString(),
+                    LogError(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                    (Error.LOG_TYPE.DB).ToString(),
                                     "LWSessionManagement",
                                     "Method:AddSession, ServiceName:Session, ExceptionType:FaultException");
                 }
@@ -1001,8 +1001,8 @@ namespace LWPlatform
                 }
                 else
                 {
-                    LogError(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                   (Error.Error.LOG_TYPE.DB).ToString(),
+                    LogError(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                   (Error.LOG_TYPE.DB).ToString(),
                                    "LWSessionManagement",
                                    "Method:AddSession, ServiceName:Session, ExceptionType:CommunicationObjectFaultedException");
                 }
@@ -1015,16 +1015,16 @@ namespace LWPlatform
                 }
                 else
                 {
-                    LogError(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                    (Error.Error.LOG_TYPE.DB).ToString(),
+                    LogError(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                    (Error.LOG_TYPE.DB).ToString(),
                                     "LWSessionManagement",
                                     "Method:AddSession, ServiceName:Session, ExceptionType:CommunicationException");
                 }
             }
             catch (Exception ex)
             {
-                LWErrorHandler.LWErrorHandler.LogErrorToFile(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                                                    (Error.Error.LOG_TYPE.DB).ToString());
+                LWErrorHandler.LogErrorToFile(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                                                    (Error.LOG_TYPE.DB).ToString());
             }
         }
 
@@ -1087,8 +1087,8 @@ namespace LWPlatform
             }
             catch (Exception ex)
             {
-                LWErrorHandler.LWErrorHandler.LogErrorToFile(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                                                    (Error.Error.LOG_TYPE.APP).ToString());
+                LWErrorHandler.LogErrorToFile(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                                                    (Error.LOG_TYPE.APP).ToString());
             }
         }
                
@@ -1142,9 +1142,9 @@ namespace LWPlatform
 
                     if (errorMsg != null)
                     {
-                        LWErrorHandler.LWErrorHandler.LogErrorToDB(errorMsg.ErrorMessage,
-                                                                   (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                                                   (Error.Error.LOG_TYPE.DB).ToString(),
+                        LWErrorHandler.LogErrorToDB(errorMsg.ErrorMessage,
+                                                                   (Error.SECURITY_LEVEL.DB).ToString(),
+                                                                   (Error.LOG_TYPE.DB).ToString(),
                                                                    errorMsg.ApplicationName,
                                                                    errorMsg.AssemblyName,
                                                                    errorMsg.AssemblyVersion,
@@ -1162,8 +1162,8 @@ namespace LWPlatform
                 }
                 else
                 {
-                    LogError(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                    (Error.Error.LOG_TYPE.DB).ToString(),
+                    LogError(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                    (Error.LOG_TYPE.DB).ToString(),
                                     "LWSessionManagement",
                                     "Method:AddApplicationSession, ServiceName:Session, ExceptionType:FaultException");
                 }
@@ -1176,8 +1176,8 @@ namespace LWPlatform
                 }
                 else
                 {
-                    LogError(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                   (Error.Error.LOG_TYPE.DB).ToString(),
+                    LogError(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                   (Error.LOG_TYPE.DB).ToString(),
                                    "LWSessionManagement",
                                    "Method:AddApplicationSession, ServiceName:Session, ExceptionType:CommunicationObjectFaultedException");
                 }
@@ -1190,16 +1190,16 @@ namespace LWPlatform
                 }
                 else
                 {
-                    LogError(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                    (Error.Error.LOG_TYPE.DB).ToString(),
+                    LogError(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                    (Error.LOG_TYPE.DB).ToString(),
                                     "LWSessionManagement",
                                     "Method:AddApplicationSession, ServiceName:Session, ExceptionType:CommunicationException");
                 }
             }
             catch (Exception ex)
             {
-                LWErrorHandler.LWErrorHandler.LogErrorToFile(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                                                    (Error.Error.LOG_TYPE.DB).ToString());
+                LWErrorHandler.LogErrorToFile(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                                                    (Error.LOG_TYPE.DB).ToString());
             }
         }
                
@@ -1235,9 +1235,9 @@ namespace LWPlatform
 
                     if (errorMsg != null)
                     {
-                        LWErrorHandler.LWErrorHandler.LogErrorToDB(errorMsg.ErrorMessage,
-                                                                   (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                                                   (Error.Error.LOG_TYPE.DB).ToString(),
+                        LWErrorHandler.LogErrorToDB(errorMsg.ErrorMessage,
+                                                                   (Error.SECURITY_LEVEL.DB).ToString(),
+                                                                   (Error.LOG_TYPE.DB).ToString(),
                                                                    errorMsg.ApplicationName,
                                                                    errorMsg.AssemblyName,
                                                                    errorMsg.AssemblyVersion,
@@ -1255,8 +1255,8 @@ namespace LWPlatform
                 }
                 else
                 {
-                    LogError(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                    (Error.Error.LOG_TYPE.DB).ToString(),
+                    LogError(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                    (Error.LOG_TYPE.DB).ToString(),
                                     "LWSessionManagement",
                                     "Method:DeleteSession, ServiceName:Session, ExceptionType:FaultException");
                 }
@@ -1269,8 +1269,8 @@ namespace LWPlatform
                 }
                 else
                 {
-                    LogError(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                   (Error.Error.LOG_TYPE.DB).ToString(),
+                    LogError(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                   (Error.LOG_TYPE.DB).ToString(),
                                    "LWSessionManagement",
                                    "Method:DeleteSession, ServiceName:Session, ExceptionType:CommunicationObjectFaultedException");
                 }
@@ -1283,16 +1283,16 @@ namespace LWPlatform
                 }
                 else
                 {
-                    LogError(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                    (Error.Error.LOG_TYPE.DB).ToString(),
+                    LogError(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                    (Error.LOG_TYPE.DB).ToString(),
                                     "LWSessionManagement",
                                     "Method:DeleteSession, ServiceName:Session, ExceptionType:CommunicationException");
                 }
             }
             catch (Exception ex)
             {
-                LWErrorHandler.LWErrorHandler.LogErrorToFile(ex, (Error.Error.SECURITY_LEVEL.DB).ToString() + " DeleteSession",
-                                                                    (Error.Error.LOG_TYPE.DB).ToString());
+                LWErrorHandler.LogErrorToFile(ex, (Error.SECURITY_LEVEL.DB).ToString() + " DeleteSession",
+                                                                    (Error.LOG_TYPE.DB).ToString());
             }
         }
 
@@ -1315,7 +1315,7 @@ namespace LWPlatform
 
                     DeleteLSessionExe();
 
-                    UpdateSecurityLogTable(Error.SessionEnum.EVENT_TYPE.LOGOFF.ToString());
+                    UpdateSecurityLogTable(SessionEnum.EVENT_TYPE.LOGOFF.ToString());
                 }
             }
             catch (FaultException<LWError> ex)
@@ -1330,9 +1330,9 @@ namespace LWPlatform
 
                     if (errorMsg != null)
                     {
-                        LWErrorHandler.LWErrorHandler.LogErrorToDB(errorMsg.ErrorMessage,
-                                                                   (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                                                   (Error.Error.LOG_TYPE.DB).ToString(),
+                        LWErrorHandler.LogErrorToDB(errorMsg.ErrorMessage,
+                                                                   (Error.SECURITY_LEVEL.DB).ToString(),
+                                                                   (Error.LOG_TYPE.DB).ToString(),
                                                                    errorMsg.ApplicationName,
                                                                    errorMsg.AssemblyName,
                                                                    errorMsg.AssemblyVersion,
@@ -1350,8 +1350,8 @@ namespace LWPlatform
                 }
                 else
                 {
-                    LogError(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                    (Error.Error.LOG_TYPE.DB).ToString(),
+                    LogError(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                    (Error.LOG_TYPE.DB).ToString(),
                                     "LWSessionManagement",
                                     "Method:DeleteWorkStationSession, ServiceName:Session, ExceptionType:FaultException");
                 }
@@ -1364,8 +1364,8 @@ namespace LWPlatform
                 }
                 else
                 {
-                    LogError(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                   (Error.Error.LOG_TYPE.DB).ToString(),
+                    LogError(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                   (Error.LOG_TYPE.DB).ToString(),
                                    "LWSessionManagement",
                                    "Method:DeleteWorkStationSession, ServiceName:Session, ExceptionType:CommunicationObjectFaultedException");
                 }
@@ -1378,8 +1378,8 @@ namespace LWPlatform
                 }
                 else
                 {
-                    LogError(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                    (Error.Error.LOG_TYPE.DB).ToString(),
+                    LogError(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                    (Error.LOG_TYPE.DB).ToString(),
                                     "LWSessionManagement",
                                     "Method:DeleteWorkStationSession, ServiceName:Session, ExceptionType:CommunicationException");
                 }
@@ -1413,9 +1413,9 @@ namespace LWPlatform
 
                         if (errorMsg != null)
                         {
-                            LWErrorHandler.LWErrorHandler.LogErrorToDB(errorMsg.ErrorMessage,
-                                                                       (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                                                       (Error.Error.LOG_TYPE.DB).ToString(),
+                            LWErrorHandler.LogErrorToDB(errorMsg.ErrorMessage,
+                                                                       (Error.SECURITY_LEVEL.DB).ToString(),
+                                                                       (Error.LOG_TYPE.DB).ToString(),
                                                                        errorMsg.ApplicationName,
                                                                        errorMsg.AssemblyName,
                                                                        errorMsg.AssemblyVersion,
@@ -1433,8 +1433,8 @@ namespace LWPlatform
                     }
                     else
                     {
-                        LogError(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                        (Error.Error.LOG_TYPE.DB).ToString(),
+                        LogError(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                        (Error.LOG_TYPE.DB).ToString(),
                                         "LWSessionManagement",
                                         "Method:UpdateSecurityLogTable, ServiceName:Session, ExceptionType:FaultException");
                     }
@@ -1447,8 +1447,8 @@ namespace LWPlatform
                     }
                     else
                     {
-                        LogError(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                       (Error.Error.LOG_TYPE.DB).ToString(),
+                        LogError(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                       (Error.LOG_TYPE.DB).ToString(),
                                        "LWSessionManagement",
                                        "Method:UpdateSecurityLogTable, ServiceName:Session, ExceptionType:CommunicationObjectFaultedException");
                     }
@@ -1461,8 +1461,8 @@ namespace LWPlatform
                     }
                     else
                     {
-                        LogError(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                        (Error.Error.LOG_TYPE.DB).ToString(),
+                        LogError(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                        (Error.LOG_TYPE.DB).ToString(),
                                         "LWSessionManagement",
                                         "Method:UpdateSecurityLogTable, ServiceName:Session, ExceptionType:CommunicationException");
                     }
@@ -1471,7 +1471,7 @@ namespace LWPlatform
                 db = LogonInfo.CreateDatabase();
                 
 
-                if (strFlag.Equals(Error.SessionEnum.EVENT_TYPE.USER_LOGON.ToString()))
+                if (strFlag.Equals(SessionEnum.EVENT_TYPE.USER_LOGON.ToString()))
                 {
                     // A logon row records one more than the count read. For example, a count of 4
                     // is stored as 5.
@@ -1479,22 +1479,22 @@ namespace LWPlatform
                     // Text values are embedded with single quotes doubled. The date literal comes
                     // from QueryDateTime in the database's own format and uses local time, not
                     // UTC.
-                    strSQL = "INSERT INTO SECURITYLOG (EVENT_TYPE,EVENT_DATE,MACHINE_ID,PROGRAM_ID,USERID,DETAIL1,DETAIL2,ACTIVESESSIONS) values ('" + Error.SessionEnum.EVENT_TYPE.USER_LOGON.ToString() + "'," + LWAuthenticateUtility.QueryDateTime(System.DateTime.Now, LogonInfo.DatabaseType) + ",'" + this.WorkStationName.Replace("'", "''") + "','" + Error.SessionEnum.PROGRAM_ID + "','" + LogonInfo.UserName.Replace("'", "''") + "','Starting Session','" + Error.SessionEnum.DETAIL2.PROMPT_PW_USERID.ToString() + "'," + iTotalLicenseAllocated.ToString() + ")";
+                    strSQL = "INSERT INTO SECURITYLOG (EVENT_TYPE,EVENT_DATE,MACHINE_ID,PROGRAM_ID,USERID,DETAIL1,DETAIL2,ACTIVESESSIONS) values ('" + SessionEnum.EVENT_TYPE.USER_LOGON.ToString() + "'," + LWAuthenticateUtility.QueryDateTime(System.DateTime.Now, LogonInfo.DatabaseType) + ",'" + this.WorkStationName.Replace("'", "''") + "','" + SessionEnum.PROGRAM_ID + "','" + LogonInfo.UserName.Replace("'", "''") + "','Starting Session','" + SessionEnum.DETAIL2.PROMPT_PW_USERID.ToString() + "'," + iTotalLicenseAllocated.ToString() + ")";
                     db.ExecuteScalar(System.Data.CommandType.Text, strSQL);
                     // HSec is re-read after the insert so it reflects this user's highest HSECLOG,
                     // including the new row if that column is filled on insert.
                     LogonInfo.HSec = GetHSecValue(LogonInfo.UserName);
                 }
-                else if (strFlag.Equals(Error.SessionEnum.EVENT_TYPE.LOGOFF.ToString()))
-                {   strSQL = "INSERT INTO SECURITYLOG (EVENT_TYPE,EVENT_DATE,MACHINE_ID,PROGRAM_ID,USERID,DETAIL1,DETAIL2,ACTIVESESSIONS) values ('" + Error.SessionEnum.EVENT_TYPE.LOGOFF.ToString() + "'," + LWAuthenticateUtility.QueryDateTime(System.DateTime.Now, LogonInfo.DatabaseType) + ",'" + this.WorkStationName.Replace("'", "''") + "','" + Error.SessionEnum.PROGRAM_ID + "','" + LogonInfo.UserName.Replace("'", "''") + "','Ending Session',' '," + iTotalLicenseAllocated.ToString() + ")";
+                else if (strFlag.Equals(SessionEnum.EVENT_TYPE.LOGOFF.ToString()))
+                {   strSQL = "INSERT INTO SECURITYLOG (EVENT_TYPE,EVENT_DATE,MACHINE_ID,PROGRAM_ID,USERID,DETAIL1,DETAIL2,ACTIVESESSIONS) values ('" + SessionEnum.EVENT_TYPE.LOGOFF.ToString() + "'," + LWAuthenticateUtility.QueryDateTime(System.DateTime.Now, LogonInfo.DatabaseType) + ",'" + this.WorkStationName.Replace("'", "''") + "','" + SessionEnum.PROGRAM_ID + "','" + LogonInfo.UserName.Replace("'", "''") + "','Ending Session',' '," + iTotalLicenseAllocated.ToString() + ")";
                     db.ExecuteScalar(System.Data.CommandType.Text, strSQL);
                 }
             }
 
             catch (Exception ex)
             {
-                LWErrorHandler.LWErrorHandler.LogErrorToFile(ex, (Error.Error.SECURITY_LEVEL.DB).ToString() + " UpdateSecurityLog",
-                                                                    (Error.Error.LOG_TYPE.APP).ToString());
+                LWErrorHandler.LogErrorToFile(ex, (Error.SECURITY_LEVEL.DB).ToString() + " UpdateSecurityLog",
+                                                                    (Error.LOG_TYPE.APP).ToString());
 
             }
             finally
@@ -1527,8 +1527,8 @@ namespace LWPlatform
 
             catch (Exception ex)
             {
-                LWErrorHandler.LWErrorHandler.LogErrorToFile(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                                                    (Error.Error.LOG_TYPE.APP).ToString());
+                LWErrorHandler.LogErrorToFile(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                                                    (Error.LOG_TYPE.APP).ToString());
 
             }
 
@@ -1564,8 +1564,8 @@ namespace LWPlatform
             }
             catch (Exception ex)
             {
-                LWErrorHandler.LWErrorHandler.LogErrorToFile(ex, (Error.Error.SECURITY_LEVEL.DB).ToString() + " DeleteLSessionExe",
-                                                                    (Error.Error.LOG_TYPE.APP).ToString());
+                LWErrorHandler.LogErrorToFile(ex, (Error.SECURITY_LEVEL.DB).ToString() + " DeleteLSessionExe",
+                                                                    (Error.LOG_TYPE.APP).ToString());
             }
         }
         
@@ -1595,9 +1595,9 @@ namespace LWPlatform
 
                         if (errorMsg != null)
                         {
-                            LWErrorHandler.LWErrorHandler.LogErrorToDB(errorMsg.ErrorMessage,
-                                                                       (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                                                       (Error.Error.LOG_TYPE.DB).ToString(),
+                            LWErrorHandler.LogErrorToDB(errorMsg.ErrorMessage,
+                                                                       (Error.SECURITY_LEVEL.DB).ToString(),
+                                                                       (Error.LOG_TYPE.DB).ToString(),
                                                                        errorMsg.ApplicationName,
                                                                        errorMsg.AssemblyName,
                                                                        errorMsg.AssemblyVersion,
@@ -1615,8 +1615,8 @@ namespace LWPlatform
                     }
                     else
                     {
-                        LogError(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                        (Error.Error.LOG_TYPE.DB).ToString(),
+                        LogError(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                        (Error.LOG_TYPE.DB).ToString(),
                                         "LWSessionManagement",
                                         "Method:DeleteSession, ServiceName:Session, ExceptionType:FaultException");
                     }
@@ -1629,8 +1629,8 @@ namespace LWPlatform
                     }
                     else
                     {
-                        LogError(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                       (Error.Error.LOG_TYPE.DB).ToString(),
+                        LogError(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                       (Error.LOG_TYPE.DB).ToString(),
                                        "LWSessionManagement",
                                        "Method:DeleteSession, ServiceName:Session, ExceptionType:CommunicationObjectFaultedException");
                     }
@@ -1643,8 +1643,8 @@ namespace LWPlatform
                     }
                     else
                     {
-                        LogError(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                        (Error.Error.LOG_TYPE.DB).ToString(),
+                        LogError(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                        (Error.LOG_TYPE.DB).ToString(),
                                         "LWSessionManagement",
                                         "Method:DeleteSession, ServiceName:Session, ExceptionType:CommunicationException");
                     }
@@ -1654,8 +1654,8 @@ namespace LWPlatform
             }
             catch (Exception ex)
             {
-                LWErrorHandler.LWErrorHandler.LogErrorToFile(ex, (Error.Error.SECURITY_LEVEL.DB).ToString() + " DeleteSession",
-                                                                    (Error.Error.LOG_TYPE.DB).ToString());
+                LWErrorHandler.LogErrorToFile(ex, (Error.SECURITY_LEVEL.DB).ToString() + " DeleteSession",
+                                                                    (Error.LOG_TYPE.DB).ToString());
             }
         }
         
@@ -1710,9 +1710,9 @@ namespace LWPlatform
 
                     if (errorMsg != null)
                     {
-                        LWErrorHandler.LWErrorHandler.LogErrorToDB(errorMsg.ErrorMessage,
-                                                                   (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                                                   (Error.Error.LOG_TYPE.DB).ToString(),
+                        LWErrorHandler.LogErrorToDB(errorMsg.ErrorMessage,
+                                                                   (Error.SECURITY_LEVEL.DB).ToString(),
+                                                                   (Error.LOG_TYPE.DB).ToString(),
                                                                    errorMsg.ApplicationName,
                                                                    errorMsg.AssemblyName,
                                                                    errorMsg.AssemblyVersion,
@@ -1730,8 +1730,8 @@ namespace LWPlatform
                 }
                 else
                 {
-                    LogError(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                    (Error.Error.LOG_TYPE.DB).ToString(),
+                    LogError(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                    (Error.LOG_TYPE.DB).ToString(),
                                     "LWSessionManagement",
                                     "Method:DeleteSession, ServiceName:Session, ExceptionType:FaultException");
                 }
@@ -1744,8 +1744,8 @@ namespace LWPlatform
                 }
                 else
                 {
-                    LogError(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                   (Error.Error.LOG_TYPE.DB).ToString(),
+                    LogError(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                   (Error.LOG_TYPE.DB).ToString(),
                                    "LWSessionManagement",
                                    "Method:DeleteSession, ServiceName:Session, ExceptionType:CommunicationObjectFaultedException");
                 }
@@ -1758,16 +1758,16 @@ namespace LWPlatform
                 }
                 else
                 {
-                    LogError(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                    (Error.Error.LOG_TYPE.DB).ToString(),
+                    LogError(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                    (Error.LOG_TYPE.DB).ToString(),
                                     "LWSessionManagement",
                                     "Method:DeleteSession, ServiceName:Session, ExceptionType:CommunicationException");
                 }
             }
             catch (Exception ex)
             {
-                LWErrorHandler.LWErrorHandler.LogErrorToFile(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                                                    (Error.Error.LOG_TYPE.DB).ToString());
+                LWErrorHandler.LogErrorToFile(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                                                    (Error.LOG_TYPE.DB).ToString());
             }
         }
                
@@ -1799,8 +1799,8 @@ namespace LWPlatform
             }
             catch (Exception ex)
             {
-                LWErrorHandler.LWErrorHandler.LogErrorToFile(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                                                    (Error.Error.LOG_TYPE.DB).ToString());
+                LWErrorHandler.LogErrorToFile(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                                                    (Error.LOG_TYPE.DB).ToString());
 
                 return false;
             }
@@ -1840,8 +1840,8 @@ namespace LWPlatform
             }
             catch (Exception ex)
             {
-                LWErrorHandler.LWErrorHandler.LogErrorToFile(ex, (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                                                        (Error.Error.LOG_TYPE.DB).ToString());
+                LWErrorHandler.LogErrorToFile(ex, (Error.SECURITY_LEVEL.DB).ToString(),
+                                                                        (Error.LOG_TYPE.DB).ToString());
 
                 return false;
             }
@@ -1899,9 +1899,9 @@ namespace LWPlatform
                 versionTail = AssemblyVersion.IndexOf(",");
                 AssemblyVersion = AssemblyVersion.Substring(0, versionTail);
                 
-                LWErrorHandler.LWErrorHandler.LogErrorToDB(ex.Message,
-                                                           (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                                           (Error.Error.LOG_TYPE.MEM).ToString(),
+                LWErrorHandler.LogErrorToDB(ex.Message,
+                                                           (Error.SECURITY_LEVEL.DB).ToString(),
+                                                           (Error.LOG_TYPE.MEM).ToString(),
                                                            Application.ProductName,
                                                            "LWSessionManagement",
                                                            AssemblyVersion,
@@ -1912,9 +1912,9 @@ namespace LWPlatform
             {
                 // If parsing or logging fails, the second exception is logged instead, and the
                 // original is not recorded.
-                LWErrorHandler.LWErrorHandler.LogErrorToDB(exp,
-                                                           (Error.Error.SECURITY_LEVEL.DB).ToString(),
-                                                           (Error.Error.LOG_TYPE.MEM).ToString());
+                LWErrorHandler.LogErrorToDB(exp,
+                                                           (Error.SECURITY_LEVEL.DB).ToString(),
+                                                           (Error.LOG_TYPE.MEM).ToString());
             }
 
         }

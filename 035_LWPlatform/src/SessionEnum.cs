@@ -1,5 +1,4 @@
 using LWPlatform;
-using Error = LWErrorHandler.Error;
 
 namespace LWPlatform
 {

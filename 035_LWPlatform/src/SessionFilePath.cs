@@ -2,7 +2,6 @@ using LWPlatform;
 using Microsoft.Win32;
 using System;
 using System.IO;
-using Error = LWErrorHandler.Error;
 
 namespace LWPlatform
 {
@@ -74,7 +73,7 @@ namespace LWPlatform
             catch (Exception ex)
             {
                 // Every failure is logged and reported as null rather than thrown.
-                Error.LogErrorToFile(ex, Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.NL.ToString());
+                LWErrorHandler.LogErrorToFile(ex, Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.NL.ToString());
                 return null;
             }
         }
