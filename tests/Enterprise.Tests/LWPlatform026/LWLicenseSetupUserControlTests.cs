@@ -9,6 +9,8 @@ namespace Enterprise.Tests.LWPlatform026
 		[Fact]
 		public void TheLicenceSetupOpensWithItsSiteGridAndCloseReportsACancel()
 		{
+			// No database: the provider (OLE DB) does not run here.
+			LogonInfo.ConnectionString = string.Empty;
 			using (Form host = new Form())
 			{
 				LWLicenseSetupUserControl setup = new LWLicenseSetupUserControl();

@@ -11,6 +11,8 @@ namespace Enterprise.Tests.LWPlatform035
 		[Fact]
 		public void TheSessionSettingsFormOpensWithItsTimeBoxes()
 		{
+			// No database: the provider (OLE DB) does not run here.
+			LogonInfo.ConnectionString = string.Empty;
 			using (LWSessionSettings form = new LWSessionSettings())
 			{
 				form.Show();
