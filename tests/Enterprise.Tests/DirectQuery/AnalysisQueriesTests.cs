@@ -1,0 +1,83 @@
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using Dapper;
+using Priletor.Online.Common.DBConnection;
+using Priletor.Online.Common.Utils;
+using Priletor.Online.DirectQuery.DirectQueries;
+using Priletor.Online.Models.ResultModels;
+using Xunit;
+
+namespace Enterprise.Tests.DirectQuery
+{
+	/// <summary>
+	/// Scripts the analysis queries build before anything reaches a database.
+	/// </summary>
+	public class AnalysisQueriesTests
+	{
+		private class Context : IApplicationContext
+		{
+			public int? UserId { get; set; } = 5;
+			public string UserName { get; set; } = "ANNA";
+			public ConnectionInfo ConnectionInfo { get; set; } = new ConnectionInfo { Provider = DbProvider.MsSql };
+			public long Hsec { get; set; } = 9;
+			public bool IsMobile { get; set; }
+			public string AppDataPath { get; set; }
+		}
+
+		private static AnalysisQueries Queries()
+		{
+			return new AnalysisQueries(new ConnectionFactory(), new Context(), null);
+		}
+
+		private static string OneLine(string sql)
+		{
+			return Regex.Replace(sql, @"\s+", " ").Trim();
+		}
+
+		[Fact]
+		public void NewAnalysisTakesTheDefaultsItLacksFromTheAnalysisListAndTheNextNumber()
+		{
+			var parameters = new DynamicParameters();
+			var sql = OneLine(Queries().GenerateUpdateScript(parameters, "S1", "CU",
+				new Dictionary<string, object> { { "analysis_aprice", 12.5 }, { "analysis_hsec", 1 }, { "unmapped", 2 } }, true, true));
+
+			Assert.StartsWith("INSERT INTO ANALYSIS", sql);
+			Assert.Contains("(SELECT ADEPT FROM ANL_LIST WHERE ACODE = @ACODE)", sql);
+			Assert.Contains("(SELECT RLT_TYPE FROM ANL_LIST WHERE ACODE = @ACODE)", sql);
+			Assert.DoesNotContain("SELECT APRICE FROM ANL_LIST", sql);
+			Assert.Contains("(SELECT COALESCE(MAX(ANUM),0)+1 FROM ANALYSIS WHERE SAMPNO = @SAMPNO)", sql);
+			Assert.Equal(12.5, parameters.Get<double>("APRICE"));
+			Assert.Equal(9L, parameters.Get<long>("HSEC"));
+		}
+
+		[Fact]
+		public void EditOfAnAnalysisClearsTheApprovalAndSkipsNamesThatAreNotEditable()
+		{
+			var parameters = new DynamicParameters();
+			var sql = OneLine(Queries().GenerateUpdateScript(parameters, "S1", "CU",
+				new Dictionary<string, object> { { "analyst", "AB" }, { "code", "XX" } }, false, false));
+
+			Assert.StartsWith("UPDATE ANALYSIS SET", sql);
+			Assert.Contains("AVALDATE = @AVALDATE", sql);
+			Assert.Contains("ANALYST = @ANALYST", sql);
+			Assert.DoesNotContain("XX", sql);
+			Assert.EndsWith("WHERE SAMPNO = @SAMPNO AND ACODE = @ACODE", sql);
+			Assert.Null(parameters.Get<object>("AVALUSER"));
+		}
+
+		[Fact]
+		public void SpecificationColumnsReadTextOrNumberByTheSpecType()
+		{
+			var sql = OneLine(Queries().SqlSampleDynamicSpecificationResult(new[]
+			{
+				new SpecMasterModel { SpecName = "Low", SpecType = "RANGE", FieldName = "lowSpec" },
+				new SpecMasterModel { SpecName = "O'K", SpecType = "ISCONTAINED", FieldName = "okSpec" }
+			}, false));
+
+			Assert.Contains("NULLIF(lowSpec, '') AS lowSpec,NULLIF(okSpec, '') AS okSpec", sql);
+			Assert.Contains("CASE WHEN RS.SPECNAME = 'LOW' THEN FIRST_VALUE(RS.NUMVALUE1)", sql);
+			Assert.Contains("CASE WHEN RS.SPECNAME = 'O''K' THEN FIRST_VALUE(RS.TEXTVALUE)", sql);
+			Assert.DoesNotContain("ANALYSISCODE as AnalysisCode", sql);
+		}
+	}
+}
