@@ -242,7 +242,7 @@ WHERE
                 {
                     // The requested sort name is matched against the mapped field names for the
                     // current map direction. If nothing matches, or the match is not among the
-                    // selected columns, sorting falls back to HolderType, so the ORDER BY always
+                    // selected columns, sorting falls back to the code, so the ORDER BY always
                     // uses a selected column.
                     var sortField = LocationMapping.Map.Keys.FirstOrDefault(x => LocationMapping.Map[x][mapDirection] == request.SortField);
                     if (!columns.Contains(sortField))

@@ -444,7 +444,7 @@ WHERE
         /// <param name="sortOrder">Порядок сортировки.</param>
         /// <returns>Пиклисты.</returns>
         public async Task<PageResponse<PickListItemModel>> GetPageAsync(string sampNo, string aCode, int skip, int take, PickListItemFilter filter, PickListItemField? sortField, SortOrder sortOrder) {
-            // Quantity-type analyses have no pick-list values, so an empty page is returned
+            // Bottle and container analyses have no pick-list values, so an empty page is returned
             // without querying.
             if (aCode != null && aCode.ToAnalysisType() == AnalysisType.BottleContainer) {
                 return new PageResponse<PickListItemModel>(skip, take) {

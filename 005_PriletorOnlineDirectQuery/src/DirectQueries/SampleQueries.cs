@@ -706,7 +706,7 @@ FROM
             return res?.FirstOrDefault();
         }
         /// <summary>
-        /// Reads the chosen sample fields for each visible id. Only the Pass field is read when
+        /// Reads the chosen sample fields for each visible id. Only the sample id is read when
         /// fields is null. includeReadonlySamples is passed to the ownership filter, which decides
         /// whether read-only ownership counts.
         /// </summary>

@@ -30,7 +30,7 @@ namespace Priletor.Online.DirectQuery.Utils
                 foreach (KeyValuePair<string, object> fieldValue in fieldValues)
                 {
                     AnalysisField? propName = analysisMapper[fieldValue.Key];
-                    // Keys with no mapping are skipped silently, and the Library field is never
+                    // Keys with no mapping are skipped silently, and the comment field is never
                     // written to the results table.
                     if (propName.HasValue && propName != AnalysisField.Comment)
                     {

@@ -312,7 +312,7 @@ GROUP BY
             var query = new QUpdater(dynamicParameters, isOracle, ExplorerTable.Sample.GetTitle(), MergeType.Update);
 
             sampleMapper = sampleMapper ??
-                           new FieldMapping<SampleField>(FieldMapType.WebName, FieldMapType.ColumnName, SampleMapping.Map);
+                           new FieldMapping<SampleField>(FieldMapType.QueryAlias, FieldMapType.ColumnName, SampleMapping.Map);
 
             if (fieldValues != null)
             {
@@ -324,7 +324,7 @@ GROUP BY
                         continue;
 
                     // These fields are never written by this update. SAMPNO is set only through
-                    // the key, and TIMEZONE is excluded here but not in the insert.
+                    // the key, and ORIGINALTIME is excluded here but not in the insert.
                     if (sampleField != SampleField.Moduser &&
                         sampleField != SampleField.Customer &&
                         sampleField != SampleField.Moddate &&
@@ -376,7 +376,7 @@ GROUP BY
             var query = new QUpdater(dynamicParameters, isOracle, ExplorerTable.Sample.GetTitle(), MergeType.Insert);
 
             sampleMapper = sampleMapper ??
-                          new FieldMapping<SampleField>(FieldMapType.WebName, FieldMapType.ColumnName, SampleMapping.Map);
+                          new FieldMapping<SampleField>(FieldMapType.QueryAlias, FieldMapType.ColumnName, SampleMapping.Map);
 
             foreach (var pair in fieldValues)
             {
@@ -385,10 +385,10 @@ GROUP BY
                 if (sampleField == null)
                     continue;
 
+                // The sample number is written: a new row has no key to take it from.
                 if (sampleField != SampleField.Moduser &&
                     sampleField != SampleField.Customer &&
                     sampleField != SampleField.Moddate &&
-                    sampleField != SampleField.Sampno &&
                     sampleField != SampleField.Hsec &&
                     sampleField != SampleField.LoginUser)
                 {

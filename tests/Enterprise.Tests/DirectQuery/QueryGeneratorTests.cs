@@ -19,12 +19,13 @@ namespace Enterprise.Tests.DirectQuery
 		}
 
 		[Fact]
-		public void SampleUpdateWritesMappedFieldsStoresFlagsAsMinusOneAndSetsTheStampItself()
+		public void SampleUpdateWritesFieldsByQueryAliasStoresFlagsAsMinusOneAndSetsTheStampItself()
 		{
 			var parameters = new DynamicParameters();
 			var fields = new Dictionary<string, object>
 			{
 				{ "project", "P1" },
+				{ "collected", new DateTime(2020, 1, 2) },
 				{ "doInv", true },
 				{ "modified", new DateTime(2020, 1, 1) },
 				{ "sampleId", "OTHER" },
@@ -36,6 +37,7 @@ namespace Enterprise.Tests.DirectQuery
 			Assert.StartsWith("UPDATE SAMPLE SET", sql);
 			Assert.Contains("PROJECT = @PROJECT", sql);
 			Assert.Contains("DOINV = @DOINV", sql);
+			Assert.Contains("COLDATE = @COLDATE", sql);
 			Assert.Contains("MODDATE = DATEADD(MINUTE,60,GETUTCDATE())", sql);
 			Assert.EndsWith("WHERE SAMPNO = @SAMPNO", sql);
 			Assert.DoesNotContain("notAField", sql);
@@ -46,13 +48,14 @@ namespace Enterprise.Tests.DirectQuery
 		}
 
 		[Fact]
-		public void SampleInsertTakesTheLoginUserFromTheCallerAndNothingFromNoFields()
+		public void SampleInsertWritesTheSampleNumberTakesTheLoginUserFromTheCallerAndNothingFromNoFields()
 		{
 			var parameters = new DynamicParameters();
 			var sql = OneLine(SampleQueryGenerator.GenerateInsertScript(parameters,
-				new Dictionary<string, object> { { "sampleId", "S1" }, { "loginUser", "EVE" }, { "doVal", false } }, false, 7, "ANNA", false, 0));
+				new Dictionary<string, object> { { "sampleId", "S1" }, { "loginUser", "EVE" }, { "doval", false } }, false, 7, "ANNA", false, 0));
 
 			Assert.StartsWith("INSERT INTO SAMPLE", sql);
+			Assert.Equal("S1", parameters.Get<string>("SAMPNO"));
 			Assert.Equal("ANNA", parameters.Get<string>("LOGUSER"));
 			Assert.Equal(0, parameters.Get<int>("DOVAL"));
 			Assert.Null(SampleQueryGenerator.GenerateInsertScript(new DynamicParameters(), new Dictionary<string, object>(), false, 7, "ANNA", false, 0));

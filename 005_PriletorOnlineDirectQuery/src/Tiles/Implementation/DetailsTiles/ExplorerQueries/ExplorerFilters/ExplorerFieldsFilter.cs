@@ -88,7 +88,7 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
         {
             ExplorerCustomField customField;
             // An alias that is not a known custom field gets the enum default; the check is only
-            // for SampleState.
+            // for Status.
             EnumUtils.TryGetByTitle(field.FieldAlias, out customField);
             if (customField == ExplorerCustomField.Status)
             {
