@@ -1,4 +1,3 @@
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Priletor.Online.SIMC.Models;
@@ -61,13 +60,14 @@ namespace LWSIMCServer
     /// <summary>
     /// The analyses among a sample's ASSIGNEDANALYSES items, and the study groups listed there.
     /// </summary>
-    public class AssignedAnalyses : IEnumerable<AssignedAnalysis>
+    public class AssignedAnalyses : List<AssignedAnalysis>
     {
         private readonly Priletor.Online.SIMC.Models.Sample theSample;
 
         public AssignedAnalyses(Priletor.Online.SIMC.Models.Sample theSample)
         {
             this.theSample = theSample;
+            AddRange(Items.OfType<Priletor.Online.SIMC.Models.AssignedAnalysis>().Select(analysis => new AssignedAnalysis(analysis)));
         }
 
         private IEnumerable<object> Items
@@ -78,16 +78,6 @@ namespace LWSIMCServer
         public IEnumerable<AssignedStudyGroup> TheAssignedStudyGroups
         {
             get { return Items.OfType<AssignedStudyGroups>().Where(groups => groups.Items != null).SelectMany(groups => groups.Items); }
-        }
-
-        public IEnumerator<AssignedAnalysis> GetEnumerator()
-        {
-            return Items.OfType<AssignedAnalysis>().GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
     }
 }
