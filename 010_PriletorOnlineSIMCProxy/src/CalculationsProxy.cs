@@ -14,9 +14,13 @@ using Microsoft.Practices.EnterpriseLibrary.Data;
 using Serilog;
 using LWErrorHandler = LWPlatform.LWErrorHandler;
 using LwService = PRILETOR.LWServiceDataContracts.LWError;
+using ResultSpec = Priletor.Online.SIMC.Models.ResultSpec;
 
 namespace Priletor.Online.SIMCProxy
 {
+	// Inside the namespace, so that SIMC names the SIMC server and not the namespace Priletor.Online.SIMC.
+	using SIMC = LWSIMCServer.SIMC;
+
 	/// <summary>
 	/// Recalculates derived results for a set of result keys, clears validation on those that
 	/// changed, rechecks specification limits and saves everything through one SIMC instance.

@@ -10,6 +10,9 @@ using Priletor.Online.Common.DBConnection;
 
 namespace Priletor.Online.SIMCProxy
 {
+	// Inside the namespace, so that SIMC names the SIMC server and not the namespace Priletor.Online.SIMC.
+	using SIMC = LWSIMCServer.SIMC;
+
 	/// <summary>
 	/// Loads collection-group report data into a DataSet typed by the CollectionGroupReport schema.
 	/// </summary>

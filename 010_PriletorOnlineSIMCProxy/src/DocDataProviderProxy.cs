@@ -10,6 +10,9 @@ using DataTable = System.Data.DataTable;
 
 namespace Priletor.Online.SIMCProxy
 {
+	// Inside the namespace, so that SIMC names the SIMC server and not the namespace Priletor.Online.SIMC.
+	using SIMC = LWSIMCServer.SIMC;
+
 	/// <summary>
 	/// Loads report data for one named data model into a DataSet.
 	/// </summary>
