@@ -12,7 +12,8 @@ namespace LWSIMCServer
     /// Fills a SIMC document object from a database row: each column sets the property whose XML
     /// attribute has the column's name (or the name the alias list gives it). Where the attribute
     /// is carried by an X-prefixed text property, the typed property beside it is set instead.
-    /// Columns without such an attribute, and NULL values, are left out.
+    /// Columns without such an attribute are left out; a NULL date is SIMC.minDate, other NULL
+    /// values leave the property unset.
     /// </summary>
     internal static class SIMCRowReader
     {
@@ -31,9 +32,17 @@ namespace LWSIMCServer
                     name = alias;
                 }
                 PropertyInfo property;
-                if (row[column] != DBNull.Value && attributeMap.TryGetValue(name, out property))
+                if (!attributeMap.TryGetValue(name, out property))
+                {
+                    continue;
+                }
+                if (row[column] != DBNull.Value)
                 {
                     property.SetValue(item, ConvertValue(row[column], property.PropertyType), null);
+                }
+                else if (property.PropertyType == typeof(DateTime))
+                {
+                    property.SetValue(item, SIMC.minDate, null);
                 }
             }
             return item;
