@@ -62,7 +62,7 @@ namespace LWPlatform
             {
                 if (this.theConnectPlatformService.ReConnectedAuthenticationServiceIfFaulted(this.theAuthenticationProxy))
                 {
-                    this.FillDatabaseList();
+                    this.FillLanguageList();
                 }
                 else
                 {
@@ -78,7 +78,7 @@ namespace LWPlatform
             {
                 if (this.theConnectPlatformService.ReConnectedAuthenticationServiceIfFaulted(this.theAuthenticationProxy))
                 {
-                    this.FillDatabaseList();
+                    this.FillLanguageList();
                 }
                 else
                 {
@@ -89,7 +89,7 @@ namespace LWPlatform
             {
                 if (this.theConnectPlatformService.ReConnectedAuthenticationServiceIfFaulted(this.theAuthenticationProxy))
                 {
-                    this.FillDatabaseList();
+                    this.FillLanguageList();
                 }
                 else
                 {
@@ -100,7 +100,7 @@ namespace LWPlatform
             {
                 if (this.theConnectPlatformService.ReConnectedAuthenticationServiceIfFaulted(this.theAuthenticationProxy))
                 {
-                    this.FillDatabaseList();
+                    this.FillLanguageList();
                 }
                 else
                 {
