@@ -770,8 +770,10 @@ namespace LWPlatform
                 string sit = string.Empty;
                 WindowsIdentity windowsIdentity = System.Security.Principal.WindowsIdentity.GetCurrent();
 
-                // Only accounts with a domain SID contribute the user suffix.
-                if (windowsIdentity != null && windowsIdentity.User.AccountDomainSid != null)
+                // Only accounts with a domain SID contribute the user suffix (none outside Windows,
+                // where the identity has no SID).
+                if (windowsIdentity != null && Environment.OSVersion.Platform == PlatformID.Win32NT
+                    && windowsIdentity.User.AccountDomainSid != null)
                 {
 
                     // The domain part of the user SID and all hyphens are removed, leaving the

@@ -23,7 +23,7 @@ namespace Enterprise.Tests.Logon
 
 		/// <summary>
 		/// The licence folder holds no control file, so the logon stops before any service is
-		/// connected (on Mono it stops earlier, at 035 LWSessionManagement.WorkStationID).
+		/// connected.
 		/// </summary>
 		[Fact]
 		public void TheFormOpensWithItsLogoIconAndControlsAndLetsNobodyIn()
