@@ -50,14 +50,14 @@ namespace Priletor.Online.BusinessLogic.Converters
 
             switch (model?.FieldType)
             {
-                case SysFieldTypeEnum.Integer:
+                case SysFieldTypeEnum.IL:
                     // Settings without an entry return the raw integer unclamped.
                     return settingsType != null && ConfigurationDefaults.ContainsKey(settingsType.Value)
                         ? ValueClamper(model.SYSMGRLVAL)
                         : (object) model.SYSMGRLVAL;
-                case SysFieldTypeEnum.Boolean:
+                case SysFieldTypeEnum.IB:
                     return model.SYSMGRBVAL;
-                case SysFieldTypeEnum.String:
+                case SysFieldTypeEnum.IT:
                     return model.SYSMGRVAL;
                 default:
                     // Any other field type throws, even though the parameter named in the

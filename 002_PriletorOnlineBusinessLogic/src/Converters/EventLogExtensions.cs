@@ -13,8 +13,8 @@ namespace Priletor.Online.BusinessLogic.Converters
                 model = new EventLogModel();
 
             model.Name = name;
-            model.EventType = EventType.Undefined;
-            model.EventLevel = EventLevel.Info;
+            model.EventType = EventType.NotAssigned;
+            model.EventLevel = EventLevel.Information;
             // Reports the version of the assembly holding this code, not the calling application.
             model.Version = Assembly.GetExecutingAssembly().GetName().Version.ToString();
 

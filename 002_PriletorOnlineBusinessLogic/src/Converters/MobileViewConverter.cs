@@ -83,17 +83,17 @@ namespace Priletor.Online.BusinessLogic.Converters
                 UpdatedOn = entity.UpdatedOn,
                 UpdatedBy = entity.UpdatedBy,
 
-                SampleMobileHeaderFields = entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.MobileHeader.GetTitle()).Select(f => f.ToMobileModel()).ToList(),
-                SampleTabletHeaderFields = entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.TabletHeader.GetTitle()).Select(f => f.ToMobileModel()).ToList(),
-                SampleDetailsFields = entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.SampleDetails.GetTitle()).Select(f => f.ToMobileModel()).ToList(),
-                SampleLoginFields = entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.SampleLogin.GetTitle()).Where(f => deptRequired || (!deptRequired && f.PageField.Field.FieldName != "sampleDepartment")).Select(f => f.ToMobileModel()).ToList(),
-                AnalysisMobileHeaderFields = entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.ATMobileHeaderPage.GetTitle()).Select(f => f.ToMobileModel()).ToList(),
-                AnalysisTabletHeaderFields = entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.ATTabletHeaderPage.GetTitle()).Select(f => f.ToMobileModel()).ToList(),
-                AnalysisDetailsFields = entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.ATDetailsPage.GetTitle()).Select(f => f.ToMobileModel()).ToList(),
-                ResultSingleFields = entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.SingleResultPage.GetTitle()).Select(f => f.ToMobileModel()).ToList(),
-                ResultMultiFields = entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.MultiResultPage.GetTitle()).Select(f => f.ToMobileModel()).ToList(),
-                ResultBottleFields = entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.QCResultBottlePage.GetTitle()).Select(f => f.ToMobileModel()).ToList(),
-                ResultNarrativeFields = entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.ATNarrative.GetTitle()).Select(f => f.ToMobileModel()).ToList()
+                SampleMobileHeaderFields = entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.TemplateSampleMobile.GetTitle()).Select(f => f.ToMobileModel()).ToList(),
+                SampleTabletHeaderFields = entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.TemplateSampleTablet.GetTitle()).Select(f => f.ToMobileModel()).ToList(),
+                SampleDetailsFields = entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.TemplateSampleDetails.GetTitle()).Select(f => f.ToMobileModel()).ToList(),
+                SampleLoginFields = entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.TemplateSampleLogin.GetTitle()).Where(f => deptRequired || (!deptRequired && f.PageField.Field.FieldName != "sampleDepartment")).Select(f => f.ToMobileModel()).ToList(),
+                AnalysisMobileHeaderFields = entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.TemplateAnalysisMobile.GetTitle()).Select(f => f.ToMobileModel()).ToList(),
+                AnalysisTabletHeaderFields = entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.TemplateAnalysisTablet.GetTitle()).Select(f => f.ToMobileModel()).ToList(),
+                AnalysisDetailsFields = entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.TemplateAnalysisDetails.GetTitle()).Select(f => f.ToMobileModel()).ToList(),
+                ResultSingleFields = entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.TemplateResultSingle.GetTitle()).Select(f => f.ToMobileModel()).ToList(),
+                ResultMultiFields = entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.TemplateResultMulti.GetTitle()).Select(f => f.ToMobileModel()).ToList(),
+                ResultBottleFields = entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.TemplateResultBottle.GetTitle()).Select(f => f.ToMobileModel()).ToList(),
+                ResultNarrativeFields = entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.TemplateResultNarrative.GetTitle()).Select(f => f.ToMobileModel()).ToList()
             };
         }
 

@@ -10,7 +10,7 @@ namespace Priletor.Online.BusinessLogic.Converters
     {
         /// <summary>
         /// Returns the violation kind and the limit it broke, as text; blank results and results
-        /// with no specification are Normal with a null limit.
+        /// with no specification are NoViolation with a null limit.
         /// </summary>
         public static Tuple<ResultViolationType, string> ToViolation(
             this ResultSpecificationModel specification,
@@ -19,7 +19,7 @@ namespace Priletor.Online.BusinessLogic.Converters
         {
             if (string.IsNullOrWhiteSpace(result))
             {
-                return new Tuple<ResultViolationType, string>(ResultViolationType.Normal, null);
+                return new Tuple<ResultViolationType, string>(ResultViolationType.NoViolation, null);
             }
 
             float resultValue;
@@ -47,40 +47,40 @@ namespace Priletor.Online.BusinessLogic.Converters
                 if (hasFloatResult)
                 {
                     // Order matters: specification limits are checked before warning limits, so a
-                    // result below both reports LowerSpecification. Example: lower spec 2, lower
-                    // warning 5, result 1 gives LowerSpecification "2". Limits that are blank or
+                    // result below both reports LowerSpecViolation. Example: lower spec 2, lower
+                    // warning 5, result 1 gives LowerSpecViolation "2". Limits that are blank or
                     // not numeric are skipped.
                     float lowerSpec;
                     if (float.TryParse(specification.LowerSpecification, NumberStyles.Any, CultureInfo.InvariantCulture, out lowerSpec) && resultValue < lowerSpec)
                     {
-                        return new Tuple<ResultViolationType, string>(ResultViolationType.LowerSpecification, lowerSpec.ToString());
+                        return new Tuple<ResultViolationType, string>(ResultViolationType.LowerSpecViolation, lowerSpec.ToString());
                     }
 
                     float lowerWarning;
                     if (float.TryParse(specification.LowerWarning, NumberStyles.Any, CultureInfo.InvariantCulture, out lowerWarning) && resultValue < lowerWarning)
                     {
-                        return new Tuple<ResultViolationType, string>(ResultViolationType.LowerWarning, lowerWarning.ToString());
+                        return new Tuple<ResultViolationType, string>(ResultViolationType.LowerWarnViolation, lowerWarning.ToString());
                     }
 
                     float upperSpec;
                     if (float.TryParse(specification.UpperSpecification, NumberStyles.Any, CultureInfo.InvariantCulture, out upperSpec) && resultValue > upperSpec)
                     {
-                        return new Tuple<ResultViolationType, string>(ResultViolationType.UpperSpecification, upperSpec.ToString());
+                        return new Tuple<ResultViolationType, string>(ResultViolationType.UpperSpecViolation, upperSpec.ToString());
                     }
 
                     float upperWarning;
                     if (float.TryParse(specification.UpperWarning, NumberStyles.Any, CultureInfo.InvariantCulture, out upperWarning) && resultValue > upperWarning)
                     {
-                        return new Tuple<ResultViolationType, string>(ResultViolationType.UpperWarning, upperWarning.ToString());
+                        return new Tuple<ResultViolationType, string>(ResultViolationType.UpperWarnViolation, upperWarning.ToString());
                     }
                 }
                 else if (specification.Target != null && result.ToLower() != specification.Target.ToLower())
                 {
-                    return new Tuple<ResultViolationType, string>(ResultViolationType.Specification, specification.Target);
+                    return new Tuple<ResultViolationType, string>(ResultViolationType.TargetViolation, specification.Target);
                 }
             }
 			
-            return new Tuple<ResultViolationType, string>(ResultViolationType.Normal, null);
+            return new Tuple<ResultViolationType, string>(ResultViolationType.NoViolation, null);
         }
     }
 }

@@ -22,7 +22,7 @@ namespace Priletor.Online.BusinessLogic.Converters
         public static IEnumerable<SampleSyncModel> ToSampleSyncModel(
             this IEnumerable<IDictionary<string, object>> samplesData,
             IEnumerable<FieldModel> fields,
-            FieldMapType mappingDirection = FieldMapType.Online
+            FieldMapType mappingDirection = FieldMapType.WebName
         )
         {
             var analysesData = Enumerable.Empty<IDictionary<string, object>>();
@@ -38,12 +38,12 @@ namespace Priletor.Online.BusinessLogic.Converters
             this IEnumerable<IDictionary<string, object>> samplesData,
             IEnumerable<IDictionary<string, object>> analysesData,
             IEnumerable<FieldModel> fields,
-            FieldMapType mappingDirection = FieldMapType.Online
+            FieldMapType mappingDirection = FieldMapType.WebName
         )
         {
             var model = new List<SampleSyncModel>();
-            var samplesDataGropedBySampleId = samplesData.GroupBy(s => s[SampleMapping.Map[SampleField.SampleId].QueryAlias]);
-            var analysesDataGropedBySampleId = analysesData.GroupBy(a => a[AnalysisMapping.Map[AnalysisField.SampleId].QueryAlias]);
+            var samplesDataGropedBySampleId = samplesData.GroupBy(s => s[SampleMapping.Map[SampleField.Sampno].QueryAlias]);
+            var analysesDataGropedBySampleId = analysesData.GroupBy(a => a[AnalysisMapping.Map[AnalysisField.Sampno].QueryAlias]);
 
             foreach (var sample in samplesDataGropedBySampleId)
             {
@@ -52,7 +52,7 @@ namespace Priletor.Online.BusinessLogic.Converters
                 var sampleData = new Dictionary<string, object>(sample.First(), StringComparer.InvariantCultureIgnoreCase);
                 var analysisData =
                     analysesDataGropedBySampleId.FirstOrDefault(ag => (string) ag.Key == (string) sample.Key)
-                        ?.GroupBy(x => x[AnalysisMapping.Map[AnalysisField.Id].QueryAlias]);
+                        ?.GroupBy(x => x[AnalysisMapping.Map[AnalysisField.Acode].QueryAlias]);
 
                 // Access right 2 with an analysis group present but holding no analyses drops the
                 // sample; with no group at all the sample is kept.
@@ -73,17 +73,17 @@ namespace Priletor.Online.BusinessLogic.Converters
                         var description = SampleFieldDescription.Description[mappingRecord.Key];
                         // Boolean columns hold -1 for true; any other value, null included,
                         // becomes false.
-                        if (description.Type == FieldType.Boolean)
+                        if (description.Type == FieldType.Bool)
                         {
                             sampleSyncModel.SampleFields[mappingRecord.Value[mappingDirection]] =
                                 sampleData[mappingRecord.Value.QueryAlias]?.ToString() == "-1";
                         }
-                        else if (description.Type == FieldType.DateTime)
+                        else if (description.Type == FieldType.Date)
                         {
                             sampleSyncModel.SampleFields[mappingRecord.Value[mappingDirection]] =
                                 TypeUtils.Cast<DateTime?>(sampleData[mappingRecord.Value.QueryAlias]);
                         }
-                        else if (description.Type == FieldType.Number)
+                        else if (description.Type == FieldType.Int)
                         {
                             sampleSyncModel.SampleFields[mappingRecord.Value[mappingDirection]] =
                                 description.IsNullable
@@ -153,7 +153,7 @@ namespace Priletor.Online.BusinessLogic.Converters
 
         public static IEnumerable<AnalysisSyncModel> ToAnalysisSyncModel(
             this IEnumerable<IGrouping<object, IDictionary<string, object>>> analyses,
-            FieldMapType mappingDirection = FieldMapType.Online
+            FieldMapType mappingDirection = FieldMapType.WebName
         )
         {
             var model = new List<AnalysisSyncModel>();
@@ -174,17 +174,17 @@ namespace Priletor.Online.BusinessLogic.Converters
                         if (mappingRecord.Key != AnalysisField.EditLevels && analysis.ContainsKey(mappingRecord.Value.QueryAlias))
                         {
                             var fieldType = AnalysisFieldDescription.Description[mappingRecord.Key].Type;
-                            if (fieldType == FieldType.Boolean)
+                            if (fieldType == FieldType.Bool)
                             {
                                 analysisSyncModel.AnalysisFields[mappingRecord.Value[mappingDirection]] =
                                     analysis[mappingRecord.Value.QueryAlias].ToString() == "-1";
                             }
-                            else if (fieldType == FieldType.DateTime)
+                            else if (fieldType == FieldType.Date)
                             {
                                 analysisSyncModel.AnalysisFields[mappingRecord.Value[mappingDirection]] =
                                     TypeUtils.Cast<DateTime?>(analysis[mappingRecord.Value.QueryAlias]);
                             }
-                            else if (fieldType == FieldType.Number)
+                            else if (fieldType == FieldType.Int)
                             {
                                 analysisSyncModel.AnalysisFields[mappingRecord.Value[mappingDirection]] =
                                     TypeUtils.Cast<int?>(analysis[mappingRecord.Value.QueryAlias]);
@@ -229,7 +229,7 @@ namespace Priletor.Online.BusinessLogic.Converters
 
                     // Rows of one analysis are grouped by result line; the first row of each group
                     // supplies the result.
-                    var resultsGroupedByLine = analysisGrouping.GroupBy(x => x[ResultMapping.Map[ResultField.Line].QueryAlias]);
+                    var resultsGroupedByLine = analysisGrouping.GroupBy(x => x[ResultMapping.Map[ResultField.RltNum].QueryAlias]);
                     var results = new List<ResultSyncModel>();
 
                     foreach (var resultGrouping in resultsGroupedByLine)
@@ -248,17 +248,17 @@ namespace Priletor.Online.BusinessLogic.Converters
                                 if (result.ContainsKey(mappingRecord.Value.QueryAlias))
                                 {
                                     var fieldType = ResultFieldDescription.Description[mappingRecord.Key].Type;
-                                    if (fieldType == FieldType.Boolean)
+                                    if (fieldType == FieldType.Bool)
                                     {
                                         resultSyncModel.ResultFields[mappingRecord.Value[mappingDirection]] =
                                             result[mappingRecord.Value.QueryAlias].ToString() == "-1";
                                     }
-                                    else if (fieldType == FieldType.DateTime)
+                                    else if (fieldType == FieldType.Date)
                                     {
                                         resultSyncModel.ResultFields[mappingRecord.Value[mappingDirection]] =
                                             TypeUtils.Cast<DateTime?>(result[mappingRecord.Value.QueryAlias]);
                                     }
-                                    else if (fieldType == FieldType.Number)
+                                    else if (fieldType == FieldType.Int)
                                     {
                                         resultSyncModel.ResultFields[mappingRecord.Value[mappingDirection]] =
                                             TypeUtils.Cast<int?>(result[mappingRecord.Value.QueryAlias]);
@@ -320,21 +320,21 @@ namespace Priletor.Online.BusinessLogic.Converters
         }
 
         /// <summary>
-        /// Boolean columns are treated as list results; any other field type throws.
+        /// Boolean and float columns are recorded as strings; any other field type throws.
         /// </summary>
         public static ResultDataType ToResultType(this FieldType fieldType)
         {
             switch (fieldType)
             {
-                case FieldType.DateTime:
-                    return ResultDataType.DateTime;
-                case FieldType.Number:
-                    return ResultDataType.Number;
-                case FieldType.Text:                
+                case FieldType.Date:
+                    return ResultDataType.Date;
+                case FieldType.Int:
+                    return ResultDataType.Int;
+                case FieldType.String:                
                     return ResultDataType.Text;
-                case FieldType.Boolean:
-                case FieldType.List:
-                    return ResultDataType.List;
+                case FieldType.Bool:
+                case FieldType.Float:
+                    return ResultDataType.String;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(fieldType));
             }

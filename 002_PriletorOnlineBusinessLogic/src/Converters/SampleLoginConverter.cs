@@ -173,7 +173,7 @@ namespace Priletor.Online.BusinessLogic.Converters
                         // Only DateTime columns are converted. If the stored text does not parse
                         // with the invariant culture, the raw string is kept rather than failing
                         // the whole sample.
-                        if (type == ColumnType.DateTime || type == ColumnType.NullableDateTime)
+                        if (type == ColumnType.Datetime || type == ColumnType.Date)
                         {
                             if (DateTime.TryParse(suf.CurrentValue, CultureInfo.InvariantCulture, DateTimeStyles.None, out var dateTimeValue))
                             {
@@ -261,73 +261,73 @@ namespace Priletor.Online.BusinessLogic.Converters
                 var sample = new Sample();
                 // The legacy sample number is the literal "SAMPNO" followed by the original sample
                 // number field.
-                sample.SampNo = "SAMPNO" + sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.Orig_Samp_Num].QueryAlias);
+                sample.SampNo = "SAMPNO" + sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.Sampno].QueryAlias);
                 sample.SampleNotCollectedReason = sm.NotCollectedReason ?? "";
                 // Only the submission date falls back to the local "now". The other missing dates
                 // below fall back to ConfigurationConstants.LegacyDefaultDate.
-                sample.SubDate = sm.SampleFields.TryGetValue<DateTime>(SampleMapping.Map[SampleField.SubDate].QueryAlias).Default(now);
+                sample.SubDate = sm.SampleFields.TryGetValue<DateTime>(SampleMapping.Map[SampleField.Submitted].QueryAlias).Default(now);
                 sample.Address = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.Address].QueryAlias) ?? "";
                 sample.SampleCollectionStatus = "";
-                sample.AddressReal = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.AddressReal].QueryAlias) ?? "";
-                sample.BillRate = sm.SampleFields.TryGetValue<double>(SampleMapping.Map[SampleField.BillRate].QueryAlias);
+                sample.AddressReal = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.Addressreal].QueryAlias) ?? "";
+                sample.BillRate = sm.SampleFields.TryGetValue<double>(SampleMapping.Map[SampleField.Billrate].QueryAlias);
                 sample.ColDueDate = sm.SampleFields.TryGetValue<DateTime?>(SampleMapping.Map[SampleField.ColDueDate].QueryAlias);
-                sample.ColDate = sm.SampleFields.TryGetValue<DateTime>(SampleMapping.Map[SampleField.ColDate].QueryAlias).Default(ConfigurationConstants.LegacyDefaultDate);
+                sample.ColDate = sm.SampleFields.TryGetValue<DateTime>(SampleMapping.Map[SampleField.Collected].QueryAlias).Default(ConfigurationConstants.LegacyDefaultDate);
                 sample.TheComments = new Comment[] { new Comment
                     {
                         CommentNumber = 1,
-                        TheComment = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.Comments].QueryAlias) ?? ""
+                        TheComment = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.Comment].QueryAlias) ?? ""
                     }
                 };
                 sample.DCopy = sm.SampleFields.TryGetValue<bool>(SampleMapping.Map[SampleField.DCopy].QueryAlias);
                 sample.DoInv = sm.SampleFields.TryGetValue<bool>(SampleMapping.Map[SampleField.DoInv].QueryAlias);
-                sample.DoSpec = sm.SampleFields.TryGetValue<bool>(SampleMapping.Map[SampleField.DoSpec].QueryAlias);
+                sample.DoSpec = sm.SampleFields.TryGetValue<bool>(SampleMapping.Map[SampleField.Dospec].QueryAlias);
                 sample.DoVal = sm.SampleFields.TryGetValue<bool>(SampleMapping.Map[SampleField.DoVal].QueryAlias);
                 sample.DueDate = sm.SampleFields.TryGetValue<DateTime>(SampleMapping.Map[SampleField.DueDate].QueryAlias).Default(ConfigurationConstants.LegacyDefaultDate);
                 // Due option and status are fixed on every sample written here ("S" and "B"
                 // further down), whatever the input holds.
                 sample.DueOpt = "S";
-                sample.ExpDate = sm.SampleFields.TryGetValue<DateTime>(SampleMapping.Map[SampleField.ExpDate].QueryAlias).Default(ConfigurationConstants.LegacyDefaultDate);
-                sample.InvAdd1 = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.InvAdd1].QueryAlias) ?? "";
-                sample.InvAdd2 = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.InvAdd2].QueryAlias) ?? "";
-                sample.InvAdd3 = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.InvAdd3].QueryAlias) ?? "";
-                sample.InvAdd4 = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.InvAdd4].QueryAlias) ?? "";
-                sample.InvAdd5 = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.InvAdd5].QueryAlias) ?? "";
-                sample.InvDate = sm.SampleFields.TryGetValue<DateTime>(SampleMapping.Map[SampleField.InvDate].QueryAlias).Default(ConfigurationConstants.LegacyDefaultDate);
-                sample.InvName = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.InvName].QueryAlias) ?? "";
+                sample.ExpDate = sm.SampleFields.TryGetValue<DateTime>(SampleMapping.Map[SampleField.Expdate].QueryAlias).Default(ConfigurationConstants.LegacyDefaultDate);
+                sample.InvAdd1 = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.Invadd1].QueryAlias) ?? "";
+                sample.InvAdd2 = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.Invadd2].QueryAlias) ?? "";
+                sample.InvAdd3 = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.Invadd3].QueryAlias) ?? "";
+                sample.InvAdd4 = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.Invadd4].QueryAlias) ?? "";
+                sample.InvAdd5 = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.Invadd5].QueryAlias) ?? "";
+                sample.InvDate = sm.SampleFields.TryGetValue<DateTime>(SampleMapping.Map[SampleField.Invdate].QueryAlias).Default(ConfigurationConstants.LegacyDefaultDate);
+                sample.InvName = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.Invname].QueryAlias) ?? "";
                 // These long-to-int casts run unchecked, so values outside the int range wrap
                 // instead of throwing.
-                sample.InvNo = (int)sm.SampleFields.TryGetValue<long>(SampleMapping.Map[SampleField.InvNumber].QueryAlias);
+                sample.InvNo = (int)sm.SampleFields.TryGetValue<long>(SampleMapping.Map[SampleField.Invno].QueryAlias);
                 sample.LatitudeExpected = sm.SampleFields.TryGetValue<double?>(SampleMapping.Map[SampleField.LatitudeExpected].QueryAlias);
                 sample.LatitudeReal = sm.SampleFields.TryGetValue<double?>(SampleMapping.Map[SampleField.LatitudeReal].QueryAlias);
-                sample.LocCode = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.Origin].QueryAlias) ?? "";
-                sample.LocDescr = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.Description].QueryAlias) ?? "";
+                sample.LocCode = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.Loccode].QueryAlias) ?? "";
+                sample.LocDescr = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.Locdescr].QueryAlias) ?? "";
                 sample.LogBatch = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.LogBatch].QueryAlias) ?? "";
                 // When the log user field is absent, the caller's user name is recorded as the
                 // logging user.
-                sample.LogUser = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.LogUser].QueryAlias) ?? currentUser;
+                sample.LogUser = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.LoginUser].QueryAlias) ?? currentUser;
                 sample.LongitudeExpected = sm.SampleFields.TryGetValue<double?>(SampleMapping.Map[SampleField.LongitudeExpected].QueryAlias);
                 sample.LongitudeReal = sm.SampleFields.TryGetValue<double?>(SampleMapping.Map[SampleField.LongitudeReal].QueryAlias);
                 sample.Owner = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.Owner].QueryAlias) ?? "";
                 sample.PONumber = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.PONumber].QueryAlias) ?? "";
                 sample.PriceList = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.PriceList].QueryAlias) ?? "";
                 sample.Project = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.Project].QueryAlias) ?? "";
-                sample.RDueDate = sm.SampleFields.TryGetValue<DateTime>(SampleMapping.Map[SampleField.RDueDate].QueryAlias).Default(ConfigurationConstants.LegacyDefaultDate);
-                sample.RepAdd1 = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.RepAdd1].QueryAlias) ?? "";
-                sample.RepAdd2 = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.RepAdd2].QueryAlias) ?? "";
-                sample.RepAdd3 = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.RepAdd3].QueryAlias) ?? "";
-                sample.RepAdd4 = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.RepAdd4].QueryAlias) ?? "";
-                sample.RepAdd5 = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.RepAdd5].QueryAlias) ?? "";
-                sample.RepCopies = (int)sm.SampleFields.TryGetValue<long>(SampleMapping.Map[SampleField.RepCopies].QueryAlias);
-                sample.RepDate = sm.SampleFields.TryGetValue<DateTime>(SampleMapping.Map[SampleField.RepDate].QueryAlias).Default(ConfigurationConstants.LegacyDefaultDate);
-                sample.RepName = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.RepName].QueryAlias) ?? "";
-                sample.Report = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.ReportQueue].QueryAlias) ?? "";
-                sample.SampCol = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.SampCol].QueryAlias) ?? "";
-                sample.ReadOwner = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.ReadOwner].QueryAlias) ?? "";
+                sample.RDueDate = sm.SampleFields.TryGetValue<DateTime>(SampleMapping.Map[SampleField.Rduedate].QueryAlias).Default(ConfigurationConstants.LegacyDefaultDate);
+                sample.RepAdd1 = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.Repadd1].QueryAlias) ?? "";
+                sample.RepAdd2 = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.Repadd2].QueryAlias) ?? "";
+                sample.RepAdd3 = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.Repadd3].QueryAlias) ?? "";
+                sample.RepAdd4 = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.Repadd4].QueryAlias) ?? "";
+                sample.RepAdd5 = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.Repadd5].QueryAlias) ?? "";
+                sample.RepCopies = (int)sm.SampleFields.TryGetValue<long>(SampleMapping.Map[SampleField.Repcopies].QueryAlias);
+                sample.RepDate = sm.SampleFields.TryGetValue<DateTime>(SampleMapping.Map[SampleField.Repdate].QueryAlias).Default(ConfigurationConstants.LegacyDefaultDate);
+                sample.RepName = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.Repname].QueryAlias) ?? "";
+                sample.Report = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.Report].QueryAlias) ?? "";
+                sample.SampCol = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.SampleCollector].QueryAlias) ?? "";
+                sample.ReadOwner = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.Sreadowner].QueryAlias) ?? "";
                 sample.SStatus = "B";
-                sample.ValDate = sm.SampleFields.TryGetValue<DateTime>(SampleMapping.Map[SampleField.ValDate].QueryAlias).Default(ConfigurationConstants.LegacyDefaultDate);
-                sample.ValUser = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.ValUser].QueryAlias) ?? "";
-                sample.SignDate = sm.SampleFields.TryGetValue<DateTime?>(SampleMapping.Map[SampleField.SignDate].QueryAlias);
-                sample.SignUser = sm.SampleFields.TryGetValue<int>(SampleMapping.Map[SampleField.SignUser].QueryAlias);
+                sample.ValDate = sm.SampleFields.TryGetValue<DateTime>(SampleMapping.Map[SampleField.Valdate].QueryAlias).Default(ConfigurationConstants.LegacyDefaultDate);
+                sample.ValUser = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.Valuser].QueryAlias) ?? "";
+                sample.SignDate = sm.SampleFields.TryGetValue<DateTime?>(SampleMapping.Map[SampleField.Signdate].QueryAlias);
+                sample.SignUser = sm.SampleFields.TryGetValue<int>(SampleMapping.Map[SampleField.Signuser].QueryAlias);
 
                 // SI forms are built before SIForm is read below, because the fallback picks the
                 // name of form number 1 from this array.
@@ -335,7 +335,7 @@ namespace Priletor.Online.BusinessLogic.Converters
 
                 // The explicit SIForm field wins. Otherwise the name of the form numbered 1 is
                 // used, and "" if there is none.
-                sample.SIForm = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.SIForm].QueryAlias) ?? sample.SampleSIForms?.FirstOrDefault(sf => sf.SIFormNo == 1)?.SIFormName ?? "";
+                sample.SIForm = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.Siform].QueryAlias) ?? sample.SampleSIForms?.FirstOrDefault(sf => sf.SIFormNo == 1)?.SIFormName ?? "";
 
                 // An inner join on the web field name, so user fields without a SUSERFLDS
                 // definition are silently dropped. The type is the runtime type name of the value.
@@ -358,9 +358,9 @@ namespace Priletor.Online.BusinessLogic.Converters
                 // sample with no origin, or an origin without specs, gets an empty dictionary, so
                 // its analyses get no component analytes.
                 var anlResSpecDict = new Dictionary<string, Dictionary<string, ResultSpecificationModel>>();
-                if (sm.SampleFields.ContainsKey(SampleMapping.Map[SampleField.Origin].QueryAlias))
+                if (sm.SampleFields.ContainsKey(SampleMapping.Map[SampleField.Loccode].QueryAlias))
                 {
-                    var locCode = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.Origin].QueryAlias);
+                    var locCode = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.Loccode].QueryAlias);
 
                     if (resultSpec.ContainsKey(locCode))
                     {
@@ -416,11 +416,11 @@ namespace Priletor.Online.BusinessLogic.Converters
                 sample.PSInitialStatus = sm.InitialStatus ?? "SAMP_NOT_READY";
                 sample.CurrentState = "";
                 sample.ProcessSchedulerLoginDept = "";
-                sample.NumberOfLabels = sm.SampleFields.TryGetValue<int>(SampleMapping.Map[SampleField.NumberOfLabels].QueryAlias);
+                sample.NumberOfLabels = sm.SampleFields.TryGetValue<int>(SampleMapping.Map[SampleField.Numberoflabels].QueryAlias);
                 sample.Customer = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.Customer].QueryAlias) ?? "";
-                sample.ReqTime = sm.SampleFields.TryGetValue<DateTime>(SampleMapping.Map[SampleField.ReqTime].QueryAlias).Default(ConfigurationConstants.LegacyDefaultDate);
+                sample.ReqTime = sm.SampleFields.TryGetValue<DateTime>(SampleMapping.Map[SampleField.Reqtime].QueryAlias).Default(ConfigurationConstants.LegacyDefaultDate);
                 sample.Department = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.Department].QueryAlias) ?? "";
-                sample.SPriority = sm.SampleFields.TryGetValue<int>(SampleMapping.Map[SampleField.Priority].QueryAlias);
+                sample.SPriority = sm.SampleFields.TryGetValue<int>(SampleMapping.Map[SampleField.SPriority].QueryAlias);
                 sample.ParentId = "";
                 sample.ColokTime = null;
                 sample.LabReleaseTime = null;
@@ -560,27 +560,27 @@ namespace Priletor.Online.BusinessLogic.Converters
                 AnalysisName = model.Analyte,
                 AssignedAnalyst = model.AnalysisFields.TryGetValue<string>(AnalysisMapping.Map[AnalysisField.Analyst].QueryAlias) ?? "",
                 AssignedInstr = model.AnalysisFields.TryGetValue<string>(AnalysisMapping.Map[AnalysisField.Instrument].QueryAlias) ?? "",
-                SIForm = model.AnalysisFields.TryGetValue<string>(AnalysisMapping.Map[AnalysisField.SIForm].QueryAlias) ?? "",
-                Price = model.AnalysisFields.TryGetValue<double>(AnalysisMapping.Map[AnalysisField.BillPrice].QueryAlias),
-                Dept = model.AnalysisFields.TryGetValue<string>(AnalysisMapping.Map[AnalysisField.AnalDept].QueryAlias) ?? "",
-                DueDate = model.AnalysisFields.TryGetValue<DateTime>(AnalysisMapping.Map[AnalysisField.AnalDueDate].QueryAlias).Default(ConfigurationConstants.LegacyDefaultDate),
+                SIForm = model.AnalysisFields.TryGetValue<string>(AnalysisMapping.Map[AnalysisField.Siform].QueryAlias) ?? "",
+                Price = model.AnalysisFields.TryGetValue<double>(AnalysisMapping.Map[AnalysisField.Price].QueryAlias),
+                Dept = model.AnalysisFields.TryGetValue<string>(AnalysisMapping.Map[AnalysisField.Adept].QueryAlias) ?? "",
+                DueDate = model.AnalysisFields.TryGetValue<DateTime>(AnalysisMapping.Map[AnalysisField.Aduedate].QueryAlias).Default(ConfigurationConstants.LegacyDefaultDate),
                 HoldDays = 0,
                 RHoldDays = 0,
-                PAMLimits = model.AnalysisFields.TryGetValue<bool>(AnalysisMapping.Map[AnalysisField.PAMLimits].QueryAlias),
-                Status = (int)model.AnalysisFields.TryGetValue<long>(AnalysisMapping.Map[AnalysisField.Status].QueryAlias),
-                QABatched = model.AnalysisFields.TryGetValue<bool>(AnalysisMapping.Map[AnalysisField.QABatched].QueryAlias),
-                Validator = model.AnalysisFields.TryGetValue<string>(AnalysisMapping.Map[AnalysisField.Validator].QueryAlias) ?? "",
-                Analyst = model.AnalysisFields.TryGetValue<string>(AnalysisMapping.Map[AnalysisField.AnalAnalyst].QueryAlias) ?? "",
-                ValDate = model.AnalysisFields.TryGetValue<DateTime>(AnalysisMapping.Map[AnalysisField.ValDate].QueryAlias).Default(ConfigurationConstants.LegacyDefaultDate),
-                AnlNumber = (int)model.AnalysisFields.TryGetValue<long>(AnalysisMapping.Map[AnalysisField.AnalNumber].QueryAlias),
-                PriceIsSet = model.AnalysisFields.TryGetValue<bool>(AnalysisMapping.Map[AnalysisField.BillPriceIsSet].QueryAlias),
-                Qual_Type = model.AnalysisFields.TryGetValue<string>(AnalysisMapping.Map[AnalysisField.Qual_Type].QueryAlias) ?? "",
-                RDueDate = model.AnalysisFields.TryGetValue<DateTime>(AnalysisMapping.Map[AnalysisField.RDueDate].QueryAlias).Default(ConfigurationConstants.LegacyDefaultDate),
-                Rlt_Type = model.AnalysisFields.TryGetValue<string>(AnalysisMapping.Map[AnalysisField.Rlt_Type].QueryAlias) ?? "",
-                Rlt2_Type = model.AnalysisFields.TryGetValue<string>(AnalysisMapping.Map[AnalysisField.Rlt2_Type].QueryAlias) ?? "",
-                RltSource = model.AnalysisFields.TryGetValue<string>(AnalysisMapping.Map[AnalysisField.RltSource].QueryAlias),
-                StudyGroupCode = model.AnalysisFields.TryGetValue<string>(AnalysisMapping.Map[AnalysisField.StudyGroupCode].QueryAlias) ?? "",
-                ContainerCode = model.AnalysisFields.TryGetValue<string>(AnalysisMapping.Map[AnalysisField.ContainerCode].QueryAlias) ?? "",
+                PAMLimits = model.AnalysisFields.TryGetValue<bool>(AnalysisMapping.Map[AnalysisField.Anllimit].QueryAlias),
+                Status = (int)model.AnalysisFields.TryGetValue<long>(AnalysisMapping.Map[AnalysisField.Astatus].QueryAlias),
+                QABatched = model.AnalysisFields.TryGetValue<bool>(AnalysisMapping.Map[AnalysisField.Qbatched].QueryAlias),
+                Validator = model.AnalysisFields.TryGetValue<string>(AnalysisMapping.Map[AnalysisField.Avaluser].QueryAlias) ?? "",
+                Analyst = model.AnalysisFields.TryGetValue<string>(AnalysisMapping.Map[AnalysisField.Analyst].QueryAlias) ?? "",
+                ValDate = model.AnalysisFields.TryGetValue<DateTime>(AnalysisMapping.Map[AnalysisField.Avaldate].QueryAlias).Default(ConfigurationConstants.LegacyDefaultDate),
+                AnlNumber = (int)model.AnalysisFields.TryGetValue<long>(AnalysisMapping.Map[AnalysisField.Anum].QueryAlias),
+                PriceIsSet = model.AnalysisFields.TryGetValue<bool>(AnalysisMapping.Map[AnalysisField.Apriceset].QueryAlias),
+                Qual_Type = model.AnalysisFields.TryGetValue<string>(AnalysisMapping.Map[AnalysisField.QualType].QueryAlias) ?? "",
+                RDueDate = model.AnalysisFields.TryGetValue<DateTime>(AnalysisMapping.Map[AnalysisField.Raduedate].QueryAlias).Default(ConfigurationConstants.LegacyDefaultDate),
+                Rlt_Type = model.AnalysisFields.TryGetValue<string>(AnalysisMapping.Map[AnalysisField.RltType].QueryAlias) ?? "",
+                Rlt2_Type = model.AnalysisFields.TryGetValue<string>(AnalysisMapping.Map[AnalysisField.Rlt2Type].QueryAlias) ?? "",
+                RltSource = model.AnalysisFields.TryGetValue<string>(AnalysisMapping.Map[AnalysisField.Rltsource].QueryAlias),
+                StudyGroupCode = model.AnalysisFields.TryGetValue<string>(AnalysisMapping.Map[AnalysisField.Sgacode].QueryAlias) ?? "",
+                ContainerCode = model.AnalysisFields.TryGetValue<string>(AnalysisMapping.Map[AnalysisField.Cacode].QueryAlias) ?? "",
                 AMDL = ""
             };
 
@@ -596,22 +596,22 @@ namespace Priletor.Online.BusinessLogic.Converters
             analysis.CalculationFunction = "";
             // Unlike the other dates, a missing modification date defaults to
             // ConfigurationConstants.MaxValidDate rather than the legacy default date.
-            analysis.ModDate = model.AnalysisFields.TryGetValue<DateTime>(AnalysisMapping.Map[AnalysisField.ModDate].QueryAlias).Default(ConfigurationConstants.MaxValidDate);
-            analysis.ModUser = model.AnalysisFields.TryGetValue<string>(AnalysisMapping.Map[AnalysisField.ModUser].QueryAlias) ?? "";
+            analysis.ModDate = model.AnalysisFields.TryGetValue<DateTime>(AnalysisMapping.Map[AnalysisField.Amoddate].QueryAlias).Default(ConfigurationConstants.MaxValidDate);
+            analysis.ModUser = model.AnalysisFields.TryGetValue<string>(AnalysisMapping.Map[AnalysisField.Amoduser].QueryAlias) ?? "";
             analysis.AddComponentAnalyte_AddHoc = false;
             analysis.ReportAllComponents = false;
-            analysis.ASDate = model.AnalysisFields.TryGetValue<DateTime>(AnalysisMapping.Map[AnalysisField.ShipDate].QueryAlias).Default(ConfigurationConstants.LegacyDefaultDate);
-            analysis.AEDate = model.AnalysisFields.TryGetValue<DateTime>(AnalysisMapping.Map[AnalysisField.AEDate].QueryAlias).Default(ConfigurationConstants.LegacyDefaultDate);
-            analysis.PrepDate = model.AnalysisFields.TryGetValue<DateTime>(AnalysisMapping.Map[AnalysisField.PrepDate].QueryAlias).Default(ConfigurationConstants.LegacyDefaultDate);
-            analysis.AnlOwner = model.AnalysisFields.TryGetValue<string>(AnalysisMapping.Map[AnalysisField.CurrentOwner].QueryAlias) ?? "";
-            analysis.AnlReadOwner = model.AnalysisFields.TryGetValue<string>(AnalysisMapping.Map[AnalysisField.ReadOwner].QueryAlias) ?? "";
-            analysis.NumberOfReplicates = (int)model.AnalysisFields.TryGetValue<long>(AnalysisMapping.Map[AnalysisField.NReplicates].QueryAlias);
-            analysis.ReplicateMethod = model.AnalysisFields.TryGetValue<string>(AnalysisMapping.Map[AnalysisField.ReplicateMethod].QueryAlias) ?? "";
-            analysis.ARef = model.AnalysisFields.TryGetValue<string>(AnalysisMapping.Map[AnalysisField.ARef].QueryAlias) ?? "";
-            analysis.SelectReplicateFrom = model.AnalysisFields.TryGetValue<string>(AnalysisMapping.Map[AnalysisField.SelectReplicateFrom].QueryAlias) ?? "";
+            analysis.ASDate = model.AnalysisFields.TryGetValue<DateTime>(AnalysisMapping.Map[AnalysisField.StartDate].QueryAlias).Default(ConfigurationConstants.LegacyDefaultDate);
+            analysis.AEDate = model.AnalysisFields.TryGetValue<DateTime>(AnalysisMapping.Map[AnalysisField.EndDate].QueryAlias).Default(ConfigurationConstants.LegacyDefaultDate);
+            analysis.PrepDate = model.AnalysisFields.TryGetValue<DateTime>(AnalysisMapping.Map[AnalysisField.Prepdate].QueryAlias).Default(ConfigurationConstants.LegacyDefaultDate);
+            analysis.AnlOwner = model.AnalysisFields.TryGetValue<string>(AnalysisMapping.Map[AnalysisField.Aowner].QueryAlias) ?? "";
+            analysis.AnlReadOwner = model.AnalysisFields.TryGetValue<string>(AnalysisMapping.Map[AnalysisField.Areadowner].QueryAlias) ?? "";
+            analysis.NumberOfReplicates = (int)model.AnalysisFields.TryGetValue<long>(AnalysisMapping.Map[AnalysisField.Noofreplicates].QueryAlias);
+            analysis.ReplicateMethod = model.AnalysisFields.TryGetValue<string>(AnalysisMapping.Map[AnalysisField.Replicatemethod].QueryAlias) ?? "";
+            analysis.ARef = model.AnalysisFields.TryGetValue<string>(AnalysisMapping.Map[AnalysisField.ResultMethod].QueryAlias) ?? "";
+            analysis.SelectReplicateFrom = model.AnalysisFields.TryGetValue<string>(AnalysisMapping.Map[AnalysisField.Repselection].QueryAlias) ?? "";
             analysis.TheComments = new[] { new Comment {
                     CommentNumber = 1,
-                    TheComment = model.AnalysisFields.TryGetValue<string>(AnalysisMapping.Map[AnalysisField.TestComment].QueryAlias) ?? ""
+                    TheComment = model.AnalysisFields.TryGetValue<string>(AnalysisMapping.Map[AnalysisField.Comment].QueryAlias) ?? ""
                 } };
             analysis.AnlSIForms = model.SpecialFields.ToSIForm(siFormsDef);
             // Both dictionaries must contain the analysis code. If either lacks it, the analysis
@@ -695,31 +695,31 @@ namespace Priletor.Online.BusinessLogic.Converters
             }
             var result = new ComponentResult();
             result.Result = model.ResultFields.TryGetValue<string>(ResultMapping.Map[ResultField.Result].QueryAlias) ?? "";
-            result.Result2 = model.ResultFields.TryGetValue<string>(ResultMapping.Map[ResultField.Result2].QueryAlias) ?? "";
-            result.Qualify = model.ResultFields.TryGetValue<string>(ResultMapping.Map[ResultField.Qualify].QueryAlias) ?? "";
-            result.MDL = model.ResultFields.TryGetValue<string>(ResultMapping.Map[ResultField.MDL].QueryAlias) ?? "";
-            result.VIOLType = (int)model.ResultFields.TryGetValue<long>(ResultMapping.Map[ResultField.VIOLType].QueryAlias);
-            result.VIOLValue = model.ResultFields.TryGetValue<string>(ResultMapping.Map[ResultField.VIOLValue].QueryAlias) ?? "";
-            result.VIOLUser = model.ResultFields.TryGetValue<string>(ResultMapping.Map[ResultField.VIOLUser].QueryAlias) ?? "";
-            result.VIOLDate = model.ResultFields.TryGetValue<DateTime>(ResultMapping.Map[ResultField.VIOLDate].QueryAlias).Default(ConfigurationConstants.LegacyDefaultDate);
-            result.RLTNumber = (int)model.ResultFields.TryGetValue<long>(ResultMapping.Map[ResultField.RLTNumber].QueryAlias);
-            result.RModDate = model.ResultFields.TryGetValue<DateTime>(ResultMapping.Map[ResultField.RModDate].QueryAlias).Default(subDate);
-            result.RModUser = model.ResultFields.TryGetValue<string>(ResultMapping.Map[ResultField.RModUser].QueryAlias) ?? "";
-            result.DILFactor = model.ResultFields.TryGetValue<double>(ResultMapping.Map[ResultField.DILFactor].QueryAlias);
+            result.Result2 = model.ResultFields.TryGetValue<string>(ResultMapping.Map[ResultField.SecondaryResult].QueryAlias) ?? "";
+            result.Qualify = model.ResultFields.TryGetValue<string>(ResultMapping.Map[ResultField.Qualifier].QueryAlias) ?? "";
+            result.MDL = model.ResultFields.TryGetValue<string>(ResultMapping.Map[ResultField.Mdl].QueryAlias) ?? "";
+            result.VIOLType = (int)model.ResultFields.TryGetValue<long>(ResultMapping.Map[ResultField.ViolationType].QueryAlias);
+            result.VIOLValue = model.ResultFields.TryGetValue<string>(ResultMapping.Map[ResultField.ViolationValue].QueryAlias) ?? "";
+            result.VIOLUser = model.ResultFields.TryGetValue<string>(ResultMapping.Map[ResultField.ViolationUser].QueryAlias) ?? "";
+            result.VIOLDate = model.ResultFields.TryGetValue<DateTime>(ResultMapping.Map[ResultField.ViolationDate].QueryAlias).Default(ConfigurationConstants.LegacyDefaultDate);
+            result.RLTNumber = (int)model.ResultFields.TryGetValue<long>(ResultMapping.Map[ResultField.RltNum].QueryAlias);
+            result.RModDate = model.ResultFields.TryGetValue<DateTime>(ResultMapping.Map[ResultField.ResultModDate].QueryAlias).Default(subDate);
+            result.RModUser = model.ResultFields.TryGetValue<string>(ResultMapping.Map[ResultField.ResultModUser].QueryAlias) ?? "";
+            result.DILFactor = model.ResultFields.TryGetValue<double>(ResultMapping.Map[ResultField.DilutionFactor].QueryAlias);
             result.RawResult = model.ResultFields.TryGetValue<string>(ResultMapping.Map[ResultField.RawResult].QueryAlias) ?? "";
             result.StartDate = model.ResultFields.TryGetValue<DateTime>(ResultMapping.Map[ResultField.StartDate].QueryAlias).Default(ConfigurationConstants.LegacyDefaultDate);
             result.EndDate = model.ResultFields.TryGetValue<DateTime>(ResultMapping.Map[ResultField.EndDate].QueryAlias).Default(ConfigurationConstants.LegacyDefaultDate);
             result.Analyst = model.ResultFields.TryGetValue<string>(ResultMapping.Map[ResultField.Analyst].QueryAlias) ?? "";
-            result.PQL = model.ResultFields.TryGetValue<string>(ResultMapping.Map[ResultField.PQL].QueryAlias) ?? "";
-            result.RawMDL = model.ResultFields.TryGetValue<string>(ResultMapping.Map[ResultField.RawMDL].QueryAlias) ?? "";
-            result.RawPQL = model.ResultFields.TryGetValue<string>(ResultMapping.Map[ResultField.RawPQL].QueryAlias) ?? "";
-            result.RLTUnit = model.ResultFields.TryGetValue<string>(ResultMapping.Map[ResultField.RLTUnit].QueryAlias) ?? "";
-            result.RLTSource = model.ResultFields.TryGetValue<string>(ResultMapping.Map[ResultField.RLTSource].QueryAlias) ?? "";
+            result.PQL = model.ResultFields.TryGetValue<string>(ResultMapping.Map[ResultField.Pql].QueryAlias) ?? "";
+            result.RawMDL = model.ResultFields.TryGetValue<string>(ResultMapping.Map[ResultField.RawMdl].QueryAlias) ?? "";
+            result.RawPQL = model.ResultFields.TryGetValue<string>(ResultMapping.Map[ResultField.RawPql].QueryAlias) ?? "";
+            result.RLTUnit = model.ResultFields.TryGetValue<string>(ResultMapping.Map[ResultField.Unit].QueryAlias) ?? "";
+            result.RLTSource = model.ResultFields.TryGetValue<string>(ResultMapping.Map[ResultField.ResultSource].QueryAlias) ?? "";
             result.ResultPart = model.ResultFields.TryGetValue<string>(ResultMapping.Map[ResultField.ResultPart].QueryAlias) ?? "";
             result.ReplNum = (int)model.ResultFields.TryGetValue<long>(ResultMapping.Map[ResultField.ReplNum].QueryAlias);
-            result.ResultChecksum = model.ResultFields.TryGetValue<string>(ResultMapping.Map[ResultField.ResultChecksum].QueryAlias) ?? "";
-            result.ChecksumVersion = (int)model.ResultFields.TryGetValue<long>(ResultMapping.Map[ResultField.ChecksumVersion].QueryAlias);
-            result.ARef = model.ResultFields.TryGetValue<string>(ResultMapping.Map[ResultField.ARef].QueryAlias) ?? "";
+            result.ResultChecksum = model.ResultFields.TryGetValue<string>(ResultMapping.Map[ResultField.Resultchecksum].QueryAlias) ?? "";
+            result.ChecksumVersion = (int)model.ResultFields.TryGetValue<long>(ResultMapping.Map[ResultField.Checksumversion].QueryAlias);
+            result.ARef = model.ResultFields.TryGetValue<string>(ResultMapping.Map[ResultField.Method].QueryAlias) ?? "";
 
             // With a spec, exactly five entries are written: LSPEC, USPEC, LWARN, UWARN and
             // TARGET. Limits that are null or cannot be cast to decimal become 0. The target is
@@ -822,7 +822,7 @@ namespace Priletor.Online.BusinessLogic.Converters
                                        Fields = gr
                                    };
 
-            var sampleRelativeMapper = new FieldMapping<SampleField>(FieldMapType.Web, FieldMapType.DB, SampleMapping.Map);
+            var sampleRelativeMapper = new FieldMapping<SampleField>(FieldMapType.WebName, FieldMapType.ColumnName, SampleMapping.Map);
 
             var groupJoinLocations = from lf in template.LocationListSearchConfiguration
                                      join f in fields.Where(f => f.TableName == "SAMPLE" || f.TableName == "SUSERFLDS") on
@@ -853,7 +853,7 @@ namespace Priletor.Online.BusinessLogic.Converters
                                          Fields = gr
                                      };
 
-            var analysisReletiveMapper = new FieldMapping<AnalysisField>(FieldMapType.Web, FieldMapType.DB, AnalysisMapping.Map);
+            var analysisReletiveMapper = new FieldMapping<AnalysisField>(FieldMapType.WebName, FieldMapType.ColumnName, AnalysisMapping.Map);
 
             // Analysis search names are translated from web names to database column names before
             // matching ANALYSIS definitions. The match on ColumnName is case-sensitive.
@@ -869,9 +869,9 @@ namespace Priletor.Online.BusinessLogic.Converters
                                         Fields = gr
                                     };
 
-            var sampleMapper = new FieldMapping<SampleField>(FieldMapType.DB, FieldMapType.Jdbc, SampleMapping.Map);
-            var locationMapper = new FieldMapping<LocationFields>(FieldMapType.DB, FieldMapType.Jdbc, LocationMapping.Map);
-            var anlListMapper = new FieldMapping<AnlListField>(FieldMapType.DB, FieldMapType.Jdbc, AnlListMapping.Map);
+            var sampleMapper = new FieldMapping<SampleField>(FieldMapType.ColumnName, FieldMapType.QueryAlias, SampleMapping.Map);
+            var locationMapper = new FieldMapping<LocationFields>(FieldMapType.ColumnName, FieldMapType.QueryAlias, LocationMapping.Map);
+            var anlListMapper = new FieldMapping<AnlListField>(FieldMapType.ColumnName, FieldMapType.QueryAlias, AnlListMapping.Map);
             return new SampleLoginConfigTemplateModel
             {
                 SampleLoginConfiguration = groupJoinSamples.Select(g =>

@@ -4,9 +4,9 @@ namespace Priletor.Online.BusinessLogic.Converters {
     using System.Collections.Generic;
     using Common.Enums;
     using Common.Utils;
-    using Models;
-    using Models.PageModels;
-    using Models.ViewTemplateModels;
+    using Priletor.Online.Models;
+    using Priletor.Online.Models.PageModels;
+    using Priletor.Online.Models.ViewTemplateModels;
 
     public static class ViewTemplateConverter {
 
@@ -75,37 +75,37 @@ namespace Priletor.Online.BusinessLogic.Converters {
                 UpdatedOn = entity.UpdatedOn,
                 UpdatedBy = entity.UpdatedBy,
                 SampleMobileHeaderFields =
-                    entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.SampleMobileHeader.GetTitle())
+                    entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.TemplateSampleMobile.GetTitle())
                         .Select(f => ToViewTemplateFieldModel(f)).ToList(),
                 SampleTabletHeaderFields =
-                    entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.SampleTabletHeader.GetTitle())
+                    entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.TemplateSampleTablet.GetTitle())
                         .Select(f => ToViewTemplateFieldModel(f)).ToList(),
                 SampleDetailsFields =
-                    entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.SampleDetails.GetTitle())
+                    entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.TemplateSampleDetails.GetTitle())
                         .Select(f => ToViewTemplateFieldModel(f)).ToList(),
                 AnalysisMobileHeaderFields =
-                    entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.AnalysesMobileHeader.GetTitle())
+                    entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.TemplateAnalysisMobile.GetTitle())
                         .Select(f => ToViewTemplateFieldModel(f)).ToList(),
                 AnalysisTabletHeaderFields =
-                    entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.AnalysesTabletHeader.GetTitle())
+                    entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.TemplateAnalysisTablet.GetTitle())
                         .Select(f => ToViewTemplateFieldModel(f)).ToList(),
                 AnalysisDetailsFields =
-                    entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.AnalysesDetails.GetTitle())
+                    entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.TemplateAnalysisDetails.GetTitle())
                         .Select(f => ToViewTemplateFieldModel(f)).ToList(),
                 ResultSingleFields =
-                    entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.ResultsSingleCompact.GetTitle())
+                    entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.TemplateResultSingle.GetTitle())
                         .Select(f => ToViewTemplateFieldModel(f)).ToList(),
                 ResultMultiFields =
-                    entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.ResultsMultiLine.GetTitle())
+                    entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.TemplateResultMulti.GetTitle())
                         .Select(f => ToViewTemplateFieldModel(f)).ToList(),
                 ResultBottleFields =
-                    entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.ResultsBottle.GetTitle())
+                    entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.TemplateResultBottle.GetTitle())
                         .Select(f => ToViewTemplateFieldModel(f)).ToList(),
                 ResultNarrativeFields =
-                    entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.ResultsNarrative.GetTitle())
+                    entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.TemplateResultNarrative.GetTitle())
                         .Select(f => ToViewTemplateFieldModel(f)).ToList(),
                 SampleLoginFields =
-                    entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.SampleLogin.GetTitle())
+                    entity.ViewTemplatePageFields.Where(f => f.PageField.Page.Name == CustomizablePage.TemplateSampleLogin.GetTitle())
                         .Select(f => ToViewTemplateFieldModel(f)).ToList()
             };
         }
@@ -134,7 +134,7 @@ namespace Priletor.Online.BusinessLogic.Converters {
                 IsRequired = entity.IsRequired,
                 OrderNumber = entity.OrderNumber,
                 PageFieldId = entity.PageFieldId,
-                ShowSpecFields = string.Equals(entity.PageField.Field.TableName, EntityType.Samples.GetTitle(), StringComparison.InvariantCultureIgnoreCase)
+                ShowSpecFields = string.Equals(entity.PageField.Field.TableName, EntityType.Sample.GetTitle(), StringComparison.InvariantCultureIgnoreCase)
             };
         }
 

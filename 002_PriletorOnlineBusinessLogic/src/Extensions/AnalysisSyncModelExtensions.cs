@@ -12,11 +12,11 @@ namespace Priletor.Online.BusinessLogic.Extensions
     /// </summary>
     public static class AnalysisSyncModelExtensions
     {
-        public static string GetAnalysisId(this AnalysisSyncModel model, FieldMapType mappingDirection = FieldMapType.Both)
+        public static string GetAnalysisId(this AnalysisSyncModel model, FieldMapType mappingDirection = FieldMapType.WebName)
         {
             // The map is indexed twice, field then direction; a direction with no entry for this
             // field fails here rather than returning null.
-            var key = AnalysisMapping.Map[AnalysisField.AnalysisId][mappingDirection];
+            var key = AnalysisMapping.Map[AnalysisField.Acode][mappingDirection];
             return model.AnalysisFields.TryGetValue<string>(key);
         }
 
@@ -24,31 +24,31 @@ namespace Priletor.Online.BusinessLogic.Extensions
         /// Returns null when the key is absent or the stored value is not a date, as decided by
         /// TryGetValue.
         /// </summary>
-        public static DateTime? GetModDate(this AnalysisSyncModel model, FieldMapType mappingDirection = FieldMapType.Both)
+        public static DateTime? GetModDate(this AnalysisSyncModel model, FieldMapType mappingDirection = FieldMapType.WebName)
         {
-            var key = AnalysisMapping.Map[AnalysisField.ModDate][mappingDirection];
+            var key = AnalysisMapping.Map[AnalysisField.Amoddate][mappingDirection];
             return model.AnalysisFields.TryGetValue<DateTime?>(key);
         }
 
-        public static string GetValUser(this AnalysisSyncModel model, FieldMapType mappingDirection = FieldMapType.Both)
+        public static string GetValUser(this AnalysisSyncModel model, FieldMapType mappingDirection = FieldMapType.WebName)
         {
-            var key = AnalysisMapping.Map[AnalysisField.ValUser][mappingDirection];
+            var key = AnalysisMapping.Map[AnalysisField.Avaluser][mappingDirection];
             return model.AnalysisFields.TryGetValue<string>(key);
         }
 
-        public static DateTime? GetValDate(this AnalysisSyncModel model, FieldMapType mappingDirection = FieldMapType.Both)
+        public static DateTime? GetValDate(this AnalysisSyncModel model, FieldMapType mappingDirection = FieldMapType.WebName)
         {
-            var key = AnalysisMapping.Map[AnalysisField.ValDate][mappingDirection];
+            var key = AnalysisMapping.Map[AnalysisField.Avaldate][mappingDirection];
             return model.AnalysisFields.TryGetValue<DateTime?>(key);
         }
 
-        public static string GetAStatus(this AnalysisSyncModel model, FieldMapType mappingDirection = FieldMapType.Both)
+        public static string GetAStatus(this AnalysisSyncModel model, FieldMapType mappingDirection = FieldMapType.WebName)
         {
-            var key = AnalysisMapping.Map[AnalysisField.AStatus][mappingDirection];
+            var key = AnalysisMapping.Map[AnalysisField.Astatus][mappingDirection];
             return model.AnalysisFields.TryGetValue<string>(key);
         }
 
-        public static string GetAnalyst(this AnalysisSyncModel model, FieldMapType mappingDirection = FieldMapType.Both)
+        public static string GetAnalyst(this AnalysisSyncModel model, FieldMapType mappingDirection = FieldMapType.WebName)
         {
             var key = AnalysisMapping.Map[AnalysisField.Analyst][mappingDirection];
             return model.AnalysisFields.TryGetValue<string>(key);

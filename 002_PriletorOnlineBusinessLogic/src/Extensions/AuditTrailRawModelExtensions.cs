@@ -34,7 +34,7 @@ namespace Priletor.Online.BusinessLogic.Extensions
             {
                 return null;
             }
-            basicAuditTrail.PropertyDataType = ResultDataType.LongString.GetTitle();
+            basicAuditTrail.PropertyDataType = ResultDataType.Text.GetTitle();
             basicAuditTrail.OldLongText = oldValue;
             basicAuditTrail.NewLongText = newValue;
             basicAuditTrail.ChangedItem = propertyName;
@@ -64,7 +64,7 @@ namespace Priletor.Online.BusinessLogic.Extensions
             {
                 return null;
             }
-            basicAuditTrail.PropertyDataType = isInt ? ResultDataType.Number.GetTitle() : ResultDataType.Float.GetTitle();
+            basicAuditTrail.PropertyDataType = isInt ? ResultDataType.Int.GetTitle() : ResultDataType.Float.GetTitle();
             // Converting through the float's string keeps the short decimal form, e.g. 0.1f
             // becomes 0.1 rather than 0.100000001490116.
             basicAuditTrail.OldValueNumber = oldValue.HasValue ? Convert.ToDouble(oldValue.ToString()) : (double?)null;

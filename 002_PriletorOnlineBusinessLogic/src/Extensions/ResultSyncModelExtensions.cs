@@ -11,34 +11,27 @@ namespace Priletor.Online.BusinessLogic.Extensions
     /// </summary>
     public static class ResultSyncModelExtensions
     {
-        public static string GetResult(this ResultSyncModel model, FieldMapType mappingDirection = FieldMapType.Both)
+        public static string GetResult(this ResultSyncModel model, FieldMapType mappingDirection = FieldMapType.WebName)
         {
             var key = ResultMapping.Map[ResultField.Result][mappingDirection];
             return model.ResultFields.TryGetValue<string>(key);
         }
 
-        /// <summary>
-        /// Reads the ResQualifier entry; the method name does not match the field it reads, so
-        /// check the map before swapping these.
-        /// </summary>
-        public static string GetSecondaryResult(this ResultSyncModel model, FieldMapType mappingDirection = FieldMapType.Both)
+        public static string GetSecondaryResult(this ResultSyncModel model, FieldMapType mappingDirection = FieldMapType.WebName)
         {
-            var key = ResultMapping.Map[ResultField.ResQualifier][mappingDirection];
+            var key = ResultMapping.Map[ResultField.SecondaryResult][mappingDirection];
             return model.ResultFields.TryGetValue<string>(key);
         }
 
-        /// <summary>
-        /// Reads the ResFinal entry, not a qualifier field, despite the method name.
-        /// </summary>
-        public static string GetQualifier(this ResultSyncModel model, FieldMapType mappingDirection = FieldMapType.Both)
+        public static string GetQualifier(this ResultSyncModel model, FieldMapType mappingDirection = FieldMapType.WebName)
         {
-            var key = ResultMapping.Map[ResultField.ResFinal][mappingDirection];
+            var key = ResultMapping.Map[ResultField.Qualifier][mappingDirection];
             return model.ResultFields.TryGetValue<string>(key);
         }
 
-        public static string GetAnalyte(this ResultSyncModel model, FieldMapType mappingDirection = FieldMapType.Both)
+        public static string GetAnalyte(this ResultSyncModel model, FieldMapType mappingDirection = FieldMapType.WebName)
         {
-            var key = ResultMapping.Map[ResultField.AaAnalyte][mappingDirection];
+            var key = ResultMapping.Map[ResultField.Analyte][mappingDirection];
             return model.ResultFields.TryGetValue<string>(key);
         }
     }

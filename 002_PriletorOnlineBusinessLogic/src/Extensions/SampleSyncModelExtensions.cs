@@ -10,9 +10,9 @@ namespace Priletor.Online.BusinessLogic.Extensions
     /// </summary>
     public static class SampleSyncModelExtensions
     {
-        public static string GetSampleId(this SampleSyncModel model, FieldMapType mappingDirection = FieldMapType.Both)
+        public static string GetSampleId(this SampleSyncModel model, FieldMapType mappingDirection = FieldMapType.WebName)
         {
-            var key = SampleMapping.Map[SampleField.SampleId][mappingDirection];
+            var key = SampleMapping.Map[SampleField.Sampno][mappingDirection];
             return model.SampleFields.TryGetValue<string>(key);
         }
     }

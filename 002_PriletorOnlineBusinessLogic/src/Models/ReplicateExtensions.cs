@@ -31,7 +31,7 @@ namespace Priletor.Online.BusinessLogic.Models
             if (replicate.Result != origin.Result)
             {
                 var resultAuditTrail = GetBasicAuditTrailForReplicate(replicate, replicateConfiguration, reason, checksumVersion);
-                resultAuditTrail.PropertyDataType = ResultDataType.STRING.GetTitle();
+                resultAuditTrail.PropertyDataType = ResultDataType.String.GetTitle();
                 resultAuditTrail.OldValueText = origin.Result;
                 resultAuditTrail.NewValueText = replicate.Result;
                 resultAuditTrail.ChangedItem = "Result";
@@ -42,7 +42,7 @@ namespace Priletor.Online.BusinessLogic.Models
             if (replicate.Date != origin.Date)
             {
                 var dateAuditTrail = GetBasicAuditTrailForReplicate(replicate, replicateConfiguration, reason, checksumVersion);
-                dateAuditTrail.PropertyDataType = ResultDataType.DATETIME.GetTitle();
+                dateAuditTrail.PropertyDataType = ResultDataType.Date.GetTitle();
                 dateAuditTrail.OldValueDate = origin.Date;
                 dateAuditTrail.NewValueDate = replicate.Date;
                 dateAuditTrail.ChangedItem = "Date";
@@ -53,7 +53,7 @@ namespace Priletor.Online.BusinessLogic.Models
             if (replicate.MDL != origin.MDL)
             {
                 var mdlAuditTrail = GetBasicAuditTrailForReplicate(replicate, replicateConfiguration, reason, checksumVersion);
-                mdlAuditTrail.PropertyDataType = ResultDataType.STRING.GetTitle();
+                mdlAuditTrail.PropertyDataType = ResultDataType.String.GetTitle();
                 mdlAuditTrail.OldValueText = origin.MDL;
                 mdlAuditTrail.NewValueText = replicate.MDL;
                 mdlAuditTrail.ChangedItem = "MDL";
@@ -64,7 +64,7 @@ namespace Priletor.Online.BusinessLogic.Models
             if (replicate.DilutionFactor != origin.DilutionFactor)
             {
                 var dilutionFactorAuditTrail = GetBasicAuditTrailForReplicate(replicate, replicateConfiguration, reason, checksumVersion);
-                dilutionFactorAuditTrail.PropertyDataType = ResultDataType.NUMBER.GetTitle();
+                dilutionFactorAuditTrail.PropertyDataType = ResultDataType.Float.GetTitle();
                 dilutionFactorAuditTrail.OldValueNumber = origin.DilutionFactor;
                 dilutionFactorAuditTrail.NewValueNumber = replicate.DilutionFactor;
                 dilutionFactorAuditTrail.ChangedItem = "Dilution Factor";
@@ -75,7 +75,7 @@ namespace Priletor.Online.BusinessLogic.Models
             if (replicate.Comment != origin.Comment)
             {
                 var commentAuditTrail = GetBasicAuditTrailForReplicate(replicate, replicateConfiguration, reason, checksumVersion);
-                commentAuditTrail.PropertyDataType = ResultDataType.STRING.GetTitle();
+                commentAuditTrail.PropertyDataType = ResultDataType.String.GetTitle();
                 commentAuditTrail.OldValueText = origin.Comment;
                 commentAuditTrail.NewValueText = replicate.Comment;
                 commentAuditTrail.ChangedItem = "Comments";
@@ -86,7 +86,7 @@ namespace Priletor.Online.BusinessLogic.Models
             if (replicate.Analyst != origin.Analyst)
             {
                 var analystAuditTrail = GetBasicAuditTrailForReplicate(replicate, replicateConfiguration, reason, checksumVersion);
-                analystAuditTrail.PropertyDataType = ResultDataType.STRING.GetTitle();
+                analystAuditTrail.PropertyDataType = ResultDataType.String.GetTitle();
                 analystAuditTrail.OldValueText = origin.Analyst;
                 analystAuditTrail.NewValueText = replicate.Analyst;
                 analystAuditTrail.ChangedItem = "Analyst";
@@ -102,7 +102,7 @@ namespace Priletor.Online.BusinessLogic.Models
                 // The reason is passed as null here so the base entry is silent. Its Reason is
                 // then replaced with the graph message.
                 var silentAuditTrail = GetBasicAuditTrailForReplicate(replicate, replicateConfiguration, null, checksumVersion);
-                silentAuditTrail.PropertyDataType = ResultDataType.STRING.GetTitle();
+                silentAuditTrail.PropertyDataType = ResultDataType.String.GetTitle();
                 silentAuditTrail.OldValueText = origin.IsChecked
                     ? origin.SequenceNumber
                     : string.Empty;
@@ -149,7 +149,7 @@ namespace Priletor.Online.BusinessLogic.Models
             if (model.Period != origin.Period)
             {
                 var periodAuditTrail = GetBasicAuditTrailForReplicateTrendLine(model, configuration, reason, checksumVersion);
-                periodAuditTrail.PropertyDataType = ResultDataType.NUMBER.GetTitle();
+                periodAuditTrail.PropertyDataType = ResultDataType.Float.GetTitle();
                 periodAuditTrail.OldValueNumber = origin.Period;
                 periodAuditTrail.NewValueNumber = model.Period;
                 periodAuditTrail.ChangedItem = model.SequenceNumber == 1 ? "FirstTrendLineParameter" : "SecondTrendLineParameter";
@@ -160,7 +160,7 @@ namespace Priletor.Online.BusinessLogic.Models
             if (model.Type != origin.Type)
             {
                 var typeAuditTrail = GetBasicAuditTrailForReplicateTrendLine(model, configuration, reason, checksumVersion);
-                typeAuditTrail.PropertyDataType = ResultDataType.STRING.GetTitle();
+                typeAuditTrail.PropertyDataType = ResultDataType.String.GetTitle();
                 typeAuditTrail.OldValueText = origin.Type;
                 typeAuditTrail.NewValueText = model.Type;
                 typeAuditTrail.ChangedItem = model.SequenceNumber == 1 ? "FirstTrendLine" : "SecondTrendLine";

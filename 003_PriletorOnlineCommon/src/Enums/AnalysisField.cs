@@ -42,6 +42,7 @@ namespace Priletor.Online.Common.Enums
         Sampno,
         Sgacode,
         Siform,
-        StartDate
+        StartDate,
+        EditLevels
     }
 }

@@ -87,6 +87,7 @@ namespace Priletor.Online.Common.Enums
 		Originaltime,
 		CompleteDate,
 		CreateDate,
-		InitialState
+		InitialState,
+		Siform
 	}
 }

@@ -112,6 +112,16 @@ namespace Priletor.Online.Common.Enums
         /// already taken.
         /// </summary>
         [Title("ELIMS_LOGIN_DEPT_FIELD")]
-        ElimsLoginDeptField = 48
+        ElimsLoginDeptField = 48,
+        [Title("ioScriptCaseSensitive")]
+        ioScriptCaseSensitive = 49,
+        [Title("objSelChangedWhenPropChanged")]
+        objSelChangedWhenPropChanged = 50,
+        [Title("numPanelDaysDefault")]
+        numPanelDaysDefault = 51,
+        [Title("numMaxPopUpCalendarDays")]
+        numMaxPopUpCalendarDays = 52,
+        [Title("numMaxStat_Hours")]
+        numMaxStat_Hours = 53
     }
 }

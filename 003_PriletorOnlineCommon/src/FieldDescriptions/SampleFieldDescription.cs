@@ -98,6 +98,7 @@ namespace Priletor.Online.Common.FieldDescriptions
             { SampleField.CompleteDate, new FieldDescriptionRecord(IsNullable: true, Type: FieldType.Date) },
             { SampleField.CreateDate, new FieldDescriptionRecord(IsNullable: true, Type: FieldType.Date) },
             { SampleField.InitialState, new FieldDescriptionRecord(IsNullable: true, StringMaxLength: 50, IsText: true) },
+            { SampleField.Siform, new FieldDescriptionRecord(IsNullable: true, StringMaxLength: 24, IsText: true) },
         };
     };
 }

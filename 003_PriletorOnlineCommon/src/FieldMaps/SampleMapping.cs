@@ -675,6 +675,14 @@ namespace Priletor.Online.Common.FieldMaps
                     result: "INITIALSTATE", 
                     lwApponitment: "sample_initialstate", 
                     appointment: "INITIALSTATE")
+            },
+            {
+                SampleField.Siform, 
+                new FieldMapRecord(
+                    lwResult: "sample_siform", 
+                    result: "SIFORM", 
+                    lwApponitment: "sample_siform", 
+                    appointment: "SIFORM")
             }
         };
 
