@@ -42,6 +42,8 @@ namespace Priletor.Online.Common.Enums
         [Title("SampleLoginTemplate-SampleReview")]
         SampleLoginTemplateSampleReview,
         [Title("CollectionGroup")]
-        CollectionGroup
+        CollectionGroup,
+        [Title("Mixture")]
+        Mixture
     }
 }

@@ -130,7 +130,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories
                 IsShared = d.IsShared,
                 IsPrivate = d.UserId == applicationContext.UserId,
                 IsOutOfBox = d.UserId == -1
-            }), type: PagingEngineType.Client, take: take);
+            }), skip: 0, take: take);
         }
 
         /// <summary>

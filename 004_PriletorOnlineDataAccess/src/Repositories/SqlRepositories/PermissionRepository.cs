@@ -383,7 +383,7 @@ SELECT T1.UIIName FROM T1
             // Only the sample and analysis entries get a tooltip, and each one costs its own
             // synchronous Sysmgrs query. The tooltip is set only when that item is among the
             // filtered results.
-            var samplePermission = cleanUIItemPermissions.FirstOrDefault(x => x.UserInterfaceItem.Name == UserInterfaceItems.LIMSPlusSample.GetTitle());
+            var samplePermission = cleanUIItemPermissions.FirstOrDefault(x => x.UserInterfaceItem.Name == UserInterfaceItems.Samples.GetTitle());
 
             if (samplePermission != null)
             {
@@ -401,7 +401,7 @@ SELECT T1.UIIName FROM T1
                 }
             }
 
-            var analysisPermission = cleanUIItemPermissions.FirstOrDefault(x => x.UserInterfaceItem.Name == UserInterfaceItems.LIMSPlusAnalysis.GetTitle());
+            var analysisPermission = cleanUIItemPermissions.FirstOrDefault(x => x.UserInterfaceItem.Name == UserInterfaceItems.AnalysesDetails.GetTitle());
 
             if (analysisPermission != null)
             {

@@ -101,7 +101,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories
                 var queriableEntities = dbContext.Roles.OrderByDescending(r => r.IsSystem);
                 // Any value other than Ascending sorts names descending. Roles are split by
                 // IsSystem first, so the name order applies within each group.
-                if(sortOrder == SortOrder.Ascending)
+                if(sortOrder == SortOrder.Asc)
                 {
                     queriableEntities =  queriableEntities.ThenBy(r => r.Name);
                 }

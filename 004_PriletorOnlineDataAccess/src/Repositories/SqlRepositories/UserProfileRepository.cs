@@ -148,7 +148,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories
                     sorted = sorted.Select(x => new { x.up, SortValue = x.SortValue + " - " + x.up.Initials });
                 else if (sortField == UserProfileSortFields.Initials)
                     sorted = sorted.Select(x => new { x.up, SortValue = x.up.Initials });
-                sorted = sortOrder == SortOrder.ASCENDING ? sorted.OrderBy(x => x.SortValue) : sorted.OrderByDescending(x => x.SortValue);
+                sorted = sortOrder == SortOrder.Asc ? sorted.OrderBy(x => x.SortValue) : sorted.OrderByDescending(x => x.SortValue);
                 query = sorted.Select(x => x.up);
             }
             else if (!string.IsNullOrEmpty(roleNameSort))
@@ -156,7 +156,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories
                 // Sorts by whether the user holds the named role; ascending puts users without it
                 // first, because false orders before true.
                 var sorted = query.Select(up => new { up, SortValue = up.UserRoles.FirstOrDefault(ur => ur.Role.Name == roleNameSort) != null });
-                sorted = sortOrder == SortOrder.ASCENDING ? sorted.OrderBy(x => x.SortValue) : sorted.OrderByDescending(x => x.SortValue);
+                sorted = sortOrder == SortOrder.Asc ? sorted.OrderBy(x => x.SortValue) : sorted.OrderByDescending(x => x.SortValue);
                 query = sorted.Select(x => x.up);
             }
             else

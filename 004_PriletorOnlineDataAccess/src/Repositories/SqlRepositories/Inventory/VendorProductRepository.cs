@@ -132,7 +132,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.Inventory
         private IQueryable<Entities.VendorProduct> ApplySortingDirection<TKey>(IQueryable<Entities.VendorProduct> query, SortOrder sortOrder,
             System.Linq.Expressions.Expression<Func<Entities.VendorProduct, TKey>> keySelector)
         {
-            if (sortOrder == SortOrder.DESC)
+            if (sortOrder == SortOrder.Desc)
             {
                 return query.OrderByDescending(keySelector);
             }

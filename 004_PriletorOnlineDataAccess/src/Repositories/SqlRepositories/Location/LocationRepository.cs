@@ -31,17 +31,17 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.Location
             var context = GetContext(lazy);
             var query = context.Locations.AsQueryable();
 
-            if (includes.Contains(EntityType.Inventories))
+            if (includes.Contains(EntityType.Inventory))
             {
                 query = query.Include(l => l.Inventories);
             }
-            if (includes.Contains(EntityType.Uploads))
+            if (includes.Contains(EntityType.LocationUpload))
             {
                 query = query.Include(l => l.LocationUploads);
             }
-            // StorageRules takes precedence: it already includes the link rows, so
+            // StorageRule takes precedence: it already includes the link rows, so
             // LocationStorageRule is only applied on its own when rules are not requested.
-            if (includes.Contains(EntityType.StorageRules))
+            if (includes.Contains(EntityType.StorageRule))
             {
                 query = query.Include(l => l.LocationStorageRules.Select(ls => ls.StorageRule));
             }
@@ -121,16 +121,16 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.Location
             SortOrder sortOrder)
         {
             if (sortField.Equals(LocationSortFields.Id.GetTitle(), StringComparison.InvariantCultureIgnoreCase))
-                return sortOrder == SortOrder.Descending ? query.OrderByDescending(i => i.Id) : query.OrderBy(i => i.Id);
+                return sortOrder == SortOrder.Desc ? query.OrderByDescending(i => i.Id) : query.OrderBy(i => i.Id);
 
             if (sortField.Equals(LocationSortFields.Name.GetTitle(), StringComparison.InvariantCultureIgnoreCase))
-                return sortOrder == SortOrder.Descending ? query.OrderByDescending(i => i.Name) : query.OrderBy(i => i.Name);
+                return sortOrder == SortOrder.Desc ? query.OrderByDescending(i => i.Name) : query.OrderBy(i => i.Name);
 
             if (sortField.Equals(LocationSortFields.Address.GetTitle(), StringComparison.InvariantCultureIgnoreCase))
-                return sortOrder == SortOrder.Descending ? query.OrderByDescending(i => i.Address) : query.OrderBy(i => i.Address);
+                return sortOrder == SortOrder.Desc ? query.OrderByDescending(i => i.Address) : query.OrderBy(i => i.Address);
 
             if (sortField.Equals(LocationSortFields.CreatedOn.GetTitle(), StringComparison.InvariantCultureIgnoreCase))
-                return sortOrder == SortOrder.Descending ? query.OrderByDescending(i => i.CreatedOn) : query.OrderBy(i => i.CreatedOn);
+                return sortOrder == SortOrder.Desc ? query.OrderByDescending(i => i.CreatedOn) : query.OrderBy(i => i.CreatedOn);
             
             // An unknown field returns the query unordered, and paging then runs over an undefined
             // row order.

@@ -325,7 +325,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.Mixtures
         private IQueryable<MixtureTemplate> ApplySortingDirection<TKey>(IQueryable<MixtureTemplate> query, SortOrder sortOrder,
         System.Linq.Expressions.Expression<System.Func<MixtureTemplate, TKey>> keySelector)
         {
-            if (sortOrder == SortOrder.Descending)
+            if (sortOrder == SortOrder.Desc)
             {
                 // The id is the tie-breaker, so rows with equal names keep a fixed order and pages
                 // neither overlap nor skip rows.

@@ -162,8 +162,8 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.PageSettings
         public async Task<IEnumerable<FieldModel>> GetAsync(string pageName, IEnumerable<Models.AliasItemNameModel> desktopAliases, IEnumerable<string> excludedColumnNames)
         {
             IPriletorDB dbContext = this.GetContext();
-            var wqManagerAnalysis = CustomizablePage.ProjectDetailsAidPopupAddAnalysis.GetTitle();
-            var wqManagerSample = CustomizablePage.ProjectDetailsAidPopupAddEditSample.GetTitle();
+            var wqManagerAnalysis = CustomizablePage.WqManagerAnalysis.GetTitle();
+            var wqManagerSample = CustomizablePage.WqManagerSample.GetTitle();
 
             // Page names match without regard to case; with more than one match the first row the
             // database returns is used. An unknown page gives null, not an empty list, so callers

@@ -77,8 +77,8 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.PageSettings
             // These titles key the fixed ordering map, and a page name must match them exactly to
             // use it. The Pages lookup just below is case-insensitive, so a page found under
             // different casing falls back to index ordering.
-            string wqManagerSamplePageName = CustomizablePage.WQManager.GetTitle();
-            string wqManagerAnalysisPageName = CustomizablePage.AnalysisWQManager.GetTitle();
+            string wqManagerSamplePageName = CustomizablePage.WqManagerSample.GetTitle();
+            string wqManagerAnalysisPageName = CustomizablePage.WqManagerAnalysis.GetTitle();
             Dictionary<string, Dictionary<string, int>> orderForWQM = new Dictionary<string, Dictionary<string, int>>()
             {
                 { wqManagerSamplePageName, wqmanagerSampleFields },
@@ -189,7 +189,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.PageSettings
             {
                 // On the Sample page, resetting also removes every custom field name this user
                 // has, on all pages, in the same save as the layout rows.
-                if (page == CustomizablePage.Sample)
+                if (page == CustomizablePage.Explorer)
                 {
                     dbContext.UserFields.RemoveRange(await dbContext.UserFields.Where(x => x.UserId == userId).ToArrayAsync());
                 }
@@ -213,7 +213,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.PageSettings
             var resultPageFields = new List<PageField>();
 
             if (new List<string>() {
-                CustomizablePage.Sample.GetTitle().ToLower(), CustomizablePage.WQManager.GetTitle().ToLower(), CustomizablePage.AnalysisWQManager.GetTitle().ToLower() }
+                CustomizablePage.Explorer.GetTitle().ToLower(), CustomizablePage.WqManagerSample.GetTitle().ToLower(), CustomizablePage.WqManagerAnalysis.GetTitle().ToLower() }
                 .Any(x => x.Equals(pageName.ToLower())))
             {
                 var sampleIdName = "sampleId".ToLower();
@@ -235,7 +235,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.PageSettings
 
             // Runs after the sampleId check, so on the analysis page the result is sampleId
             // followed by analysisCode.
-            if (new List<string>() { CustomizablePage.AnalysisWQManager.GetTitle().ToLower() }
+            if (new List<string>() { CustomizablePage.WqManagerAnalysis.GetTitle().ToLower() }
                 .Any(x => x.Equals(pageName.ToLower())))
             {
                 var aCodeName = "analysisCode".ToLower();
