@@ -27,19 +27,19 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
         /// </summary>
         public void Add(ConnectionInfo connectionInfo, string name)
         {
-            var eventLogModel = new Models.EventLogModels.EventLogModel().PopulateModel(name);
+            var eventLogModel = new Priletor.Online.Models.EventLogModels.EventLogModel().PopulateModel(name);
             _eventLogQueries.Create(connectionInfo, eventLogModel);
         }
 
         public void Add(ConnectionInfo connectionInfo, string name, EventType eventType, EventLevel eventLevel)
         {
-            var eventLogModel = new Models.EventLogModels.EventLogModel().PopulateModel(name, eventType, eventLevel);
+            var eventLogModel = new Priletor.Online.Models.EventLogModels.EventLogModel().PopulateModel(name, eventType, eventLevel);
             _eventLogQueries.Create(connectionInfo, eventLogModel);
         }
 
         public void Add(ConnectionInfo connectionInfo, string name, EventType eventType, EventLevel eventLevel, object description)
         {
-            var eventLogModel = new Models.EventLogModels.EventLogModel().PopulateModel(name, eventType, eventLevel, description);
+            var eventLogModel = new Priletor.Online.Models.EventLogModels.EventLogModel().PopulateModel(name, eventType, eventLevel, description);
             _eventLogQueries.Create(connectionInfo, eventLogModel);
         }
 

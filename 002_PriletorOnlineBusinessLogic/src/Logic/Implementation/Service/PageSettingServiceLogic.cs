@@ -164,7 +164,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Service
 
                 //Add new common user fields for WQ Template Manager page
                 var wqManagerSampleTabletPage = _pageRepository
-                    .GetByName(CustomizablePage.WQTemplateManager.GetTitle().ToLower(), connectionInfo);
+                    .GetByName(CustomizablePage.WqManagerSample.GetTitle().ToLower(), connectionInfo);
                 if (wqManagerSampleTabletPage != null && userFields.Any())
                 {
                     var wqManagerSampleTabletPageFields = userFields
@@ -179,7 +179,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Service
 
                 //Add new common user fields for WQ Analysis Manager page
                 var wqManagerAnalysisTabletPage = _pageRepository
-                    .GetByName(CustomizablePage.WQResultOnnlyManager.GetTitle().ToLower(), connectionInfo);
+                    .GetByName(CustomizablePage.WqManagerAnalysis.GetTitle().ToLower(), connectionInfo);
                 if (wqManagerAnalysisTabletPage != null && userFields.Any())
                 {
                     var wqManagerAnalysisTabletPageFields = userFields
@@ -194,7 +194,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Service
 
                 //Add new common user fields for Validate Samples page
                 var validateSamplesPage = _pageRepository
-                    .GetByName(CustomizablePage.FieldValidation.GetTitle().ToLower(), connectionInfo);
+                    .GetByName(CustomizablePage.ValidateSamples.GetTitle().ToLower(), connectionInfo);
                 if (validateSamplesPage != null && userFields.Any())
                 {
                     var validateSamplesPageFields = userFields
@@ -255,13 +255,13 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Service
         {
             // This name-specific rule is checked first, so it applies whatever the data type is.
             if (userFieldModel.FieldName == "suserflds_maillist_ref")
-                return DisplayMode.MultiListBox.GetTitle().ToLower();
+                return DisplayMode.Lookup.GetTitle().ToLower();
             // Any type starting with "date" in any case, e.g. "datetime" or "DATE", becomes
             // date-only.
             if (userFieldModel.DataType.StartsWith("date", StringComparison.InvariantCultureIgnoreCase))
-                return DisplayMode.DateOnly.GetTitle().ToLower();
+                return DisplayMode.DateWithoutTime.GetTitle().ToLower();
 
-            return DisplayMode.Textbox.GetTitle().ToLower();
+            return DisplayMode.Plain.GetTitle().ToLower();
         }
 
         /// <summary>
