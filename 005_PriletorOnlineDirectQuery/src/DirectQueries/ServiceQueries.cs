@@ -1,0 +1,55 @@
+using System;
+using System.Threading.Tasks;
+using Dapper;
+using Priletor.Online.Common.DBConnection;
+using Priletor.Online.Common.Utils;
+using Priletor.Online.DirectQuery.DirectQueries.Abstract;
+
+namespace Priletor.Online.DirectQuery.DirectQueries
+{
+    /// <summary>
+    /// Reads the database's local time (GETLOCALDATE, the clock the sample dates are written by).
+    /// </summary>
+    public class ServiceQueries : IServiceQueries
+    {
+        private readonly IConnectionFactory _connectionFactory;
+        private readonly IApplicationContext _applicationContext;
+
+        public ServiceQueries(IConnectionFactory connectionFactory)
+        {
+            _connectionFactory = connectionFactory;
+        }
+
+        public ServiceQueries(IConnectionFactory connectionFactory, IApplicationContext applicationContext)
+        {
+            _connectionFactory = connectionFactory;
+            _applicationContext = applicationContext;
+        }
+
+        public DateTime GetDatabaseServerTime(ConnectionInfo connectionInfo)
+        {
+            using (var connection = _connectionFactory.GetConnection(connectionInfo))
+            {
+                connection.Open();
+                return connection.QuerySingle<DateTime>(connectionInfo.IsOracle ? OracleTimeQuery : MsSqlTimeQuery);
+            }
+        }
+
+        /// <summary>
+        /// Uses the connection of the current application context.
+        /// </summary>
+        public async Task<DateTime> GetDatabaseServerTimeAsync()
+        {
+            var connectionInfo = _applicationContext.ConnectionInfo;
+            using (var connection = _connectionFactory.GetConnection(connectionInfo))
+            {
+                connection.Open();
+                return await connection.QuerySingleAsync<DateTime>(connectionInfo.IsOracle ? OracleTimeQuery : MsSqlTimeQuery);
+            }
+        }
+
+        private const string MsSqlTimeQuery = "SELECT dbo.GETLOCALDATE()";
+
+        private const string OracleTimeQuery = "SELECT CAST(GETLOCALDATE() AS DATE) FROM DUAL";
+    }
+}
