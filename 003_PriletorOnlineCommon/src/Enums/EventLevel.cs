@@ -1,7 +1,7 @@
 namespace Priletor.Online.Common.Enums
 {
 	/// <summary>
-	/// Members take 0 to 5 in the order written, so a new level put in the middle renumbers every
+	/// Members take 0 to 8 in the order written, so a new level put in the middle renumbers every
 	/// level after it.
 	/// </summary>
 	public enum EventLevel : int
@@ -11,7 +11,10 @@ namespace Priletor.Online.Common.Enums
 		Information,
 		Warning,
 		Error,
-		Fatal
+		Fatal,
+		Critical,
+		HighSeverity,
+		Catastrophic
 
 	}
 }
