@@ -67,7 +67,7 @@ namespace Priletor.Online.BusinessLogic.Logic
         /// <summary>
         /// The map direction defaults to converting stored field names to web names.
         /// </summary>
-        Task<IEnumerable<SampleLoginLocationModel>> GetLocationData(IEnumerable<string> locationCodes, FieldMapType mapDirection = FieldMapType.TotalMLToWeb);
+        Task<IEnumerable<SampleLoginLocationModel>> GetLocationData(IEnumerable<string> locationCodes, FieldMapType mapDirection = FieldMapType.WebName);
 
         Task<IEnumerable<SyncLocationDataModel>> GetAllLocationData(PageRequest<LocationsFilter> request);
 

@@ -12,7 +12,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Abstract
     {
         Task<PageResponse<AnalyteModel>> Search(PageRequest<AnalyteFilter> request);
 
-        Task<PageResponse<AnalyteSyncModel>> GetAnalyteSyncInfoAsync(PageRequest<Models.SyncFilter> request);
+        Task<PageResponse<AnalyteSyncModel>> GetAnalyteSyncInfoAsync(PageRequest<SyncFilter> request);
 
         Task<IEnumerable<string>> GetComponentNames(string sampNo, string aCode);
 
