@@ -1,5 +1,4 @@
 using Priletor.Online.Common.Enums;
-using Priletor.Online.DataAccess.MooSqlDto;
 using Priletor.Online.Models;
 using Priletor.Online.Models.AnalysisModels;
 using Priletor.Online.Models.ResultModels;

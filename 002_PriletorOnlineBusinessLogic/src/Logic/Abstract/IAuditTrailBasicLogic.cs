@@ -1,4 +1,5 @@
 using Priletor.Online.Common.Enums;
+using CalroTec.Models;
 using Priletor.Online.Models;
 using Priletor.Online.Models.PageModels;
 using System;

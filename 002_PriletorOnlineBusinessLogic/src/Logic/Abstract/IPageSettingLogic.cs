@@ -1,4 +1,3 @@
-using Priletor.Online.Common.Ioc.Dependencies;
 using Priletor.Online.DataAccess.Enums;
 using Priletor.Online.Models;
 using Priletor.Online.Models.PageModels;

@@ -9,6 +9,7 @@ using Priletor.Online.Common.FieldMaps;
 using Priletor.Online.Common.Utils;
 using Priletor.Online.DirectQuery.Converters;
 using Priletor.Online.Enums;
+using CalroTec.Models;
 using Priletor.Online.Models;
 using Priletor.Online.Models.PageModels;
 using SampleConverter = Priletor.Online.BusinessLogic.Converters.SampleConverter;

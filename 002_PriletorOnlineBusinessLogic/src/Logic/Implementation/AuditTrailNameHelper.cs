@@ -1,6 +1,7 @@
 using static Priletor.Online.Common.AuditTrails.SamplePropertyNames;
 using Priletor.Online.Common.Enums;
 using Priletor.Online.Common.Utils;
+using CalroTec.Models;
 using Priletor.Online.Models;
 using Priletor.Online.Models.PageModels;
 using System.Collections.Generic;

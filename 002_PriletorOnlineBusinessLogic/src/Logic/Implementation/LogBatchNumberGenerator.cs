@@ -1,12 +1,9 @@
 using System;
-using Priletor.Online.BusinessLogic.Logic.Interface;
 using System.Globalization;
-using Priletor.Online.BusinessLogic.BLMessage;
 using System.Linq;
 using Serilog;
 using Serilog.Context;
 using Priletor.Online.Common.Constants;
-using Priletor.Online.BusinessLogic.BLMessage.Request;
 
 namespace Priletor.Online.BusinessLogic.Logic.Implementation
 {

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 
 using Priletor.Online.BusinessLogic.Exceptions;
 using Priletor.Online.BusinessLogic.Logic.Abstract;
-using Priletor.Online.BusinessLogic.Resources;
 using Priletor.Online.Common.Enums;
 using Priletor.Online.Common.Utils;
 using Priletor.Online.DataAccess.Repositories.Abstract;

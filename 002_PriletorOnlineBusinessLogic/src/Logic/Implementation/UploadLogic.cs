@@ -35,6 +35,18 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
             return await this.repository.Create(model);
         }
 
+        public async Task<IEnumerable<UploadModel>> GetAllAsync()
+        {
+            return await this.repository.GetAllAsync();
+        }
+
+        public async Task Update(UploadModel model)
+        {
+            model.UpdatedBy = ApplicationContext.UserId;
+            model.UpdatedOn = DateTime.UtcNow;
+            await this.repository.Update(model);
+        }
+
         public async Task<UploadModel> GetByIdAsync(int id)
         {
             return await this.repository.GetByIdAsync(id);

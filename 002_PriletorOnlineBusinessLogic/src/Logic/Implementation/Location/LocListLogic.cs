@@ -15,7 +15,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Location
 
     using Priletor.Online.DataAccess.SqlConverters.Location;
 
-    using Models;
+    using Priletor.Online.Models;
 
     using Task = System.Threading.Tasks.Task;
 

@@ -20,7 +20,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Location
     using DataAccess.Repositories.Abstract.Location;
     using DataAccess.SqlConverters.Location;
 
-    using Models;
+    using Priletor.Online.Models;
 
     using Task = System.Threading.Tasks.Task;
 

@@ -93,7 +93,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Mixtures
         /// A null Uploads list leaves the existing uploads untouched; an empty list removes all of
         /// them.
         /// </summary>
-        private async Task UpdateUploads(MixtureModel mixtureModel, Inventory inventory)
+        private async Task UpdateUploads(MixtureModel mixtureModel, DataAccess.Entities.Inventory inventory)
         {
             if (mixtureModel.Uploads == null)
             {
