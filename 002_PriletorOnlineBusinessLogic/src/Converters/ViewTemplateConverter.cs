@@ -174,5 +174,37 @@ namespace Priletor.Online.BusinessLogic.Converters {
                 IsReadOnly = model.IsReadOnly
             };
         }
+    
+
+        /// <summary>
+        /// Sorts the available page fields into the list of each template page they belong to;
+        /// without deptRequired the sample department is left off the sample login list.
+        /// </summary>
+        public static ViewTemplateFieldSettingsListsModel ToFieldSettingsModel(IEnumerable<PageFieldWithFieldNameModel> pageFields, IEnumerable<PageModel> pages, bool deptRequired) {
+            var result = new ViewTemplateFieldSettingsListsModel();
+            foreach (var page in pages) {
+                var fields = pageFields.Where(f => f.PageId == page.Id)
+                    .Where(f => deptRequired || page.Page != CustomizablePage.TemplateSampleLogin || f.FieldName != "sampleDepartment")
+                    .Select(f => {
+                        var field = f.ToFieldSettingsModel();
+                        field.PageFieldId = f.Id;
+                        return field;
+                    });
+                switch (page.Page) {
+                    case CustomizablePage.TemplateSampleMobile: result.SampleMobileHeaderFields.AddRange(fields); break;
+                    case CustomizablePage.TemplateSampleTablet: result.SampleTabletHeaderFields.AddRange(fields); break;
+                    case CustomizablePage.TemplateSampleDetails: result.SampleDetailsFields.AddRange(fields); break;
+                    case CustomizablePage.TemplateSampleLogin: result.SampleLoginFields.AddRange(fields); break;
+                    case CustomizablePage.TemplateAnalysisMobile: result.AnalysisMobileHeaderFields.AddRange(fields); break;
+                    case CustomizablePage.TemplateAnalysisTablet: result.AnalysisTabletHeaderFields.AddRange(fields); break;
+                    case CustomizablePage.TemplateAnalysisDetails: result.AnalysisDetailsFields.AddRange(fields); break;
+                    case CustomizablePage.TemplateResultSingle: result.ResultSingleFields.AddRange(fields); break;
+                    case CustomizablePage.TemplateResultMulti: result.ResultMultiFields.AddRange(fields); break;
+                    case CustomizablePage.TemplateResultBottle: result.ResultBottleFields.AddRange(fields); break;
+                    case CustomizablePage.TemplateResultNarrative: result.ResultNarrativeFields.AddRange(fields); break;
+                }
+            }
+            return result;
+        }
     }
 }

@@ -16,6 +16,8 @@ namespace Priletor.Online.Common.Enums
         [Title("Narrative")]
         Narrative = 3,
         [Title("Single_Analysis")]
-        SingleAnalysis = 4
+        SingleAnalysis = 4,
+        [Title("None")]
+        None = -1
     }
 }

@@ -12,6 +12,24 @@ namespace Priletor.Online.Common.Enums
         [Title("Interactive")]
         Interactive,
         [Title("Silent")]
-        Silent
+        Silent,
+        [Title("AuditTrail")]
+        AuditTrail,
+        [Title("Added")]
+        Added,
+        [Title("Changed")]
+        Changed,
+        [Title("Modified")]
+        Modified,
+        [Title("Deleted")]
+        Deleted,
+        [Title("Create")]
+        Create,
+        [Title("ActualAction")]
+        ActualAction,
+        [Title("SilentAction")]
+        SilentAction,
+        [Title("EntityEdited")]
+        EntityEdited
     }
 }

@@ -44,6 +44,8 @@ namespace Priletor.Online.Common.Enums
         [Title("CollectionGroup")]
         CollectionGroup,
         [Title("Mixture")]
-        Mixture
+        Mixture,
+        [Title("PersonnelFile")]
+        PersonnelFile
     }
 }

@@ -165,7 +165,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
         {
             // The query result is used without a null check, so there must be a permissions row
             // even for an analysis that does not exist yet.
-            var permissions = (await _analysisQueries.GetAnalysisPermissionsAsync(sampleId, analysisCode.ToEnumerable()))
+            var permissions = (await _analysisQueries.GetAnalysisPermissionsAsync(sampleId, new[] { analysisCode }))
                 .FirstOrDefault();
 
             // For an analysis that is not yet stored, the training flags are copied in from the
@@ -173,7 +173,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
             // GetAccessRightsFromPermissions still applies to a new entry.
             if (!permissions.AnalysisExists)
             {
-                var trainingRules = (await _analysesListQueries.GetAnalysesPersonnelTrainingRules(analysisCode.ToEnumerable()))
+                var trainingRules = (await _analysesListQueries.GetAnalysesPersonnelTrainingRules(new[] { analysisCode }))
                     .FirstOrDefault();
 
                 if (trainingRules != null)
@@ -338,7 +338,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
         public async System.Threading.Tasks.Task<AnalysisOperationsPermissionsModel> GetAnalysisOperationPermissionsAsync(
             string sampleId, string analysisCode)
         {
-            var permissions = (await _analysisQueries.GetAnalysisPermissionsAsync(sampleId, analysisCode.ToEnumerable()))
+            var permissions = (await _analysisQueries.GetAnalysisPermissionsAsync(sampleId, new[] { analysisCode }))
                 .FirstOrDefault();
 
             // The caller must have edit access to the analysis before any operation flags are
@@ -430,7 +430,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                     foreach (var sampleId in sampleIds)
                     {
                         var sampleIfo = await _sampleQueries.GetSampleValuesForSpecifiedFields(sampleId,
-                            new[] { SampleField.ReOrderInterval }, true);
+                            new[] { SampleField.Paused }, true);
 
                         if (sampleIfo == null)
                         {
@@ -443,8 +443,8 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                         // other databases, so it is cast to the matching type before being
                         // widened.
                         int? interval = _applicationContext.ConnectionInfo.IsOracle
-                            ? (int?)sampleIfo[SampleMapping.Map[SampleField.ReOrderInterval].QueryAlias]
-                            : (short?)sampleIfo[SampleMapping.Map[SampleField.ReOrderInterval].QueryAlias];
+                            ? (int?)sampleIfo[SampleMapping.Map[SampleField.Paused].QueryAlias]
+                            : (short?)sampleIfo[SampleMapping.Map[SampleField.Paused].QueryAlias];
 
                         // A non-zero interval marks a paused scheduled sample.
                         if (interval.HasValue && interval != 0)
@@ -566,13 +566,13 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                     case AnalysisOperations.Scratch:
                         validCheckDone = can.CanScratch ?? false;
                         break;
-                    case AnalysisOperations.AnalystAssign:
+                    case AnalysisOperations.AssignAnalyst:
                         validCheckDone = can.CanAssignAnalyst ?? false;
                         break;
-                    case AnalysisOperations.DueDateAssign:
+                    case AnalysisOperations.AssignDueDate:
                         validCheckDone = can.CanAssignDueDate ?? false;
                         break;
-                    case AnalysisOperations.InstrumentAssign:
+                    case AnalysisOperations.AssignInstrument:
                         validCheckDone = can.CanAssignInstrument ?? false;
                         break;
                 }

@@ -23,7 +23,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
         public async Task<PageResponse<AttachmentWithUserModel>> GetSamplePageAsync(string objectId,
             PageRequest<AttachmentFilter, AttachmentSortFields> request)
         {
-            return await GetPageAsync(objectId, EntityType.SampleNo, request);
+            return await GetPageAsync(objectId, EntityType.Sample, request);
         }
 
         public async Task<PageResponse<AttachmentWithUserModel>> GetAnalysisPageAsync(string sampNo, string aCode,
@@ -31,7 +31,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
         {
             // Analysis attachments are keyed by one composite id, the sample number and analysis
             // code joined by "_|_"; for sample "S1" and code "PH" the key is "S1_|_PH".
-            return await GetPageAsync($"{sampNo}_|_{aCode}", EntityType.SampleAnalysis, request);
+            return await GetPageAsync($"{sampNo}_|_{aCode}", EntityType.Analysis, request);
         }
 
         public async Task<PageResponse<AttachmentLogBatchModel>> GetLogBatchPageAsync(string objectId,
@@ -58,7 +58,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
         {
             // With no sort field given, pages are ordered by creation time.
             var queryResult = await _attachmentQueries.GetPageAsync(objectId, entityType, request.Skip, request.Take,
-                request.IncludeTotal, request.Filter, request.SortField ?? AttachmentSortFields.DateTimeCreated,
+                request.IncludeTotal, request.Filter, request.SortField ?? AttachmentSortFields.CreatedOn,
                 request.SortOrder);
 
             return new PageResponse<AttachmentWithUserModel>(request)

@@ -31,7 +31,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
             where TRes : TotalResultModel<TSpec>
             where TSpec : TotalSpecModel
         {
-            var fieldMapping = new FieldMapping<SampleField>(FieldMapType.DataBaseOrder, SampleMapping.Map);
+            var fieldMapping = new FieldMapping<SampleField>(FieldMapType.QueryAlias, SampleMapping.Map);
             var result = new List<AuditTrailValuesModel>();
 
             // Null or empty changes yield an empty list, never null.
@@ -58,7 +58,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
                 // Check boxes are recorded as "Yes" or "No"; a missing original counts as false
                 // and so becomes "No".
-                if (fieldDescription.Type == FieldType.CheckBox)
+                if (fieldDescription.Type == FieldType.Bool)
                 {
                     // These strings go through the type handler chosen from the field description,
                     // so this relies on that type resolving to a text type.
@@ -121,7 +121,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
                 // Check box display overrides the column type and stores the value as "Yes"/"No"
                 // text, a null original reading as "No".
-                if (fieldSettingRecord.DisplayMode == DisplayMode.CheckBox.GetTitle())
+                if (fieldSettingRecord.DisplayMode == DisplayMode.Boolean.GetTitle())
                 {
                     resultDataType = ResultDataType.String;
                     changedValue = Convert.ToBoolean(changedValue) ? "Yes" : "No";
@@ -163,7 +163,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
             string reason = null)
         {
             var model = GetBasicAuditTrail(objectType, objectId, auditTrailType, reason);
-            model.PropertyDataType = ResultDataType.DateTime.GetTitle();
+            model.PropertyDataType = ResultDataType.Date.GetTitle();
             model.OldValueDate = oldValue;
             model.NewValueDate = newValue;
             model.ChangedItem = propertyName;
@@ -189,7 +189,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
         {
             var model = GetBasicAuditTrail(ExplorerTable.Sample.GetTitle(), objectId,
                 auditTrailType, reason);
-            model.PropertyDataType = ResultDataType.Double.GetTitle();
+            model.PropertyDataType = ResultDataType.Float.GetTitle();
             model.OldValueNumber = oldValue;
             model.NewValueNumber = newValue;
             model.ChangedItem = propertyName;
@@ -224,13 +224,13 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
             model.PropertyDataType = resultDataType.GetTitle();
             switch (resultDataType)
             {
-                case ResultDataType.DateTime:
+                case ResultDataType.Date:
                     // Dates use the current culture when the value is a string; a null gives no
                     // date.
                     model.OldValueDate = originValue != null ? Convert.ToDateTime(originValue) : (DateTime?)null;
                     model.NewValueDate = changedValue != null ? Convert.ToDateTime(changedValue) : (DateTime?)null;
                     break;
-                case ResultDataType.Double:
+                case ResultDataType.Float:
                 case ResultDataType.Int:
                     // Numbers are parsed as double with the current culture's separators, so "1,5"
                     // reads as 1.5 only where the comma is the decimal mark; null or empty text
@@ -246,7 +246,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                     model.OldValueText = originValue == null ? null : Convert.ToString(originValue);
                     model.NewValueText = changedValue == null ? null : Convert.ToString(changedValue);
                     break;
-                case ResultDataType.LongString:
+                case ResultDataType.Text:
                     model.OldLongText = originValue == null ? null : Convert.ToString(originValue);
                     model.NewLongText = changedValue == null ? null : Convert.ToString(changedValue);
                     break;

@@ -501,17 +501,17 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
                 switch (field)
                 {
-                    case ResultField.FieldNameAll:
-                    case ResultField.FieldNameOne:
-                    case ResultField.FieldNameSix:
-                    case ResultField.AnalysisType:
+                    case ResultField.Acode:
+                    case ResultField.Sampno:
+                    case ResultField.Analyte:
+                    case ResultField.RltNum:
                         break;
 
                     case ResultField.Result:
                         trails.Add(GetBasicAuditTrailAnalysis(sampleId, analysisCode, analyte, AuditTrailType.Modified)
                             .AddStringValues((string) originalValue, dataValue?.ToString(), $"R1_{analysisCode}_{analyte}"));
                         break;
-                    case ResultField.SecondResult:
+                    case ResultField.SecondaryResult:
                         trails.Add(GetBasicAuditTrailAnalysis(sampleId, analysisCode, analyte, AuditTrailType.Modified)
                             .AddStringValues((string) originalValue, dataValue?.ToString(), $"R2_{analysisCode}_{analyte}"));
                         break;
@@ -519,11 +519,11 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                         trails.Add(GetBasicAuditTrailAnalysis(sampleId, analysisCode, analyte, AuditTrailType.Modified)
                             .AddStringValues((string) originalValue, dataValue?.ToString(), $"RQ_{analysisCode}_{analyte}"));
                         break;
-                    case ResultField.MDL:
+                    case ResultField.Mdl:
                         trails.Add(GetBasicAuditTrailAnalysis(sampleId, analysisCode, analyte, AuditTrailType.Modified)
                             .AddStringValues((string) originalValue, dataValue?.ToString(), $"RM_{analysisCode}_{analyte}"));
                         break;
-                    case ResultField.PQL:
+                    case ResultField.Pql:
                         trails.Add(GetBasicAuditTrailAnalysis(sampleId, analysisCode, analyte, AuditTrailType.Modified)
                             .AddStringValues((string) originalValue, dataValue?.ToString(), $"RP_{analysisCode}_{analyte}"));
                         break;
@@ -536,7 +536,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                             .AddNumberValues(origin != null ? Convert.ToSingle(originalValue) : (float?)null,
                                 dataValue != null ? Convert.ToSingle(dataValue) : (float?)null, $"RD_{analysisCode}_{analyte}"));
                         break;
-                    case ResultField.StartedDate:
+                    case ResultField.StartDate:
                         trails.Add(GetBasicAuditTrailAnalysis(sampleId, analysisCode, analyte, AuditTrailType.Modified)
                             .AddDateValues((DateTime?) originalValue, TypeUtils.Cast<DateTime?>(dataValue), $"RS_{analysisCode}_{analyte}"));
                         break;
@@ -579,11 +579,11 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
             }
             else if (fields != null)
             {
-                if (fields.Keys.Contains(AnalysisMapping.Map[AnalysisField.FieldNameFive].QueryAlias))
+                if (fields.Keys.Contains(AnalysisMapping.Map[AnalysisField.Analyst].QueryAlias))
                 {
                     trails.Add(GetBasicAuditTrailAnalysis(sampleId, analysisCode, null, AuditTrailType.Modified)
-                        .AddStringValues(origin?[AnalysisMapping.Map[AnalysisField.FieldNameFive].QueryAlias]?.ToString(),
-                            fields[AnalysisMapping.Map[AnalysisField.FieldNameFive].QueryAlias]?.ToString(), $"AH_{analysisCode}_AUSR"));
+                        .AddStringValues(origin?[AnalysisMapping.Map[AnalysisField.Analyst].QueryAlias]?.ToString(),
+                            fields[AnalysisMapping.Map[AnalysisField.Analyst].QueryAlias]?.ToString(), $"AH_{analysisCode}_AUSR"));
                 }
 
                 if (fields.Keys.Contains(AnalysisMapping.Map[AnalysisField.Price].QueryAlias))
@@ -597,47 +597,47 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                             : (float?)null, $"AH_{analysisCode}_APRC"));
                 }
 
-                if (fields.Keys.Contains(AnalysisMapping.Map[AnalysisField.StartedTime].QueryAlias))
+                if (fields.Keys.Contains(AnalysisMapping.Map[AnalysisField.StartDate].QueryAlias))
                 {
                     trails.Add(GetBasicAuditTrailAnalysis(sampleId, analysisCode, null, AuditTrailType.Modified)
-                        .AddDateValues((DateTime?) origin?[AnalysisMapping.Map[AnalysisField.StartedTime].QueryAlias],
-                            TypeUtils.Cast<DateTime?>(fields[AnalysisMapping.Map[AnalysisField.StartedTime].QueryAlias]), $"AH_{analysisCode}_ASTD"));
+                        .AddDateValues((DateTime?) origin?[AnalysisMapping.Map[AnalysisField.StartDate].QueryAlias],
+                            TypeUtils.Cast<DateTime?>(fields[AnalysisMapping.Map[AnalysisField.StartDate].QueryAlias]), $"AH_{analysisCode}_ASTD"));
                 }
 
-                if (fields.Keys.Contains(AnalysisMapping.Map[AnalysisField.EndedTime].QueryAlias))
+                if (fields.Keys.Contains(AnalysisMapping.Map[AnalysisField.EndDate].QueryAlias))
                 {
                     trails.Add(GetBasicAuditTrailAnalysis(sampleId, analysisCode, null, AuditTrailType.Modified)
-                        .AddDateValues((DateTime?) origin?[AnalysisMapping.Map[AnalysisField.EndedTime].QueryAlias],
-                            TypeUtils.Cast<DateTime?>(fields[AnalysisMapping.Map[AnalysisField.EndedTime].QueryAlias]), $"AH_{analysisCode}_AEND"));
+                        .AddDateValues((DateTime?) origin?[AnalysisMapping.Map[AnalysisField.EndDate].QueryAlias],
+                            TypeUtils.Cast<DateTime?>(fields[AnalysisMapping.Map[AnalysisField.EndDate].QueryAlias]), $"AH_{analysisCode}_AEND"));
                 }
 
-                if (fields.Keys.Contains(AnalysisMapping.Map[AnalysisField.DueDate].QueryAlias))
+                if (fields.Keys.Contains(AnalysisMapping.Map[AnalysisField.Aduedate].QueryAlias))
                 {
                     trails.Add(GetBasicAuditTrailAnalysis(sampleId, analysisCode, null, AuditTrailType.Modified)
-                        .AddDateValues((DateTime?) origin?[AnalysisMapping.Map[AnalysisField.DueDate].QueryAlias],
-                            TypeUtils.Cast<DateTime?>(fields[AnalysisMapping.Map[AnalysisField.DueDate].QueryAlias]), $"AH_{analysisCode}_ADUD"));
+                        .AddDateValues((DateTime?) origin?[AnalysisMapping.Map[AnalysisField.Aduedate].QueryAlias],
+                            TypeUtils.Cast<DateTime?>(fields[AnalysisMapping.Map[AnalysisField.Aduedate].QueryAlias]), $"AH_{analysisCode}_ADUD"));
                 }
 
-                if (fields.Keys.Contains(AnalysisMapping.Map[AnalysisField.FieldNameSeven].QueryAlias))
+                if (fields.Keys.Contains(AnalysisMapping.Map[AnalysisField.Raduedate].QueryAlias))
                 {
                     trails.Add(GetBasicAuditTrailAnalysis(sampleId, analysisCode, null, AuditTrailType.Modified).AddDateValues(
-                        (DateTime?) origin?[AnalysisMapping.Map[AnalysisField.FieldNameSeven].QueryAlias],
-                        TypeUtils.Cast<DateTime?>(fields[AnalysisMapping.Map[AnalysisField.FieldNameSeven].QueryAlias]),
+                        (DateTime?) origin?[AnalysisMapping.Map[AnalysisField.Raduedate].QueryAlias],
+                        TypeUtils.Cast<DateTime?>(fields[AnalysisMapping.Map[AnalysisField.Raduedate].QueryAlias]),
                         $"Analysis Regulatory Due Date"));
                 }
 
-                if (fields.Keys.Contains(AnalysisMapping.Map[AnalysisField.AssignedAnalyst].QueryAlias))
+                if (fields.Keys.Contains(AnalysisMapping.Map[AnalysisField.AssignAnl].QueryAlias))
                 {
                     trails.Add(GetBasicAuditTrailAnalysis(sampleId, analysisCode, null, AuditTrailType.Modified).AddStringValues(
-                        origin?[AnalysisMapping.Map[AnalysisField.AssignedAnalyst].QueryAlias]?.ToString(),
-                        fields[AnalysisMapping.Map[AnalysisField.AssignedAnalyst].QueryAlias]?.ToString(), $"AH_{analysisCode}_ASSA"));
+                        origin?[AnalysisMapping.Map[AnalysisField.AssignAnl].QueryAlias]?.ToString(),
+                        fields[AnalysisMapping.Map[AnalysisField.AssignAnl].QueryAlias]?.ToString(), $"AH_{analysisCode}_ASSA"));
                 }
 
-                if (fields.Keys.Contains(AnalysisMapping.Map[AnalysisField.AssignedInstrument].QueryAlias))
+                if (fields.Keys.Contains(AnalysisMapping.Map[AnalysisField.AssignInst].QueryAlias))
                 {
                     trails.Add(GetBasicAuditTrailAnalysis(sampleId, analysisCode, null, AuditTrailType.Modified).AddStringValues(
-                        origin?[AnalysisMapping.Map[AnalysisField.AssignedInstrument].QueryAlias]?.ToString(),
-                        fields[AnalysisMapping.Map[AnalysisField.AssignedInstrument].QueryAlias]?.ToString(), $"AH_{analysisCode}_ASSI"));
+                        origin?[AnalysisMapping.Map[AnalysisField.AssignInst].QueryAlias]?.ToString(),
+                        fields[AnalysisMapping.Map[AnalysisField.AssignInst].QueryAlias]?.ToString(), $"AH_{analysisCode}_ASSI"));
                 }
                 
                 if (fields.Keys.Contains(AnalysisMapping.Map[AnalysisField.Instrument].QueryAlias))
@@ -647,22 +647,22 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                         fields[AnalysisMapping.Map[AnalysisField.Instrument].QueryAlias]?.ToString(), $"Instrument"));
                 }
                 
-                if (fields.Keys.Contains(AnalysisMapping.Map[AnalysisField.FieldNameTwo].QueryAlias))
+                if (fields.Keys.Contains(AnalysisMapping.Map[AnalysisField.Prepdate].QueryAlias))
                 {
                     trails.Add(GetBasicAuditTrailAnalysis(sampleId, analysisCode, null, AuditTrailType.Modified).AddDateValues(
-                        (DateTime?) origin?[AnalysisMapping.Map[AnalysisField.FieldNameTwo].QueryAlias],
-                        TypeUtils.Cast<DateTime?>(fields[AnalysisMapping.Map[AnalysisField.FieldNameTwo].QueryAlias]),
+                        (DateTime?) origin?[AnalysisMapping.Map[AnalysisField.Prepdate].QueryAlias],
+                        TypeUtils.Cast<DateTime?>(fields[AnalysisMapping.Map[AnalysisField.Prepdate].QueryAlias]),
                         $"Preparation date"));
                 }
 
                 // The status-reversion entries are added on every non-new update, even when no
                 // status field changed. Both record the old value with a null new value.
                 trails.Add(GetBasicAuditTrailAnalysis(sampleId, analysisCode, null, AuditTrailType.Added, "Analysis status reversion")
-                    .AddStringValues(origin == null ? null : origin[AnalysisMapping.Map[AnalysisField.Status].QueryAlias]?.ToString(), null,
+                    .AddStringValues(origin == null ? null : origin[AnalysisMapping.Map[AnalysisField.Astatus].QueryAlias]?.ToString(), null,
                         $"AH_{analysisCode}_AVUS"));
                 // Dates below the configured minimum are treated as empty, so placeholder dates
                 // are logged as null.
-                var validationDate = origin == null ? null : (DateTime?) origin[AnalysisMapping.Map[AnalysisField.ValidationDate].QueryAlias];
+                var validationDate = origin == null ? null : (DateTime?) origin[AnalysisMapping.Map[AnalysisField.Avaldate].QueryAlias];
                 if (validationDate < ConfigurationConstants.MinValidDate)
                 {
                     validationDate = null;

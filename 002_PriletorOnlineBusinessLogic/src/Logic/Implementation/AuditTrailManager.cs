@@ -121,7 +121,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
     /// A do-nothing log box: every Add and Save is ignored, and Add and Get hand back the single
     /// shared instance, so callers can chain calls without a null check.
     /// </summary>
-    public class AuditTrailLogPassive : IAuditTrailLogBoxFactory, IAuditTrailLogBox
+    public class AuditTrailLogPassive : IAuditTrailLogBoxFactory, IAuditTrailLogBox, IAuditTrailLog
     {
         private static readonly Lazy<AuditTrailLogPassive> instance =
             new Lazy<AuditTrailLogPassive>(() => new AuditTrailLogPassive());

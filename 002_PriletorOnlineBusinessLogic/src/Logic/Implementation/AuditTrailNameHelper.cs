@@ -25,21 +25,21 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                 { SampleEditableField.LoginUser,          "SH_LOGU_Login user"                                  },
                 { SampleEditableField.SampleCollector,    "SH_SCOL_<Sample Collector desktop alias (SCNAME1)>"  },
                 { SampleEditableField.LogBatch,           "SH_LBAT_<Log batch desktop alias (LRFNAME1)>"        },
-                { SampleEditableField.SubmittalDate,      "SH_SDAT_Submittal date"                              },
-                { SampleEditableField.CollectionDate,     "SH_CDAT_Collection date"                             },
-                { SampleEditableField.SampleDueDate,      "SH_DDAT_Sample due date"                             },
+                { SampleEditableField.Submitted,          "SH_SDAT_Submittal date"                              },
+                { SampleEditableField.Collected,          "SH_CDAT_Collection date"                             },
+                { SampleEditableField.DueDate,            "SH_DDAT_Sample due date"                             },
                 { SampleEditableField.PONumber,           "SH_PORD_<P.O. number desktop alias (PONAME1)>"       },
                 { SampleEditableField.Project,            "SH_PROJ_<Project desktop alias (PJNAME1)>"           },
                 { SampleEditableField.PriceList,          "SH_PLST_Price list name"                             },
-                { SampleEditableField.FinalReportDiskCopy,"SH_DCOP_Final report disk copy"                      },
-                { SampleEditableField.DoValidation,       "SH_DVAL_Do validation"                               },
-                { SampleEditableField.DoInvoicing,        "SH_DINV_Do invoicing"                                },
-                { SampleEditableField.SampComments,       "CM_SCMT_Samp comments"                               },
-                { SampleEditableField.DoSpecifications,   "SH_DSPEC_Check Specifications"                       },
+                { SampleEditableField.DCopy,              "SH_DCOP_Final report disk copy"                      },
+                { SampleEditableField.DoVal,              "SH_DVAL_Do validation"                               },
+                { SampleEditableField.DoInv,              "SH_DINV_Do invoicing"                                },
+                { SampleEditableField.Comment,            "CM_SCMT_Samp comments"                               },
+                { SampleEditableField.DoSpec,             "SH_DSPEC_Check Specifications"                       },
                 { SampleEditableField.LocationCode,       "SH_LCOD_<alias for Location code (LNAME1)>"          },
-                { SampleEditableField.SampleDescription,  "SH_DSCR_Sample Description"                          },
-                { SampleEditableField.Priority,           "SH_SPRI_Sample priority"                             },
-                { SampleEditableField.Owner,              "SH_SOWN_Owner"                                       },
+                { SampleEditableField.SampleLocDescr,     "SH_DSCR_Sample Description"                          },
+                { SampleEditableField.Spriority,          "SH_SPRI_Sample priority"                             },
+                { SampleEditableField.SampleDepartment,   "SH_SOWN_Owner"                                       },
                 { SampleEditableField.NumberOfLabels,     "SH_SNLB_Number of labels"                            },
                 { SampleEditableField.Customer,           "SH_SCUS_Customer"                                    },
             };
@@ -65,7 +65,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                         // an alias is read as a substitution token.
                         result = Regex.Replace(result, regex, "$1" + desktopAliasesModel.LogBatch);
                         break;
-                    case SampleField.LocationCode:
+                    case SampleField.Loccode:
                         result = Regex.Replace(result, regex, "$1" + desktopAliasesModel.LocationCode);
                         break;
                     case SampleField.PONumber:

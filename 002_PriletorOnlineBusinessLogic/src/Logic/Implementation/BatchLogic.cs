@@ -974,7 +974,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
         {
             var result = await GetLogBatchConfiguration(logBatchType);
             var definedPickList = result?.Parameters?
-                .Where(pr => pr.Type == Priletor.Online.Common.Utils.EnumExtensions.GetTitle(LogBatchParameterTypeEnum.LOGBATCH_PARAM_PICKLIST)
+                .Where(pr => pr.Type == Priletor.Online.Common.Utils.EnumExtensions.GetTitle(LogBatchParameterTypeEnum.PickList)
                 && (string.IsNullOrEmpty(pickListName)
                 || pr.Value.ToUpperInvariant().Contains(pickListName.ToUpperInvariant())))
                 .Select(flPr => flPr.Value)

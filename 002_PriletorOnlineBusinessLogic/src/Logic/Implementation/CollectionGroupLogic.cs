@@ -92,13 +92,13 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
       // The manager is created silently. One Change entry records the user's reason, and one
       // Create entry records the fixed text.
-      IAuditTrailManager auditTrailManager = await _auditTrailManagerFactory.Create(COLLECTION_GROUP_OBJECT_TYPE, model.Reason, isSilent: true);
+      IAuditTrailManager auditTrailManager = await _auditTrailManagerFactory.Create(COLLECTION_GROUP_OBJECT_TYPE, model.Reason);
       
-      var auditValue = _auditTrailLogic.GetAuditTrailString(id.ToString(), AuditTrailType.Change, null, model.CollectionGroupName, "Name", model.Reason?.Reason, COLLECTION_GROUP_OBJECT_TYPE);
+      var auditValue = _auditTrailLogic.GetAuditTrailString(id.ToString(), AuditTrailType.Changed, null, model.CollectionGroupName, "Name", model.Reason?.Reason, COLLECTION_GROUP_OBJECT_TYPE);
       var auditValueCreated = _auditTrailLogic.GetAuditTrailString(id.ToString(), AuditTrailType.Create, null, model.CollectionGroupName, "Name", "Collection group added", COLLECTION_GROUP_OBJECT_TYPE);
       
-      auditTrailManager.Add(auditValue, resetCalc: true, saveType: true);
-      auditTrailManager.Add(auditValueCreated, resetCalc: true, saveType: false);
+      auditTrailManager.Add(auditValue);
+      auditTrailManager.Add(auditValueCreated);
 
       await auditTrailManager.Save();
 
@@ -141,17 +141,17 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
       // A new manager is created only when none is passed in. Callers chain the returned manager
       // so that one Save writes every entry.
       if (auditTrailManager == null)
-        auditTrailManager = await _auditTrailManagerFactory.Create(objectType, userReason, isSilent: false);
+        auditTrailManager = await _auditTrailManagerFactory.Create(objectType, userReason);
 
-      var auditValue = _auditTrailLogic.GetAuditTrailString(objectId, AuditTrailType.Change, oldValue, newValue, propName, userReason?.Reason, objectType);
-      auditTrailManager.Add(auditValue, resetCalc: true, saveType: true);
+      var auditValue = _auditTrailLogic.GetAuditTrailString(objectId, AuditTrailType.Changed, oldValue, newValue, propName, userReason?.Reason, objectType);
+      auditTrailManager.Add(auditValue);
 
       // The second entry, of type Create, is added only when a silentReason is given. It holds the
       // system text next to the user's reason.
       if (!string.IsNullOrEmpty(silentReason))
       {
         var auditValueSilent = _auditTrailLogic.GetAuditTrailString(objectId, AuditTrailType.Create, oldValue, newValue, propName, silentReason, objectType);
-        auditTrailManager.Add(auditValueSilent, resetCalc: true, saveType: false);
+        auditTrailManager.Add(auditValueSilent);
       }
 
       return auditTrailManager;
@@ -230,7 +230,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
       // Create the QBulk
       var samplesQBulk = new QBulk(_applicationContext.ConnectionInfo.IsOracle);
       // The mapping is constructed without keeping a reference.
-      new FieldMapping<SampleField>(FieldMapType.AppModelDB, SampleMapping.Map);
+      new FieldMapping<SampleField>(FieldMapType.QueryAlias, SampleMapping.Map);
 
       // Set the default return values
       var collectionResultModel = new SamplesMoveToCollectionResultModel();
@@ -244,8 +244,8 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
         // Gets the collection group
         var collectionGroup = await _collectionGroupQueries.GetByIdAsync(model.CollectionGroupId);
         var reason = model.Reason;
-        IAuditTrailManager managerCollectionGroup = await _auditTrailManagerFactory.Create(COLLECTION_GROUP_OBJECT_TYPE, reason, isSilent: false);
-        IAuditTrailManager sampleAuditTrailManager = await _auditTrailManagerFactory.Create(SAMPLE_OBJECT_TYPE, reason, isSilent: false);
+        IAuditTrailManager managerCollectionGroup = await _auditTrailManagerFactory.Create(COLLECTION_GROUP_OBJECT_TYPE, reason);
+        IAuditTrailManager sampleAuditTrailManager = await _auditTrailManagerFactory.Create(SAMPLE_OBJECT_TYPE, reason);
         #endregion 
 
         // Each sample gets three entries: added to the target group, moved on the sample's own
@@ -257,7 +257,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
           // The object id combines group id and sample id with a pipe, for example "12|S-001",
           // under the composite object type "COLLECTIONGROUP|SAMPLE".
           managerCollectionGroup = await AuditTrail($"{model.CollectionGroupId}|{item}", "Sample moved to the collection group", null, item, "Sample", model.Reason, managerCollectionGroup, "COLLECTIONGROUP|SAMPLE");
-          sampleAuditTrailManager.Add(_auditTrailLogic.GetAuditTrailString(item, AuditTrailType.Change, oldInfo?.CollectionGroupName, collectionGroup.Name, "Collection group", reason?.Reason), resetCalc: true, saveType: false);
+          sampleAuditTrailManager.Add(_auditTrailLogic.GetAuditTrailString(item, AuditTrailType.Changed, oldInfo?.CollectionGroupName, collectionGroup.Name, "Collection group", reason?.Reason));
 
           // oldInfo is null only when no info row was returned for the sample. The validation
           // above rejects those unless the list has duplicates.
@@ -303,7 +303,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
       
       // No user reason is passed to the manager. Each entry carries the fixed "Claimed ownership"
       // reason instead.
-      var manager = await _auditTrailManagerFactory.Create(COLLECTION_GROUP_OBJECT_TYPE, null, isSilent: false);
+      var manager = await _auditTrailManagerFactory.Create(COLLECTION_GROUP_OBJECT_TYPE, null);
       var reason = new AuditTrailReasonModel{ Reason = "Claimed ownership" };
 
       foreach (var assignedId in toAssignGroupIds)
@@ -366,8 +366,8 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
           Reason = "Sample removed from the collection group"
         };
 
-        IAuditTrailManager auditTrailManager = await _auditTrailManagerFactory.Create(COLLECTION_GROUP_OBJECT_TYPE, reason, isSilent: false);
-        IAuditTrailManager auditTrailManagerSample = await _auditTrailManagerFactory.Create(SAMPLE_OBJECT_TYPE, reasonSample, isSilent: false);
+        IAuditTrailManager auditTrailManager = await _auditTrailManagerFactory.Create(COLLECTION_GROUP_OBJECT_TYPE, reason);
+        IAuditTrailManager auditTrailManagerSample = await _auditTrailManagerFactory.Create(SAMPLE_OBJECT_TYPE, reasonSample);
         
         // The group is read before it is deleted, so its name and sample list stay available for
         // the audit entries.
@@ -383,7 +383,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
           await _queryExecutor.ExecuteAsync(qBulk.ToString(), qBulk.DynamicParameters);
         }
 
-        await _collectionGroupRepository.DeleteAsync(collectionGroupId, deleteOnDb: true);
+        await _collectionGroupRepository.DeleteAsync(collectionGroupId);
 
         auditTrailManager = await AuditTrail(collectionGroupId.ToString(), "Collection group deleted", oldCollectionGroup?.Name, null, "Name", reason, auditTrailManager, COLLECTION_GROUP_OBJECT_TYPE);
 

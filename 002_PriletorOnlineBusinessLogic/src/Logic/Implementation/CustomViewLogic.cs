@@ -148,37 +148,37 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
         {
             await _customViewQueries.CreateAsync(new CustomViewModel
             {
-                CustomViewTypeId = CustomViewType.Container,
+                CustomViewTypeId = CustomViewType.Sample,
                 Name = "Last 15 viewed",
                 Data = "{\"tile\":{\"type\":\"lastViewedSamples\",\"param\":{}}}"
             });
             await _customViewQueries.CreateAsync(new CustomViewModel
             {
-                CustomViewTypeId = CustomViewType.Container,
+                CustomViewTypeId = CustomViewType.Sample,
                 Name = "Top 15 viewed",
                 Data = "{\"tile\":{\"type\":\"topViewedSamples\",\"param\":{}}}"
             });
             await _customViewQueries.CreateAsync(new CustomViewModel
             {
-                CustomViewTypeId = CustomViewType.Batch,
+                CustomViewTypeId = CustomViewType.LogBatch,
                 Name = "Last 15 viewed",
                 Data = "{\"sortDirection\":\"asc\",\"sortField\":\"batchName\",\"tile\":{\"type\":\"lastViewedSamples\",\"param\":{}}}"
             });
             await _customViewQueries.CreateAsync(new CustomViewModel
             {
-                CustomViewTypeId = CustomViewType.Batch,
+                CustomViewTypeId = CustomViewType.LogBatch,
                 Name = "Top 15 viewed",
                 Data = "{\"sortDirection\":\"asc\",\"sortField\":\"batchName\",\"tile\":{\"type\":\"topViewedSamples\",\"param\":{}}}"
             });
             await _customViewQueries.CreateAsync(new CustomViewModel
             {
-                CustomViewTypeId = CustomViewType.Tray,
+                CustomViewTypeId = CustomViewType.QaqcBatch,
                 Name = "Last 15 viewed",
                 Data = "{\"sortDirection\":\"asc\",\"sortField\":\"batchName\",\"tile\":{\"type\":\"lastViewedSamples\",\"param\":{}}}"
             });
             await _customViewQueries.CreateAsync(new CustomViewModel
             {
-                CustomViewTypeId = CustomViewType.Tray,
+                CustomViewTypeId = CustomViewType.QaqcBatch,
                 Name = "Top 15 viewed",
                 Data = "{\"sortDirection\":\"asc\",\"sortField\":\"batchName\",\"tile\":{\"type\":\"topViewedSamples\",\"param\":{}}}"
             });

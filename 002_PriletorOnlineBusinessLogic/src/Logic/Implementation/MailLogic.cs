@@ -47,7 +47,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                     entityType = EntityType.Sample.GetTitle().ToUpper();
                     break;
                 case "LOGBATCH":
-                    entityType = EntityType.Group.GetTitle2();
+                    entityType = EntityType.LogBatch.GetTitle2();
                     break;
                 default:
                     entityType = requestModel?.Filter?.ObjectType ?? "";
@@ -153,7 +153,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                 // A case-insensitive "group" selects the group title; any other object type,
                 // including a sample, is logged under the sample title. The params string is three
                 // values joined by '|'.
-                var auditTrailParams = string.Format(AuditTrailParamsTripleMap, objectType.Equals("group", StringComparison.InvariantCultureIgnoreCase) ? EntityType.Group.GetTitle3() : EntityType.Sample.GetTitle().ToUpper(),"MAILREFERENCE", "OBJECTNUMBER");
+                var auditTrailParams = string.Format(AuditTrailParamsTripleMap, objectType.Equals("group", StringComparison.InvariantCultureIgnoreCase) ? EntityType.LogBatch.GetTitle3() : EntityType.Sample.GetTitle().ToUpper(),"MAILREFERENCE", "OBJECTNUMBER");
                 var addedLogModel = _auditTrailBasicLogic.GetAuditTrailString(objectId,
                     AuditTrailType.Added, null, $"{mail.MlReference}-{mail.ObjNumb}", tableNameForPropertyColumn, modelReason?.Reason, auditTrailParams);
                 var deletedLogModel = _auditTrailBasicLogic.GetAuditTrailString(objectId,
@@ -173,7 +173,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
             foreach (var mail in mailList)
             {
                 const string tableNameForPropertyColumn = "Report recipient";
-                var auditTrailParams = string.Format(AuditTrailParamsTripleMap, objectType.Equals("group", StringComparison.InvariantCultureIgnoreCase) ? EntityType.Group.GetTitle3() : EntityType.Sample.GetTitle().ToUpper(),"MAILREFERENCE", "OBJECTNUMBER");
+                var auditTrailParams = string.Format(AuditTrailParamsTripleMap, objectType.Equals("group", StringComparison.InvariantCultureIgnoreCase) ? EntityType.LogBatch.GetTitle3() : EntityType.Sample.GetTitle().ToUpper(),"MAILREFERENCE", "OBJECTNUMBER");
                 var addedLogModel = _auditTrailBasicLogic.GetAuditTrailString(objectId,
                     AuditTrailType.Added, null, $"{mail.MlReference}-{mail.ObjNumb}", tableNameForPropertyColumn, reason, auditTrailParams);
                 var deletedLogModel = _auditTrailBasicLogic.GetAuditTrailString(objectId,
@@ -195,7 +195,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
             foreach (var mail in mailList)
             {
                 const string tableNameForPropertyColumn = "Report recipient";
-                var auditTrailParams = string.Format(AuditTrailParamsTripleMap, objectType.Equals("group", StringComparison.InvariantCultureIgnoreCase) ? EntityType.Group.GetTitle3() : EntityType.Sample.GetTitle().ToUpper(),"MAILREFERENCE", "OBJECTNUMBER");
+                var auditTrailParams = string.Format(AuditTrailParamsTripleMap, objectType.Equals("group", StringComparison.InvariantCultureIgnoreCase) ? EntityType.LogBatch.GetTitle3() : EntityType.Sample.GetTitle().ToUpper(),"MAILREFERENCE", "OBJECTNUMBER");
                 var addedLogModel = _auditTrailBasicLogic.GetAuditTrailString(objectId, AuditTrailType.Added,
                     $"{mail.MlReference}-{mail.ObjNumb}", null, tableNameForPropertyColumn, modelReason?.Reason, auditTrailParams);
                 var deletedLogModel = _auditTrailBasicLogic.GetAuditTrailString(objectId, AuditTrailType.Deleted, 
@@ -215,7 +215,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
             foreach (var mail in mailList)
             {
                 const string tableNameForPropertyColumn = "Report recipient";
-                var auditTrailParams = string.Format(AuditTrailParamsTripleMap, objectType.Equals("group", StringComparison.InvariantCultureIgnoreCase) ? EntityType.Group.GetTitle3() : EntityType.Sample.GetTitle().ToUpper(),"MAILREFERENCE", "OBJECTNUMBER");
+                var auditTrailParams = string.Format(AuditTrailParamsTripleMap, objectType.Equals("group", StringComparison.InvariantCultureIgnoreCase) ? EntityType.LogBatch.GetTitle3() : EntityType.Sample.GetTitle().ToUpper(),"MAILREFERENCE", "OBJECTNUMBER");
                 var addedLogModel = _auditTrailBasicLogic.GetAuditTrailString(objectId, AuditTrailType.Added,
                     $"{mail.MlReference}-{mail.ObjNumb}", null, tableNameForPropertyColumn, reason, auditTrailParams);
                 var deletedLogModel = _auditTrailBasicLogic.GetAuditTrailString(objectId, AuditTrailType.Deleted,

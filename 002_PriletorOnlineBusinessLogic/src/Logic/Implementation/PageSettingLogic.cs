@@ -84,7 +84,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
             // Pages whose enum value is HeaderLW6 or later read their options from a separate
             // repository query; this relies on the declaration order of CustomizablePage, so
             // reordering the enum changes which path a page takes.
-            var result = parsedPage >= CustomizablePage.HeaderLW6 ? 
+            var result = parsedPage >= CustomizablePage.TemplateAnalysisDetails ? 
                                 await _fieldRepository.GetColumnOptionsAsync(parsedPage.GetTitle(), desktopAliases):
                                 await GetColumnsAsync(parsedPage, desktopAliases);
 
@@ -99,11 +99,11 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
             
             switch (page)
             {
-                case CustomizablePage.WorkList:
+                case CustomizablePage.WqManagerSample:
                     columnNames.Add("dueStatus");
                     columnNames.Add("currentState");
                     break;
-                case CustomizablePage.ResultsList:
+                case CustomizablePage.WqManagerAnalysis:
                     columnNames.Add("dueStatus");
                     break;
             }
@@ -144,8 +144,8 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
                 var pagesForCreatingFields = new List<CustomizablePage>
                 {
-                    CustomizablePage.WorkList,
-                    CustomizablePage.ResultsList
+                    CustomizablePage.WqManagerSample,
+                    CustomizablePage.WqManagerAnalysis
                 };
 
                 foreach (var userPageField in userPageFieldModels)

@@ -34,8 +34,8 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
       where TRes : TotalResultModel<TSpec>
       where TSpec : TotalSpecModel
     {
-      var sampleMapper = new FieldMapping<SampleField>(FieldMapType.Pair, FieldMapType.Int32, SampleMapping.Map);
-      var analysisMapper = new FieldMapping<AnalysisField>(FieldMapType.Pair, FieldMapType.Int32, AnalysisMapping.Map);
+      var sampleMapper = new FieldMapping<SampleField>(FieldMapType.QueryAlias, SampleMapping.Map);
+      var analysisMapper = new FieldMapping<AnalysisField>(FieldMapType.QueryAlias, AnalysisMapping.Map);
 
       // Collects price list names from both the sample fields and the origin fields, so a sample
       // that only inherits its list still gets priced. Union also drops duplicate names.
@@ -59,7 +59,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
         // The sample's own field is preferred and the origin value is the fallback, which matches
         // how the names were gathered above.
         string priceList = DictionaryExt.TryGetNewOrOriginValue<string>(sample.SampleFields, sample.Origin?.SampleFields, sampleMapper[SampleField.PriceList]);
-        double sam_per = DictionaryExt.TryGetNewOrOriginValue<double>(sample.SampleFields, sample.Origin?.SampleFields, sampleMapper[SampleField.SamPer]);
+        double sam_per = DictionaryExt.TryGetNewOrOriginValue<double>(sample.SampleFields, sample.Origin?.SampleFields, sampleMapper[SampleField.Billrate]);
 
         // Name matching ignores case, so "STD" and "std" select the same list.
         if (!string.IsNullOrEmpty(priceList) && priceLists.Any(x => x.PriceListName.Equals(priceList, StringComparison.InvariantCultureIgnoreCase)))

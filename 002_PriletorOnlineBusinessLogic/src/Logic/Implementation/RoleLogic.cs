@@ -148,7 +148,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                     new PermissionModel
                     {
                         UserInterfaceItemId = item.Id,
-                        AccessType = item.Name == UserInterfaceItems.Users.GetTitle() ? AccessType.Forbidden : AccessType.View,
+                        AccessType = item.Name == UserInterfaceItems.UserRoles.GetTitle() ? AccessType.Disabled : AccessType.Enabled,
                         CreatedBy = this.ApplicationContext.UserId,
                         CreatedOn = DateTime.UtcNow
                     });

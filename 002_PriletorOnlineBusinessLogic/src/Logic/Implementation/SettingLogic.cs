@@ -68,7 +68,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
         public async Task<SyncRangeModel> GetSyncRangeAsync()
         {
             var settings = await this._settingRepository.GetAllAsync();
-            var defaultSetting = settings.FirstOrDefault(s => s.Key == System.Enum.GetName(typeof(SettingKeys), SettingKeys.DefaultSyncDateRange));
+            var defaultSetting = settings.FirstOrDefault(s => s.Key == System.Enum.GetName(typeof(SettingKeys), SettingKeys.SynchronizationRangeDefault));
             // Falls back to 7 when the setting is missing, empty or not an integer, e.g. "abc"
             // gives 7, "14" gives 14.
             var syncRangeDefault = 7;
@@ -78,7 +78,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                 syncRangeDefault = parsedDefault;
             }
 
-            var maxSetting = settings.FirstOrDefault(s => s.Key == System.Enum.GetName(typeof(SettingKeys), SettingKeys.MaximumSyncDateRange));
+            var maxSetting = settings.FirstOrDefault(s => s.Key == System.Enum.GetName(typeof(SettingKeys), SettingKeys.SynchronizationRangeMaximum));
             // Falls back to 30 on the same conditions; no check keeps the default at or below the
             // maximum.
             var syncRangeMaxixum = 30;

@@ -146,7 +146,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
         {
             var template = await _viewTemplateReporitory.GetByIdAsync(id);
             // Page size 1000000 is used to read every group in one call.
-            var groups = (await _groupQueries.GetGroupsPageAsync(0, 1000000))?.PageItems;
+            var groups = (await _groupQueries.GetGroupsPageAsync(0, 1000000, null, null, SortOrder.Asc))?.PageItems;
             var loginDept = await _viewTemplateQueries.ReadLoginDept();
             var result = MobileViewConverter.ToMobileModel(template, groups, loginDept);
 
@@ -241,7 +241,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
                 // The model is rebuilt from the saved entity so it carries the new Id, which the
                 // pick list and nested object scripts need.
-                model = MobileViewConverter.ToMobileModel(newTemplate);
+                model = MobileViewConverter.ToMobileModel(newTemplate, null, true);
 
                 await AppendMandatoryPageFields(model);
 
@@ -278,7 +278,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                 var originTemplate = await _viewTemplateReporitory.GetByIdAsync(id);
                 // The conversion result is checked for null, not the entity, so a missing id is
                 // reported as "Object not found.".
-                var origin = MobileViewConverter.ToMobileModel(originTemplate);
+                var origin = MobileViewConverter.ToMobileModel(originTemplate, null, true);
 
                 if (origin == null)
                 {
@@ -317,7 +317,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                 // The new id is kept outside the scope because the template is read again after
                 // the transaction commits.
                 newId = newTemplate.Id;
-                model = MobileViewConverter.ToMobileModel(newTemplate);
+                model = MobileViewConverter.ToMobileModel(newTemplate, null, true);
                 // Child rows and field lists are copied onto the new id before the mandatory
                 // fields are added, so any copied field that is mandatory gets locked again.
                 CopyFields(origin, model);
@@ -350,7 +350,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                     TransactionScopeAsyncFlowOption.Enabled))
             {
                 var currentTemplate = await _viewTemplateReporitory.GetByIdAsync(model.Id);
-                var current = MobileViewConverter.ToMobileModel(currentTemplate);
+                var current = MobileViewConverter.ToMobileModel(currentTemplate, null, true);
 
                 if (current == null)
                 {
@@ -374,7 +374,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
                 // Reads every pick list in one page, because the validation below compares names
                 // against the full set.
-                var pickListModels = await _pickListQueries.GetAllPageAsync(0, 1000000, null, PickListFields.plName);
+                var pickListModels = await _pickListQueries.GetAllPageAsync(0, 1000000, null, PickListFields.PlName, SortOrder.Asc);
 
                 // Validation runs before anything is deleted, so an invalid model leaves the
                 // stored template unchanged.
@@ -530,25 +530,25 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
             var pageFields = (await _viewTemplateQueries.GetAvailablePageFieldsAsync(pages.Select(x => x.Id))).ToArray();
 
-            var samplePage = pages.FirstOrDefault(x => x.Page == CustomizablePage.ForMobileSamples);
+            var samplePage = pages.FirstOrDefault(x => x.Page == CustomizablePage.TemplateSampleMobile);
             if (samplePage != null)
             {
                 model.SampleMobileHeaderFields = AppendMandatoryPageFieldsByPage(samplePage, model.SampleMobileHeaderFields, pageFields, mandatorySampleMobileHeaders);
             }
 
-            var sampleTabletPage = pages.FirstOrDefault(x => x.Page == CustomizablePage.ForTabletDetail);
+            var sampleTabletPage = pages.FirstOrDefault(x => x.Page == CustomizablePage.TemplateSampleTablet);
             if (sampleTabletPage != null)
             {
                 model.SampleTabletHeaderFields = AppendMandatoryPageFieldsByPage(sampleTabletPage, model.SampleTabletHeaderFields, pageFields, mandatorySampleTabletHeaders);
             }
 
-            var sampleDetailsPage = pages.FirstOrDefault(x => x.Page == CustomizablePage.MobileSampleDetails);
+            var sampleDetailsPage = pages.FirstOrDefault(x => x.Page == CustomizablePage.TemplateSampleDetails);
             if (sampleDetailsPage != null)
             {
                 model.SampleDetailsFields = AppendMandatoryPageFieldsByPage(sampleDetailsPage, model.SampleDetailsFields, pageFields, mandatorySampleDetails);
             }
 
-            var sampleLoginPage = pages.FirstOrDefault(x => x.Page == CustomizablePage.SampleLogin);
+            var sampleLoginPage = pages.FirstOrDefault(x => x.Page == CustomizablePage.TemplateSampleLogin);
             if (sampleLoginPage != null)
             {
                 // sampleDepartment must always be present on the login page, editable, required
@@ -579,43 +579,43 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
             // These pages are found by their lowercased name compared with the enum title, not by
             // the Page value as above. This only works while the stored names match the titles.
-            var analysisMobilePage = pages.FirstOrDefault(x => x.Name.ToLower() == EnumExtensions.GetTitle(CustomizablePage.ForMobileAnalyses));
+            var analysisMobilePage = pages.FirstOrDefault(x => x.Name.ToLower() == EnumExtensions.GetTitle(CustomizablePage.TemplateAnalysisMobile));
             if (analysisMobilePage != null)
             {
                 model.AnalysisMobileHeaderFields = AppendMandatoryPageFieldsByPage(analysisMobilePage, model.AnalysisMobileHeaderFields, pageFields, mandatoryAnalysisMobileHeaders);
             }
 
-            var analysisTabletPage = pages.FirstOrDefault(x => x.Name.ToLower() == EnumExtensions.GetTitle(CustomizablePage.ForTabletDetail2));
+            var analysisTabletPage = pages.FirstOrDefault(x => x.Name.ToLower() == EnumExtensions.GetTitle(CustomizablePage.TemplateAnalysisTablet));
             if (analysisTabletPage != null)
             {
                 model.AnalysisTabletHeaderFields = AppendMandatoryPageFieldsByPage(analysisTabletPage, model.AnalysisTabletHeaderFields, pageFields, mandatoryAnalysisTabletHeaders);
             }
 
-            var analysisPage = pages.FirstOrDefault(x => x.Name.ToLower() == EnumExtensions.GetTitle(CustomizablePage.AnalysisDetails));
+            var analysisPage = pages.FirstOrDefault(x => x.Name.ToLower() == EnumExtensions.GetTitle(CustomizablePage.TemplateAnalysisDetails));
             if (analysisPage != null)
             {
                 model.AnalysisDetailsFields = AppendMandatoryPageFieldsByPage(analysisPage, model.AnalysisDetailsFields, pageFields, mandatoryAnalysisDetails);
             }
 
-            var resultsSinglePage = pages.FirstOrDefault(x => x.Name.ToLower() == EnumExtensions.GetTitle(CustomizablePage.ResultsSingleDetails));
+            var resultsSinglePage = pages.FirstOrDefault(x => x.Name.ToLower() == EnumExtensions.GetTitle(CustomizablePage.TemplateResultSingle));
             if (resultsSinglePage != null)
             {
                 model.ResultSingleFields = AppendMandatoryPageFieldsByPage(resultsSinglePage, model.ResultSingleFields, pageFields, mandatoryResultSingleDetails);
             }
 
-            var resultsMultiPage = pages.FirstOrDefault(x => x.Name.ToLower() == EnumExtensions.GetTitle(CustomizablePage.ResultsMultipleDetails));
+            var resultsMultiPage = pages.FirstOrDefault(x => x.Name.ToLower() == EnumExtensions.GetTitle(CustomizablePage.TemplateResultMulti));
             if (resultsMultiPage != null)
             {
                 model.ResultMultiFields = AppendMandatoryPageFieldsByPage(resultsMultiPage, model.ResultMultiFields, pageFields, mandatoryResultMultiDetails);
             }
 
-            var resultsBottlePage = pages.FirstOrDefault(x => x.Name.ToLower() == EnumExtensions.GetTitle(CustomizablePage.BottleDetails));
+            var resultsBottlePage = pages.FirstOrDefault(x => x.Name.ToLower() == EnumExtensions.GetTitle(CustomizablePage.TemplateResultBottle));
             if (resultsBottlePage != null)
             {
                 model.ResultBottleFields = AppendMandatoryPageFieldsByPage(resultsBottlePage, model.ResultBottleFields, pageFields, mandatoryResultBottleDetails);
             }
 
-            var resultsNarrativePage = pages.FirstOrDefault(x => x.Name.ToLower() == EnumExtensions.GetTitle(CustomizablePage.ResultsSentenceDetails));
+            var resultsNarrativePage = pages.FirstOrDefault(x => x.Name.ToLower() == EnumExtensions.GetTitle(CustomizablePage.TemplateResultNarrative));
             if (resultsNarrativePage != null)
             {
                 model.ResultNarrativeFields = AppendMandatoryPageFieldsByPage(resultsNarrativePage, model.ResultNarrativeFields, pageFields, mandatoryResultNarrativeDetails);

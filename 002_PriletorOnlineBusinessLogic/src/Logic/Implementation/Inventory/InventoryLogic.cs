@@ -12,6 +12,7 @@ using System.Threading.Tasks;
 namespace Priletor.Online.BusinessLogic.Logic.Implementation.Inventory
 {
     using Priletor.Online.DataAccess.Entities;
+    using Priletor.Online.DataAccess.Entities.Helpers;
 
     /// <summary>
     /// Creates, updates and loads stock records, and keeps their upload links in step with the

@@ -120,7 +120,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Location
             locationModel.UpdatedBy = applicationContext.UserId;
             locationModel.UpdatedOn = DateTime.UtcNow;
 
-            var locationEntity = await this.locationRepository.GetAsync(locationModel.Id, false, EntityType.Upload);
+            var locationEntity = await this.locationRepository.GetAsync(locationModel.Id, false, EntityType.LocationUpload);
 
             if (locationEntity == null)
             {
