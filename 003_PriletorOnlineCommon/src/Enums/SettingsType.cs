@@ -122,6 +122,22 @@ namespace Priletor.Online.Common.Enums
         [Title("numMaxPopUpCalendarDays")]
         numMaxPopUpCalendarDays = 52,
         [Title("numMaxStat_Hours")]
-        numMaxStat_Hours = 53
+        numMaxStat_Hours = 53,
+        [Title("USE_ANALYST")]
+        USE_ANALYST = 54,
+        [Title("BATCH_APPROVAL")]
+        BATCH_APPROVAL = 55,
+        [Title("InstrumentCompatibisityCheck")]
+        InstrumentCompatibisityCheck = 56,
+        [Title("InstrSampSetCmptCheck")]
+        InstrSampSetCmptCheck = 57,
+        [Title("EntrySampleLimit")]
+        EntrySampleLimit = 58,
+        [Title("ANALYSIS_CLIENT_PROCESSING_LIST")]
+        ANALYSIS_CLIENT_PROCESSING_LIST = 59,
+        [Title("ANALYSIS_CLIENT_STATUSES")]
+        ANALYSIS_CLIENT_STATUSES = 60,
+        [Title("ANALYSIS_CLIENT_IS_REPLICATED_LIST")]
+        ANALYSIS_CLIENT_IS_REPLICATED_LIST = 61
     }
 }

@@ -4,13 +4,13 @@ namespace Priletor.Online.Common.Utils
 {
 	public static class TypeUtils
 	{
-		public static bool TryCast<T>(object value)
+		public static bool TryCast<T>(this object value)
 		{
 			T result;
 			return TryCast(value, out result);
 		}
 
-		public static bool TryCast<T>(object value, out T result)
+		public static bool TryCast<T>(this object value, out T result)
 		{
 			if (value == null)
 			{

@@ -73,22 +73,22 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                         // Pending and Completed are mutually exclusive here: a blank or missing
                         // narrative moves to Pending, a non-empty one to Completed, and a status
                         // already at the target is left alone.
-                        if (analysisStatus != AnalysisStatus.Pending
+                        if (analysisStatus != AnalysisStatus.AnalysisPending
                             && (narRes == null || string.IsNullOrEmpty(narRes.NarativeResult)))
                         {
-                            await _analysisQueries.UpdateStatusAsync(sampleId, analysisId, AnalysisStatus.Pending);
+                            await _analysisQueries.UpdateStatusAsync(sampleId, analysisId, AnalysisStatus.AnalysisPending);
 
                             auditTrailManager.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sampleId, analysisId,
-                                     null, AuditTrailType.Technical, "Analysis pending")
-                                .AddStringValues(analysisStatus?.GetTitle(), "Analysis pending", $"AH_{analysisId}_ASTA"), reset:true, checkValuesAreEqual:false);
+                                     null, AuditTrailType.Silent, "Analysis pending")
+                                .AddStringValues(analysisStatus?.GetTitle(), "Analysis pending", $"AH_{analysisId}_ASTA"), checkOldEmpty: true, checkForChanges: false);
                         }
 
-                        if (analysisStatus != AnalysisStatus.Completed && narRes != null && !string.IsNullOrEmpty(narRes.NarativeResult))
+                        if (analysisStatus != AnalysisStatus.ManuallyEntered && narRes != null && !string.IsNullOrEmpty(narRes.NarativeResult))
                         {
-                            await _analysisQueries.UpdateStatusAsync(sampleId, analysisId, AnalysisStatus.Completed);
+                            await _analysisQueries.UpdateStatusAsync(sampleId, analysisId, AnalysisStatus.ManuallyEntered);
 
-                            auditTrailManager.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sampleId, analysisId, null, AuditTrailType.Technical,"Manually entered")
-                                .AddStringValues(analysisStatus?.GetTitle(), "Manually entered", $"AH_{analysisId}_ASTA"), reset:true, checkValuesAreEqual:false);
+                            auditTrailManager.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sampleId, analysisId, null, AuditTrailType.Silent,"Manually entered")
+                                .AddStringValues(analysisStatus?.GetTitle(), "Manually entered", $"AH_{analysisId}_ASTA"), checkOldEmpty: true, checkForChanges: false);
                         }
                     }
                     break;
@@ -102,28 +102,28 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                         // multi-component analyses, some specified analyte name has no matching
                         // result (compared case-insensitively). E.g. specs {Cu, Zn} with results
                         // {cu} leaves Zn missing, so Pending.
-                        if (analysisStatus != AnalysisStatus.Pending
-                            && (results == null || !results.Any() || results.Any(x => string.IsNullOrEmpty(x.Result)) || (analysisType == AnalysisType.MultyComponent && analyteSpecs != null && analyteSpecs .Select(x => x.AnlName).Except(results.Select(x => x.Analyte), StringComparer.InvariantCultureIgnoreCase).Count() > 0)))
+                        if (analysisStatus != AnalysisStatus.AnalysisPending
+                            && (results == null || !results.Any() || results.Any(x => string.IsNullOrEmpty(x.Result)) || (analysisType == AnalysisType.MultiComponent && analyteSpecs != null && analyteSpecs .Select(x => x.AnlName).Except(results.Select(x => x.Analyte), StringComparer.InvariantCultureIgnoreCase).Count() > 0)))
                         {
-                            await _analysisQueries.UpdateStatusAsync(sampleId, analysisId, AnalysisStatus.Pending);
+                            await _analysisQueries.UpdateStatusAsync(sampleId, analysisId, AnalysisStatus.AnalysisPending);
 
-                            auditTrailManager.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sampleId, analysisId, null, AuditTrailType.Technical,"Analysis pending")
-                                .AddStringValues(analysisStatus?.GetTitle(), "Analysis pending", $"AH_{analysisId}_ASTA"), reset:true, checkValuesAreEqual:false);
+                            auditTrailManager.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sampleId, analysisId, null, AuditTrailType.Silent,"Analysis pending")
+                                .AddStringValues(analysisStatus?.GetTitle(), "Analysis pending", $"AH_{analysisId}_ASTA"), checkOldEmpty: true, checkForChanges: false);
                         }
 
                         // Completed needs at least one result, none blank, and for multi-component
                         // every specified analyte present; extra results not in the specs do not
                         // block completion.
-                        if (analysisStatus != AnalysisStatus.Completed && results != null && results.Any())
+                        if (analysisStatus != AnalysisStatus.ManuallyEntered && results != null && results.Any())
                         {
                             // This is the exact negation of the Pending test above, so at most one
                             // of the two branches updates the status.
-                            if (!results.Any(x => string.IsNullOrEmpty(x.Result)) && (analysisType != AnalysisType.MultyComponent || analyteSpecs == null || analyteSpecs.Select(x => x.AnlName).Except(results.Select(x => x.Analyte), StringComparer.InvariantCultureIgnoreCase).Count() == 0))
+                            if (!results.Any(x => string.IsNullOrEmpty(x.Result)) && (analysisType != AnalysisType.MultiComponent || analyteSpecs == null || analyteSpecs.Select(x => x.AnlName).Except(results.Select(x => x.Analyte), StringComparer.InvariantCultureIgnoreCase).Count() == 0))
                             {
-                                await _analysisQueries.UpdateStatusAsync(sampleId, analysisId, AnalysisStatus.Completed);
+                                await _analysisQueries.UpdateStatusAsync(sampleId, analysisId, AnalysisStatus.ManuallyEntered);
 
-                                auditTrailManager.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sampleId, analysisId, null, AuditTrailType.Technical,"Manually entered")
-                                    .AddStringValues(analysisStatus?.GetTitle(), "Manually entered", $"AH_{analysisId}_ASTA"), reset:true, checkValuesAreEqual:false);
+                                auditTrailManager.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sampleId, analysisId, null, AuditTrailType.Silent,"Manually entered")
+                                    .AddStringValues(analysisStatus?.GetTitle(), "Manually entered", $"AH_{analysisId}_ASTA"), checkOldEmpty: true, checkForChanges: false);
                             }
                         }
                     }

@@ -38,11 +38,8 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
             return pageResponse;
         }
 
-        public async Task<PageResponse<AnalystModel>> GetAsync(PageRequest<PersonnelTrainingRulesAnalystFilter> request, IEnumerable<(string Section, string AllowedRole)> entities)
+        public async Task<PageResponse<AnalystModel>> GetAsync(PageRequest<PersonnelTrainingRulesAnalystFilter> request, IEnumerable<(string sampleId, string analysisId)> entities)
         {
-            // Passed as the user id for every setting other than USE_ANALYST.
-            const int PRP_BY_USER = 100000;
-
             var settingsTypes = new[]
             {
                 SettingsType.USE_ANALYST,
@@ -51,25 +48,13 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
             // Fetches the stored on/off values for the two settings that can restrict the analyst
             // list.
-            var allowedSectionsRoles = await _systemManagerQueries.GetAsync(settingsTypes.Select(x => x.GetTitle()));
+            var allowedSectionsRoles = await _systemManagerQueries.GetOptionValues(settingsTypes.Select(x => x.GetTitle()));
 
-            // Titles that match no SettingsType leave the default value, which the Where then
-            // drops unless the default is itself one of the two settings.
-            var returnFilter = entities
-                .Select(x => {
-                    var section = default(SettingsType);
-                    EnumUtils.TryGetByTitle(x.Section, ref section);
-                    return section;
-                })
-                .Where(x => x == SettingsType.USE_ANALYST || x == SettingsType.BATCH_APPROVAL)
-                .ToArray();
-
-            // Only settings the caller asked for survive; a duplicate SYSMGROPT title makes
-            // ToDictionary throw.
+            // A duplicate SYSMGROPT title makes ToDictionary throw.
             var settings = allowedSectionsRoles?
                    .Select(x => {
                        var section = default(SettingsType);
-                       EnumUtils.TryGetByTitle(x.SYSMGROPT, ref section);
+                       EnumUtils.TryGetByTitle(x.SYSMGROPT, out section);
 
                        return new
                        {
@@ -77,41 +62,14 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                            Value = x.SYSMGRBVAL
                        };
                    })
-                   .Where(y => returnFilter.Contains(y.Key))
-                   .ToDictionary(x => x.Key, x => x.Value);
+                   .Where(y => settingsTypes.Contains(y.Key))
+                   .ToDictionary(x => x.Key, x => x.Value) ?? new Dictionary<SettingsType, bool>();
 
-            // One query runs per requested setting that is switched off; enabled settings add no
-            // query, so with all of them on the result is empty.
-            var notDefaultSettings = settings?
-                .Where(x => x.Value == false)
-                .Select(x => x.Key) ?? new SettingsType[0];
+            // The training rules for the sample/analysis pairs are applied by the query, which the
+            // settings adjust.
+            var queryModels = await _analystQueries.GetAsync(request, entities, settings);
 
-            var queryModelTasks = notDefaultSettings.Select(setting =>
-                _analystQueries.GetAsync(
-                    setting,
-                    setting == SettingsType.USE_ANALYST ? request.UserId : PRP_BY_USER,
-                    request.Skip,
-                    request.Take,
-                    request.IncludeTotal,
-                    request.Filter?.Name,
-                    request.Filter?.TenantId,
-                    request.Filter?.Active));
-
-            // Results from the per-setting queries are concatenated, so an analyst returned by
-            // both can appear twice.
-            var queryModels = (await Task.WhenAll(queryModelTasks)).SelectMany(x => x);
-
-            // When both settings are on, only rows for the current user are kept; since enabled
-            // settings produce no query, this filters an already empty sequence.
-            if (settings!=null && settings.ContainsKey(SettingsType.USE_ANALYST) &&
-                settings.ContainsKey(SettingsType.BATCH_APPROVAL) && 
-                settings[SettingsType.USE_ANALYST] && settings[SettingsType.BATCH_APPROVAL])
-            {
-                queryModels = queryModels.Except(queryModels.Where(x => x.Id != request.UserId));
-            }
-
-            // Sorting happens after paging was applied per query, so the page holds up to Take
-            // items per query.
+            // Sorting happens after the query applied paging.
             var analysts = queryModels.OrderBy(x => x.Name)
                 .ToArray();
 

@@ -75,10 +75,10 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
             // analysisCodes is lazy and is enumerated again by each query and by the loops below;
             // models must not change meanwhile.
             var multyCompAnssCodes = analysisCodes
-                .Where(ac => ac.ToAnalysisType() == AnalysisType.MultyComponent);
+                .Where(ac => ac.ToAnalysisType() == AnalysisType.MultiComponent);
 
             var singleCompACodes = analysisCodes
-                .Where(ac => ac.ToAnalysisType() == AnalysisType.SingleComponent);
+                .Where(ac => ac.ToAnalysisType() == AnalysisType.SingleAnalysis);
 
             var multiCompAnalyteSpecs = await _analyteQueries.GetMultiComponentSpecificationAsync(multyCompAnssCodes);
             var singleCompAnalyteSpecs = await _analyteQueries.GetSpecificationAsync(singleCompACodes);
@@ -90,12 +90,12 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                     // The assigned sequence is a deferred filter over the fetched list,
                     // re-evaluated on every enumeration; a null fetch result leaves the analysis
                     // with null specifications.
-                    if (analysis.AnalysisCode.ToAnalysisType() == AnalysisType.MultyComponent)
+                    if (analysis.AnalysisCode.ToAnalysisType() == AnalysisType.MultiComponent)
                     {
                         ((IAnalysis)analysis).AnalyteSpecifications =
                             multiCompAnalyteSpecs?.Where(x => x.ACode == analysis.AnalysisCode);
                     }
-                    else if (analysis.AnalysisCode.ToAnalysisType() == AnalysisType.SingleComponent)
+                    else if (analysis.AnalysisCode.ToAnalysisType() == AnalysisType.SingleAnalysis)
                     {
                         // Matching uses ordinal, case-sensitive string equality on ACode, unlike
                         // the case-insensitive analyte check in the status manager.

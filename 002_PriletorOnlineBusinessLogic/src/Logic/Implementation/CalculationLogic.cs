@@ -44,7 +44,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
             }
             catch (Exception ex)
             {
-                _eventLogLogic.Add(_applicationContext.ConnectionInfo, "Calculation engine error.", EventType.CalculationEngineError, EventLevel.Error, ex.ToString());
+                _eventLogLogic.Add(_applicationContext.ConnectionInfo, "Calculation engine error.", EventType.CalculationEngine_Error, EventLevel.Error, ex.ToString());
             }
 
             return new string[0];

@@ -11,10 +11,10 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
     using DirectQueryLib.Utils;
     using Priletor.Online.Common.Utils;
     using Abstract;
-    using Enums;
+    using Online.Enums;
     using LWPlatform;
-    using Models;
-    using Models.ResultModels;
+    using Online.Models;
+    using Online.Models.ResultModels;
 
     public class ChecksumGenerator : IChecksumGenerator
     {

@@ -39,7 +39,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
         /// <summary>
         /// Holidays and weekends are loaded once per call and shared by every sample. Samples whose
-        /// option is neither CollectionDatePlusMin nor SubmissionDatePlusMin are left untouched.
+        /// option is neither Collected nor Submitted are left untouched.
         /// </summary>
         public async Task CalculateDueDates(IEnumerable<TSmp> samples)
         {
@@ -47,14 +47,14 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
             var weekends = await _configurationLogic.GetWeekends();
             // Analysis codes come from both the current analyses and the origin analyses, so one
             // query covers every analysis that may need an option. Null lists count as empty.
-            var accessions = samples.SelectMany(s => (s.Analyses?.Select(a => a.AnalysisCode) ?? new List<string>()).Union(s.Origin?.Analyses?.Select(a => (string)a.AnalysisFields[AnalysisMapping.Map[AnalysisField.AnalysisCode].QueryAlias]) ?? new List<string>())).Distinct();
+            var accessions = samples.SelectMany(s => (s.Analyses?.Select(a => a.AnalysisCode) ?? new List<string>()).Union(s.Origin?.Analyses?.Select(a => (string)a.AnalysisFields[AnalysisMapping.Map[AnalysisField.Acode].QueryAlias]) ?? new List<string>())).Distinct();
             var optionCodes = await _analysisQueries.GetAnalysesDueDateOption(accessions);
             foreach (var sample in samples)
             {
                 var sampleOptionModel = sample.DueDateOptionModel;
 
-                var calculateContractual = sampleOptionModel?.DueDateOption == DueDateOption.CollectionDatePlusMin;
-                var calculateRegulatory = sampleOptionModel?.DueDateOption == DueDateOption.SubmissionDatePlusMin;
+                var calculateContractual = sampleOptionModel?.DueDateOption == DueDateOption.Collected;
+                var calculateRegulatory = sampleOptionModel?.DueDateOption == DueDateOption.Submitted;
 
                 if (!calculateContractual && !calculateRegulatory)
                     continue;
@@ -62,8 +62,8 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                 // The contractual option counts from the collection date. The regulatory option
                 // counts from the submission date.
                 var baseField = calculateContractual
-                    ? SampleField.CollectionDate
-                    : SampleField.SubmissionDate;
+                    ? SampleField.Collected
+                    : SampleField.Submitted;
                 bool baseDateKeyPresent = sample.SampleFields.ContainsKey(SampleMapping.Map[baseField].QueryAlias);
                 var baseDate = sample.SampleFields.TryGetValue<DateTime?>(SampleMapping.Map[baseField].QueryAlias);
 
@@ -74,32 +74,32 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                     if (baseDate != null)
                     {
                         // check for submitted values
-                        if (!sample.SampleFields.ContainsKey(SampleMapping.Map[SampleField.DueDate_Contractual].QueryAlias))
+                        if (!sample.SampleFields.ContainsKey(SampleMapping.Map[SampleField.DueDate].QueryAlias))
                         {
                             // Only the contractual date is pushed past holidays and weekends. A
                             // missing option adds zero minutes, so the date is just shifted off
                             // non-working days.
                             var contractualDueDate = CalculateDateWithHolidaysDelay(baseDate.Value, baseDate.Value.AddMinutes(sample.DueDateOptionModel?.ContractualHoldMinutes ?? 0), holidays, weekends);
-                            sample.SampleFields[SampleMapping.Map[SampleField.DueDate_Contractual].QueryAlias] = contractualDueDate;
+                            sample.SampleFields[SampleMapping.Map[SampleField.DueDate].QueryAlias] = contractualDueDate;
                         }
-                        if (!sample.SampleFields.ContainsKey(SampleMapping.Map[SampleField.DueDate_Regulatory].QueryAlias))
+                        if (!sample.SampleFields.ContainsKey(SampleMapping.Map[SampleField.Rduedate].QueryAlias))
                         {
                             // The regulatory date is the plain base date plus the hold, with no
                             // holiday shift.
                             var regulatoryDueDate = baseDate.Value.AddMinutes(sample.DueDateOptionModel?.RegulatoryHoldMinutes ?? 0);
-                            sample.SampleFields[SampleMapping.Map[SampleField.DueDate_Regulatory].QueryAlias] = regulatoryDueDate;
+                            sample.SampleFields[SampleMapping.Map[SampleField.Rduedate].QueryAlias] = regulatoryDueDate;
                         }
                     }
                     else
                     {
                         // region doesn't support LS values
-                        if (!sample.SampleFields.ContainsKey(SampleMapping.Map[SampleField.DueDate_Contractual].QueryAlias))
+                        if (!sample.SampleFields.ContainsKey(SampleMapping.Map[SampleField.DueDate].QueryAlias))
                         {
-                            sample.SampleFields[SampleMapping.Map[SampleField.DueDate_Contractual].QueryAlias] = null;
+                            sample.SampleFields[SampleMapping.Map[SampleField.DueDate].QueryAlias] = null;
                         }
-                        if (!sample.SampleFields.ContainsKey(SampleMapping.Map[SampleField.DueDate_Regulatory].QueryAlias))
+                        if (!sample.SampleFields.ContainsKey(SampleMapping.Map[SampleField.Rduedate].QueryAlias))
                         {
-                            sample.SampleFields[SampleMapping.Map[SampleField.DueDate_Regulatory].QueryAlias] = null;
+                            sample.SampleFields[SampleMapping.Map[SampleField.Rduedate].QueryAlias] = null;
                         }
                     }
                 }
@@ -128,27 +128,27 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                             // zero hold minutes.
                             var analysisOption = optionCodes?.FirstOrDefault(opt => opt.ACode == analysis.AnalysisCode);
                             // check for submitted values
-                            if (!analysis.AnalysisFields.ContainsKey(AnalysisMapping.Map[AnalysisField.Analysis_DueDate_C].QueryAlias))
+                            if (!analysis.AnalysisFields.ContainsKey(AnalysisMapping.Map[AnalysisField.Aduedate].QueryAlias))
                             {
                                 var cDueDate = CalculateDateWithHolidaysDelay(baseDateFinal.Value, baseDateFinal.Value.AddMinutes(analysisOption?.CHoldMins ?? 0), holidays, weekends);
-                                analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.Analysis_DueDate_C].QueryAlias] = cDueDate;
+                                analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.Aduedate].QueryAlias] = cDueDate;
                             }
-                            if (!analysis.AnalysisFields.ContainsKey(AnalysisMapping.Map[AnalysisField.Analysis_DueDate_R].QueryAlias))
+                            if (!analysis.AnalysisFields.ContainsKey(AnalysisMapping.Map[AnalysisField.Raduedate].QueryAlias))
                             {
                                 var rDueDate = baseDateFinal.Value.AddMinutes(analysisOption?.RHoldMins ?? 0);
-                                analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.Analysis_DueDate_R].QueryAlias] = rDueDate;
+                                analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.Raduedate].QueryAlias] = rDueDate;
                             }
                         }
                         else
                         {
                             // region doesn't support LS values
-                            if (!analysis.AnalysisFields.ContainsKey(AnalysisMapping.Map[AnalysisField.Analysis_DueDate_C].QueryAlias))
+                            if (!analysis.AnalysisFields.ContainsKey(AnalysisMapping.Map[AnalysisField.Aduedate].QueryAlias))
                             {
-                                analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.Analysis_DueDate_C].QueryAlias] = null;
+                                analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.Aduedate].QueryAlias] = null;
                             }
-                            if (!analysis.AnalysisFields.ContainsKey(AnalysisMapping.Map[AnalysisField.Analysis_DueDate_R].QueryAlias))
+                            if (!analysis.AnalysisFields.ContainsKey(AnalysisMapping.Map[AnalysisField.Raduedate].QueryAlias))
                             {
-                                analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.Analysis_DueDate_R].QueryAlias] = null;
+                                analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.Raduedate].QueryAlias] = null;
                             }
                         }
                     }                    

@@ -1,10 +1,10 @@
 using Priletor.Online.BusinessLogic.Logic.Abstract;
-using Priletor.Online.Common.Config;
 using Priletor.Online.Common.Enums;
 using Priletor.Online.Common.Paging;
 using Priletor.Online.Common.Utils;
 using Priletor.Online.DirectQuery.DirectQueries.Abstract;
 using Priletor.Online.Models;
+using Priletor.Online.Models.Filters;
 using Priletor.Online.Models.SystemManagerModels;
 using System.Collections.Generic;
 using System.Linq;
@@ -31,11 +31,11 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
         /// The page itself does not count the matching rows; the total is taken from the Total
         /// field on the first returned row.
         /// </summary>
-        public async Task<PageResponse<Models.InstrumentModel>> GetAsync(PageRequest<Models.Filters.InstrumentsFilter> request)
+        public async Task<PageResponse<InstrumentModel>> GetAsync(PageRequest<InstrumentsFilter> request)
         {
             var pageItems = await _instrumentQueries.GetAsync(request);
 
-            var response = new PageResponse<Models.InstrumentModel>(request)
+            var response = new PageResponse<InstrumentModel>(request)
             {
                 PageItems = pageItems
             };
@@ -52,13 +52,13 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
             return response;
         }
         /// <summary>
-        /// Gives an empty page (null items) unless every requested privilege is a Job or Collection
-        /// Group privilege, and the matching options are applied as extra include properties.
+        /// Instruments that the training rules allow for the given pairs, with the two
+        /// compatibility options passed on to the query.
         /// </summary>
-        public async Task<PageResponse<InstrumentModel>> GetAsync(PageRequest<Models.Filters.PersonnelTrainingRulesInstrumentsFilter> request,
-            IEnumerable<(string entity, string command)> entities)
+        public async Task<PageResponse<InstrumentModel>> GetAsync(PageRequest<PersonnelTrainingRulesInstrumentsFilter> request,
+            IEnumerable<(string Code, string Type)> entities)
         {
-            IEnumerable<SysmgrOptModel> settingsModel = await _systemManagerQueries.GetAllOptionsAsync();
+            IEnumerable<SysmgrOptModel> settingsModel = await _systemManagerQueries.GetOptionValues(new[] { SettingsType.InstrumentCompatibisityCheck.GetTitle(), SettingsType.InstrSampSetCmptCheck.GetTitle() });
 
             // Only the two compatibility options are kept, keyed by setting type; a duplicate
             // option name would make ToDictionary throw.
@@ -66,51 +66,26 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                 .Where(x =>
                     x.SYSMGROPT == SettingsType.InstrumentCompatibisityCheck.GetTitle() ||
                     x.SYSMGROPT == SettingsType.InstrSampSetCmptCheck.GetTitle())
-                .ToDictionary(x => x.SYSMGROPT.GetByTitle<SettingsType>(), x => x.SYSMGRBVAL);
+                .ToDictionary(x => { EnumUtils.TryGetByTitle(x.SYSMGROPT, out SettingsType type); return type; }, x => x.SYSMGRBVAL);
 
-            foreach (var entity in entities)
+            // The training rules for the code/type pairs are applied by the query, which the
+            // settings adjust; totals are read as in the plain overload.
+            var pageItems = await _instrumentQueries.GetAsync(request, entities, settings ?? new Dictionary<SettingsType, bool>());
+
+            var response = new PageResponse<InstrumentModel>(request)
             {
-                switch(entity.entity)
+                PageItems = pageItems
+            };
+
+            if (request?.IncludeTotal ?? false)
+            {
+                if (pageItems != null && pageItems.Any())
                 {
-                    case PrivilegeProperties.Job:
-                    case PrivilegeProperties.Collection_Group:
-                        // Other commands on these entities add nothing to the request and do not
-                        // block it.
-                        if (entity.command == PrivilegeCommands.ReRunAnalysis ||
-                            entity.command == PrivilegeCommands.AllowRelog ||
-                            entity.command == PrivilegeCommands.RerunInvalidatedAnalyses||
-                            entity.command == PrivilegeCommands.AddAnalyses)
-                        {
-                            // An option present but switched off still lets the query run, only
-                            // without its include. If neither option exists, the result is empty.
-                            if (settings.Any(x => x.Key == SettingsType.InstrumentCompatibisityCheck || x.Key == SettingsType.InstrSampSetCmptCheck))
-                            {
-                                if (settings.Any(x => x.Key == SettingsType.InstrumentCompatibisityCheck && x.Value == true))
-                                {
-                                    // The request is changed in place, and repeated matching
-                                    // entities add the same property again.
-                                    request.IncludeProperties = request.IncludeProperties ?? new List<string>();
-                                    request.IncludeProperties.Add("CompatibleListInstruments");
-                                }
-                                if (settings.Any(x => x.Key == SettingsType.InstrSampSetCmptCheck && x.Value == true))
-                                {
-                                    request.IncludeProperties = request.IncludeProperties ?? new List<string>();
-                                    request.IncludeProperties.Add("SamplesetPreventInstr");
-                                }
-                            }
-                            else
-                            {
-                                return new PageResponse<InstrumentModel>(request) { PageItems = null };
-                            }
-                        }
-                        break;
-                    default:
-                        return new PageResponse<InstrumentModel>(request) {PageItems = null};
+                    response.TotalCount = pageItems.FirstOrDefault().Total;
                 }
             }
 
-            // Reuses the plain overload, so paging and totals behave the same way.
-            return await GetAsync(request);
+            return response;
         }
     }
 }

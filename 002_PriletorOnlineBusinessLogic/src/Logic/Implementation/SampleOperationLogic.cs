@@ -7,7 +7,6 @@ using Priletor.Online.Common.Utils;
 using Priletor.Online.Common.Enums;
 using Priletor.Online.Models;
 using CalroTec;
-using Priletor.Online.Common.Resources;
 using CalroTec.Exceptions;
 using Serilog;
 

@@ -35,14 +35,14 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
             AnalysisStatus? currentStatus = null;
             // Status stays null when the stored value is missing or not a defined AnalysisStatus,
             // so either transition can then fire.
-            if (analysis.Origin != null && analysis.Origin.AnalysisFields.ContainsKey(AnalysisMapping.Map[AnalysisField.Status].QueryAlias))
+            if (analysis.Origin != null && analysis.Origin.AnalysisFields.ContainsKey(AnalysisMapping.Map[AnalysisField.Astatus].QueryAlias))
             {
-                int? newStatus = Convert.ToInt32(analysis.Origin.AnalysisFields[AnalysisMapping.Map[AnalysisField.Status].QueryAlias]);
+                int? newStatus = Convert.ToInt32(analysis.Origin.AnalysisFields[AnalysisMapping.Map[AnalysisField.Astatus].QueryAlias]);
                 if (newStatus != null && Enum.IsDefined(typeof(AnalysisStatus), newStatus))
                     currentStatus = (AnalysisStatus)newStatus.Value;
             }
 
-            if (analysis.AnalysisType == AnalysisType.Qualitative)
+            if (analysis.AnalysisType == AnalysisType.Narrative)
             {
                 var result = analysis.Results.FirstOrDefault();
                 // The first incoming result's value wins; otherwise the first stored result is
@@ -53,19 +53,19 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
                 // An empty result moves any non-Pending status, including an unknown one, to
                 // Pending.
-                if (currentStatus != AnalysisStatus.Pending && string.IsNullOrEmpty(result1))
+                if (currentStatus != AnalysisStatus.AnalysisPending && string.IsNullOrEmpty(result1))
                 {
-                    analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.Status].QueryAlias] = (int)AnalysisStatus.Pending;
+                    analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.Astatus].QueryAlias] = (int)AnalysisStatus.AnalysisPending;
 
-                    auditTrailLog.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(analysis.SampleId, analysis.AnalysisCode, null, AuditTrailType.EditAnalysis, "Analysis pending")
+                    auditTrailLog.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(analysis.SampleId, analysis.AnalysisCode, null, AuditTrailType.Silent, "Analysis pending")
                                                       .AddStringValues(currentStatus?.GetTitle(), "Analysis pending", $"AH_{analysis.AnalysisCode}_ASTA"), true, false, true);
                 }
-                else if (currentStatus != AnalysisStatus.Completed && !string.IsNullOrEmpty(result1)
+                else if (currentStatus != AnalysisStatus.ManuallyEntered && !string.IsNullOrEmpty(result1)
                          && result?.AutomaticallyAddedFromDefault != true)
                 {
-                    analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.Status].QueryAlias] = (int)AnalysisStatus.Completed;
+                    analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.Astatus].QueryAlias] = (int)AnalysisStatus.ManuallyEntered;
 
-                    auditTrailLog.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(analysis.SampleId, analysis.AnalysisCode, null, AuditTrailType.EditAnalysis, "Manually entered")
+                    auditTrailLog.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(analysis.SampleId, analysis.AnalysisCode, null, AuditTrailType.Silent, "Manually entered")
                                                       .AddStringValues(currentStatus?.GetTitle(), "Manually entered", $"AH_{analysis.AnalysisCode}_ASTA"), true, false, true);
                 }
             }
@@ -74,29 +74,29 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                 // Stored results stay in play unless their analyte name is in DeletedResults,
                 // matched ignoring case. With no Origin the list is empty, so only the incoming
                 // results count.
-                var updated = analysis.Origin?.Results.Where(x => !analysis.DeletedResults.Contains(x.ResultFields[ResultMapping.Map[ResultField.Name].QueryAlias]?.ToString(), StringComparer.InvariantCultureIgnoreCase))
+                var updated = analysis.Origin?.Results.Where(x => !analysis.DeletedResults.Contains(x.ResultFields[ResultMapping.Map[ResultField.Analyte].QueryAlias]?.ToString(), StringComparer.InvariantCultureIgnoreCase))
                                       .ToArray() ?? Array.Empty<ResultSyncModel>();
 
                 // Keeps stored results that have no incoming counterpart holding an entered
                 // result, so a resubmission overrides stored values instead of duplicating them.
-                var added = updated.Where(x => !analysis.Results.Any(y => y.Analyte?.ToLower() == ((string)x.ResultFields[ResultMapping.Map[ResultField.Name].QueryAlias])?.ToLower() &&
-                                                                         y.ResultFields.ContainsKey(ResultMapping.Map[ResultField.EnteredResult].QueryAlias)));
+                var added = updated.Where(x => !analysis.Results.Any(y => y.Analyte?.ToLower() == ((string)x.ResultFields[ResultMapping.Map[ResultField.Analyte].QueryAlias])?.ToLower() &&
+                                                                         y.ResultFields.ContainsKey(ResultMapping.Map[ResultField.Result].QueryAlias)));
 
                 // Stored results count as manually entered; only incoming results carry their own
                 // default flag.
                 var data =
                     added.Select(x => new
                                         {
-                                            Analyte = (string)x.ResultFields[ResultMapping.Map[ResultField.Name].QueryAlias],
-                                            Result = (string)x.ResultFields[ResultMapping.Map[ResultField.EnteredResult].QueryAlias],
+                                            Analyte = (string)x.ResultFields[ResultMapping.Map[ResultField.Analyte].QueryAlias],
+                                            Result = (string)x.ResultFields[ResultMapping.Map[ResultField.Result].QueryAlias],
                                             FromDefault = false
                                         })
                            .Union(analysis.Results
-                                          .Where(r => r.ResultFields.ContainsKey(ResultMapping.Map[ResultField.EnteredResult].QueryAlias))
+                                          .Where(r => r.ResultFields.ContainsKey(ResultMapping.Map[ResultField.Result].QueryAlias))
                                           .Select(x => new
                                                        {
                                                            x.Analyte,
-                                                           Result = (string)x.ResultFields[ResultMapping.Map[ResultField.EnteredResult].QueryAlias],
+                                                           Result = (string)x.ResultFields[ResultMapping.Map[ResultField.Result].QueryAlias],
                                                            FromDefault = x.AutomaticallyAddedFromDefault
                                                        }))
                            .ToArray();
@@ -104,20 +104,20 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                 // Becomes Pending when no entered results remain, any entered result is empty, or,
                 // for a Lims analysis, a specification analyte has no entry (case-insensitive).
                 // With specs {Cu, Zn} and data {cu}, Zn is left over, so Pending.
-                if (currentStatus != AnalysisStatus.Pending && (data == null || !data.Any() || data.Any(x => string.IsNullOrEmpty(x.Result)) ||
-                                                                  analysis.AnalysisType == AnalysisType.Lims && analysis.Specifications?.Select(x => x.Analyte).Except(data.Select(x => x.Analyte), StringComparer.InvariantCultureIgnoreCase).Count() > 0))
+                if (currentStatus != AnalysisStatus.AnalysisPending && (data == null || !data.Any() || data.Any(x => string.IsNullOrEmpty(x.Result)) ||
+                                                                  analysis.AnalysisType == AnalysisType.MultiComponent && analysis.Specifications?.Select(x => x.Analyte).Except(data.Select(x => x.Analyte), StringComparer.InvariantCultureIgnoreCase).Count() > 0))
                 {
-                    analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.Status].QueryAlias] = (int)AnalysisStatus.Pending;
+                    analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.Astatus].QueryAlias] = (int)AnalysisStatus.AnalysisPending;
 
-                    auditTrailLog.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(analysis.SampleId, analysis.AnalysisCode, null, AuditTrailType.EditAnalysis, "Analysis pending")
+                    auditTrailLog.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(analysis.SampleId, analysis.AnalysisCode, null, AuditTrailType.Silent, "Analysis pending")
                                                       .AddStringValues(currentStatus?.GetTitle(), "Analysis pending", $"AH_{analysis.AnalysisCode}_ASTA"), true, false, true);
                 }
-                else if (currentStatus != AnalysisStatus.Completed && data != null && data.Any() && !data.Any(x => string.IsNullOrEmpty(x.Result)) && !data.Any(x => x.FromDefault)
-                         && !(analysis.AnalysisType == AnalysisType.Lims && analysis.Specifications?.Select(x => x.Analyte).Except(data.Select(x => x.Analyte), StringComparer.InvariantCultureIgnoreCase).Count() > 0))
+                else if (currentStatus != AnalysisStatus.ManuallyEntered && data != null && data.Any() && !data.Any(x => string.IsNullOrEmpty(x.Result)) && !data.Any(x => x.FromDefault)
+                         && !(analysis.AnalysisType == AnalysisType.MultiComponent && analysis.Specifications?.Select(x => x.Analyte).Except(data.Select(x => x.Analyte), StringComparer.InvariantCultureIgnoreCase).Count() > 0))
                 {
-                    analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.Status].QueryAlias] = (int)AnalysisStatus.Completed;
+                    analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.Astatus].QueryAlias] = (int)AnalysisStatus.ManuallyEntered;
 
-                    auditTrailLog.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(analysis.SampleId, analysis.AnalysisCode, null, AuditTrailType.EditAnalysis, "Manually entered")
+                    auditTrailLog.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(analysis.SampleId, analysis.AnalysisCode, null, AuditTrailType.Silent, "Manually entered")
                                                       .AddStringValues(currentStatus?.GetTitle(), "Manually entered", $"AH_{analysis.AnalysisCode}_ASTA"), true, false, true);
                 }
             }

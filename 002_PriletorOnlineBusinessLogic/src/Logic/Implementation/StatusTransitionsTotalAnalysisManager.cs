@@ -41,11 +41,11 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
             // The current status comes from the stored row. With no Origin or no status field,
             // automaticStatus stays null, and then either branch may fire.
             if (analysis.Origin != null &&
-                analysis.Origin.AnalysisFields.ContainsKey(AnalysisMapping.Map[AnalysisField.Status].QueryAlias))
+                analysis.Origin.AnalysisFields.ContainsKey(AnalysisMapping.Map[AnalysisField.Astatus].QueryAlias))
             {
                 // Values outside AnalysisStatus leave automaticStatus null rather than failing the
                 // cast, so such a row is treated like one with no known status.
-                currentStatusInt = Convert.ToInt32(analysis.Origin.AnalysisFields[AnalysisMapping.Map[AnalysisField.Status].QueryAlias]);
+                currentStatusInt = Convert.ToInt32(analysis.Origin.AnalysisFields[AnalysisMapping.Map[AnalysisField.Astatus].QueryAlias]);
                 if (currentStatusInt.HasValue && Enum.IsDefined(typeof(AnalysisStatus), currentStatusInt))
                 {
                     automaticStatus = (AnalysisStatus)currentStatusInt.Value;
@@ -57,28 +57,28 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
             // A NoTest analysis has a single result value. It is taken from the first row of this
             // save, or from the first stored result when this save has none or its first row lacks
             // the result field.
-            if (analysis.AnalysisType == AnalysisType.NoTest)
+            if (analysis.AnalysisType == AnalysisType.Narrative)
             {
                 queryResult = analysis.Results.FirstOrDefault();
                 
                 enteredResult = queryResult != null && queryResult.ResultFields.ContainsKey(ResultMapping.Map[ResultField.Result].QueryAlias) ? (string)queryResult.ResultFields[ResultMapping.Map[ResultField.Result].QueryAlias] : analysis.Origin?.Results.Select(r => (string)r.ResultFields[ResultMapping.Map[ResultField.Result].QueryAlias]).FirstOrDefault();
                 
-                if (automaticStatus != AnalysisStatus.Pending && string.IsNullOrEmpty(enteredResult))
+                if (automaticStatus != AnalysisStatus.AnalysisPending && string.IsNullOrEmpty(enteredResult))
                 {
-                    qBulk.Add(_analysisQueries.GenerateUpdateStatusScript(qBulk.DynamicParameters, analysis.SampleId, analysis.AnalysisCode, AnalysisStatus.Pending));
+                    qBulk.Add(_analysisQueries.GenerateUpdateStatusScript(qBulk.DynamicParameters, analysis.SampleId, analysis.AnalysisCode, AnalysisStatus.AnalysisPending));
                     // The in-memory status is updated along with the queued script, so later logic
                     // in the same save sees the new value.
-                    analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.Status].QueryAlias] = (int)AnalysisStatus.Pending;
+                    analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.Astatus].QueryAlias] = (int)AnalysisStatus.AnalysisPending;
 
-                    auditTrailLog.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(analysis.SampleId, analysis.AnalysisCode, null, AuditTrailType.Status, "Analysis pending")
+                    auditTrailLog.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(analysis.SampleId, analysis.AnalysisCode, null, AuditTrailType.Silent, "Analysis pending")
                             .AddStringValues(automaticStatus?.GetTitle(), "Analysis pending", $"AH_{analysis.AnalysisCode}_ASTA"), true, false, true);
                 }
-                else if (automaticStatus != AnalysisStatus.Entered && !string.IsNullOrEmpty(enteredResult) && (queryResult == null || !queryResult.AutomaticallyAddedFromDefault))
+                else if (automaticStatus != AnalysisStatus.ManuallyEntered && !string.IsNullOrEmpty(enteredResult) && (queryResult == null || !queryResult.AutomaticallyAddedFromDefault))
                 {
-                    qBulk.Add(_analysisQueries.GenerateUpdateStatusScript(qBulk.DynamicParameters, analysis.SampleId, analysis.AnalysisCode, AnalysisStatus.Entered));
-                    analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.Status].QueryAlias] = (int)AnalysisStatus.Entered;
+                    qBulk.Add(_analysisQueries.GenerateUpdateStatusScript(qBulk.DynamicParameters, analysis.SampleId, analysis.AnalysisCode, AnalysisStatus.ManuallyEntered));
+                    analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.Astatus].QueryAlias] = (int)AnalysisStatus.ManuallyEntered;
                     
-                    auditTrailLog.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(analysis.SampleId, analysis.AnalysisCode, null, AuditTrailType.Status, "Manually entered")
+                    auditTrailLog.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(analysis.SampleId, analysis.AnalysisCode, null, AuditTrailType.Silent, "Manually entered")
                         .AddStringValues(automaticStatus?.GetTitle(), "Manually entered", $"AH_{analysis.AnalysisCode}_ASTA"), true, false, true);
                 }
             }
@@ -95,7 +95,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                 // name on both sides also counts as a match.
                 var addedAnalytes = origanlResults.Where(x => !analysis.Results.Any(y => 
                     y.Analyte?.ToLower() == ((string)x.ResultFields[ResultMapping.Map[ResultField.Analyte].QueryAlias])?.ToLower() 
-                    && y.ResultFields.ContainsKey(ResultMapping.Map[ResultField.FormattedResult].QueryAlias))).ToArray();
+                    && y.ResultFields.ContainsKey(ResultMapping.Map[ResultField.Result].QueryAlias))).ToArray();
 
                 // Union drops only rows identical in Analyte, Result and FromDefault, so one
                 // analyte can appear twice: once kept from the stored results and once from this
@@ -104,14 +104,14 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                     .Select(x => new
                     {
                         Analyte = (string)x.ResultFields[ResultMapping.Map[ResultField.Analyte].QueryAlias],
-                        Result = (string)x.ResultFields[ResultMapping.Map[ResultField.FormattedResult].QueryAlias],
+                        Result = (string)x.ResultFields[ResultMapping.Map[ResultField.Result].QueryAlias],
                         FromDefault = false
                     }).Union(analysis.Results
-                        .Where(r => r.ResultFields.ContainsKey(ResultMapping.Map[ResultField.FormattedResult].QueryAlias))
+                        .Where(r => r.ResultFields.ContainsKey(ResultMapping.Map[ResultField.Result].QueryAlias))
                         .Select(x => new
                         {
                             x.Analyte,
-                            Result = (string)x.ResultFields[ResultMapping.Map[ResultField.FormattedResult].QueryAlias],
+                            Result = (string)x.ResultFields[ResultMapping.Map[ResultField.Result].QueryAlias],
                             FromDefault = x.AutomaticallyAddedFromDefault
                         })).ToArray();
                 
@@ -119,20 +119,20 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                 // results at all, or when a panel lacks a result for one of its specified
                 // analytes. It is skipped when the status is already Pending, so no duplicate
                 // script or audit row is queued.
-                if (automaticStatus != AnalysisStatus.Pending && (analysisResults == null || !analysisResults.Any() || analysisResults.Any(x => string.IsNullOrEmpty(x.Result)) || (analysis.AnalysisType == AnalysisType.Panel && analysis.Specifications != null && analysis.Specifications.Select(x => x.Analyte).Except(analysisResults.Select(x => x.Analyte), StringComparer.InvariantCultureIgnoreCase).Any())))
+                if (automaticStatus != AnalysisStatus.AnalysisPending && (analysisResults == null || !analysisResults.Any() || analysisResults.Any(x => string.IsNullOrEmpty(x.Result)) || (analysis.AnalysisType == AnalysisType.MultiComponent && analysis.Specifications != null && analysis.Specifications.Select(x => x.Analyte).Except(analysisResults.Select(x => x.Analyte), StringComparer.InvariantCultureIgnoreCase).Any())))
                 {
-                    qBulk.Add(_analysisQueries.GenerateUpdateStatusScript(qBulk.DynamicParameters, analysis.SampleId, analysis.AnalysisCode, AnalysisStatus.Pending));
-                    analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.Status].QueryAlias] = (int)AnalysisStatus.Pending;
+                    qBulk.Add(_analysisQueries.GenerateUpdateStatusScript(qBulk.DynamicParameters, analysis.SampleId, analysis.AnalysisCode, AnalysisStatus.AnalysisPending));
+                    analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.Astatus].QueryAlias] = (int)AnalysisStatus.AnalysisPending;
 
-                    auditTrailLog.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(analysis.SampleId, analysis.AnalysisCode, null, AuditTrailType.Status, "Analysis pending")
+                    auditTrailLog.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(analysis.SampleId, analysis.AnalysisCode, null, AuditTrailType.Silent, "Analysis pending")
                         .AddStringValues(automaticStatus?.GetTitle(), "Analysis pending", $"AH_{analysis.AnalysisCode}_ASTA"), true, false, true);
                 }
-                else if (automaticStatus != AnalysisStatus.Entered && analysisResults != null && analysisResults.Any() && !analysisResults.Any(x => string.IsNullOrEmpty(x.Result)) && !analysisResults.Any(x => x.FromDefault) && (analysis.AnalysisType != AnalysisType.Panel || analysis.Specifications == null || !analysis.Specifications.Select(x => x.Analyte).Except(analysisResults.Select(x => x.Analyte), StringComparer.InvariantCultureIgnoreCase).Any()))
+                else if (automaticStatus != AnalysisStatus.ManuallyEntered && analysisResults != null && analysisResults.Any() && !analysisResults.Any(x => string.IsNullOrEmpty(x.Result)) && !analysisResults.Any(x => x.FromDefault) && (analysis.AnalysisType != AnalysisType.MultiComponent || analysis.Specifications == null || !analysis.Specifications.Select(x => x.Analyte).Except(analysisResults.Select(x => x.Analyte), StringComparer.InvariantCultureIgnoreCase).Any()))
                 {
-                    qBulk.Add(_analysisQueries.GenerateUpdateStatusScript(qBulk.DynamicParameters, analysis.SampleId, analysis.AnalysisCode, AnalysisStatus.Entered));
-                    analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.Status].QueryAlias] = (int)AnalysisStatus.Entered;
+                    qBulk.Add(_analysisQueries.GenerateUpdateStatusScript(qBulk.DynamicParameters, analysis.SampleId, analysis.AnalysisCode, AnalysisStatus.ManuallyEntered));
+                    analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.Astatus].QueryAlias] = (int)AnalysisStatus.ManuallyEntered;
                     
-                    auditTrailLog.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(analysis.SampleId, analysis.AnalysisCode, null, AuditTrailType.Status, "Manually entered")
+                    auditTrailLog.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(analysis.SampleId, analysis.AnalysisCode, null, AuditTrailType.Silent, "Manually entered")
                         .AddStringValues(automaticStatus?.GetTitle(), "Manually entered", $"AH_{analysis.AnalysisCode}_ASTA"), true, false, true);
                 }
             }

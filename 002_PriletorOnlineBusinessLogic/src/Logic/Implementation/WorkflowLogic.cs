@@ -161,14 +161,14 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                         // passed the same UserId without requiring a value.
                         StateManager.PerformManualTransition(_applicationContext.ConnectionInfo.RawConnectionString, _applicationContext.ConnectionInfo.IsOracle,
                             "Sample", entityKeys, null, nextState, _applicationContext.UserId.Value, _applicationContext.Hsec, _applicationContext.ConnectionInfo.ChecksumVersion,
-                            _applicationContext.ConnectionInfo.TimeZoneInMinutes);
+                            _applicationContext.ConnectionInfo.TimeZoneInMinutes, string.Empty);
                         break;
                     case "analysis":
                         entityKeys = new Dictionary<string, object>() { { "ACODE", keys["code"] } };
 
                         StateManager.PerformManualTransition(_applicationContext.ConnectionInfo.RawConnectionString, _applicationContext.ConnectionInfo.IsOracle,
                             "Analysis", entityKeys, null, nextState, _applicationContext.UserId.Value, _applicationContext.Hsec, _applicationContext.ConnectionInfo.ChecksumVersion,
-                            _applicationContext.ConnectionInfo.TimeZoneInMinutes);
+                            _applicationContext.ConnectionInfo.TimeZoneInMinutes, string.Empty);
                         break;
                     default:
                         throw new ArgumentOutOfRangeException("entity", "Entity is not supported.");

@@ -12,7 +12,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
         /// Due-time settings are read from configuration on every call and overwrite whatever
         /// DueHours and DueWarnHours the caller put in the filter.
         /// </summary>
-        public async Task<PageResponse<WorkloadQueueOutputModel>> GetAnalysesPage(PageRequest<WorkloadQueueAnalysesFilter> request, IEnumerable<Models.PageModels.FieldModel> fields,
+        public async Task<PageResponse<WorkloadQueueOutputModel>> GetAnalysesPage(PageRequest<WorkloadQueueAnalysesFilter> request, IEnumerable<Online.Models.PageModels.FieldModel> fields,
             System.Threading.CancellationToken cancellationToken)
         {
             if (request == null)
@@ -27,12 +27,12 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                 request.Filter = new WorkloadQueueAnalysesFilter();
             }
 
-            var confDueHours = await _configurationLogic.GetOptionValue(Common.Enums.SettingsType.ANALYSIS_DUE_HOURS);
+            var confDueHours = await _configurationLogic.GetOptionValue(Common.Enums.SettingsType.DueHours);
             // The option value is cast directly, so a non-integer setting throws here rather than
             // falling back.
             request.Filter.DueHours = (int)confDueHours;
 
-            var confDueWarningHours = await _configurationLogic.GetOptionValue(Common.Enums.SettingsType.ANALYSIS_DUE_WARNING_HOURS);
+            var confDueWarningHours = await _configurationLogic.GetOptionValue(Common.Enums.SettingsType.WarnDueHours);
             // The warning setting is parsed leniently: a missing, non-numeric or negative value
             // becomes 0, e.g. "-3" or "abc" both give 0.
             var isConfDueWarningHoursParsed = int.TryParse(confDueWarningHours?.ToString(), out int dueWarningHours);

@@ -72,7 +72,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
         /// Passes the request straight to the queue query; useCollected is forwarded without being
         /// interpreted here.
         /// </summary>
-        public async Task<PageResponse<WorkloadQueueOutputModel>> GetSamplesPage(PageRequest<WorkloadQueueSamplesFilter> request, IEnumerable<Models.PageModels.FieldModel> fields,
+        public async Task<PageResponse<WorkloadQueueOutputModel>> GetSamplesPage(PageRequest<WorkloadQueueSamplesFilter> request, IEnumerable<Online.Models.PageModels.FieldModel> fields,
             bool useCollected,
             System.Threading.CancellationToken cancellationToken)
         {

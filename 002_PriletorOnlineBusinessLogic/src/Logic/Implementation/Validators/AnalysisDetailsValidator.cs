@@ -32,15 +32,15 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
                 {
                     // Each error carries the analysis code and sample id so it can be traced to
                     // its row.
-                    errors.Add(new EntityValidationModel(EntityType.AnalysisDetailsAnalysis, "Selected analyst is not valid for assignment.", analysis.AnalysisCode, entity.SampleId));
+                    errors.Add(new EntityValidationModel(EntityType.Analysis, "Selected analyst is not valid for assignment.", analysis.AnalysisCode, entity.SampleId));
                 }
                 if (!analysis.IsInstrumentCorrect)
                 {
-                    errors.Add(new EntityValidationModel(EntityType.AnalysisDetailsAnalysis, "Selected instrument is not valid for assignment.", analysis.AnalysisCode, entity.SampleId));
+                    errors.Add(new EntityValidationModel(EntityType.Analysis, "Selected instrument is not valid for assignment.", analysis.AnalysisCode, entity.SampleId));
                 }
                 if (!analysis.IsMethodRefCorrect)
                 {
-                    errors.Add(new EntityValidationModel(EntityType.AnalysisDetailsAnalysis, "Entered method reference is not from picklist.", analysis.AnalysisCode, entity.SampleId));
+                    errors.Add(new EntityValidationModel(EntityType.Analysis, "Entered method reference is not from picklist.", analysis.AnalysisCode, entity.SampleId));
                 }
             }
 

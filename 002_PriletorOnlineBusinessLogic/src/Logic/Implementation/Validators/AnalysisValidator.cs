@@ -47,7 +47,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
             // The analysis kind comes from the code itself; Group analyses are reported but still
             // pass through the remaining checks.
             AnalysisType analysisType = entity.AnalysisCode.ToAnalysisType();
-            if (analysisType == AnalysisType.Group)
+            if (analysisType == AnalysisType.Groups)
             {
                 res.Add(new EntityValidationModel(EntityType.Analysis, "Analysis of Group type can't be edited directly.", entity.AnalysisCode, entity.SampleId));
             }
@@ -204,10 +204,10 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
                     // message names whichever of ASCII or Latin1 is in force.
                     if (description.Type == FieldType.String && analysisField.Value != null && description.CheckCharSet && !((string)analysisField.Value).CheckCharSet(this._applicationConfig.CharSetType))
                     {
-                        res.Add(new AnalysisFieldValidationModel(field.Value, this._applicationConfig.CharSetType == CharSetType.Ascii ? "Only ASCII characters are allowed." : "Only Latin1 characters are allowed.", analysis.AnalysisCode, analysis.SampleId));
+                        res.Add(new AnalysisFieldValidationModel(field.Value, this._applicationConfig.CharSetType == CharSetType.ASCII ? "Only ASCII characters are allowed." : "Only Latin1 characters are allowed.", analysis.AnalysisCode, analysis.SampleId));
                     }
 
-                    if (analysisField.Value != null && ((description.Type == FieldType.Boolean && !TypeUtils.TryCast<bool>(analysisField.Value)) ||
+                    if (analysisField.Value != null && ((description.Type == FieldType.Bool && !TypeUtils.TryCast<bool>(analysisField.Value)) ||
                         (description.Type == FieldType.Date && !TypeUtils.TryCast<DateTime>(analysisField.Value)) ||
                         (description.Type == FieldType.Float && !TypeUtils.TryCast<float>(analysisField.Value)) ||
                         (description.Type == FieldType.Int && !TypeUtils.TryCast<int>(analysisField.Value))))

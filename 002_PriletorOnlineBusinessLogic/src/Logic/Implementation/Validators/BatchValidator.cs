@@ -101,7 +101,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
                 if (modelHasSameName is not null && modelHasSameName.ParameterValidation.validate)
                 {
                     switch (modelHasSameName.type) {
-                        case LogBatchParameterTypeEnum.String:
+                        case LogBatchParameterTypeEnum.Text:
                         {
                             // With UpperC set, "AB1" passes and "Ab1" fails; characters without
                             // case never fail.

@@ -29,17 +29,17 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
                 {
                     // Each message carries the analysis code and sample id so the caller can
                     // locate the failing analysis.
-                    validationModels.Add(new EntityValidationModel(EntityType.ResultEntry, "Selected analyst is not valid for assignment.", new object[] { analysis.AnalysisCode, entity.SampleId }));
+                    validationModels.Add(new EntityValidationModel(EntityType.Analysis, "Selected analyst is not valid for assignment.", new object[] { analysis.AnalysisCode, entity.SampleId }));
                 }
 
                 if (!analysis.IsInstrumentCorrect)
                 {
-                    validationModels.Add(new EntityValidationModel(EntityType.ResultEntry, "Selected instrument is not valid for assignment.", new object[] { analysis.AnalysisCode, entity.SampleId }));
+                    validationModels.Add(new EntityValidationModel(EntityType.Analysis, "Selected instrument is not valid for assignment.", new object[] { analysis.AnalysisCode, entity.SampleId }));
                 }
 
                 if (!analysis.IsMethodRefCorrect)
                 {
-                    validationModels.Add(new EntityValidationModel(EntityType.ResultEntry, "Entered method reference is not from picklist.", new object[] { analysis.AnalysisCode, entity.SampleId }));
+                    validationModels.Add(new EntityValidationModel(EntityType.Analysis, "Entered method reference is not from picklist.", new object[] { analysis.AnalysisCode, entity.SampleId }));
                 }
             }
 

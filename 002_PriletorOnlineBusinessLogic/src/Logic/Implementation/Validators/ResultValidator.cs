@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Priletor.Online.BusinessLogic.Logic.Abstract.Validators;
-using Priletor.Online.BusinessLogic.Utils;
 using Priletor.Online.Common;
 using Priletor.Online.Common.Enums;
 using Priletor.Online.Common.FieldDescriptions;
@@ -32,30 +31,30 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
             // The format check is skipped when the key is absent, the value is null or empty, the
             // picklist is missing or allows free input, or the row was added automatically from a
             // default, so a default value outside the picklist does not block a save.
-            if (entity.ResultFields.ContainsKey(ResultMapping.Map[ResultField.Format].QueryAlias) &&
-                !string.IsNullOrEmpty((string) entity.ResultFields[ResultMapping.Map[ResultField.Format].QueryAlias]) &&
+            if (entity.ResultFields.ContainsKey(ResultMapping.Map[ResultField.Result].QueryAlias) &&
+                !string.IsNullOrEmpty((string) entity.ResultFields[ResultMapping.Map[ResultField.Result].QueryAlias]) &&
                 entity.ResultPickList != null && !entity.ResultPickList.FreeInput &&
-                !entity.ResultPickList.Items.Contains(entity.ResultFields[ResultMapping.Map[ResultField.Format].QueryAlias]) &&
+                !entity.ResultPickList.Items.Contains(entity.ResultFields[ResultMapping.Map[ResultField.Result].QueryAlias]) &&
                 !entity.AutomaticallyAddedFromDefault)
             {
-                result.Add(new ResultFieldValidationModel(ResultField.Format, "Value must be from picklist.", new object[]{entity.Analyte, entity.AnalysisCode, entity.SampleId}));
+                result.Add(new ResultFieldValidationModel(ResultField.Result, "Value must be from picklist.", new object[]{entity.Analyte, entity.AnalysisCode, entity.SampleId}));
             }
 
             // Unlike the format check, this one has no exemption for rows added from defaults.
-            if (entity.ResultFields.ContainsKey(ResultMapping.Map[ResultField.SecondaryResultFormat].QueryAlias) &&
-                !string.IsNullOrEmpty((string)entity.ResultFields[ResultMapping.Map[ResultField.SecondaryResultFormat].QueryAlias]) &&
+            if (entity.ResultFields.ContainsKey(ResultMapping.Map[ResultField.SecondaryResult].QueryAlias) &&
+                !string.IsNullOrEmpty((string)entity.ResultFields[ResultMapping.Map[ResultField.SecondaryResult].QueryAlias]) &&
                 entity.SecondaryResultPickList != null && !entity.SecondaryResultPickList.FreeInput &&
-                !entity.SecondaryResultPickList.Items.Contains(entity.ResultFields[ResultMapping.Map[ResultField.SecondaryResultFormat].QueryAlias]))
+                !entity.SecondaryResultPickList.Items.Contains(entity.ResultFields[ResultMapping.Map[ResultField.SecondaryResult].QueryAlias]))
             {
-                result.Add(new ResultFieldValidationModel(ResultField.SecondaryResultFormat, "Value must be from picklist.", new object[] { entity.Analyte, entity.AnalysisCode, entity.SampleId }));
+                result.Add(new ResultFieldValidationModel(ResultField.SecondaryResult, "Value must be from picklist.", new object[] { entity.Analyte, entity.AnalysisCode, entity.SampleId }));
             }
 
-            if (entity.ResultFields.ContainsKey(ResultMapping.Map[ResultField.NumericQualifier].QueryAlias) &&
-                !string.IsNullOrEmpty((string)entity.ResultFields[ResultMapping.Map[ResultField.NumericQualifier].QueryAlias]) &&
+            if (entity.ResultFields.ContainsKey(ResultMapping.Map[ResultField.Qualifier].QueryAlias) &&
+                !string.IsNullOrEmpty((string)entity.ResultFields[ResultMapping.Map[ResultField.Qualifier].QueryAlias]) &&
                 entity.QualifierPickList != null && !entity.QualifierPickList.FreeInput &&
-                !entity.QualifierPickList.Items.Contains(entity.ResultFields[ResultMapping.Map[ResultField.NumericQualifier].QueryAlias]))
+                !entity.QualifierPickList.Items.Contains(entity.ResultFields[ResultMapping.Map[ResultField.Qualifier].QueryAlias]))
             {
-                result.Add(new ResultFieldValidationModel(ResultField.NumericQualifier, "Value must be from picklist.", new object[] { entity.Analyte, entity.AnalysisCode, entity.SampleId }));
+                result.Add(new ResultFieldValidationModel(ResultField.Qualifier, "Value must be from picklist.", new object[] { entity.Analyte, entity.AnalysisCode, entity.SampleId }));
             }
 
             // Field-level checks run before the date-order check, so a date that fails its type
@@ -67,7 +66,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
             // for a picklist field.
             if (!entity.IsMethodRefCorrect)
             {
-                result.Add(new ResultFieldValidationModel(ResultField.MethodRef, "Value must be from picklist.", new object[]{entity.Analyte, entity.AnalysisCode, entity.SampleId}));
+                result.Add(new ResultFieldValidationModel(ResultField.Method, "Value must be from picklist.", new object[]{entity.Analyte, entity.AnalysisCode, entity.SampleId}));
             }
 
             return result;
@@ -101,9 +100,9 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
 
                 FieldDescriptionRecord resFieldDesc = ResultFieldDescription.Description[field.Value];
 
-                // AnaDetailId is exempt from the required check even when its description is not
+                // ReplNum is exempt from the required check even when its description is not
                 // nullable.
-                if (field.Value != ResultField.AnaDetailId && !resFieldDesc.IsNullable)
+                if (field.Value != ResultField.ReplNum && !resFieldDesc.IsNullable)
                 {
                     // For strings, whitespace-only counts as missing. The continue skips the later
                     // checks for this field, so an empty required field yields one message, not
@@ -127,7 +126,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
                     !((string)resultField.Value).CheckCharSet(_applicationConfig.CharSetType))
                 {
                     errors.Add(new ResultFieldValidationModel(field.Value,
-                        _applicationConfig.CharSetType == CharSetType.Ascii
+                        _applicationConfig.CharSetType == CharSetType.ASCII
                             ? "Only ASCII characters are allowed."
                             : "Only Latin1 characters are allowed.", new object[]{result.Analyte, result.AnalysisCode, result.SampleId}));
                 }
@@ -138,7 +137,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
                     // message. String fields and other types are never checked here.
                     if (resFieldDesc.Type == FieldType.Bool &&
                         !resultField.Value.TryCast<bool>() ||
-                        resFieldDesc.Type == FieldType.DateTime &&
+                        resFieldDesc.Type == FieldType.Date &&
                         !resultField.Value.TryCast<DateTime>() ||
                         resFieldDesc.Type == FieldType.Float &&
                         !resultField.Value.TryCast<float>() ||
@@ -214,29 +213,27 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
                     // A submitted key with a null value yields a null date. Comparisons with a
                     // null nullable DateTime are false, so no order error is raised when either
                     // side is null.
-                    start = ((IDictionary<string, object>)result.ResultFields)[ResultMapping.Map[ResultField.StartDate].QueryAlias]
-                        .Cast<DateTime?>();
+                    start = TypeUtils.Cast<DateTime?>(((IDictionary<string, object>)result.ResultFields)[ResultMapping.Map[ResultField.StartDate].QueryAlias]);
                 }
                 else if (result.Origin != null && result.Origin.ResultFields.Keys.Contains(ResultMapping.Map[ResultField.StartDate].QueryAlias))
                 {
                     var origin = result.Origin.ResultFields[ResultMapping.Map[ResultField.StartDate].QueryAlias];
                     if (origin != null)
                     {
-                        start = origin.Cast<DateTime?>();
+                        start = TypeUtils.Cast<DateTime?>(origin);
                     }
                 }
 
                 if (containsEnd)
                 {
-                    end = ((IDictionary<string, object>)result.ResultFields)[ResultMapping.Map[ResultField.EndDate].QueryAlias]
-                        .Cast<DateTime?>();
+                    end = TypeUtils.Cast<DateTime?>(((IDictionary<string, object>)result.ResultFields)[ResultMapping.Map[ResultField.EndDate].QueryAlias]);
                 }
                 else if (result.Origin != null && result.Origin.ResultFields.Keys.Contains(ResultMapping.Map[ResultField.EndDate].QueryAlias))
                 {
                     var origin = result.Origin.ResultFields[ResultMapping.Map[ResultField.EndDate].QueryAlias];
                     if (origin != null)
                     {
-                        end = origin.Cast<DateTime?>();
+                        end = TypeUtils.Cast<DateTime?>(origin);
                     }
                 }
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Priletor.Online.BusinessLogic.Converters;
 using Priletor.Online.BusinessLogic.Logic.Abstract.Validators;
-using Priletor.Online.BusinessLogic.Utils;
 using Priletor.Online.Common;
 using Priletor.Online.Common.Enums;
 using Priletor.Online.Common.FieldMaps;
@@ -55,12 +54,12 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
                 {
                     // The string cast assumes the format value is a string or null; any other type
                     // would throw instead of producing a message.
-                    if (resultItem.ResultFields.ContainsKey(ResultMapping.Map[ResultField.Format].QueryAlias) &&
-                        !string.IsNullOrEmpty((string)resultItem.ResultFields[ResultMapping.Map[ResultField.Format].QueryAlias]) &&
+                    if (resultItem.ResultFields.ContainsKey(ResultMapping.Map[ResultField.Result].QueryAlias) &&
+                        !string.IsNullOrEmpty((string)resultItem.ResultFields[ResultMapping.Map[ResultField.Result].QueryAlias]) &&
                         resultItem.ResultPickList != null && !resultItem.ResultPickList.FreeInput &&
-                        !resultItem.ResultPickList.Items.Contains(resultItem.ResultFields[ResultMapping.Map[ResultField.Format].QueryAlias]))
+                        !resultItem.ResultPickList.Items.Contains(resultItem.ResultFields[ResultMapping.Map[ResultField.Result].QueryAlias]))
                     {
-                        result.Add(new ResultFieldValidationModel(ResultField.Format, "Value must be from picklist.", new object[]{resultItem.Analyte, resultItem.AnalysisCode, entity.SampleId}));
+                        result.Add(new ResultFieldValidationModel(ResultField.Result, "Value must be from picklist.", new object[]{resultItem.Analyte, resultItem.AnalysisCode, entity.SampleId}));
                     }
                 }
             }

@@ -7,14 +7,14 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
     using Common.FieldDescriptions;
     using Common.FieldMaps;
     using Common.Utils;
-    using Common.Utils.Formulas.OraFormulas;
     using Common.Enums;
-    using Enums;
-    using Models.PageModels;
-    using Models.PickListModels;
+    using Online.Enums;
+    using Online.Models.PageModels;
+    using Online.Models.PickListModels;
     using Abstract.Validators;
-    using Models;
+    using Online.Models;
     using SIMC.Models;
+    using DirectQuery.Converters;
 
     /// <summary>
     /// Simple validator to validate models
@@ -62,7 +62,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
                 if (!analysis.IsAnalystCorrect)
                 {
                     result.Add(new EntityValidationModel(
-                        EntityType.AnalysisAssign,
+                        EntityType.Analysis,
                         "Selected analyst is not valid for assignment.",
                         analysis.AnalysisCode,
                         entity.SampleId));
@@ -70,7 +70,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
                 if (!analysis.IsInstrumentCorrect)
                 {
                     result.Add(new EntityValidationModel(
-                        EntityType.AnalysisAssign,
+                        EntityType.Analysis,
                         "Selected instrument is not valid for assignment.",
                         analysis.AnalysisCode,
                         entity.SampleId));
@@ -78,7 +78,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
                 if (!analysis.IsMethodRefCorrect)
                 {
                     result.Add(new EntityValidationModel(
-                        EntityType.AnalysisAssign,
+                        EntityType.Analysis,
                         "Entered method reference is not from picklist.",
                         analysis.AnalysisCode,
                         entity.SampleId));
@@ -107,8 +107,8 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
             if (sample.Template != null)
             {
                 var sampleMapper = new FieldMapping<SampleField>(
-                    FieldMapType.ServiceSIMC,
-                    FieldMapType.DomainModel,
+                    FieldMapType.ColumnName,
+                    FieldMapType.QueryAlias,
                     SampleMapping.Map);
 
                 foreach (var templateFieldConfiguration in sample.Template.SampleLoginConfiguration
@@ -197,8 +197,8 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
                 // The mapping direction is reversed here because the keys in SampleFields are
                 // domain names that must be turned into service names to match the template.
                 sampleMapper = new FieldMapping<SampleField>(
-                    FieldMapType.DomainModel,
-                    FieldMapType.ServiceSIMC,
+                    FieldMapType.QueryAlias,
+                    FieldMapType.ColumnName,
                     SampleMapping.Map);
 
                 // проверка на readonly sample fields
@@ -246,8 +246,8 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
                             sample.UserFields.ContainsKey(templateFieldConfiguration.FieldName);
                         var value = containsField ? sample.UserFields[templateFieldConfiguration.FieldName] : null;
                             
-                        // The string checks below run only when DataType resolves to StringType
-                        // through its title.
+                        // The string checks below run only when DataType resolves through its
+                        // title to a column type of the text kind.
                         var valType = default(ColumnType);
                         EnumUtils.TryGetByTitle(userFieldDescription.DataType, out valType);
 
@@ -265,10 +265,10 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
                             if (templateFieldConfiguration.Mandatory && (sample.IsNew || containsField))
                             {
                                 // As with sample fields, an empty string counts as missing only
-                                // when the column type resolved to StringType.
+                                // when the column type resolved to a text type.
                                 if (
                                     value == null ||
-                                    valType == ColumnType.StringType && string.IsNullOrEmpty((string)value))
+                                    valType != ColumnType.Undefined && valType.ToJointType() == JointType.Text && string.IsNullOrEmpty((string)value))
                                 {
                                     result.Add(new SampleUserFieldValidationModel(
                                         templateFieldConfiguration.FieldName,
@@ -281,7 +281,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
                             }
 
                             // проверка по типу
-                            if (valType == ColumnType.StringType && !string.IsNullOrEmpty((string)value))
+                            if (valType != ColumnType.Undefined && valType.ToJointType() == JointType.Text && !string.IsNullOrEmpty((string)value))
                             {
                                 // Only ASCII a-z counts as lowercase, so "AB1c" is rejected and
                                 // "AB-12" is accepted.

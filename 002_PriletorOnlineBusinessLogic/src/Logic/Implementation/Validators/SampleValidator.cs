@@ -29,7 +29,13 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
 	{
 		private readonly IAnalysisValidator<TRes, TSpec> _analysisValidator;
 		private readonly IApplicationConfig _applicationConfig;
-		private readonly SampleField[] ignorSampleFields = { SampleField.UpdatedOn };
+		private readonly SampleField[] ignorSampleFields = { SampleField.Moddate };
+
+		public SampleValidator(IAnalysisValidator<TRes, TSpec> analysisValidator, IApplicationConfig applicationConfig)
+		{
+			_analysisValidator = analysisValidator;
+			_applicationConfig = applicationConfig;
+		}
 
 		/// <summary>
 		/// Provides all validation for a sample.
@@ -51,16 +57,16 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
 			// needs the edit right only when it has changes.
 			if (entity.Origin == null && !accessRights.AccessAdd)
 			{
-				result.Add(new EntityValidationModel(EntityType.sample, $"No rights to create.", entity.SampleId));
+				result.Add(new EntityValidationModel(EntityType.Sample, $"No rights to create.", entity.SampleId));
 
 				return result;
 			}
 
-			// UpdatedOn changes alone do not count as an edit, so a timestamp-only update passes
+			// Moddate changes alone do not count as an edit, so a timestamp-only update passes
 			// without edit rights.
 			if (entity.Origin != null && entity.HasChanges(ignorSampleFields) && !accessRights.AccessEdit)
 			{
-				result.Add(new EntityValidationModel(EntityType.sample, $"No edit rights.", entity.SampleId));
+				result.Add(new EntityValidationModel(EntityType.Sample, $"No edit rights.", entity.SampleId));
 
 				return result;
 			}
@@ -70,7 +76,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
 			if (entity.SkipCheckRoles
 				&& !entity.Origin.CollectionGroupOwnerId.HasValue)
 			{
-				result.Add(new EntityValidationModel(EntityType.sample, $"Update of public sample is not allowed.", entity.SampleId));
+				result.Add(new EntityValidationModel(EntityType.Sample, $"Update of public sample is not allowed.", entity.SampleId));
 
 				return result;
 			}
@@ -86,7 +92,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
 
 				if (collectionGroup?.IsReviewed == true)
 				{
-					result.Add(new EntityValidationModel(EntityType.sample, $"Movement of the sample to the reviewed collection group is not allowed.", entity.SampleId));
+					result.Add(new EntityValidationModel(EntityType.Sample, $"Movement of the sample to the reviewed collection group is not allowed.", entity.SampleId));
 				}
 			}
 
@@ -125,7 +131,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
 		protected virtual IEnumerable<EntityValidationModel> SampleFieldsValidation(TotalSampleModel<TAnl, TRes, TSpec> sample, bool isOracle)
 		{
 			var result = new List<EntityValidationModel>();
-			var map = new FieldMapping<SampleField>(FieldMapType.Query, SampleMapping.Map);
+			var map = new FieldMapping<SampleField>(FieldMapType.QueryAlias, SampleMapping.Map);
 
 			foreach(var sampleField in sample.SampleFields)
 			{
@@ -175,8 +181,8 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
 				// A value that fails its type cast is reported here, and the range checks below
 				// are skipped because TryCast fails again there.
 				if (sampleField.Value != null &&
-					((fieldDescription.Type == FieldType.Boolean && !sampleField.Value.TryCast<bool>()) ||
-					(fieldDescription.Type == FieldType.DateTime && !sampleField.Value.TryCast<DateTime>()) ||
+					((fieldDescription.Type == FieldType.Bool && !sampleField.Value.TryCast<bool>()) ||
+					(fieldDescription.Type == FieldType.Date && !sampleField.Value.TryCast<DateTime>()) ||
 					(fieldDescription.Type == FieldType.Float && !sampleField.Value.TryCast<float>()) ||
 					(fieldDescription.Type == FieldType.Int && !sampleField.Value.TryCast<int>())))
 				{
@@ -246,9 +252,9 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
 				{
 					// Fields whose DataType title is not recognised are skipped; type keeps its
 					// last parsed value between iterations but is only used when parsing succeeds.
-					if (userField.UserFieldDescription.DataType.TryGetByTitle(ref type))
+					if (EnumUtils.TryGetByTitle(userField.UserFieldDescription.DataType, out type))
 					{
-						var jointType = SampleConverter.ToJointType(type);
+						var jointType = type.ToJointType();
 
 						// A null value is allowed when nullable and then skips the type and length
 						// checks.
@@ -261,13 +267,13 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
 								continue;
 							}
 						}
-						else if (jointType == JointType.DateTime && !userField.ChangedUserField.Value.TryCast<DateTime>()
+						else if (jointType == JointType.Date && !userField.ChangedUserField.Value.TryCast<DateTime>()
 							|| jointType == JointType.Int && !userField.ChangedUserField.Value.TryCast<int>()
-							|| jointType == JointType.Float && !userField.ChangedUserField.Value.TryCast<float>())
+							|| jointType == JointType.Real && !userField.ChangedUserField.Value.TryCast<float>())
 						{
 							result.Add(new SampleUserFieldValidationModel(userField.ChangedUserField.Key, "Invalid value.", sample.SampleId));
 						}
-						else if (jointType == JointType.String)
+						else if (jointType == JointType.Text)
 						{
 							// Strings are only length-checked when a DataLength is set; there is
 							// no charset check for user fields.
@@ -299,8 +305,8 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
 
 			// Date checks run only for dates present in this update; if none of the three are
 			// sent, nothing is validated.
-			var hasSubmittedDate = sample.SampleFields.ContainsKey(SampleMapping.Map[SampleField.SubmittedDate].QueryAlias);
-			var hasCollectedDate = sample.SampleFields.ContainsKey(SampleMapping.Map[SampleField.CollectedDate].QueryAlias);
+			var hasSubmittedDate = sample.SampleFields.ContainsKey(SampleMapping.Map[SampleField.Submitted].QueryAlias);
+			var hasCollectedDate = sample.SampleFields.ContainsKey(SampleMapping.Map[SampleField.Collected].QueryAlias);
 			var hasDueDate = sample.SampleFields.ContainsKey(SampleMapping.Map[SampleField.DueDate].QueryAlias);
 
 			if (hasSubmittedDate || hasCollectedDate || hasDueDate)
@@ -310,15 +316,15 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
 				// current UTC time but not checked in this method.
 				var samplePersistentDates = new SampleDatesValidationModel
 				{
-					Collected = sample.Origin?.SampleFields.ContainsKey(SampleMapping.Map[SampleField.CollectedDate].QueryAlias) == true
-						? sample.Origin.SampleFields[SampleMapping.Map[SampleField.CollectedDate].QueryAlias].Cast<DateTime?>()
+					Collected = sample.Origin?.SampleFields.ContainsKey(SampleMapping.Map[SampleField.Collected].QueryAlias) == true
+						? TypeUtils.Cast<DateTime?>(sample.Origin.SampleFields[SampleMapping.Map[SampleField.Collected].QueryAlias])
 						: null,
 					DueDate = sample.Origin?.SampleFields.ContainsKey(SampleMapping.Map[SampleField.DueDate].QueryAlias) == true
-						? sample.Origin.SampleFields[SampleMapping.Map[SampleField.DueDate].QueryAlias].Cast<DateTime?>()
+						? TypeUtils.Cast<DateTime?>(sample.Origin.SampleFields[SampleMapping.Map[SampleField.DueDate].QueryAlias])
 						: null,
 					Modified = DateTime.UtcNow,
-					Submitted = sample.Origin?.SampleFields.ContainsKey(SampleMapping.Map[SampleField.SubmittedDate].QueryAlias) == true
-						? sample.Origin.SampleFields[SampleMapping.Map[SampleField.SubmittedDate].QueryAlias].Cast<DateTime?>()
+					Submitted = sample.Origin?.SampleFields.ContainsKey(SampleMapping.Map[SampleField.Submitted].QueryAlias) == true
+						? TypeUtils.Cast<DateTime?>(sample.Origin.SampleFields[SampleMapping.Map[SampleField.Submitted].QueryAlias])
 						: null
 				};
 
@@ -326,27 +332,27 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
 				{
 					// A present but null value casts to a null DateTime?, which clears the date
 					// rather than failing here.
-					if (sample.SampleFields[SampleMapping.Map[SampleField.SubmittedDate].QueryAlias].TryCast<DateTime?>(out var date))
+					if (sample.SampleFields[SampleMapping.Map[SampleField.Submitted].QueryAlias].TryCast<DateTime?>(out var date))
 					{
 						samplePersistentDates.Submitted = date;
 					}
 					else
 					{
 						dateValidations.Add(new Tuple<int, SampleFieldValidationModel>(1,
-							new SampleFieldValidationModel(SampleField.SubmittedDate, "Not valid value for Submitted.", sample.SampleId)));
+							new SampleFieldValidationModel(SampleField.Submitted, "Not valid value for Submitted.", sample.SampleId)));
 					}
 				}
 
 				if (hasCollectedDate)
 				{
-					if (sample.SampleFields[SampleMapping.Map[SampleField.CollectedDate].QueryAlias].TryCast<DateTime?>(out var date))
+					if (sample.SampleFields[SampleMapping.Map[SampleField.Collected].QueryAlias].TryCast<DateTime?>(out var date))
 					{
 						samplePersistentDates.Collected = date;
 					}
 					else
 					{
 						dateValidations.Add(new Tuple<int, SampleFieldValidationModel>(1,
-							new SampleFieldValidationModel(SampleField.CollectedDate, "Not valid value for Collected.", sample.SampleId)));
+							new SampleFieldValidationModel(SampleField.Collected, "Not valid value for Collected.", sample.SampleId)));
 					}
 				}
 
