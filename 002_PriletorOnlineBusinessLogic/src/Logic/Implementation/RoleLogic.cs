@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 
 using Priletor.Online.BusinessLogic.Exceptions;
 using Priletor.Online.BusinessLogic.Logic.Abstract;
-using Priletor.Online.BusinessLogic.Resources;
 using Priletor.Online.Common.Enums;
 using Priletor.Online.Common.Utils;
 using Priletor.Online.DataAccess.Repositories.Abstract;
@@ -149,7 +148,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                     new PermissionModel
                     {
                         UserInterfaceItemId = item.Id,
-                        AccessType = item.Name == UserInterfaceItems.Users.GetTitle() ? AccessType.Forbidden : AccessType.View,
+                        AccessType = item.Name == UserInterfaceItems.UserRoles.GetTitle() ? AccessType.Disabled : AccessType.Enabled,
                         CreatedBy = this.ApplicationContext.UserId,
                         CreatedOn = DateTime.UtcNow
                     });
