@@ -7,15 +7,9 @@ using Priletor.Online.DirectQuery.DirectQueries.Abstract;
 namespace Priletor.Online.DirectQuery.DirectQueries
 {
     /// <summary>
-<<<<<<< HEAD
     /// Opens nothing itself: hands out a new, closed connection for the given credentials, an
     /// Oracle one (with the TNS_ADMIN folder) or a SQL Server one, wrapped so every command gets
     /// the long command timeout.
-=======
-    /// Opens nothing itself: hands back an unopened connection to the database the connection info
-    /// names, SQL Server or Oracle (with the TNS folder), wrapped so that queries can ask which one
-    /// it is.
->>>>>>> b1
     /// </summary>
     public class ConnectionFactory : IConnectionFactory
     {

@@ -1,29 +1,17 @@
-<<<<<<< HEAD
 using System.Data;
-=======
-using System.Linq;
->>>>>>> b1
 using System.Threading.Tasks;
 using Dapper;
 using Priletor.Online.Common.DBConnection;
 using Priletor.Online.Common.Utils;
 using Priletor.Online.DirectQuery.DirectQueries.Abstract;
-<<<<<<< HEAD
 using Priletor.Online.DirectQueryLib.Utils;
-=======
->>>>>>> b1
 using Priletor.Online.Models;
 
 namespace Priletor.Online.DirectQuery.DirectQueries
 {
     /// <summary>
-<<<<<<< HEAD
     /// Reads and writes SECURITYLOG rows, keyed by HSECLOG. Without a connection argument the
     /// current context's connection is used.
-=======
-    /// Rows of SECURITYLOG, the log of sessions started and ended; HSECLOG is the row's key. A
-    /// null connection info means the connection of the current application context.
->>>>>>> b1
     /// </summary>
     public class SecurityLogQueries : ISecurityLogQueries
     {
@@ -42,17 +30,12 @@ namespace Priletor.Online.DirectQuery.DirectQueries
         }
 
         /// <summary>
-<<<<<<< HEAD
         /// An entry without a key (Hsec 0) is inserted and gets the key the database assigns; an
         /// entry with a key overwrites that row and keeps its key.
-=======
-        /// Adds the entry as a new row and returns its HSECLOG.
->>>>>>> b1
         /// </summary>
         public async Task<long> SaveSecurityLog(SecurityLogModel model, ConnectionInfo connectionInfo = null)
         {
             connectionInfo = connectionInfo ?? _applicationContext.ConnectionInfo;
-<<<<<<< HEAD
             var isOracle = connectionInfo.IsOracle;
             var parameters = new DynamicParameters(new
             {
@@ -88,38 +71,12 @@ USERID = @UserId, DETAIL1 = @DetailFirst, DETAIL2 = @DetailSecondary, ACTIVESESS
                 parameters.Add("NewHsec", dbType: DbType.Int64, direction: ParameterDirection.Output);
                 await connection.ExecuteAsync(string.Format(insert, string.Empty, " RETURNING HSECLOG INTO @NewHsec").ConvertToOracle(), parameters);
                 return parameters.Get<long>("NewHsec");
-=======
-            using (var connection = _connectionFactory.GetConnection(connectionInfo))
-            {
-                connection.Open();
-                var parameters = new DynamicParameters(new
-                {
-                    eventType = model.EventType,
-                    eventDate = model.EventDate,
-                    machineId = model.MachineId,
-                    programId = model.ProgramId,
-                    userId = model.UserId,
-                    detailFirst = model.DetailFirst,
-                    detailSecondary = model.DetailSecondary,
-                    activeSessions = model.ActiveSessions
-                });
-
-                if (connectionInfo.IsOracle)
-                {
-                    parameters.Add("hSec", dbType: System.Data.DbType.Int64, direction: System.Data.ParameterDirection.Output);
-                    await connection.ExecuteAsync(OracleInsert, parameters);
-                    return parameters.Get<long>("hSec");
-                }
-
-                return await connection.QuerySingleAsync<long>(MsSqlInsert, parameters);
->>>>>>> b1
             }
         }
 
         public async Task<SecurityLogModel> GetByHsec(long hSec, ConnectionInfo connectionInfo = null)
         {
             connectionInfo = connectionInfo ?? _applicationContext.ConnectionInfo;
-<<<<<<< HEAD
             var query = @"SELECT HSECLOG AS Hsec, EVENT_TYPE AS EventType, EVENT_DATE AS EventDate, MACHINE_ID AS MachineId, PROGRAM_ID AS ProgramId,
 USERID AS UserId, DETAIL1 AS DetailFirst, DETAIL2 AS DetailSecondary, ACTIVESESSIONS AS ActiveSessions FROM SECURITYLOG WHERE HSECLOG = @hSec";
 
@@ -128,32 +85,5 @@ USERID AS UserId, DETAIL1 AS DetailFirst, DETAIL2 AS DetailSecondary, ACTIVESESS
                 return await connection.QuerySingleOrDefaultAsync<SecurityLogModel>(connectionInfo.IsOracle ? query.ConvertToOracle() : query, new { hSec });
             }
         }
-=======
-            using (var connection = _connectionFactory.GetConnection(connectionInfo))
-            {
-                connection.Open();
-                var rows = await connection.QueryAsync<SecurityLogModel>(
-                    connectionInfo.IsOracle ? SelectByHsec.Replace("@", ":") : SelectByHsec, new { hSec });
-                return rows.FirstOrDefault();
-            }
-        }
-
-        private const string SelectByHsec = @"
-SELECT HSECLOG AS Hsec, EVENT_TYPE AS EventType, EVENT_DATE AS EventDate, MACHINE_ID AS MachineId,
-    PROGRAM_ID AS ProgramId, USERID AS UserId, DETAIL1 AS DetailFirst, DETAIL2 AS DetailSecondary,
-    ACTIVESESSIONS AS ActiveSessions
-FROM SECURITYLOG
-WHERE HSECLOG = @hSec";
-
-        private const string MsSqlInsert = @"
-INSERT INTO SECURITYLOG (EVENT_TYPE, EVENT_DATE, MACHINE_ID, PROGRAM_ID, USERID, DETAIL1, DETAIL2, ACTIVESESSIONS)
-OUTPUT INSERTED.HSECLOG
-VALUES (@eventType, @eventDate, @machineId, @programId, @userId, @detailFirst, @detailSecondary, @activeSessions)";
-
-        private const string OracleInsert = @"
-INSERT INTO SECURITYLOG (EVENT_TYPE, EVENT_DATE, MACHINE_ID, PROGRAM_ID, USERID, DETAIL1, DETAIL2, ACTIVESESSIONS)
-VALUES (:eventType, :eventDate, :machineId, :programId, :userId, :detailFirst, :detailSecondary, :activeSessions)
-RETURNING HSECLOG INTO :hSec";
->>>>>>> b1
     }
 }

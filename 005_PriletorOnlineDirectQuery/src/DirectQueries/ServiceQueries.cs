@@ -8,12 +8,8 @@ using Priletor.Online.DirectQuery.DirectQueries.Abstract;
 namespace Priletor.Online.DirectQuery.DirectQueries
 {
     /// <summary>
-<<<<<<< HEAD
     /// Reads the database server's clock in UTC, so job and save times do not depend on this
     /// machine's clock.
-=======
-    /// Reads the database's local time (GETLOCALDATE, the clock the sample dates are written by).
->>>>>>> b1
     /// </summary>
     public class ServiceQueries : IServiceQueries
     {
@@ -35,7 +31,6 @@ namespace Priletor.Online.DirectQuery.DirectQueries
         {
             using (var connection = _connectionFactory.GetConnection(connectionInfo))
             {
-<<<<<<< HEAD
                 return DateTime.SpecifyKind(connection.QuerySingle<DateTime>(GetServerTimeSql(connectionInfo)), DateTimeKind.Utc);
             }
         }
@@ -56,28 +51,5 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                 ? "SELECT SYS_EXTRACT_UTC(SYSTIMESTAMP) FROM DUAL"
                 : "SELECT GETUTCDATE()";
         }
-=======
-                connection.Open();
-                return connection.QuerySingle<DateTime>(connectionInfo.IsOracle ? OracleTimeQuery : MsSqlTimeQuery);
-            }
-        }
-
-        /// <summary>
-        /// Uses the connection of the current application context.
-        /// </summary>
-        public async Task<DateTime> GetDatabaseServerTimeAsync()
-        {
-            var connectionInfo = _applicationContext.ConnectionInfo;
-            using (var connection = _connectionFactory.GetConnection(connectionInfo))
-            {
-                connection.Open();
-                return await connection.QuerySingleAsync<DateTime>(connectionInfo.IsOracle ? OracleTimeQuery : MsSqlTimeQuery);
-            }
-        }
-
-        private const string MsSqlTimeQuery = "SELECT dbo.GETLOCALDATE()";
-
-        private const string OracleTimeQuery = "SELECT CAST(GETLOCALDATE() AS DATE) FROM DUAL";
->>>>>>> b1
     }
 }
