@@ -357,7 +357,7 @@ VALUES ({1});";
 
             if (useMapping)
             {
-                FieldMapping<ResultField> mapping = new FieldMapping<ResultField>(FieldMapType.WebName, FieldMapType.ColumnName, ResultMapping.Map);
+                FieldMapping<ResultField> mapping = new FieldMapping<ResultField>(FieldMapType.QueryAlias, FieldMapType.ColumnName, ResultMapping.Map);
                 foreach (var fieldValue in fieldValues)
                 {
                     var dataValue = mapping[fieldValue.Key];
@@ -449,7 +449,7 @@ VALUES ({1});";
 
             if (useMapping)
             {
-                FieldMapping<ResultField> mapping = new FieldMapping<ResultField>(FieldMapType.WebName, FieldMapType.ColumnName, ResultMapping.Map);
+                FieldMapping<ResultField> mapping = new FieldMapping<ResultField>(FieldMapType.QueryAlias, FieldMapType.ColumnName, ResultMapping.Map);
                 foreach (var fieldValue in fieldValues)
                 {
                     var dataValue = mapping[fieldValue.Key];

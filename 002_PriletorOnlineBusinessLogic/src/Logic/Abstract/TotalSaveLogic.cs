@@ -4,18 +4,15 @@ using Priletor.Online.BusinessLogic.Extensions;
 using Priletor.Online.BusinessLogic.Logic.Abstract.Validators;
 using Priletor.Online.Common;
 using Priletor.Online.Common.Constants;
-using Priletor.Online.Common.Constants.FieldsConfiguration;
 using Priletor.Online.Common.Enums;
 using Priletor.Online.Common.FieldMaps;
 using Priletor.Online.Common.Utils;
-using Priletor.Online.Configuration;
 using Priletor.Online.DirectQuery.DirectQueries;
 using Priletor.Online.DirectQuery.DirectQueries.Abstract;
 using Priletor.Online.DirectQueryLib.Utils;
 using Priletor.Online.Enums;
 using Priletor.Online.Models;
 using Priletor.Online.Models.ResultModels;
-using Priletor.Online.Models.SampleAndTest;
 using System;
 using System.Collections.Generic;
 using System.Data.Entity.Migrations;
@@ -354,8 +351,8 @@ namespace Priletor.Online.BusinessLogic.Logic.Abstract
                 qBulk.Add(contAnalSIQS);
                 qBulk.Add(delCompStdFromSample);
 
-                auditTrailLog.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sampleNo, aCode, null, AuditTrailType.I, "Analysis deleted").AddStringValues(aCode, null, "Analysis code"));
-                auditTrailLog.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sampleNo, aCode, null, AuditTrailType.C, reason).AddStringValues(aCode, null, "Analysis code"), AuditTrailHeader: true);
+                auditTrailLog.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sampleNo, aCode, null, AuditTrailType.Added, "Analysis deleted").AddStringValues(aCode, null, "Analysis code"));
+                auditTrailLog.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sampleNo, aCode, null, AuditTrailType.Modified, reason).AddStringValues(aCode, null, "Analysis code"), skipIfSilent: true);
             }
         }
 
@@ -367,30 +364,32 @@ namespace Priletor.Online.BusinessLogic.Logic.Abstract
             {
                 if (isNewAnalysis)
                 {
-                    // The result count is reset to 0 only when no result came from the defaults.
+                    // The status is reset to pending (0) only when no result came from the defaults.
                     if (!analysis.Results.Any(r => r.AutomaticallyAddedFromDefault))
                     {
-                        analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.ACTRESULTCOUNT].QueryAlias] = 0;
+                        analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.Astatus].QueryAlias] = 0;
                     }
 
                     int? actual_field_id = 0;
                     int? actual_field_version_id = 0;
 
-                    analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.ACTUAL_FIELD_ID].QueryAlias] = actual_field_id;
-                    analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.ACTUAL_FIELD_VERSION_ID].QueryAlias] = actual_field_version_id;
+                    // A new analysis is neither QA/QC batched nor priced by hand.
+
+                    analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.Qbatched].QueryAlias] = actual_field_id;
+                    analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.Apriceset].QueryAlias] = actual_field_version_id;
                 }
-                // Receive date and TAT deadline are cleared on every save of an existing sample,
+                // The validation date and user are cleared on every save of an existing sample,
                 // even for analyses that already exist.
-                analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.RECEIVE_DT].QueryAlias] = null;
-                analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.TAT_DEADLINE].QueryAlias] = null;
+                analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.Avaldate].QueryAlias] = null;
+                analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.Avaluser].QueryAlias] = null;
             }
 
-            qBulk.Add(_analysisQueries.GenerateUpdateScript(qBulk.DynamicParameters, analysis.SampleId, analysis.AnalysisCode, analysis.AnalysisFields, isNewAnalysis, isMainQuery: true));
+            qBulk.Add(_analysisQueries.GenerateUpdateScript(qBulk.DynamicParameters, analysis.SampleId, analysis.AnalysisCode, analysis.AnalysisFields, isNewAnalysis, useMapping: true));
 
             var auditTrails = _auditTrailLogic.GetAnalysisAuditTrails(analysis.SampleId, analysis.AnalysisCode, analysis.Origin?.AnalysisFields, analysis.AnalysisFields, isNewAnalysis);
 
             foreach (var auditTrail in auditTrails)
-                atLogAnalysis.Add(auditTrail, true, auditTrail.AuditType == AuditTrailType.C.ToString("F") && auditTrails.Any(at => at != auditTrail && at.ChangedItem == auditTrail.ChangedItem && at.AuditType == AuditTrailType.I.ToString("F")));
+                atLogAnalysis.Add(auditTrail, true, auditTrail.AuditType == AuditTrailType.Modified.ToString("F") && auditTrails.Any(at => at != auditTrail && at.ChangedItem == auditTrail.ChangedItem && at.AuditType == AuditTrailType.Added.ToString("F")));
 
         }
 
@@ -398,17 +397,17 @@ namespace Priletor.Online.BusinessLogic.Logic.Abstract
         {
             // A comment is written only when the free-text key is present. An empty string still
             // overwrites the stored comment.
-            if (analysis.AnalysisFields.ContainsKey(AnalysisMapping.Map[AnalysisField.ANALYSIS_FREE_TEXT].QueryAlias))
+            if (analysis.AnalysisFields.ContainsKey(AnalysisMapping.Map[AnalysisField.Comment].QueryAlias))
             {
-                var commentText = (string)analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.ANALYSIS_FREE_TEXT].QueryAlias];
+                var commentText = (string)analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.Comment].QueryAlias];
                 // Comment number 1 is used, so each save writes the same comment slot for this
                 // analysis.
-                qBulk.Add(_labObjCommentsQueries.GenerateSaveCommentScript(qBulk.DynamicParameters, new LabObjCommentModel { ObjectType = "SAMP_ANALYSIS", ObjectId = analysis.SampleId + "_|_" + analysis.AnalysisCode, CommentText = commentText, CommentNumber = 1 }, scriptOnly: false));
+                qBulk.Add(_labObjCommentsQueries.GenerateSaveCommentScript(qBulk.DynamicParameters, new LabObjCommentModel { ObjectType = "SAMP_ANALYSIS", ObjectId = analysis.SampleId + "_|_" + analysis.AnalysisCode, CommentText = commentText, CommentNumber = 1 }, insertOnly: false));
 
                 // For a new analysis Origin is null and the old value is null. If Origin exists
                 // but lacks the key, the indexer throws KeyNotFoundException.
-                var origValue = (string)analysis.Origin?.AnalysisFields[AnalysisMapping.Map[AnalysisField.ANALYSIS_FREE_TEXT].QueryAlias];
-                atLogAnalysis.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(analysis.SampleId, analysis.AnalysisCode, null, AuditTrailType.C, reason)
+                var origValue = (string)analysis.Origin?.AnalysisFields[AnalysisMapping.Map[AnalysisField.Comment].QueryAlias];
+                atLogAnalysis.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(analysis.SampleId, analysis.AnalysisCode, null, AuditTrailType.Modified, reason)
                     .AddStringValues(origValue, commentText, "CT_" + analysis.AnalysisCode));
             }
         }
@@ -461,7 +460,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Abstract
                         // The audit item name has the form SI_SI<number>_<name>. For example,
                         // field 3 named COLOR gives SI_SI3_COLOR.
                         var atItemTextFormat = $@"SI_SI{origSpecField.FieldNumber}_{origSpecField.FieldName}";
-                        var atLogSpecField = _auditTrailLogic.GetBasicAuditTrailAnalysis(analysis.SampleId, analysis.AnalysisCode, analysis.Analyte, AuditTrailType.C, null)
+                        var atLogSpecField = _auditTrailLogic.GetBasicAuditTrailAnalysis(analysis.SampleId, analysis.AnalysisCode, analysis.Analyte, AuditTrailType.Modified, null)
                             .AddStringValues(origSpecField.FieldValue, changedSpecField.Value?.ToString(), atItemTextFormat);
 
                         atLogAnalysis.Add(atLogSpecField);
@@ -508,11 +507,11 @@ namespace Priletor.Online.BusinessLogic.Logic.Abstract
                     // comparison ignores case.
                     if (analysis.Origin != null && !analysis.Origin.Results.Any(x => ((string)x.ResultFields[ResultMapping.Map[ResultField.Analyte].QueryAlias])?.ToLower() == analyte?.ToLower()))
                     {
-                        atLogAnalysis.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(analysis.SampleId, analysis.AnalysisCode, analyte, AuditTrailType.I, "Component deleted")
+                        atLogAnalysis.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(analysis.SampleId, analysis.AnalysisCode, analyte, AuditTrailType.Added, "Component deleted")
                             .AddStringValues(analyte, null, $@"AH__{analysis.AnalysisCode}_{analyte}"));
 
-                        atLogAnalysis.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(analysis.SampleId, analysis.AnalysisCode, analyte, AuditTrailType.C)
-                            .AddStringValues(analyte, null, $@"AH__{analysis.AnalysisCode}_{analyte}"), AuditTrailHeader: true);
+                        atLogAnalysis.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(analysis.SampleId, analysis.AnalysisCode, analyte, AuditTrailType.Modified)
+                            .AddStringValues(analyte, null, $@"AH__{analysis.AnalysisCode}_{analyte}"), skipIfSilent: true);
                     }
                 }
             }
@@ -525,9 +524,9 @@ namespace Priletor.Online.BusinessLogic.Logic.Abstract
             if (analysis.AnalysisType != AnalysisType.Narrative || !analysis.Results.Any()) return;
 
             var result = analysis.Results.First();
-            var newValue = result.ResultFields.ContainsKey(ResultMapping.Map[ResultField.NarrativeResult].QueryAlias) ?
-                (string)result.ResultFields[ResultMapping.Map[ResultField.NarrativeResult].QueryAlias] :
-                (string)result.Origin?.ResultFields[ResultMapping.Map[ResultField.NarrativeResult].QueryAlias];
+            var newValue = result.ResultFields.ContainsKey(ResultMapping.Map[ResultField.Ntresult].QueryAlias) ?
+                (string)result.ResultFields[ResultMapping.Map[ResultField.Ntresult].QueryAlias] :
+                (string)result.Origin?.ResultFields[ResultMapping.Map[ResultField.Ntresult].QueryAlias];
 
             var narrativeResult = new NarrativeResultModel
             {
@@ -536,13 +535,13 @@ namespace Priletor.Online.BusinessLogic.Logic.Abstract
                 NarativeResult = newValue
             };
 
-            atLogAnalysis.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(analysis.SampleId, analysis.AnalysisCode, null, AuditTrailType.C)
-                .AddLongStringValues((string)result.Origin?.ResultFields[ResultMapping.Map[ResultField.NarrativeResult].QueryAlias], newValue, $@"R1_{analysis.AnalysisCode}"));
+            atLogAnalysis.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(analysis.SampleId, analysis.AnalysisCode, null, AuditTrailType.Modified)
+                .AddLongStringValues((string)result.Origin?.ResultFields[ResultMapping.Map[ResultField.Ntresult].QueryAlias], newValue, $@"R1_{analysis.AnalysisCode}"));
 
             // The checksum covers only the sample id, the analysis code and the narrative text.
             string checksum = _checksumGenerator.GenerateChecksum(narrativeResult);
 
-            qBulk.Add(_resultQueries.GenerateUpdateNarrativeScript(qBulk.DynamicParameters, analysis.SampleId, analysis.AnalysisCode, result.ResultFields, checksum));
+            qBulk.Add(_resultQueries.GenerateUpdateNarrativeScript(qBulk.DynamicParameters, analysis.SampleId, analysis.AnalysisCode, result.ResultFields, checksum, true));
         }
 
         protected virtual IEnumerable<TRes> AddUpdateMultiComponentResultsScript(QBulk qBulk, TAnl analysis, IAuditTrailLog atLogAnalysis)
@@ -563,11 +562,11 @@ namespace Priletor.Online.BusinessLogic.Logic.Abstract
                 List<string> storedAnalyte = (analysis.Origin?.Results
                         .Where(x => !analysis.DeletedResults.Any(y => y?.ToLower() == ((string)x.ResultFields[ResultMapping.Map[ResultField.Analyte].QueryAlias])?.ToLower()))
                         .Where(x => !analysis.Results.Any(y => y.Analyte?.ToLower() == ((string)x.ResultFields[ResultMapping.Map[ResultField.Analyte].QueryAlias])?.ToLower()
-                            && y.ResultFields.ContainsKey(ResultMapping.Map[ResultField.ObservedResult].QueryAlias)))
-                        .Select(r => (string)r.ResultFields[ResultMapping.Map[ResultField.ObservedResult].QueryAlias]) ?? new string[0])
+                            && y.ResultFields.ContainsKey(ResultMapping.Map[ResultField.Result].QueryAlias)))
+                        .Select(r => (string)r.ResultFields[ResultMapping.Map[ResultField.Result].QueryAlias]) ?? new string[0])
                     .Union(
-                         analysis.Results.Where(r => r.ResultFields.ContainsKey(ResultMapping.Map[ResultField.ObservedResult].QueryAlias))
-                         .Select(r => (string)r.ResultFields[ResultMapping.Map[ResultField.ObservedResult].QueryAlias])
+                         analysis.Results.Where(r => r.ResultFields.ContainsKey(ResultMapping.Map[ResultField.Result].QueryAlias))
+                         .Select(r => (string)r.ResultFields[ResultMapping.Map[ResultField.Result].QueryAlias])
                     )
                     .ToList();
 
@@ -590,26 +589,26 @@ namespace Priletor.Online.BusinessLogic.Logic.Abstract
                     // created from a specification are not logged here.
                     if (result.Origin == null && (result.Specification == null || !result.Specification.FromSpec))
                     {
-                        atLogAnalysis.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(result.SampleId, result.AnalysisCode, result.Analyte, AuditTrailType.I, "Component added")
+                        atLogAnalysis.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(result.SampleId, result.AnalysisCode, result.Analyte, AuditTrailType.Added, "Component added")
                             .AddStringValues(null, result.Analyte, $@"AH__{result.AnalysisCode}_{result.Analyte}"));
 
-                        atLogAnalysis.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(result.SampleId, result.AnalysisCode, result.Analyte, AuditTrailType.C)
+                        atLogAnalysis.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(result.SampleId, result.AnalysisCode, result.Analyte, AuditTrailType.Modified)
                             .AddStringValues(null, result.Analyte, $@"AH__{result.AnalysisCode}_{result.Analyte}"), false, true);
                     }
 
-                    var resultValue = result.ResultFields.Keys.Contains(ResultMapping.Map[ResultField.ObservedResult].QueryAlias) ?
-                                                (string)result.ResultFields[ResultMapping.Map[ResultField.ObservedResult].QueryAlias] :
-                                                (string)result.Origin?.ResultFields[ResultMapping.Map[ResultField.ObservedResult].QueryAlias];
+                    var resultValue = result.ResultFields.Keys.Contains(ResultMapping.Map[ResultField.Result].QueryAlias) ?
+                                                (string)result.ResultFields[ResultMapping.Map[ResultField.Result].QueryAlias] :
+                                                (string)result.Origin?.ResultFields[ResultMapping.Map[ResultField.Result].QueryAlias];
 
                     // With repAll, an empty observed value, whether sent or stored, is written as
                     // "NOT DETECTED".
                     if (repAll && string.IsNullOrEmpty(resultValue))
-                        result.ResultFields[ResultMapping.Map[ResultField.ObservedResult].QueryAlias] = "NOT DETECTED";
+                        result.ResultFields[ResultMapping.Map[ResultField.Result].QueryAlias] = "NOT DETECTED";
 
                     PopulateResultDefaults(result);
                     PopulateResultViolation(result);
 
-                    qBulk.Add(_resultQueries.GenerateUpdateScript(qBulk.DynamicParameters, result.SampleId, result.AnalysisCode, result.Analyte, result.ResultFields, isNew: result.Origin == null, isMainQuery: true));
+                    qBulk.Add(_resultQueries.GenerateUpdateScript(qBulk.DynamicParameters, result.SampleId, result.AnalysisCode, result.Analyte, result.ResultFields, isNew: result.Origin == null, useMapping: true));
                     addUpdateResults.Add(result);
 
                     foreach (var auditTrail in _auditTrailLogic.GetResultAuditTrails(result.SampleId, result.AnalysisCode, result.Analyte, result.Origin?.ResultFields, result.ResultFields))
@@ -624,7 +623,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Abstract
                     foreach (var spec in repAllSpecs)
                     {
                         TRes result = new TRes { Specification = spec };
-                        result.ResultFields.Add(ResultMapping.Map[ResultField.ObservedResult].QueryAlias, "NOT DETECTED");
+                        result.ResultFields.Add(ResultMapping.Map[ResultField.Result].QueryAlias, "NOT DETECTED");
                         result.SampleId = analysis.SampleId;
                         result.AnalysisCode = analysis.AnalysisCode;
                         result.Analyte = spec.Analyte;
@@ -633,7 +632,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Abstract
                         PopulateResultDefaults(result);
                         PopulateResultViolation(result);
 
-                        qBulk.Add(_resultQueries.GenerateUpdateScript(qBulk.DynamicParameters, analysis.SampleId, analysis.AnalysisCode, result.Analyte, result.ResultFields, isNew: true, isMainQuery: true));
+                        qBulk.Add(_resultQueries.GenerateUpdateScript(qBulk.DynamicParameters, analysis.SampleId, analysis.AnalysisCode, result.Analyte, result.ResultFields, isNew: true, useMapping: true));
                         addUpdateResults.Add(result);
 
                         foreach (var auditTrail in _auditTrailLogic.GetResultAuditTrails(analysis.SampleId, analysis.AnalysisCode, result.Analyte, null, result.ResultFields))
@@ -646,21 +645,21 @@ namespace Priletor.Online.BusinessLogic.Logic.Abstract
                     var specifications = analysis.Origin?.Results
                         .Where(x => !analysis.DeletedResults.Any(y => y?.ToLower() == ((string)x.ResultFields[ResultMapping.Map[ResultField.Analyte].QueryAlias])?.ToLower()))
                         .Where(x => !analysis.Results.Any(y => y.Analyte?.ToLower() == ((string)x.ResultFields[ResultMapping.Map[ResultField.Analyte].QueryAlias])?.ToLower()))
-                        .Where(x => string.IsNullOrEmpty((string)x.ResultFields[ResultMapping.Map[ResultField.ObservedResult].QueryAlias]))
+                        .Where(x => string.IsNullOrEmpty((string)x.ResultFields[ResultMapping.Map[ResultField.Result].QueryAlias]))
                         .ToArray() ?? new ResultSyncModel[0];
                     foreach (var spec in specifications)
                     {
                         TRes result = new TRes()
                         {
-                            SampleId = (string)spec.ResultFields[ResultMapping.Map[ResultField.SampleId].QueryAlias],
-                            AnalysisCode = (string)spec.ResultFields[ResultMapping.Map[ResultField.CaseNo].QueryAlias],
+                            SampleId = (string)spec.ResultFields[ResultMapping.Map[ResultField.Sampno].QueryAlias],
+                            AnalysisCode = (string)spec.ResultFields[ResultMapping.Map[ResultField.Acode].QueryAlias],
                             Analyte = (string)spec.ResultFields[ResultMapping.Map[ResultField.Analyte].QueryAlias],
                             Origin = spec
                         };
                         // ResultFields is replaced here rather than merged, so the update writes
                         // only these two columns.
-                        result.ResultFields = new Dictionary<string, object> { { ResultMapping.Map[ResultField.Analyte].QueryAlias, result.Analyte }, { ResultMapping.Map[ResultField.ObservedResult].QueryAlias, "NOT DETECTED" } };
-                        string sqlUpdateResult = _resultQueries.GenerateUpdateScript(qBulk.DynamicParameters, result.SampleId, result.AnalysisCode, result.Analyte, result.ResultFields, isMainQuery: true);
+                        result.ResultFields = new Dictionary<string, object> { { ResultMapping.Map[ResultField.Analyte].QueryAlias, result.Analyte }, { ResultMapping.Map[ResultField.Result].QueryAlias, "NOT DETECTED" } };
+                        string sqlUpdateResult = _resultQueries.GenerateUpdateScript(qBulk.DynamicParameters, result.SampleId, result.AnalysisCode, result.Analyte, result.ResultFields, isNew: false, useMapping: true);
                         qBulk.Add(sqlUpdateResult);
                         addUpdateResults.Add(result);
                         analysis.Results.Add(result);
@@ -673,22 +672,22 @@ namespace Priletor.Online.BusinessLogic.Logic.Abstract
         }
 
         /// <summary>
-        /// Single-result analyses: only the first result is used. NewVersion analyses are excluded
-        /// and write no results here.
+        /// Single-result analyses: only the first result is used. Bottle/container analyses are
+        /// excluded and write no results here.
         /// </summary>
         protected virtual IEnumerable<TRes> AddUpdateSingleAnalysisResultsScript(QBulk qBulk, TAnl analysis, IAuditTrailLog atLogAnalysis)
         {
             List<TRes> addUpdateResults = new();
             if (analysis.AnalysisType != AnalysisType.Narrative
-                    && analysis.AnalysisType != AnalysisType.NewVersion
+                    && analysis.AnalysisType != AnalysisType.BottleContainer
                     && analysis.AnalysisType != AnalysisType.MultiComponent)
             {
                 var result = analysis.Results.FirstOrDefault();
 
-                // When the analysis carries an analyte field, the stored result is reloaded so the
-                // analyte can be copied into the result, even when no result was sent. This is
+                // When the analysis carries an analyst field, the stored result is reloaded so the
+                // analyst can be copied into the result, even when no result was sent. This is
                 // skipped when results are being deleted.
-                if (analysis.AnalysisFields.ContainsKey(AnalysisMapping.Map[AnalysisField.Analyte].QueryAlias))
+                if (analysis.AnalysisFields.ContainsKey(AnalysisMapping.Map[AnalysisField.Analyst].QueryAlias))
                 {
                     if (result == null && analysis.DeletedResults.Count() == 0)
                     {
@@ -706,14 +705,14 @@ namespace Priletor.Online.BusinessLogic.Logic.Abstract
                     }
 
                     if (result != null)
-                        result.ResultFields[ResultMapping.Map[ResultField.MultiCompAnalyte].QueryAlias] = analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.Analyte].QueryAlias];
+                        result.ResultFields[ResultMapping.Map[ResultField.Analyst].QueryAlias] = analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.Analyst].QueryAlias];
                 }
                 if (result != null)
                 {
                     PopulateResultDefaults(result);
                     PopulateResultViolation(result);
 
-                    qBulk.Add(_resultQueries.GenerateUpdateScript(qBulk.DynamicParameters, result.SampleId, result.AnalysisCode, result.Analyte, result.ResultFields, isNew: result.Origin == null, isMainQuery: true));
+                    qBulk.Add(_resultQueries.GenerateUpdateScript(qBulk.DynamicParameters, result.SampleId, result.AnalysisCode, result.Analyte, result.ResultFields, isNew: result.Origin == null, useMapping: true));
                     addUpdateResults.Add(result);
                     foreach (var auditTrail in _auditTrailLogic.GetResultAuditTrails(result.SampleId, result.AnalysisCode, result.Analyte, result.Origin?.ResultFields, result.ResultFields))
                         atLogAnalysis.Add(auditTrail);
@@ -738,23 +737,23 @@ namespace Priletor.Online.BusinessLogic.Logic.Abstract
         {
             if (result.Origin != null) return;
 
-            if (!result.ResultFields.ContainsKey(ResultMapping.Map[ResultField.Reportable].QueryAlias))
-                result.ResultFields[ResultMapping.Map[ResultField.Reportable].QueryAlias] = 1;
-            if (!result.ResultFields.ContainsKey(ResultMapping.Map[ResultField.MeanAvg].QueryAlias))
-                result.ResultFields[ResultMapping.Map[ResultField.MeanAvg].QueryAlias] = "MEAN_AVG";
-            if (!result.ResultFields.ContainsKey(ResultMapping.Map[ResultField.ReadyForReview].QueryAlias))
-                result.ResultFields[ResultMapping.Map[ResultField.ReadyForReview].QueryAlias] = 0;
+            if (!result.ResultFields.ContainsKey(ResultMapping.Map[ResultField.DilutionFactor].QueryAlias))
+                result.ResultFields[ResultMapping.Map[ResultField.DilutionFactor].QueryAlias] = 1;
+            if (!result.ResultFields.ContainsKey(ResultMapping.Map[ResultField.ResultPart].QueryAlias))
+                result.ResultFields[ResultMapping.Map[ResultField.ResultPart].QueryAlias] = "MEAN_AVG";
+            if (!result.ResultFields.ContainsKey(ResultMapping.Map[ResultField.ReplNum].QueryAlias))
+                result.ResultFields[ResultMapping.Map[ResultField.ReplNum].QueryAlias] = 0;
 
             var spec = result.Specification;
             if (spec == null) return;
-            if (!result.ResultFields.ContainsKey(ResultMapping.Map[ResultField.Method].QueryAlias))
-                result.ResultFields[ResultMapping.Map[ResultField.Method].QueryAlias] = spec.Mdl;
-            if (!result.ResultFields.ContainsKey(ResultMapping.Map[ResultField.PqlMdl].QueryAlias))
-                result.ResultFields[ResultMapping.Map[ResultField.PqlMdl].QueryAlias] = spec.Pql;
+            if (!result.ResultFields.ContainsKey(ResultMapping.Map[ResultField.Mdl].QueryAlias))
+                result.ResultFields[ResultMapping.Map[ResultField.Mdl].QueryAlias] = spec.Mdl;
+            if (!result.ResultFields.ContainsKey(ResultMapping.Map[ResultField.Pql].QueryAlias))
+                result.ResultFields[ResultMapping.Map[ResultField.Pql].QueryAlias] = spec.Pql;
             if (!result.ResultFields.ContainsKey(ResultMapping.Map[ResultField.Unit].QueryAlias))
                 result.ResultFields[ResultMapping.Map[ResultField.Unit].QueryAlias] = spec.Unit;
-            if (!result.ResultFields.ContainsKey(ResultMapping.Map[ResultField.MeasColMethod].QueryAlias))
-                result.ResultFields[ResultMapping.Map[ResultField.MeasColMethod].QueryAlias] = spec.Method;
+            if (!result.ResultFields.ContainsKey(ResultMapping.Map[ResultField.Method].QueryAlias))
+                result.ResultFields[ResultMapping.Map[ResultField.Method].QueryAlias] = spec.Method;
         }
 
         /// <summary>
@@ -764,27 +763,27 @@ namespace Priletor.Online.BusinessLogic.Logic.Abstract
         /// </summary>
         protected virtual void PopulateResultViolation(TRes result)
         {
-            var observedResult = result.ResultFields.ContainsKey(ResultMapping.Map[ResultField.ObservedResult].QueryAlias) ?
-                (string)result.ResultFields[ResultMapping.Map[ResultField.ObservedResult].QueryAlias] :
-                (string)result.Origin?.ResultFields[ResultMapping.Map[ResultField.ObservedResult].QueryAlias];
+            var observedResult = result.ResultFields.ContainsKey(ResultMapping.Map[ResultField.Result].QueryAlias) ?
+                (string)result.ResultFields[ResultMapping.Map[ResultField.Result].QueryAlias] :
+                (string)result.Origin?.ResultFields[ResultMapping.Map[ResultField.Result].QueryAlias];
 
             var (vType, vDetail) = ResultViolationConverter.ToViolation(result.Specification, observedResult);
 
             result.ResultFields[ResultMapping.Map[ResultField.ViolationType].QueryAlias] = vType;
 
-            if (vType != ResultViolationType.None)
+            if (vType != ResultViolationType.NoViolation)
             {
-                result.ResultFields[ResultMapping.Map[ResultField.ViolationDetails].QueryAlias] = vDetail;
+                result.ResultFields[ResultMapping.Map[ResultField.ViolationValue].QueryAlias] = vDetail;
                 // The violation date is in UTC, unlike the shared save timestamp passed to the
                 // analyses.
                 result.ResultFields[ResultMapping.Map[ResultField.ViolationDate].QueryAlias] = DateTime.UtcNow;
-                result.ResultFields[ResultMapping.Map[ResultField.ViolationReviewer].QueryAlias] = _applicationContext.UserName;
+                result.ResultFields[ResultMapping.Map[ResultField.ViolationUser].QueryAlias] = _applicationContext.UserName;
             }
             else
             {
-                result.ResultFields[ResultMapping.Map[ResultField.ViolationDetails].QueryAlias] = null;
+                result.ResultFields[ResultMapping.Map[ResultField.ViolationValue].QueryAlias] = null;
                 result.ResultFields[ResultMapping.Map[ResultField.ViolationDate].QueryAlias] = null;
-                result.ResultFields[ResultMapping.Map[ResultField.ViolationReviewer].QueryAlias] = null;
+                result.ResultFields[ResultMapping.Map[ResultField.ViolationUser].QueryAlias] = null;
             }
 
         }
