@@ -1,6 +1,5 @@
 using Priletor.Online.BusinessLogic.Logic.Abstract;
 using Priletor.Online.Common.Enums;
-using Priletor.Online.Common.Enums.MetadataConfig;
 using Priletor.Online.Common.FieldMaps;
 using Priletor.Online.Common.Utils;
 using Priletor.Online.DirectQuery.DirectQueries.Abstract;

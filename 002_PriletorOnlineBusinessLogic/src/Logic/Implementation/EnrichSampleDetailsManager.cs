@@ -86,15 +86,15 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                     {
                         // The privilege must be present and have Value true. A user holding this
                         // privilege may enter any method reference.
-                        if(privileges.Any(x => x.Value && x.Name == Privilege.ALLOW_CHOOSE_METHOD_REFERENCE.ToString()))
+                        if(privileges.Any(x => x.Value && x.Name == Privilege.METHODREFEDIT.ToString()))
                         {
                             a.IsMethodRefCorrect = true;
                         }
                         else
                         {
-                            if (a.AnalysisFields.ContainsKey(AnalysisMapping.Map[AnalysisField.ANALYSIS_METHOD_REFERENCE].WebName))
+                            if (a.AnalysisFields.ContainsKey(AnalysisMapping.Map[AnalysisField.ResultMethod].WebName))
                             {
-                                var methodRef = (string)a.AnalysisFields[AnalysisMapping.Map[AnalysisField.ANALYSIS_METHOD_REFERENCE].WebName];
+                                var methodRef = (string)a.AnalysisFields[AnalysisMapping.Map[AnalysisField.ResultMethod].WebName];
                                 // An empty or null reference counts as correct; only a non-empty
                                 // value missing from the METHOD_REFERENCE picklist is flagged.
                                 a.IsMethodRefCorrect = string.IsNullOrEmpty(methodRef) || methodReferences.Contains(methodRef);
@@ -113,9 +113,9 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                         if (a.Origin is null)
                         {
                             foreach(var field in new List<string> { 
-                                AnalysisMapping.Map[AnalysisField.START_DATE_VALUE].QueryAlias, 
-                                AnalysisMapping.Map[AnalysisField.END_DATE_VALUE].QueryAlias, 
-                                AnalysisMapping.Map[AnalysisField.ESTIMATED_COMPLETION_DATE].QueryAlias })
+                                AnalysisMapping.Map[AnalysisField.StartDate].QueryAlias, 
+                                AnalysisMapping.Map[AnalysisField.EndDate].QueryAlias, 
+                                AnalysisMapping.Map[AnalysisField.Aduedate].QueryAlias })
                             {
                                 if (!a.AnalysisFields.ContainsKey(field))
                                 {
@@ -130,7 +130,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                 // lookup.
                 if (sample.MailListsDiff?.Added?.Any() == true)
                 {
-                    var mailExisted = await _mailLogic.GetAsync(sample.SampleId, ObjectTypes.SAMPLE);
+                    var mailExisted = await _mailLogic.GetAsync(sample.SampleId, "SAMPLE");
 
                     // Drops additions already attached to the sample, matched on MlReference,
                     // ObjNumb and ObjectId together. Duplicates inside Added are left as they are.
@@ -162,7 +162,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                 {
                     foreach (var item in sample.AttachmentsDiff.Removed)
                     {
-                        var removed = await _fileLogic.GetFileDescriptionAsync(sample.SampleId, ObjectTypes.SAMPLE, item.ObjNumb);
+                        var removed = await _fileLogic.GetFileDescriptionAsync(sample.SampleId, "SAMPLE", item.ObjNumb);
 
                         if (removed is not null)
                         {

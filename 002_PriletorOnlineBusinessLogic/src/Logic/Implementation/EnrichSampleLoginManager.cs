@@ -113,7 +113,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
             // Blind replicate admins skip the lookup, because the loop below marks all of their
             // method references as correct anyway.
-            if (!privileges.Any(x => x.Value && x.Name == Privilege.BLIND_REPLICATE_ADMIN.ToString()))
+            if (!privileges.Any(x => x.Value && x.Name == Privilege.METHODREFEDIT.ToString()))
             {
                 // Take equals the number of distinct analysis codes, so one page can hold every
                 // requested analysis. With no analyses, Take is 0.
@@ -139,26 +139,26 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
             {
                 foreach (LoginAnalysisModel analysis in sample.Analyses)
                 {
-                    if (privileges.Any(x => x.Value && x.Name == Privilege.BLIND_REPLICATE_ADMIN.ToString()))
+                    if (privileges.Any(x => x.Value && x.Name == Privilege.METHODREFEDIT.ToString()))
                     {
                         analysis.IsMethodRefCorrect = true;
                     }
-                    else if (analysis.AnalysisFields.ContainsKey(AnalysisMapping.Map[AnalysisField.METHOD_REF].WebName))
+                    else if (analysis.AnalysisFields.ContainsKey(AnalysisMapping.Map[AnalysisField.ResultMethod].WebName))
                     {
                         // The stored analysis row is the fallback: a method reference counts as
                         // correct when it matches the value saved on that analysis, even if it is
                         // not in the METHOD_REFERENCE pick list.
                         SampleLoginAnalysisModel analysisFromDb = availableAnalyses.FirstOrDefault(x =>
-                            x.AnalysisFields?[AnalysesFields.ANALYSIS_CODE.GetTitle()]?.ToString() ==
+                            x.AnalysisFields?[AnalysesFields.Code.GetTitle()]?.ToString() ==
                             analysis.AnalysisCode);
-                        string methodRef = (string)analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.METHOD_REF].WebName];
+                        string methodRef = (string)analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.ResultMethod].WebName];
                         // An empty reference is accepted. Otherwise it must be in the pick list or
                         // equal the stored value. For example, "M-2" passes if the stored row has
                         // "M-2", even if the pick list lacks it.
                         analysis.IsMethodRefCorrect = string.IsNullOrEmpty(methodRef)
                                                       || methodReferences.Contains(methodRef)
                                                       || analysisFromDb?
-                                                          .AnalysisFields?[AnalysesFields.METHOD_REF.GetTitle()]?.ToString() ==
+                                                          .AnalysisFields?[AnalysesFields.MethodReference.GetTitle()]?.ToString() ==
                                                       methodRef;
                     }
                     else
@@ -228,11 +228,11 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
             if (analysisBaseModel != null
                 && analysis.AnalysisFields.ContainsKey(
-                    AnalysisMapping.Map[AnalysisField.CPRICE].QueryAlias))
+                    AnalysisMapping.Map[AnalysisField.Price].QueryAlias))
             {
                 double enteredPrice;
                 if (!double.TryParse(
-                        analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.CPRICE].QueryAlias].ToString(),
+                        analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.Price].QueryAlias].ToString(),
                         out enteredPrice))
                 {
                     return;
@@ -244,13 +244,13 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                 {
                     // A missing client, discount field or unparsable value stops the method and
                     // leaves the entered price unchanged.
-                    if (!sample.SampleFields.ContainsKey(SampleMapping.Map[SampleField.CLIENTID].QueryAlias))
+                    if (!sample.SampleFields.ContainsKey(SampleMapping.Map[SampleField.PriceList].QueryAlias))
                     {
                         return;
                     }
 
                     IEnumerable<SpecialPriceListModel> clientPrices = await _pricingQueries.GetPriceListsAsync(new[]
-                    {sample.SampleFields[SampleMapping.Map[SampleField.CLIENTID].QueryAlias]?.ToString()});
+                    {sample.SampleFields[SampleMapping.Map[SampleField.PriceList].QueryAlias]?.ToString()});
 
                     // The first client price-list entry whose ACode equals the analysis code is
                     // used. The comparison is case-sensitive.
@@ -260,14 +260,14 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
                     if (clientPriceForAnalysis != null)
                     {
-                        if (!sample.SampleFields.ContainsKey(SampleMapping.Map[SampleField.DISCNT].QueryAlias))
+                        if (!sample.SampleFields.ContainsKey(SampleMapping.Map[SampleField.Billrate].QueryAlias))
                         {
                             return;
                         }
 
                         double discount;
                         if (!double.TryParse(
-                                sample.SampleFields[SampleMapping.Map[SampleField.DISCNT].QueryAlias].ToString(),
+                                sample.SampleFields[SampleMapping.Map[SampleField.Billrate].QueryAlias].ToString(),
                                 out discount))
                         {
                             return;
@@ -284,7 +284,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                         analysisPrice = analysisBaseModel?.AnalysisAprice ?? 0;
                     }
 
-                    analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.CPRICE].QueryAlias] = analysisPrice;
+                    analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.Price].QueryAlias] = analysisPrice;
                 }
             }
         }
@@ -339,8 +339,8 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
             {
                 LoginPriority = (int?)await _configurationLogic.GetOptionValue("LOGIN_PRIORITY"),
                 LoginInitialStatus = (string)await _configurationLogic.GetOptionValue("LOGIN_INITIAL_STATUS"),
-                LoginDepartment = (string)await _configurationLogic.GetOptionValue(SettingsType.LOGIN_DEPARTMENT),
-                ElimsLoginDepartmentField = (string)await _configurationLogic.GetOptionValue(SettingsType.ELIMS_LOGIN_DEPARTMENT_FIELD)
+                LoginDepartment = (string)await _configurationLogic.GetOptionValue(SettingsType.LoginDept),
+                ElimsLoginDepartmentField = (string)await _configurationLogic.GetOptionValue(SettingsType.ElimsLoginDeptField)
             };
 
             foreach (LoginSampleModel sample in model.Samples)

@@ -7,7 +7,6 @@ using Priletor.Online.BusinessLogic.Converters;
 using Priletor.Online.BusinessLogic.Extensions;
 using Priletor.Online.BusinessLogic.Logic.Abstract;
 using Priletor.Online.Common.Enums;
-using Priletor.Online.Common.Extensions;
 using Priletor.Online.Common.FieldMaps;
 using Priletor.Online.Common.Paging;
 using Priletor.Online.Common.Utils;
@@ -111,7 +110,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                 RichesBag.Analytes[analysisCode] = await _analyteQueries.GetComponentNames(string.Empty, analysisCode);
             }
 
-            var sampleSettings = await _systemManagerQueries.GetOptionValueAsync(SettingsType.SaveSampleSpecs.GetTitle());
+            var sampleSettings = await _systemManagerQueries.GetOptionValueAsync(SettingsType.SaveSampSpecs.GetTitle());
             // A missing setting counts as off, so default sample specifications are then not
             // loaded.
             _saveSampSpecs = sampleSettings?.SYSMGRBVAL ?? false;
@@ -153,18 +152,18 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                 // These are the analyses that may receive a default result: qualified or
                 // referenced, and with no results yet.
                 var analysesFromSamples = samples.SelectMany(x => x.Analyses).Where(x =>
-                    (x.AnalysisCode.ToAnalysisType() == AnalysisType.Qualified ||
-                    x.AnalysisCode.ToAnalysisType() == AnalysisType.Referenced) &&
+                    (x.AnalysisCode.ToAnalysisType() == AnalysisType.SingleAnalysis ||
+                    x.AnalysisCode.ToAnalysisType() == AnalysisType.Narrative) &&
                     (x.Results == null || !x.Results.Any())).ToList();
                 var analysesCodes = analysesFromSamples.Select(x => x.AnalysisCode).Distinct();
 
                 var analysesListData = (await _analysesListQueries.GetAnalysisListDataByCodesAsync(analysesCodes,
-                    new[] { AnlListField.ANALYTE, AnlListField.CALL_UP_POINT })).ToDictionary(
-                    y => y[AnlListMapping.Map[AnlListField.ANALYSIS_CODE].QueryAlias].ToString(),
+                    new[] { AnlListField.Aname, AnlListField.Defaultresult })).ToDictionary(
+                    y => y[AnlListMapping.Map[AnlListField.Acode].QueryAlias].ToString(),
                     z => new
                     {
-                        Result = z[AnlListMapping.Map[AnlListField.CALL_UP_POINT].QueryAlias]?.ToString(),
-                        Analyte = z[AnlListMapping.Map[AnlListField.ANALYTE].QueryAlias]?.ToString()
+                        Result = z[AnlListMapping.Map[AnlListField.Defaultresult].QueryAlias]?.ToString(),
+                        Analyte = z[AnlListMapping.Map[AnlListField.Aname].QueryAlias]?.ToString()
                     });
 
                 var referenceResults = await _resultQueries.GetNarrativeText(analysesCodes);
@@ -174,20 +173,20 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                     // Matching is by sample id and ignores case, so stored ids that differ only in
                     // case are still found.
                     var origin = samplesOrigins.FirstOrDefault(s =>
-                        s.GetSampleId(FieldMapType.Qualified)?.ToLower() == sample.SampleId.ToLower());
+                        s.GetSampleId(FieldMapType.QueryAlias)?.ToLower() == sample.SampleId.ToLower());
 
                     foreach (var analysis in sample.Analyses)
                     {
                         // Default results are added only to analyses that are not yet stored under
                         // this sample, so stored analyses keep their own results.
                         if (origin == null ||
-                            origin.Analyses.FirstOrDefault(a => a.GetAnalysisId(FieldMapType.Qualified)?.ToLower() ==
+                            origin.Analyses.FirstOrDefault(a => a.GetAnalysisId(FieldMapType.QueryAlias)?.ToLower() ==
                             analysis.AnalysisCode.ToLower()) == null)
                         {
                             var analysisType = analysis.AnalysisCode.ToAnalysisType();
 
-                            if (analysisType == AnalysisType.Qualified ||
-                                analysisType == AnalysisType.Referenced)
+                            if (analysisType == AnalysisType.SingleAnalysis ||
+                                analysisType == AnalysisType.Narrative)
                             {
                                 if (analysis.Results == null || !analysis.Results.Any())
                                 {
@@ -195,10 +194,10 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                                     // list's call-up point, and referenced ones take the narrative
                                     // text; analysesListData holds every code here because it was
                                     // built from this same filter.
-                                    var autoResult = analysisType == AnalysisType.Qualified
+                                    var autoResult = analysisType == AnalysisType.SingleAnalysis
                                         ? analysesListData[analysis.AnalysisCode].Result
                                         : (string)referenceResults
-                                            .FirstOrDefault(x => (string)x[ResultMapping.Map[ResultField.ANALYSIS_CODE].QueryAlias] == analysis.AnalysisCode)?[ResultMapping.Map[ResultField.ResultNarrativeText].QueryAlias];
+                                            .FirstOrDefault(x => (string)x[ResultMapping.Map[ResultField.Acode].QueryAlias] == analysis.AnalysisCode)?[ResultMapping.Map[ResultField.Ntresult].QueryAlias];
 
                                     if (!string.IsNullOrEmpty(autoResult))
                                     {
@@ -206,7 +205,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                                         // reported and given one result flagged as added from
                                         // default, so an empty default leaves the analysis
                                         // untouched.
-                                        analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.ANLYS_STATUS].QueryAlias] = AnalysisStatus.Reported;
+                                        analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.Astatus].QueryAlias] = AnalysisStatus.Predefined;
                                         analysis.Results = new List<TRes>
                                         {
                                             new TRes
@@ -218,9 +217,9 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                                                 AutomaticallyAddedFromDefault = true,
                                                 ResultFields = new Dictionary<string, object>
                                                 {
-                                                    { (analysisType == AnalysisType.Referenced ?
-                                                        ResultMapping.Map[ResultField.ResultNarrativeText] :
-                                                        ResultMapping.Map[ResultField.ResultTextFields]).QueryAlias, autoResult }
+                                                    { (analysisType == AnalysisType.Narrative ?
+                                                        ResultMapping.Map[ResultField.Ntresult] :
+                                                        ResultMapping.Map[ResultField.Result]).QueryAlias, autoResult }
                                                 }
                                             }
                                         };
@@ -273,7 +272,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                     }
 
                     sample.Origin = samplesOrigins.FirstOrDefault(x =>
-                       ((string)x.SampleFields[SampleMapping.Map[SampleField.SampleId].QueryAlias])?.ToLower() == sample.SampleId.ToLower());
+                       ((string)x.SampleFields[SampleMapping.Map[SampleField.Sampno].QueryAlias])?.ToLower() == sample.SampleId.ToLower());
 
                     sample.AccessRightsAndPermissions = accessRightsNoNulls.Where(x => x.SampleId?.ToLower() == sample.SampleId.ToLower()).ToArray();
 
@@ -302,8 +301,8 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                     foreach (var analysis in sample.Analyses)
                     {
 
-                        // Origin analyses are matched on the method code field, ignoring case.
-                        var originAnalysis = sample.Origin?.Analyses.FirstOrDefault(x => ((string)x.AnalysisFields[AnalysisMapping.Map[AnalysisField.AMETHCODE].QueryAlias])?.ToLower() == analysis.AnalysisCode.ToLower());
+                        // Origin analyses are matched on the analysis code field, ignoring case.
+                        var originAnalysis = sample.Origin?.Analyses.FirstOrDefault(x => ((string)x.AnalysisFields[AnalysisMapping.Map[AnalysisField.Acode].QueryAlias])?.ToLower() == analysis.AnalysisCode.ToLower());
                         await EnrichTotalAnalysisModel(sample, analysis, originAnalysis);
                     }
 
@@ -399,17 +398,17 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
             }
         }
         /// <summary>
-        /// Adds the stored analyses that the incoming sample lacks, matching on method code without
+        /// Adds the stored analyses that the incoming sample lacks, matching on analysis code without
         /// case, so the sample shows its full stored set. Expects sample.Origin to be set.
         /// </summary>
         public virtual async Task MatchEachOriginalAnalysis(TSmp sample)
         {
             var analysesSync = sample.Origin.Analyses.Where(o => !sample.Analyses.Any(a =>
-            ((string)o.AnalysisFields[AnalysisMapping.Map[AnalysisField.AMETHCODE].QueryAlias])?.ToLower() == a.AnalysisCode.ToLower()));
+            ((string)o.AnalysisFields[AnalysisMapping.Map[AnalysisField.Acode].QueryAlias])?.ToLower() == a.AnalysisCode.ToLower()));
 
             if (analysesSync.Any())
             {
-                var analysisIds = analysesSync.Select(a => (string)a.AnalysisFields[AnalysisMapping.Map[AnalysisField.AMETHCODE].QueryAlias]);
+                var analysisIds = analysesSync.Select(a => (string)a.AnalysisFields[AnalysisMapping.Map[AnalysisField.Acode].QueryAlias]);
                 var accesses = await _accessRightLogic.GetSamplesAnalysesAccessRights(new[] { sample.SampleId }, analysisIds);
 
                 var accessArr = accesses.ToArray();
@@ -425,7 +424,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
             {
                 var missedAnalysis = new TAnl
                 {
-                    AnalysisCode = (string)analysisSync.AnalysisFields[AnalysisMapping.Map[AnalysisField.AMETHCODE].QueryAlias]
+                    AnalysisCode = (string)analysisSync.AnalysisFields[AnalysisMapping.Map[AnalysisField.Acode].QueryAlias]
                 };
 
                 await EnrichTotalAnalysisModel(sample, missedAnalysis, analysisSync);
@@ -495,7 +494,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                && analysis.AnalysisType != AnalysisType.MultiComponent)
                     {
                         result.Origin = analysis.Origin?.Results.FirstOrDefault(x =>
-                            ((string)x.ResultFields[ResultMapping.Map[ResultField.ANALYSIS_CODE].QueryAlias])?.ToLower() ==
+                            ((string)x.ResultFields[ResultMapping.Map[ResultField.Acode].QueryAlias])?.ToLower() ==
                             analysis.AnalysisCode.ToLower());
 
                         if (result.Origin == null)
@@ -504,19 +503,19 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                         }
                         else
                         {
-                            result.Analyte = (string)result.Origin.ResultFields[ResultMapping.Map[ResultField.ANALYTE].QueryAlias];
+                            result.Analyte = (string)result.Origin.ResultFields[ResultMapping.Map[ResultField.Analyte].QueryAlias];
                         }
                     }
                     else
                     {
                         result.Origin = analysis.Origin?.Results.FirstOrDefault(x =>
-                            ((string)x.ResultFields[ResultMapping.Map[ResultField.ANALYTE].QueryAlias])?.ToLower() == result.Analyte?.ToLower());
+                            ((string)x.ResultFields[ResultMapping.Map[ResultField.Analyte].QueryAlias])?.ToLower() == result.Analyte?.ToLower());
                     }
 
                     result.Specification = analysis.Specifications.FirstOrDefault(x =>
                         x.Analyte?.ToLower() == result.Analyte?.ToLower());
 
-                if (result.AnalysisCode.ToAnalysisType() == AnalysisType.Qualified)
+                if (result.AnalysisCode.ToAnalysisType() == AnalysisType.SingleAnalysis)
                 {
                     // Each qualified result queries its pick list type on its own, and a missing
                     // type gives empty pick lists.
@@ -536,9 +535,9 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
             IEnumerable<PrivilegeModel> currentUserPrivileges = null;
 
             var hasMethodReference =
-                analysis.AnalysisFields.ContainsKey(AnalysisMapping.Map[AnalysisField.ANLYS_METHOD_REFERENCE].QueryAlias);
+                analysis.AnalysisFields.ContainsKey(AnalysisMapping.Map[AnalysisField.ResultMethod].QueryAlias);
 
-            var methodReference = hasMethodReference ? analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.ANLYS_METHOD_REFERENCE].QueryAlias]?.ToString() : null;
+            var methodReference = hasMethodReference ? analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.ResultMethod].QueryAlias]?.ToString() : null;
 
             // A method reference outside the pick list is allowed only for users who may change
             // other users' logins. Privileges are fetched at most once and reused for the results
@@ -549,38 +548,38 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
             {
                 currentUserPrivileges = await _privilegeLogic.GetPrivilegesForCurrentUser();
 
-                analysis.IsMethodRefCorrect = currentUserPrivileges.Any(x => x.Value && x.Name == Privilege.CanChangeOtherUsersLogin.ToString());
+                analysis.IsMethodRefCorrect = currentUserPrivileges.Any(x => x.Value && x.Name == Privilege.METHODREFEDIT.ToString());
             }
 
             foreach (var result in analysis.Results)
             {
-                if (result.ResultFields.ContainsKey(ResultMapping.Map[ResultField.RESULT_METH_REF].QueryAlias) &&
+                if (result.ResultFields.ContainsKey(ResultMapping.Map[ResultField.Method].QueryAlias) &&
                     !methodRefPicklist.Contains(
-                        result.ResultFields[ResultMapping.Map[ResultField.RESULT_METH_REF].QueryAlias]))
+                        result.ResultFields[ResultMapping.Map[ResultField.Method].QueryAlias]))
                 {
-                    var resultMethodReference = result.ResultFields[ResultMapping.Map[ResultField.RESULT_METH_REF].QueryAlias]?.ToString();
+                    var resultMethodReference = result.ResultFields[ResultMapping.Map[ResultField.Method].QueryAlias]?.ToString();
                     if (!String.IsNullOrEmpty(resultMethodReference))
                     {
                         currentUserPrivileges ??= await _privilegeLogic.GetPrivilegesForCurrentUser();
 
-                        result.IsMethodRefCorrect = currentUserPrivileges.Any(x => x.Value && x.Name == Privilege.CanChangeOtherUsersLogin.ToString());
+                        result.IsMethodRefCorrect = currentUserPrivileges.Any(x => x.Value && x.Name == Privilege.METHODREFEDIT.ToString());
                     }
                 }
             }
 
-            var hasAnalyst = analysis.AnalysisFields.ContainsKey(AnalysisMapping.Map[AnalysisField.ANLYS_PERSON_RUN_LOGIN].QueryAlias);
+            var hasAnalyst = analysis.AnalysisFields.ContainsKey(AnalysisMapping.Map[AnalysisField.AssignAnl].QueryAlias);
 
             // When the field is absent from the incoming analysis, the stored value is used, so a
             // stored analyst is still checked.
             var analyst = hasAnalyst
-                ? analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.ANLYS_PERSON_RUN_LOGIN].QueryAlias]?.ToString()
-                : originAnalysis?.AnalysisFields[AnalysisMapping.Map[AnalysisField.ANLYS_PERSON_RUN_LOGIN].QueryAlias]?.ToString();
+                ? analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.AssignAnl].QueryAlias]?.ToString()
+                : originAnalysis?.AnalysisFields[AnalysisMapping.Map[AnalysisField.AssignAnl].QueryAlias]?.ToString();
 
-            var hasInstrument = analysis.AnalysisFields.ContainsKey(AnalysisMapping.Map[AnalysisField.AlbInst].QueryAlias);
+            var hasInstrument = analysis.AnalysisFields.ContainsKey(AnalysisMapping.Map[AnalysisField.AssignInst].QueryAlias);
 
             var instrument = hasInstrument
-                ? analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.AlbInst].QueryAlias]?.ToString()
-                : originAnalysis?.AnalysisFields[AnalysisMapping.Map[AnalysisField.AlbInst].QueryAlias]?.ToString();
+                ? analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.AssignInst].QueryAlias]?.ToString()
+                : originAnalysis?.AnalysisFields[AnalysisMapping.Map[AnalysisField.AssignInst].QueryAlias]?.ToString();
 
 
             // The analyst must match the training rules for this method reference; Take = 1 is
@@ -638,10 +637,10 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
             // An existing price on the incoming analysis or on its stored copy is kept and never
             // recalculated.
-            if ((analysis.AnalysisFields.ContainsKey(AnalysisMapping.Map[AnalysisField.APRICE].QueryAlias) &&
-                analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.APRICE].QueryAlias] != null) ||
-                ((analysis.Origin?.AnalysisFields.ContainsKey(AnalysisMapping.Map[AnalysisField.APRICE].QueryAlias) ?? false)
-                    ? analysis.Origin?.AnalysisFields[AnalysisMapping.Map[AnalysisField.APRICE].QueryAlias]
+            if ((analysis.AnalysisFields.ContainsKey(AnalysisMapping.Map[AnalysisField.Price].QueryAlias) &&
+                analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.Price].QueryAlias] != null) ||
+                ((analysis.Origin?.AnalysisFields.ContainsKey(AnalysisMapping.Map[AnalysisField.Price].QueryAlias) ?? false)
+                    ? analysis.Origin?.AnalysisFields[AnalysisMapping.Map[AnalysisField.Price].QueryAlias]
                     : null) != null)
             {
                 return;
@@ -663,7 +662,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                 apriceValue = apriceFromAnalysis.FirstOrDefault()?.AnalysisAprice ?? 0;
             }
 
-            analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.APRICE].QueryAlias] = apriceValue;
+            analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.Price].QueryAlias] = apriceValue;
         }
 
         private async Task<SpecifiedPickListModel> PopulatePickList(string pickListType)
@@ -698,7 +697,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
             var sampleFields = await _sampleQueries.GetSampleFields(false);
 
-            return SampleConverter.ToSampleSyncModel(samplesOriginsRaw, analysesOriginRaw, sampleFields, FieldMapType.Qualified);
+            return Converters.SampleConverter.ToSampleSyncModel(samplesOriginsRaw, analysesOriginRaw, sampleFields, FieldMapType.QueryAlias);
         }
     }
 }

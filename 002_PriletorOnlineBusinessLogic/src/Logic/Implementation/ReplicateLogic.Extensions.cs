@@ -28,54 +28,54 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
             var resultModel = new Dictionary<string, object>();
             var analysisModel = new Dictionary<string, object>();
 
-            resultModel.Add(ResultEditableField.ANALYTE.GetTitle(), modelData.Analyte);
-            resultModel[ResultEditableField.VALUE.GetTitle()] = activeData.Result;
-            resultModel[ResultEditableField.MDL.GetTitle()] = activeData.MDL;
-            resultModel[ResultEditableField.DILUTION_FACTOR.GetTitle()] = activeData.DilutionFactor;
-            resultModel[ResultEditableField.ANALYST.GetTitle()] = activeData.Analyst;
-            // The QC type is excluded from updating the analysis entry user.
-            if (modelData.AnalysisCode.ToAnalysisType() != AnalysisType.QC)
+            resultModel.Add(ResultEditableField.Analyte.GetTitle(), modelData.Analyte);
+            resultModel[ResultEditableField.Result.GetTitle()] = activeData.Result;
+            resultModel[ResultEditableField.Mdl.GetTitle()] = activeData.MDL;
+            resultModel[ResultEditableField.DilutionFactor.GetTitle()] = activeData.DilutionFactor;
+            resultModel[ResultEditableField.Analyst.GetTitle()] = activeData.Analyst;
+            // The multi-component type is excluded from updating the analysis entry user.
+            if (modelData.AnalysisCode.ToAnalysisType() != AnalysisType.MultiComponent)
             {
-                analysisModel[AnalysisEditableField.ENTRY_BY.GetTitle()] = activeData.Analyst;
+                analysisModel[AnalysisEditableField.Analyst.GetTitle()] = activeData.Analyst;
             }
 
-            resultModel[ResultEditableField.VIOLATION_TYPE.GetTitle()] = (int)activeData.ViolationType;
-            resultModel[ResultEditableField.VIOLATION_USERNAME.GetTitle()] = activeData.ViolationType == ResultViolationType.NoViolation ? null : _applicationContext.UserName;
-            resultModel[ResultEditableField.VIOLATION_VALUE.GetTitle()] = activeData.ViolationType == ResultViolationType.NoViolation ? null : activeData.ViolationValue;
-            resultModel[ResultEditableField.VIOLATION_DATE.GetTitle()] = activeData.ViolationType == ResultViolationType.NoViolation ? null : (System.DateTime?)System.DateTime.UtcNow;
+            resultModel[ResultEditableField.ViolationType.GetTitle()] = (int)activeData.ViolationType;
+            resultModel[ResultEditableField.ViolationUser.GetTitle()] = activeData.ViolationType == ResultViolationType.NoViolation ? null : _applicationContext.UserName;
+            resultModel[ResultEditableField.ViolationValue.GetTitle()] = activeData.ViolationType == ResultViolationType.NoViolation ? null : activeData.ViolationValue;
+            resultModel[ResultEditableField.ViolationDate.GetTitle()] = activeData.ViolationType == ResultViolationType.NoViolation ? null : (System.DateTime?)System.DateTime.UtcNow;
 
-            resultModel[ResultEditableField.DATE.GetTitle()] = activeData.Date;
-            resultModel[ResultEditableField.ENTRY_DATE.GetTitle()] = activeData.Date;
+            resultModel[ResultEditableField.StartDate.GetTitle()] = activeData.Date;
+            resultModel[ResultEditableField.EndDate.GetTitle()] = activeData.Date;
 
             var userProfilePrivileges = await _privilegeQueries.GetPrivileges(_applicationContext.UserId.Value);
             var privileges = userProfilePrivileges.Where(x => x.Value);
-            // Without the ignore_violation privilege, a violating output still saves its details
+            // Without the POST_REPL_VIOL privilege, a violating output still saves its details
             // but the value is blanked and a warning is returned.
-            if (!privileges.Any(x => x.Name == Privilege.ignore_violation.ToString()) 
+            if (!privileges.Any(x => x.Name == Privilege.POST_REPL_VIOL.ToString()) 
                 && activeData.ViolationType != ResultViolationType.NoViolation)
             {
                 response.ViolationReplicatesWarning = true;
-                resultModel[ResultEditableField.VALUE.GetTitle()] = null;
+                resultModel[ResultEditableField.Result.GetTitle()] = null;
             }
 
-            if (!privileges.Any(x => x.Name == Privilege.ignore_empty.ToString()))
+            if (!privileges.Any(x => x.Name == Privilege.NULL_REPL_VALUE.ToString()))
             {
                 // Any empty replicate result blanks the output value, unless the method is the
-                // custom-result policy. Users holding ignore_empty bypass this check.
+                // custom-result policy. Users holding NULL_REPL_VALUE bypass this check.
                 if (modelData.Configuration.Replicates.Any(x => string.IsNullOrEmpty(x.Result)) && modelData.Configuration.Output.Method != CUSTOM_RESULT_POLICY)
                 {
                     response.NullReplicatesWarning = true;
-                    resultModel[ResultEditableField.VALUE.GetTitle()] = null;
+                    resultModel[ResultEditableField.Result.GetTitle()] = null;
                 }
             }
 
-            var mapper = new FieldMapping<AnalysisField>(AnalysisMapping.DetailsMap, FieldMapType.Title, FieldMapType.Database,
+            var mapper = new FieldMapping<AnalysisField>(AnalysisMapping.DetailsMap, FieldMapType.WebName, FieldMapType.QueryAlias,
                 AnalysisMapping.Map);
             // Analysis code is excluded from the result field map, so it is not written as a
             // result field.
-            var resultMapper = new FieldMapping<ResultField>(ResultMapping.DetailsMap, FieldMapType.Title, FieldMapType.Database,
+            var resultMapper = new FieldMapping<ResultField>(ResultMapping.DetailsMap, FieldMapType.WebName, FieldMapType.QueryAlias,
                 ResultMapping.Map
-                .Where(x => x.Key != ResultField.ANALYSIS_CODE)
+                .Where(x => x.Key != ResultField.Acode)
                 .ToDictionary(x => x.Key, x => x.Value));
 
             var data = new AnalysisDetailsModel

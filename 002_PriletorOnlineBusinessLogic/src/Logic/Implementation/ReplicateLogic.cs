@@ -303,7 +303,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                     var initialMessageTrail = BasicSilentModeAuditTrailTemplate;
 
                     initialMessageTrail.Reason = "Replicate configuration was created";
-                    initialMessageTrail.PropertyDataType = ResultDataType.COMMON.GetTitle();
+                    initialMessageTrail.PropertyDataType = ResultDataType.String.GetTitle();
                     initialMessageTrail.OldValueText = string.Empty;
                     initialMessageTrail.NewValueText = "Replicate configuration";
                     initialMessageTrail.ChangedItem = "Replicate configuration";
@@ -352,7 +352,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                             changedItemValue.AuditType = conf.ReasonRequiredSummary && reason != null
                                 ? "Attended"
                                 : "Silent";
-                            changedItemValue.PropertyDataType = ResultDataType.COMMON.GetTitle();
+                            changedItemValue.PropertyDataType = ResultDataType.String.GetTitle();
                             changedItemValue.OldValueText = originData.Configuration.GraphConfiguration.ErrorCalculationMethod;
                             changedItemValue.NewValueText = model.Configuration.GraphConfiguration.ErrorCalculationMethod;
                             changedItemValue.ChangedItem = "ErrorCalculationMethod";
@@ -367,7 +367,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                             changedItemValue.AuditType = conf.ReasonRequiredSummary && reason != null
                                 ? "Attended"
                                 : "Silent";
-                            changedItemValue.PropertyDataType = ResultDataType.DOUBLE.GetTitle();
+                            changedItemValue.PropertyDataType = ResultDataType.Float.GetTitle();
                             changedItemValue.OldValueNumber = originData.Configuration.GraphConfiguration.ErrorLinesValue;
                             changedItemValue.NewValueNumber = model.Configuration.GraphConfiguration.ErrorLinesValue;
                             changedItemValue.ChangedItem = "ErrorCalculationMethodParameter";
@@ -381,7 +381,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                             // Toggle entries are logged silently and also duplicated as attended
                             // entries by TryAddAttendedAuditTrail when a reason applies.
                             changedItemValue.Reason = originData.Configuration.GraphConfiguration.ShowBoundaryLines ? "Boundary lines deleted" : "Boundary lines added";
-                            changedItemValue.PropertyDataType = ResultDataType.COMMON.GetTitle();
+                            changedItemValue.PropertyDataType = ResultDataType.String.GetTitle();
                             changedItemValue.OldValueText = originData.Configuration.GraphConfiguration.ShowBoundaryLines ? "True" : "False";
                             changedItemValue.NewValueText = model.Configuration.GraphConfiguration.ShowBoundaryLines ? "True" : "False";
                             changedItemValue.ChangedItem = "BoundaryLines";
@@ -394,7 +394,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                         {
                             var changedItemValue = BasicSilentModeAuditTrailTemplate;
                             changedItemValue.Reason = originData.Configuration.GraphConfiguration.ShowErrorLines ? "Error bars deleted" : "Error bars added";
-                            changedItemValue.PropertyDataType = ResultDataType.COMMON.GetTitle();
+                            changedItemValue.PropertyDataType = ResultDataType.String.GetTitle();
                             changedItemValue.OldValueText = originData.Configuration.GraphConfiguration.ShowErrorLines ? "True" : "False";
                             changedItemValue.NewValueText = model.Configuration.GraphConfiguration.ShowErrorLines ? "True" : "False";
                             changedItemValue.ChangedItem = "ErrorBars";
@@ -411,7 +411,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                             var subtracting = originData.Configuration.GraphConfiguration.Series.Count == 2;
                             var changedItemValue = BasicSilentModeAuditTrailTemplate;
                             changedItemValue.Reason = subtracting ? "TrendLine deleted" : "TrendLine added";
-                            changedItemValue.PropertyDataType = ResultDataType.COMMON.GetTitle();
+                            changedItemValue.PropertyDataType = ResultDataType.String.GetTitle();
                             changedItemValue.OldValueText = subtracting ? originData.Configuration.GraphConfiguration.Series[1].Type : string.Empty;
                             changedItemValue.NewValueText = subtracting ? string.Empty : model.Configuration.GraphConfiguration.Series[1].Type;
                             changedItemValue.ChangedItem = "SecondTrendLine";
@@ -440,7 +440,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                             changedItemValue.AuditType = conf.ReasonRequiredSummary && reason != null
                                 ? "Attended"
                                 : "Silent";
-                            changedItemValue.PropertyDataType = ResultDataType.COMMON.GetTitle();
+                            changedItemValue.PropertyDataType = ResultDataType.String.GetTitle();
                             changedItemValue.OldValueText = originData.Configuration.BaseMDL;
                             changedItemValue.NewValueText = model.Configuration.BaseMDL;
                             changedItemValue.ChangedItem = "DefaultMDL";
@@ -455,7 +455,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                             changedItemValue.AuditType = conf.ReasonRequiredSummary && reason != null
                                 ? "Attended"
                                 : "Silent";
-                            changedItemValue.PropertyDataType = ResultDataType.COMMON.GetTitle();
+                            changedItemValue.PropertyDataType = ResultDataType.String.GetTitle();
                             changedItemValue.OldValueText = originData.Configuration.Output.Method;
                             changedItemValue.NewValueText = model.Configuration.Output.Method;
                             changedItemValue.ChangedItem = "Method";
@@ -470,7 +470,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                             changedItemValue.AuditType = conf.ReasonRequiredSummary && reason != null
                                 ? "Attended"
                                 : "Silent";
-                            changedItemValue.PropertyDataType = ResultDataType.COMMON.GetTitle();
+                            changedItemValue.PropertyDataType = ResultDataType.String.GetTitle();
                             changedItemValue.OldValueText = originData.Configuration.Output.MethodAppliedOnReplicates.GetTitle();
                             changedItemValue.NewValueText = model.Configuration.Output.MethodAppliedOnReplicates.GetTitle();
                             changedItemValue.ChangedItem = "Method applied on";
@@ -482,7 +482,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                         {
                             var deleteMessageTrail = BasicSilentModeAuditTrailTemplate;
                             deleteMessageTrail.Reason = "Replicate deleted";
-                            deleteMessageTrail.PropertyDataType = ResultDataType.COMMON.GetTitle();
+                            deleteMessageTrail.PropertyDataType = ResultDataType.String.GetTitle();
                             deleteMessageTrail.OldValueText = dId;
                             deleteMessageTrail.NewValueText = string.Empty;
                             deleteMessageTrail.ChangedItem = "Replicate";
@@ -519,7 +519,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                     {
                         var addMessageTrail = BasicSilentModeAuditTrailTemplate;
                         addMessageTrail.Reason = "Replicate added";
-                        addMessageTrail.PropertyDataType = ResultDataType.COMMON.GetTitle();
+                        addMessageTrail.PropertyDataType = ResultDataType.String.GetTitle();
                         addMessageTrail.OldValueText = string.Empty;
                         addMessageTrail.NewValueText = id;
                         addMessageTrail.ChangedItem = "Replicate";
@@ -561,7 +561,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                             {
                                 var addMessageTrail = BasicSilentModeAuditTrailTemplate;
                                 addMessageTrail.Reason = "Replicate added";
-                                addMessageTrail.PropertyDataType = ResultDataType.COMMON.GetTitle();
+                                addMessageTrail.PropertyDataType = ResultDataType.String.GetTitle();
                                 addMessageTrail.OldValueText = string.Empty;
                                 addMessageTrail.NewValueText = rep;
                                 addMessageTrail.ChangedItem = "Replicate";
@@ -660,16 +660,16 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
         }
 
         /// <summary>
-        /// Adds insert queries for replicate configurations to a bulk batch, only for IC and QC
-        /// analyses that have at least one replicate. One configuration is created per analyte
+        /// Adds insert queries for replicate configurations to a bulk batch, only for single and
+        /// multi-component analyses that have at least one replicate. One configuration is created per analyte
         /// specification.
         /// </summary>
         public void AddReplicatesSaveScript(QBulk qBulk, IAnalysisModel analysis, string locationCode)
         {
             if (analysis.ReplicatesNumber > 0)
             {
-                if (analysis.AnalysisCode.ToAnalysisType() == AnalysisType.IC
-                    || analysis.AnalysisCode.ToAnalysisType() == AnalysisType.QC)
+                if (analysis.AnalysisCode.ToAnalysisType() == AnalysisType.SingleAnalysis
+                    || analysis.AnalysisCode.ToAnalysisType() == AnalysisType.MultiComponent)
                 {
                     foreach (var spec in analysis.AnalyteSpecifications)
                     {

@@ -49,8 +49,8 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
             // A missing replicate key means replicate 0 and a missing result part means the
             // mean/average part, the same defaults UpdateChecksumAsync uses. A replicate value
             // that is not a boxed int makes the cast throw after the row is already written.
-            var replicate = fieldValues.Keys.Contains(ResultEditableField.ReplicateNumber.GetTitle()) ?
-                (int)fieldValues[ResultEditableField.ReplicateNumber.GetTitle()] : 0;
+            var replicate = fieldValues.Keys.Contains(ResultEditableField.ReplNum.GetTitle()) ?
+                (int)fieldValues[ResultEditableField.ReplNum.GetTitle()] : 0;
             var resultPart = fieldValues.Keys.Contains(ResultEditableField.ResultPart.GetTitle()) ?
                 fieldValues[ResultEditableField.ResultPart.GetTitle()].ToString()! : ResultValueParts.MEAN_AVG;
 
@@ -94,7 +94,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
         /// </summary>
         public async Task<Tuple<ResultViolationType, string?>> GetViolationDataForResultAsync(string sampleId, string analysisCode, string analyte, string result, string locationCode)
         {
-            if (string.IsNullOrWhiteSpace(result)) return new Tuple<ResultViolationType, string?>(ResultViolationType.NonViolation, default);
+            if (string.IsNullOrWhiteSpace(result)) return new Tuple<ResultViolationType, string?>(ResultViolationType.NoViolation, default);
             var resultSpecification =
                 await _resultSpecificationQueries.GetResultSpecificationAsync(sampleId, locationCode, analysisCode, analyte);
             return ResultViolationConverter.ToViolation(resultSpecification, result);
@@ -154,7 +154,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
         /// <summary>
         /// Adds the statements for a default result to qBulk without running them. This happens
-        /// only when a default value is given and the analysis type is Gc or Ic; in every other
+        /// only when a default value is given and the analysis type is SingleAnalysis or Narrative; in every other
         /// case nothing is added.
         /// </summary>
         public ResultKeyModel ApplyInsertDefaultResultScript(QBulk qBulk, string sampleId, string aCode, string analyte, string defaultResultValue, string violationValue, ResultViolationType violationType, string mdl, string pql, string unit, string method)
@@ -164,64 +164,60 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
             {
                 // Both types first mark the analysis complete, with start and end dates set to the
                 // same UTC instant.
-                if (at == AnalysisType.Gc || at == AnalysisType.Ic)
+                if (at == AnalysisType.SingleAnalysis || at == AnalysisType.Narrative)
                 {
                     var current = DateTime.UtcNow;
-                    var analysisUpdater = new QUpdater(qBulk.DynamicParameters, _applicationContext.ConnectionInfo.IsOracle, "ANALYSIS", MergeType.UpdateOnly);
-                    analysisUpdater.AddChange("ASTATUS", AnalysisStatus.AnalysisComplete);
+                    var analysisUpdater = new QUpdater(qBulk.DynamicParameters, _applicationContext.ConnectionInfo.IsOracle, "ANALYSIS", MergeType.Update);
+                    analysisUpdater.AddChange("ASTATUS", AnalysisStatus.Predefined);
                     analysisUpdater.AddChange("ASDATE", current);
                     analysisUpdater.AddChange("AEDATE", current);
                     analysisUpdater.AddKey("SAMPNO", sampleId);
                     analysisUpdater.AddKey("ACODE", aCode);
                     qBulk.Add(analysisUpdater.ToString());
-                    // Gc stores the default as replicate 1, mean/average part. Violation date and
+                    // A single analysis stores the default as replicate 1, mean/average part. Violation date and
                     // user stay null when the type is NonViolation.
-                    if (at == AnalysisType.Gc)
+                    if (at == AnalysisType.SingleAnalysis)
                     {
-                        qBulk.Add(QueryUtils.Insert(ExplorerTable.RESULT.GetTitle(),
+                        qBulk.Add(QueryUtils.Insert(ExplorerTable.Result.GetTitle(),
                             new Dictionary<string, object?>
                             {
-                                [ResultMapping.Map[ResultField.SampleId].ColumnName] = sampleId,
-                                [ResultMapping.Map[ResultField.AnalysisCode].ColumnName] = aCode,
+                                [ResultMapping.Map[ResultField.Sampno].ColumnName] = sampleId,
+                                [ResultMapping.Map[ResultField.Acode].ColumnName] = aCode,
                                 [ResultMapping.Map[ResultField.Analyte].ColumnName] = analyte,
-                                [ResultMapping.Map[ResultField.ReplicateNumber].ColumnName] = 1d,
+                                [ResultMapping.Map[ResultField.ReplNum].ColumnName] = 1d,
                                 [ResultMapping.Map[ResultField.Mdl].ColumnName] = mdl,
                                 [ResultMapping.Map[ResultField.Pql].ColumnName] = pql,
                                 [ResultMapping.Map[ResultField.Unit].ColumnName] = unit,
-                                [ResultMapping.Map[ResultField.MethodNumber].ColumnName] = method,
-                                [ResultMapping.Map[ResultField.QcResultStatus].ColumnName] = 0,
+                                [ResultMapping.Map[ResultField.Method].ColumnName] = method,
                                 [ResultMapping.Map[ResultField.ResultPart].ColumnName] = ResultValueParts.MEAN_AVG,
-                                [ResultMapping.Map[ResultField.ReportResult].ColumnName] = defaultResultValue,
+                                [ResultMapping.Map[ResultField.Result].ColumnName] = defaultResultValue,
                                 [ResultMapping.Map[ResultField.ViolationValue].ColumnName] = violationValue,
-                                [ResultMapping.Map[ResultField.ViolationDate].ColumnName] = violationType == ResultViolationType.NonViolation ? (DateTime?)null : DateTime.UtcNow,
-                                [ResultMapping.Map[ResultField.ViolationBy].ColumnName] = violationType == ResultViolationType.NonViolation ? (string?)null : _applicationContext.UserName,
+                                [ResultMapping.Map[ResultField.ViolationDate].ColumnName] = violationType == ResultViolationType.NoViolation ? (DateTime?)null : DateTime.UtcNow,
+                                [ResultMapping.Map[ResultField.ViolationUser].ColumnName] = violationType == ResultViolationType.NoViolation ? (string?)null : _applicationContext.UserName,
                                 [ResultMapping.Map[ResultField.ViolationType].ColumnName] = violationType,
-                                [ResultMapping.Map[ResultField.ResultReviewedBy].ColumnName] = null,
-                                [ResultMapping.Map[ResultField.RawResultReviewDate].ColumnName] = current,
-                                [ResultMapping.Map[ResultField.ModDate].ColumnName] = current,
-                                [ResultMapping.Map[ResultField.WhoModified].ColumnName] = _applicationContext.UserName,
-                                [ResultMapping.Map[ResultField.WhenModified].ColumnName] = DateTime.UtcNow,
+                                [ResultMapping.Map[ResultField.ResultModDate].ColumnName] = current,
+                                [ResultMapping.Map[ResultField.ResultModUser].ColumnName] = _applicationContext.UserName,
                                 [ResultMapping.Map[ResultField.Hsec].ColumnName] = _applicationContext.Hsec,
-                                [ResultMapping.Map[ResultField.ChecksumVersion].ColumnName] = _applicationContext.ConnectionInfo.ChecksumVersion,
+                                [ResultMapping.Map[ResultField.Checksumversion].ColumnName] = _applicationContext.ConnectionInfo.ChecksumVersion,
                             },
                             qBulk.DynamicParameters,
                             _applicationContext.ConnectionInfo.IsOracle));
-                        // Only the Gc path returns a key; the Ic narrative path and the paths that
+                        // Only the single analysis path returns a key; the narrative path and the paths that
                         // add nothing all return null.
                         return new ResultKeyModel {SampleId = sampleId, AnalysisCode = aCode, Analyte = analyte};
                     }
-                    // For Ic the default becomes the narrative result, with a checksum computed in
+                    // For a narrative the default becomes the narrative result, with a checksum computed in
                     // memory from the same sample, analysis and value that are written.
                     var checkSum = _checksumGenerator.GenerateChecksum(new NarrativeResultModel {SampleId = sampleId, AnalysisCode = aCode, NarativeResult = defaultResultValue});
                     IDictionary<string, object?> narrativeUpdater = new Dictionary<string, object?>
                     {
-                        [ResultMapping.Map[ResultField.SampleId].QueryAlias] = sampleId,
-                        [ResultMapping.Map[ResultField.AnalysisCode].QueryAlias] = aCode,
+                        [ResultMapping.Map[ResultField.Sampno].QueryAlias] = sampleId,
+                        [ResultMapping.Map[ResultField.Acode].QueryAlias] = aCode,
                         [ResultMapping.Map[ResultField.RawResult].QueryAlias] = defaultResultValue,
                         [ResultMapping.Map[ResultField.Hsec].QueryAlias] = _applicationContext.Hsec,
-                        [ResultMapping.Map[ResultField.ChecksumVersion].QueryAlias] = _applicationContext.ConnectionInfo.ChecksumVersion,
-                        [ResultMapping.Map[ResultField.MethodNumber].QueryAlias] = method,
-                        [ResultMapping.Map[ResultField.WhenModified].QueryAlias] = DateTime.UtcNow,
+                        [ResultMapping.Map[ResultField.Checksumversion].QueryAlias] = _applicationContext.ConnectionInfo.ChecksumVersion,
+                        [ResultMapping.Map[ResultField.Method].QueryAlias] = method,
+                        [ResultMapping.Map[ResultField.ResultModDate].QueryAlias] = DateTime.UtcNow,
                     };
                     qBulk.Add(_resultQueries.GenerateUpdateNarrativeScript(qBulk.DynamicParameters, sampleId, aCode, narrativeUpdater, checkSum, true));
                 }

@@ -1,5 +1,3 @@
-extern alias lwabstraction;
-
 using Dapper;
 using Priletor.Online.BusinessLogic.Converters;
 using Priletor.Online.BusinessLogic.Exceptions;
@@ -8,10 +6,8 @@ using Priletor.Online.BusinessLogic.Logic.Abstract;
 using Priletor.Online.BusinessLogic.Logic.Abstract.Tiles;
 using Priletor.Online.BusinessLogic.Models;
 using Priletor.Online.Common.Enums;
-using Priletor.Online.Common.Extensions;
 using Priletor.Online.Common.FieldMaps;
 using Priletor.Online.Common.Paging;
-using Priletor.Online.Common.TimezoneConversion;
 using Priletor.Online.Common.Utils;
 using Priletor.Online.DataAccess.Entities;
 using Priletor.Online.DataAccess.Repositories.Abstract;
@@ -24,7 +20,6 @@ using Priletor.Online.DirectQueryLib.Utils;
 using Priletor.Online.Enums;
 using Priletor.Online.Models;
 using Priletor.Online.Models.CollectionGroups;
-using Priletor.Online.Models.New;
 using Priletor.Online.Models.PageModels;
 using Priletor.Online.Models.SampleModels;
 using Priletor.Online.Models.Tiles;
@@ -55,7 +50,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
         private readonly IUserFieldsQueries userFieldsQueries;
         private readonly IAnalysisQueries analysisQueries;
         private readonly IQaqcBatchQueries qaqcBatchQueries;
-        private readonly lwabstraction::Priletor.Online.Common.Utils.IApplicationContext applicationContext;
+        private readonly Priletor.Online.Common.Utils.IApplicationContext applicationContext;
         private readonly IChecksumGenerator checksumGenerator;
         private readonly ISystemManagerQueries _systemManagerQueries;
         private readonly IAccessRightLogic _accessRightLogic;
@@ -76,7 +71,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
         private readonly IDateCalculationManager<EditModel, EditSampleModel, EditAnalysisModel, EditResultModel, EditSpecModel> _dateCalculationManager;
         private readonly IStateMasterQueries _stateMasterQueries;
 
-        public SampleLogic(ITileFactory tileFactory, ISampleRepository sampleRepository, ILastViewedRepository lastViewedRepository, ITopViewedRepository topViewedRepository, IFieldRepository fieldRepository, IFieldValueQueries fieldValueQueries, ISampleQueries sampleQueries, ILabObjCommentsQueries commentQueries, IResultQueries resultQueries, ISpecialFieldsQueries specialFieldsQueries, IUserFieldsQueries userFieldsQueries, IAnalysisQueries analysisQueries, IQaqcBatchQueries qaqcBatchQueries, lwabstraction::Priletor.Online.Common.Utils.IApplicationContext applicationContext, IChecksumGenerator checksumGenerator, ISystemManagerQueries systemManagerQueries, IAccessRightLogic accessRightLogic, ILocationListQueries locationListQueries, IAuditTrailManagerFactory auditTrailManagerFactory, IPageRepository pageRepository, ISettingLogic settingLogic, IAuditTrailQueries auditTrailQueries, ICollectionGroupQueries collectionGroupQueries, IAuditTrailLogic auditTrailLogic, IFileLogic fileLogic, IMailLogic mailLogic, IConfigurationLogic configurationLogic, IUserProfileLogic userProfileLogic, IFieldQueries fieldQueries, IPrivilegeLogic privilegeLogic, IPSScheduleLogic psScheduleLogic, IDateCalculationManager<EditModel, EditSampleModel, EditAnalysisModel, EditResultModel, EditSpecModel> dateCalculationManager, IStateMasterQueries stateMasterQueries)
+        public SampleLogic(ITileFactory tileFactory, ISampleRepository sampleRepository, ILastViewedRepository lastViewedRepository, ITopViewedRepository topViewedRepository, IFieldRepository fieldRepository, IFieldValueQueries fieldValueQueries, ISampleQueries sampleQueries, ILabObjCommentsQueries commentQueries, IResultQueries resultQueries, ISpecialFieldsQueries specialFieldsQueries, IUserFieldsQueries userFieldsQueries, IAnalysisQueries analysisQueries, IQaqcBatchQueries qaqcBatchQueries, Priletor.Online.Common.Utils.IApplicationContext applicationContext, IChecksumGenerator checksumGenerator, ISystemManagerQueries systemManagerQueries, IAccessRightLogic accessRightLogic, ILocationListQueries locationListQueries, IAuditTrailManagerFactory auditTrailManagerFactory, IPageRepository pageRepository, ISettingLogic settingLogic, IAuditTrailQueries auditTrailQueries, ICollectionGroupQueries collectionGroupQueries, IAuditTrailLogic auditTrailLogic, IFileLogic fileLogic, IMailLogic mailLogic, IConfigurationLogic configurationLogic, IUserProfileLogic userProfileLogic, IFieldQueries fieldQueries, IPrivilegeLogic privilegeLogic, IPSScheduleLogic psScheduleLogic, IDateCalculationManager<EditModel, EditSampleModel, EditAnalysisModel, EditResultModel, EditSpecModel> dateCalculationManager, IStateMasterQueries stateMasterQueries)
         {
             this.tileFactory = tileFactory;
             this.sampleRepository = sampleRepository;
@@ -238,7 +233,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
         public async Task<PageResponse<IdValueModel>> GetFieldValues(string field, PageRequest<FieldValueFilter> request)
         {
-            var fields = await fieldValueQueries.GetDistinct(field, request.Skip, request.Take, request.Filter, CustomizablePage.None);
+            var fields = await fieldValueQueries.GetDistinct(field, request.Skip, request.Take, request.Filter, CustomizablePage.Explorer);
 
             return new PageResponse<IdValueModel>(request)
             {
@@ -249,7 +244,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
         public async Task<PageResponse<IdValueModel>> GetFieldValues(string field, PageRequest<FieldValuesFilter> request)
         {
-            var fields = await fieldValueQueries.GetIntersection(field, request.Skip, request.Take, request.Filter, CustomizablePage.None);
+            var fields = await fieldValueQueries.GetIntersection(field, request.Skip, request.Take, request.Filter, CustomizablePage.Explorer);
 
             return new PageResponse<IdValueModel>(request)
             {
@@ -273,9 +268,9 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                  qBulk.Add(_collectionGroupQueries.GenerateAddSampleToGroupScript(qBulk.DynamicParameters, model.SampleId, model.CollectionGroupId.Value, true));
             }
 
-            if (model.SampleFields.ContainsKey(SampleMapping.Map[SampleField.SH_COMMENT].QueryAlias))
+            if (model.SampleFields.ContainsKey(SampleMapping.Map[SampleField.Comment].QueryAlias))
             {
-                var comment = (string)model.SampleFields[SampleMapping.Map[SampleField.SH_COMMENT].QueryAlias];
+                var comment = (string)model.SampleFields[SampleMapping.Map[SampleField.Comment].QueryAlias];
                 sql = commentQueries.GenerateSaveCommentScript(dynamicParameters, new LabObjCommentModel
                 {
                     ObjectType = "SAMPLE",
@@ -299,7 +294,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                 var userFieldsDictionary = model.UserFields.Join(model.UserFieldDescriptions, uf => uf.Key, d => d.FieldName, (uf, d) => new
                 {
                     FieldName = d.ColumnName,
-                    Value = uf.Value == null && (EnumUtils.TryGetByTitle(d.DataType, out ColumnType columnType) && (columnType == ColumnType.Date || columnType == ColumnType.Time))
+                    Value = uf.Value == null && (EnumUtils.TryGetByTitle(d.DataType, out ColumnType columnType) && (columnType == ColumnType.Date || columnType == ColumnType.Datetime))
                         ? ConfigurationConstants.ReportUserFieldDefaultDate
                         : uf.Value
                 }).ToDictionary(x => x.FieldName, x => x.Value);
@@ -340,10 +335,10 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
             // The comment is saved as comment number 1 only when the comment field is part of the
             // submitted fields.
-            if (model.SampleFields.ContainsKey(SampleMapping.Map[SampleField.SH_COMMENT].QueryAlias))
+            if (model.SampleFields.ContainsKey(SampleMapping.Map[SampleField.Comment].QueryAlias))
             {
-                var originComment = (string)model.Origin.SampleFields[SampleMapping.Map[SampleField.SH_COMMENT].QueryAlias];
-                var comment = (string)model.SampleFields[SampleMapping.Map[SampleField.SH_COMMENT].QueryAlias];
+                var originComment = (string)model.Origin.SampleFields[SampleMapping.Map[SampleField.Comment].QueryAlias];
+                var comment = (string)model.SampleFields[SampleMapping.Map[SampleField.Comment].QueryAlias];
                 sql = commentQueries.GenerateSaveCommentScript(dynamicParameters, new LabObjCommentModel
                 {
                     ObjectType = "SAMPLE",
@@ -366,7 +361,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                     if (originalSpecField != null)
                     {
                         var propertyName = $"SI_SI{originalSpecField.FieldNumber}_{originalSpecField.FieldName}";
-                        var auditTrail = _auditTrailLogic.GetAuditTrailString(model.SampleId, AuditTrailType.Updated, originalSpecField.FieldValue, changedSpecField.Value?.ToString(), propertyName);
+                        var auditTrail = _auditTrailLogic.GetAuditTrailString(model.SampleId, AuditTrailType.Modified, originalSpecField.FieldValue, changedSpecField.Value?.ToString(), propertyName);
                         auditTrailLog.Add(auditTrail, true, false, true);
                     }
                 }
@@ -377,7 +372,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                 var userFieldsDictionary = model.UserFields.Join(model.UserFieldDescriptions, uf => uf.Key, d => d.ColumnName, (uf, d) => new
                 {
                     FieldName = d.ColumnName,
-                    Value = uf.Value == null && (EnumUtils.TryGetByTitle(d.DataType, out ColumnType columnType) && (columnType == ColumnType.Date || columnType == ColumnType.Time))
+                    Value = uf.Value == null && (EnumUtils.TryGetByTitle(d.DataType, out ColumnType columnType) && (columnType == ColumnType.Date || columnType == ColumnType.Datetime))
                         ? ConfigurationConstants.ReportUserFieldDefaultDate
                         : uf.Value
                 }).ToDictionary(x => x.FieldName, x => x.Value);
@@ -400,7 +395,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                     Value = (object)uf.Value
                 }).ToDictionary(x => x.FieldName, x => x.Value);
 
-                foreach (var trail in _auditTrailLogic.GetAuditTrailModels(model.SampleId, AuditTrailType.Updated, changedUserFields, originalUserFields, model.UserFieldDescriptions, AuditTrailNameHelper.GetAuditTrailUserFieldPropertyName, model.DesktopAliases))
+                foreach (var trail in _auditTrailLogic.GetAuditTrailModels(model.SampleId, AuditTrailType.Modified, changedUserFields, originalUserFields, model.UserFieldDescriptions, AuditTrailNameHelper.GetAuditTrailUserFieldPropertyName, model.DesktopAliases))
                 {
                     auditTrailLog.Add(trail, true, false, true);
                 }
@@ -557,7 +552,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
             var samplesData = await sampleQueries.GetSampleSyncInfoAsync(sampleIds, sampleSyncFilter);
             var analysesData = await analysisQueries.GetAnalysesSyncInfoAsync(sampleIds, sampleSyncFilter);
-            var sampleSyncFields = (await fieldRepository.GetAsync()).Where(f => (f.TableName == ExplorerTable.Sample.GetTitle() || f.TableName == ExplorerTable.SampleCustom.GetTitle())
+            var sampleSyncFields = (await fieldRepository.GetAsync()).Where(f => (f.TableName == ExplorerTable.Sample.GetTitle() || f.TableName == ExplorerTable.UserFields.GetTitle())
                                                                                          && f.ColumnName != "SAMPNO").Select(f => f.ToPsfModel());
             return samplesData.ToSampleSyncModel(analysesData, sampleSyncFields);
         }
@@ -571,7 +566,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
             // The range limit is applied only when the setting parses as an integer. Otherwise any
             // range is accepted.
-            var syncMaxRange = await _settingLogic.GetValue(DataAccess.Enums.SettingKeys.SampleChangedUnchangedSyncRange);
+            var syncMaxRange = await _settingLogic.GetValue(DataAccess.Enums.SettingKeys.SynchronizationRangeMaximum);
             if (int.TryParse(syncMaxRange, out var maxRange) && filter.Range > maxRange)
             {
                 throw new LogicValidationException($"Range of synchronization should not exceed {syncMaxRange} days.");
@@ -740,7 +735,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
             // The initial value entry and the deletion entry are logged together and saved before
             // the delete.
-            var propertyNameInitialAudits = _auditTrailLogic.GetAuditTrailString(sampNo, AuditTrailType.Updated, sampNo, null, "Sample number");
+            var propertyNameInitialAudits = _auditTrailLogic.GetAuditTrailString(sampNo, AuditTrailType.Modified, sampNo, null, "Sample number");
             var auditTrailWhenDeleted = _auditTrailLogic.GetAuditTrailString(sampNo, AuditTrailType.Added, sampNo, null, "Sample number", "Sample deleted");
 
             auditTrailManager.Add(auditTrailWhenDeleted, true, false, true);
@@ -765,7 +760,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                     {
                         foreach (var analysisCode in analysis.AnalysisCodes)
                         {
-                            var auditTrailsInitialAnalysis = _auditTrailLogic.GetAuditTrailString(analysis.SampNo + "|" + analysisCode, AuditTrailType.Updated, analysisCode, null, "Analysis code");
+                            var auditTrailsInitialAnalysis = _auditTrailLogic.GetAuditTrailString(analysis.SampNo + "|" + analysisCode, AuditTrailType.Modified, analysisCode, null, "Analysis code");
 
                             var auditTrailAnalysis = _auditTrailLogic.GetAuditTrailString(analysis.SampNo + "|" + analysisCode, AuditTrailType.Added, analysisCode, null, "Analysis code", "Sample deleted");
 
@@ -796,7 +791,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 			// When the department list is null, any department is accepted. Only a non-null list
 			// without the value is rejected.
 			if (departments?.Any(x => x.Equals(department)) == false)
-				throw new ArgumentOutOfRangeException(SampleMapping.Map[SampleField.SH_SOWN_OWNER].WebName);
+				throw new ArgumentOutOfRangeException(SampleMapping.Map[SampleField.Department].WebName);
 
 			var auditTrailManager = await _auditTrailManagerFactory.Create(ExplorerTable.Sample.GetTitle(),
 				new AuditTrailReasonModel() { Reason = aggregateDtoReason });
@@ -805,13 +800,13 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 			// old and new values. All audit entries are saved once, after every update.
 			foreach (var sampNo in sampleIds)
 			{
-				var originSample = await sampleQueries.GetSampleValuesForSpecifiedFields(sampNo, new List<SampleField> { SampleField.SH_SOWN_OWNER }, true);
-				await sampleQueries.UpdateAsync(sampNo, new Dictionary<string, object> { { SampleMapping.Map[SampleField.SH_SOWN_OWNER].WebName, department } });
+				var originSample = await sampleQueries.GetSampleValuesForSpecifiedFields(sampNo, new List<SampleField> { SampleField.Department }, true);
+				await sampleQueries.UpdateAsync(sampNo, new Dictionary<string, object> { { SampleMapping.Map[SampleField.Department].WebName, department } });
 
-				if (originSample.ContainsKey(SampleMapping.Map[SampleField.SH_SOWN_OWNER].QueryAlias))
+				if (originSample.ContainsKey(SampleMapping.Map[SampleField.Department].QueryAlias))
 				{
-					var originDepartment = originSample[SampleMapping.Map[SampleField.SH_SOWN_OWNER].QueryAlias]?.ToString();
-					var auditTrail = _auditTrailLogic.GetAuditTrailString(sampNo, AuditTrailType.Updated, originDepartment, department, "SH_SOWN_OWNER");
+					var originDepartment = originSample[SampleMapping.Map[SampleField.Department].QueryAlias]?.ToString();
+					var auditTrail = _auditTrailLogic.GetAuditTrailString(sampNo, AuditTrailType.Modified, originDepartment, department, "SH_SOWN_OWNER");
 					auditTrailManager.Add(auditTrail, true, false, true);
 				}
 			}

@@ -93,7 +93,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
         /// </summary>
         public async Task<PageResponse<IdValueModel>> GetFieldValues(string field, PageRequest<FieldValueFilter> request)
         {
-            var items = await _fieldValueQueries.GetDistinct(field, request.Skip, request.Take, request.Filter, Common.Enums.CustomizablePage.All);
+            var items = await _fieldValueQueries.GetDistinct(field, request.Skip, request.Take, request.Filter, Common.Enums.CustomizablePage.Explorer);
 
             return new PageResponse<IdValueModel>(request)
             {
@@ -109,7 +109,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
         /// </summary>
         public async Task<PageResponse<IdValueModel>> GetFieldValues(string field, PageRequest<FieldValuesFilter> request)
         {
-            var items = await _fieldValueQueries.GetIntersection(field, request.Skip, request.Take, request.Filter, Common.Enums.CustomizablePage.Sample);
+            var items = await _fieldValueQueries.GetIntersection(field, request.Skip, request.Take, request.Filter, Common.Enums.CustomizablePage.WqManagerSample);
 
             return new PageResponse<IdValueModel>(request)
             {
