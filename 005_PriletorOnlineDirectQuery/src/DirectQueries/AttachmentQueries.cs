@@ -33,7 +33,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
         /// </summary>
         public async Task<IEnumerable<AttachmentQueryModel>> GetPageAsync(string objectCode, EntityType objectType, int skip, int take, bool includeTotal, AttachmentFilter filter, AttachmentSortFields sortField, SortOrder sortOrder)
         {
-            var parameters = new DynamicParameters(new { Skip = skip, Take = take });
+            var parameters = new DynamicParameters(new { Offset = skip, Limit = take });
             var query = new QBuilder(parameters, IsOracle);
             var source = query.AddSource($"({AttachmentsQuery(parameters, ObjectType(objectType), objectCode)})", "att");
 

@@ -39,8 +39,8 @@ namespace Priletor.Online.DirectQuery.DirectQueries
         {
             var qParameters = new DynamicParameters(new
             {
-                Skip = skip,
-                Take = take
+                Offset = skip,
+                Limit = take
             });
             var query = new QBuilder(qParameters, IsOracle);
             var groups = query.AddSource("OGROUPS", "o");

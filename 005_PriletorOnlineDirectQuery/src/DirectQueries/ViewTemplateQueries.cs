@@ -172,11 +172,11 @@ namespace Priletor.Online.DirectQuery.DirectQueries
         }
         public async Task<PageResponse<DepartmentNameModel>> GetSampleOwners(int skip, int take, DepartmentNameFilter filter, DepartmentFields? sortField, SortOrder sortOrder)
         {
-            // Skip and Take are bound up front so the paging wrapper can refer to them.
+            // Offset and Limit are bound up front so the paging wrapper can refer to them.
             var qParameters = new DynamicParameters(new
             {
-                Skip = skip,
-                Take = take
+                Offset = skip,
+                Limit = take
             });
             var query = new QBuilder(qParameters, _applicationContext.ConnectionInfo.IsOracle);
             // Sample owners are the group names in OGROUPS. The name column is returned as Name
