@@ -42,6 +42,10 @@ namespace Priletor.Online.Common.Enums
         [Title("SampleLoginTemplate-SampleReview")]
         SampleLoginTemplateSampleReview,
         [Title("CollectionGroup")]
-        CollectionGroup
+        CollectionGroup,
+        [Title("Mixture")]
+        Mixture,
+        [Title("PersonnelFile")]
+        PersonnelFile
     }
 }
