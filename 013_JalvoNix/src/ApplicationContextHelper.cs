@@ -226,11 +226,11 @@ namespace JalvoNix
             try
             {
 
-                query.Append("SELECT COUNT(UNUMBER) FROM URESOURCE WHERE UNUMBER = " + AlveRo.LogonInfo.UserID.ToString() +
+                query.Append("SELECT COUNT(UNUMBER) FROM URESOURCE WHERE UNUMBER = " + LWPlatform.LogonInfo.UserID.ToString() +
                              " AND URTYPE = ? AND URVALUE = 'CONTEXT'");
 
                 System.Data.Common.DbCommand countCommand = connection.GetSqlStringCommand(
-                    CommonFunctions.GetCommandString(query.ToString(), AlveRo.LogonInfo.DatabaseType));
+                    CommonFunctions.GetCommandString(query.ToString(), LWPlatform.LogonInfo.DatabaseType));
                 // OLE DB binds "?" placeholders by position, so parameters must be added in the
                 // order their placeholders appear.
                 AddQueryParameter(countCommand, applicationName ?? string.Empty);
@@ -244,18 +244,18 @@ namespace JalvoNix
                     insertContext = true;
                     query.Length = 0;
                     query.Append("INSERT INTO URESOURCE (UNUMBER, URTYPE, URVALUE, UMODDATE, HSEC, URDATA) VALUES (");
-                    query.Append("'" + AlveRo.LogonInfo.UserID.ToString() + "', ?, 'CONTEXT', " + CommonFunctions.QueryDateTime(DateTime.Now, AlveRo.LogonInfo.DatabaseType) + "," + AlveRo.LogonInfo.HSec.ToString() + ", ?)");
+                    query.Append("'" + LWPlatform.LogonInfo.UserID.ToString() + "', ?, 'CONTEXT', " + CommonFunctions.QueryDateTime(DateTime.Now, LWPlatform.LogonInfo.DatabaseType) + "," + LWPlatform.LogonInfo.HSec.ToString() + ", ?)");
                 }
                 else
                 {
                     query.Length = 0;
                     query.Append("UPDATE URESOURCE SET URDATA = ?, ");
-                    query.Append("UMODDATE = " + CommonFunctions.QueryDateTime(DateTime.Now, AlveRo.LogonInfo.DatabaseType) + ", HSEC = " + AlveRo.LogonInfo.HSec.ToString() + " ");
-                    query.Append("WHERE URTYPE = ? AND URVALUE = 'CONTEXT' AND UNUMBER = " + AlveRo.LogonInfo.UserID.ToString());
+                    query.Append("UMODDATE = " + CommonFunctions.QueryDateTime(DateTime.Now, LWPlatform.LogonInfo.DatabaseType) + ", HSEC = " + LWPlatform.LogonInfo.HSec.ToString() + " ");
+                    query.Append("WHERE URTYPE = ? AND URVALUE = 'CONTEXT' AND UNUMBER = " + LWPlatform.LogonInfo.UserID.ToString());
                 }
 
                 System.Data.Common.DbCommand command = connection.GetSqlStringCommand(
-                    CommonFunctions.GetCommandString(query.ToString(), AlveRo.LogonInfo.DatabaseType));
+                    CommonFunctions.GetCommandString(query.ToString(), LWPlatform.LogonInfo.DatabaseType));
                 // The placeholder order differs between the two statements. INSERT takes URTYPE
                 // then URDATA, and UPDATE takes URDATA then URTYPE.
                 if (insertContext)
@@ -296,11 +296,11 @@ namespace JalvoNix
             StringBuilder query = new StringBuilder();
             try
             {
-                query.Append("SELECT URDATA FROM URESOURCE WHERE UNUMBER = " + AlveRo.LogonInfo.UserID.ToString() +
+                query.Append("SELECT URDATA FROM URESOURCE WHERE UNUMBER = " + LWPlatform.LogonInfo.UserID.ToString() +
                              " AND URTYPE = ? AND URVALUE = 'CONTEXT'");
 
                 System.Data.Common.DbCommand command = connection.GetSqlStringCommand(
-                    CommonFunctions.GetCommandString(query.ToString(), AlveRo.LogonInfo.DatabaseType));
+                    CommonFunctions.GetCommandString(query.ToString(), LWPlatform.LogonInfo.DatabaseType));
                 AddQueryParameter(command, applicationName ?? string.Empty);
 
                 object contextContent = connection.ExecuteScalar(command);

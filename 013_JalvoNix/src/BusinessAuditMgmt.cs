@@ -6,6 +6,7 @@ using System.Data.Common;
 using System.Linq;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using LWPlatform;
+using AlveRo;
 
 namespace JalvoNix
 {
@@ -123,21 +124,21 @@ namespace JalvoNix
                     {
                         // Data types other than String, Integer and DateTime fall through every
                         // branch here and are never added while auditfromnull is false.
-                        if (dataType == LWAuditFactory.PropertyDataTypeEnum.String)
+                        if (dataType == LWAuditFactory.PropertyDataTypeEnum.STRING)
                         {
                             if (!String.IsNullOrEmpty(originalValue))
                             {
                                 AddToAuditPropertyList(propertyName, dataType, originalValue, newValue, objectType, objectID);
                             }
                         }
-                        else if (dataType == LWAuditFactory.PropertyDataTypeEnum.Integer)
+                        else if (dataType == LWAuditFactory.PropertyDataTypeEnum.INT)
                         {
                             if (!String.IsNullOrEmpty(originalValue))
                             {
                                 AddToAuditPropertyList(propertyName, dataType, originalValue, newValue, objectType, objectID);
                             }
                         }
-                        else if (dataType == LWAuditFactory.PropertyDataTypeEnum.DateTime)
+                        else if (dataType == LWAuditFactory.PropertyDataTypeEnum.DATETIME)
                         {
                             // For DateTime, "empty" means this exact formatted text rather than
                             // null or an empty string. It must match the string the caller

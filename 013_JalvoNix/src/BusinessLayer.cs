@@ -4,27 +4,7 @@ using System.Windows.Forms;
 
 
 using Microsoft.Win32;
-using LWBL;
-using LWAT;
-using LWSM;
-using LWUC;
-using LWDataServices;
-using LWEH;
-using LWOF;
-using LWOException;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using LWChecksumGenerator;
-using LWAuthenticate;
-using LWLocation;
-using LWUtilityBLL;
-using LWUDFNotify;
-using LWUDFErrorHandlerBL;
-using LWHistory;
-using LWDirectory;
-using LWUDFEdit;
-using LWDataObjects;
-using LWLicenseManager;
-using LWRuleEngine;
 using System.Security.Cryptography;
 using System.Diagnostics.CodeAnalysis;
 

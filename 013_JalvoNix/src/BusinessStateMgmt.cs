@@ -6,9 +6,7 @@ using System.Data;
 using System.Data.Common;
 using System.Dynamic;
 using System.Windows.Forms;
-using StateManagement;
 using LWStateManagement;
-using LWUtilityClass;
 using System.Linq;
 
 namespace JalvoNix

@@ -80,7 +80,7 @@ namespace JalvoNix
         public List<string> GetUserGroupList(int userID)
         {
             List<string> groups = new List<string>();
-            using (DbCommand command = theConnection.GetSqlStringCommand("SELECT GROUPNAME FROM CIM_USERGROUPS WHERE USERID = ?"))
+            using (DbCommand command = theConnection.GetSqlStringCommand("SELECT GROUPNAME FROM CIM_USERGROUPS WHERE USERID = " + theConnection.BuildParameterName("USERID")))
             {
                 theConnection.AddInParameter(command, "USERID", DbType.Int32, userID);
                 using (DataSet ds = theConnection.ExecuteDataSet(command))

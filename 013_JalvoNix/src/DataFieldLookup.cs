@@ -1,5 +1,4 @@
 using System;
-using LWAuditTrail;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data;
 

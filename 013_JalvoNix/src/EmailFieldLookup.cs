@@ -2,7 +2,6 @@ using System;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data;
 using System.Data.SqlClient;
-using LWAuditTrail;
 
 namespace JalvoNix
 {

@@ -93,6 +93,10 @@ namespace JalvoNix
                         theColumnDataType = theArguments.ColumnDataType;
                     }
                     List<ListViewItem> newList = new List<ListViewItem>();
+                    // The items are copied first, as the loops below clear the list and insert
+                    // them again while they go through it.
+                    ListViewItem[] items = new ListViewItem[lv.Items.Count];
+                    lv.Items.CopyTo(items, 0);
                     bool first = true;
                     int count = 0;
                     int emptyCount = 0;
@@ -104,7 +108,7 @@ namespace JalvoNix
                         theSortingObject = new Sorter(SortOrder.Descending, theColumnDataType, columnNo);
                         // The list is cleared on the first pass and items reinserted one by one,
                         // an insertion sort where newList mirrors the control's order.
-                        foreach (ListViewItem lvi in lv.Items)
+                        foreach (ListViewItem lvi in items)
                         {
                             if (first)
                             {
@@ -147,10 +151,10 @@ namespace JalvoNix
                                 emptyCount++;
                             }
                             #endregion
-                            // Here -1 means the item goes to the front, which is not the same as
-                            // the ascending branch.
+                            // As in the ascending branch, -1 means no placed item follows this
+                            // one, so it goes at the end.
                             if (idx < 0)
-                                idx = 0;
+                                idx = count - 1;
                             newList.Insert(idx, lvi);
                             lv.Items.Insert(idx, lvi);
                         }
@@ -161,7 +165,7 @@ namespace JalvoNix
                         // Ascending pass; empty cells and failures go to the front instead of the
                         // end.
                         theSortingObject = new Sorter(SortOrder.Ascending, theColumnDataType, columnNo);
-                        foreach (ListViewItem lvi in lv.Items)
+                        foreach (ListViewItem lvi in items)
                         {
                             if (first)
                             {

@@ -7,8 +7,6 @@ using System.Windows.Forms;
 using System.Xml;
 
 using LWPlatform;
-using LWPlatformUtility;
-using LWUtilty;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
 namespace JalvoNix

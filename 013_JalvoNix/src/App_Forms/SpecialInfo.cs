@@ -4,10 +4,7 @@ using System.Data;
 using System.Data.Common;
 using System.Text;
 using System.Windows.Forms;
-using LWDataServices;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using LWUtilityBLL;
-using LWQueryParser;
 
 
 namespace JalvoNix.App_Forms

@@ -1,9 +1,6 @@
 using System.Data.Common;
 using System.Windows.Forms;
-using LWDataServices;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using LWUtilityBLL;
-using LWQueryParser;
 
 namespace JalvoNix.App_Forms
 {

@@ -1,10 +1,4 @@
-using LWDataServicesLayer;
-using LWErrorHandlerLayer;
-using LWNativeLibraryLayer;
-using LWObjectsDataModels;
 using LWStateManagement;
-using LWThemeLibraryLayer;
-using LWUtilityClassLayer;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System;
 using System.Data;

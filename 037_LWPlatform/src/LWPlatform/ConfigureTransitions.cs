@@ -205,8 +205,8 @@ namespace LWPlatform
 
             catch (Exception erx)
             {
-                LWErrorHandler.LogErrorToDB(erx, ((Error.SECURITY_LEVEL)LWErrorHandler.SECURITY_LEVEL.USER).ToString(),
-                                                 ((Error.LOG_TYPE)LWErrorHandler.LOG_TYPE.SYSTEM).ToString());
+                LWErrorHandler.LogErrorToDB(erx, Error.SECURITY_LEVEL.USER.ToString(),
+                                                 Error.LOG_TYPE.SYSTEM.ToString());
             }
         }
 
@@ -268,8 +268,8 @@ namespace LWPlatform
 
             catch (Exception erx)
             {
-                LWErrorHandler.LogErrorToDB(erx, ((Error.SECURITY_LEVEL)LWErrorHandler.SECURITY_LEVEL.USER).ToString(),
-                                                 ((Error.LOG_TYPE)LWErrorHandler.LOG_TYPE.SYSTEM).ToString());
+                LWErrorHandler.LogErrorToDB(erx, Error.SECURITY_LEVEL.USER.ToString(),
+                                                 Error.LOG_TYPE.SYSTEM.ToString());
             }
         }
 
@@ -387,8 +387,8 @@ namespace LWPlatform
             }
             catch (Exception erx)
             {
-                LWErrorHandler.LogErrorToDB(erx, ((Error.SECURITY_LEVEL)LWErrorHandler.SECURITY_LEVEL.USER).ToString(),
-                                                 ((Error.LOG_TYPE)LWErrorHandler.LOG_TYPE.SYSTEM).ToString());
+                LWErrorHandler.LogErrorToDB(erx, Error.SECURITY_LEVEL.USER.ToString(),
+                                                 Error.LOG_TYPE.SYSTEM.ToString());
             }
         }
 
@@ -541,8 +541,8 @@ namespace LWPlatform
             }
             catch (Exception erx)
             {
-                LWErrorHandler.LogErrorToDB(erx, ((Error.SECURITY_LEVEL)LWErrorHandler.SECURITY_LEVEL.USER).ToString(),
-                                                                                       ((Error.LOG_TYPE)LWErrorHandler.LOG_TYPE.SYSTEM).ToString());
+                LWErrorHandler.LogErrorToDB(erx, Error.SECURITY_LEVEL.USER.ToString(),
+                                                                                       Error.LOG_TYPE.SYSTEM.ToString());
             }
 
         }
@@ -667,8 +667,8 @@ namespace LWPlatform
             }
             catch (Exception erx)
             {
-                LWErrorHandler.LogErrorToDB(erx, ((Error.SECURITY_LEVEL)LWErrorHandler.SECURITY_LEVEL.USER).ToString(),
-                                                 ((Error.LOG_TYPE)LWErrorHandler.LOG_TYPE.SYSTEM).ToString());
+                LWErrorHandler.LogErrorToDB(erx, Error.SECURITY_LEVEL.USER.ToString(),
+                                                 Error.LOG_TYPE.SYSTEM.ToString());
             }
         }
 
@@ -733,11 +733,19 @@ namespace LWPlatform
 
                 cmbSstatus.DataSource = StatusHelper.GetSstatuses();
                 cmbPsstatus.DataSource = StatusHelper.GetPsstatuses();
+
+                // The notification types come from BMESSAGETYPES, with a blank choice for a
+                // transition that sends no notification.
+                DataTable dtNotificationTypes = objCommonDataAccess.GetNotificationTypes();
+                dtNotificationTypes.Rows.Add(anyStateStr);
+                cmbNotificationType.DataSource = dtNotificationTypes;
+                cmbNotificationType.ValueMember = "MsgTypeName";
+                cmbNotificationType.DisplayMember = "MsgTypeName";
             }
             catch (Exception erx)
             {
-                LWErrorHandler.LogErrorToDB(erx, ((Error.SECURITY_LEVEL)LWErrorHandler.SECURITY_LEVEL.USER).ToString(),
-                                                 ((Error.LOG_TYPE)LWErrorHandler.LOG_TYPE.SYSTEM).ToString());
+                LWErrorHandler.LogErrorToDB(erx, Error.SECURITY_LEVEL.USER.ToString(),
+                                                 Error.LOG_TYPE.SYSTEM.ToString());
             }
         }
 
@@ -836,8 +844,8 @@ namespace LWPlatform
             }
             catch (Exception erx)
             {
-                LWErrorHandler.LogErrorToDB(erx, ((Error.SECURITY_LEVEL)LWErrorHandler.SECURITY_LEVEL.USER).ToString(),
-                                                                                       ((Error.LOG_TYPE)LWErrorHandler.LOG_TYPE.SYSTEM).ToString());
+                LWErrorHandler.LogErrorToDB(erx, Error.SECURITY_LEVEL.USER.ToString(),
+                                                                                       Error.LOG_TYPE.SYSTEM.ToString());
             }
         }
         #endregion

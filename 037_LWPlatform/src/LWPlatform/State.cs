@@ -8,9 +8,7 @@ using System.Windows.Forms;
 using System.Data;
 using System.Data.Common;
 using Label = System.Windows.Forms.Label;
-using Localization;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using PrileTor.WorkFlow;
 using LWStateManagement;
 
 namespace LWPlatform
@@ -47,11 +45,11 @@ namespace LWPlatform
         private string ESignComments = "";
         public LWObjects LWObject;
         Hashtable UniqueKeyValuePair = new Hashtable();
-        public LWRules.LWRules LWRules = new LWRules.LWRules();
+        public LWRules LWRules = new LWRules();
         internal bool FinalResult = false;
         private string m_strApplicationType = "WIN";
         private string MSG_TITLE = "PRILETOR - State Management";
-        private AuditFactory.LWAuditFactory oAuditFactory = new AuditFactory.LWAuditFactory();
+        private LWAuditFactory oAuditFactory = new LWAuditFactory();
 
         private string ObjectType
         {
@@ -80,10 +78,10 @@ namespace LWPlatform
             {
                 Hashtable htb = new Hashtable();
                 htb.Add("pPersistedState", value);
-                List<AuditFactory.AuditProperty> strInfoCol = new List<AuditFactory.AuditProperty>();
-                AuditFactory.AuditProperty eAudit = new AuditFactory.AuditProperty();
+                List<AuditProperty> strInfoCol = new List<AuditProperty>();
+                AuditProperty eAudit = new AuditProperty();
                 eAudit.PropertyName = "pPersistedState";
-                eAudit.DataType = AuditFactory.LWAuditFactory.PropertyDataTypeEnum.String;
+                eAudit.DataType = LWAuditFactory.PropertyDataTypeEnum.STRING;
                 // The original value is read through the getter before PersistedState changes, so
                 // the audit holds the old and new state.
                 eAudit.OriginalValue = pPersistedState.ToString();
@@ -101,11 +99,11 @@ namespace LWPlatform
                 {
                     // With e-sign comments the reason is prefixed "ESign:" so signed changes stand
                     // apart in the audit trail.
-                    oAuditFactory.Add(strInfoCol, false, LWObject.getType, false, "ESign:" + ESignComments, LWOBJECTID, Logon.LogonInfo.UserInitials);
+                    oAuditFactory.Add(strInfoCol, false, LWObject.getType, false, "ESign:" + ESignComments, LWOBJECTID, LogonInfo.UserInitials);
                 }
                 else
                 {
-                    oAuditFactory.Add(strInfoCol, false, LWObject.getType, false, LWOBJECTID, Logon.LogonInfo.UserInitials);
+                    oAuditFactory.Add(strInfoCol, false, LWObject.getType, false, LWOBJECTID, LogonInfo.UserInitials);
                 }
                 PersistedState = value; }
         }
@@ -124,7 +122,7 @@ namespace LWPlatform
         {
             try
             {
-                db = Logon.LogonInfo.CreateDatabase();
+                db = LogonInfo.CreateDatabase();
                 ApplicationType = "WIN";
                 MSG_TITLE = Localize.GetLocalText(0, "PRILETOR") + " - " + Localize.GetLocalText(0, "State Management");
                 // SetLwObject must run before the wrapper is built and the state read, because it
@@ -146,7 +144,7 @@ namespace LWPlatform
             {
 
                 MessageBox.Show(exp.ToString());
-                ErrorFactory.LWErrorHandler.LogErrorToDB(exp, Error.SECURITY_LEVEL.High.ToString(), Error.LOG_TYPE.Page.ToString());
+                LWErrorHandler.LogErrorToDB(exp, Error.SECURITY_LEVEL.High.ToString(), Error.LOG_TYPE.Page.ToString());
             }
         }
 
@@ -185,7 +183,7 @@ namespace LWPlatform
             }
             catch (Exception exp)
             {
-                ErrorFactory.LWErrorHandler.LogErrorToDB(exp, Error.SECURITY_LEVEL.High.ToString(), Error.LOG_TYPE.Page.ToString());
+                LWErrorHandler.LogErrorToDB(exp, Error.SECURITY_LEVEL.High.ToString(), Error.LOG_TYPE.Page.ToString());
                 // Any lookup failure denies the privilege instead of granting it.
                 return false;
             }
@@ -206,7 +204,7 @@ namespace LWPlatform
             // leaves the cached id unchanged.
             if (workflowWrapper.SignFields.ContainsKey("eSignUserId") && workflowWrapper.SignFields["eSignUserId"] != null
                 && int.TryParse(workflowWrapper.SignFields["eSignUserId"].ToString(), out eSignUserId))
-                LWStates.ESignUserId = eSignUserId == 0 ? Logon.LogonInfo.UserID : eSignUserId;
+                LWStates.ESignUserId = eSignUserId == 0 ? LogonInfo.UserID : eSignUserId;
         }
         /// <summary>
         /// Reuses the cached signature only when apply-to-all is set and a reason exists, so the
@@ -279,7 +277,7 @@ namespace LWPlatform
             }
             catch (Exception exp)
             {
-                ErrorFactory.LWErrorHandler.LogErrorToDB(exp, Error.SECURITY_LEVEL.High.ToString(), Error.LOG_TYPE.Page.ToString());
+                LWErrorHandler.LogErrorToDB(exp, Error.SECURITY_LEVEL.High.ToString(), Error.LOG_TYPE.Page.ToString());
                 return false;
             }
 
@@ -294,16 +292,16 @@ namespace LWPlatform
             {
                 if (!CheckFileObjectFileExists())
                     return false;
-                CommonDataAccess.CommonDataAccessClass CommonDataAccess = new CommonDataAccess.CommonDataAccessClass();
+                CommonDataAccessClass CommonDataAccess = new CommonDataAccessClass();
                 if (!CommonDataAccess.IsActionCodeExist(ActionCode))
                 {
-                    ErrorFactory.LWErrorHandler.LogErrorToDB("The passed action code " + ActionCode + " is not defined", Error.SECURITY_LEVEL.High.ToString(), Error.LOG_TYPE.General.ToString(), Application.ProductName, Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().GetName().Version.ToString(), ToString(), "PerformManualTransition");
+                    LWErrorHandler.LogErrorToDB("The passed action code " + ActionCode + " is not defined", Error.SECURITY_LEVEL.High.ToString(), Error.LOG_TYPE.General.ToString(), Application.ProductName, Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().GetName().Version.ToString(), ToString(), "PerformManualTransition");
                     return false;
                 }
 
                 if (!CommonDataAccess.IsActionCodeAssociatedWithObject(ActionCode, LWOBJECT_TYPE))
                 {
-                    ErrorFactory.LWErrorHandler.LogErrorToDB("The passed action code " + ActionCode + " is not associated with passed object " + LWOBJECT_TYPE, Error.SECURITY_LEVEL.High.ToString(), Error.LOG_TYPE.General.ToString(), Application.ProductName, Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().GetName().Version.ToString(), ToString(), "PerformManualTransition");
+                    LWErrorHandler.LogErrorToDB("The passed action code " + ActionCode + " is not associated with passed object " + LWOBJECT_TYPE, Error.SECURITY_LEVEL.High.ToString(), Error.LOG_TYPE.General.ToString(), Application.ProductName, Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().GetName().Version.ToString(), ToString(), "PerformManualTransition");
                     return false;
                 }
                 SetWorkflowWrapperSignParametersFromCache();
@@ -314,7 +312,7 @@ namespace LWPlatform
             }
             catch (Exception exp)
             {
-                ErrorFactory.LWErrorHandler.LogErrorToDB(exp, Error.SECURITY_LEVEL.High.ToString(), Error.LOG_TYPE.Page.ToString());
+                LWErrorHandler.LogErrorToDB(exp, Error.SECURITY_LEVEL.High.ToString(), Error.LOG_TYPE.Page.ToString());
                 return false;
             }
 
@@ -340,7 +338,7 @@ namespace LWPlatform
             }
             catch (Exception exp)
             {
-                ErrorFactory.LWErrorHandler.LogErrorToDB(exp, Error.SECURITY_LEVEL.High.ToString(), Error.LOG_TYPE.Page.ToString());
+                LWErrorHandler.LogErrorToDB(exp, Error.SECURITY_LEVEL.High.ToString(), Error.LOG_TYPE.Page.ToString());
                 return false;
             }
 
@@ -378,45 +376,45 @@ namespace LWPlatform
 
                         if (strFileObjectType == "REPORTTEMPLATE")
                         {
-                            strFilePath = Logon.LogonInfo.DataPath + "\\CRYSTAL";
+                            strFilePath = LogonInfo.DataPath + "\\CRYSTAL";
                         }
                         else if (strFileObjectType == "WEBEXPREPORTTEMPLATE")
                         {
-                            strFilePath = Logon.LogonInfo.DataPath + "\\CRYSTAL\\WEBEXP_REP";
+                            strFilePath = LogonInfo.DataPath + "\\CRYSTAL\\WEBEXP_REP";
                         }
                         else if (strFileObjectType == "WEBSAMPLERECEIPTTEMPLATE")
                         {
-                            strFilePath = Logon.LogonInfo.DataPath + "\\CRYSTAL\\WEBSAMPLE_RECEIPT";
+                            strFilePath = LogonInfo.DataPath + "\\CRYSTAL\\WEBSAMPLE_RECEIPT";
                         }
                         // An unrecognised template kind leaves the path empty, so the file is
                         // looked up from the bare file name.
                         break;
                     case "CRYSTAL_RECEIPTS":
-                        strFilePath = Logon.LogonInfo.DataPath + "\\CRYSTAL\\LOGIN\\SAMPLE_RECEIPTS";
+                        strFilePath = LogonInfo.DataPath + "\\CRYSTAL\\LOGIN\\SAMPLE_RECEIPTS";
                         break;
                     case "CRYSTAL_ROUTESHEETS":
-                        strFilePath = Logon.LogonInfo.DataPath + "\\CRYSTAL\\LOGIN\\SAMPLE_ROUTESHEETS";
+                        strFilePath = LogonInfo.DataPath + "\\CRYSTAL\\LOGIN\\SAMPLE_ROUTESHEETS";
                         break;
                     case "CRYSTAL_WORKSHEETS":
-                        strFilePath = Logon.LogonInfo.DataPath + "\\CRYSTAL\\LOGIN\\SAMPLE_WORKSHEETS";
+                        strFilePath = LogonInfo.DataPath + "\\CRYSTAL\\LOGIN\\SAMPLE_WORKSHEETS";
                         break;
                     case "WORD":
-                        strFilePath = Logon.LogonInfo.DataPath + "\\mswrport";
+                        strFilePath = LogonInfo.DataPath + "\\mswrport";
                         break;
                     case "ACCESS":
-                        strFilePath = Logon.LogonInfo.DataPath + "\\AccRep\\AccCef";
+                        strFilePath = LogonInfo.DataPath + "\\AccRep\\AccCef";
                         break;
                     case "EXPORT":
-                        strFilePath = Logon.LogonInfo.DataPath + "\\export";
+                        strFilePath = LogonInfo.DataPath + "\\export";
                         break;
                     case "INTERFACE":
-                        strFilePath = Logon.LogonInfo.DataPath + "\\NGIIInterface";
+                        strFilePath = LogonInfo.DataPath + "\\NGIIInterface";
                         break;
                     case "LABEL":
-                        strFilePath = Logon.LogonInfo.DataPath + "\\labels";
+                        strFilePath = LogonInfo.DataPath + "\\labels";
                         break;
                     case "CHEM_INVENTORY_LABEL":
-                        strFilePath = Logon.LogonInfo.DataPath + "\\labels\\CHEM_INVENTORY";
+                        strFilePath = LogonInfo.DataPath + "\\labels\\CHEM_INVENTORY";
                         break;
                 }
 
@@ -479,7 +477,7 @@ namespace LWPlatform
             }
             catch (Exception exp)
             {
-                ErrorFactory.LWErrorHandler.LogErrorToDB(exp, Error.SECURITY_LEVEL.High.ToString(), Error.LOG_TYPE.Page.ToString());
+                LWErrorHandler.LogErrorToDB(exp, Error.SECURITY_LEVEL.High.ToString(), Error.LOG_TYPE.Page.ToString());
                 return dt;
             }
         }
@@ -502,7 +500,7 @@ namespace LWPlatform
                 string strCurrentUser = "";
                 string strQry = "";
 
-                strCurrentUser = Logon.LogonInfo.UserID.ToString();
+                strCurrentUser = LogonInfo.UserID.ToString();
 
                 strQry = "SELECT S.ACTIONCODE, A.ACTIONLABEL, MANUALPRIVS FROM STATETRANSITIONS S, ACTIONCODES A "
                             + " WHERE S.OBJECTTYPE = A.OBJECTTYPE "
@@ -542,7 +540,7 @@ namespace LWPlatform
             }
             catch (Exception exp)
             {
-                ErrorFactory.LWErrorHandler.LogErrorToDB(exp, Error.SECURITY_LEVEL.High.ToString(), Error.LOG_TYPE.Page.ToString());
+                LWErrorHandler.LogErrorToDB(exp, Error.SECURITY_LEVEL.High.ToString(), Error.LOG_TYPE.Page.ToString());
                 return ActionCodes;
             }
         }
@@ -587,7 +585,7 @@ namespace LWPlatform
             }
             catch (Exception exp)
             {
-                ErrorFactory.LWErrorHandler.LogErrorToDB(exp, Error.SECURITY_LEVEL.High.ToString(), Error.LOG_TYPE.Page.ToString());
+                LWErrorHandler.LogErrorToDB(exp, Error.SECURITY_LEVEL.High.ToString(), Error.LOG_TYPE.Page.ToString());
                 return ActionCodes;
             }
         }
@@ -698,7 +696,7 @@ namespace LWPlatform
             }
             catch (Exception exp)
             {
-                ErrorFactory.LWErrorHandler.LogErrorToDB(exp, Error.SECURITY_LEVEL.High.ToString(), Error.LOG_TYPE.Page.ToString());
+                LWErrorHandler.LogErrorToDB(exp, Error.SECURITY_LEVEL.High.ToString(), Error.LOG_TYPE.Page.ToString());
                 return Result;
             }
             return Result;
@@ -727,7 +725,7 @@ namespace LWPlatform
             }
             catch (Exception exp)
             {
-                ErrorFactory.LWErrorHandler.LogErrorToDB(exp, Error.SECURITY_LEVEL.High.ToString(), Error.LOG_TYPE.Page.ToString());
+                LWErrorHandler.LogErrorToDB(exp, Error.SECURITY_LEVEL.High.ToString(), Error.LOG_TYPE.Page.ToString());
                 return Result;
             }
             return Result;
@@ -762,12 +760,12 @@ namespace LWPlatform
 
         public CalroTecArgs()
         {
-            ConnectionString = Logon.LogonInfo.ConnectionString;
+            ConnectionString = LogonInfo.ConnectionString;
             // Database type is compared without case, so "oracle" and "ORACLE" both set IsOracle.
-            IsOracle = Logon.LogonInfo.DatabaseType.ToUpper() == OracleDbType;
-            UserId = Logon.LogonInfo.UserID;
-            HSec = Logon.LogonInfo.HSec;
-            CheckSumVersion = Logon.LogonInfo.CurrentChecksumVersionNumber;
+            IsOracle = LogonInfo.DatabaseType.ToUpper() == OracleDbType;
+            UserId = LogonInfo.UserID;
+            HSec = LogonInfo.HSec;
+            CheckSumVersion = LogonInfo.CurrentChecksumVersionNumber;
 
         }
 

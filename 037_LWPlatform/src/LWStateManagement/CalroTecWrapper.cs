@@ -1,4 +1,3 @@
-using LWErrorHandler;
 using CalroTec;
 using CalroTec.Models;
 using System;

@@ -1,6 +1,6 @@
 using System;
 using LWPlatform;
-using LWPlatform.Error;
+using static LWPlatform.Error;
 
 namespace LWStateManagement
 {

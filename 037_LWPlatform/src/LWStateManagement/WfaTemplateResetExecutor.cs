@@ -1,5 +1,5 @@
 using LWPlatform;
-using LWPlatform.Error;
+using static LWPlatform.Error;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System;
 using System.Collections.Generic;
