@@ -1,0 +1,94 @@
+using System;
+using System.Data.SqlClient;
+using System.Linq;
+using Priletor.Online.BusinessLogic.Exceptions;
+using Priletor.Online.BusinessLogic.Logic.Implementation;
+using Priletor.Online.Common.DBConnection;
+using Priletor.Online.Common.Enums;
+using Priletor.Online.DirectQuery.DirectQueries;
+using Priletor.Online.DirectQueryLib.Utils;
+using Priletor.Online.Models;
+using Xunit;
+
+namespace Enterprise.Tests.BusinessLogic
+{
+	public class AdministrationTests
+	{
+		private static AuditAndAccessTests.Context UserOnClosedServer()
+		{
+			var context = AuditAndAccessTests.User();
+			context.ConnectionInfo = new ConnectionInfo(new DatabaseInfo
+			{
+				DbProvider = DbProvider.MsSql,
+				DatabaseName = "LIMSTEST",
+				ConnectionString = "Provider=SQLOLEDB;Data Source=127.0.0.1,1;Initial Catalog=LIMSTEST;User ID=lims;Password=lims"
+			});
+			return context;
+		}
+
+		[Fact]
+		public void LogBatchNumbersContinueTheStoredCounter()
+		{
+			var generator = new LogBatchNumberGenerator(0);
+
+			Assert.Equal("000042", generator.GenerateNewLogBatchNumber("XXXXXX", "000041"));
+			Assert.Equal("00000008", generator.GenerateNewLogBatchNumber("xxxxxxxx", "00000007"));
+		}
+
+		[Fact]
+		public void CountersRestartOnAForeignNumberAndStopAtTheirWidth()
+		{
+			var generator = new LogBatchNumberGenerator(0);
+			var today = DateTime.UtcNow.ToString("yyyy-MM-dd-");
+
+			Assert.Equal("000001", generator.GenerateNewLogBatchNumber("XXXXXX", "41"));
+			Assert.Equal("000001", generator.GenerateNewLogBatchNumber("XXXXXX", "ABCDEF"));
+			Assert.Equal(today + "999", generator.GenerateNewLogBatchNumber("YYYY-MM-DD-XXX", "2020-01-01-999"));
+			Assert.Equal(today + "013", generator.GenerateNewLogBatchNumber("YYYY-MM-DD-XXX", "2020-01-01-012"));
+			Assert.Equal("USR-" + DateTime.UtcNow.AddMinutes(1440).ToString("yyyy-MM-dd"), new LogBatchNumberGenerator(1440).GenerateNewLogBatchNumber("USR-YYYY-MM-DD", null));
+		}
+
+		/// <summary>
+		/// A privilege is switched only when the application knows its name; a known one is
+		/// written to the user's resources in the database.
+		/// </summary>
+		[Fact]
+		public void PrivilegesAreSwitchedInTheDatabaseOnlyUnderKnownNames()
+		{
+			var context = UserOnClosedServer();
+			var logic = new PrivilegeLogic(context, new PrivilegeQueries(context, new ConnectionFactory()));
+
+			Assert.Throws<ArgumentException>(() => logic.SwitchPrivilegeForUser("NOT_A_PRIVILEGE", 3).GetAwaiter().GetResult());
+			Assert.Throws<SqlException>(() => logic.SwitchPrivilegeForUser(Privilege.PSREORDER.ToString(), 3).GetAwaiter().GetResult());
+		}
+
+		[Fact]
+		public void SavedViewsBelongToAUser()
+		{
+			var context = UserOnClosedServer();
+			var queries = new CustomViewQueries(context, new ConnectionFactory());
+
+			var anonymous = UserOnClosedServer();
+			anonymous.UserId = null;
+			Assert.Throws<LogicValidationException>(() => new CustomViewLogic(anonymous, queries));
+			Assert.Throws<SqlException>(() => new CustomViewLogic(context, queries).GetAsync(CustomViewType.Sample).GetAwaiter().GetResult());
+		}
+
+		[Fact]
+		public void EmptyCommentsAreDeletedAndOthersWrittenUnderTheirNumber()
+		{
+			var queries = new LabObjCommentsQueries(AuditAndAccessTests.User(), null);
+			var bulk = new QBulk(false);
+
+			var delete = queries.GenerateSaveCommentScript(bulk.DynamicParameters, new LabObjCommentModel { ObjectType = "GROUP", ObjectId = "B1", CommentNumber = 2, CommentText = "" });
+			var save = queries.GenerateSaveCommentScript(bulk.DynamicParameters, new LabObjCommentModel { ObjectType = "GROUP", ObjectId = "B1", CommentNumber = 3, CommentText = "checked" });
+
+			Assert.StartsWith("DELETE FROM LABOBJCOMMENTS", delete);
+			Assert.Contains("LABOBJCOMMENTS", save);
+			Assert.DoesNotContain("DELETE", save);
+			var values = bulk.DynamicParameters.ParameterNames.Select(name => bulk.DynamicParameters.Get<object>(name)).ToList();
+			Assert.Contains("checked", values);
+			Assert.Contains("AB", values);
+		}
+	}
+}
