@@ -8,6 +8,7 @@ using Priletor.Online.Common.Enums;
 using Priletor.Online.DirectQuery.DirectQueries;
 using Priletor.Online.DirectQueryLib.Utils;
 using Priletor.Online.Models;
+using Priletor.Online.Models.CollectionGroups;
 using Xunit;
 
 namespace Enterprise.Tests.BusinessLogic
@@ -72,6 +73,44 @@ namespace Enterprise.Tests.BusinessLogic
 			anonymous.UserId = null;
 			Assert.Throws<LogicValidationException>(() => new CustomViewLogic(anonymous, queries));
 			Assert.Throws<SqlException>(() => new CustomViewLogic(context, queries).GetAsync(CustomViewType.Sample).GetAwaiter().GetResult());
+		}
+
+		/// <summary>
+		/// Deleting an analysis attachment in a save queues the row's delete and, under the
+		/// combined sample/analysis type, the user's entry and the silent one naming the file.
+		/// </summary>
+		[Fact]
+		public void DeletedAttachmentsAreQueuedWithTheirAuditEntries()
+		{
+			var context = AuditAndAccessTests.User();
+			var files = new FileLogic(new FileQueries(context, null), null, new AuditTrailLogic(context, null));
+			var audit = new AuditTrailLog.AuditTrailLogBox.AuditTrailLogBoxFactory(new ChecksumGenerator(context, null, null));
+			var log = audit.Get().Add(new AuditTrailFullObjectConfigurationModel { RequiredGlobal = true });
+			var stored = new[] { new FileInfoModel { ObjId = "S1_|_PH", ObjType = "SAMP_ANALYSIS", ObjNumb = 2, ObjSpec = "report.pdf" } };
+			var bulk = new QBulk(false);
+
+			files.ApplyDeleteScript(bulk, "S1_|_PH", "SAMP_ANALYSIS", new[] { 2 }, stored, "PH", log, "wrong file");
+			audit.Save(bulk, false, 0);
+
+			var sql = bulk.ToString();
+			Assert.Contains("DELETE FROM LABOBJOBJECTS", sql);
+			Assert.Equal(2, (sql.Length - sql.Replace("INSERT INTO AUDITTRAIL", "").Length) / "INSERT INTO AUDITTRAIL".Length);
+			var values = bulk.DynamicParameters.ParameterNames.Select(name => bulk.DynamicParameters.Get<object>(name)).ToList();
+			Assert.Contains("SAMPLE|ANALYSIS|ATTACHMENT", values);
+			Assert.Contains("S1|PH", values);
+			Assert.Contains("report.pdf", values);
+			Assert.Contains("wrong file", values);
+			Assert.Contains("Attachment deleted", values);
+			Assert.Contains("SAMP_ANALYSIS", values);
+		}
+
+		[Fact]
+		public void CollectionGroupsNeedANameBeforeTheyAreStored()
+		{
+			var logic = new CollectionGroupLogic(AuditAndAccessTests.User(), null, null, null, null, null, null, null, null, null);
+
+			Assert.Equal("Model not found.", Assert.Throws<LogicValidationException>(() => logic.CreateAsync(null).GetAwaiter().GetResult()).Message);
+			Assert.Equal("Collection group name is required.", Assert.Throws<LogicValidationException>(() => logic.CreateAsync(new CollectionGroupCreateModel { CollectionGroupName = "" }).GetAwaiter().GetResult()).Message);
 		}
 
 		[Fact]
