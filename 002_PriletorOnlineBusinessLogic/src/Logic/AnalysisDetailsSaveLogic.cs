@@ -105,9 +105,8 @@ namespace Priletor.Online.BusinessLogic.Logic
         {
             // This reads the stored modified time. With no Origin it is null, so the check passes
             // only when the client also sent a null OriginModified.
-            var origModified = analysis.Origin?.AnalysisFields[
-                    AnalysisMapping.Map[AnalysisField.Modified].QueryAlias]
-                .Cast<DateTime?>();
+            var origModified = TypeUtils.Cast<DateTime?>(analysis.Origin?.AnalysisFields[
+                    AnalysisMapping.Map[AnalysisField.Amoddate].QueryAlias]);
             // The check runs before any script is queued, so a conflict aborts the save and leaves
             // qBulk untouched.
             if (origModified != analysis.OriginModified && analysis.ForceUpdate != true)
@@ -172,14 +171,14 @@ namespace Priletor.Online.BusinessLogic.Logic
         {
             // For multi-result analyses, each stored result is matched to a submitted one by
             // analyte. A stored result with no submitted match is not checked.
-            if (analysis.AnalysisCode.ToAnalysisType() != AnalysisType.SingleResult)
+            if (analysis.AnalysisCode.ToAnalysisType() != AnalysisType.SingleAnalysis)
             {
                 foreach (var resOrig in analysis.Origin.Results)
                 {
                     var res = analysis.Results.FirstOrDefault(r =>
                         r.Analyte == (string)resOrig.ResultFields[ResultMapping.Map[ResultField.Analyte].QueryAlias]);
 
-                    var resOrigModified = resOrig.ResultFields[ResultMapping.Map[ResultField.Modified].QueryAlias].Cast<DateTime?>();
+                    var resOrigModified = TypeUtils.Cast<DateTime?>(resOrig.ResultFields[ResultMapping.Map[ResultField.ResultModDate].QueryAlias]);
                     if (res != null && res.OriginModified != resOrigModified && res.ForceUpdate != true)
                     {
                         throw new OverwritingException("The Result was changed by another user.");
@@ -194,8 +193,7 @@ namespace Priletor.Online.BusinessLogic.Logic
                 var res = analysis.Results.FirstOrDefault();
                 if (resOrig != null && res != null)
                 {
-                    var origModified = resOrig.ResultFields[ResultMapping.Map[ResultField.Modified].QueryAlias]
-                        .Cast<DateTime?>();
+                    var origModified = TypeUtils.Cast<DateTime?>(resOrig.ResultFields[ResultMapping.Map[ResultField.ResultModDate].QueryAlias]);
                     if (origModified != res.OriginModified && res.ForceUpdate != true)
                     {
                         throw new OverwritingException("The Result was changed by another user.");

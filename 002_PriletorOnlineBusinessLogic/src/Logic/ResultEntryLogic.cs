@@ -77,20 +77,20 @@ namespace Priletor.Online.BusinessLogic.Logic
 
                 var result = new List<ResultEntryHeaderItem>
                              {
-                                     new ResultEntryHeaderItem(SAMPLE_ID_HEADER_CODE, DisplayMode.String, "sampleId", ResultEntrySourceTables.SampleTable, "SAMPNO"),
-                                     new ResultEntryHeaderItem(SAMPLE_LOCATION_HEADER_CODE, DisplayMode.String, "locationCode", ResultEntrySourceTables.SampleTable, "LOCCODE"),
-                                     new ResultEntryHeaderItem("SCOL", DisplayMode.String, "sampleCollector", ResultEntrySourceTables.SampleTable, "SAMPCOL"),
-                                     new ResultEntryHeaderItem("LBAT", DisplayMode.Batch, "logBatch", ResultEntrySourceTables.SampleTable, "LOGBATCH"),
-                                     new ResultEntryHeaderItem(QBAT_HEADER_CODE, DisplayMode.String, "qaqcBatch", ResultEntrySourceTables.QaQcBatches, "BATNAME"),
-                                     new ResultEntryHeaderItem("CDAT", DisplayMode.DateYear2, "collectedDate", ResultEntrySourceTables.SampleTable, "COLDATE"),
-                                     new ResultEntryHeaderItem("CTIM", DisplayMode.Time, "collectedTime", ResultEntrySourceTables.SampleTable, "COLDATE"),
-                                     new ResultEntryHeaderItem("CDT", DisplayMode.DateTime, "collected", ResultEntrySourceTables.SampleTable, "COLDATE"),
-                                     new ResultEntryHeaderItem("SDAT", DisplayMode.DateTime, "submitted", ResultEntrySourceTables.SampleTable, "SUBDATE"),
-                                     new ResultEntryHeaderItem("STIM", DisplayMode.Time, "submittedTime", ResultEntrySourceTables.SampleTable, "SUBDATE"),
-                                     new ResultEntryHeaderItem("SDT", DisplayMode.DateYear2, "submittedDate", ResultEntrySourceTables.SampleTable, "SUBDATE"),
-                                     new ResultEntryHeaderItem("PORD", DisplayMode.String, "poNumber", ResultEntrySourceTables.SampleTable, "PONUMBER"),
-                                     new ResultEntryHeaderItem("PROJ", DisplayMode.String, "project", ResultEntrySourceTables.SampleTable, "PROJECT"),
-                                     new ResultEntryHeaderItem("DSCR", DisplayMode.String, "sample_locdescr", ResultEntrySourceTables.SampleTable, "LOCDESCR")
+                                     new ResultEntryHeaderItem(SAMPLE_ID_HEADER_CODE, DisplayMode.Plain, "sampleId", ResultEntrySourceTables.Sample, "SAMPNO"),
+                                     new ResultEntryHeaderItem(SAMPLE_LOCATION_HEADER_CODE, DisplayMode.Plain, "locationCode", ResultEntrySourceTables.Sample, "LOCCODE"),
+                                     new ResultEntryHeaderItem("SCOL", DisplayMode.Plain, "sampleCollector", ResultEntrySourceTables.Sample, "SAMPCOL"),
+                                     new ResultEntryHeaderItem("LBAT", DisplayMode.Plain, "logBatch", ResultEntrySourceTables.Sample, "LOGBATCH"),
+                                     new ResultEntryHeaderItem(QBAT_HEADER_CODE, DisplayMode.Plain, "qaqcBatch", ResultEntrySourceTables.BatSamps, "BATNAME"),
+                                     new ResultEntryHeaderItem("CDAT", DisplayMode.DateWithoutTime, "collectedDate", ResultEntrySourceTables.Sample, "COLDATE"),
+                                     new ResultEntryHeaderItem("CTIM", DisplayMode.Time, "collectedTime", ResultEntrySourceTables.Sample, "COLDATE"),
+                                     new ResultEntryHeaderItem("CDT", DisplayMode.Date, "collected", ResultEntrySourceTables.Sample, "COLDATE"),
+                                     new ResultEntryHeaderItem("SDAT", DisplayMode.Date, "submitted", ResultEntrySourceTables.Sample, "SUBDATE"),
+                                     new ResultEntryHeaderItem("STIM", DisplayMode.Time, "submittedTime", ResultEntrySourceTables.Sample, "SUBDATE"),
+                                     new ResultEntryHeaderItem("SDT", DisplayMode.DateWithoutTime, "submittedDate", ResultEntrySourceTables.Sample, "SUBDATE"),
+                                     new ResultEntryHeaderItem("PORD", DisplayMode.Plain, "poNumber", ResultEntrySourceTables.Sample, "PONUMBER"),
+                                     new ResultEntryHeaderItem("PROJ", DisplayMode.Plain, "project", ResultEntrySourceTables.Sample, "PROJECT"),
+                                     new ResultEntryHeaderItem("DSCR", DisplayMode.Plain, "sample_locdescr", ResultEntrySourceTables.Sample, "LOCDESCR")
                              };
 
                 // Looks up each code's web alias once. A null alias yields an unparsed name, which
@@ -131,7 +131,7 @@ namespace Priletor.Online.BusinessLogic.Logic
                 // display name. Its SQL uses LIKE on SAMPNO, so wildcard characters in a sample
                 // number widen the match.
                 result.Add(new ResultEntryHeaderItem("AUDT", DisplayMode.Boolean, "auditTrailIndicator", "Audit entry indicator",
-                        ResultEntrySourceTables.SampleTable, $"CASE WHEN EXISTS (SELECT 1 FROM AUDITTRAIL aut WHERE aut.OBJECTID LIKE {ResultEntrySourceTables.SampleTable.GetTitle2()}.SAMPNO) THEN 'Yes' ELSE 'No' END", true));
+                        ResultEntrySourceTables.Sample, $"CASE WHEN EXISTS (SELECT 1 FROM AUDITTRAIL aut WHERE aut.OBJECTID LIKE {ResultEntrySourceTables.Sample.GetTitle2()}.SAMPNO) THEN 'Yes' ELSE 'No' END", true));
 
                 // User-defined field headers come last and do not go through the alias passes
                 // above.
@@ -149,13 +149,13 @@ namespace Priletor.Online.BusinessLogic.Logic
         /// </summary>
         public List<ResultEntryHeaderItem> AnalysesHeaderItems => new List<ResultEntryHeaderItem>
                                                                   {
-                    new ResultEntryHeaderItem(ANALYSIS_ID_HEADER_CODE, DisplayMode.String, "code", ResultEntrySourceTables.Analysis, "ACODE"),
-                    new ResultEntryHeaderItem(ANALYSIS_NAME_HEADER_CODE, DisplayMode.String, "name", ResultEntrySourceTables.Analysis, "ANAME"),
-                    new ResultEntryHeaderItem("ADEP", DisplayMode.String, "department", ResultEntrySourceTables.Analysis, "ADEPT"),
-           new ResultEntryHeaderItem("ACAS", DisplayMode.String, "casNumber", ResultEntrySourceTables.CasMaster, "CASNUMB"),
-           new ResultEntryHeaderItem("AREF", DisplayMode.String, "analysis_aref", ResultEntrySourceTables.Analysis, "AREF"),
-           new ResultEntryHeaderItem("AUNT", DisplayMode.String, "unit", ResultEntrySourceTables.Analysis, "AUNIT"),
-           new ResultEntryHeaderItem("TMDL", DisplayMode.String, "mdl", ResultEntrySourceTables.Analysis, "AMDL")
+                    new ResultEntryHeaderItem(ANALYSIS_ID_HEADER_CODE, DisplayMode.Plain, "code", ResultEntrySourceTables.AnlList, "ACODE"),
+                    new ResultEntryHeaderItem(ANALYSIS_NAME_HEADER_CODE, DisplayMode.Plain, "name", ResultEntrySourceTables.AnlList, "ANAME"),
+                    new ResultEntryHeaderItem("ADEP", DisplayMode.Plain, "department", ResultEntrySourceTables.AnlList, "ADEPT"),
+           new ResultEntryHeaderItem("ACAS", DisplayMode.Plain, "casNumber", ResultEntrySourceTables.Analytes, "CASNUMB"),
+           new ResultEntryHeaderItem("AREF", DisplayMode.Plain, "analysis_aref", ResultEntrySourceTables.AnlList, "AREF"),
+           new ResultEntryHeaderItem("AUNT", DisplayMode.Plain, "unit", ResultEntrySourceTables.AnlList, "AUNIT"),
+           new ResultEntryHeaderItem("TMDL", DisplayMode.Plain, "mdl", ResultEntrySourceTables.AnlList, "AMDL")
                                                                   };
 
         /// <summary>
@@ -171,69 +171,69 @@ namespace Priletor.Online.BusinessLogic.Logic
 
                 if (_applicationContext.ConnectionInfo.IsOracle)
                 {
-                    result.Add(new ResultEntryHeaderItem("ARLT", DisplayMode.String, "result", ResultEntrySourceTables.Results, "RESULT"));
-                    result.Add(new ResultEntryHeaderItem("ADUE", DisplayMode.DateTime, "dueDate", ResultEntrySourceTables.Samples, "ADUEDATE", false, true));
+                    result.Add(new ResultEntryHeaderItem("ARLT", DisplayMode.Plain, "result", ResultEntrySourceTables.Result, "RESULT"));
+                    result.Add(new ResultEntryHeaderItem("ADUE", DisplayMode.Date, "dueDate", ResultEntrySourceTables.Analysis, "ADUEDATE", false, true));
                     // Dates before 1970 are treated as placeholders for "not set" and are returned
                     // as NULL, so the screen shows blanks instead of sentinel dates.
-                    result.Add(new ResultEntryHeaderItem("AETIME", DisplayMode.Time, "endTime", ResultEntrySourceTables.Samples, $"CASE WHEN {ResultEntrySourceTables.Samples.GetTitle2()}.AEDATE < TO_DATE('1/1/1970 00:00:00', 'MM/DD/YYYY HH24:MI:SS') THEN NULL ELSE {ResultEntrySourceTables.Samples.GetTitle2()}.AEDATE END", true));
-                    result.Add(new ResultEntryHeaderItem("AEDATE", DisplayMode.DateYear2, "endDate", ResultEntrySourceTables.Samples, $"CASE WHEN {ResultEntrySourceTables.Samples.GetTitle2()}.AEDATE < TO_DATE('1/1/1970 00:00:00', 'MM/DD/YYYY HH24:MI:SS') THEN NULL ELSE {ResultEntrySourceTables.Samples.GetTitle2()}.AEDATE END", true));
-                    result.Add(new ResultEntryHeaderItem("ASTIME", DisplayMode.Time, "startTime", ResultEntrySourceTables.Samples, $"CASE WHEN {ResultEntrySourceTables.Samples.GetTitle2()}.ASDATE < TO_DATE('1/1/1970 00:00:00', 'MM/DD/YYYY HH24:MI:SS') THEN NULL ELSE {ResultEntrySourceTables.Samples.GetTitle2()}.ASDATE END", true));
-                    result.Add(new ResultEntryHeaderItem("ASDATE", DisplayMode.DateYear2, "startDate", ResultEntrySourceTables.Samples, $"CASE WHEN {ResultEntrySourceTables.Samples.GetTitle2()}.ASDATE < TO_DATE('1/1/1970 00:00:00', 'MM/DD/YYYY HH24:MI:SS') THEN NULL ELSE {ResultEntrySourceTables.Samples.GetTitle2()}.ASDATE END", true));
-                    result.Add(new ResultEntryHeaderItem("ASSIGNA", DisplayMode.String, "analysis_assign_anl", ResultEntrySourceTables.Samples, "ASSIGN_ANL", false, true));
-                    result.Add(new ResultEntryHeaderItem("ANL", DisplayMode.String, "analystInitials", ResultEntrySourceTables.Samples, "ANALYST"));
-                    result.Add(new ResultEntryHeaderItem("ACASNUMBER", DisplayMode.String, "casNumber", ResultEntrySourceTables.CasMaster, "CASNUMB", false, true));
-                    result.Add(new ResultEntryHeaderItem("ADILFACT", DisplayMode.String, "dilutionFactor", ResultEntrySourceTables.Results, "DILFACTOR"));
-                    result.Add(new ResultEntryHeaderItem("ASSIGNI", DisplayMode.String, "analysis_assign_inst", ResultEntrySourceTables.Samples, "ASSIGN_INST", false, true));
-                    result.Add(new ResultEntryHeaderItem("APQL", DisplayMode.String, "pql", ResultEntrySourceTables.Results, "PQL"));
-                    result.Add(new ResultEntryHeaderItem("PAMDF", DisplayMode.String, "pamDilutionFactor", ResultEntrySourceTables.AnalysisReplicates, "DILFACTOR", false, true));
-                    result.Add(new ResultEntryHeaderItem("PAMRL", DisplayMode.String, "pamReportingLimit", ResultEntrySourceTables.AnalysisReplicates, "REPLIMIT", false, true));
-                    result.Add(new ResultEntryHeaderItem("AQUAL", DisplayMode.String, "qualifier", ResultEntrySourceTables.Results, "QUALIFY"));
-                    result.Add(new ResultEntryHeaderItem("RRAW", DisplayMode.String, "rawResult", ResultEntrySourceTables.Results, "RAWRESULT"));
-                    result.Add(new ResultEntryHeaderItem("RREF", DisplayMode.String, "method", ResultEntrySourceTables.Results, "AREF"));
-                    result.Add(new ResultEntryHeaderItem("ARLT2", DisplayMode.String, "secondaryResult", ResultEntrySourceTables.Results, "RESULT2"));
+                    result.Add(new ResultEntryHeaderItem("AETIME", DisplayMode.Time, "endTime", ResultEntrySourceTables.Analysis, $"CASE WHEN {ResultEntrySourceTables.Analysis.GetTitle2()}.AEDATE < TO_DATE('1/1/1970 00:00:00', 'MM/DD/YYYY HH24:MI:SS') THEN NULL ELSE {ResultEntrySourceTables.Analysis.GetTitle2()}.AEDATE END", true));
+                    result.Add(new ResultEntryHeaderItem("AEDATE", DisplayMode.DateWithoutTime, "endDate", ResultEntrySourceTables.Analysis, $"CASE WHEN {ResultEntrySourceTables.Analysis.GetTitle2()}.AEDATE < TO_DATE('1/1/1970 00:00:00', 'MM/DD/YYYY HH24:MI:SS') THEN NULL ELSE {ResultEntrySourceTables.Analysis.GetTitle2()}.AEDATE END", true));
+                    result.Add(new ResultEntryHeaderItem("ASTIME", DisplayMode.Time, "startTime", ResultEntrySourceTables.Analysis, $"CASE WHEN {ResultEntrySourceTables.Analysis.GetTitle2()}.ASDATE < TO_DATE('1/1/1970 00:00:00', 'MM/DD/YYYY HH24:MI:SS') THEN NULL ELSE {ResultEntrySourceTables.Analysis.GetTitle2()}.ASDATE END", true));
+                    result.Add(new ResultEntryHeaderItem("ASDATE", DisplayMode.DateWithoutTime, "startDate", ResultEntrySourceTables.Analysis, $"CASE WHEN {ResultEntrySourceTables.Analysis.GetTitle2()}.ASDATE < TO_DATE('1/1/1970 00:00:00', 'MM/DD/YYYY HH24:MI:SS') THEN NULL ELSE {ResultEntrySourceTables.Analysis.GetTitle2()}.ASDATE END", true));
+                    result.Add(new ResultEntryHeaderItem("ASSIGNA", DisplayMode.Plain, "analysis_assign_anl", ResultEntrySourceTables.Analysis, "ASSIGN_ANL", false, true));
+                    result.Add(new ResultEntryHeaderItem("ANL", DisplayMode.Plain, "analystInitials", ResultEntrySourceTables.Analysis, "ANALYST"));
+                    result.Add(new ResultEntryHeaderItem("ACASNUMBER", DisplayMode.Plain, "casNumber", ResultEntrySourceTables.Analytes, "CASNUMB", false, true));
+                    result.Add(new ResultEntryHeaderItem("ADILFACT", DisplayMode.Plain, "dilutionFactor", ResultEntrySourceTables.Result, "DILFACTOR"));
+                    result.Add(new ResultEntryHeaderItem("ASSIGNI", DisplayMode.Plain, "analysis_assign_inst", ResultEntrySourceTables.Analysis, "ASSIGN_INST", false, true));
+                    result.Add(new ResultEntryHeaderItem("APQL", DisplayMode.Plain, "pql", ResultEntrySourceTables.Result, "PQL"));
+                    result.Add(new ResultEntryHeaderItem("PAMDF", DisplayMode.Plain, "pamDilutionFactor", ResultEntrySourceTables.RlSmpAnl, "DILFACTOR", false, true));
+                    result.Add(new ResultEntryHeaderItem("PAMRL", DisplayMode.Plain, "pamReportingLimit", ResultEntrySourceTables.RlSmpAnl, "REPLIMIT", false, true));
+                    result.Add(new ResultEntryHeaderItem("AQUAL", DisplayMode.Plain, "qualifier", ResultEntrySourceTables.Result, "QUALIFY"));
+                    result.Add(new ResultEntryHeaderItem("RRAW", DisplayMode.Plain, "rawResult", ResultEntrySourceTables.Result, "RAWRESULT"));
+                    result.Add(new ResultEntryHeaderItem("RREF", DisplayMode.Plain, "method", ResultEntrySourceTables.Result, "AREF"));
+                    result.Add(new ResultEntryHeaderItem("ARLT2", DisplayMode.Plain, "secondaryResult", ResultEntrySourceTables.Result, "RESULT2"));
                     // A null validation date is replaced by 1899, which falls below the 1970
                     // cutoff. As a result, both null and placeholder dates report 'No'.
-                    result.Add(new ResultEntryHeaderItem("ANLVAL", DisplayMode.String, "validatedIndicator", ResultEntrySourceTables.Samples, $"CASE WHEN NVL({ResultEntrySourceTables.Samples.GetTitle2()}.AVALDATE, TO_DATE('1/1/1899 00:00:00', 'MM/DD/YYYY HH24:MI:SS')) < TO_DATE('1/1/1970 00:00:00', 'MM/DD/YYYY HH24:MI:SS') THEN 'No' ELSE 'Yes' END", true, true));
-                    result.Add(new ResultEntryHeaderItem("AMDL", DisplayMode.String, "mdl", ResultEntrySourceTables.Results, "MDL"));
-                    result.Add(new ResultEntryHeaderItem("AUNIT", DisplayMode.String, "unit", ResultEntrySourceTables.Results, "RLTUNIT"));
-                    result.Add(new ResultEntryHeaderItem("AUNT", DisplayMode.String, "unit", ResultEntrySourceTables.Results, "RLTUNIT"));
-                    result.Add(new ResultEntryHeaderItem("INSTRUMENT", DisplayMode.String, "analysis_instrument", ResultEntrySourceTables.Samples, "INSTRUMENT", false, false));
-                    result.Add(new ResultEntryHeaderItem("APRD", DisplayMode.DateYear2, "analysis_prepdate", ResultEntrySourceTables.Samples, "PREPDATE", false, false));
-                    result.Add(new ResultEntryHeaderItem("APRT", DisplayMode.DateTime, "analysis_preptime", ResultEntrySourceTables.Samples, "PREPDATE", false, false));
-                    result.Add(new ResultEntryHeaderItem("VALDATE", DisplayMode.String, "analysis_avaldate", ResultEntrySourceTables.Samples, $"CASE WHEN {ResultEntrySourceTables.Samples.GetTitle2()}.AVALDATE < TO_DATE('1/1/1970 00:00:00', 'MM/DD/YYYY HH24:MI:SS') THEN NULL ELSE {ResultEntrySourceTables.Samples.GetTitle2()}.AVALDATE END", true, true));
-                    result.Add(new ResultEntryHeaderItem("VALUSER", DisplayMode.String, "analysis_avaluser", ResultEntrySourceTables.Samples, "AVALUSER", false, true));
+                    result.Add(new ResultEntryHeaderItem("ANLVAL", DisplayMode.Plain, "validatedIndicator", ResultEntrySourceTables.Analysis, $"CASE WHEN NVL({ResultEntrySourceTables.Analysis.GetTitle2()}.AVALDATE, TO_DATE('1/1/1899 00:00:00', 'MM/DD/YYYY HH24:MI:SS')) < TO_DATE('1/1/1970 00:00:00', 'MM/DD/YYYY HH24:MI:SS') THEN 'No' ELSE 'Yes' END", true, true));
+                    result.Add(new ResultEntryHeaderItem("AMDL", DisplayMode.Plain, "mdl", ResultEntrySourceTables.Result, "MDL"));
+                    result.Add(new ResultEntryHeaderItem("AUNIT", DisplayMode.Plain, "unit", ResultEntrySourceTables.Result, "RLTUNIT"));
+                    result.Add(new ResultEntryHeaderItem("AUNT", DisplayMode.Plain, "unit", ResultEntrySourceTables.Result, "RLTUNIT"));
+                    result.Add(new ResultEntryHeaderItem("INSTRUMENT", DisplayMode.Plain, "analysis_instrument", ResultEntrySourceTables.Analysis, "INSTRUMENT", false, false));
+                    result.Add(new ResultEntryHeaderItem("APRD", DisplayMode.DateWithoutTime, "analysis_prepdate", ResultEntrySourceTables.Analysis, "PREPDATE", false, false));
+                    result.Add(new ResultEntryHeaderItem("APRT", DisplayMode.Date, "analysis_preptime", ResultEntrySourceTables.Analysis, "PREPDATE", false, false));
+                    result.Add(new ResultEntryHeaderItem("VALDATE", DisplayMode.Plain, "analysis_avaldate", ResultEntrySourceTables.Analysis, $"CASE WHEN {ResultEntrySourceTables.Analysis.GetTitle2()}.AVALDATE < TO_DATE('1/1/1970 00:00:00', 'MM/DD/YYYY HH24:MI:SS') THEN NULL ELSE {ResultEntrySourceTables.Analysis.GetTitle2()}.AVALDATE END", true, true));
+                    result.Add(new ResultEntryHeaderItem("VALUSER", DisplayMode.Plain, "analysis_avaluser", ResultEntrySourceTables.Analysis, "AVALUSER", false, true));
                 }
                 else
                 {
-                    result.Add(new ResultEntryHeaderItem("ARLT", DisplayMode.String, "result", ResultEntrySourceTables.Results, "RESULT"));
-                    result.Add(new ResultEntryHeaderItem("ADUE", DisplayMode.DateTime, "dueDate", ResultEntrySourceTables.Samples, "ADUEDATE", false, true));
-                    result.Add(new ResultEntryHeaderItem("AETIME", DisplayMode.Time, "endTime", ResultEntrySourceTables.Samples, $"CASE WHEN {ResultEntrySourceTables.Samples.GetTitle2()}.AEDATE < '1/1/1970 00:00:00' THEN NULL ELSE {ResultEntrySourceTables.Samples.GetTitle2()}.AEDATE END", true));
-                    result.Add(new ResultEntryHeaderItem("AEDATE", DisplayMode.DateYear2, "endDate", ResultEntrySourceTables.Samples, $"CASE WHEN {ResultEntrySourceTables.Samples.GetTitle2()}.AEDATE < '1/1/1970 00:00:00' THEN NULL ELSE {ResultEntrySourceTables.Samples.GetTitle2()}.AEDATE END", true));
-                    result.Add(new ResultEntryHeaderItem("ASTIME", DisplayMode.Time, "startTime", ResultEntrySourceTables.Samples, $"CASE WHEN {ResultEntrySourceTables.Samples.GetTitle2()}.ASDATE < '1/1/1970 00:00:00' THEN NULL ELSE {ResultEntrySourceTables.Samples.GetTitle2()}.ASDATE END", true));
-                    result.Add(new ResultEntryHeaderItem("ASDATE", DisplayMode.DateYear2, "startDate", ResultEntrySourceTables.Samples, $"CASE WHEN {ResultEntrySourceTables.Samples.GetTitle2()}.ASDATE < '1/1/1970 00:00:00' THEN NULL ELSE {ResultEntrySourceTables.Samples.GetTitle2()}.ASDATE END", true));
-                    result.Add(new ResultEntryHeaderItem("ASSIGNA", DisplayMode.String, "analysis_assign_anl", ResultEntrySourceTables.Samples, "ASSIGN_ANL", false, true));
-                    result.Add(new ResultEntryHeaderItem("ANL", DisplayMode.String, "analystInitials", ResultEntrySourceTables.Samples, "ANALYST"));
-                    result.Add(new ResultEntryHeaderItem("ACASNUMBER", DisplayMode.String, "casNumber", ResultEntrySourceTables.CasMaster, "CASNUMB", false, true));
-                    result.Add(new ResultEntryHeaderItem("ADILFACT", DisplayMode.String, "dilutionFactor", ResultEntrySourceTables.Results, "DILFACTOR"));
-                    result.Add(new ResultEntryHeaderItem("ASSIGNI", DisplayMode.String, "analysis_assign_inst", ResultEntrySourceTables.Samples, "ASSIGN_INST", false, true));
-                    result.Add(new ResultEntryHeaderItem("APQL", DisplayMode.String, "pql", ResultEntrySourceTables.Results, "PQL"));
-                    result.Add(new ResultEntryHeaderItem("PAMDF", DisplayMode.String, "pamDilutionFactor", ResultEntrySourceTables.AnalysisReplicates, "DILFACTOR", false, true));
-                    result.Add(new ResultEntryHeaderItem("PAMRL", DisplayMode.String, "pamReportingLimit", ResultEntrySourceTables.AnalysisReplicates, "REPLIMIT", false, true));
-                    result.Add(new ResultEntryHeaderItem("AQUAL", DisplayMode.String, "qualifier", ResultEntrySourceTables.Results, "QUALIFY"));
-                    result.Add(new ResultEntryHeaderItem("RRAW", DisplayMode.String, "rawResult", ResultEntrySourceTables.Results, "RAWRESULT"));
-                    result.Add(new ResultEntryHeaderItem("RREF", DisplayMode.String, "method", ResultEntrySourceTables.Results, "AREF"));
-                    result.Add(new ResultEntryHeaderItem("ARLT2", DisplayMode.String, "secondaryResult", ResultEntrySourceTables.Results, "RESULT2"));
+                    result.Add(new ResultEntryHeaderItem("ARLT", DisplayMode.Plain, "result", ResultEntrySourceTables.Result, "RESULT"));
+                    result.Add(new ResultEntryHeaderItem("ADUE", DisplayMode.Date, "dueDate", ResultEntrySourceTables.Analysis, "ADUEDATE", false, true));
+                    result.Add(new ResultEntryHeaderItem("AETIME", DisplayMode.Time, "endTime", ResultEntrySourceTables.Analysis, $"CASE WHEN {ResultEntrySourceTables.Analysis.GetTitle2()}.AEDATE < '1/1/1970 00:00:00' THEN NULL ELSE {ResultEntrySourceTables.Analysis.GetTitle2()}.AEDATE END", true));
+                    result.Add(new ResultEntryHeaderItem("AEDATE", DisplayMode.DateWithoutTime, "endDate", ResultEntrySourceTables.Analysis, $"CASE WHEN {ResultEntrySourceTables.Analysis.GetTitle2()}.AEDATE < '1/1/1970 00:00:00' THEN NULL ELSE {ResultEntrySourceTables.Analysis.GetTitle2()}.AEDATE END", true));
+                    result.Add(new ResultEntryHeaderItem("ASTIME", DisplayMode.Time, "startTime", ResultEntrySourceTables.Analysis, $"CASE WHEN {ResultEntrySourceTables.Analysis.GetTitle2()}.ASDATE < '1/1/1970 00:00:00' THEN NULL ELSE {ResultEntrySourceTables.Analysis.GetTitle2()}.ASDATE END", true));
+                    result.Add(new ResultEntryHeaderItem("ASDATE", DisplayMode.DateWithoutTime, "startDate", ResultEntrySourceTables.Analysis, $"CASE WHEN {ResultEntrySourceTables.Analysis.GetTitle2()}.ASDATE < '1/1/1970 00:00:00' THEN NULL ELSE {ResultEntrySourceTables.Analysis.GetTitle2()}.ASDATE END", true));
+                    result.Add(new ResultEntryHeaderItem("ASSIGNA", DisplayMode.Plain, "analysis_assign_anl", ResultEntrySourceTables.Analysis, "ASSIGN_ANL", false, true));
+                    result.Add(new ResultEntryHeaderItem("ANL", DisplayMode.Plain, "analystInitials", ResultEntrySourceTables.Analysis, "ANALYST"));
+                    result.Add(new ResultEntryHeaderItem("ACASNUMBER", DisplayMode.Plain, "casNumber", ResultEntrySourceTables.Analytes, "CASNUMB", false, true));
+                    result.Add(new ResultEntryHeaderItem("ADILFACT", DisplayMode.Plain, "dilutionFactor", ResultEntrySourceTables.Result, "DILFACTOR"));
+                    result.Add(new ResultEntryHeaderItem("ASSIGNI", DisplayMode.Plain, "analysis_assign_inst", ResultEntrySourceTables.Analysis, "ASSIGN_INST", false, true));
+                    result.Add(new ResultEntryHeaderItem("APQL", DisplayMode.Plain, "pql", ResultEntrySourceTables.Result, "PQL"));
+                    result.Add(new ResultEntryHeaderItem("PAMDF", DisplayMode.Plain, "pamDilutionFactor", ResultEntrySourceTables.RlSmpAnl, "DILFACTOR", false, true));
+                    result.Add(new ResultEntryHeaderItem("PAMRL", DisplayMode.Plain, "pamReportingLimit", ResultEntrySourceTables.RlSmpAnl, "REPLIMIT", false, true));
+                    result.Add(new ResultEntryHeaderItem("AQUAL", DisplayMode.Plain, "qualifier", ResultEntrySourceTables.Result, "QUALIFY"));
+                    result.Add(new ResultEntryHeaderItem("RRAW", DisplayMode.Plain, "rawResult", ResultEntrySourceTables.Result, "RAWRESULT"));
+                    result.Add(new ResultEntryHeaderItem("RREF", DisplayMode.Plain, "method", ResultEntrySourceTables.Result, "AREF"));
+                    result.Add(new ResultEntryHeaderItem("ARLT2", DisplayMode.Plain, "secondaryResult", ResultEntrySourceTables.Result, "RESULT2"));
                     // This is the same rule as the Oracle branch: a null or pre-1970 validation
                     // date gives 'No', and any later date gives 'Yes'.
-                    result.Add(new ResultEntryHeaderItem("ANLVAL", DisplayMode.String, "validatedIndicator", ResultEntrySourceTables.Samples, $"CASE WHEN ISNULL({ResultEntrySourceTables.Samples.GetTitle2()}.AVALDATE, '1/1/1899 00:00:00') < '1/1/1970 00:00:00' THEN 'No' ELSE 'Yes' END", true, true));
-                    result.Add(new ResultEntryHeaderItem("AMDL", DisplayMode.String, "mdl", ResultEntrySourceTables.Results, "MDL"));
-                    result.Add(new ResultEntryHeaderItem("AUNIT", DisplayMode.String, "unit", ResultEntrySourceTables.Results, "RLTUNIT"));
-                    result.Add(new ResultEntryHeaderItem("AUNT", DisplayMode.String, "unit", ResultEntrySourceTables.Results, "RLTUNIT"));
-                    result.Add(new ResultEntryHeaderItem("INSTRUMENT", DisplayMode.String, "analysis_instrument", ResultEntrySourceTables.Samples, "INSTRUMENT", false, false));
-                    result.Add(new ResultEntryHeaderItem("APRD", DisplayMode.DateYear2, "analysis_prepdate", ResultEntrySourceTables.Samples, "PREPDATE", false, false));
-                    result.Add(new ResultEntryHeaderItem("APRT", DisplayMode.DateTime, "analysis_preptime", ResultEntrySourceTables.Samples, "PREPDATE", false, false));
-                    result.Add(new ResultEntryHeaderItem("VALDATE", DisplayMode.String, "analysis_avaldate", ResultEntrySourceTables.Samples, $"CASE WHEN {ResultEntrySourceTables.Samples.GetTitle2()}.AVALDATE < '1/1/1970 00:00:00' THEN NULL ELSE {ResultEntrySourceTables.Samples.GetTitle2()}.AVALDATE END", true, true));
-                    result.Add(new ResultEntryHeaderItem("VALUSER", DisplayMode.String, "analysis_avaluser", ResultEntrySourceTables.Samples, "AVALUSER", false, true));
+                    result.Add(new ResultEntryHeaderItem("ANLVAL", DisplayMode.Plain, "validatedIndicator", ResultEntrySourceTables.Analysis, $"CASE WHEN ISNULL({ResultEntrySourceTables.Analysis.GetTitle2()}.AVALDATE, '1/1/1899 00:00:00') < '1/1/1970 00:00:00' THEN 'No' ELSE 'Yes' END", true, true));
+                    result.Add(new ResultEntryHeaderItem("AMDL", DisplayMode.Plain, "mdl", ResultEntrySourceTables.Result, "MDL"));
+                    result.Add(new ResultEntryHeaderItem("AUNIT", DisplayMode.Plain, "unit", ResultEntrySourceTables.Result, "RLTUNIT"));
+                    result.Add(new ResultEntryHeaderItem("AUNT", DisplayMode.Plain, "unit", ResultEntrySourceTables.Result, "RLTUNIT"));
+                    result.Add(new ResultEntryHeaderItem("INSTRUMENT", DisplayMode.Plain, "analysis_instrument", ResultEntrySourceTables.Analysis, "INSTRUMENT", false, false));
+                    result.Add(new ResultEntryHeaderItem("APRD", DisplayMode.DateWithoutTime, "analysis_prepdate", ResultEntrySourceTables.Analysis, "PREPDATE", false, false));
+                    result.Add(new ResultEntryHeaderItem("APRT", DisplayMode.Date, "analysis_preptime", ResultEntrySourceTables.Analysis, "PREPDATE", false, false));
+                    result.Add(new ResultEntryHeaderItem("VALDATE", DisplayMode.Plain, "analysis_avaldate", ResultEntrySourceTables.Analysis, $"CASE WHEN {ResultEntrySourceTables.Analysis.GetTitle2()}.AVALDATE < '1/1/1970 00:00:00' THEN NULL ELSE {ResultEntrySourceTables.Analysis.GetTitle2()}.AVALDATE END", true, true));
+                    result.Add(new ResultEntryHeaderItem("VALUSER", DisplayMode.Plain, "analysis_avaluser", ResultEntrySourceTables.Analysis, "AVALUSER", false, true));
                 }
 
                 return result;
@@ -241,15 +241,16 @@ namespace Priletor.Online.BusinessLogic.Logic
         }
 
         /// <summary>
-        /// The sort key for analyses is PAL, then INS, then QC, then BAT. Types not in this list
-        /// get IndexOf = -1 and sort before PAL.
+        /// The sort key for analyses is single, then multi-component, then narrative, then
+        /// bottle/container. Types not in this list
+        /// get IndexOf = -1 and sort before single analyses.
         /// </summary>
         private readonly List<AnalysisType> analysesOrder = new List<AnalysisType>
                                                  {
-                                                         AnalysisType.PAL,
-                                                         AnalysisType.INS,
-                                                         AnalysisType.QC,
-                                                         AnalysisType.BAT
+                                                         AnalysisType.SingleAnalysis,
+                                                         AnalysisType.MultiComponent,
+                                                         AnalysisType.Narrative,
+                                                         AnalysisType.BottleContainer
                                                  };
 
         public ResultEntryLogic(
@@ -282,7 +283,7 @@ namespace Priletor.Online.BusinessLogic.Logic
                 IEnrichResultEntryManager enrichSampleManager,
                 IPermissionLogic permissionLogic,
                 IPricingQueries pricingQueries)
-                : base(applicationContext, auditTrailLogBoxFactory, sampleLogic, calculationLogic, configurationLogic, accessRightLogic, auditTrailLogic, pricingLogic, sampleQueries, analysesQueries: analysisQueries, resultQueries: resultQueries, specialFieldsQueries: specialFieldsQueries, resultSpecificationQueries: resultSpecificationQueries, pickListQueries: pickListQueries, collectionGroupQueries: collectionGroupQueries, labObjCommentsQueries: labObjCommentsQueries, systemManagerQueries: systemManagerQueries, auditTrailQueries: auditTrailQueries, queryExecutor: queryExecutor, dateCalculationManager: dateCalculationManager, analysisStatusTransitionsManager: analysisStatusTransitionsManager, sampleValidator: sampleValidator, checksumGenerator: checksumGenerator, enrichSampleManager: enrichSampleManager)
+                : base(applicationContext, auditTrailLogBoxFactory, sampleLogic, calculationLogic, configurationLogic, accessRightLogic, auditTrailLogic, pricingLogic, sampleQueries, analysisQueries: analysisQueries, resultQueries: resultQueries, specialFieldsQueries: specialFieldsQueries, resultSpecificationQueries: resultSpecificationQueries, pickListQueries: pickListQueries, collectionGroupQueries: collectionGroupQueries, labObjCommentsQueries: labObjCommentsQueries, systemManagerQueries: systemManagerQueries, auditTrailQueries: auditTrailQueries, queryExecutor: queryExecutor, dateCalculationManager: dateCalculationManager, analysisStatusTransitionsManager: analysisStatusTransitionsManager, sampleValidator: sampleValidator, checksumGenerator: checksumGenerator, enrichSampleManager: enrichSampleManager)
         {
             _resultEntryQueries = resultEntryQueries;
             _pickListQueries = pickListQueries;
@@ -422,7 +423,7 @@ namespace Priletor.Online.BusinessLogic.Logic
                 // do not touch it.
                 if (referers != null)
                 {
-                    await _lastViewedRepository.LastViewedObjectUpdate(name: result.Name, type: referers.GetTitle());
+                    await _lastViewedRepository.LastViewedObjectUpdate(null, result.Name, referers.GetTitle());
                 }
             }
 
@@ -520,7 +521,7 @@ namespace Priletor.Online.BusinessLogic.Logic
                 // analysesOrder, then by code, and the same ordering is applied to the per-sample
                 // list.
                 var allAnalyses = (await _resultEntryQueries.GetAnalysesForTemplate(template, sampleIds))
-                        .Where(x => x.AnalysisCode.ToAnalysisType() != AnalysisType.SPC)
+                        .Where(x => x.AnalysisCode.ToAnalysisType() != AnalysisType.Groups)
                         .OrderBy(x => analysesOrder.IndexOf(x.AnalysisType))
                         .ThenBy(x => x.AnalysisCode).ToList();
                 var analyses = (await GetAnalysesWithAccessRightsForTemplate(sampleIds, allAnalyses.Select(x => x.AnalysisCode)))
@@ -616,7 +617,7 @@ namespace Priletor.Online.BusinessLogic.Logic
                         analysisObject[header.Name.FieldName] = analysisRow[header.Code];
                     }
 
-                    foreach (var field in new[] { AnlListField.Unit, AnlListField.Mdl, AnlListField.Pql, AnlListField.Method, AnlListField.DilutionFactor, AnlListField.DecimalPlaces, AnlListField.Price })
+                    foreach (var field in new[] { AnlListField.Aunit, AnlListField.Amdl, AnlListField.Aref, AnlListField.Sigfigs, AnlListField.Aprice })
                     {
                         var webName = AnlListMapping.Map[field].WebName;
                         // Oracle returns column aliases in upper case, so the web name is
@@ -641,12 +642,12 @@ namespace Priletor.Online.BusinessLogic.Logic
                     // Instrument and QC analyses never get specification rows; only the other
                     // analysis types are sent to the specification query.
                     analysesSpecificationsData = useFullSpecifications
-                            ? await _resultSpecificationQueries.GetAnalysesSpecificationsFullAsync(sampleIds, allAnalyses.Where(x => x.AnalysisType != AnalysisType.INS && x.AnalysisType != AnalysisType.QC))
+                            ? await _resultSpecificationQueries.GetAnalysesSpecificationsFullAsync(sampleIds, allAnalyses.Where(x => x.AnalysisType != AnalysisType.MultiComponent && x.AnalysisType != AnalysisType.Narrative))
                             : new Dictionary<string, List<Dictionary<string, object>>>();
                 }
                 else
                 {
-                    analysesSpecificationsData = await _resultSpecificationQueries.GetAnalysesSpecificationsFullAsync(sampleIds, allAnalyses.Where(x => x.AnalysisType != AnalysisType.INS && x.AnalysisType != AnalysisType.QC));
+                    analysesSpecificationsData = await _resultSpecificationQueries.GetAnalysesSpecificationsFullAsync(sampleIds, allAnalyses.Where(x => x.AnalysisType != AnalysisType.MultiComponent && x.AnalysisType != AnalysisType.Narrative));
                 }
 
                 var samplePriceLists = await _pricingQueries.GetPriceListsBySampleAsync(dataSampleIds);
@@ -676,7 +677,7 @@ namespace Priletor.Online.BusinessLogic.Logic
                     {
                         // Empty values and dates before MinValidDate become null, parsed dates are
                         // tagged as UTC, and unparsable text is kept as the raw string.
-                        if (header.DataType == DisplayMode.DateTime || header.DataType == DisplayMode.Time || header.DataType == DisplayMode.DateYear2)
+                        if (header.DataType == DisplayMode.Date || header.DataType == DisplayMode.Time || header.DataType == DisplayMode.DateWithoutTime)
                         {
                             if (string.IsNullOrEmpty(sampleRow.First()[header.Code].ToString()))
                             {
@@ -727,7 +728,7 @@ namespace Priletor.Online.BusinessLogic.Logic
                         sampleAnalysisDataForSpecs = await _resultSpecificationQueries.GetAnalysesSpecificationsSingleAsync(
                                 sample,
                                 locationCode,
-                                allAnalyses.Where(x => x.AnalysisType != AnalysisType.INS && x.AnalysisType != AnalysisType.QC));
+                                allAnalyses.Where(x => x.AnalysisType != AnalysisType.MultiComponent && x.AnalysisType != AnalysisType.Narrative));
                     }
 
                     var analyseRows = new List<JObject>();
@@ -846,7 +847,7 @@ namespace Priletor.Online.BusinessLogic.Logic
                             // GetResultsData, so those fields are absent rather than null.
                             foreach (var header in ResultHeaderItems.Where(x => resultsRow.ContainsKey(x.Code)))
                             {
-                                if (header.DataType == DisplayMode.DateTime || header.DataType == DisplayMode.Time || header.DataType == DisplayMode.DateYear2)
+                                if (header.DataType == DisplayMode.Date || header.DataType == DisplayMode.Time || header.DataType == DisplayMode.DateWithoutTime)
                                 {
                                     // Date handling matches the sample headers: empty text and
                                     // dates before MinValidDate become null, and unparsable text
@@ -1009,7 +1010,7 @@ namespace Priletor.Online.BusinessLogic.Logic
                 _hasAddAnalysesPermission = await _permissionLogic.CheckPermissionsAsync(
                         new[] { UserInterfaceItems.AddAnalyses.GetTitle() },
                         _applicationContext.UserId.Value,
-                        AccessType.Edit);
+                        AccessType.Enabled);
             }
 
             return await base.AddSaveSampleScript(qBulk, sample, dateTimeNow, auditTrailLogBox, reason);
@@ -1029,28 +1030,28 @@ namespace Priletor.Online.BusinessLogic.Logic
 
             // ISRESULT is 1 when a joined result row exists, which is indicated by a non-null
             // REPLNUM.
-            var isResultHeader = new ResultEntryHeaderItem("ISRESULT", DisplayMode.Boolean, null, ResultEntrySourceTables.Results,
+            var isResultHeader = new ResultEntryHeaderItem("ISRESULT", DisplayMode.Boolean, null, ResultEntrySourceTables.Result,
                         $@"
-CASE WHEN {ResultEntrySourceTables.Results.GetTitle2()}.REPLNUM IS NOT NULL THEN 1 ELSE 0 END", true, true);
+CASE WHEN {ResultEntrySourceTables.Result.GetTitle2()}.REPLNUM IS NOT NULL THEN 1 ELSE 0 END", true, true);
 
-            var violationHeader = new ResultEntryHeaderItem(VIOL_TYPE_HEADER_CODE, DisplayMode.String, null, ResultEntrySourceTables.Results, "VIOLTYPE");
-            var violationValueHeader = new ResultEntryHeaderItem(VIOL_VALUE_HEADER_CODE, DisplayMode.String, null, ResultEntrySourceTables.Results, "VIOLVALUE");
+            var violationHeader = new ResultEntryHeaderItem(VIOL_TYPE_HEADER_CODE, DisplayMode.Plain, null, ResultEntrySourceTables.Result, "VIOLTYPE");
+            var violationValueHeader = new ResultEntryHeaderItem(VIOL_VALUE_HEADER_CODE, DisplayMode.Plain, null, ResultEntrySourceTables.Result, "VIOLVALUE");
             // REPL is 1 when any result row with a positive replicate number exists for the sample
             // and analysis.
-            var hasReplicatesHeader = new ResultEntryHeaderItem(HAS_REPLICATES_HEADER_CODE, DisplayMode.Boolean, null, ResultEntrySourceTables.Results,
+            var hasReplicatesHeader = new ResultEntryHeaderItem(HAS_REPLICATES_HEADER_CODE, DisplayMode.Boolean, null, ResultEntrySourceTables.Result,
 $@"CASE WHEN
-EXISTS (SELECT 1 FROM {ResultEntrySourceTables.Results.GetTitle()} {ResultEntrySourceTables.Results.GetTitle2()}
-    WHERE {ResultEntrySourceTables.Results.GetTitle2()}.ACODE = {ResultEntrySourceTables.Analysis.GetTitle2()}.ACODE
-        AND {ResultEntrySourceTables.Results.GetTitle2()}.SAMPNO = {ResultEntrySourceTables.SampleTable.GetTitle2()}.SAMPNO
-        AND {ResultEntrySourceTables.Results.GetTitle2()}.REPLNUM IS NOT NULL
-        AND {ResultEntrySourceTables.Results.GetTitle2()}.REPLNUM > 0)
+EXISTS (SELECT 1 FROM {ResultEntrySourceTables.Result.GetTitle()} {ResultEntrySourceTables.Result.GetTitle2()}
+    WHERE {ResultEntrySourceTables.Result.GetTitle2()}.ACODE = {ResultEntrySourceTables.AnlList.GetTitle2()}.ACODE
+        AND {ResultEntrySourceTables.Result.GetTitle2()}.SAMPNO = {ResultEntrySourceTables.Sample.GetTitle2()}.SAMPNO
+        AND {ResultEntrySourceTables.Result.GetTitle2()}.REPLNUM IS NOT NULL
+        AND {ResultEntrySourceTables.Result.GetTitle2()}.REPLNUM > 0)
 THEN 1 ELSE 0 END", true, true);
-            var analysisStatusHeader = new ResultEntryHeaderItem("ASTATUS", DisplayMode.String, "status", ResultEntrySourceTables.Samples, "ASTATUS");
-            var commentHeader = new ResultEntryHeaderItem("LABOBJCOMMENT", DisplayMode.String, null, ResultEntrySourceTables.LabObjComments, "COMMENTTEXT");
+            var analysisStatusHeader = new ResultEntryHeaderItem("ASTATUS", DisplayMode.Plain, "status", ResultEntrySourceTables.Analysis, "ASTATUS");
+            var commentHeader = new ResultEntryHeaderItem("LABOBJCOMMENT", DisplayMode.Plain, null, ResultEntrySourceTables.LabObjComments, "COMMENTTEXT");
 
             // Each analysis type is queried with its own column set. The id columns are always
             // included so that rows can be matched by sample and analysis later.
-            analysesResultsData[AnalysisType.PAL] = await _resultEntryQueries.GetResultEntryHeadersData(
+            analysesResultsData[AnalysisType.SingleAnalysis] = await _resultEntryQueries.GetResultEntryHeadersData(
                             template.SingleComponentResultItems.Union(SampleHeaderItems.Where(x => x.Code == SAMPLE_ID_HEADER_CODE)).Union(AnalysesHeaderItems.Where(x => x.Code == ANALYSIS_ID_HEADER_CODE))
                                     .Union(new List<ResultEntryHeaderItem>
                                            {
@@ -1063,12 +1064,12 @@ THEN 1 ELSE 0 END", true, true);
                                            }),
                             Enumerable.Empty<ResultEntryHeaderItem>(),
                             sampleIds,
-                            analysisIds.Where(x => x.ToAnalysisType() == AnalysisType.PAL),
+                            analysisIds.Where(x => x.ToAnalysisType() == AnalysisType.SingleAnalysis),
                             true);
 
 
-            // These result-only columns are dropped for instrument analyses because those analyses
-            // have no such values.
+            // These result-only columns are dropped for multi-component analyses because their
+            // values are per component.
             var headersToAvoid =
                     new[]
                     {
@@ -1093,9 +1094,9 @@ THEN 1 ELSE 0 END", true, true);
             var resultHeaderItem = insBottleHeaders.FirstOrDefault(x => x.Code == "ARLT");
             if (resultHeaderItem != null)
             {
-                // For instrument analyses the shown result is the analysis status, read from the
-                // samples table.
-                resultHeaderItem.SourceTable = ResultEntrySourceTables.Samples;
+                // For multi-component analyses the shown result is the analysis status, read from
+                // the analysis table.
+                resultHeaderItem.SourceTable = ResultEntrySourceTables.Analysis;
                 resultHeaderItem.SelectExpression = "ASTATUS";
                 resultHeaderItem.IsCustomSelectExpression = false;
             }
@@ -1103,10 +1104,10 @@ THEN 1 ELSE 0 END", true, true);
             var analystHeaderItem = insBottleHeaders.FirstOrDefault(x => x.Code == "ANL");
             if (analystHeaderItem != null)
             {
-                analystHeaderItem.SourceTable = ResultEntrySourceTables.Samples;
+                analystHeaderItem.SourceTable = ResultEntrySourceTables.Analysis;
             }
 
-            analysesResultsData[AnalysisType.INS] = await _resultEntryQueries.GetResultEntryHeadersData(
+            analysesResultsData[AnalysisType.MultiComponent] = await _resultEntryQueries.GetResultEntryHeadersData(
                             insBottleHeaders.Union(new List<ResultEntryHeaderItem> { isResultHeader, hasReplicatesHeader })
                                     .Union(SampleHeaderItems.Where(x => x.Code == SAMPLE_ID_HEADER_CODE)).Union(AnalysesHeaderItems.Where(x => x.Code == ANALYSIS_ID_HEADER_CODE))
                                     .Union(new List<ResultEntryHeaderItem>
@@ -1116,10 +1117,10 @@ THEN 1 ELSE 0 END", true, true);
                                            }),
                             Enumerable.Empty<ResultEntryHeaderItem>(),
                             sampleIds,
-                            analysisIds.Where(x => x.ToAnalysisType() == AnalysisType.INS),
+                            analysisIds.Where(x => x.ToAnalysisType() == AnalysisType.MultiComponent),
                             true);
 
-            // Batch analyses keep every template column. The unsupported ones are selected as NULL
+            // Bottle/container analyses keep every template column. The unsupported ones are selected as NULL
             // so that the row keys still exist.
             var bottleHeaders = template.SingleComponentResultItems.Select(x => x.Clone() as ResultEntryHeaderItem).ToList();
 
@@ -1138,11 +1139,11 @@ THEN 1 ELSE 0 END", true, true);
             foreach (var item in bottleHeaders.Where(x => headersToAvoid.Contains(x.Code)))
             {
                 item.SelectExpression = $"NULL AS {item.Code}";
-                item.SourceTable = ResultEntrySourceTables.SampleTable;
+                item.SourceTable = ResultEntrySourceTables.Sample;
                 item.IsCustomSelectExpression = true;
             }
 
-            analysesResultsData[AnalysisType.BAT] = await _resultEntryQueries.GetResultEntryHeadersData(
+            analysesResultsData[AnalysisType.BottleContainer] = await _resultEntryQueries.GetResultEntryHeadersData(
                             bottleHeaders
                                     .Union(SampleHeaderItems.Where(x => x.Code == SAMPLE_ID_HEADER_CODE)).Union(AnalysesHeaderItems.Where(x => x.Code == ANALYSIS_ID_HEADER_CODE))
                                     .Union(new List<ResultEntryHeaderItem>
@@ -1155,39 +1156,39 @@ THEN 1 ELSE 0 END", true, true);
                                            }),
                             Enumerable.Empty<ResultEntryHeaderItem>(),
                             sampleIds,
-                            analysisIds.Where(x => x.ToAnalysisType() == AnalysisType.BAT),
+                            analysisIds.Where(x => x.ToAnalysisType() == AnalysisType.BottleContainer),
                             true);
 
-            // QC results come from the injection table's NTRESULT, and ISRESULT for QC is based on
-            // a matching injection row.
+            // Narrative results come from NTRLTS.NTRESULT, and ISRESULT for a narrative is based
+            // on a matching NTRLTS row.
             var qcBottleHeaders = template.SingleComponentResultItems.Select(x => x.Clone() as ResultEntryHeaderItem).ToList();
             if (qcBottleHeaders.Any(x => x.Code == "ARLT"))
             {
-                qcBottleHeaders.First(x => x.Code == "ARLT").SourceTable = ResultEntrySourceTables.InjectionAnalyses;
+                qcBottleHeaders.First(x => x.Code == "ARLT").SourceTable = ResultEntrySourceTables.NtRlts;
                 qcBottleHeaders.First(x => x.Code == "ARLT").SelectExpression = "NTRESULT";
             }
 
             if (qcBottleHeaders.Any(x => x.Code == "RREF"))
             {
-                qcBottleHeaders.First(x => x.Code == "RREF").SourceTable = ResultEntrySourceTables.InjectionAnalyses;
+                qcBottleHeaders.First(x => x.Code == "RREF").SourceTable = ResultEntrySourceTables.NtRlts;
             }
 
             if (qcBottleHeaders.Any(x => x.Code == "ANL"))
             {
-                qcBottleHeaders.First(x => x.Code == "ANL").SourceTable = ResultEntrySourceTables.Samples;
+                qcBottleHeaders.First(x => x.Code == "ANL").SourceTable = ResultEntrySourceTables.Analysis;
             }
 
-            var qcIsResultHeader = new ResultEntryHeaderItem("ISRESULT", DisplayMode.Boolean, null, ResultEntrySourceTables.InjectionAnalyses,
+            var qcIsResultHeader = new ResultEntryHeaderItem("ISRESULT", DisplayMode.Boolean, null, ResultEntrySourceTables.NtRlts,
                         $@"
-CASE WHEN {ResultEntrySourceTables.InjectionAnalyses.GetTitle2()}.ACODE IS NOT NULL THEN 1 ELSE 0 END", true, true);
+CASE WHEN {ResultEntrySourceTables.NtRlts.GetTitle2()}.ACODE IS NOT NULL THEN 1 ELSE 0 END", true, true);
 
-            analysesResultsData[AnalysisType.QC] = await _resultEntryQueries.GetResultEntryHeadersData(
+            analysesResultsData[AnalysisType.Narrative] = await _resultEntryQueries.GetResultEntryHeadersData(
                             qcBottleHeaders
                                     .Union(new List<ResultEntryHeaderItem> { qcIsResultHeader, analysisStatusHeader, commentHeader })
                                     .Union(SampleHeaderItems.Where(x => x.Code == SAMPLE_ID_HEADER_CODE)).Union(AnalysesHeaderItems.Where(x => x.Code == ANALYSIS_ID_HEADER_CODE)),
                             Enumerable.Empty<ResultEntryHeaderItem>(),
                             sampleIds,
-                            analysisIds.Where(x => x.ToAnalysisType() == AnalysisType.QC),
+                            analysisIds.Where(x => x.ToAnalysisType() == AnalysisType.Narrative),
                             true);
 
             return analysesResultsData;

@@ -104,9 +104,9 @@ namespace Priletor.Online.BusinessLogic.Logic
             {
                 // Only samples whose field set carries an actual batch count id get a batch
                 // update; samples without that key are skipped rather than failing on the cast.
-                if (sample.SampleFields.ContainsKey(SampleMapping.Map[SampleField.ActualBatchCountId].QueryAlias))
+                if (sample.SampleFields.ContainsKey(SampleMapping.Map[SampleField.LogBatch].QueryAlias))
                 {
-                    var actualBatchCountId = (string)sample.SampleFields[SampleMapping.Map[SampleField.ActualBatchCountId].QueryAlias];
+                    var actualBatchCountId = (string)sample.SampleFields[SampleMapping.Map[SampleField.LogBatch].QueryAlias];
                     await _batchLogic.ApplyUpdateScryptAsync(actualBatchCountId, qBulk);
                 }
             }
@@ -144,7 +144,7 @@ namespace Priletor.Online.BusinessLogic.Logic
 
             // Optimistic concurrency check: the stored modified time must equal the one the client
             // loaded, unless the caller forces the update.
-            if ((DateTime?)oneSample.Origin.SampleFields[(SampleMapping.Map[SampleField.Modified].QueryAlias)] !=
+            if ((DateTime?)oneSample.Origin.SampleFields[(SampleMapping.Map[SampleField.Moddate].QueryAlias)] !=
                 oneSample.OriginModified && model.ForceUpdate != true)
             {
                 throw new OverwritingException("The Sample was changed by another user.");
@@ -177,7 +177,7 @@ namespace Priletor.Online.BusinessLogic.Logic
                 {
                     var equelAnalyses = addedAnalyses.Where(added =>
                         oneSample.Origin.Analyses.Any(oa =>
-                            oa.AnalysisFields[AnalysisMapping.Map[AnalysisField.AnalysisCode].QueryAlias].Equals(added.AnalysisCode)));
+                            oa.AnalysisFields[AnalysisMapping.Map[AnalysisField.Acode].QueryAlias].Equals(added.AnalysisCode)));
                     var equelAnalysesNames = equelAnalyses.Select((f) => f.AnalysisCode);
                     foreach (var newAnalysisName in equelAnalysesNames)
                     {
@@ -231,14 +231,14 @@ namespace Priletor.Online.BusinessLogic.Logic
                 {
                     atLogSample.Add(this._auditTrailLogic.GetAuditTrailString(
                         sample.SampleId, 
-                        AuditTrailType.QaQcBatch,
+                        AuditTrailType.Modified,
                         removedQaqcBatch,
                         null,
                         "SH_QAQCBAT_QAQC batch"), false, true, true);
 
                     atLogSample.Add(this._auditTrailLogic.GetAuditTrailString(
                         sample.SampleId,
-                        AuditTrailType.Delete,
+                        AuditTrailType.Added,
                         removedQaqcBatch,
                         null,
                         "SH_QAQCBAT_QAQC batch",
@@ -249,14 +249,14 @@ namespace Priletor.Online.BusinessLogic.Logic
                 {
                     atLogSample.Add(this._auditTrailLogic.GetAuditTrailString(
                         sample.SampleId,
-                        AuditTrailType.QaQcBatch,
+                        AuditTrailType.Modified,
                         null,
                         addedQaqcBatch,
                         "SH_QAQCBAT_QAQC batch"), false, true, true);
 
                     atLogSample.Add(this._auditTrailLogic.GetAuditTrailString(
                         sample.SampleId,
-                        AuditTrailType.Delete,
+                        AuditTrailType.Added,
                         null,
                         addedQaqcBatch,
                         "SH_QAQCBAT_QAQC batch",
@@ -266,7 +266,7 @@ namespace Priletor.Online.BusinessLogic.Logic
 
             // Attachment edits and deletions are logged in a separate log box built from the
             // lab-object configuration, not in the sample log.
-            IAuditTrailLogBox logBoxFile = this._auditTrailLogBoxFactory.Get().Add(sample.AuditTrailConfigurationModel.ToFullLabobjobjectConfiguration());
+            IAuditTrailLog logBoxFile = this._auditTrailLogBoxFactory.Get().Add(sample.AuditTrailConfigurationModel.ToFullLabobjobjectConfiguration());
 
             if (sample.AttachmentsDiff?.Changed?.Any() == true)
             {

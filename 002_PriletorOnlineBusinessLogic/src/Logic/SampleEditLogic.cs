@@ -17,7 +17,7 @@ using Priletor.Online.DirectQuery.DirectQueries.Abstract;
 using Priletor.Online.DirectQueryLib.Utils;
 using Priletor.Online.Models;
 using Priletor.Online.Models.PageModels;
-using FieldType = Priletor.Online.Common.FieldMaps.FieldType;
+using FieldType = Priletor.Online.Common.Enums.FieldType;
 
 namespace Priletor.Online.BusinessLogic.Logic
 {
@@ -147,7 +147,7 @@ namespace Priletor.Online.BusinessLogic.Logic
                 }
 
                 var originLastViewedOn = (DateTime?) sample.Origin.SampleFields[
-                        SampleMapping.Map[SampleField.LastModifiedOn]
+                        SampleMapping.Map[SampleField.Moddate]
                             .QueryAlias];
 
                 // A sample counts as changed by another user when the stored last-modified value
@@ -211,21 +211,21 @@ namespace Priletor.Online.BusinessLogic.Logic
             EditAnalysisModel analysis, IAuditTrailLog atLogAnalysis)
         {
             var results = new List<EditResultModel>();
-            // Instrument pre-worklist, qualitative and quantitative analyses are skipped entirely
-            // here and return an empty list.
-            if (analysis.AnalysisType != AnalysisType.InstrumentPreWorklist &&
-                analysis.AnalysisType != AnalysisType.Qualitative &&
-                analysis.AnalysisType != AnalysisType.Quantitative)
+            // Narrative, bottle/container and multi-component analyses are skipped entirely here
+            // and return an empty list.
+            if (analysis.AnalysisType != AnalysisType.Narrative &&
+                analysis.AnalysisType != AnalysisType.BottleContainer &&
+                analysis.AnalysisType != AnalysisType.MultiComponent)
             {
-                // The active result is the first one whose archive flag reads "0"; archived
-                // results carry a flag greater than zero and are handled in the loop below.
+                // The active result is the first one whose replicate number reads "0"; replicates
+                // carry a number greater than zero and are handled in the loop below.
                 var result = analysis.Results.FirstOrDefault(x =>
                     x.ResultFields[
-                        ResultMapping.Map[ResultField.ArchiveFlag]
+                        ResultMapping.Map[ResultField.ReplNum]
                             .QueryAlias].ToString() ==
                     "0");
 
-                if (analysis.AnalysisFields.ContainsKey(AnalysisMapping.Map[AnalysisField.LongField1].QueryAlias))
+                if (analysis.AnalysisFields.ContainsKey(AnalysisMapping.Map[AnalysisField.Analyst].QueryAlias))
                 {
                     // A result is built from the stored origin only when the client sent no active
                     // result and deleted none, so an explicit delete is not undone by recreating
@@ -251,12 +251,12 @@ namespace Priletor.Online.BusinessLogic.Logic
 
                     if (result != null)
                     {
-                        // LongField1 of the analysis is copied into the result value, so the
+                        // The analyst of the analysis is copied into the result, so the
                         // analysis-level field and the result stay in step.
                         result.ResultFields[ResultMapping
-                                .Map[ResultField.Result].QueryAlias] =
+                                .Map[ResultField.Analyst].QueryAlias] =
                             analysis.AnalysisFields[
-                                AnalysisMapping.Map[AnalysisField.LongField1].QueryAlias];
+                                AnalysisMapping.Map[AnalysisField.Analyst].QueryAlias];
                     }
                 }
 
@@ -267,10 +267,10 @@ namespace Priletor.Online.BusinessLogic.Logic
                     results.Add(AddResultScript(qBulk, result, atLogAnalysis, true));
                 }
 
-                // The cast to int requires the archive flag to be stored as an int; the comparison
+                // The cast to int requires the replicate number to be stored as an int; the comparison
                 // to "0" above works on its string form.
                 foreach (var deletedResult in analysis.Results.Where(x => ((int) x.ResultFields[
-                                                                                ResultMapping.Map[ResultField.ArchiveFlag]
+                                                                                ResultMapping.Map[ResultField.ReplNum]
                                                                                     .QueryAlias] > 0)))
                 {
                     results.Add(AddResultScript(qBulk, deletedResult, atLogAnalysis, false));

@@ -3,14 +3,11 @@ using Priletor.Online.BusinessLogic.Converters;
 using Priletor.Online.BusinessLogic.Extensions;
 using Priletor.Online.BusinessLogic.Logic.Abstract;
 using Priletor.Online.BusinessLogic.Logic.Abstract.Validators;
-using Priletor.Online.Common.Cache;
 using Priletor.Online.Common.Enums;
 using Priletor.Online.Common.FieldMaps;
-using Priletor.Online.Common.Models;
 using Priletor.Online.Common.Paging;
 using Priletor.Online.Common.Utils;
 using Priletor.Online.DataAccess.Repositories.Abstract;
-using Priletor.Online.DataAccess.Repositories.Concrete;
 using Priletor.Online.DirectQuery.DirectQueries.Abstract;
 using Priletor.Online.DirectQueryLib.Utils;
 using Priletor.Online.Models;
@@ -36,12 +33,9 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Text.RegularExpressions;
-using Priletor.Utilities.Security;
-using Priletor.Online.Common.Configuration;
 using System.Xml;
 using System.Xml.Serialization;
 using System.Transactions;
-using Priletor.Online.Common.Extensions;
 
 namespace Priletor.Online.BusinessLogic.Logic
 {
@@ -182,11 +176,11 @@ namespace Priletor.Online.BusinessLogic.Logic
 
             if (string.IsNullOrEmpty(preloginGroupXml)) return null;
 
-            var xmlSerializer = new XmlSerializer(typeof(SIMC));
+            var xmlSerializer = new XmlSerializer(typeof(SIMC.Models.SIMC));
 
             using (TextReader reader = new StringReader(preloginGroupXml))
             {
-                var preloginGroup = (SIMC)xmlSerializer.Deserialize(reader);
+                var preloginGroup = (SIMC.Models.SIMC)xmlSerializer.Deserialize(reader);
 
                 foreach(var sample in preloginGroup.SampleGroup.Samples)
                 {
@@ -194,24 +188,24 @@ namespace Priletor.Online.BusinessLogic.Logic
                     // GetAvailableGroupAnalysesList. The union of the two is made distinct so that
                     // each group is queried only once.
                     var StudyGroupCodes = sample.Analyses.Where(x => x is AssignedStudyGroups).Cast<AssignedStudyGroups>().Where(x => x.Items != null).SelectMany(x => x.Items).ToArray();
-                    var AnalysisCodes = sample.Analyses.Where(x => x is AssignedAnalysis).Cast<AssignedAnalysis>().Where(x => x.AnalysisCode.ToAnalysisType() == AnalysisType.Analysis).ToArray();
+                    var AnalysisCodes = sample.Analyses.Where(x => x is AssignedAnalysis).Cast<AssignedAnalysis>().Where(x => x.AnalysisCode.ToAnalysisType() == AnalysisType.Groups).ToArray();
 
                     foreach (var anCode in StudyGroupCodes.Select(x => x.StudyGroupCode).Union(AnalysisCodes.Select(x => x.AnalysisCode)).Distinct())
                     {
                         var analysesResult = await GetAvailableGroupAnalysesList(anCode);
-                        var analysisMapping = new FieldMapping<AnalysisField>(AnalysisMapping.DetailsMap, FieldMapType.Details, AnalysisMapping.Map);
+                        var analysisMapping = new FieldMapping<AnalysisField>(AnalysisMapping.DetailsMap, FieldMapType.WebName, AnalysisMapping.Map);
                         var analysesResultObjects = analysesResult.Select(x => new AssignedAnalysis
                         {
-                            AnalysisCode = x.AnalysisFields[analysisMapping[AnalysisField.Code]].ToString(),
-                            Dept = x.AnalysisFields[analysisMapping[AnalysisField.Department]].ToString(),
+                            AnalysisCode = x.AnalysisFields[analysisMapping[AnalysisField.Acode]].ToString(),
+                            Dept = x.AnalysisFields[analysisMapping[AnalysisField.Adept]].ToString(),
                             TheComments = new Comment[] { },
-                            NumberOfReplicates = (int)x.AnalysisFields[analysisMapping[AnalysisField.NoOfReplicates]],
+                            NumberOfReplicates = (int)x.AnalysisFields[analysisMapping[AnalysisField.Noofreplicates]],
                             Price = (double)x.AnalysisFields[analysisMapping[AnalysisField.Price]],
-                            ReplicateMethod = x.AnalysisFields[analysisMapping[AnalysisField.ReplicateMethod]].ToString(),
-                            SelectReplicateFrom = x.AnalysisFields[analysisMapping[AnalysisField.FirstReplicate]].ToString(),
-                            SIForm = x.AnalysisFields[analysisMapping[AnalysisField.SIForm]].ToString(),
-                            IsNonInvoiceable = !(bool)x.AnalysisFields[Models.Filters.SampleLogin.AnalysesFields.AnalysisInvoiceable.GetTitle()],
-                            IsNonReportable = !(bool)x.AnalysisFields[Models.Filters.SampleLogin.AnalysesFields.AnalysisReportable.GetTitle()],
+                            ReplicateMethod = x.AnalysisFields[analysisMapping[AnalysisField.Replicatemethod]].ToString(),
+                            SelectReplicateFrom = x.AnalysisFields[analysisMapping[AnalysisField.Repselection]].ToString(),
+                            SIForm = x.AnalysisFields[analysisMapping[AnalysisField.Siform]].ToString(),
+                            IsNonInvoiceable = !(bool)x.AnalysisFields[AnalysesFields.Invoicable.GetTitle()],
+                            IsNonReportable = !(bool)x.AnalysisFields[AnalysesFields.Reportable.GetTitle()],
                             AnlSIForms = x.SpecialInfoFields.Any() ? new SIForm[] { new SIForm
                             {
                                 SIFormName = x.SpecialInfoFields.First().FormName,
@@ -239,12 +233,12 @@ namespace Priletor.Online.BusinessLogic.Logic
                             sample.Analyses = sampleAnalyses.ToArray();
                         }
 
-                        var availableContainers = analysesResult.Where(x => x.AnalysisFields[analysisMapping[AnalysisField.Code]].ToString().ToAnalysisType() == AnalysisType.Container).Select(x => new Container
+                        var availableContainers = analysesResult.Where(x => x.AnalysisFields[analysisMapping[AnalysisField.Acode]].ToString().ToAnalysisType() == AnalysisType.BottleContainer).Select(x => new Container
                         {
-                            ContainerCode = x.AnalysisFields[analysisMapping[AnalysisField.Code]].ToString(),
-                            ContainerDescription = x.AnalysisFields[Models.Filters.SampleLogin.AnalysesFields.Name.GetTitle()].ToString(),
+                            ContainerCode = x.AnalysisFields[analysisMapping[AnalysisField.Acode]].ToString(),
+                            ContainerDescription = x.AnalysisFields[AnalysesFields.Description.GetTitle()].ToString(),
                             ContainerPrice = (double)x.AnalysisFields[analysisMapping[AnalysisField.Price]],
-                            XContainerPriceIsSet = x.AnalysisFields[analysisMapping[AnalysisField.UseFee]]?.ToString()
+                            XContainerPriceIsSet = x.AnalysisFields[analysisMapping[AnalysisField.Apriceset]]?.ToString()
                         });
 
                         if (availableContainers.Any())
@@ -267,7 +261,7 @@ namespace Priletor.Online.BusinessLogic.Logic
 
                     // After expansion, the group-level analysis codes themselves are removed,
                     // leaving only member analyses and other entries.
-                    sample.Analyses = sample.Analyses.Where(x => !(x is AssignedAnalysis) || x is AssignedAnalysis && ((AssignedAnalysis)x).AnalysisCode.ToAnalysisType() != AnalysisType.Analysis).ToArray();
+                    sample.Analyses = sample.Analyses.Where(x => !(x is AssignedAnalysis) || x is AssignedAnalysis && ((AssignedAnalysis)x).AnalysisCode.ToAnalysisType() != AnalysisType.Groups).ToArray();
 
                     foreach (var analysis in sample.Analyses.Where(x => x != null && x is AssignedAnalysis).Select(x => x as AssignedAnalysis))
                     {
@@ -287,7 +281,7 @@ namespace Priletor.Online.BusinessLogic.Logic
                         DocumentDescription = x.Description,
                         DocumentNumber = x.ObjNumb,
                         OriginalFileSpecification = x.Serialize(),
-                        DocObjectAssociationType = x.AttachmentType == AttachmentType.File
+                        DocObjectAssociationType = x.AttachmentType == AttachmentType.Copy
                             ? DocumentObjectAssociationType.Spec
                             : DocumentObjectAssociationType.URL,
                         SampleNo = x.ObjId
@@ -368,7 +362,7 @@ namespace Priletor.Online.BusinessLogic.Logic
             //create result specifications for each analyte on each analysis on each location
             var resultSpec = new Dictionary<string, Dictionary<string, Dictionary<string, ResultSpecificationModel>>>();
             foreach (var l in model.Samples.SelectMany(s => s.Analyses, (s, a) => new { LocationCode =
-            s.SampleFields.ContainsKey(SampleMapping.Map[SampleField.LocCode].QueryAlias) ? (string)s.SampleFields[SampleMapping.Map[SampleField.LocCode].QueryAlias] : "", Analysis = a })
+            s.SampleFields.ContainsKey(SampleMapping.Map[SampleField.Loccode].QueryAlias) ? (string)s.SampleFields[SampleMapping.Map[SampleField.Loccode].QueryAlias] : "", Analysis = a })
                 .SelectMany(s => anlSpec[((LoginAnalysisModel)s.Analysis).AnalysisCode], (s, sp) => new
                 {
                     s.LocationCode,
@@ -402,7 +396,7 @@ namespace Priletor.Online.BusinessLogic.Logic
             // With no samples, an empty XML string is saved, but the header is still stored.
             if (model.Samples != null && model.Samples.Any())
             {
-                var xmlSerializer = new XmlSerializer(typeof(SIMC));
+                var xmlSerializer = new XmlSerializer(typeof(SIMC.Models.SIMC));
                 using (var stream = new StringWriter())
                 {
                     XmlWriterSettings setting = new XmlWriterSettings
@@ -458,24 +452,24 @@ namespace Priletor.Online.BusinessLogic.Logic
                 PageItems = analysesData
             };
 
-            var siFieldValues = analyses.Select(x => x[Models.Filters.SampleLogin.AnalysesFields.FormName.GetTitle()]?.ToString())
+            var siFieldValues = analyses.Select(x => x[AnalysesFields.SpecialInformationForm.GetTitle()]?.ToString())
                 .Distinct().Except(new string[] { null, string.Empty }).ToArray();
             {
                 foreach (var siFieldValue in siFieldValues)
                 {
-                    foreach (var aCode in analyses.Where(x => x[Models.Filters.SampleLogin.AnalysesFields.FormName.GetTitle()]?.ToString() == siFieldValue).Select(x => x[Models.Filters.SampleLogin.AnalysesFields.Code.GetTitle()]?.ToString()))
+                    foreach (var aCode in analyses.Where(x => x[AnalysesFields.SpecialInformationForm.GetTitle()]?.ToString() == siFieldValue).Select(x => x[AnalysesFields.Code.GetTitle()]?.ToString()))
                     {
                         var specFiels = await _specialFieldsQueries.GetSpecFieldsAsync(aCode, "ANALYSIS", siFieldValue);
-                        analysesData.First(x => x.AnalysisFields[Models.Filters.SampleLogin.AnalysesFields.Code.GetTitle()]?.ToString() == aCode).SpecialInfoFields = specFiels;
+                        analysesData.First(x => x.AnalysisFields[AnalysesFields.Code.GetTitle()]?.ToString() == aCode).SpecialInfoFields = specFiels;
                     }
                 }
             }
 
             if (includeCalculations)
             {
-                foreach (var calculation in await _calculationLogic.GetCalculationsByAnalysisCodesAsync(analyses.Select(x => x[Models.Filters.SampleLogin.AnalysesFields.Code.GetTitle()]?.ToString()).ToArray()))
+                foreach (var calculation in await _calculationLogic.GetCalculationsByAnalysisCodesAsync(analyses.Select(x => x[AnalysesFields.Code.GetTitle()]?.ToString()).ToArray()))
                 {
-                    analysesData.First(x => x.AnalysisFields[Models.Filters.SampleLogin.AnalysesFields.Code.GetTitle()]?.ToString() == calculation.AnalysisCode).Calculation = calculation;
+                    analysesData.First(x => x.AnalysisFields[AnalysesFields.Code.GetTitle()]?.ToString() == calculation.AnalysisCode).Calculation = calculation;
                 }
             }
 
@@ -513,23 +507,23 @@ namespace Priletor.Online.BusinessLogic.Logic
                 SpecialInfoFields = new List<SpecFieldModel>()
             }).ToList();
 
-            var siFieldValues = analyses.Select(x => x[Models.Filters.SampleLogin.AnalysesFields.FormName.GetTitle()]?.ToString())
+            var siFieldValues = analyses.Select(x => x[AnalysesFields.SpecialInformationForm.GetTitle()]?.ToString())
                 .Distinct().Except(new string[] { null, string.Empty }).ToArray();
             {
                 foreach(var siFieldValue in siFieldValues)
                 {
-                    foreach (var aCode in analyses.Where(x => x[Models.Filters.SampleLogin.AnalysesFields.FormName.GetTitle()]?.ToString() == siFieldValue).Select(x => x[Models.Filters.SampleLogin.AnalysesFields.Code.GetTitle()]?.ToString()))
+                    foreach (var aCode in analyses.Where(x => x[AnalysesFields.SpecialInformationForm.GetTitle()]?.ToString() == siFieldValue).Select(x => x[AnalysesFields.Code.GetTitle()]?.ToString()))
                     {
                         var specFiels = await _specialFieldsQueries.GetSpecFieldsAsync(aCode, "ANALYSIS", siFieldValue);
-                        result.First(x => x.AnalysisFields[Models.Filters.SampleLogin.AnalysesFields.Code.GetTitle()]?.ToString() == aCode).SpecialInfoFields = specFiels;
+                        result.First(x => x.AnalysisFields[AnalysesFields.Code.GetTitle()]?.ToString() == aCode).SpecialInfoFields = specFiels;
                     }
                 }
             }
 
             // First throws if a calculation's analysis code matches no returned analysis.
-            foreach (var calculation in await _calculationLogic.GetCalculationsByAnalysisCodesAsync(analyses.Select(x => x[Models.Filters.SampleLogin.AnalysesFields.Code.GetTitle()]?.ToString()).ToArray()))
+            foreach (var calculation in await _calculationLogic.GetCalculationsByAnalysisCodesAsync(analyses.Select(x => x[AnalysesFields.Code.GetTitle()]?.ToString()).ToArray()))
             {
-                result.First(x => x.AnalysisFields[Models.Filters.SampleLogin.AnalysesFields.Code.GetTitle()]?.ToString() == calculation.AnalysisCode).Calculation = calculation;
+                result.First(x => x.AnalysisFields[AnalysesFields.Code.GetTitle()]?.ToString() == calculation.AnalysisCode).Calculation = calculation;
             }
 
             return result;
@@ -541,21 +535,16 @@ namespace Priletor.Online.BusinessLogic.Logic
 
             var rawLocationModels = await _locationQueries.GetAvailableLocationsList(new List<LocationFields>
             {
-                LocationFields.LocationCode,
-                LocationFields.LocationDescription,
-                LocationFields.Active,
-                LocationFields.PhysicalAttributes,
-                LocationFields.UserLocationComments,
-                LocationFields.Department,
-                LocationFields.DateLastActivity,
-                LocationFields.Count,
+                LocationFields.Code,
+                LocationFields.Description,
+                LocationFields.CurrentState,
             }, request);
 
             foreach (var locationData in rawLocationModels)
             {
                 var locationModel = new SampleLoginLocationModel
                 {
-                    LocationCode = locationData[LocationMapping.Map[LocationFields.LocationCode].WebName].ToString(),
+                    LocationCode = locationData[LocationMapping.Map[LocationFields.Code].WebName].ToString(),
                     Fields = locationData.ToDictionary(x => x.Key, y => y.Value).Normalize(_applicationContext.ConnectionInfo.TimeZoneInMinutes)
                 };
                 items.Add(locationModel);
@@ -598,7 +587,7 @@ namespace Priletor.Online.BusinessLogic.Logic
             var groupAnalysesCodes = await _analysisQueries.GetAvailableGroupAnalysesList();
             foreach (var locationData in locations)
             {
-                var locationCode = locationData[LocationMapping.Map[LocationFields.LocationCode].WebName].ToString();
+                var locationCode = locationData[LocationMapping.Map[LocationFields.Code].WebName].ToString();
 
                 var normalizedLocationDataItems = new Dictionary<string, object>();
 
@@ -627,11 +616,6 @@ namespace Priletor.Online.BusinessLogic.Logic
                     UserFields = normalizedLocationDataItems.Normalize(_applicationContext.ConnectionInfo.TimeZoneInMinutes)
                 };
 
-                if (locationModel.Fields.ContainsKey(LocationMapping.Map[LocationFields.NextTestnum].WebName))
-                {
-                    locationModel.Fields[LocationMapping.Map[LocationFields.NextTestnum].WebName] = locationModel.Fields[LocationMapping.Map[LocationFields.NextTestnum].WebName] ?? 0;
-                }
-
                 locationModel.SpecFields = locationSpecFields.Where(sf => sf.ObjectId == locationCode).ToList();
 
                 var analysesCodesForLocation = aCodesForLocCodes.Where(al => al.LocationCode == locationCode).Select(al => al.AnalysisCode).ToList();
@@ -641,7 +625,7 @@ namespace Priletor.Online.BusinessLogic.Logic
                 {
                     // Analysis-type codes are replaced by their group members, while other codes
                     // are kept as they are. The result is made distinct.
-                    var analysesForLocationData = analysesCodesForLocation.SelectMany(c => c.ToAnalysisType() != AnalysisType.Analysis ? new[] { c } : groupAnalysesCodes.Where(g => g.ACode == c).SelectMany(x => x.Group))
+                    var analysesForLocationData = analysesCodesForLocation.SelectMany(c => c.ToAnalysisType() != AnalysisType.Groups ? new[] { c } : groupAnalysesCodes.Where(g => g.ACode == c).SelectMany(x => x.Group))
                         .Distinct()
                         .ToList();
 
@@ -660,7 +644,7 @@ namespace Priletor.Online.BusinessLogic.Logic
         /// Take equals the number of codes and IncludeTotal is off, so one unpaged query returns
         /// all requested locations. Null or empty input returns an empty list.
         /// </summary>
-        public async Task<IEnumerable<SampleLoginLocationModel>> GetLocationData(IEnumerable<string> locationCodes, FieldMapType mapDirection = FieldMapType.Details)
+        public async Task<IEnumerable<SampleLoginLocationModel>> GetLocationData(IEnumerable<string> locationCodes, FieldMapType mapDirection = FieldMapType.WebName)
         {
             var result = new List<SampleLoginLocationModel>();
             if (locationCodes == null || !locationCodes.Any())
@@ -668,33 +652,17 @@ namespace Priletor.Online.BusinessLogic.Logic
 
             var rawLocationModels = await _locationQueries.GetAvailableLocationsList(new List<LocationFields>
             {
-                LocationFields.Blocked,
-                LocationFields.ContactName,
-                LocationFields.ContactAddress1,
-                LocationFields.ContactAddress2,
-                LocationFields.ContactCity,
-                LocationFields.ContactST,
-                LocationFields.UserLocationComments,
-                LocationFields.EquipmentRequired,
-                LocationFields.GeneralComments,
-                LocationFields.CoordinatorComments,
-                LocationFields.ContactZip,
-                LocationFields.Department,
-                LocationFields.ContactPhone,
-                LocationFields.LocationCode,
-                LocationFields.LocationDescription,
-                LocationFields.DateLimitActivity,
-                LocationFields.ContactEmail,
-                LocationFields.Count,
-                LocationFields.PhysicalAttributes,
-                LocationFields.DateChanged,
-                LocationFields.ModInitials,
-                LocationFields.DateCreated,
-                LocationFields.CreateInitials,
-                LocationFields.NextTestnum,
-                LocationFields.DateLastActivity,
-                LocationFields.ProjProject,
-                LocationFields.LocationType,
+                LocationFields.Repname,
+                LocationFields.Repadd1,
+                LocationFields.Repadd2,
+                LocationFields.Repadd3,
+                LocationFields.Repadd4,
+                LocationFields.Repadd5,
+                LocationFields.Code,
+                LocationFields.Description,
+                LocationFields.Moddate,
+                LocationFields.Moduser,
+                LocationFields.Project,
             }, new PageRequest<LocationsFilter>
             {
                 Take = locationCodes.Count(),
@@ -716,40 +684,24 @@ namespace Priletor.Online.BusinessLogic.Logic
         {
             var rawLocationModels = await _locationQueries.GetAvailableLocationsList(new List<LocationFields>
             {
-                LocationFields.Blocked,
-                LocationFields.ContactName,
-                LocationFields.ContactAddress1,
-                LocationFields.ContactAddress2,
-                LocationFields.ContactCity,
-                LocationFields.ContactST,
-                LocationFields.UserLocationComments,
-                LocationFields.EquipmentRequired,
-                LocationFields.GeneralComments,
-                LocationFields.CoordinatorComments,
-                LocationFields.ContactZip,
-                LocationFields.Department,
-                LocationFields.ContactPhone,
-                LocationFields.LocationCode,
-                LocationFields.LocationDescription,
-                LocationFields.DateLimitActivity,
-                LocationFields.ContactEmail,
-                LocationFields.Count,
-                LocationFields.PhysicalAttributes,
-                LocationFields.DateChanged,
-                LocationFields.ModInitials,
-                LocationFields.DateCreated,
-                LocationFields.CreateInitials,
-                LocationFields.NextTestnum,
-                LocationFields.DateLastActivity,
-                LocationFields.ProjProject,
-                LocationFields.LocationType,
+                LocationFields.Repname,
+                LocationFields.Repadd1,
+                LocationFields.Repadd2,
+                LocationFields.Repadd3,
+                LocationFields.Repadd4,
+                LocationFields.Repadd5,
+                LocationFields.Code,
+                LocationFields.Description,
+                LocationFields.Moddate,
+                LocationFields.Moduser,
+                LocationFields.Project,
             }, new PageRequest<LocationsFilter>
             {
                 Take = take,
                 IncludeTotal = false,
                 Skip = skip,
                 Filter = null,
-                SortField = sortField ?? LocationFields.LocationDescription.GetTitle(),
+                SortField = sortField ?? LocationFields.Description.GetTitle(),
                 SortOrder = sortOrder
             });
 
@@ -761,7 +713,7 @@ namespace Priletor.Online.BusinessLogic.Logic
         /// special fields, analyses with their spec fields, attachments and calculations. Several
         /// queries run per location.
         /// </summary>
-        private async Task<List<SampleLoginLocationModel>> FillLocations(IEnumerable<IDictionary<string, object>> locations, bool useSpec = false, FieldMapType mapDirection = FieldMapType.Details, IEnumerable<string> additionalAnalyses = null)
+        private async Task<List<SampleLoginLocationModel>> FillLocations(IEnumerable<IDictionary<string, object>> locations, bool useSpec = false, FieldMapType mapDirection = FieldMapType.WebName, IEnumerable<string> additionalAnalyses = null)
         {
             var userFields = (await _userFieldsQueries.GetUserFieldNames()).ToList();
             var result = new List<SampleLoginLocationModel>();
@@ -770,7 +722,7 @@ namespace Priletor.Online.BusinessLogic.Logic
 
             foreach (var locationData in locations)
             {
-                var locationCode = locationData[LocationMapping.Map[LocationFields.LocationCode][mapDirection]].ToString();
+                var locationCode = locationData[LocationMapping.Map[LocationFields.Code][mapDirection]].ToString();
                 var normalizedLocationDataItems = new Dictionary<string, object>();
 
                 // Dates earlier than MinValidDate are nulled. User fields are moved out of Fields
@@ -800,13 +752,6 @@ namespace Priletor.Online.BusinessLogic.Logic
                     UserFields = normalizedLocationDataItems.Normalize(_applicationContext.ConnectionInfo.TimeZoneInMinutes)
                 };
 
-                // A null next test number is shown as 0.
-                if (locationModel.Fields.ContainsKey(LocationMapping.Map[LocationFields.NextTestnum][mapDirection]))
-                {
-                    locationModel.Fields[LocationMapping.Map[LocationFields.NextTestnum][mapDirection]] = locationModel.Fields[LocationMapping.Map[LocationFields.NextTestnum][mapDirection]] == null
-                        ? 0
-                        : locationModel.Fields[LocationMapping.Map[LocationFields.NextTestnum][mapDirection]];
-                }
 
                 locationModel.SpecFields = await _specialFieldsQueries.GetSpecFieldsAsync(locationCode, "LOCATION", null);
 
@@ -843,31 +788,31 @@ namespace Priletor.Online.BusinessLogic.Logic
                     // Analysis-type codes are expanded into their group members. Each member
                     // inherits the parent's ltestnum and keeps its own sganum, and the list is
                     // then sorted on that pair.
-                    foreach (var groupAnalysisCode in analysesCodesForLocation.Where(x => x.ACODE.ToAnalysisType() == AnalysisType.Analysis).ToList())
+                    foreach (var groupAnalysisCode in analysesCodesForLocation.Where(x => x.ACODE.ToAnalysisType() == AnalysisType.Groups).ToList())
                     {
                         groupCodes.AddRange((await _analysisQueries.GetAvailableGroupAnalysesList(groupAnalysisCode.ACODE)).Select(x => new AnalysisByLocationSortingModel { ACODE = x["code"].ToString(), LTESTNUM = groupAnalysisCode.LTESTNUM, SGANUM = (int)x["SGANUM"] }));
                     }
 
                     analysesCodesForLocation.AddRange(groupCodes);
 
-                    if (analysesCodesForLocation.Any(x => x.ACODE.ToAnalysisType() != AnalysisType.Analysis))
+                    if (analysesCodesForLocation.Any(x => x.ACODE.ToAnalysisType() != AnalysisType.Groups))
                     {
                         var groupAvailableCodes = await _analysisQueries.GetAvailableAnalysesList(new PageRequest<AnalysesFilter>
                         {
                             Take = 10000000,
                             IncludeTotal = false,
-                            SortField = AnalysisMapping.Map[AnalysisField.Code].WebName,
-                            SortOrder = SortOrder.Ascending,
+                            SortField = AnalysisMapping.Map[AnalysisField.Acode].WebName,
+                            SortOrder = SortOrder.Asc,
                             Skip = 0,
                             Filter = new AnalysesFilter
                             {
-                                IncludeCodes = analysesCodesForLocation.Where(x => x.ACODE.ToAnalysisType() != AnalysisType.Analysis).Select(x => x.ACODE),
+                                IncludeCodes = analysesCodesForLocation.Where(x => x.ACODE.ToAnalysisType() != AnalysisType.Groups).Select(x => x.ACODE),
                                 UseSpecifications = useSpec,
                                 LocCode = locationCode,
                             }
                         }, specifications);
 
-                        foreach (var analysis in analysesCodesForLocation.Where(x => x.ACODE.ToAnalysisType() != AnalysisType.Analysis).OrderBy(x => x.LTESTNUM).ThenBy(x => x.SGANUM))
+                        foreach (var analysis in analysesCodesForLocation.Where(x => x.ACODE.ToAnalysisType() != AnalysisType.Groups).OrderBy(x => x.LTESTNUM).ThenBy(x => x.SGANUM))
                         {
                             // Only the first occurrence of a code (ignoring case) is kept. A code
                             // with no row in the available list is skipped silently.
@@ -892,16 +837,16 @@ namespace Priletor.Online.BusinessLogic.Logic
                         }
                     }
 
-                    var siFieldValues = analysesForLocationData.Select(x => x[Models.Filters.SampleLogin.AnalysesFields.FormName.GetTitle()]?.ToString())
+                    var siFieldValues = analysesForLocationData.Select(x => x[AnalysesFields.SpecialInformationForm.GetTitle()]?.ToString())
                         .Distinct().Except(new string[] { null, string.Empty }).ToArray();
                     {
                         foreach (var siFieldValue in siFieldValues)
                         {
-                            foreach (var aCode in analysesForLocationData.Where(x => x[Models.Filters.SampleLogin.AnalysesFields.FormName.GetTitle()]?.ToString() == siFieldValue).Select(x => x[Models.Filters.SampleLogin.AnalysesFields.Code.GetTitle()]?.ToString()))
+                            foreach (var aCode in analysesForLocationData.Where(x => x[AnalysesFields.SpecialInformationForm.GetTitle()]?.ToString() == siFieldValue).Select(x => x[AnalysesFields.Code.GetTitle()]?.ToString()))
                             {
                                 var specFiels = await _specialFieldsQueries.GetSpecFieldsAsync(aCode, "ANALYSIS", siFieldValue);
 
-                                analysesForLocationData.First(x => x[Models.Filters.SampleLogin.AnalysesFields.Code.GetTitle()]?.ToString() == aCode).Add("specFields", JArray.FromObject(specFiels.Select(x => new
+                                analysesForLocationData.First(x => x[AnalysesFields.Code.GetTitle()]?.ToString() == aCode).Add("specFields", JArray.FromObject(specFiels.Select(x => new
                                 {
                                     fieldName = x.FieldName,
                                     formNo = x.FormNo,
@@ -927,7 +872,7 @@ namespace Priletor.Online.BusinessLogic.Logic
                 }
 
                 locationModel.Attachments = (await _attachmentQueries.GetBasicAttachments("LOCATION", locationCode)).Select(a => a.ToAttachmentWithUserModel());
-                locationModel.Calculations = await _calculationLogic.GetCalculationsByAnalysisCodesAsync(locationModel.Analyses.Select(a => a[Models.Filters.SampleLogin.AnalysesFields.Code.GetTitle()]?.ToString()).ToArray());
+                locationModel.Calculations = await _calculationLogic.GetCalculationsByAnalysisCodesAsync(locationModel.Analyses.Select(a => a[AnalysesFields.Code.GetTitle()]?.ToString()).ToArray());
 
                 result.Add(locationModel);
             }
@@ -954,8 +899,8 @@ namespace Priletor.Online.BusinessLogic.Logic
 
                 var request = new PageRequest<AttachmentFilter, AttachmentSortFields>
                 {
-                    SortOrder = SortOrder.Descending,
-                    SortField = AttachmentSortFields.ObjectType,
+                    SortOrder = SortOrder.Desc,
+                    SortField = AttachmentSortFields.AttachmentType,
                     Filter = null,
                     IncludeTotal = true,
                     Skip = 0,
@@ -1033,7 +978,7 @@ namespace Priletor.Online.BusinessLogic.Logic
         /// </summary>
         public async Task<IEnumerable<IDictionary<string, object>>> GetSampleModDates(IEnumerable<string> sampleIds)
         {
-            var mapping = new FieldMapping<SampleField>(FieldMapType.QueryAlias, FieldMapType.WebModel, SampleMapping.Map);
+            var mapping = new FieldMapping<SampleField>(FieldMapType.QueryAlias, FieldMapType.WebName, SampleMapping.Map);
             return (await _sampleLoginQueries.GetSampleModDates(sampleIds))
                 .Select(item => item.ToDictionary(x => mapping[mapping[x.Key]], x => x.Value).Normalize(_applicationContext.ConnectionInfo.TimeZoneInMinutes));
         }
@@ -1050,22 +995,22 @@ namespace Priletor.Online.BusinessLogic.Logic
                     SpecialInfoFields = new List<SpecFieldModel>()
                 }).ToList();
 
-                var siFieldValues = analyses[analysesKey].Select(x => x[Models.Filters.SampleLogin.AnalysesFields.FormName.GetTitle()]?.ToString())
+                var siFieldValues = analyses[analysesKey].Select(x => x[AnalysesFields.SpecialInformationForm.GetTitle()]?.ToString())
                 .Distinct().Except(new string[] { null, string.Empty }).ToArray();
                 {
                     foreach (var siFieldValue in siFieldValues)
                     {
-                        foreach (var aCode in analyses[analysesKey].Where(x => x[Models.Filters.SampleLogin.AnalysesFields.FormName.GetTitle()]?.ToString() == siFieldValue).Select(x => x[Models.Filters.SampleLogin.AnalysesFields.Code.GetTitle()]?.ToString()))
+                        foreach (var aCode in analyses[analysesKey].Where(x => x[AnalysesFields.SpecialInformationForm.GetTitle()]?.ToString() == siFieldValue).Select(x => x[AnalysesFields.Code.GetTitle()]?.ToString()))
                         {
                             var specFiels = await _specialFieldsQueries.GetSpecFieldsAsync(aCode, "ANALYSIS", siFieldValue);
-                            result.First(x => x.AnalysisFields[Models.Filters.SampleLogin.AnalysesFields.Code.GetTitle()]?.ToString() == aCode).SpecialInfoFields = specFiels;
+                            result.First(x => x.AnalysisFields[AnalysesFields.Code.GetTitle()]?.ToString() == aCode).SpecialInfoFields = specFiels;
                         }
                     }
                 }
 
-                foreach (var calculation in await _calculationLogic.GetCalculationsByAnalysisCodesAsync(analyses[analysesKey].Select(x => x[Models.Filters.SampleLogin.AnalysesFields.Code.GetTitle()]?.ToString()).ToArray()))
+                foreach (var calculation in await _calculationLogic.GetCalculationsByAnalysisCodesAsync(analyses[analysesKey].Select(x => x[AnalysesFields.Code.GetTitle()]?.ToString()).ToArray()))
                 {
-                    result.First(x => x.AnalysisFields[Models.Filters.SampleLogin.AnalysesFields.Code.GetTitle()]?.ToString() == calculation.AnalysisCode).Calculation = calculation;
+                    result.First(x => x.AnalysisFields[AnalysesFields.Code.GetTitle()]?.ToString() == calculation.AnalysisCode).Calculation = calculation;
                 }
 
                 resultDictionary.Add(analysesKey, result);
@@ -1086,7 +1031,7 @@ namespace Priletor.Online.BusinessLogic.Logic
 
             var locationCodes = model.Samples.Select(s => s.LocationCode);
             var resultModels = new List<LoginSampleModel>();
-            var locationsData = await GetLocationData(locationCodes, mapDirection: FieldMapType.WebModel);
+            var locationsData = await GetLocationData(locationCodes, mapDirection: FieldMapType.WebName);
 
             foreach (var sample in model.Samples)
             {
@@ -1155,15 +1100,15 @@ namespace Priletor.Online.BusinessLogic.Logic
                         // may be null. The status defaults to PENDING's enum number written as
                         // text, and the sample id is reset to "0", meaning not yet saved.
                         sample.Department = sample.Department ?? (await _psScheduleLogic.GetPSScheduleDepartments(new PSDeparmentsFilterModel())).FirstOrDefault();
-                        sample.InitialStatus = string.IsNullOrEmpty(sample.InitialStatus) ? SampleStatus.PENDING.GetHashCode().ToString() : sample.InitialStatus;
+                        sample.InitialStatus = string.IsNullOrEmpty(sample.InitialStatus) ? Online.Enums.SampleStatus.NotReady.GetHashCode().ToString() : sample.InitialStatus;
                         sample.SampleId = "0";
 
                         // Registration and sampling start dates default to the current UTC time,
                         // but only when those keys are absent.
-                        if (!sample.SampleFields.ContainsKey(SampleMapping.Map[SampleField.CReg].QueryAlias))
-                            sample.SampleFields[SampleMapping.Map[SampleField.CReg].QueryAlias] = DateTime.UtcNow;
-                        if (!sample.SampleFields.ContainsKey(SampleMapping.Map[SampleField.SamplingStartDate].QueryAlias))
-                            sample.SampleFields[SampleMapping.Map[SampleField.SamplingStartDate].QueryAlias] = DateTime.UtcNow;
+                        if (!sample.SampleFields.ContainsKey(SampleMapping.Map[SampleField.CreateDate].QueryAlias))
+                            sample.SampleFields[SampleMapping.Map[SampleField.CreateDate].QueryAlias] = DateTime.UtcNow;
+                        if (!sample.SampleFields.ContainsKey(SampleMapping.Map[SampleField.Collected].QueryAlias))
+                            sample.SampleFields[SampleMapping.Map[SampleField.Collected].QueryAlias] = DateTime.UtcNow;
                         resultModels.Add(sample);
                     }
                 }
@@ -1236,40 +1181,23 @@ namespace Priletor.Online.BusinessLogic.Logic
         }
 
         /// <summary>
-        /// Identical to the list used in GetAllLocationData, with ParentLocation added.
+        /// The same list as the one used in GetAllLocationData.
         /// </summary>
         private IEnumerable<LocationFields> GetLocationFieldsForGetAllLocationData()
         {
             return new List<LocationFields>
                     {
-                        LocationFields.Blocked,
-                        LocationFields.ContactName,
-                        LocationFields.ContactAddress1,
-                        LocationFields.ContactAddress2,
-                        LocationFields.ContactCity,
-                        LocationFields.ContactST,
-                        LocationFields.UserLocationComments,
-                        LocationFields.EquipmentRequired,
-                        LocationFields.GeneralComments,
-                        LocationFields.CoordinatorComments,
-                        LocationFields.ContactZip,
-                        LocationFields.Department,
-                        LocationFields.ContactPhone,
-                        LocationFields.LocationCode,
-                        LocationFields.LocationDescription,
-                        LocationFields.DateLimitActivity,
-                        LocationFields.ContactEmail,
-                        LocationFields.Count,
-                        LocationFields.PhysicalAttributes,
-                        LocationFields.DateChanged,
-                        LocationFields.ModInitials,
-                        LocationFields.DateCreated,
-                        LocationFields.CreateInitials,
-                        LocationFields.NextTestnum,
-                        LocationFields.DateLastActivity,
-                        LocationFields.ProjProject,
-                        LocationFields.LocationType,
-                        LocationFields.ParentLocation
+                        LocationFields.Repname,
+                        LocationFields.Repadd1,
+                        LocationFields.Repadd2,
+                        LocationFields.Repadd3,
+                        LocationFields.Repadd4,
+                        LocationFields.Repadd5,
+                        LocationFields.Code,
+                        LocationFields.Description,
+                        LocationFields.Moddate,
+                        LocationFields.Moduser,
+                        LocationFields.Project,
                     };
         }
 
@@ -1301,11 +1229,11 @@ namespace Priletor.Online.BusinessLogic.Logic
                             { "SAMPNO", sample.SampleId }
                         };
 
-                        if (sample.SampleFields != null && SampleMapping.Map.ContainsKey(SampleField.SampStatus))
+                        if (sample.SampleFields != null && SampleMapping.Map.ContainsKey(SampleField.CurrentState))
                         {
-                            if (sample.SampleFields.ContainsKey(SampleMapping.Map[SampleField.SampStatus].QueryAlias) &&
+                            if (sample.SampleFields.ContainsKey(SampleMapping.Map[SampleField.CurrentState].QueryAlias) &&
                                 new[] { "SAMP_READY_TO_COLLECT", "SAMP_NOT_COLLECTED", "SAMP_COLLECTED" }
-                                .Contains(sample.SampleFields[SampleMapping.Map[SampleField.SampStatus].QueryAlias]
+                                .Contains(sample.SampleFields[SampleMapping.Map[SampleField.CurrentState].QueryAlias]
                                 ?.ToString()))
                             {
                                 // Any exception from the workflow call is swallowed. A failed
@@ -1313,15 +1241,12 @@ namespace Priletor.Online.BusinessLogic.Logic
                                 // the other samples or the returned result.
                                 try
                                 {
-                                    // The status check above reads the QueryAlias key, but this
-                                    // value is read from the WebName key. If that key is missing,
-                                    // the indexer throws, and the catch below swallows it.
                                     CalroTec.StateManager.PerformManualTransition(_applicationContext.ConnectionInfo.RawConnectionString,
                                                                                     _applicationContext.ConnectionInfo.IsOracle,
                                                                                     "Sample",
                                                                                     keys,
                                                                                     null,
-                                                                                    sample.SampleFields[SampleMapping.Map[SampleField.SampStatus].WebName].ToString(),
+                                                                                    sample.SampleFields[SampleMapping.Map[SampleField.CurrentState].QueryAlias].ToString(),
                                                                                     _applicationContext.UserId.Value,
                                                                                     _applicationContext.Hsec,
                                                                                     _applicationContext.ConnectionInfo.ChecksumVersion,
@@ -1349,8 +1274,8 @@ namespace Priletor.Online.BusinessLogic.Logic
                 && _сollectionGroupLogic.CheckCollectionNameExists(model?.CollectionGroup?.CollectionGroupName))
             {
                 model.Errors = model.Errors.Append(new FieldValidationModel<CollectionGroupFields>(
-                   EntityType.SampleLogin,
-                   CollectionGroupFields.Code,
+                   EntityType.CollectionGroup,
+                   CollectionGroupFields.Name,
                    "Collection group name already exist.",
                    model?.CollectionGroup?.CollectionGroupName));
             }
@@ -1386,7 +1311,7 @@ namespace Priletor.Online.BusinessLogic.Logic
             {
                 if (sample.CollectionGroupId != null)
                 {
-                    sample.SampleFields[SampleMapping.Map[SampleField.CollectionType].QueryAlias] = "B";
+                    sample.SampleFields[SampleMapping.Map[SampleField.Sstatus].QueryAlias] = "B";
                     sample.InitialStatus = "SAMP_READY_TO_COLLECT";
                 }
             }
@@ -1431,7 +1356,7 @@ namespace Priletor.Online.BusinessLogic.Logic
 
             if (_hasAddAnalysesPermission == null)
             {
-                var hasPermission = await _permissionLogic.CheckPermissionsAsync(new[] { UserInterfaceItems.SampleLoginAddAnalyses.GetTitle() }, _applicationContext.UserId.Value, AccessType.Write);
+                var hasPermission = await _permissionLogic.CheckPermissionsAsync(new[] { UserInterfaceItems.AddAnalyses.GetTitle() }, _applicationContext.UserId.Value, AccessType.Enabled);
                 _hasAddAnalysesPermission = hasPermission;
             }
 
@@ -1468,9 +1393,9 @@ namespace Priletor.Online.BusinessLogic.Logic
         protected override async Task AddInsertNewSampleScript(QBulk qBulk, LoginSampleModel sample, IAuditTrailLog atLogSample)
         {
             sample.SampleId = sample.NewSampleId;
-            sample.SampleFields[SampleMapping.Map[SampleField.SampNo].QueryAlias] = sample.SampleId;
-            if (!sample.SampleFields.ContainsKey(SampleMapping.Map[SampleField.CollectionType].QueryAlias))
-                sample.SampleFields[SampleMapping.Map[SampleField.CollectionType].QueryAlias] = "B";
+            sample.SampleFields[SampleMapping.Map[SampleField.Sampno].QueryAlias] = sample.SampleId;
+            if (!sample.SampleFields.ContainsKey(SampleMapping.Map[SampleField.Sstatus].QueryAlias))
+                sample.SampleFields[SampleMapping.Map[SampleField.Sstatus].QueryAlias] = "B";
 
             // Files are written through _fileQueries immediately instead of being added to qBulk.
             // They are stored even if the bulk script fails later.
@@ -1549,14 +1474,14 @@ namespace Priletor.Online.BusinessLogic.Logic
 
         /// <summary>
         /// This fills the scheduling columns that a new sample row needs. Values the caller already
-        /// supplied for priority, edit test number, schedule registration date and net charge are
-        /// kept. The remaining columns are always overwritten.
+        /// supplied for priority and registration date are kept. The remaining columns are always
+        /// overwritten.
         /// </summary>
         private void FillDefaultPSFields(LoginSampleModel model)
         {
-            if (!model.SampleFields.ContainsKey(SampleMapping.Map[SampleField.Priority].QueryAlias))
+            if (!model.SampleFields.ContainsKey(SampleMapping.Map[SampleField.SPriority].QueryAlias))
             {
-                model.SampleFields[SampleMapping.Map[SampleField.Priority].QueryAlias] = model.PsSheduleCreateOptions.LoginPriority;
+                model.SampleFields[SampleMapping.Map[SampleField.SPriority].QueryAlias] = model.PsSheduleCreateOptions.LoginPriority;
             }
             var department = model?.Department;
             // Department is resolved in this order: the sample's own department, then the login
@@ -1595,12 +1520,7 @@ namespace Priletor.Online.BusinessLogic.Logic
                 department = department.Substring(0, 24);
             }
 
-            model.SampleFields[SampleMapping.Map[SampleField.SampleDept].QueryAlias] = department;
-
-            if (!model.SampleFields.ContainsKey(SampleMapping.Map[SampleField.EditTestNum].QueryAlias))
-            {
-                model.SampleFields[SampleMapping.Map[SampleField.EditTestNum].QueryAlias] = 1;
-            }
+            model.SampleFields[SampleMapping.Map[SampleField.Department].QueryAlias] = department;
 
             var initialStatus = model?.InitialStatus;
             if (string.IsNullOrEmpty(initialStatus))
@@ -1608,49 +1528,36 @@ namespace Priletor.Online.BusinessLogic.Logic
                 initialStatus = model.PsSheduleCreateOptions.LoginInitialStatus;
             }
 
-            model.SampleFields[SampleMapping.Map[SampleField.SchedStatus].QueryAlias] = initialStatus;
+            model.SampleFields[SampleMapping.Map[SampleField.InitialState].QueryAlias] = initialStatus;
 
-            if (!model.SampleFields.ContainsKey(SampleMapping.Map[SampleField.SchedCReg].QueryAlias))
+            if (!model.SampleFields.ContainsKey(SampleMapping.Map[SampleField.CreateDate].QueryAlias))
             {
-                model.SampleFields[SampleMapping.Map[SampleField.SchedCReg].QueryAlias] = DateTime.UtcNow;
+                model.SampleFields[SampleMapping.Map[SampleField.CreateDate].QueryAlias] = DateTime.UtcNow;
             }
 
             // A sample in SAMP_NOT_READY gets no collection due date. Any other status gets a due
             // date of the current UTC time.
             if (initialStatus == "SAMP_NOT_READY")
             {
-                model.SampleFields[SampleMapping.Map[SampleField.CollDueDate].QueryAlias] = null;
+                model.SampleFields[SampleMapping.Map[SampleField.ColDueDate].QueryAlias] = null;
             }
             else
             {
-                model.SampleFields[SampleMapping.Map[SampleField.CollDueDate].QueryAlias] = DateTime.UtcNow;
+                model.SampleFields[SampleMapping.Map[SampleField.ColDueDate].QueryAlias] = DateTime.UtcNow;
             }
-
-            model.SampleFields[SampleMapping.Map[SampleField.ExtDueDate].QueryAlias] = null;
-            model.SampleFields[SampleMapping.Map[SampleField.CollectionStart].QueryAlias] = null;
-            model.SampleFields[SampleMapping.Map[SampleField.WorkItemWorksheet].QueryAlias] = null;
-            model.SampleFields[SampleMapping.Map[SampleField.CollectionStartLocTz].QueryAlias] = 0;
-
-            if (!model.SampleFields.ContainsKey(SampleMapping.Map[SampleField.NetCharge].QueryAlias))
-            {
-                model.SampleFields[SampleMapping.Map[SampleField.NetCharge].QueryAlias] = "";
-            }
-
-            model.SampleFields[SampleMapping.Map[SampleField.CollectionRole].QueryAlias] = null;
-            model.SampleFields[SampleMapping.Map[SampleField.AnalysisRole].QueryAlias] = 0;
 
             // Collection-ready is 1 only for SAMP_READY_TO_COLLECT. That is the status forced for
             // collection-group samples, so those samples are always saved as ready.
             if (initialStatus == "SAMP_READY_TO_COLLECT")
             {
-                model.SampleFields[SampleMapping.Map[SampleField.SampColReady].QueryAlias] = 1;
+                model.SampleFields[SampleMapping.Map[SampleField.Oktocollect].QueryAlias] = 1;
             }
             else
             {
-                model.SampleFields[SampleMapping.Map[SampleField.SampColReady].QueryAlias] = 0;
+                model.SampleFields[SampleMapping.Map[SampleField.Oktocollect].QueryAlias] = 0;
             }
 
-            model.SampleFields[SampleMapping.Map[SampleField.ParentFlag].QueryAlias] = null;
+            model.SampleFields[SampleMapping.Map[SampleField.Parentid].QueryAlias] = null;
         }
         /// <summary>
         /// Each new sample receives one reserved number, handed out in the order the samples are

@@ -4,9 +4,7 @@ using Priletor.Online.BusinessLogic.Exceptions;
 using Priletor.Online.BusinessLogic.Extensions;
 using Priletor.Online.BusinessLogic.Logic.Abstract;
 using Priletor.Online.BusinessLogic.Logic.Abstract.Validators;
-using Priletor.Online.BusinessLogic.Utils;
 using Priletor.Online.Common;
-using Priletor.Online.Common.Caching;
 using Priletor.Online.Common.Enums;
 using Priletor.Online.Common.FieldMaps;
 using Priletor.Online.Common.Utils;
@@ -81,8 +79,8 @@ namespace Priletor.Online.BusinessLogic.Logic
             {
                 // The owner and collection status are overwritten rather than defaulted, so any
                 // values the device sent for a new sample are replaced.
-                sample.SampleFields[SampleMapping.Map[SampleField.PersonId].QueryAlias] = "1";
-                sample.SampleFields[SampleMapping.Map[SampleField.CollectionStatus].QueryAlias] = "SAMP_READY_TO_COLLECT";
+                sample.SampleFields[SampleMapping.Map[SampleField.Owner].QueryAlias] = "1";
+                sample.SampleFields[SampleMapping.Map[SampleField.CurrentState].QueryAlias] = "SAMP_READY_TO_COLLECT";
             }
             return base.AddSaveSampleScript(qBulk, sample, dateTimeNow, auditTrailLogBox, reason);
         }
@@ -109,12 +107,12 @@ namespace Priletor.Online.BusinessLogic.Logic
                         // The transition is skipped when the sample has no fields or no status
                         // value, so partial updates leave the status alone.
                         if (sample.SampleFields != null
-                            && SampleMapping.Map.ContainsKey(SampleField.Status)
-                            && sample.SampleFields.ContainsKey(SampleMapping.Map[SampleField.Status].QueryAlias))
+                            && SampleMapping.Map.ContainsKey(SampleField.CurrentState)
+                            && sample.SampleFields.ContainsKey(SampleMapping.Map[SampleField.CurrentState].QueryAlias))
                         {
-                            // The membership test reads the status by its query alias. The values
-                            // passed to the workflow below are read by their web name.
-                            var statusFieldValue = sample.SampleFields[SampleMapping.Map[SampleField.Status].QueryAlias]?.ToString();
+                            // The status is read by its query alias, the key the sample fields
+                            // use.
+                            var statusFieldValue = sample.SampleFields[SampleMapping.Map[SampleField.CurrentState].QueryAlias]?.ToString();
 
                             // Only the three collection statuses are handed to the workflow. Any
                             // other status value saves without a transition check.
@@ -122,10 +120,10 @@ namespace Priletor.Online.BusinessLogic.Logic
                             {
                                 try
                                 {
-                                    var newStatusValue = sample.SampleFields[SampleMapping.Map[SampleField.Status].WebName].ToString();
+                                    var newStatusValue = sample.SampleFields[SampleMapping.Map[SampleField.CurrentState].QueryAlias].ToString();
                                     // The old value is used only in the error text. This line
                                     // assumes Origin is present for every verified sample.
-                                    var oldStatusValue = sample.Origin.SampleFields[SampleMapping.Map[SampleField.Status].WebName].ToString();
+                                    var oldStatusValue = sample.Origin.SampleFields[SampleMapping.Map[SampleField.CurrentState].QueryAlias].ToString();
                                     // The transition is keyed by sample number alone and runs on
                                     // the raw connection string, outside the bulk script used by
                                     // the base save.

@@ -3,9 +3,7 @@ using Priletor.Online.BusinessLogic.Exceptions;
 using Priletor.Online.BusinessLogic.Extensions;
 using Priletor.Online.BusinessLogic.Logic.Abstract;
 using Priletor.Online.BusinessLogic.Logic.Abstract.Validators;
-using Priletor.Online.BusinessLogic.Utils;
 using Priletor.Online.Common;
-using Priletor.Online.Common.Caching;
 using Priletor.Online.Common.Enums;
 using Priletor.Online.Common.FieldMaps;
 using Priletor.Online.Common.Utils;
@@ -117,7 +115,7 @@ namespace Priletor.Online.BusinessLogic.Logic
 
 				// This is optimistic concurrency: the modified time stored on the loaded sample
 				// must equal the time the client last saw. Two nulls count as equal.
-				DateTime? tsmod1 = (DateTime?)sample.Origin.SampleFields[SampleMapping.Map[SampleField.DateTimeModified].QueryAlias];
+				DateTime? tsmod1 = (DateTime?)sample.Origin.SampleFields[SampleMapping.Map[SampleField.Moddate].QueryAlias];
 				DateTime? tsmod2 = sample.OriginModified;
 
 				// Only ForceUpdate set to true bypasses the check. A null value or false both
@@ -147,7 +145,7 @@ namespace Priletor.Online.BusinessLogic.Logic
 			var specFields = await _validateSamplesQueries.GetSpecFieldsAsync(sampleIds, cancellationToken);
 
 			// The spec fields are grouped by ObjectId, which is compared against each sample's
-			// spec id rather than its sample id.
+			// sample id, the ids they were read for.
 			var specFieldsBySamples = specFields.GroupBy(sf => sf.ObjectId);
 
 			// Select is deferred, so the lookup and the "specInfoForm" assignment happen each time
@@ -156,7 +154,7 @@ namespace Priletor.Online.BusinessLogic.Logic
 			{
 				// This is a linear search over the groups for each sample. Samples with no
 				// matching spec get no "specInfoForm" key at all.
-				var group = specFieldsBySamples.FirstOrDefault(g => g.Key == (string)s[SampleMapping.Map[SampleField.SpecId].QueryAlias]);
+				var group = specFieldsBySamples.FirstOrDefault(g => g.Key == (string)s[SampleMapping.Map[SampleField.Sampno].QueryAlias]);
 
 				if (group != null)
 				{
