@@ -1,34 +1,17 @@
-using LWChecksumGenerator;
-using LWUtilityClass;
 using CalroTec;
 using Priletor.Online.BusinessLogic.Converters;
 using Priletor.Online.BusinessLogic.Exceptions;
 using Priletor.Online.BusinessLogic.Extensions;
-using Priletor.Online.BusinessLogic.Helpers;
-using Priletor.Online.BusinessLogic.Helpers.Directive;
 using Priletor.Online.BusinessLogic.Logic.Abstract;
-using Priletor.Online.BusinessLogic.Logic.Helpers;
-using Priletor.Online.BusinessLogic.Logic.Helpers.Abstract;
-using Priletor.Online.BusinessLogic.QueryBuilder.StoredProc.Invoker.Abstract;
-using Priletor.Online.BusinessLogic.Specification.Abstract;
-using Priletor.Online.BusinessLogic.Specification.Analysis;
-using Priletor.Online.BusinessLogic.Specification.Reorder;
-using Priletor.Online.BusinessLogic.Specification.Result;
-using Priletor.Online.Common.Core.Models.DataContext.FilesData.FileData;
 using Priletor.Online.Common.Enums;
 using Priletor.Online.Common.FieldMaps;
+using Priletor.Online.Common.Resources;
 using Priletor.Online.Common.Utils;
-using Priletor.Online.DataAccess.Queries.Abstract;
-using Priletor.Online.DataAccess.Queries.Configuration.Abstract;
 using Priletor.Online.DirectQueryLib.Utils;
 using Priletor.Online.Enums;
 using Priletor.Online.Models;
-using Priletor.Online.Models.AccessModels;
 using Priletor.Online.Models.AnalysisModels;
-using Priletor.Online.Models.ReportModels;
 using Priletor.Online.Models.ResultModels;
-using Priletor.Online.Models.Specification;
-using Priletor.Online.SIMC.Models.ResultMdls;
 using Serilog;
 using System;
 using System.Collections.Generic;
@@ -39,7 +22,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 {
 	public partial class AnalysisLogic : IAnalysisLogic
 	{
-        public async Task InvokeOperationAsync(AnalysisInvokingModel model)
+        public async Task PerformOperationAsync(AnalysisOperationModel model)
         {
             // The operation arrives as a title string. An unknown title is rejected before any
             // database access.
@@ -86,7 +69,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
             {
                 // dateNow is taken once so that the paired validation-date entries carry the same
                 // instant.
-                var change = await _auditTrailManagerFactory.Create(ExplorerTable.ANALYSIS.GetTitle(), model.Reason);
+                var change = await _auditTrailManagerFactory.Create(ExplorerTable.Analysis.GetTitle(), model.Reason);
                 var dateNow = DateTime.UtcNow;
 
                 switch (operation)
@@ -113,15 +96,15 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                             // carries the user's reason and is checksummed. The CREATION entry
                             // carries a fixed operation text and is added with checkSumCalculate
                             // false. The same pattern repeats in every case below.
-                            change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, null, AuditTrailType.MODIFICATION, model.Reason?.Reason)
+                            change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, null, AuditTrailType.Modified, model.Reason?.Reason)
                                     .AddStringValues(null, _applicationContext.UserName, $"AH_{model.AnalysisId}_" + lockPostfix));
-                            change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, null, AuditTrailType.CREATION, "Analysis validated")
-                                    .AddStringValues(null, _applicationContext.UserName, $"AH_{model.AnalysisId}_" + lockPostfix), checkSumCalculate: false);
+                            change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, null, AuditTrailType.Added, "Analysis validated")
+                                    .AddStringValues(null, _applicationContext.UserName, $"AH_{model.AnalysisId}_" + lockPostfix));
 
-                            change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, null, AuditTrailType.MODIFICATION, model.Reason?.Reason)
-                                .AddDateValues(null, modifiedOn: dateNow, $"AH_{model.AnalysisId}_AVDA"));
-                            change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, null, AuditTrailType.CREATION, "Analysis validated")
-                                .AddDateValues(null, modifiedOn: dateNow, $"AH_{model.AnalysisId}_AVDA"), checkSumCalculate: false);
+                            change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, null, AuditTrailType.Modified, model.Reason?.Reason)
+                                .AddDateValues(null, dateNow, $"AH_{model.AnalysisId}_AVDA"));
+                            change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, null, AuditTrailType.Added, "Analysis validated")
+                                .AddDateValues(null, dateNow, $"AH_{model.AnalysisId}_AVDA"));
 
                             break;
                         }
@@ -137,15 +120,15 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                                 throw new LogicValidationException("Operation is not allowed.");
                             }
 
-                            change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, null, AuditTrailType.MODIFICATION, model.Reason?.Reason)
+                            change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, null, AuditTrailType.Modified, model.Reason?.Reason)
                                     .AddStringValues(origin["AVALUSER"]?.ToString(), null, $"AH_{model.AnalysisId}_" + lockPostfix));
-                            change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, null, AuditTrailType.CREATION, "Analysis invalidated")
-                                    .AddStringValues(origin["AVALUSER"]?.ToString(), null, $"AH_{model.AnalysisId}_" + lockPostfix), checkSumCalculate: false);
+                            change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, null, AuditTrailType.Added, "Analysis invalidated")
+                                    .AddStringValues(origin["AVALUSER"]?.ToString(), null, $"AH_{model.AnalysisId}_" + lockPostfix));
 
-                            change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, null, AuditTrailType.MODIFICATION, model.Reason?.Reason)
+                            change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, null, AuditTrailType.Modified, model.Reason?.Reason)
                                 .AddDateValues((DateTime?)origin["AVALDATE"], null, $"AH_{model.AnalysisId}_AVDA"));
-                            change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, null, AuditTrailType.CREATION, "Analysis invalidated")
-                                .AddDateValues((DateTime?)origin["AVALDATE"], null, $"AH_{model.AnalysisId}_AVDA"), checkSumCalculate: false);
+                            change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, null, AuditTrailType.Added, "Analysis invalidated")
+                                .AddDateValues((DateTime?)origin["AVALDATE"], null, $"AH_{model.AnalysisId}_AVDA"));
 
                             // Unlike Validate, the audit entries here are built before the update.
                             // The old validating user and validation date come from the origin row
@@ -166,23 +149,23 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
                             IEnumerable<ResultOriginModel> results = null;
 
-                            change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, null, AuditTrailType.MODIFICATION, model.Reason?.Reason)
+                            change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, null, AuditTrailType.Modified, model.Reason?.Reason)
                                 .AddStringValues(GetAnalysisStatusNameFromValue((origin["ASTATUS"])?.ToString()), "Analysis pending", $"AH_{model.AnalysisId}_ASTA"));
-                            change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, null, AuditTrailType.CREATION, "Analysis reordered")
-                                .AddStringValues(GetAnalysisStatusNameFromValue((origin["ASTATUS"])?.ToString()), "Analysis pending", $"AH_{model.AnalysisId}_ASTA"), checkSumCalculate: false);
+                            change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, null, AuditTrailType.Added, "Analysis reordered")
+                                .AddStringValues(GetAnalysisStatusNameFromValue((origin["ASTATUS"])?.ToString()), "Analysis pending", $"AH_{model.AnalysisId}_ASTA"));
 
 
                             // A narrative analysis has no per-analyte results. Only the presence
                             // of text is audited, under the analysis-level key.
-                            if (model.AnalysisId.ToAnalysisType() == AnalysisType.NARRATIVE)
+                            if (model.AnalysisId.ToAnalysisType() == AnalysisType.Narrative)
                             {
                                 var val = (await _resultQueries.GetNarrativeAsync(model.SampleId, model.AnalysisId)).FirstOrDefault();
                                 if (val != null)
                                 {
-                                    change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, null, AuditTrailType.MODIFICATION, model.Reason?.Reason)
+                                    change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, null, AuditTrailType.Modified, model.Reason?.Reason)
                                         .AddStringValues("Text result entered", null, $"AH_{model.AnalysisId}"));
-                                    change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, null, AuditTrailType.CREATION, "Analysis reordered")
-                                        .AddStringValues("Text result entered", null, $"AH_{model.AnalysisId}"), checkSumCalculate: false);
+                                    change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, null, AuditTrailType.Added, "Analysis reordered")
+                                        .AddStringValues("Text result entered", null, $"AH_{model.AnalysisId}"));
                                 }
                             }
                             else
@@ -195,26 +178,26 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                                     // secondary and qualifier values per analyte.
                                     if (!string.IsNullOrEmpty(result.Result))
                                     {
-                                        change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, result.Analyte, AuditTrailType.MODIFICATION, model.Reason?.Reason)
+                                        change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, result.Analyte, AuditTrailType.Modified, model.Reason?.Reason)
                                             .AddStringValues(result.Result, null, $"R1_{model.AnalysisId}_{result.Analyte}"));
-                                        change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, result.Analyte, AuditTrailType.CREATION, "Analysis reordered")
-                                            .AddStringValues(result.Result, null, $"R1_{model.AnalysisId}_{result.Analyte}"), checkSumCalculate: false);
+                                        change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, result.Analyte, AuditTrailType.Added, "Analysis reordered")
+                                            .AddStringValues(result.Result, null, $"R1_{model.AnalysisId}_{result.Analyte}"));
                                     }
 
                                     if (!string.IsNullOrEmpty(result.SecondaryResult))
                                     {
-                                        change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, result.Analyte, AuditTrailType.MODIFICATION, model.Reason?.Reason)
+                                        change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, result.Analyte, AuditTrailType.Modified, model.Reason?.Reason)
                                             .AddStringValues(result.SecondaryResult, null, $"R2_{model.AnalysisId}_{result.Analyte}"));
-                                        change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, result.Analyte, AuditTrailType.CREATION, "Analysis reordered")
-                                            .AddStringValues(result.SecondaryResult, null, $"R2_{model.AnalysisId}_{result.Analyte}"), checkSumCalculate: false);
+                                        change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, result.Analyte, AuditTrailType.Added, "Analysis reordered")
+                                            .AddStringValues(result.SecondaryResult, null, $"R2_{model.AnalysisId}_{result.Analyte}"));
                                     }
 
                                     if (!string.IsNullOrEmpty(result.Qualify))
                                     {
-                                        change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, result.Analyte, AuditTrailType.MODIFICATION, model.Reason?.Reason)
+                                        change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, result.Analyte, AuditTrailType.Modified, model.Reason?.Reason)
                                             .AddStringValues(result.Qualify, null, $"RQ_{model.AnalysisId}_{result.Analyte}"));
-                                        change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, result.Analyte, AuditTrailType.CREATION, "Analysis reordered")
-                                            .AddStringValues(result.Qualify, null, $"RQ_{model.AnalysisId}_{result.Analyte}"), checkSumCalculate: false);
+                                        change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, result.Analyte, AuditTrailType.Added, "Analysis reordered")
+                                            .AddStringValues(result.Qualify, null, $"RQ_{model.AnalysisId}_{result.Analyte}"));
                                     }
 
                                     // A replicate configuration for this analyte is recorded as
@@ -228,7 +211,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                                         {
                                             ObjectType = "SAMPLE|ANALYSIS|REPLICATE",
                                             ObjectId = model.SampleId + "|" + model.AnalysisId + "|" + result.Analyte + "|General",
-                                            AuditType = AuditTrailType.CREATION.ToString("F"),
+                                            AuditType = AuditTrailType.Added.ToString("F"),
                                             Reason = "Replicate configuration was deleted",
                                             Hsec = _applicationContext.Hsec,
                                             UserId = _applicationContext.UserName,
@@ -238,7 +221,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
                                         repAt.AddStringValues("Replicate configuration", string.Empty, "Replicate configuration");
 
-                                        change.Add(repAt, checkSumCalculate: false);
+                                        change.Add(repAt);
                                         // The MODIFICATION copy is added only when a reason was
                                         // supplied. Without one, only the CREATION entry is
                                         // recorded.
@@ -249,9 +232,9 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                                             // already added untouched.
                                             var newRepAt = (AuditTrailRawModel)repAt.Clone();
                                             newRepAt.Reason = model.Reason.Reason;
-                                            newRepAt.AuditType = AuditTrailType.MODIFICATION.ToString("F");
+                                            newRepAt.AuditType = AuditTrailType.Modified.ToString("F");
 
-                                            change.Add(newRepAt, checkSumCalculate: false);
+                                            change.Add(newRepAt);
                                         }
                                     }
                                 }
@@ -259,14 +242,14 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
                             await _analysisQueries.OperationReorderAsync(model.SampleId, model.AnalysisId);
 
-                            // Narrative and computational analyses get a fresh default result once
+                            // Narrative and single analyses get a fresh default result once
                             // the reorder has run. Other types are left with no result rows until
                             // new results are entered.
-                            if (model.AnalysisId.ToAnalysisType() is AnalysisType.NARRATIVE or AnalysisType.COMPUTATIONAL)
+                            if (model.AnalysisId.ToAnalysisType() is AnalysisType.Narrative or AnalysisType.SingleAnalysis)
                             {
                                 var analytes = (await _analysesListQueries.GetAnalysisListDataByCodesAsync(new[] { model.AnalysisId },
-                                    new[] { AnlListField.ANALYTE, AnlListField.ANALYTE_LEGEND })).ToDictionary(x => x[AnlListMapping.Map[AnlListField.CODE].QueryAlias].ToString(),
-                                    z => new { Analyte = z[AnlListMapping.Map[AnlListField.ANALYTE].QueryAlias]?.ToString(), Result = z[AnlListMapping.Map[AnlListField.ANALYTE_LEGEND].QueryAlias]?.ToString() });
+                                    new[] { AnlListField.Aname, AnlListField.Defaultresult })).ToDictionary(x => x[AnlListMapping.Map[AnlListField.Acode].QueryAlias].ToString(),
+                                    z => new { Analyte = z[AnlListMapping.Map[AnlListField.Aname].QueryAlias]?.ToString(), Result = z[AnlListMapping.Map[AnlListField.Defaultresult].QueryAlias]?.ToString() });
 
                                 // The lookup is keyed by analysis code. If the code has no list
                                 // entry, this indexer throws, and the whole transaction rolls
@@ -274,23 +257,23 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                                 var analyte = analytes[model.AnalysisId].Analyte;
 
                                 var resultKeys = new[] { new ResultKeyModel { SampleId = model.SampleId, AnalysisCode = model.AnalysisId, Analyte = analyte, ReplNum = 0, ResultPart = "MEAN_AVG" } };
-                                var specifications = (await _resultSpecificationQueries.GetSpecificationsAsync<TotalSpecModel>(resultKeys)).Where(s => s.ResultPart == ResultConstants.TotalSpecPartName).Where(s => s.Formula == "Primary").ToArray();
+                                var specifications = (await _resultSpecificationQueries.GetSpecificationsAsync<TotalSpecModel>(resultKeys)).Where(s => s.ResultPart == ResultValueParts.MEAN_AVG).ToArray();
 
                                 // FirstOrDefault can yield null here, while specification members
                                 // are read below without a null check.
                                 var specification = specifications.FirstOrDefault(s => s.Analyte == analyte);
-                                if (model.AnalysisId.ToAnalysisType() == AnalysisType.NARRATIVE)
+                                if (model.AnalysisId.ToAnalysisType() == AnalysisType.Narrative)
                                 {
                                     var prevNarrativeData = (await _resultQueries.GetNarrativeText(new[] { model.AnalysisId }));
 
-                                    // The value picked is the first row whose SAMPLE_ID column is
+                                    // The value picked is the first row whose NTRESULT column is
                                     // not null, and that value is used as the default narrative
                                     // text.
-                                    var narrativeText = prevNarrativeData.FirstOrDefault(x => x[ResultMapping.Map[ResultField.SAMPLE_ID].QueryAlias] != null)?[ResultMapping.Map[ResultField.SAMPLE_ID].QueryAlias];
+                                    var narrativeText = prevNarrativeData.FirstOrDefault(x => x[ResultMapping.Map[ResultField.Ntresult].QueryAlias] != null)?[ResultMapping.Map[ResultField.Ntresult].QueryAlias];
 
                                     var qBulk = new QBulk(_applicationContext.ConnectionInfo.IsOracle);
 
-                                    _resultLogic.ApplyInsertDefaultResultScript(qBulk, model.SampleId, model.AnalysisId, result: narrativeText?.ToString(), method: specification.Method);
+                                    _resultLogic.ApplyInsertDefaultResultScript(qBulk, model.SampleId, model.AnalysisId, null, narrativeText?.ToString(), null, 0, null, null, null, specification.Method);
 
                                     await _queryExecutor.ExecuteAsync(qBulk);
                                 }
@@ -333,20 +316,20 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
                             // The old status name comes from the origin row read before the
                             // transaction, not from the current database row.
-                            change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, null, AuditTrailType.MODIFICATION, model.Reason?.Reason)
+                            change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, null, AuditTrailType.Modified, model.Reason?.Reason)
                                 .AddStringValues(GetAnalysisStatusNameFromValue((origin["ASTATUS"])?.ToString()), "Scratched", $"AH_{model.AnalysisId}_ASTA"));
-                            change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, null, AuditTrailType.CREATION, "Analysis scratched")
-                                .AddStringValues(GetAnalysisStatusNameFromValue((origin["ASTATUS"])?.ToString()), "Scratched", $"AH_{model.AnalysisId}_ASTA"), checkSumCalculate: false);
+                            change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, null, AuditTrailType.Added, "Analysis scratched")
+                                .AddStringValues(GetAnalysisStatusNameFromValue((origin["ASTATUS"])?.ToString()), "Scratched", $"AH_{model.AnalysisId}_ASTA"));
 
-                            if (model.AnalysisId.ToAnalysisType() == AnalysisType.NARRATIVE)
+                            if (model.AnalysisId.ToAnalysisType() == AnalysisType.Narrative)
                             {
                                 var val = (await _resultQueries.GetNarrativeAsync(model.SampleId, model.AnalysisId)).FirstOrDefault();
                                 if (val != null)
                                 {
-                                    change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, null, AuditTrailType.MODIFICATION, model.Reason?.Reason)
+                                    change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, null, AuditTrailType.Modified, model.Reason?.Reason)
                                         .AddStringValues("Text result entered", null, $"AH_{model.AnalysisId}"));
-                                    change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, null, AuditTrailType.CREATION, "Analysis scratched")
-                                        .AddStringValues("Text result entered", null, $"AH_{model.AnalysisId}"), checkSumCalculate: false);
+                                    change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, null, AuditTrailType.Added, "Analysis scratched")
+                                        .AddStringValues("Text result entered", null, $"AH_{model.AnalysisId}"));
                                 }
                             }
                             else
@@ -357,26 +340,26 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                                 {
                                     if (!string.IsNullOrEmpty(result.Result))
                                     {
-                                        change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, result.Analyte, AuditTrailType.MODIFICATION, model.Reason?.Reason)
+                                        change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, result.Analyte, AuditTrailType.Modified, model.Reason?.Reason)
                                             .AddStringValues(result.Result, null, $"R1_{model.AnalysisId}_{result.Analyte}"));
-                                        change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, result.Analyte, AuditTrailType.CREATION, "Analysis scratched")
-                                            .AddStringValues(result.Result, null, $"R1_{model.AnalysisId}_{result.Analyte}"), checkSumCalculate: false);
+                                        change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, result.Analyte, AuditTrailType.Added, "Analysis scratched")
+                                            .AddStringValues(result.Result, null, $"R1_{model.AnalysisId}_{result.Analyte}"));
                                     }
 
                                     if (!string.IsNullOrEmpty(result.SecondaryResult))
                                     {
-                                        change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, result.Analyte, AuditTrailType.MODIFICATION, model.Reason?.Reason)
+                                        change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, result.Analyte, AuditTrailType.Modified, model.Reason?.Reason)
                                             .AddStringValues(result.SecondaryResult, null, $"R2_{model.AnalysisId}_{result.Analyte}"));
-                                        change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, result.Analyte, AuditTrailType.CREATION, "Analysis scratched")
-                                            .AddStringValues(result.SecondaryResult, null, $"R2_{model.AnalysisId}_{result.Analyte}"), checkSumCalculate: false);
+                                        change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, result.Analyte, AuditTrailType.Added, "Analysis scratched")
+                                            .AddStringValues(result.SecondaryResult, null, $"R2_{model.AnalysisId}_{result.Analyte}"));
                                     }
 
                                     if (!string.IsNullOrEmpty(result.Qualify))
                                     {
-                                        change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, result.Analyte, AuditTrailType.MODIFICATION, model.Reason?.Reason)
+                                        change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, result.Analyte, AuditTrailType.Modified, model.Reason?.Reason)
                                             .AddStringValues(result.Qualify, null, $"RQ_{model.AnalysisId}_{result.Analyte}"));
-                                        change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, result.Analyte, AuditTrailType.CREATION, "Analysis scratched")
-                                            .AddStringValues(result.Qualify, null, $"RQ_{model.AnalysisId}_{result.Analyte}"), checkSumCalculate: false);
+                                        change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, result.Analyte, AuditTrailType.Added, "Analysis scratched")
+                                            .AddStringValues(result.Qualify, null, $"RQ_{model.AnalysisId}_{result.Analyte}"));
                                     }
                                 }
                             }

@@ -11,11 +11,9 @@ using Priletor.Online.Common;
 using Priletor.Online.Common.Enums;
 using Priletor.Online.Common.FieldMaps;
 using Priletor.Online.Common.Utils;
-using Priletor.Online.DataAccess.Queries.Abstract;
 using Priletor.Online.DirectQueryLib.Utils;
 using Priletor.Online.Models;
 using Priletor.Online.Models.AnalysisModels;
-using Priletor.Online.Models.AuditTrailModels;
 using Priletor.Online.Models.ResultModels;
 using CalroTec;
 using Newtonsoft.Json;
@@ -30,7 +28,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
         /// anything is written. Statements are queued in one bulk batch, run in one transaction,
         /// and only then is each sample's workflow advanced.
         /// </summary>
-        public async Task BulkOperationAsync(BulkAnalysesOperationModel model)
+        public async Task PerformOperationAsync(BulkAnalysesOperationModel model)
         {
             // A null model, or an operation title that matches no AnalysisOperations value, is
             // rejected before any query runs.
@@ -49,7 +47,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                 var parameters = model.Items.Select(x => ValueTuple.Create(x.SampleId, x.AnalysisId));
 
                 var analysesFullInfo = await _analysisQueries.GetAnalysesSyncInfoAsync(ids, null, parameters);
-                var analysesSyncModels = AnalysisConverter.ToAnalysisSyncModel(analysesFullInfo, FieldMapType.Sync);
+                var analysesSyncModels = AnalysisConverter.ToAnalysisSyncModel(analysesFullInfo, FieldMapType.QueryAlias);
 
                 // Access rules are checked for the whole request before any write is queued. Only
                 // the first rejection's message is reported, even if there are several.
@@ -67,7 +65,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                     // sample. A pair missing from the loaded data aborts the whole batch, so
                     // nothing partial is queued.
                     var analysisSync = analysesSyncModels.ContainsKey(item.SampleId)
-                        ? analysesSyncModels[item.SampleId].FirstOrDefault(a => a.GetAnalysisId(FieldMapType.Sync) == item.AnalysisId)
+                        ? analysesSyncModels[item.SampleId].FirstOrDefault(a => a.GetAnalysisId(FieldMapType.QueryAlias) == item.AnalysisId)
                         : null;
                     if (analysisSync == null)
                     {
@@ -77,7 +75,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                     // This is an optimistic concurrency check. The stored modification date must
                     // equal the one the client last saw, unless ForceUpdate is exactly true; a
                     // null ForceUpdate counts as not forced.
-                    if ((analysisSync.GetModDate(FieldMapType.Sync) != item.OriginModified) && model.ForceUpdate != true)
+                    if ((analysisSync.GetModDate(FieldMapType.QueryAlias) != item.OriginModified) && model.ForceUpdate != true)
                     {
                         throw new OverwritingException($"The Analysis \"{item.SampleId}|{item.AnalysisId}\" was changed by another user.");
                     }
@@ -89,7 +87,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
                 // The bulk batch only collects statements. Nothing reaches the database until it
                 // is executed inside the transaction below.
-                IQBulk qb = new QBulk(_applicationContext.ConnectionInfo.IsOracle);
+                QBulk qb = new QBulk(_applicationContext.ConnectionInfo.IsOracle);
                 var resultKeys = new List<ResultKeyModel>();
 
                 // Every item either lands in the dictionary or throws, so this holds whenever
@@ -101,15 +99,15 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
                     switch (operation)
                     {
-                        case AnalysisOperations.Validated:
+                        case AnalysisOperations.Validate:
                             _analysisQueries.BulkOperationValidate(qb, analysesToBulkUpdate.Keys);
                             break;
 
-                        case AnalysisOperations.Invalidated:
+                        case AnalysisOperations.Invalidate:
                             _analysisQueries.BulkOperationInvalidate(qb, analysesToBulkUpdate.Keys);
                             break;
 
-                        case AnalysisOperations.Reordered:
+                        case AnalysisOperations.Reorder:
                             _analysisQueries.BulkOperationReorder(qb, analysesToBulkUpdate.Keys);
 
                             // Analysis codes are de-duplicated so list metadata and narrative
@@ -120,25 +118,25 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                                 await _analysesListQueries.GetAnalysisListDataByCodesAsync(analysisIds,
                                     new[]
                                     {
-                                        AnlListField.AnalysisResultTypeCode,
-                                        AnlListField.CustomScript
+                                        AnlListField.Defaultresult,
+                                        AnlListField.Aname
                                     })
                             );
 
-                            // Keyed by the analysis list Id. ToDictionary throws if the metadata
-                            // query returns the same Id twice.
+                            // Keyed by the analysis code. ToDictionary throws if the metadata
+                            // query returns the same code twice.
                             var defaultResultValues =
                                 analysisListMetadata.ToDictionary(
-                                    y => y[AnlListMapping.Map[AnlListField.Id].QueryAlias].ToString(),
+                                    y => y[AnlListMapping.Map[AnlListField.Acode].QueryAlias].ToString(),
                                     z => new
                                     {
-                                        Result = z[AnlListMapping.Map[AnlListField.AnalysisResultTypeCode].QueryAlias]?.ToString(),
-                                        Analyte = z[AnlListMapping.Map[AnlListField.CustomScript].QueryAlias]?.ToString()
+                                        Result = z[AnlListMapping.Map[AnlListField.Defaultresult].QueryAlias]?.ToString(),
+                                        Analyte = z[AnlListMapping.Map[AnlListField.Aname].QueryAlias]?.ToString()
                                     });
 
                             var samples = analysesToBulkUpdate.Select(x => new ResultKeyModel
                             {
-                                AnalysisId = x.Key.Item2,
+                                AnalysisCode = x.Key.Item2,
                                 SampleId = x.Key.Item1
                             }).ToArray();
 
@@ -162,11 +160,11 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                                         .Where(x => x.AnalysisCode?.ToLower() == aCode.ToLower())
                                         .ToArray()
                                         .FirstOrDefault(x => x.Analyte?.ToLower() == analyte.ToLower());
-                                // Only Numeric and Free analyses get a default result written when
+                                // Only single and narrative analyses get a default result written when
                                 // reordered. Any other type is reordered without one.
                                 switch (aType)
                                 {
-                                    case AnalysisType.Numeric:
+                                    case AnalysisType.SingleAnalysis:
                                         var result = defaultResultValues[aCode].Result;
                                         // The violation pair is passed in swapped order below:
                                         // Item2 goes before Item1.
@@ -192,12 +190,12 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                                             resultKeys.Add(resultToBeUpdated);
                                         }
                                         break;
-                                    case AnalysisType.Free:
+                                    case AnalysisType.Narrative:
                                         // The narrative text is matched by analysis code only, not
                                         // by sample. When no row matches, the default text is
                                         // null.
                                         var narrativeText = (string)ntExistsByAnalysisMD
-                                            .FirstOrDefault(x => (string)x[ResultMapping.Map[ResultField.AnalysisId].QueryAlias] == aCode)?[ResultMapping.Map[ResultField.NarrativeText].QueryAlias];
+                                            .FirstOrDefault(x => (string)x[ResultMapping.Map[ResultField.Acode].QueryAlias] == aCode)?[ResultMapping.Map[ResultField.Ntresult].QueryAlias];
                                         _resultLogic.ApplyInsertDefaultResultScript(qb,
                                             sampNo,
                                             aCode,
@@ -214,7 +212,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                             }
                             break;
 
-                        case AnalysisOperations.Scratched:
+                        case AnalysisOperations.Scratch:
                             _analysisQueries.BulkOperationScratch(qb, analysesToBulkUpdate.Keys);
                             break;
                     }
@@ -238,57 +236,49 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                         switch (operation)
                         {
                             // Each changed field is logged twice. The first entry carries the
-                            // user's reason. The second is a Completed entry with a fixed reason.
+                            // user's reason. The second is an Added entry with a fixed reason.
                             // The boolean flags passed to Add differ between the two.
-                            case AnalysisOperations.Validated:
-                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, reason: model.Reason?.Reason)
+                            case AnalysisOperations.Validate:
+                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, null, AuditTrailType.Modified, model.Reason?.Reason)
                                     .AddStringValues(null, _applicationContext.UserName, $"AH_{sHem}_AVUS"), false, true, true);
-                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC,
-                                        type: AuditTrailType.Completed, reason: "Analysis validated")
+                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, null, AuditTrailType.Added, "Analysis validated")
                                     .AddStringValues(null, _applicationContext.UserName, $"AH_{sHem}_AVUS"), true, false, true);
-                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, reason: model.Reason?.Reason)
+                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, null, AuditTrailType.Modified, model.Reason?.Reason)
                                     .AddDateValues(null, currentDate, $"AH_{sHem}_AVDA"), false, true, true);
-                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC,
-                                        type: AuditTrailType.Completed, reason: "Analysis validated")
+                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, null, AuditTrailType.Added, "Analysis validated")
                                     .AddDateValues(null, currentDate, $"AH_{sHem}_AVDA"), true, false, true);
                                 break;
-                            case AnalysisOperations.Invalidated:
+                            case AnalysisOperations.Invalidate:
                                 // Invalidation records the previous validating user and date from
                                 // the loaded sync model as old values, with null as the new value.
-                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, reason: model.Reason?.Reason)
-                                    .AddStringValues(analysisSync.GetValUser(FieldMapType.Sync), null, $"AH_{sHem}_AVUS"), false, true, true);
-                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC,
-                                        type: AuditTrailType.Completed, reason: "Analysis invalidated")
-                                    .AddStringValues(analysisSync.GetValUser(FieldMapType.Sync), null, $"AH_{sHem}_AVUS"), true, false, true);
-                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, reason: model.Reason?.Reason)
-                                    .AddDateValues(analysisSync.GetValDate(FieldMapType.Sync), null, $"AH_{sHem}_AVDA"), false, true, true);
-                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC,
-                                        type: AuditTrailType.Completed, reason: "Analysis invalidated")
-                                    .AddDateValues(analysisSync.GetValDate(FieldMapType.Sync), null, $"AH_{sHem}_AVDA"), true, false, true);
+                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, null, AuditTrailType.Modified, model.Reason?.Reason)
+                                    .AddStringValues(analysisSync.GetValUser(FieldMapType.QueryAlias), null, $"AH_{sHem}_AVUS"), false, true, true);
+                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, null, AuditTrailType.Added, "Analysis invalidated")
+                                    .AddStringValues(analysisSync.GetValUser(FieldMapType.QueryAlias), null, $"AH_{sHem}_AVUS"), true, false, true);
+                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, null, AuditTrailType.Modified, model.Reason?.Reason)
+                                    .AddDateValues(analysisSync.GetValDate(FieldMapType.QueryAlias), null, $"AH_{sHem}_AVDA"), false, true, true);
+                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, null, AuditTrailType.Added, "Analysis invalidated")
+                                    .AddDateValues(analysisSync.GetValDate(FieldMapType.QueryAlias), null, $"AH_{sHem}_AVDA"), true, false, true);
                                 break;
-                            case AnalysisOperations.Reordered:
+                            case AnalysisOperations.Reorder:
 
                                 // The current status name comes from the state loaded before the
-                                // change, and "Analysis pending" is passed as the previous value.
-                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, reason: model.Reason?.Reason)
-                                    .AddStringValues(currentValue: GetAnalysisStatusNameFromValue(analysisSync.GetAStatus(FieldMapType.Sync)),
-                                        previousValue: "Analysis pending", id: $"AH_{sHem}_ASTA"), false, true, true);
-                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC,
-                                            type: AuditTrailType.Completed, reason: "Analysis reordered")
-                                        .AddStringValues(currentValue: GetAnalysisStatusNameFromValue(analysisSync.GetAStatus(FieldMapType.Sync)),
-                                            previousValue: "Analysis pending", id: $"AH_{sHem}_ASTA"),
+                                // change, and "Analysis pending" is passed as the new value.
+                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, null, AuditTrailType.Modified, model.Reason?.Reason)
+                                    .AddStringValues(GetAnalysisStatusNameFromValue(analysisSync.GetAStatus(FieldMapType.QueryAlias)), "Analysis pending", $"AH_{sHem}_ASTA"), false, true, true);
+                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, null, AuditTrailType.Added, "Analysis reordered")
+                                        .AddStringValues(GetAnalysisStatusNameFromValue(analysisSync.GetAStatus(FieldMapType.QueryAlias)), "Analysis pending", $"AH_{sHem}_ASTA"),
                                     true, false, true);
-                                // A Free analysis gets one text entry if it has any result row.
+                                // A narrative analysis gets one text entry if it has any result row.
                                 // Other types are audited per result field below.
-                                if (sAnC.ToAnalysisType() == AnalysisType.Free)
+                                if (sAnC.ToAnalysisType() == AnalysisType.Narrative)
                                 {
                                     if (analysisSync.Results.FirstOrDefault(r => r.IsResult) != null)
                                     {
-                                        auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, reason: model.Reason?.Reason)
-                                            .AddStringValues(currentValue: "Text result entered", id: $"AH_{sHem}"), false, true, true);
-                                        auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC,
-                                                    type: AuditTrailType.Completed, reason: "Analysis reordered")
-                                                .AddStringValues(currentValue: "Text result entered", id: $"AH_{sHem}"),
+                                        auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, null, AuditTrailType.Modified, model.Reason?.Reason)
+                                            .AddStringValues("Text result entered", null, $"AH_{sHem}"), false, true, true);
+                                        auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, null, AuditTrailType.Added, "Analysis reordered")
+                                                .AddStringValues("Text result entered", null, $"AH_{sHem}"),
                                             true, false, true);
                                     }
                                 }
@@ -300,55 +290,49 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                                     {
                                         // Empty primary results, secondary results and qualifiers
                                         // are not audited. Each non-empty one gets its own reason
-                                        // entry and Completed entry.
-                                        if (!string.IsNullOrEmpty(r.GetResult(FieldMapType.Sync)))
+                                        // entry and Added entry.
+                                        if (!string.IsNullOrEmpty(r.GetResult(FieldMapType.QueryAlias)))
                                         {
-                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.Sync),
-                                                    reason: model.Reason?.Reason)
-                                                .AddStringValues(r.GetResult(FieldMapType.Sync),
-                                                    id: $"R1_{sHem}_{r.GetAnalyte(FieldMapType.Sync)}"), false, true, true);
-                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.Sync),
-                                                        type: AuditTrailType.Completed, reason: "Analysis reordered")
-                                                    .AddStringValues(r.GetResult(FieldMapType.Sync),
-                                                        id: $"R1_{sHem}_{r.GetAnalyte(FieldMapType.Sync)}"),
+                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.QueryAlias), AuditTrailType.Modified, model.Reason?.Reason)
+                                                .AddStringValues(r.GetResult(FieldMapType.QueryAlias), null,
+                                                    $"R1_{sHem}_{r.GetAnalyte(FieldMapType.QueryAlias)}"), false, true, true);
+                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.QueryAlias), AuditTrailType.Added, "Analysis reordered")
+                                                    .AddStringValues(r.GetResult(FieldMapType.QueryAlias), null,
+                                                        $"R1_{sHem}_{r.GetAnalyte(FieldMapType.QueryAlias)}"),
                                                 true, false, true);
                                         }
 
-                                        if (!string.IsNullOrEmpty(r.GetSecondaryResult(FieldMapType.Sync)))
+                                        if (!string.IsNullOrEmpty(r.GetSecondaryResult(FieldMapType.QueryAlias)))
                                         {
-                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.Sync),
-                                                    reason: model.Reason?.Reason)
-                                                .AddStringValues(r.GetSecondaryResult(FieldMapType.Sync),
-                                                    id: $"R2_{sHem}_{r.GetAnalyte(FieldMapType.Sync)}"), false, true, true);
-                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.Sync),
-                                                        type: AuditTrailType.Completed, reason: "Analysis reordered")
-                                                    .AddStringValues(r.GetSecondaryResult(FieldMapType.Sync),
-                                                        id: $"R2_{sHem}_{r.GetAnalyte(FieldMapType.Sync)}"),
+                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.QueryAlias), AuditTrailType.Modified, model.Reason?.Reason)
+                                                .AddStringValues(r.GetSecondaryResult(FieldMapType.QueryAlias), null,
+                                                    $"R2_{sHem}_{r.GetAnalyte(FieldMapType.QueryAlias)}"), false, true, true);
+                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.QueryAlias), AuditTrailType.Added, "Analysis reordered")
+                                                    .AddStringValues(r.GetSecondaryResult(FieldMapType.QueryAlias), null,
+                                                        $"R2_{sHem}_{r.GetAnalyte(FieldMapType.QueryAlias)}"),
                                                 true, false, true);
                                         }
 
-                                        if (!string.IsNullOrEmpty(r.GetQualifier(FieldMapType.Sync)))
+                                        if (!string.IsNullOrEmpty(r.GetQualifier(FieldMapType.QueryAlias)))
                                         {
-                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.Sync),
-                                                    reason: model.Reason?.Reason)
-                                                .AddStringValues(r.GetQualifier(FieldMapType.Sync),
-                                                    id: $"RQ_{sHem}_{r.GetAnalyte(FieldMapType.Sync)}"), false, true, true);
-                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.Sync),
-                                                        type: AuditTrailType.Completed, reason: "Analysis reordered")
-                                                    .AddStringValues(r.GetQualifier(FieldMapType.Sync),
-                                                        id: $"RQ_{sHem}_{r.GetAnalyte(FieldMapType.Sync)}"),
+                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.QueryAlias), AuditTrailType.Modified, model.Reason?.Reason)
+                                                .AddStringValues(r.GetQualifier(FieldMapType.QueryAlias), null,
+                                                    $"RQ_{sHem}_{r.GetAnalyte(FieldMapType.QueryAlias)}"), false, true, true);
+                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.QueryAlias), AuditTrailType.Added, "Analysis reordered")
+                                                    .AddStringValues(r.GetQualifier(FieldMapType.QueryAlias), null,
+                                                        $"RQ_{sHem}_{r.GetAnalyte(FieldMapType.QueryAlias)}"),
                                                 true, false, true);
                                         }
 
                                         // This check awaits one query per result row, so large
                                         // batches issue many round trips here.
-                                        if (await _replicateQueries.IsReplicateConfigExists(sHem, sAnC, r.GetAnalyte(FieldMapType.Sync)))
+                                        if (await _replicateQueries.IsReplicateConfigExists(sHem, sAnC, r.GetAnalyte(FieldMapType.QueryAlias)))
                                         {
                                             var replicateAudit = new AuditTrailRawModel
                                             {
                                                 ObjectType = "SAMPLE|ANALYSIS|REPLICATE",
-                                                ObjectId = $"{sHem}|{sAnC}|{r.GetAnalyte(FieldMapType.Sync)}|General",
-                                                AuditType = AuditTrailType.Completed.ToString("F"),
+                                                ObjectId = $"{sHem}|{sAnC}|{r.GetAnalyte(FieldMapType.QueryAlias)}|General",
+                                                AuditType = AuditTrailType.Added.ToString("F"),
                                                 Reason = "Replicate configuration was deleted",
                                                 Hsec = _applicationContext.Hsec,
                                                 UserId = _applicationContext.UserName,
@@ -367,34 +351,30 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                                             {
                                                 var reasonRecord = (AuditTrailRawModel)replicateAudit.Clone();
                                                 reasonRecord.Reason = model.Reason.Reason;
-                                                reasonRecord.AuditType = AuditTrailType.Explanation.ToString("F");
+                                                reasonRecord.AuditType = AuditTrailType.Modified.ToString("F");
                                                 auditLogs.Add(reasonRecord, true, false, true);
                                             }
                                         }
                                     }
                                 }
                                 break;
-                            case AnalysisOperations.Scratched:
+                            case AnalysisOperations.Scratch:
 
                                 // These status audit ids are built from the analysis code, whereas
                                 // the reorder ids above use the sample id.
-                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, reason: model.Reason?.Reason)
-                                    .AddStringValues(currentValue: GetAnalysisStatusNameFromValue(analysisSync.GetAStatus(FieldMapType.Sync)),
-                                        previousValue: "Scratched", id: $"AH_{sAnC}_ASTA"), false, true, true);
-                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC,
-                                            type: AuditTrailType.Completed, reason: "Analysis scratched")
-                                        .AddStringValues(currentValue: GetAnalysisStatusNameFromValue(analysisSync.GetAStatus(FieldMapType.Sync)),
-                                            previousValue: "Scratched", id: $"AH_{sAnC}_ASTA"),
+                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, null, AuditTrailType.Modified, model.Reason?.Reason)
+                                    .AddStringValues(GetAnalysisStatusNameFromValue(analysisSync.GetAStatus(FieldMapType.QueryAlias)), "Scratched", $"AH_{sAnC}_ASTA"), false, true, true);
+                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, null, AuditTrailType.Added, "Analysis scratched")
+                                        .AddStringValues(GetAnalysisStatusNameFromValue(analysisSync.GetAStatus(FieldMapType.QueryAlias)), "Scratched", $"AH_{sAnC}_ASTA"),
                                     true, false, true);
-                                if (sAnC.ToAnalysisType() == AnalysisType.Free)
+                                if (sAnC.ToAnalysisType() == AnalysisType.Narrative)
                                 {
                                     if (analysisSync.Results.FirstOrDefault(r => r.IsResult) != null)
                                     {
-                                        auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, reason: model.Reason?.Reason)
-                                            .AddStringValues(currentValue: "Text result entered", id: $"AH_{sAnC}"), false, true, true);
-                                        auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC,
-                                                    type: AuditTrailType.Completed, reason: "Analysis scratched")
-                                                .AddStringValues(currentValue: "Text result entered", id: $"AH_{sAnC}"),
+                                        auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, null, AuditTrailType.Modified, model.Reason?.Reason)
+                                            .AddStringValues("Text result entered", null, $"AH_{sAnC}"), false, true, true);
+                                        auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, null, AuditTrailType.Added, "Analysis scratched")
+                                                .AddStringValues("Text result entered", null, $"AH_{sAnC}"),
                                             true, false, true);
                                     }
                                 }
@@ -402,42 +382,36 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                                 {
                                     foreach (var r in analysisSync.Results.Where(r => r.IsResult))
                                     {
-                                        if (!string.IsNullOrEmpty(r.GetResult(FieldMapType.Sync)))
+                                        if (!string.IsNullOrEmpty(r.GetResult(FieldMapType.QueryAlias)))
                                         {
-                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.Sync),
-                                                    reason: model.Reason?.Reason)
-                                                .AddStringValues(r.GetResult(FieldMapType.Sync),
-                                                    id: $"R1_{sAnC}_{r.GetAnalyte(FieldMapType.Sync)}"), false, true, true);
-                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.Sync),
-                                                        type: AuditTrailType.Completed, reason: "Analysis scratched")
-                                                    .AddStringValues(r.GetResult(FieldMapType.Sync),
-                                                        id: $"R1_{sAnC}_{r.GetAnalyte(FieldMapType.Sync)}"),
+                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.QueryAlias), AuditTrailType.Modified, model.Reason?.Reason)
+                                                .AddStringValues(r.GetResult(FieldMapType.QueryAlias), null,
+                                                    $"R1_{sAnC}_{r.GetAnalyte(FieldMapType.QueryAlias)}"), false, true, true);
+                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.QueryAlias), AuditTrailType.Added, "Analysis scratched")
+                                                    .AddStringValues(r.GetResult(FieldMapType.QueryAlias), null,
+                                                        $"R1_{sAnC}_{r.GetAnalyte(FieldMapType.QueryAlias)}"),
                                                 true, false, true);
                                         }
 
-                                        if (!string.IsNullOrEmpty(r.GetSecondaryResult(FieldMapType.Sync)))
+                                        if (!string.IsNullOrEmpty(r.GetSecondaryResult(FieldMapType.QueryAlias)))
                                         {
-                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.Sync),
-                                                    reason: model.Reason?.Reason)
-                                                .AddStringValues(r.GetSecondaryResult(FieldMapType.Sync),
-                                                    id: $"R2_{sAnC}_{r.GetAnalyte(FieldMapType.Sync)}"), false, true, true);
-                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.Sync),
-                                                        type: AuditTrailType.Completed, reason: "Analysis scratched")
-                                                    .AddStringValues(r.GetSecondaryResult(FieldMapType.Sync),
-                                                        id: $"R2_{sAnC}_{r.GetAnalyte(FieldMapType.Sync)}"),
+                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.QueryAlias), AuditTrailType.Modified, model.Reason?.Reason)
+                                                .AddStringValues(r.GetSecondaryResult(FieldMapType.QueryAlias), null,
+                                                    $"R2_{sAnC}_{r.GetAnalyte(FieldMapType.QueryAlias)}"), false, true, true);
+                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.QueryAlias), AuditTrailType.Added, "Analysis scratched")
+                                                    .AddStringValues(r.GetSecondaryResult(FieldMapType.QueryAlias), null,
+                                                        $"R2_{sAnC}_{r.GetAnalyte(FieldMapType.QueryAlias)}"),
                                                 true, false, true);
                                         }
 
-                                        if (!string.IsNullOrEmpty(r.GetQualifier(FieldMapType.Sync)))
+                                        if (!string.IsNullOrEmpty(r.GetQualifier(FieldMapType.QueryAlias)))
                                         {
-                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.Sync),
-                                                    reason: model.Reason?.Reason)
-                                                .AddStringValues(r.GetQualifier(FieldMapType.Sync),
-                                                    id: $"RQ_{sAnC}_{r.GetAnalyte(FieldMapType.Sync)}"), false, true, true);
-                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.Sync),
-                                                        type: AuditTrailType.Completed, reason: "Analysis scratched")
-                                                    .AddStringValues(r.GetQualifier(FieldMapType.Sync),
-                                                        id: $"RQ_{sAnC}_{r.GetAnalyte(FieldMapType.Sync)}"),
+                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.QueryAlias), AuditTrailType.Modified, model.Reason?.Reason)
+                                                .AddStringValues(r.GetQualifier(FieldMapType.QueryAlias), null,
+                                                    $"RQ_{sAnC}_{r.GetAnalyte(FieldMapType.QueryAlias)}"), false, true, true);
+                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.QueryAlias), AuditTrailType.Added, "Analysis scratched")
+                                                    .AddStringValues(r.GetQualifier(FieldMapType.QueryAlias), null,
+                                                        $"RQ_{sAnC}_{r.GetAnalyte(FieldMapType.QueryAlias)}"),
                                                 true, false, true);
                                         }
                                     }
