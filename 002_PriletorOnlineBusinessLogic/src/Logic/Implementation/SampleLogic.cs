@@ -254,13 +254,19 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
         }
 
         /// <summary>
+        /// The save models key their sample fields by query alias, so the insert and update
+        /// scripts map from that name to the column.
+        /// </summary>
+        private static readonly FieldMapping<SampleField> QueryAliasMapper = new FieldMapping<SampleField>(FieldMapType.QueryAlias, FieldMapType.ColumnName, SampleMapping.Map);
+
+        /// <summary>
         /// These statements are only queued on qBulk, so nothing runs here. The order is: insert
         /// the sample, then the group link, comment, special fields and user fields. The audit
         /// entry is logged at once, but it is separate from the bulk statements.
         /// </summary>
         public void ApplyInsertScript(QBulk qBulk, DynamicParameters dynamicParameters, LoginSampleModel model, IAuditTrailLog auditTrailLog, bool isOracle)
         {
-            var sql = SampleQueryGenerator.GenerateInsertScript(dynamicParameters, model.SampleFields, false, applicationContext.Hsec, applicationContext.UserName, applicationContext.ConnectionInfo.IsOracle, applicationContext.ConnectionInfo.TimeZoneInMinutes);
+            var sql = SampleQueryGenerator.GenerateInsertScript(dynamicParameters, model.SampleFields, false, applicationContext.Hsec, applicationContext.UserName, applicationContext.ConnectionInfo.IsOracle, applicationContext.ConnectionInfo.TimeZoneInMinutes, QueryAliasMapper);
             qBulk.Add(sql);
 
             if (model.CollectionGroupId != null)
@@ -325,7 +331,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                 auditTrailLog.Add(auditTrail, true, false, true);
             }
 
-            var sql = SampleQueryGenerator.GenerateUpdateScript(dynamicParameters, model.SampleId, model.SampleFields, applicationContext.Hsec, applicationContext.UserName, applicationContext.ConnectionInfo.IsOracle, applicationContext.ConnectionInfo.TimeZoneInMinutes);
+            var sql = SampleQueryGenerator.GenerateUpdateScript(dynamicParameters, model.SampleId, model.SampleFields, applicationContext.Hsec, applicationContext.UserName, applicationContext.ConnectionInfo.IsOracle, applicationContext.ConnectionInfo.TimeZoneInMinutes, QueryAliasMapper);
             qBulk.Add(sql);
 
             foreach (var trail in _auditTrailLogic.GetAuditTrailModels(model))
