@@ -213,11 +213,10 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                     {
                         [ResultMapping.Map[ResultField.Sampno].QueryAlias] = sampleId,
                         [ResultMapping.Map[ResultField.Acode].QueryAlias] = aCode,
-                        [ResultMapping.Map[ResultField.RawResult].QueryAlias] = defaultResultValue,
+                        [ResultMapping.Map[ResultField.Ntresult].QueryAlias] = defaultResultValue,
                         [ResultMapping.Map[ResultField.Hsec].QueryAlias] = _applicationContext.Hsec,
                         [ResultMapping.Map[ResultField.Checksumversion].QueryAlias] = _applicationContext.ConnectionInfo.ChecksumVersion,
                         [ResultMapping.Map[ResultField.Method].QueryAlias] = method,
-                        [ResultMapping.Map[ResultField.ResultModDate].QueryAlias] = DateTime.UtcNow,
                     };
                     qBulk.Add(_resultQueries.GenerateUpdateNarrativeScript(qBulk.DynamicParameters, sampleId, aCode, narrativeUpdater, checkSum, true));
                 }
