@@ -56,9 +56,10 @@ namespace JalvoNix
                 string value = ((long)nudReServiceInterval.Value).ToString();
                 if (SysMgrSettings.GetSysMgrValueBySYSMGROPT(theConnection, ReServiceIntervalOption).Rows.Count == 0)
                 {
-                    using (DbCommand command = theConnection.GetSqlStringCommand("INSERT INTO SYSMGR (SYSMGROPT, SYSMGRLVAL, SYSFIELDTYPE) VALUES ('" +
-                        ReServiceIntervalOption + "', " + theConnection.BuildParameterName("SYSMGRLVAL") + ", 'IL')"))
+                    using (DbCommand command = theConnection.GetSqlStringCommand("INSERT INTO SYSMGR (SYSMGROPT, SYSMGRLVAL, SYSFIELDTYPE) VALUES (" +
+                        theConnection.BuildParameterName("SYSMGROPT") + ", " + theConnection.BuildParameterName("SYSMGRLVAL") + ", 'IL')"))
                     {
+                        theConnection.AddInParameter(command, "SYSMGROPT", DbType.String, ReServiceIntervalOption);
                         theConnection.AddInParameter(command, "SYSMGRLVAL", DbType.Int32, (int)nudReServiceInterval.Value);
                         theConnection.ExecuteNonQuery(command);
                     }
