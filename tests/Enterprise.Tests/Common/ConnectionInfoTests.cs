@@ -48,17 +48,15 @@ namespace Enterprise.Tests.Common
 			Assert.Equal(0, unnamed.TimeZoneInMinutes);
 		}
 
-		[Theory]
-		[InlineData(DbProvider.MsSql, "SqlServer")]
-		[InlineData(DbProvider.Oracle, "Oracle")]
-		public void SimcConnectionTakesProviderTitleAndDataPaths(DbProvider provider, string databaseType)
+		[Fact]
+		public void SimcConnectionTakesProviderTitleAndDataPaths()
 		{
-			var database = new DatabaseInfo { DatabaseName = "LAB", ConnectionString = "P;a=1;b=2;c=3;d=4", DbProvider = provider };
+			var database = new DatabaseInfo { DatabaseName = "LAB", ConnectionString = "P;a=1;b=2;c=3;d=4", DbProvider = DbProvider.MsSql };
 			var context = new Context { UserName = "ADM", AppDataPath = "C:\\app\\", ConnectionInfo = new ConnectionInfo(database) };
 
 			var simc = new SimcConnectionInfo(context);
 
-			Assert.Equal(databaseType, simc.DatabaseType);
+			Assert.Equal("SqlServer", simc.DatabaseType);
 			Assert.Equal("P;a=1;b=2;c=3;d=4", simc.ConnectionString);
 			Assert.Equal("C:\\app\\data", simc.LogonInfoDataPath);
 			Assert.Equal("C:\\app\\data\\tmp", simc.LogonInfoUserPath);

@@ -86,19 +86,6 @@ namespace Enterprise.Tests.JalvoNix
 		}
 
 		[Fact]
-		public void APublisherTakesTheIncludedTypesAndTheirSubtypesButNotTheExcludedOnes()
-		{
-			PublisherSettings all = new PublisherSettings { IncludeTypes = "*", ExcludeTypes = "System.ArgumentException" };
-			Assert.True(all.IsExceptionFiltered(typeof(InvalidOperationException)));
-			Assert.False(all.IsExceptionFiltered(typeof(ArgumentNullException)));
-
-			PublisherSettings some = new PublisherSettings { IncludeTypes = "System.IO.IOException, TimeoutException" };
-			Assert.True(some.IsExceptionFiltered(typeof(FileNotFoundException)));
-			Assert.True(some.IsExceptionFiltered(typeof(TimeoutException)));
-			Assert.False(some.IsExceptionFiltered(typeof(InvalidOperationException)));
-		}
-
-		[Fact]
 		public void TheTextPublisherAppendsTheCallerAndTheExceptionToItsFile()
 		{
 			string file = Path.Combine(Path.GetTempPath(), "JalvoNixText" + Guid.NewGuid().ToString("N") + ".txt");

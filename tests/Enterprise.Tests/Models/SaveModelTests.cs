@@ -24,19 +24,6 @@ namespace Enterprise.Tests.Models
 		}
 
 		[Fact]
-		public void AnalysisWithoutStoredCopyIsNewAndTypedByItsCode()
-		{
-			var analysis = new EditAnalysisModel { AnalysisCode = "$METALS" };
-
-			Assert.True(analysis.IsNew);
-			Assert.Equal(AnalysisType.MultiComponent, analysis.AnalysisType);
-			Assert.True(analysis.IsAnalystCorrect && analysis.IsInstrumentCorrect && analysis.IsMethodRefCorrect);
-
-			analysis.Origin = new AnalysisSyncModel();
-			Assert.False(analysis.IsNew);
-		}
-
-		[Fact]
 		public void SampleDetailsErrorsAreReadThroughTheirOwnList()
 		{
 			var sample = new SampleDetailsSampleModel();

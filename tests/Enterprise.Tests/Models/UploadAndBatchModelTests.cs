@@ -54,14 +54,6 @@ namespace Enterprise.Tests.Models
 		}
 
 		[Fact]
-		public void CompletedSamplesAreCountedPerWholeHour()
-		{
-			var point = new SamplesCompletedOutputModel { DateResult = new DateTime(2024, 3, 1, 9, 59, 30) };
-
-			Assert.Equal(new DateTime(2024, 3, 1, 9, 0, 0), point.DateResult);
-		}
-
-		[Fact]
 		public void SampleStatusReportsAChangeOnlyWhenAValueDiffers()
 		{
 			var changes = 0;

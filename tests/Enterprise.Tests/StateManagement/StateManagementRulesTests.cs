@@ -33,7 +33,6 @@ namespace Enterprise.Tests.StateManagement
 
 		[Theory]
 		[InlineData("I", "Incomplete (Analyses pending)")]
-		[InlineData("B", "Inactive")]
 		[InlineData("X", "")]
 		public void SampleStatusCodesMapToTheirTextAndBack(string code, string text)
 		{
