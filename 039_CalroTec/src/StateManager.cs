@@ -715,11 +715,12 @@ namespace CalroTec
         internal static bool ResolveRule(string rule)
         {
             // Rewrites the expression by plain text substitution until a pass changes nothing.
-            // Example: "(true OR false) AND NOT false" becomes "(true) AND true", then "true AND
-            // true", then "true". Any text that cannot be reduced to exactly "true" or "false"
-            // ends in an exception.
-            for (string old = string.Empty; rule != old; old = rule)
+            // Example: "(true OR false) AND  NOT false" becomes "true AND true" in the first pass
+            // and "true" in the second. Any text that cannot be reduced to exactly "true" or
+            // "false" ends in an exception.
+            for (string old = null; rule != old;)
             {
+                old = rule;
                 // AND patterns are applied before OR patterns within each pass. In an unbracketed
                 // mix such as "true OR false AND false", the AND pair is reduced first.
                 rule = rule.Replace("true AND false", "false");
@@ -737,8 +738,7 @@ namespace CalroTec
                 rule = rule.Replace("(true)", "true");
 
                 // NOT is matched together with its leading space because ValidateRule pads each
-                // operator as " NOT ". The replacement drops that space, so "true AND NOT false"
-                // first becomes "true ANDtrue". No AND pattern matches that text afterwards.
+                // operator, so "A AND NOT B" reads "true AND  NOT false" and becomes "true AND true".
                 rule = rule.Replace(" NOT false", "true");
                 rule = rule.Replace(" NOT true", "false");
             }

@@ -319,7 +319,7 @@ WHERE
         /// <param name="sortOrder">Порядок сортировки.</param>
         /// <returns>Пиклисты.</returns>
         public async Task<PageResponse<PickListModel>> GetAllPageAsync(int skip, int take, PickListFilter filter, PickListFields? sortField, SortOrder sortOrder) {
-            var parameters = new DynamicParameters(new { skip, take });
+            var parameters = new DynamicParameters(new { Offset = skip, Limit = take });
 
             var qBuilder = new QBuilder(parameters, applicationContext.ConnectionInfo.IsOracle);
             var qSource = qBuilder.AddSource($"({getPickLists})", "pls");

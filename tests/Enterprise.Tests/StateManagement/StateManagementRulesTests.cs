@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Windows.Forms;
+using CalroTec;
 using Enterprise.Tests.LWPlatform033;
 using LWPlatform;
 using LWStateManagement;
@@ -48,6 +49,15 @@ namespace Enterprise.Tests.StateManagement
 			Assert.Equal("", StatusHelper.GetPstatusValue(42));
 			Assert.Equal("99", StatusHelper.GetPsstatusKey("Completed"));
 			Assert.Equal("", StatusHelper.GetPsstatusKey("Unknown"));
+		}
+
+		[Theory]
+		[InlineData("(true OR false) AND (false OR true)", true)]
+		[InlineData("true AND true AND false", false)]
+		[InlineData("true AND  NOT false", true)]
+		public void ARuleIsReducedUntilOnlyItsValueIsLeft(string rule, bool expected)
+		{
+			Assert.Equal(expected, StateManager.ResolveRule(rule));
 		}
 
 		[Fact]
