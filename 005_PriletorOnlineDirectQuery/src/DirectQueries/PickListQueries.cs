@@ -385,7 +385,7 @@ WHERE
 		/// <param name="sortOrder">Порядок сортировки.</param>
 		/// <returns>Содержимое пиклиста.</returns>
 		public async Task<PageResponse<PickListItemModel>> GetSpecifiedPageAsync(string name, int skip, int take, PickListItemFilter filter, PickListItemField? sortField, SortOrder sortOrder) {
-            var parameters = new DynamicParameters(new { skip, take });
+            var parameters = new DynamicParameters(new { Offset = skip, Limit = take });
 
             var qBuilder = new QBuilder(parameters, applicationContext.ConnectionInfo.IsOracle);
             // RLTCODES is shown by description, and all other lists by item code.

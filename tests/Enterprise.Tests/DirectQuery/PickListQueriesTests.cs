@@ -44,11 +44,15 @@ namespace Enterprise.Tests.DirectQuery
 			public IDbTransaction BeginTransaction(IsolationLevel il) => null;
 		}
 
-		[Fact]
-		public void APageOfPickListsBindsEveryNameItsScriptReads()
+		[Theory]
+		[InlineData(null)]
+		[InlineData("RLTCODES")]
+		public void APageOfPickListsBindsEveryNameItsScriptReads(string list)
 		{
 			var recorder = new CommandRecorder();
-			var run = new PickListQueries(recorder, new Context()).GetAllPageAsync(20, 10, null, null, SortOrder.Asc);
+			var queries = new PickListQueries(recorder, new Context());
+			var run = list == null ? (System.Threading.Tasks.Task)queries.GetAllPageAsync(20, 10, null, null, SortOrder.Asc)
+				: queries.GetStandardPageAsync(20, 10, null, null, SortOrder.Asc);
 
 			Assert.IsType<InvalidOperationException>(Assert.ThrowsAny<Exception>(() => run.Wait()).InnerException);
 			var bound = recorder.Command.Parameters.Cast<IDataParameter>().Select(p => p.ParameterName.TrimStart('@'));
