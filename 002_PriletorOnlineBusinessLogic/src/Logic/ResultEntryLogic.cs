@@ -567,9 +567,9 @@ namespace Priletor.Online.BusinessLogic.Logic
 
                 // The method reference column is always requested, because extra analysis data and
                 // the row objects rely on it.
-                if (template.AnalysesHeaderItems.FirstOrDefault(x => x.Code == "AREF" && x.SourceTable == ResultEntrySourceTables.Analysis) == null)
+                if (template.AnalysesHeaderItems.FirstOrDefault(x => x.Code == "AREF" && x.SourceTable == ResultEntrySourceTables.AnlList) == null)
                 {
-                    template.AnalysesHeaderItems.Add(AnalysesHeaderItems.First(x => x.Code == "AREF" && x.SourceTable == ResultEntrySourceTables.Analysis));
+                    template.AnalysesHeaderItems.Add(AnalysesHeaderItems.First(x => x.Code == "AREF" && x.SourceTable == ResultEntrySourceTables.AnlList));
                 }
 
                 var resultEntryData = await _resultEntryQueries.GetResultEntryHeadersData(
@@ -1138,7 +1138,7 @@ THEN 1 ELSE 0 END", true, true);
 
             foreach (var item in bottleHeaders.Where(x => headersToAvoid.Contains(x.Code)))
             {
-                item.SelectExpression = $"NULL AS {item.Code}";
+                item.SelectExpression = "NULL";
                 item.SourceTable = ResultEntrySourceTables.Sample;
                 item.IsCustomSelectExpression = true;
             }
