@@ -266,7 +266,7 @@ namespace LWPlatform
 
                 string tokens = string.Empty;
                 WindowsIdentity user = WindowsIdentity.GetCurrent();
-                if (user != null)
+                if (user != null && Environment.OSVersion.Platform == PlatformID.Win32NT)
                 {
                     if (user.User.AccountDomainSid != null)
                     {

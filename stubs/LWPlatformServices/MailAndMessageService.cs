@@ -33,17 +33,23 @@ namespace LWPlatformServices
         {
             using (var mail = new MailMessage { Subject = message.Subject, Body = message.Body })
             {
-                if (message.From != null) mail.From = new MailAddress(message.From.Address, message.From.DisplayName);
-                if (message.ReplyTo != null) mail.ReplyToList.Add(message.ReplyTo.Address);
-                foreach (var a in message.To ?? new List<LWMailAddress>()) mail.To.Add(new MailAddress(a.Address, a.DisplayName));
-                foreach (var a in message.CC ?? new List<LWMailAddress>()) mail.CC.Add(new MailAddress(a.Address, a.DisplayName));
-                foreach (var a in message.Bcc ?? new List<LWMailAddress>()) mail.Bcc.Add(new MailAddress(a.Address, a.DisplayName));
+                mail.From = Address(message.From);
+                if (Address(message.ReplyTo) != null) mail.ReplyToList.Add(Address(message.ReplyTo));
+                foreach (var a in message.To ?? new List<LWMailAddress>()) mail.To.Add(Address(a));
+                foreach (var a in message.CC ?? new List<LWMailAddress>()) mail.CC.Add(Address(a));
+                foreach (var a in message.Bcc ?? new List<LWMailAddress>()) mail.Bcc.Add(Address(a));
                 foreach (var a in message.Attachments ?? new List<LWAttachment>()) mail.Attachments.Add(new Attachment(new MemoryStream(a.Content), a.Name));
                 string outbox = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ConfigurationManager.AppSettings["OutboxPath"]));
                 Directory.CreateDirectory(outbox);
                 new SmtpClient { DeliveryMethod = SmtpDeliveryMethod.SpecifiedPickupDirectory, PickupDirectoryLocation = outbox }.Send(mail);
             }
             return Sent;
+        }
+
+        /// <summary>An address that is not filled in (the contract's default) is no address.</summary>
+        private static MailAddress Address(LWMailAddress address)
+        {
+            return address == null || string.IsNullOrEmpty(address.Address) ? null : new MailAddress(address.Address, address.DisplayName);
         }
 
         public int CreateNewMessage(LWMessage message)
