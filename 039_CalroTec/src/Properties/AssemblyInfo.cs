@@ -1,4 +1,5 @@
 using System.Runtime.CompilerServices;
 
-// The due-date and rule helpers are internal; the tests reach them directly.
+// The due-date and rule helpers are internal; the tests and the example reach them directly.
 [assembly: InternalsVisibleTo("Enterprise.Tests")]
+[assembly: InternalsVisibleTo("example")]
