@@ -56,12 +56,13 @@ namespace Example
             {
                 result = call();
                 var list = result as IEnumerable<string>;
-                if (list != null && !(result is string))
+                if (list != null)
                     result = string.Join(", ", list);
             }
             catch (Exception ex)
             {
-                result = ex.GetBaseException().GetType().Name + ": " + ex.GetBaseException().Message;
+                // The first line of the message: Mono's SqlClient repeats it on the next ones.
+                result = ex.GetBaseException().GetType().Name + ": " + ex.GetBaseException().Message.Split('\n')[0];
             }
             Console.WriteLine(what + ": " + result);
         }
