@@ -115,7 +115,7 @@ namespace Example
             var friday = new DateTime(2024, 3, 1, 9, 0, 0);
             Show("due 3 days after Fri 2024-03-01 09:00, weekend and holiday Tue 2024-03-05 skipped", () => DueDateEngine.CalculateDateWithHolidaysDelay(
                 friday, friday.AddDays(3), new[] { new DateTime(2024, 3, 5) }, new[] { DayOfWeek.Saturday, DayOfWeek.Sunday }).ToString("ddd yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture));
-            Show("rule \"true OR false AND false\"", () => StateManager.ResolveRule("true OR false AND false"));
+            Show("rule \"(true OR false) AND (false OR true)\"", () => StateManager.ResolveRule("(true OR false) AND (false OR true)"));
             Show("rules of SAMPLE", () => StateManager.GetSupportedRules("SAMPLE"));
 
             // The label's data file, as the reporting service writes it, and the label format
