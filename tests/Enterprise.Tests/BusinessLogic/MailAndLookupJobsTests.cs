@@ -26,7 +26,7 @@ namespace Enterprise.Tests.BusinessLogic
 	/// </summary>
 	public class MailAndLookupJobsTests
 	{
-		private class RecordingConnection : DbConnection, IConnectionFactory
+		internal class RecordingConnection : DbConnection, IConnectionFactory
 		{
 			private ConnectionState _state;
 			public readonly List<SqlCommand> Commands = new List<SqlCommand>();
