@@ -297,7 +297,7 @@ namespace LWPlatform
                     // moves back, the elapsed time is negative and updates stop until it catches
                     // up.
                     mLastUpdateTime = DateTime.Now;
-                    if (theSessionProxy == null || theSessionProxy != null && ((IServiceChannel)theSessionProxy).State == CommunicationState.Faulted)
+                    if (theSessionProxy == null || theSessionProxy != null && ((ICommunicationObject)theSessionProxy).State == CommunicationState.Faulted)
                     {
                         theConnectPlatformService.ConnectSessionService(out theSessionProxy);
                     }
@@ -355,7 +355,7 @@ namespace LWPlatform
                 if (elapsed.TotalSeconds > 30d)
                 {
                     mLastUpdateTime = DateTime.Now;
-                    if (theSessionProxy == null || theSessionProxy != null && ((IServiceChannel)theSessionProxy).State == CommunicationState.Faulted)
+                    if (theSessionProxy == null || theSessionProxy != null && ((ICommunicationObject)theSessionProxy).State == CommunicationState.Faulted)
                     {
                         theConnectPlatformService.ConnectSessionService(out theSessionProxy);
                     }
@@ -420,19 +420,19 @@ namespace LWPlatform
                 {
                     serviceCallTime = DateTime.Now;
 
-                    if (theAuthenticationProxy == null || theAuthenticationProxy != null && (((IServiceChannel)theAuthenticationProxy).State == CommunicationState.Faulted || ((IServiceChannel)theAuthenticationProxy).State == CommunicationState.Closed))
+                    if (theAuthenticationProxy == null || theAuthenticationProxy != null && (((ICommunicationObject)theAuthenticationProxy).State == CommunicationState.Faulted || ((ICommunicationObject)theAuthenticationProxy).State == CommunicationState.Closed))
                     {
                         theConnectPlatformService.ConnectAuthenticationService(out theAuthenticationProxy);
                     }
                     theAuthenticationProxy.GetLanguageList();
 
-                    if (theLicenseProxy == null || theLicenseProxy != null && (((IServiceChannel)theLicenseProxy).State == CommunicationState.Faulted || ((IServiceChannel)theLicenseProxy).State == CommunicationState.Closed))
+                    if (theLicenseProxy == null || theLicenseProxy != null && (((ICommunicationObject)theLicenseProxy).State == CommunicationState.Faulted || ((ICommunicationObject)theLicenseProxy).State == CommunicationState.Closed))
                     {
                         theConnectPlatformService.ConnectLicenseService(out theLicenseProxy);
                     }
                     theLicenseProxy.GetSiteSessionAllocatedCount(LWSessionManagement.WorkStationID, LogonInfo.DatabaseName, LogonInfo.Session_Type.ToString(), LogonInfo.UserSite);
 
-                    if (theSessionProxy == null || theSessionProxy != null && (((IServiceChannel)theSessionProxy).State == CommunicationState.Faulted || ((IServiceChannel)theSessionProxy).State == CommunicationState.Closed))
+                    if (theSessionProxy == null || theSessionProxy != null && (((ICommunicationObject)theSessionProxy).State == CommunicationState.Faulted || ((ICommunicationObject)theSessionProxy).State == CommunicationState.Closed))
                     {
                         theConnectPlatformService.ConnectSessionService(out theSessionProxy);
                     }

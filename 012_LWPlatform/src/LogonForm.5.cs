@@ -471,7 +471,7 @@ namespace LWPlatform
             {
                 // The proxy is rebuilt when it is missing, faulted or closed, because a call on
                 // such a channel would throw.
-                if (theLicenseProxy == null || (theLicenseProxy != null && (((IServiceChannel)theLicenseProxy).State == CommunicationState.Faulted || ((IServiceChannel)theLicenseProxy).State == CommunicationState.Closed)))
+                if (theLicenseProxy == null || (theLicenseProxy != null && (((ICommunicationObject)theLicenseProxy).State == CommunicationState.Faulted || ((ICommunicationObject)theLicenseProxy).State == CommunicationState.Closed)))
                 {
                     // return the license proxy
                     theConnectPlatformService.ConnectLicenseService(out theLicenseProxy);

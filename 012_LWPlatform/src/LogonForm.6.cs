@@ -520,7 +520,7 @@ namespace LWPlatform
                 // A faulted channel is skipped because disposing a WCF channel closes it, and
                 // closing a faulted channel throws. That proxy keeps its reference and is not set
                 // to null.
-                if (theAuthenticationProxy != null && ((IServiceChannel)theAuthenticationProxy).State != CommunicationState.Faulted)
+                if (theAuthenticationProxy != null && ((ICommunicationObject)theAuthenticationProxy).State != CommunicationState.Faulted)
                 {
                     ((IDisposable)theAuthenticationProxy).Dispose();
                     theAuthenticationProxy = null;
@@ -557,7 +557,7 @@ namespace LWPlatform
             // one be closed.
             try
             {
-                if (theSessionProxy != null && ((IServiceChannel)theSessionProxy).State != CommunicationState.Faulted)
+                if (theSessionProxy != null && ((ICommunicationObject)theSessionProxy).State != CommunicationState.Faulted)
                 {
                     ((IDisposable)theSessionProxy).Dispose();
                     theSessionProxy = null;
@@ -592,7 +592,7 @@ namespace LWPlatform
             
             try
             {
-                if (theLicenseProxy != null && ((IServiceChannel)theLicenseProxy).State != CommunicationState.Faulted)
+                if (theLicenseProxy != null && ((ICommunicationObject)theLicenseProxy).State != CommunicationState.Faulted)
                 {
                     ((IDisposable)theLicenseProxy).Dispose();
                     theLicenseProxy = null;

@@ -967,7 +967,7 @@ namespace LWPlatform
         /// <returns>A flag indicating if a re-connect was needed and whether it was successfull.</returns>
         public bool ReConnectedAuthenticationServiceIfFaulted(ILWAuthentication theAuthenticationProxy)
         {
-            if ((theAuthenticationProxy != null) && (((IServiceChannel)(object)theAuthenticationProxy).State == CommunicationState.Faulted) && this.ConnectAuthenticationService(out theAuthenticationProxy))
+            if ((theAuthenticationProxy != null) && (((ICommunicationObject)(object)theAuthenticationProxy).State == CommunicationState.Faulted) && this.ConnectAuthenticationService(out theAuthenticationProxy))
             {
                 return true;
             }
@@ -983,7 +983,7 @@ namespace LWPlatform
         /// <returns>A flag indicating if a re-connect was needed and whether it was successfull.</returns>
         public bool ReConnectedSessionServiceIfFaulted(ILWSession theSessionProxy)
         {
-            if ((theSessionProxy != null) && (((IServiceChannel)(object)theSessionProxy).State == CommunicationState.Faulted) && this.ConnectSessionService(out theSessionProxy))
+            if ((theSessionProxy != null) && (((ICommunicationObject)(object)theSessionProxy).State == CommunicationState.Faulted) && this.ConnectSessionService(out theSessionProxy))
             {
                 return true;
             }
@@ -1001,7 +1001,7 @@ namespace LWPlatform
         /// </returns>
         public bool ReConnectedLicenseServiceIfFaulted(ILWLicense theLicenseProxy)
         {
-            if ((theLicenseProxy != null) && (((IServiceChannel)(object)theLicenseProxy).State == CommunicationState.Faulted) && this.ConnectLicenseService(out theLicenseProxy))
+            if ((theLicenseProxy != null) && (((ICommunicationObject)(object)theLicenseProxy).State == CommunicationState.Faulted) && this.ConnectLicenseService(out theLicenseProxy))
             {
                 return true;
             }
