@@ -308,9 +308,10 @@ namespace LWPlatform
                         sql = "DELETE FROM Transition_Location where StartState='" + dtStateTransitionDeleted.Rows[i]["StartState"].ToString().Replace("'", "''").Trim() + "' AND Object_Name ='" + dtStateTransitionDeleted.Rows[i]["ObjectType"].ToString().Replace("'", "''").Trim() + "' AND EndState='" + dtStateTransitionDeleted.Rows[i]["EndState"].ToString().Replace("'", "''").Trim() + "'";
                         db.ExecuteNonQuery(CommandType.Text, sql);
 
-                        // Also removes the state location rows for both the start state and the
-                        // end state of each deleted transition.
-                        sql = "DELETE  FROM State_Location where (State='" + dtStateTransitionDeleted.Rows[i]["StartState"].ToString().Replace("'", "''").Trim() + "' AND Object_Name ='" + dtStateTransitionDeleted.Rows[i]["ObjectType"].ToString().Replace("'", "''").Trim() + "') OR (State='" + dtStateTransitionDeleted.Rows[i]["EndState"].ToString().Replace("'", "''").Trim() + "' AND Object_Name ='" + dtStateTransitionDeleted.Rows[i]["ObjectType"].ToString().Replace("'", "''").Trim() + "')";
+                        // Also removes the state location rows for the start state and the end
+                        // state of each deleted transition, but only for a state that no longer
+                        // exists in StateMaster.
+                        sql = "DELETE  FROM State_Location where ((State='" + dtStateTransitionDeleted.Rows[i]["StartState"].ToString().Replace("'", "''").Trim() + "' AND Object_Name ='" + dtStateTransitionDeleted.Rows[i]["ObjectType"].ToString().Replace("'", "''").Trim() + "') OR (State='" + dtStateTransitionDeleted.Rows[i]["EndState"].ToString().Replace("'", "''").Trim() + "' AND Object_Name ='" + dtStateTransitionDeleted.Rows[i]["ObjectType"].ToString().Replace("'", "''").Trim() + "')) AND NOT EXISTS (SELECT 1 FROM StateMaster WHERE StateMaster.ObjectType = State_Location.Object_Name AND StateMaster.StateName = State_Location.State)";
                         db.ExecuteNonQuery(CommandType.Text, sql);
                     }
 
