@@ -495,7 +495,7 @@ namespace LWPlatform
             catch (Exception ex)
             {
                 LWErrorHandler.LogErrorToDB(ex, Error.SECURITY_LEVEL.ERROR.ToString(), Error.LOG_TYPE.SYSTEM.ToString());
-                return false;
+                return true;
             }
         }
 
