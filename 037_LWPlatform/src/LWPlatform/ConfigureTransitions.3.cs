@@ -195,6 +195,7 @@ namespace LWPlatform
                 // This fills strAssemblyVersion, so it has to run before any of the error log
                 // calls below that pass it.
                 AssemblyInfoForErrorLog();
+                theTransaction = null;
                 dbCon = db.CreateConnection();
                 dbCon.Open();
                 // The deletes and inserts below run on this transaction. The StateMaster and
@@ -441,7 +442,10 @@ namespace LWPlatform
                             // logged separately.
                             if (strStartState.Length != 0 && strEndState.Length != 0 && strTransactionMode.Length != 0)
                             {
-                                if (dtStateMaster.Select("ObjectType='" + strObjName + "' AND (StateName='" + strStartState.Replace("'", "''") + "' OR StateName='" + strEndState.Replace("'", "''") + "')") == null)
+                                // For SAMPLE, a start state equal to ANY_STATE has no StateMaster row.
+                                if (((!bIsSample || !string.Equals(strStartState, ANY_STATE, StringComparison.OrdinalIgnoreCase))
+                                    && dtStateMaster.Select("ObjectType='" + strObjName + "' AND StateName='" + strStartState.Replace("'", "''") + "'").Length == 0)
+                                    || dtStateMaster.Select("ObjectType='" + strObjName + "' AND StateName='" + strEndState.Replace("'", "''") + "'").Length == 0)
                                 {
                                     LWErrorHandler.LogErrorToDB("Invalid Start state " + strStartState + " or End state " + strEndState, Error.SECURITY_LEVEL.PUBLIC.ToString(), Error.LOG_TYPE.ERR.ToString(),
                                         Application.ProductName, Assembly.GetExecutingAssembly().FullName, strAssemblyVersion, this.ToString(), "ImportStateInformationToXml");
@@ -552,15 +556,22 @@ namespace LWPlatform
             {
                 // This rolls back whatever part of the delete and insert work had run. The finally
                 // block then disposes the transaction and the connection on every path.
-                theTransaction.Rollback();
                 LWErrorHandler.LogErrorToDB(ex, Error.SECURITY_LEVEL.PUBLIC.ToString(),
     Error.LOG_TYPE.ERR.ToString());
+                try
+                {
+                    theTransaction?.Rollback();
+                }
+                catch (Exception)
+                {
+                    // The transaction may already have ended; the original error is logged above.
+                }
                 return 0;
             }
             finally
             {
-                theTransaction.Dispose();
-                dbCon.Dispose();
+                theTransaction?.Dispose();
+                dbCon?.Dispose();
             }
         }
 
