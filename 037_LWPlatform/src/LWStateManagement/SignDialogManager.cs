@@ -54,7 +54,7 @@ namespace LWStateManagement
         /// </summary>
         private bool IsAuthRequired(string strESign)
         {
-            return strESign == EsignDefaultAuthentication;
+            return strESign == EsignDefaultAuthentication || strESign == EsignAuthentication;
         }
 
         /// <summary>
@@ -89,8 +89,8 @@ namespace LWStateManagement
             {
                 SignFields.Clear();
                 SignFields.Add(SignReasonField, eSignDialog.ESignComments.ToString());
-                // Only the DEFAULT WITH AUTHENTICATION mode takes the user id entered in the
-                // dialog; any other mode records the logged-on user.
+                // Only the DEFAULT WITH AUTHENTICATION and AUTHENTICATION modes take the user id
+                // entered in the dialog; any other mode records the logged-on user.
                 SignFields.Add(SignUserField, IsAuthRequired(strESign) ? eSignDialog.UserId : LogonInfo.UserID);
                 // Ticking apply-to-all turns off the dialog for later calls until this flag is set
                 // back to true.
