@@ -272,15 +272,15 @@ namespace LWPlatform
             {
                 if (databaseType.ToUpper() == "MSACCESS")
                 {
-                    SQLDateTime = "#" + dateTime.ToString("MM/dd/yyyy HH:mm:ss") + "#";
+                    SQLDateTime = "#" + dateTime.ToString("MM/dd/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "#";
                 }
                 if (databaseType.ToUpper() == "SQLSERVER")
                 {
-                    SQLDateTime = "'" + dateTime.ToString("MM/dd/yyyy HH:mm:ss") + "'";
+                    SQLDateTime = "'" + dateTime.ToString("MM/dd/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "'";
                 }
                 if (databaseType.ToUpper() == "ORACLE")
                 {
-                    SQLDateTime = "TO_DATE('" + String.Format("{0:dd/MMM/yyyy hh:mm:ss tt}", dateTime) + "','DD/MON/YYYY HH:MI:SS AM')";
+                    SQLDateTime = "TO_DATE('" + String.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:dd/MMM/yyyy hh:mm:ss tt}", dateTime) + "','DD/MON/YYYY HH:MI:SS AM')";
                 }
             }
             return SQLDateTime;
@@ -306,7 +306,7 @@ namespace LWPlatform
                 currDate = System.DateTime.Now.Date.ToString();
 
 
-            monthDayYearArray = currDate.Split('/');
+            monthDayYearArray = currDate.Split(new string[] { System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.DateSeparator }, StringSplitOptions.None);
 
             if (Convert.ToInt32(monthDayYearArray[0]) < 13)
                 return true;
