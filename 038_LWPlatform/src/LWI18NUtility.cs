@@ -43,16 +43,19 @@ namespace LWPlatform
                                 {
                                     strMessage = strMessage.Remove(0, bQuote + 1);
                                     EQuote = strMessage.IndexOf('"');
-                                    if (EQuote <= 0)
+                                    if (EQuote < 0)
                                     {
                                         break;
                                     }
                                     else
                                     {
                                         strMessage = strMessage.Substring(0, EQuote);
-                                        arryMessages.Add(strMessage);
-                                        //to track the line number..
-                                        arr.Add(i);
+                                        if (EQuote > 0)
+                                        {
+                                            arryMessages.Add(strMessage);
+                                            //to track the line number..
+                                            arr.Add(i);
+                                        }
                                         strLine = strLine.Remove(bQuote, EQuote + 2);
                                     }
                                 }
