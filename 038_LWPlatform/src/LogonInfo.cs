@@ -7,6 +7,7 @@ namespace LWPlatform
     using System.Data;
     using System.Data.Common;
     using System.Data.OleDb;
+    using System.Globalization;
     using System.IO;
     using System.Security.Principal;
     using System.Web;
@@ -344,7 +345,10 @@ namespace LWPlatform
 
         public static void OnActive_Sessions()
         {
-            GetActiveSessions();
+            if (GetActiveSessions != null)
+            {
+                GetActiveSessions();
+            }
         }
         public static DataTable GetOptionCodeInfo
         {
@@ -534,15 +538,15 @@ namespace LWPlatform
             string functionResult = "";
             if (databaseType.ToUpperInvariant() == "MSACCESS")
             {
-                functionResult = "#" + dateTime.ToString("MM/dd/yyyy HH:mm:ss") + "#";
+                functionResult = "#" + dateTime.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture) + "#";
             }
             if (databaseType.ToUpperInvariant() == "SQLSERVER")
             {
-                functionResult = "'" + dateTime.ToString("MM/dd/yyyy HH:mm:ss") + "'";
+                functionResult = "'" + dateTime.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture) + "'";
             }
             if (databaseType.ToUpperInvariant() == "ORACLE")
             {
-                functionResult = "to_date('" + dateTime.ToString("MM/dd/yyyy HH:mm:ss") + "','mm/dd/yyyy:hh24:mi:ss')";
+                functionResult = "to_date('" + dateTime.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture) + "','mm/dd/yyyy:hh24:mi:ss')";
             }
             return functionResult;
         }
