@@ -18,13 +18,13 @@ namespace CalroTec.DataAccess
         /// <summary>
         /// A null list returns an empty result without querying. Codes are inlined as quoted
         /// literals with single quotes doubled, so O'X becomes 'O''X'. An empty non-null list
-        /// produces "IN ()", which is not valid SQL.
+        /// also returns an empty result without querying.
         /// </summary>
         public IEnumerable<AnalysisDueDateOptionModel> GetAnalysesDueDateOption(IEnumerable<string> aCodes)
         {
             var models = Enumerable.Empty<AnalysisDueDateOptionModel>();
 
-            if (aCodes != null)
+            if (aCodes != null && aCodes.Any())
             {
                 var sql = "SELECT ACODE AS AnalysisCode, CHOLDMINS AS ContractualHoldMinutes, RHOLDMINS AS RegulatoryHoldMinutes FROM ANL_LIST WHERE ACODE IN (" + string.Join(",", aCodes.Select(x => "'" + x?.Replace("'", "''") + "'")) + ")";
 
