@@ -27,9 +27,9 @@ namespace CalroTec.Logic.Rules
                     return sampleRules.CheckRule(connectionInfo, rule, sampno);
                 case WFEntityType.QaQcBatch:
                     var qaQcbatchRules = new QaQcBatchRules();
-                    // Reads the batch name from the sample's first key column, so keys must
+                    // Reads the batch name from the batch's first key column, so keys must
                     // contain a value under that name.
-                    var batchName = keys[WFEntityMappings.MapEntityKeys[WFEntityType.Sample].First().Name].ToString();
+                    var batchName = keys[WFEntityMappings.MapEntityKeys[WFEntityType.QaQcBatch].First().Name].ToString();
                     return qaQcbatchRules.CheckRule(connectionInfo, rule, batchName);
             }
 
