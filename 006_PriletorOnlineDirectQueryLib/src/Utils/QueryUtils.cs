@@ -543,8 +543,8 @@ WHEN NOT MATCHED THEN
             time = time.AddMinutes(timeZoneInMinutes);
             var format = "MM/dd/yyyy HH:mm:ss";
             if (isOracle)
-                return "TO_DATE('" + time.ToString(format) + "', 'MM/DD/YYYY HH24:MI:SS')";
-            return "'" + time.ToString(format) + "'";
+                return "TO_DATE('" + time.ToString(format, System.Globalization.CultureInfo.InvariantCulture) + "', 'MM/DD/YYYY HH24:MI:SS')";
+            return "'" + time.ToString(format, System.Globalization.CultureInfo.InvariantCulture) + "'";
         }
 
         public static string Upper(string stringExp)
