@@ -902,7 +902,7 @@ namespace LWPlatform
 			string stSQL = "";
 			string strConn = "";
 			
-			string DateTimeNow = System.DateTime.Now.ToString();
+			string DateTimeNow = System.DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture);
 		
 			stSQL = "UPDATE BMESSAGEQUEUE SET MsgLocked = -1, " +
 				"MsgLockDateTime = '" + DateTimeNow + "' " +
@@ -989,7 +989,7 @@ namespace LWPlatform
 		{
 			DataSet dstMessageCol	 = new DataSet();
 			string stSQL			 = "";
-			string DateTimeNow = DateTime.Now.ToString();
+			string DateTimeNow = DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture);
 			string strConn		 = "";
 		
 			stSQL = "UPDATE BMESSAGEQUEUE SET Status = '" + Status.ToString() + 
