@@ -274,8 +274,8 @@ namespace LWPlatform
                     }
                     catch (Exception ex)
                     {
-                        t.Rollback();
                         LWErrorHandler.LogErrorToDB(ex, Error.SECURITY_LEVEL.ERROR.ToString(), Error.LOG_TYPE.SYSTEM.ToString());
+                        t.Rollback();
                     }
                 }
             }
