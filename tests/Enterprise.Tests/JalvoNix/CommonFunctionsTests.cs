@@ -64,9 +64,13 @@ namespace Enterprise.Tests.JalvoNix
 			CultureInfo before = Thread.CurrentThread.CurrentCulture;
 			try
 			{
-				Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
-				Assert.Equal(literal, CommonFunctions.QueryDateTime(date, databaseType));
-				Assert.Equal(literal, DbQueryValueConverter.Convert(date, databaseType));
+				// The literal does not follow the machine's culture, e.g. dots in German.
+				foreach (string culture in new[] { "", "de-DE" })
+				{
+					Thread.CurrentThread.CurrentCulture = new CultureInfo(culture);
+					Assert.Equal(literal, CommonFunctions.QueryDateTime(date, databaseType));
+					Assert.Equal(literal, DbQueryValueConverter.Convert(date, databaseType));
+				}
 			}
 			finally
 			{

@@ -61,6 +61,14 @@ namespace Enterprise.Tests.StateManagement
 		}
 
 		[Fact]
+		public void ABatchRuleReadsTheBatchKey()
+		{
+			var keys = new Dictionary<string, object> { { "BATCHID", "B1" } };
+
+			Assert.False(new CalroTec.Logic.Rules.WFRules().CheckRule(new CalroTec.Models.ConnectionInfo(string.Empty, false), "NOSUCHRULE", CalroTec.Utils.Enums.WFEntityType.QaQcBatch, keys));
+		}
+
+		[Fact]
 		public void TheWrapperListsTheRulesOfItsObjectType()
 		{
 			LogonInfo.ConnectionString = string.Empty;
