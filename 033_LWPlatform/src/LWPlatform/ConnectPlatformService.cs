@@ -272,7 +272,8 @@ namespace LWPlatform
                 NetTcpBinding theNetTCPBinding = new NetTcpBinding();
                 theNetTCPBinding.MaxBufferPoolSize = int.MaxValue;
                 theNetTCPBinding.MaxReceivedMessageSize = int.MaxValue;
-                theNetTCPBinding.SendTimeout = TimeSpan.MaxValue;
+                // The longest send time-out a socket takes: Mono hands it on as int milliseconds, which TimeSpan.MaxValue overflows.
+                theNetTCPBinding.SendTimeout = TimeSpan.FromMilliseconds(int.MaxValue);
                 theNetTCPBinding.ReceiveTimeout = TimeSpan.MaxValue;
                 theNetTCPBinding.Security.Mode = SecurityMode.None;
 
@@ -481,7 +482,7 @@ namespace LWPlatform
                 NetTcpBinding theNetTCPBinding = new NetTcpBinding();
                 theNetTCPBinding.MaxBufferPoolSize = int.MaxValue;
                 theNetTCPBinding.MaxReceivedMessageSize = int.MaxValue;
-                theNetTCPBinding.SendTimeout = TimeSpan.MaxValue;
+                theNetTCPBinding.SendTimeout = TimeSpan.FromMilliseconds(int.MaxValue);
                 theNetTCPBinding.ReceiveTimeout = TimeSpan.MaxValue;
                 theNetTCPBinding.Security.Mode = SecurityMode.None;
 
@@ -689,7 +690,7 @@ namespace LWPlatform
                 NetTcpBinding theNetTCPBinding = new NetTcpBinding();
                 theNetTCPBinding.MaxBufferPoolSize = int.MaxValue;
                 theNetTCPBinding.MaxReceivedMessageSize = int.MaxValue;
-                theNetTCPBinding.SendTimeout = TimeSpan.MaxValue;
+                theNetTCPBinding.SendTimeout = TimeSpan.FromMilliseconds(int.MaxValue);
                 theNetTCPBinding.ReceiveTimeout = TimeSpan.MaxValue;
                 theNetTCPBinding.Security.Mode = SecurityMode.None;
 

@@ -56,7 +56,8 @@ namespace LWServiceConnector
                 {
                     MaxBufferPoolSize = 2147483647,
                     MaxReceivedMessageSize = 2147483647,
-                    SendTimeout = TimeSpan.MaxValue,
+                    // The longest send time-out a socket takes: Mono hands it on as int milliseconds, which TimeSpan.MaxValue overflows.
+                    SendTimeout = TimeSpan.FromMilliseconds(int.MaxValue),
                     ReceiveTimeout = TimeSpan.MaxValue,
                     Security = { Mode = SecurityMode.None },
                 };
@@ -160,7 +161,7 @@ namespace LWServiceConnector
                 {
                     MaxBufferPoolSize = 2147483647,
                     MaxReceivedMessageSize = 2147483647,
-                    SendTimeout = TimeSpan.MaxValue,
+                    SendTimeout = TimeSpan.FromMilliseconds(int.MaxValue),
                     ReceiveTimeout = TimeSpan.MaxValue,
                     Security = { Mode = SecurityMode.None },
                 };

@@ -2,7 +2,9 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.ServiceModel;
 using LWPlatform;
+using LWPlatformServices;
 using LWServiceConnector;
 using PRILETOR.LWALSContract;
 using PRILETOR.LWServiceContracts;
@@ -53,6 +55,31 @@ namespace Enterprise.Tests.LWPlatform033
 
 			Assert.False(connected);
 			Assert.Contains("Unable to connect to the email service", ErrorLog());
+		}
+
+		[Fact]
+		public void AMessageSentThroughTheDataConnectorIsReadBack()
+		{
+			string port = ClosedPort();
+			var binding = new NetTcpBinding();
+			binding.Security.Mode = SecurityMode.None;
+			var host = new ServiceHost(typeof(MailAndMessageService));
+			host.AddServiceEndpoint(typeof(ILWMessaging), binding, "net.tcp://127.0.0.1:" + port + "/PRILETORService/LWMessaging");
+			host.Open();
+			try
+			{
+				ILWMessaging proxy;
+				Assert.True(new ConnectLWDataService().ConnectMessageService("127.0.0.1", port, out proxy));
+
+				int number = proxy.CreateNewMessage(new PRILETOR.LWServiceDataContracts.LWMessage { MessageBody = "sample 42 received" });
+
+				Assert.Equal("sample 42 received", proxy.GetMessage(number).MessageBody);
+				((ICommunicationObject)proxy).Abort();
+			}
+			finally
+			{
+				host.Close();
+			}
 		}
 	}
 }
