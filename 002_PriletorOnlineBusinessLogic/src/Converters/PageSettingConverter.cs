@@ -17,12 +17,11 @@ namespace Priletor.Online.BusinessLogic.Converters
                 return null;
             }
 
-            // A field that is present yields an empty FieldModel here, not one built by
-            // ToPsfModel, so its column data is not carried over.
+            // A field that is present is built by ToPsfModel, so its column data is carried over.
             return new UserPageModel {
                 Field = entity.PageField?.Field == null
                     ? null
-                    : new FieldModel(),
+                    : entity.PageField.Field.ToPsfModel(),
                 DisplayFieldName = entity.PageField
                     ?.Field
                     ?.UserFields?.FirstOrDefault(x => x.UserId == entity.UserId)
