@@ -177,7 +177,7 @@ namespace Priletor.Online.BusinessLogic.Converters
                             if (fieldType == FieldType.Bool)
                             {
                                 analysisSyncModel.AnalysisFields[mappingRecord.Value[mappingDirection]] =
-                                    analysis[mappingRecord.Value.QueryAlias].ToString() == "-1";
+                                    analysis[mappingRecord.Value.QueryAlias]?.ToString() == "-1";
                             }
                             else if (fieldType == FieldType.Date)
                             {
@@ -251,7 +251,7 @@ namespace Priletor.Online.BusinessLogic.Converters
                                     if (fieldType == FieldType.Bool)
                                     {
                                         resultSyncModel.ResultFields[mappingRecord.Value[mappingDirection]] =
-                                            result[mappingRecord.Value.QueryAlias].ToString() == "-1";
+                                            result[mappingRecord.Value.QueryAlias]?.ToString() == "-1";
                                     }
                                     else if (fieldType == FieldType.Date)
                                     {
