@@ -362,7 +362,7 @@ namespace Priletor.Online.BusinessLogic.Converters
                 {
                     var locCode = sm.SampleFields.TryGetValue<string>(SampleMapping.Map[SampleField.Loccode].QueryAlias);
 
-                    if (resultSpec.ContainsKey(locCode))
+                    if (locCode != null && resultSpec.ContainsKey(locCode))
                     {
                         anlResSpecDict = resultSpec[locCode];
                     }
