@@ -202,7 +202,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
             analysesCodes = analysesCodes.Distinct();
 
             var accessRights = new Dictionary<string, EntityAccessRightsModel>();
-            var trainingRules = Enumerable.Empty<AnalysisPersonnelTrainingRulesModel>();
+            var trainingRules = await _analysesListQueries.GetAnalysesPersonnelTrainingRules(analysesCodes);
 
             foreach (var analysisCode in analysesCodes)
             {
