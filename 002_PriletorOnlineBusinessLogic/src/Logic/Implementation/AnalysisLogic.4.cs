@@ -259,9 +259,9 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                                 var resultKeys = new[] { new ResultKeyModel { SampleId = model.SampleId, AnalysisCode = model.AnalysisId, Analyte = analyte, ReplNum = 0, ResultPart = "MEAN_AVG" } };
                                 var specifications = (await _resultSpecificationQueries.GetSpecificationsAsync<TotalSpecModel>(resultKeys)).Where(s => s.ResultPart == ResultValueParts.MEAN_AVG).ToArray();
 
-                                // FirstOrDefault can yield null here, while specification members
-                                // are read below without a null check.
-                                var specification = specifications.FirstOrDefault(s => s.Analyte == analyte);
+                                // When no specification matches, an empty one stands in, so its
+                                // members read below are unset rather than missing.
+                                var specification = specifications.FirstOrDefault(s => s.Analyte == analyte) ?? new TotalSpecModel();
                                 if (model.AnalysisId.ToAnalysisType() == AnalysisType.Narrative)
                                 {
                                     var prevNarrativeData = (await _resultQueries.GetNarrativeText(new[] { model.AnalysisId }));
