@@ -159,7 +159,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                                         .ToArray()
                                         .Where(x => x.AnalysisCode?.ToLower() == aCode.ToLower())
                                         .ToArray()
-                                        .FirstOrDefault(x => x.Analyte?.ToLower() == analyte.ToLower());
+                                        .FirstOrDefault(x => x.Analyte?.ToLower() == analyte?.ToLower());
                                 // Only single and narrative analyses get a default result written when
                                 // reordered. Any other type is reordered without one.
                                 switch (aType)
@@ -178,10 +178,10 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                                             result,
                                             violation.Item2,
                                             violation.Item1,
-                                            specification.Mdl,
-                                            specification.Pql,
-                                            specification.Unit,
-                                            specification.Method);
+                                            specification?.Mdl,
+                                            specification?.Pql,
+                                            specification?.Unit,
+                                            specification?.Method);
 
                                         // Keys returned for numeric results are collected so their
                                         // checksums are regenerated inside the same transaction.
@@ -206,7 +206,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                                             null,
                                             null,
                                             null,
-                                            specification.Method);
+                                            specification?.Method);
                                         break;
                                 }
                             }
