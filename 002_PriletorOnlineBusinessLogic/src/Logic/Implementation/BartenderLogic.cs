@@ -133,8 +133,8 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                             }
                         }
 
-                        // Values are wrapped in quotes but quotes inside a value are not doubled.
-                        csvBuilder.AppendLine(string.Join(",", row.Select(x => "\"" + x + "\"")));
+                        // Values are wrapped in quotes and quotes inside a value are doubled.
+                        csvBuilder.AppendLine(string.Join(",", row.Select(x => "\"" + x.Replace("\"", "\"\"") + "\"")));
                     }
                 }
             }
