@@ -577,6 +577,10 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
             }
 
             logBatch = await GetAsync(logBatch.GroupId);
+            if (logBatch == null)
+            {
+                return null;
+            }
             // The result tells the client that at least one configured prompt was longer than 50
             // characters and was shortened.
             logBatch.PromptsReduced = config.SpecInfoPrompts?.Any(si => si?.Prompt?.Length > 50) == true ||
