@@ -261,7 +261,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
           // oldInfo is null only when no info row was returned for the sample. The validation
           // above rejects those unless the list has duplicates.
-          if (oldInfo != null)
+          if (oldInfo?.CollectionGroupId != null && oldInfo.CollectionGroupId != model.CollectionGroupId)
           {
             managerCollectionGroup = await AuditTrail($"{oldInfo.CollectionGroupId}|{item}", "Sample removed from the collection group", item, null, "Sample", model.Reason, managerCollectionGroup, "COLLECTIONGROUP|SAMPLE");
           }
