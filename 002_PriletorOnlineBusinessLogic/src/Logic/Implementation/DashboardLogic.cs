@@ -118,7 +118,8 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
             // Compares with the stored entity, so the reset only runs when the dashboard becomes
             // default.
-            await EnsureSingleDefault(model, entity);
+            if (entity.UserId != -1)
+                await EnsureSingleDefault(model, entity);
 
             model.UpdatedBy = applicationContext.UserId;
             model.UpdatedOn = DateTime.UtcNow;
