@@ -100,9 +100,8 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                 }
             }
 
-            // The base call is made without skipCheckRoles, so the base always runs with its
-            // default value whatever the caller passed.
-            await base.EnrichTotalSampleModels(model);
+            // The base call receives the caller's skipCheckRoles value.
+            await base.EnrichTotalSampleModels(model, skipCheckRoles);
 
             IEnumerable<PrivilegeModel> privileges = await _privilegeLogic.GetPrivilegesForCurrentUser();
 
@@ -214,9 +213,9 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
             if (!sample.IsNew)
             {
-                // The base call is not awaited, so this method may return before the base pricing
+                // The base call is awaited, so this method returns after the base pricing
                 // finishes.
-                base.FillAnalysisPrice(sample, analysis);
+                await base.FillAnalysisPrice(sample, analysis);
                 return;
             }
 
