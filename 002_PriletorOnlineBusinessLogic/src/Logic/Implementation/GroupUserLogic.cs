@@ -12,10 +12,9 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
     public class GroupUserLogic : BaseLogic<GroupUserModel>, IGroupUserLogic
     {
         /// <summary>
-        /// The field is static, so each new instance replaces the repository for every other
-        /// instance.
+        /// The repository held by this instance.
         /// </summary>
-        private static IGroupUserRepository groupUserRepository;
+        private IGroupUserRepository groupUserRepository;
 
         public GroupUserLogic(IApplicationContext appContext, IGroupUserRepository repository) : base(appContext, repository)
         {
