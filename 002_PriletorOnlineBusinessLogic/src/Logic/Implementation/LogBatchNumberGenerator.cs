@@ -101,9 +101,8 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
         private string LoginBatchDefault()
         {
-            // The "hh" specifier is the 12-hour clock with no AM or PM marker, so 01:30 and 13:30
-            // give the same digits.
-            return Utc().ToString("yyMMddhhmmss", CultureInfo.CurrentCulture);
+            // The "HH" specifier is the 24-hour clock, so 01:30 and 13:30 give different digits.
+            return Utc().ToString("yyMMddHHmmss", CultureInfo.CurrentCulture);
         }
 
         private string LoginBatchMMDDYYHHNNSS()
