@@ -246,7 +246,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
             // dropped here, so a recipient moved out and back in gets no delete script and no
             // audit entries.
             ApplyRemoveMailListScript(qBulk, model?.Removed?.Where(removed => model.Added?.Any(added =>
-                removed.MlReference == added.MlReference && removed.ObjNumb == added.ObjNumb) != true),
+                removed.MlReference == added.MlReference && removed.ObjNumb == added.ObjNumb) != true) ?? Enumerable.Empty<MailBasicModel>(),
                 auditTrailLog, entityType, objectId, reason);
             var existedEmail = await _mailQueries.GetAsync(objectId, entityType.ToUpper());
             // Only additions not already stored for this object are scripted; existing rows are
