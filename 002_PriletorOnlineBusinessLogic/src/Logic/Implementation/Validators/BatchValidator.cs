@@ -49,14 +49,13 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
             }
 
             //parmaters validation declaration
-            var configParams = config?.Parameters?.Select(pr => pr.Type).ToArray();
-            // Membership here uses each parameter's type list, while ParamsValidate matches
-            // configuration by prompt name.
+            var configParams = config?.Parameters?.Select(pr => pr.Prompt).ToArray();
+            // Membership here matches configuration by prompt name, as ParamsValidate does.
             if (configParams != null && configParams.Any())
             {
               
                 //checking all specified params are exits in configuratoin
-                var paramNames = model.Parameters.Select< GroupParameter, string>(pr => pr.ParamType).ToArray();;
+                var paramNames = model.Parameters.Select< GroupParameter, string>(pr => pr.ParamName).ToArray();;
                 if (!config.allowUnspecifiedParams && paramNames.Except(configParams).ToArray().Any())
                     throw new ValidationException("Unspecified parameters are not allowed");
             }
@@ -115,12 +114,11 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
                         }
                         case LogBatchParameterTypeEnum.Number:
                         {
-                            // int.Parse throws on empty, non-numeric or out-of-range text instead
-                            // of returning false. Both bounds are inclusive, so with Min 1 and Max
-                            // 10, 10 passes and 11 fails.
-                            if (!((int.Parse(modelParam.ParamValue)) <=
-                                   modelHasSameName.ParameterValidation.NumberParams.Max
-                                   && (int.Parse(modelParam.ParamValue)) >= modelHasSameName.ParameterValidation.NumberParams.Min))
+                            // Empty, non-numeric or out-of-range text returns false. Both bounds
+                            // are inclusive, so with Min 1 and Max 10, 10 passes and 11 fails.
+                            if (!(int.TryParse(modelParam.ParamValue, out var number)
+                                   && number <= modelHasSameName.ParameterValidation.NumberParams.Max
+                                   && number >= modelHasSameName.ParameterValidation.NumberParams.Min))
                                 return false;
                             break;
                         }
