@@ -201,7 +201,8 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
                     FieldMapType.ColumnName,
                     SampleMapping.Map);
 
-                // проверка на readonly sample fields
+                // проверка на readonly sample fields. Keys that name no sample field are skipped,
+                // as the insert script skips them.
                 foreach (var readonlyField in sample.SampleFields
                     .GroupJoin(
                         sample.Template.SampleLoginConfiguration.Where(x => x.TableName == "SAMPLE"),
@@ -212,7 +213,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
                             SampleField = sf,
                             TemplateSampleField = tsf
                         })
-                    .Where(x => x.TemplateSampleField == null))
+                    .Where(x => !x.TemplateSampleField.Any() && sampleMapper[x.SampleField.Key].HasValue))
                 {
                     result.Add(new SampleFieldValidationModel(
                         sampleMapper[readonlyField.SampleField.Key].Value,
@@ -332,7 +333,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
 
                 // check if all user fields was loaded according template if it has them
                 foreach (var uFields in sample.UserFields
-                    .Join(
+                    .GroupJoin(
                         sample.Template.SampleLoginConfiguration.Where(x => x.TableName == "SUSERFLDS"),
                         uf => uf.Key, tuf => tuf.FieldName,
                         (uf, tuf) => new
@@ -340,7 +341,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
                             UserField = uf,
                             TemplateUserField = tuf
                         })
-                    .Where(x => x.TemplateUserField == null))
+                    .Where(x => !x.TemplateUserField.Any()))
                 {
                     result.Add(new SampleUserFieldValidationModel(
                         uFields.UserField.Key,
