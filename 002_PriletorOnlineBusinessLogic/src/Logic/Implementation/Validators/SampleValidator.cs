@@ -71,9 +71,10 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
 				return result;
 			}
 
-			// Runs after the edit check, so a sample being created with SkipCheckRoles set reaches
-			// Origin here while it is null.
+			// Runs after the edit check and applies only to an existing sample, since a sample
+			// being created has no Origin.
 			if (entity.SkipCheckRoles
+				&& entity.Origin != null
 				&& !entity.Origin.CollectionGroupOwnerId.HasValue)
 			{
 				result.Add(new EntityValidationModel(EntityType.Sample, $"Update of public sample is not allowed.", entity.SampleId));
