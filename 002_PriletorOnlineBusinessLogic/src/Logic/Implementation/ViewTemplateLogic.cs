@@ -159,6 +159,12 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                 field.IsRequired = !field.IsReadOnly || field.IsRequired;
             }
 
+            field = result.SampleLoginFields.FirstOrDefault(x => x.FieldName == "sampleDepartment");
+            if (field != null)
+            {
+                field.IsRequired = !field.IsReadOnly || field.IsRequired;
+            }
+
             field = result.AnalysisDetailsFields.FirstOrDefault(x => x.FieldName == "analysis_aprice");
             if (field != null)
             {
@@ -666,7 +672,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                         LockPicklist = pageField.IsReadOnly
                             ? !pageField.IsReadOnly
                             : viewTemplateFieldModel?.LockPicklist == true,
-                        IsRequired = !pageField.IsReadOnly && alwaysRequiredIfEditable.Contains(pageField.FieldName)
+                        IsRequired = !pageField.IsReadOnly && viewTemplateFieldModel?.IsReadOnly != true && alwaysRequiredIfEditable.Contains(pageField.FieldName)
                             ? true
                             : viewTemplateFieldModel?.IsRequired == true,
                         PageFieldId = pageField.Id,
