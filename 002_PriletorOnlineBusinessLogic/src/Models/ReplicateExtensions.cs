@@ -188,7 +188,7 @@ namespace Priletor.Online.BusinessLogic.Models
         /// "S1|PH|Cl|2". A blank analyte drops that segment.
         /// </summary>
         private static string GetAuditTrailObjectId(this ReplicateModel replicate, ReplicateDataModel configuration)
-            => !string.IsNullOrEmpty(configuration.Analyte.Trim())
+            => !string.IsNullOrEmpty(configuration.Analyte?.Trim())
                 ? $"{configuration.SampleId}|{configuration.AnalysisCode}|{configuration.Analyte}|{replicate.SequenceNumber}"
                 : $"{configuration.SampleId}|{configuration.AnalysisCode}|{replicate.SequenceNumber}";
 
