@@ -31,12 +31,11 @@ namespace Priletor.Online.Common.FieldMaps
             // Every key in map gets a direct entry, even when the target column is null (e.g.
             // RelativeCol unset).
             _directMapping = map.ToDictionary(x => x.Key, x => x.Value[to]);
-            // The comparer is applied only in GroupBy; ToDictionary uses the default comparer, so
-            // names equal under a case-insensitive comparer still collapse to one entry, and
-            // lookups stay case-sensitive.
+            // The comparer is applied in GroupBy and ToDictionary, so names equal under a
+            // case-insensitive comparer collapse to one entry, and lookups use the same comparer.
             _backMapping = map.Where(x => x.Value[from] != null)
                 .GroupBy(x => x.Value[from], x => x.Key, comparer)
-                .ToDictionary(g => g.Key, g => g.First());
+                .ToDictionary(g => g.Key, g => g.First(), comparer);
         }
 
         public FieldMapping(FieldMapType from, IDictionary<TKey, FieldMapRecord> map): this(from, from, map)
@@ -54,7 +53,7 @@ namespace Priletor.Online.Common.FieldMaps
             _backMapping = z
                 .Where(x => x.Name != null)
                 .GroupBy(x => x.Name, x => x.Key, comparer)
-                .ToDictionary(g => g.Key, g => g.First());
+                .ToDictionary(g => g.Key, g => g.First(), comparer);
         }
 
         public FieldMapping(IDictionary<TKey, string> dic, FieldMapType from, IDictionary<TKey, FieldMapRecord> map)
@@ -104,8 +103,8 @@ namespace Priletor.Online.Common.FieldMaps
         }
 
         /// <summary>
-        /// Null or unknown names yield null; matching is exact because _backMapping uses the
-        /// default comparer.
+        /// Null or unknown names yield null; matching uses the comparer given at construction,
+        /// or the default comparer when none was given.
         /// </summary>
         private TKey? TryGetKey(string name)
         {
