@@ -46,7 +46,7 @@ namespace Priletor.Online.Common.FieldMaps
             {Enums.LocationFields.Repcopies, new FieldMapRecord("repCopies", "REPCOPIES", "repCopies", "REPCOPIES")},
             {Enums.LocationFields.Repname, new FieldMapRecord("sample_repname", "REPNAME", "sample_repname", "REPNAME")},
             {Enums.LocationFields.Lreadowner, new FieldMapRecord("sReadOwner", "LREADOWNER", "lReadOwner", "LREADOWNER")},
-            {Enums.LocationFields.Lsampowner, new FieldMapRecord("owner", "LSAMPDOWNER", "lSampleOwner", "LSAMPOWNER")},
+            {Enums.LocationFields.Lsampowner, new FieldMapRecord("owner", "LSAMPOWNER", "lSampleOwner", "LSAMPOWNER")},
             {Enums.LocationFields.UserProg, new FieldMapRecord("userprog", "USERPROG", "userProg", "USERPROG")},
             {Enums.LocationFields.RHoldMins, new FieldMapRecord("rHoldMins", "RHOLDMINS", "rHoldMins", "RHOLDMINS")},
             {Enums.LocationFields.CHoldMins, new FieldMapRecord("cHoldMins", "CHOLDMINS", "cHoldMins", "CHOLDMINS")},
