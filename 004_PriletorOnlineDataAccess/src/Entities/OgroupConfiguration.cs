@@ -28,7 +28,7 @@ namespace  Priletor.Online.DataAccess.Entities
 			Property(x => x.Groupdescr)
 				.HasColumnName(resolver.ResolveColumnName("GROUPDESCR", "OGROUPS"))
 				.IsOptional()
-				.HasMaxLength(40);
+				.HasMaxLength(50);
 			
 			Property(x => x.Active)
 				.HasColumnName(resolver.ResolveColumnName("ACTIVE", "OGROUPS"))
@@ -41,7 +41,7 @@ namespace  Priletor.Online.DataAccess.Entities
 			Property(x => x.Moduser)
 				.HasColumnName(resolver.ResolveColumnName("MODUSER", "OGROUPS"))
 				.IsOptional()
-				.HasMaxLength(12);
+				.HasMaxLength(24);
 			
 			// hSec keeps its mixed-case spelling when handed to the resolver, unlike the other
 			// OGROUPS columns.
