@@ -11,6 +11,7 @@ using System.Linq;
 using System.Reflection;
 using System.Security.Claims;
 using System.Threading;
+using System.Threading.Tasks;
 using Priletor.Online.Common.DBConnection;
 using Priletor.Online.Common.Exceptions;
 using Priletor.Online.Common.Utils;
@@ -102,6 +103,8 @@ namespace Priletor.Online.DataAccess.Entities
         public DbSet<ViewTemplatePageField> ViewTemplatePageFields { get; set; }
         public DbSet<WarningType> WarningTypes { get; set; }
 
+        private readonly List<object> shiftedEntities = new List<object>();
+
         static OraclePriletorDB()
         {
             // A null initializer stops Entity Framework from creating or migrating the schema, so
@@ -144,6 +147,33 @@ namespace Priletor.Online.DataAccess.Entities
         protected override void Dispose(bool disposing)
         {
             base.Dispose(disposing);
+        }
+
+        public override int SaveChanges()
+        {
+            try { return base.SaveChanges(); }
+            finally { RestoreUtcTimes(); }
+        }
+
+        public override async Task<int> SaveChangesAsync(CancellationToken cancellationToken)
+        {
+            try { return await base.SaveChangesAsync(cancellationToken); }
+            finally { RestoreUtcTimes(); }
+        }
+
+        private void RestoreUtcTimes()
+        {
+            foreach (var entity in shiftedEntities)
+            {
+                var entry = Entry(entity);
+                var state = entry.State;
+                entity.GetType().GetProperties().Where(property => property.PropertyType == typeof(DateTime) || property.PropertyType == typeof(DateTime?))
+                    .ToList()
+                    .ForEach(property => ToUtcTime(property, entity));
+                if (state == EntityState.Unchanged)
+                    entry.State = EntityState.Unchanged;
+            }
+            shiftedEntities.Clear();
         }
 
         /// <summary>
@@ -254,14 +284,15 @@ namespace Priletor.Online.DataAccess.Entities
         {
             // Only added and modified entries are converted; deleted and unchanged entities keep
             // their in-memory UTC values.
+            shiftedEntities.Clear();
             foreach (var entry in ((ObjectContext)sender).ObjectStateManager.GetObjectStateEntries(EntityState.Added | EntityState.Modified))
             {
                 // Both DateTime and DateTime? public properties are rewritten in place on the
-                // tracked entity, so after SaveChanges the object holds database-local times, not
-                // UTC.
+                // tracked entity; SaveChanges turns them back to UTC once the save ends.
                 entry.Entity.GetType().GetProperties().Where(property => property.PropertyType == typeof(DateTime) || property.PropertyType == typeof(DateTime?))
                     .ToList()
                     .ForEach(property => ToDatabaseTime(property, entry.Entity));
+                shiftedEntities.Add(entry.Entity);
             }
         }
 
