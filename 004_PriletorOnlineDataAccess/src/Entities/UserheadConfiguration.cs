@@ -44,7 +44,7 @@ namespace Priletor.Online.DataAccess.Entities
 		    this.Property(x => x.Password)
 		        .HasColumnName(resolver.ResolveColumnName("PASSWORD", "USERHEAD"))
 		        .IsRequired()
-		        .HasMaxLength(11)
+		        .HasMaxLength(12)
 		        ;
 		    this.Property(x => x.Moddate)
 		        .HasColumnName(resolver.ResolveColumnName("MODDATE", "USERHEAD"))
