@@ -96,7 +96,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.Inventory
                     : query.OrderBy(i => i.CasNumber);
             }
 
-            return query;
+            return query.OrderBy(i => i.Id);
         }
 
         /// <summary>
