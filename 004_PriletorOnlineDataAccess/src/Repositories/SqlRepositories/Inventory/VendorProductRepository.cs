@@ -112,7 +112,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.Inventory
         }
 
         /// <summary>
-        /// An unrecognised sort field returns the query unordered; a later Skip would then fail.
+        /// An unrecognised sort field returns the query ordered by Id.
         /// </summary>
         private IQueryable<Entities.VendorProduct> ApplySorting(IQueryable<Entities.VendorProduct> query, string sortField, SortOrder sortOrder)
         {
@@ -126,7 +126,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.Inventory
                 return ApplySortingDirection(query, sortOrder, i => i.Vendor.Name);
             }
 
-            return query;
+            return query.OrderBy(i => i.Id);
         }
 
         private IQueryable<Entities.VendorProduct> ApplySortingDirection<TKey>(IQueryable<Entities.VendorProduct> query, SortOrder sortOrder,
