@@ -132,9 +132,9 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.Location
             if (sortField.Equals(LocationSortFields.CreatedOn.GetTitle(), StringComparison.InvariantCultureIgnoreCase))
                 return sortOrder == SortOrder.Desc ? query.OrderByDescending(i => i.CreatedOn) : query.OrderBy(i => i.CreatedOn);
             
-            // An unknown field returns the query unordered, and paging then runs over an undefined
+            // An unknown field falls back to ascending name, so paging still runs over a defined
             // row order.
-            return query;
+            return query.OrderBy(i => i.Name);
         }
 
         private IQueryable<Entities.Location> ApplyFilter(IQueryable<Entities.Location> query, LocationFilter filter)
