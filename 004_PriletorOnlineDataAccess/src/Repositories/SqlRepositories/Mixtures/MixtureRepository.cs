@@ -172,11 +172,19 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.Mixtures
                 // The query only returns ids that exist. An InventoryComponentId not in the
                 // database leaves storedInventory null.
                 var storedInventory = inventories.FirstOrDefault(x => x.Id == item.InventoryComponentId);
+                if (storedInventory == null)
+                {
+                    throw new DbEntityValidationException($"No Inventory was found with the id: {item.InventoryComponentId}");
+                }
                 // A unit with no BaseUnitId is its own base. The storage unit and the requested
                 // unit must reduce to the same base, or no conversion factor applies.
                 var baseUsUnitId = storedInventory.StorageUnit.BaseUnitId ?? storedInventory.StorageUnitId;
 
                 var unit = units.FirstOrDefault(x => x.Id == item.UnitId);
+                if (unit == null)
+                {
+                    throw new DbEntityValidationException($"No Unit was found with the id: {item.UnitId}");
+                }
                 var baseUnitId = unit.BaseUnitId ?? unit.Id;
 
                 if (baseUsUnitId != baseUnitId)
