@@ -39,6 +39,10 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.Mixtures
                     .Include(x => x.MixTemplComps.Select(y => y.Product))
                     .Include(x => x.MixTemplComps.Select(y => y.Unit.BaseUnit))
                     .FirstOrDefaultAsync(x => x.Id == id);
+                if (entity == null)
+                {
+                    return null;
+                }
                 PopulateMixtureTemplatesProducts(dbContext, entity);
 
                 return entity.ToModel();
@@ -313,13 +317,13 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.Mixtures
         private IQueryable<MixtureTemplate> ApplySorting(IQueryable<MixtureTemplate> query, string sortField, SortOrder sortOrder)
         {
             // Only the Name field is recognised, compared without regard to case. Any other value
-            // returns the query as given.
+            // orders the query by id.
             if (sortField.Equals(MixtureTemplateSortFields.Name.GetTitle(), System.StringComparison.InvariantCultureIgnoreCase))
             {
                 return ApplySortingDirection(query, sortOrder, i => i.Name);
             }
 
-            return query;
+            return query.OrderBy(i => i.Id);
         }
 
         private IQueryable<MixtureTemplate> ApplySortingDirection<TKey>(IQueryable<MixtureTemplate> query, SortOrder sortOrder,
