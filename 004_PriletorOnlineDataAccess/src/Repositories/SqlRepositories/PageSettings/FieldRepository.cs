@@ -273,10 +273,10 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.PageSettings
             /// <inheritdoc />
             public async Task<IEnumerable<FieldModel>> GetUserFieldsAsync()
             {
-                // Each call to GetContextOnce gets its own context, yet both queries must go to
-                // the database as one GroupJoin.
-                var fields = this.contextFactory.GetContextOnce(this.applicationContext.ConnectionInfo).Fields;
-                var userFields = this.contextFactory.GetContextOnce(this.applicationContext.ConnectionInfo).UserFields
+                // Both queries share one context, so they go to the database as one GroupJoin.
+                var dbContext = this.contextFactory.GetContextOnce(this.applicationContext.ConnectionInfo);
+                var fields = dbContext.Fields;
+                var userFields = dbContext.UserFields
                                                     .Where(uf => uf.UserId == this.applicationContext.UserId);
 
                 // The left join keeps every field, including those with no row for this user;
