@@ -123,7 +123,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.PageSettings
                 // The sample date group is fields shown in "date" mode that are not in the
                 // analysis, QA/QC batch or collection-group tables. Stored filters in this group
                 // that are not in the new list are removed.
-                dbContext.UserPageFilters.RemoveRange(dbContext.UserPageFilters.Where(x => x.UserId == userId && x.PageField.Field.DisplayMode.ToLower() == "date" 
+                dbContext.UserPageFilters.RemoveRange(dbContext.UserPageFilters.Where(x => x.UserId == userId && x.PageField.PageId == page.Id && x.PageField.Field.DisplayMode.ToLower() == "date" 
                     && !analysisFilterTables.Contains(x.PageField.Field.TableName) && x.PageField.Field.TableName != qaqcBatchFilterTable
                     && !collectionGroupFilterTables.Contains(x.PageField.Field.TableName) && !dateFilters.Contains(x.PageField.Field.FieldName.ToLower())).ToList());
 
@@ -136,7 +136,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.PageSettings
                     // This check reads rows already saved, so a field the user already has is not
                     // added a second time. Requested field names that do not belong to this page
                     // are skipped.
-                    if (pageField != null && !dbContext.UserPageFilters.Any(x => x.UserId == userId && x.PageField.Field.FieldName.ToLower() == item))
+                    if (pageField != null && !dbContext.UserPageFilters.Any(x => x.UserId == userId && x.PageField.PageId == page.Id && x.PageField.Field.FieldName.ToLower() == item))
                     {
                         itemsToAdd.Add(new UserPageFilter { PageFieldId = pageField.Id, UserId = userId, CreatedOn = DateTime.UtcNow });
                     }
@@ -150,7 +150,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.PageSettings
                 var fieldFilters = model.SampleFieldFilters.Select(x => x.FieldId.ToLower()).ToArray();
 
                 // The sample field group is every other display mode outside those tables.
-                dbContext.UserPageFilters.RemoveRange(dbContext.UserPageFilters.Where(x => x.UserId == userId && x.PageField.Field.DisplayMode.ToLower() != "date" 
+                dbContext.UserPageFilters.RemoveRange(dbContext.UserPageFilters.Where(x => x.UserId == userId && x.PageField.PageId == page.Id && x.PageField.Field.DisplayMode.ToLower() != "date" 
                     && !analysisFilterTables.Contains(x.PageField.Field.TableName) && x.PageField.Field.TableName != qaqcBatchFilterTable
                     && !collectionGroupFilterTables.Contains(x.PageField.Field.TableName) && !fieldFilters.Contains(x.PageField.Field.FieldName.ToLower())).ToList());
 
@@ -160,7 +160,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.PageSettings
                 {
                     var pageField = pageFields.FirstOrDefault(x => x.FieldName.ToLower() == item);
 
-                    if (pageField != null && !dbContext.UserPageFilters.Any(x => x.UserId == userId && x.PageField.Field.FieldName.ToLower() == item))
+                    if (pageField != null && !dbContext.UserPageFilters.Any(x => x.UserId == userId && x.PageField.PageId == page.Id && x.PageField.Field.FieldName.ToLower() == item))
                     {
                         itemsToAdd.Add(new UserPageFilter { PageFieldId = pageField.Id, UserId = userId, CreatedOn = DateTime.UtcNow });
                     }
@@ -175,7 +175,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.PageSettings
 
                 // Analysis date fields are any display mode ending in "date" in the ANALYSIS or
                 // RESULT tables. This matches more than the exact "date" used for sample dates.
-                dbContext.UserPageFilters.RemoveRange(dbContext.UserPageFilters.Where(x => x.UserId == userId && x.PageField.Field.DisplayMode.EndsWith("date") 
+                dbContext.UserPageFilters.RemoveRange(dbContext.UserPageFilters.Where(x => x.UserId == userId && x.PageField.PageId == page.Id && x.PageField.Field.DisplayMode.EndsWith("date") 
                     && analysisFilterTables.Contains(x.PageField.Field.TableName) && !dateFilters.Contains(x.PageField.Field.FieldName.ToLower())).ToList());
 
                 var itemsToAdd = new List<UserPageFilter>();
@@ -184,7 +184,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.PageSettings
                 {
                     var pageField = pageFields.FirstOrDefault(x => x.FieldName.ToLower() == item);
 
-                    if (pageField != null && !dbContext.UserPageFilters.Any(x => x.UserId == userId && x.PageField.Field.FieldName.ToLower() == item))
+                    if (pageField != null && !dbContext.UserPageFilters.Any(x => x.UserId == userId && x.PageField.PageId == page.Id && x.PageField.Field.FieldName.ToLower() == item))
                     {
                         itemsToAdd.Add(new UserPageFilter { PageFieldId = pageField.Id, UserId = userId, CreatedOn = DateTime.UtcNow });
                     }
@@ -199,7 +199,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.PageSettings
 
                 // Analysis field filters are the ANALYSIS or RESULT fields whose display mode does
                 // not end in "date".
-                dbContext.UserPageFilters.RemoveRange(dbContext.UserPageFilters.Where(x => x.UserId == userId && !x.PageField.Field.DisplayMode.EndsWith("date")
+                dbContext.UserPageFilters.RemoveRange(dbContext.UserPageFilters.Where(x => x.UserId == userId && x.PageField.PageId == page.Id && !x.PageField.Field.DisplayMode.EndsWith("date")
                     && analysisFilterTables.Contains(x.PageField.Field.TableName) && !fieldFilters.Contains(x.PageField.Field.FieldName.ToLower())).ToList());
 
                 var itemsToAdd = new List<UserPageFilter>();
@@ -208,7 +208,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.PageSettings
                 {
                     var pageField = pageFields.FirstOrDefault(x => x.FieldName.ToLower() == item);
 
-                    if (pageField != null && !dbContext.UserPageFilters.Any(x => x.UserId == userId && x.PageField.Field.FieldName.ToLower() == item))
+                    if (pageField != null && !dbContext.UserPageFilters.Any(x => x.UserId == userId && x.PageField.PageId == page.Id && x.PageField.Field.FieldName.ToLower() == item))
                     {
                         itemsToAdd.Add(new UserPageFilter { PageFieldId = pageField.Id, UserId = userId, CreatedOn = DateTime.UtcNow });
                     }
@@ -222,7 +222,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.PageSettings
                 var fieldFilters = model.QaQcBatchFieldFilters.Select(x => x.FieldId.ToLower()).ToArray();
 
                 // The QA/QC batch group is defined only by its table, whatever the display mode.
-                dbContext.UserPageFilters.RemoveRange(dbContext.UserPageFilters.Where(x => x.UserId == userId && x.PageField.Field.TableName == qaqcBatchFilterTable
+                dbContext.UserPageFilters.RemoveRange(dbContext.UserPageFilters.Where(x => x.UserId == userId && x.PageField.PageId == page.Id && x.PageField.Field.TableName == qaqcBatchFilterTable
                     && !fieldFilters.Contains(x.PageField.Field.FieldName.ToLower())).ToList());
 
                 var itemsToAdd = new List<UserPageFilter>();
@@ -231,7 +231,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.PageSettings
                 {
                     var pageField = pageFields.FirstOrDefault(x => x.FieldName.ToLower() == item);
 
-                    if (pageField != null && !dbContext.UserPageFilters.Any(x => x.UserId == userId && x.PageField.Field.FieldName.ToLower() == item))
+                    if (pageField != null && !dbContext.UserPageFilters.Any(x => x.UserId == userId && x.PageField.PageId == page.Id && x.PageField.Field.FieldName.ToLower() == item))
                     {
                         itemsToAdd.Add(new UserPageFilter { PageFieldId = pageField.Id, UserId = userId, CreatedOn = DateTime.UtcNow });
                     }
@@ -246,7 +246,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.PageSettings
 
                 // The collection-group group is defined by its two tables, whatever the display
                 // mode.
-                dbContext.UserPageFilters.RemoveRange(dbContext.UserPageFilters.Where(x => x.UserId == userId && collectionGroupFilterTables.Contains(x.PageField.Field.TableName) 
+                dbContext.UserPageFilters.RemoveRange(dbContext.UserPageFilters.Where(x => x.UserId == userId && x.PageField.PageId == page.Id && collectionGroupFilterTables.Contains(x.PageField.Field.TableName) 
                     && !fieldFilters.Contains(x.PageField.Field.FieldName.ToLower())).ToList());
 
                 var itemsToAdd = new List<UserPageFilter>();
@@ -255,7 +255,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.PageSettings
                 {
                     var pageField = pageFields.FirstOrDefault(x => x.FieldName.ToLower() == item);
 
-                    if (pageField != null && !dbContext.UserPageFilters.Any(x => x.UserId == userId && x.PageField.Field.FieldName.ToLower() == item))
+                    if (pageField != null && !dbContext.UserPageFilters.Any(x => x.UserId == userId && x.PageField.PageId == page.Id && x.PageField.Field.FieldName.ToLower() == item))
                     {
                         itemsToAdd.Add(new UserPageFilter { PageFieldId = pageField.Id, UserId = userId, CreatedOn = DateTime.UtcNow });
                     }
