@@ -182,7 +182,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.PageSettings
             string pageName = page.GetTitle();
             // A null userId matches only rows whose UserId is null and never touches other users.
             var entities = await dbContext.UserPageFields.Include(x => x.PageField.Page)
-                .Where(ps => ps.PageField.Page.Name.Equals(pageName, System.StringComparison.OrdinalIgnoreCase)
+                .Where(ps => ps.PageField.Page.Name.ToLower() == pageName.ToLower()
                 && ps.UserId == userId).ToArrayAsync();
 
             if (entities.Any())
