@@ -66,7 +66,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories
 		{
 			using (var dbContext = ContextFactory.GetContext(ApplicationContext.ConnectionInfo))
 			{
-				var entity = await dbContext.SaRecords.FirstOrDefaultAsync();
+				var entity = await dbContext.SaRecords.FirstOrDefaultAsync(r => r.Id == model.Id);
 				if (entity != null)
 				{
 					SARecordConverter.PopulateEntity(model, entity);
