@@ -34,7 +34,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories
                 {
                     await dbContext.SaveChangesAsync();
                 }
-                catch { }
+                catch { throw; }
                 return SettingConverter.ToModel(entity);
             }
         }
