@@ -54,6 +54,12 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.Upload
                     dbContext.SampleImages.Remove(sampleImage);
                 }
 
+                var upload = await dbContext.Uploads.FirstOrDefaultAsync(u => u.Id == id);
+                if (upload != null)
+                {
+                    dbContext.Uploads.Remove(upload);
+                }
+
                 // A single SaveChangesAsync writes the unlink and the image removal together, so
                 // EF applies both in one transaction.
                 await dbContext.SaveChangesAsync();
@@ -77,6 +83,9 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.Upload
                 {
                     dbContext.SampleImages.Remove(image);
                 }
+
+                var uploads = await dbContext.Uploads.Where(u => ids.Contains(u.Id)).ToListAsync();
+                dbContext.Uploads.RemoveRange(uploads);
 
                 await dbContext.SaveChangesAsync();
             }
