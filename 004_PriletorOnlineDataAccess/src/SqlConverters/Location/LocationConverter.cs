@@ -28,7 +28,7 @@ namespace Priletor.Online.DataAccess.SqlConverters.Location
                     Description = entity.Description,
                     Longitude = entity.Longitude,
                     Latitude = entity.Latitude,
-                    ParentLocation = depth > 0 ? entity.Parent.ToModel(1) : null,
+                    ParentLocation = depth > 0 ? entity.Parent.ToModel(depth - 1) : null,
                     LocationImages = entity.LocationUploads?.Select(li => li.ToModel()).OrderByDescending(x => x.OrderNumber)
                         .ThenBy(x => x.CreatedOn).ToList(),
                     MainImageLink = entity.LocationUploads?.FirstOrDefault(x => x.OrderNumber == 1)?.Upload?.Path,
