@@ -66,7 +66,7 @@ namespace Priletor.Online.DataAccess.SqlConverters.Mixtures
         }
 
         /// <summary>
-        /// Sets the same fields as PopulateEntity, including Updated rather than Created fields;
+        /// Sets the same fields as PopulateEntity, plus the Created fields;
         /// the owning template id is left to the caller.
         /// </summary>
         public static MixTemplComp PopulateNewEntity(this MixtureTemplateComponentModel model, MixTemplComp entity)
@@ -81,6 +81,8 @@ namespace Priletor.Online.DataAccess.SqlConverters.Mixtures
                 entity.Amount = model.Amount;
                 entity.UpdatedOn = model.UpdatedOn;
                 entity.UpdatedBy = model.UpdatedBy;
+                entity.CreatedOn = model.CreatedOn;
+                entity.CreatedBy = model.CreatedBy;
             }
 
             return entity;
