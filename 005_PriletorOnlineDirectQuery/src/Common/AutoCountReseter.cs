@@ -46,9 +46,9 @@ namespace Priletor.Online.DirectQuery.Common
             var sequenceGetNextValueQuery = $"SELECT SEQ_{tableName}.NEXTVAL FROM DUAL";
 
             // Reading NEXTVAL advances the sequence. With a value of 50, the increment below
-            // becomes -48, so the next read returns 2.
+            // becomes -49, so the next read returns 1.
             decimal currentValue = connection.QueryFirst(sequenceGetNextValueQuery).NEXTVAL;
-            var incValue = -(currentValue - 2);
+            var incValue = -(currentValue - 1);
             connection.Execute(string.Format(sequenceSetIncrementQuery, incValue));
             // This read applies the negative step. Its value is only needed for its side effect.
             currentValue = connection.QueryFirst(sequenceGetNextValueQuery).NEXTVAL;
