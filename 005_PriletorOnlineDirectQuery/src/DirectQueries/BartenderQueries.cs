@@ -176,9 +176,8 @@ namespace Priletor.Online.DirectQuery.DirectQueries
             samp.GetField("INVADD4", "BAD4").Select();
             samp.GetField("INVADD5", "BAD5").Select();
             var comm = builder.AddSource(QJoin.Left, "LABOBJCOMMENTS", "loc", "s.SAMPNO = loc.OBJID AND loc.OBJTYPE = 'SAMPLE' AND loc.COMMENTNUMB = 1");
-            // This field is requested but never selected, so the comment text is not in the
-            // output.
-            comm.GetField("COMMENTTEXT");
+            // The first sample comment is selected so labels can show the comment text.
+            comm.GetField("COMMENTTEXT").Select();
             var userfields = builder.AddSource(QJoin.Left, "SUSERFLDS", "uf", "s.SAMPNO = uf.SAMPNO");
             // User fields are aliased USR1, USR2 and so on in the order given, so label templates
             // depend on the caller's order, not on the column names.
