@@ -81,8 +81,8 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                 else
                 {
                     // On SQL Server the extension is taken from the reversed string; a reference
-                    // with no '.' gives a LEFT length of -1, which raises an error.
-                    sql += " AND (SELECT ',' + Extensions + ',' FROM CIM_UploadTypes WHERE Name = 'Image') LIKE '%,' + REVERSE(LEFT(REVERSE(REFERENCE), CHARINDEX('.', REVERSE(REFERENCE)) - 1)) + ',%'";
+                    // with no '.' gives an empty extension, as on Oracle, and so never matches.
+                    sql += " AND (SELECT ',' + Extensions + ',' FROM CIM_UploadTypes WHERE Name = 'Image') LIKE '%,' + ISNULL(REVERSE(LEFT(REVERSE(REFERENCE), NULLIF(CHARINDEX('.', REVERSE(REFERENCE)), 0) - 1)), '') + ',%'";
                 }
 
                 if (!images)
