@@ -315,7 +315,7 @@ WHERE
                         {
                             // Stored flags come back as numbers, so any value other than "0"
                             // becomes true. Both "1" and "-1" therefore map to true.
-                            result_i[LocationMapping.Map[field][mapDirection]] = result_i[LocationMapping.Map[field][mapDirection]].ToString() is string flagValue ? flagValue != "0" : (bool?)null;
+                            result_i[LocationMapping.Map[field][mapDirection]] = result_i[LocationMapping.Map[field][mapDirection]]?.ToString() is string flagValue ? flagValue != "0" : (bool?)null;
                         }
                     }
                     //Timezone conversion
