@@ -523,7 +523,7 @@ WHERE
         public async Task<IEnumerable<string>> GetSpecifiedPickListAsync(string pickListName) {
 			using (var connection = connectionFactory.GetConnection(applicationContext.ConnectionInfo)) {
 
-				var sql = @"SELECT PLITEM FROM PICKLISTS WHERE PLNAME = @plName";
+				var sql = @"SELECT PLITEM FROM PICKLISTS WHERE PLNAME = @plName AND PLITEMNO <> 0";
 				sql = applicationContext.ConnectionInfo.IsOracle ? sql.ConvertToOracle() : sql;
 
 				connection.Open();
