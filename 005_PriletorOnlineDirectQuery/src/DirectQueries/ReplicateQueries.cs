@@ -3,6 +3,7 @@ using Priletor.Online.Common.Utils;
 using Priletor.Online.DirectQuery.Converters;
 using Priletor.Online.DirectQuery.DirectQueries.Abstract;
 using Priletor.Online.Models;
+using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.OleDb;
@@ -265,7 +266,7 @@ ORDER BY PriorNum";
                                 rawModel.Configuration.Length).Value = rawModel.Configuration;
                             command.Parameters.Add("@MODUSER",
                                 OleDbType.VarChar,
-                                model.ModifiedBy?.Length ?? 256).Value = model.ModifiedBy;
+                                model.ModifiedBy?.Length ?? 256).Value = (object)model.ModifiedBy ?? DBNull.Value;
                             command.Parameters.Add("@HSEC", OleDbType.Integer).Value = model.Hsec;
                             command.Parameters.Add("@SAMPNO", OleDbType.VarChar, model.SampleId.Length).Value =
                                 model.SampleId;
@@ -293,8 +294,8 @@ ORDER BY PriorNum";
                             command.Parameters.Add("@CREATED_BY", OleDbType.VarChar, model.CreatedBy.Length).Value =
                                 model.CreatedBy;
                             command.Parameters.Add("@CREATED_DATE", OleDbType.Date).Value = model.CreatedDate;
-                            command.Parameters.Add("@MODUSER", OleDbType.VarChar, model.ModifiedBy.Length).Value =
-                                model.ModifiedBy;
+                            command.Parameters.Add("@MODUSER", OleDbType.VarChar, model.ModifiedBy?.Length ?? 256).Value =
+                                (object)model.ModifiedBy ?? DBNull.Value;
                             command.Parameters.Add("@HSEC", OleDbType.Integer).Value = model.Hsec;
                             await command.ExecuteNonQueryAsync();
                         }
