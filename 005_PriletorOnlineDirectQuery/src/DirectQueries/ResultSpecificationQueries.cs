@@ -295,6 +295,7 @@ FROM
                 UNION
                 SELECT COALESCE(NULLIF(ANLUNIT, ''), AUNIT) FROM ANALYTES analytes JOIN ANL_LIST anllst ON anllst.ACODE = analytes.ACODE WHERE anllst.ACODE = a.ACODE AND ANLNAME = a.ANAME
             ) t
+            {(IsOracle ? "WHERE ROWNUM = 1" : string.Empty)}
         ) Unit,
         (SELECT {(IsOracle ? string.Empty : "TOP(1)")} MethodReference
             FROM 
@@ -733,10 +734,10 @@ LEFT JOIN
                 result.AppendLine($"SELECT 0, { sampleIdParam }, { analysisCodeParam }, ANLNAME, 'MEAN_AVG', 0 FROM ANALYTES WHERE ACODE = { analysisCodeParam } AND ANLNAME NOT IN ({predefinedAnalytes.Aggregate((x, y) => $"{ x }, { y }")}) UNION ALL");
             }
             // Drops the trailing " UNION ALL" and line break left by the last appended line, which
-            // is 10 characters plus Environment.NewLine on Windows, so 12 in total. If the query
-            // format, the AppendLine call or the line ending changes, this count must change too,
-            // or the SQL will be cut mid-token or keep a dangling UNION ALL.
-            result.Length -= 12;
+            // is 10 characters plus Environment.NewLine. If the query format or the AppendLine
+            // call changes, this count must change too, or the SQL will be cut mid-token or keep
+            // a dangling UNION ALL.
+            result.Length -= 10 + Environment.NewLine.Length;
             return specificationsByResultsKeys.Replace("[ResultsKeysUnionPlaceHolder]", result.ToString());
         }
     }
