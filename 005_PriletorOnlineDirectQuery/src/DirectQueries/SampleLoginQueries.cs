@@ -398,7 +398,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
             // Samples with several analyses can show up under more than one key, and the same
             // sample repeats in a key once per matching row. Example: rows (S1,A), (S2,A), (S1,B)
             // give {A:[S1,S2], B:[S1]}.
-            foreach (var gr in (await connection.QueryAsync<(string sampleId, string groupCode)>(_applicationContext.ConnectionInfo.IsOracle ? query.ConvertToOracle() : query, sqlParameters)).ToList().GroupBy(x => x.groupCode))
+            foreach (var gr in (await connection.QueryAsync<(string sampleId, string groupCode)>(_applicationContext.ConnectionInfo.IsOracle ? query.ConvertToOracle() : query, sqlParameters)).ToList().GroupBy(x => x.groupCode ?? string.Empty))
             {
                 // Add throws on a duplicate key, but GroupBy yields each key once, so that cannot
                 // happen here.
