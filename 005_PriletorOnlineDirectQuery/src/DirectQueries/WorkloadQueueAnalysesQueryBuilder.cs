@@ -61,7 +61,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
 			// leading separator with STUFF.
 			_qaQcBatchIdSQL = IsOracle
 				? "(SELECT LISTAGG(b.BATNAME, ', ') WITHIN GROUP (ORDER BY b.BATNAME) AS qAQcBatchId FROM (SELECT BSAMPNO, BATNAME, ROW_NUMBER() OVER (PARTITION BY BSAMPNO ORDER BY BATNAME) AS RN FROM BATSAMPS) b WHERE b.BSAMPNO = s.SAMPNO GROUP BY b.BSAMPNO)"
-				: @"STUFF((SELECT ', '+ BATNAMEDS from (SELECT DISTINCT (BATHEAD.BATNAME) as BATNAMEDS FROM BATHEAD, BATSAMPS WHERE BATSAMPS.BSAMPNO = s.SAMPNO AND BATTEST = a.ACODE AND BATHEAD.BATNAME = BATSAMPS.BATNAME) a FOR XML PATH('')), 1, 1, N'')";
+				: @"STUFF((SELECT ', '+ BATNAMEDS from (SELECT DISTINCT (BATHEAD.BATNAME) as BATNAMEDS FROM BATHEAD, BATSAMPS WHERE BATSAMPS.BSAMPNO = s.SAMPNO AND BATTEST = a.ACODE AND BATHEAD.BATNAME = BATSAMPS.BATNAME) a FOR XML PATH('')), 1, 2, N'')";
 		}
 
 		/// <summary>
@@ -277,8 +277,8 @@ WHERE
 			// hour offset), so the dueStatus CASE compares dates directly instead of doing date
 			// arithmetic in SQL.
 			DynamicParameters.Add("Now", DateTime.UtcNow);
-			DynamicParameters.Add("DueWarnHours", DateTime.UtcNow.AddHours(_additionalFilter.DueWarnHours));
-			DynamicParameters.Add("DueHours", DateTime.UtcNow.AddHours(_additionalFilter.DueHours));
+			DynamicParameters.Add("DueWarnHours", DateTime.UtcNow.AddHours(_additionalFilter?.DueWarnHours ?? 0));
+			DynamicParameters.Add("DueHours", DateTime.UtcNow.AddHours(_additionalFilter?.DueHours ?? 0));
 			// Branch order matters: Far is tested first, so any date at or after now +
 			// DueWarnHours is Far. Overdue comes next, then Due, then Warning. With DueHours 24
 			// and DueWarnHours 48, a date 10 h ahead is Due, 30 h ahead is Warning, 50 h ahead is
@@ -481,7 +481,6 @@ WHERE
 									continue;
 								case DisplayMode.Lookup:
 									var items = value as IEnumerable<object>;
-									if (items == null) continue;
 									if (items == null || !items.Any()) items = new string[] {value.ToString()};
 									innerBuilder.GetFilter().AddIn(f, items);
 									continue;
@@ -555,9 +554,10 @@ WHERE
 						innerBuilder.GetFilter().AddExpression(dsql);
 						break;
 					case DueStatusEnum.DueWarnHours:
+						var dueHoursParam = innerBuilder.GetFilter().AddParameterValue("dueHoursCount", _additionalFilter.DueHours);
 						string vsql = IsOracle
-							? $"(extract(hour from {_overAllDueDateSQL} - {now}) + 24 * extract(day from {_overAllDueDateSQL} - {now})) < {_additionalFilter.DueWarnHours} and {now} < {_overAllDueDateSQL}"
-							: $"DATEDIFF(hour, {now}, {_overAllDueDateSQL}) < {_additionalFilter.DueWarnHours} AND {now} < {_overAllDueDateSQL}";
+							? $"(extract(hour from {_overAllDueDateSQL} - {now}) + 24 * extract(day from {_overAllDueDateSQL} - {now})) < {_additionalFilter.DueWarnHours} and (extract(hour from {_overAllDueDateSQL} - {now}) + 24 * extract(day from {_overAllDueDateSQL} - {now})) >= {dueHoursParam} and {now} < {_overAllDueDateSQL}"
+							: $"DATEDIFF(hour, {now}, {_overAllDueDateSQL}) < {_additionalFilter.DueWarnHours} AND DATEDIFF(hour, {now}, {_overAllDueDateSQL}) >= {dueHoursParam} AND {now} < {_overAllDueDateSQL}";
 						innerBuilder.GetFilter().AddExpression(vsql);
 						break;
 					case DueStatusEnum.MoreDueWarnHours:
