@@ -121,9 +121,10 @@ namespace Priletor.Online.DirectQuery.DirectQueries
 
             // The violation filter compares the same CASE expression used for the hasViolations
             // column, because a select alias cannot be referenced in the WHERE of the same query.
-            if (_filterContext?.Keys.Contains("hasViolations") == true)
+            if (_filterContext?.Keys.Contains("hasViolations") == true && _filterContext["hasViolations"] != null)
             {
-                var paramName = innerBuilder.GetFilter().AddParameterValue("violation", _filterContext["hasViolations"].ToString());
+                var violationValue = _filterContext["hasViolations"].ToString();
+                var paramName = innerBuilder.GetFilter().AddParameterValue("violation", IsOracle ? violationValue.ToLowerInvariant() : violationValue);
                 innerBuilder.GetFilter().AddExpression(_violationSQLFilter + " = " + paramName);
             }
 
