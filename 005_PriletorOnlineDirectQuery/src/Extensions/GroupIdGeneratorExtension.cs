@@ -19,11 +19,11 @@ namespace Priletor.Online.DirectQuery.Extensions
         private readonly IGroupMembersQueries _groupMembersQueries;
 
         /// <summary>
-        /// Only ids made of the characters 0-9 and A-F are read as numbers, so other ids cannot
+        /// Only ids made of the digits 0-9 are read as numbers, so other ids cannot
         /// fail TO_NUMBER.
         /// </summary>
-        private string MaximizedOracleSql = @"select MAX(Maksimum) as Maksimized from (SELECT MAX(TO_NUMBER (grpId)) as Maksimum from GROUPHEADER where REGEXP_LIKE(grpId, '^[0-9A-F]*$')
-union SELECT MAX(TO_NUMBER (grpId)) as Maksimum  from GROUPMEMBERS where REGEXP_LIKE(grpId, '^[0-9A-F]*$'))";
+        private string MaximizedOracleSql = @"select MAX(Maksimum) as Maksimized from (SELECT MAX(TO_NUMBER (grpId)) as Maksimum from GROUPHEADER where REGEXP_LIKE(grpId, '^[0-9]+$')
+union SELECT MAX(TO_NUMBER (grpId)) as Maksimum  from GROUPMEMBERS where REGEXP_LIKE(grpId, '^[0-9]+$'))";
 
         public GroupIdGeneratorExtension(ISystemManagerQueries managerQueries, IConnectionFactory connectionFactory, IApplicationContext applicationContext, IGroupMembersQueries groupMembersQueries)
         {
