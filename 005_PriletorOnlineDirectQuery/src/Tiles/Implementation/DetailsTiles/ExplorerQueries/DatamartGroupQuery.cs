@@ -271,6 +271,7 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
                 collectionGroupCollectedSamples = collectionGroupSamplesSource.GetField("CollectedCount", ExplorerCustomField.CollectionGroupCollectedSamples.GetTitle(), false).Select().Group();
                 collectionGroupNotCollectedSamples = collectionGroupSamplesSource.GetField("NotCollectedCount", ExplorerCustomField.CollectionGroupNotCollectedSamples.GetTitle(), false).Select().Group();
                 collectionGroupStatus = collectionGroupSamplesSource.GetField("CollectionGroupStatus", ExplorerCustomField.CollectionGroupStatus.GetTitle(), false).Select().Group();
+                collectionGroupLogBatch = source.GetField(ExplorerCustomField.LogBatch.GetTitle());
 
                 foreach (var item in new[]
                          {
@@ -319,8 +320,8 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
                             case FilterCollectionGroupStatus:
                                 field = collectionGroupStatus;
                                 break;
-                            // collectionGroupLogBatch is never set in this method, so this case
-                            // hands a null field to AddFilter.
+                            // collectionGroupLogBatch filters on the log batch of the samples
+                            // before they are grouped.
                             case FilterCollectionGroupLogBatch:
                                 field = collectionGroupLogBatch;
                                 break;
