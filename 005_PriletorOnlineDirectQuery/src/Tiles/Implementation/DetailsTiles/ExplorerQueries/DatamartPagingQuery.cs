@@ -53,9 +53,13 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
         /// <inheritdoc />
         public override string ToString()
         {
-            // The query is built on each call, so calling ToString twice adds the sources, selects
-            // and sorts a second time.
-            GenerateQuery();
+            // The query is built on the first call only, so later calls do not add the sources,
+            // selects, sorts and paging wrappers again.
+            if (!isQueryGenerated)
+            {
+                GenerateQuery();
+                isQueryGenerated = true;
+            }
 
             return base.ToString();
         }
@@ -157,6 +161,7 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
         private readonly bool skipOwnerships;
         private readonly DynamicParameters dynamicParameters;
         private readonly bool isOracle;
+        private bool isQueryGenerated;
         #endregion
 
         #endregion
