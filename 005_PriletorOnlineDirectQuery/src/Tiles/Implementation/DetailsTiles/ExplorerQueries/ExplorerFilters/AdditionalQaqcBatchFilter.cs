@@ -42,18 +42,25 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
                 IEnumerable<string> notNullFilterValues = filterValues.Where(v => !string.IsNullOrEmpty(v));
                 // A null or empty entry means samples with no batch were asked for.
                 bool nullValueIncluded = filterValues.Count() != notNullFilterValues.Count();
-                // With both kinds of entry, the two conditions are joined by AND, so a sample must
-                // be in a listed batch and also in no batch.
+                // With both kinds of entry, the two conditions are joined by OR, so a sample must
+                // be in a listed batch or in no batch.
+                string batchExpression = null;
                 if (notNullFilterValues.Any())
                 {
                     string batchesParamName = QueryUtils.Param(DynamicParameters, additionalFilterKey, notNullFilterValues, IsOracle);
-                    AddExpression($"EXISTS(SELECT 1 FROM BATSAMPS bs INNER JOIN BATHEAD bh ON bs.BATNAME = bh.BATNAME WHERE bs.BSAMPNO = {mainTableAlias}.SAMPNO AND bs.BATNAME IN {batchesParamName})");
+                    batchExpression = $"EXISTS(SELECT 1 FROM BATSAMPS bs INNER JOIN BATHEAD bh ON bs.BATNAME = bh.BATNAME WHERE bs.BSAMPNO = {mainTableAlias}.SAMPNO AND bs.BATNAME IN {batchesParamName})";
                 }
 
                 if (nullValueIncluded)
                 {
                     // This matches samples with no batch row joined to BATHEAD.
-                    AddExpression($"NOT EXISTS(SELECT 1 FROM BATSAMPS bs INNER JOIN BATHEAD bh ON bs.BATNAME = bh.BATNAME WHERE bs.BSAMPNO = {mainTableAlias}.SAMPNO)");
+                    string noBatchExpression = $"NOT EXISTS(SELECT 1 FROM BATSAMPS bs INNER JOIN BATHEAD bh ON bs.BATNAME = bh.BATNAME WHERE bs.BSAMPNO = {mainTableAlias}.SAMPNO)";
+                    batchExpression = batchExpression == null ? noBatchExpression : $"({batchExpression} OR {noBatchExpression})";
+                }
+
+                if (batchExpression != null)
+                {
+                    AddExpression(batchExpression);
                 }
             }
         }
