@@ -40,18 +40,25 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
                 NullFilterable<string> filterModel = JsonConvert.DeserializeObject<NullFilterable<string>>(filterValueJson);
                 if (filterModel != null)
                 {
+                    string batchExpression = null;
                     if (!string.IsNullOrEmpty(filterModel.Value))
                     {
                         string paramName = QueryUtils.GetVacantParamName(DynamicParameters, key, filterModel.Value, IsOracle);
                         // Matches batch names that start with the value, compared in upper case.
-                        AddExpression($"EXISTS(SELECT 1 FROM BATSAMPS bs INNER JOIN BATHEAD bh ON bs.BATNAME = bh.BATNAME WHERE bs.BSAMPNO = {mainTableAlias}.SAMPNO AND {QueryUtils.Like(DynamicParameters, paramName, "bs.BATNAME", filterModel.Value, IsOracle, startsOnly: true, toUpper: true)})");
+                        batchExpression = $"EXISTS(SELECT 1 FROM BATSAMPS bs INNER JOIN BATHEAD bh ON bs.BATNAME = bh.BATNAME WHERE bs.BSAMPNO = {mainTableAlias}.SAMPNO AND {QueryUtils.Like(DynamicParameters, paramName, "bs.BATNAME", filterModel.Value, IsOracle, startsOnly: true, toUpper: true)})";
                     }
 
-                    // IsNull adds a no-batch condition joined by AND, so with a value as well, the
-                    // two conditions cannot both hold.
+                    // IsNull adds a no-batch condition, joined by OR with the value condition when
+                    // both are set.
                     if (filterModel.IsNull)
                     {
-                        AddExpression($"NOT EXISTS(SELECT 1 FROM BATSAMPS bs INNER JOIN BATHEAD bh ON bs.BATNAME = bh.BATNAME WHERE bs.BSAMPNO = {mainTableAlias}.SAMPNO)");
+                        string nullExpression = $"NOT EXISTS(SELECT 1 FROM BATSAMPS bs INNER JOIN BATHEAD bh ON bs.BATNAME = bh.BATNAME WHERE bs.BSAMPNO = {mainTableAlias}.SAMPNO)";
+                        batchExpression = batchExpression == null ? nullExpression : $"({batchExpression} OR {nullExpression})";
+                    }
+
+                    if (batchExpression != null)
+                    {
+                        AddExpression(batchExpression);
                     }
                 }
             }
