@@ -16,7 +16,7 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
         private readonly QField Field;
         private readonly IEnumerable<string> Groups;
 
-        public OwnerGroupsFilter(QField field, IEnumerable<string> groups, DynamicParameters dynamicParameters, bool isOracle) : base(dynamicParameters, isOracle, QJumper.And)
+        public OwnerGroupsFilter(QField field, IEnumerable<string> groups, DynamicParameters dynamicParameters, bool isOracle) : base(dynamicParameters, isOracle, QJumper.Or)
         {
             Field = field;
             Groups = groups;
@@ -32,7 +32,7 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
         private void PrepareFilter()
         {
             // Null or empty group names are kept apart; if any are present, IS NULL is added as an
-            // extra condition joined by AND.
+            // extra condition joined by OR.
             IEnumerable<string> notEmptyGroups = Groups.Where(g => !string.IsNullOrEmpty(g));
             if (notEmptyGroups.Count() > 0)
             {
