@@ -42,8 +42,8 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.SummaryTiles
             ConnectionFactory = connectionFactory;
 
             // This is a global Dapper setting for the whole process: every DateTime parameter is
-            // sent as DbType.Date, so the time part is dropped in all queries.
-            SqlMapper.AddTypeMap(typeof(DateTime), DbType.Date);
+            // sent as DbType.DateTime, so the time part is kept in all queries.
+            SqlMapper.AddTypeMap(typeof(DateTime), DbType.DateTime);
         }
 
         protected virtual string GetSql()
