@@ -1,3 +1,5 @@
+using System.Text.RegularExpressions;
+
 namespace Priletor.Online.DirectQuery.Utils
 {
     public static class OwnershipsQGen
@@ -149,14 +151,14 @@ namespace Priletor.Online.DirectQuery.Utils
 
         /// <summary>
         /// Aliases are substituted by plain text replacement, so any "s." or "a." inside other
-        /// identifiers in the template would also be rewritten. Replacing "s." before "a." keeps a
-        /// sample alias ending in "a" from being hit twice.
+        /// identifiers in the template would also be rewritten. Replacing "s." first and matching
+        /// "a." only at a word start keeps a sample alias ending in "a" from being hit twice.
         /// </summary>
         public static string GetSmpOwnSql(string sampleAlias, string analysisAlias, string userIdParamName)
         {
-            return SqlSamplesOwn
-                .Replace("s.", sampleAlias + ".")
-                .Replace("a.", analysisAlias + ".")
+            return Regex.Replace(
+                    SqlSamplesOwn.Replace("s.", sampleAlias + "."),
+                    @"\ba\.", m => analysisAlias + ".")
                 .Replace("@UserId", userIdParamName);
         }
 
