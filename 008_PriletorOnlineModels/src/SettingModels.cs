@@ -145,8 +145,8 @@ namespace Priletor.Online.Models
         public System.Collections.Generic.List<DocReportSettingsConfigOptionModel> EmailSettingsRaw { get; set; }
 
         /// <summary>
-        /// Recomputed on every read, with no caching. Throws if EMAIL_SETTINGS was absent and the
-        /// list is null, because no null check is made before the lookups.
+        /// Recomputed on every read, with no caching. If EMAIL_SETTINGS was absent and the
+        /// list is null, every value is left at its default.
         /// </summary>
         public DocReportEmailSettings EmailSettings 
         {
@@ -156,12 +156,12 @@ namespace Priletor.Online.Models
                 // gives two addresses. Only the first match for each parameter is used.
                 return new DocReportEmailSettings()
                 {
-                    SenderAddress = EmailSettingsRaw.FirstOrDefault(x => x.Parameter == "SMTP_SENDEREMAIL")?.ParameterValue,
-                    CcAddresses = EmailSettingsRaw.FirstOrDefault(x => x.Parameter == "SMTP_CC")?.ParameterValue?.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries),
-                    ToAddresses = EmailSettingsRaw.FirstOrDefault(x => x.Parameter == "SMTP_TO")?.ParameterValue?.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries),
-                    BccAddresses = EmailSettingsRaw.FirstOrDefault(x => x.Parameter == "SMTP_BCC")?.ParameterValue?.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries),
-                    SentOnBehalf = EmailSettingsRaw.FirstOrDefault(x => x.Parameter == "SMTP_SENTONBEHALF")?.ParameterValue,
-                    ReadReceipt = Convert.ToBoolean(EmailSettingsRaw.FirstOrDefault(x => x.Parameter == "SMTP_READRECEIPT")?.ParameterValue, System.Globalization.CultureInfo.InvariantCulture),
+                    SenderAddress = EmailSettingsRaw?.FirstOrDefault(x => x.Parameter == "SMTP_SENDEREMAIL")?.ParameterValue,
+                    CcAddresses = EmailSettingsRaw?.FirstOrDefault(x => x.Parameter == "SMTP_CC")?.ParameterValue?.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries),
+                    ToAddresses = EmailSettingsRaw?.FirstOrDefault(x => x.Parameter == "SMTP_TO")?.ParameterValue?.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries),
+                    BccAddresses = EmailSettingsRaw?.FirstOrDefault(x => x.Parameter == "SMTP_BCC")?.ParameterValue?.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries),
+                    SentOnBehalf = EmailSettingsRaw?.FirstOrDefault(x => x.Parameter == "SMTP_SENTONBEHALF")?.ParameterValue,
+                    ReadReceipt = Convert.ToBoolean(EmailSettingsRaw?.FirstOrDefault(x => x.Parameter == "SMTP_READRECEIPT")?.ParameterValue, System.Globalization.CultureInfo.InvariantCulture),
                 };
             }
         }
