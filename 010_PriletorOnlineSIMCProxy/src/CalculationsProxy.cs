@@ -306,11 +306,14 @@ namespace Priletor.Online.SIMCProxy
 					{
 						for (int k = 0; k < theSIMC.SampGroup.Samps[i].Analyses[j].Analytes.Count; k++)
 						{
+							if (theSIMC.SampGroup.Samps[i].Analyses[j].Analytes[k].Results.Count == 0)
+								continue;
+
 							string strLocCode = theSIMC.SampGroup.Samps[i].LocCode;
 							string strACode = CommonFunctions.FixSingleQuotes4SQL(theSIMC.SampGroup.Samps[i].Analyses[j].AnalysisCode);
 							string strAnlName = theSIMC.SampGroup.Samps[i].Analyses[j].Analytes[k].AnalyteName;
-							// Results[0] is read before the count check below, so an analyte with
-							// no results throws here.
+							// Analytes with no results are skipped above, so Results[0] exists
+							// here.
 							string strResult = theSIMC.SampGroup.Samps[i].Analyses[j].Analytes[k].Results[0].Result;
 
 							Result result1;
@@ -376,8 +379,8 @@ namespace Priletor.Online.SIMCProxy
 							}
 							else
 							{
-								// This branch also resets RModDate, but it still writes
-								// Results[0], which does not exist when the count is zero.
+								// Analytes with no results are skipped at the top of the loop,
+								// so this branch is not reached.
 								theSIMC.SampGroup.Samps[i].Analyses[j].Analytes[k].Results[0].RModDate = SIMC.minDate;
 								theSIMC.SampGroup.Samps[i].Analyses[j].Analytes[k].Results[0].VIOLType = result1ViolType;
 								theSIMC.SampGroup.Samps[i].Analyses[j].Analytes[k].Results[0].VIOLValue = result1ViolValue;
