@@ -417,11 +417,30 @@ namespace LWPlatform
             var del = (AuditTrailRecordFetcher)((System.Runtime.Remoting.Messaging.AsyncResult)ar).AsyncDelegate;
             var asyncOp = (AsyncOperation)ar.AsyncState;
             bool isCancelled;
-            del.EndInvoke(out isCancelled, ar);
+            Exception fetchError = null;
+            try
+            {
+                del.EndInvoke(out isCancelled, ar);
+            }
+            catch (Exception ex)
+            {
+                fetchError = ex;
+            }
             lock (syncLock)
             {
                 isTaskRunning = false;
                 theRecordAsyncContext = null;
+            }
+            if (fetchError != null)
+            {
+                asyncOp.PostOperationCompleted((e) =>
+                {
+                    progressBar1.Visible = false;
+                    progressBar1.Style = ProgressBarStyle.Blocks;
+                    lblProgressMessage.Text = string.Empty;
+                    MessageBox.Show(this, fetchError.Message, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }, null);
+                return;
             }
             // Posts to the synchronization context captured when the operation was created in
             // viewBtn_Click, which runs the completion on the UI thread.
@@ -468,6 +487,11 @@ namespace LWPlatform
             progressBar1.Visible = false;
             lblProgressMessage.Text = string.Empty;
             this.Update();
+            if (e.Error != null)
+            {
+                MessageBox.Show(this, e.Error.Message, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
             for (int i = 0; i < auditRecordGridView.Rows.Count; i++)
             {
                 auditRecordGridView.Rows[i].Cells[1].Style.BackColor = Color.Red;
@@ -504,7 +528,8 @@ namespace LWPlatform
         /// </summary>
         private void bg_DoWork(object sender, DoWorkEventArgs e)
         {
-            dtOriginal = e.Argument as DataTable;
+            var worker = (BackgroundWorker)sender;
+            DataTable dtOriginal = e.Argument as DataTable;
             int rowCount = dtOriginal.Rows.Count;
             var currentChecksumVersion = 0;
             for (int i = 0; i < rowCount; i++)
@@ -528,7 +553,7 @@ namespace LWPlatform
                 // Integer percentage. With 200 rows the last report is 199 * 100 / 200 = 99, so
                 // the bar never gets to 100 here.
                 int percentageComplete = (i * 100) / rowCount;
-                bg.ReportProgress(percentageComplete, invalidRow);
+                worker.ReportProgress(percentageComplete, invalidRow);
             }
         }
 
@@ -725,14 +750,15 @@ namespace LWPlatform
                 }
                 AsyncCallback callback = RunAuditTrailRecordFetcherAsyncCallback;
                 var processFetchRecordDelegate = new AuditTrailRecordFetcher(RunAuditTrailRecordFetcherAsync);
-                // Only one fetch may run at a time; a second click while busy throws. The
+                // Only one fetch may run at a time; a second click while busy shows a message. The
                 // isCancelled passed to BeginInvoke is ignored; the callback reads the real value
                 // through EndInvoke.
                 lock (syncLock)
                 {
                     if (isTaskRunning)
                     {
-                        throw new InvalidOperationException("process is busy");
+                        MessageBox.Show(this, Localize.GetLocalText(0, "process is busy"), this.Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                        return;
                     }
                     var asyncOp = AsyncOperationManager.CreateOperation(null);
                     var recordAsyncContext = new RecordAsyncContext();
@@ -781,7 +807,7 @@ namespace LWPlatform
                     {
                         if (!string.IsNullOrEmpty(cmb5thAndOr.Text))
                         {
-                            strCriteria = "(CHANGEDATETIME BETWEEN " + LogonInfo.QueryDateTime(fromDate, LogonInfo.DatabaseType) + cmb5thAndOr.Text + LogonInfo.QueryDateTime(toDate, LogonInfo.DatabaseType) + ")";
+                            strCriteria = "(CHANGEDATETIME BETWEEN " + LogonInfo.QueryDateTime(fromDate, LogonInfo.DatabaseType) + cmb5thAndOr.Text + LogonInfo.QueryDateTime(toDate.AddDays(1), LogonInfo.DatabaseType) + ")";
                         }
                         else
                         {
@@ -809,8 +835,8 @@ namespace LWPlatform
                 if (LogonInfo.DatabaseType.ToUpperInvariant() == "SQLSERVER")
                 {
                     // The end date is pushed one day later. For example, an end date of the 14th
-                    // gives "<= the 15th at midnight", which takes in the whole of the 14th.
-                    strCriteria = "(CONVERT(DATETIME, CONVERT(varchar(10), CHANGEDATETIME, 101), 101) <= " + LogonInfo.QueryDateTime(toDate.AddDays(1), LogonInfo.DatabaseType) + ")";
+                    // gives "< the 15th at midnight", which takes in the whole of the 14th.
+                    strCriteria = "(CONVERT(DATETIME, CONVERT(varchar(10), CHANGEDATETIME, 101), 101) < " + LogonInfo.QueryDateTime(toDate.AddDays(1), LogonInfo.DatabaseType) + ")";
                 }
                 else if (LogonInfo.DatabaseType.ToUpperInvariant() == "ORACLE")
                 {
