@@ -22,7 +22,6 @@ namespace LWPlatform
             }
             set
             {
-                this.m_sInvoiceDescription = 10;
                 Hashtable htdata = new Hashtable();
                 htdata.Add("InvoiceDescription", value);
 
