@@ -124,6 +124,7 @@ namespace LWPlatform
                     switch (sPropertyDataType)
                     {
                         case DataTypes.CHAR:
+                        case DataTypes.BYTE:
                         case DataTypes.STRING:
                             strSQL = "Insert Into AUDITTRAIL (OBJECTTYPE,OBJECTID,PROPERTYNAME, USERID, CHANGEDATETIME,PROPERTYDATATYPE,OLDVALUETEXT,NEWVALUETEXT,REASON,AUDITTYPE, AdditionalInformation, AUDITCHECKSUM, CHECKSUMVERSION)" +
                                    " Values ('" + FixSingleQuotes4SQL(sObjectType) + "','" + FixSingleQuotes4SQL(sObjectID) + "','" + FixSingleQuotes4SQL(sPropertyName) + "','" + FixSingleQuotes4SQL(sUsrID) +
@@ -135,6 +136,10 @@ namespace LWPlatform
                         case DataTypes.INT:
                         case DataTypes.INT16:
                         case DataTypes.INT32:
+                        case DataTypes.INTEGER:
+                        case DataTypes.DOUBLE:
+                        case DataTypes.LONG:
+                        case DataTypes.SINGLE:
                         case DataTypes.INT64:
                             strSQL = "Insert Into AUDITTRAIL (OBJECTTYPE,OBJECTID, PROPERTYNAME, USERID, CHANGEDATETIME,PROPERTYDATATYPE,OLDVALUENUMBER,NEWVALUENUMBER,REASON,AUDITTYPE,AdditionalInformation, AUDITCHECKSUM, CHECKSUMVERSION)" +
                                    " Values ('" + FixSingleQuotes4SQL(sObjectType) + "','" + FixSingleQuotes4SQL(sObjectID) + "','" + FixSingleQuotes4SQL(sPropertyName) + "','" + FixSingleQuotes4SQL(sUsrID) +
@@ -319,7 +324,7 @@ namespace LWPlatform
                                    " Values ('" + FixSingleQuotes4SQL(sObjectType) + "','" + FixSingleQuotes4SQL(sObjectID) + "','" + FixSingleQuotes4SQL(sPropertyName) + "','" + FixSingleQuotes4SQL(sUsrID) +
                                    "'," + LWAuthenticateUtility.QueryDateTime(DateTime.Now, LogonInfo.DatabaseType) + ",'" + sPropertyDataType + "',?,?,'" +
                                    FixSingleQuotes4SQL(sReason) + "','" + FixSingleQuotes4SQL(sAuditType) + "','" + FixSingleQuotes4SQL(sAddionalInfo) + "','" + FixSingleQuotes4SQL(checksum) + "','" + currentChecksumVersion.ToString() + "')";
-                            myDbtype = DbType.Int64;
+                            myDbtype = DbType.Decimal;
                             break;
                         case DataTypes.DATE:
                         case DataTypes.DATETIME:
@@ -519,7 +524,7 @@ namespace LWPlatform
 
                             strSQL = "Insert Into AUDITTRAIL (OBJECTTYPE,OBJECTID, PROPERTYNAME, USERID, CHANGEDATETIME,PROPERTYDATATYPE,OLDVALUEDATE,NEWVALUEDATE,REASON,AUDITTYPE,AdditionalInformation, AUDITCHECKSUM, CHECKSUMVERSION)" +
                                 " Values ('" + FixSingleQuotes4SQL(sObjectType) + "','" + FixSingleQuotes4SQL(sObjectID) + "','" + FixSingleQuotes4SQL(sPropertyName) + "','" + FixSingleQuotes4SQL(sUsrID) +
-                                "'," + LWAuthenticateUtility.QueryDateTime(DateTime.Now, LogonInfo.DatabaseType) + ",'" + sPropertyDataType + "'," + (originalDateTime == DateTime.MinValue ? "''" : LWAuthenticateUtility.QueryDateTime(originalDateTime, LogonInfo.DatabaseType)) + "," + (newDateTime == DateTime.MinValue ? "''" : LWAuthenticateUtility.QueryDateTime(newDateTime, LogonInfo.DatabaseType)) +
+                                "'," + LWAuthenticateUtility.QueryDateTime(DateTime.Now, LogonInfo.DatabaseType) + ",'" + sPropertyDataType + "'," + (originalDateTime == DateTime.MinValue ? "NULL" : LWAuthenticateUtility.QueryDateTime(originalDateTime, LogonInfo.DatabaseType)) + "," + (newDateTime == DateTime.MinValue ? "NULL" : LWAuthenticateUtility.QueryDateTime(newDateTime, LogonInfo.DatabaseType)) +
                                 ",'" + FixSingleQuotes4SQL(sReason) + "','" + FixSingleQuotes4SQL(sAuditType) + "','" + FixSingleQuotes4SQL(sAddionalInfo) + "','" + FixSingleQuotes4SQL(checksum) + "','" + currentChecksumVersion.ToString() + "')";
 
                             break;
