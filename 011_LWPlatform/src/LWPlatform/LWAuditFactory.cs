@@ -24,9 +24,10 @@ namespace LWPlatform
         private DataSet dsAudit = new DataSet();
 
         /// <summary>
-        /// These flags are instance state shared by every Add overload and are not reset at the
-        /// start of a call. IsMultipleNull and bDialogResult in particular carry over to the next
-        /// call on the same instance.
+        /// These flags are instance state shared by every Add overload and are mostly not reset at
+        /// the start of a call. bDialogResult in particular carries over to the next call on the
+        /// same instance. IsMultipleNull does too, except in the list Add that takes an ObjectID
+        /// and no default reason, which resets it.
         /// </summary>
         private bool IsNull;
         private bool IsAuditTrailRequired;
@@ -105,6 +106,7 @@ namespace LWPlatform
                 this.sObjectType = ObjectType;
                 this.sObjectID = ObjectID;
                 this.CreatePropertyTable();
+                this.IsMultipleNull = false;
 
                 foreach (AuditProperty propertyInfoItem in propertyList)
                 {
@@ -454,7 +456,7 @@ namespace LWPlatform
                 // 2, data type at 3, object id at 5, and an optional object type at 6; index 4 is
                 // not read. ToString on a null cell throws and ends the loop through the outer
                 // catch.
-                for (Int32 i = 0; i < Arr.GetUpperBound(0); i++)
+                for (Int32 i = 0; i <= Arr.GetUpperBound(0); i++)
                 {
                     string sPropName = Arr[i, 0].ToString();
                     string sOldValue = Arr[i, 1].ToString();
@@ -463,17 +465,19 @@ namespace LWPlatform
                     sObjectID = Arr[i, 5].ToString();
                     // A non-empty object type in index 6 replaces the instance's sObjectType. The
                     // replacement stays for the following rows until another row supplies one.
-                    if (Arr.GetLength(1) > 5 && !String.IsNullOrEmpty(Convert.ToString(Arr[i, 6])))
+                    if (Arr.GetLength(1) > 6 && !String.IsNullOrEmpty(Convert.ToString(Arr[i, 6])))
                     {
                         sObjectType = Convert.ToString(Arr[i, 6]);
                     }
                     // The configuration is read again for every row because the object type can
                     // change between rows.
                     CheckConfig(this.sObjectType, ConnectionString);
+                    int rowCount = Property.Rows.Count;
                     AddToTable(sPropName, strPropDataType, sOldValue, sNewValue, bPrompted, bPromptOnce, sReason, UserIntial, ConnectionString);
                     // The ids are stamped after AddToTable because that overload does not set
-                    // ObjectID or ObjectType.
-                    if (Property.Rows.Count > 0)
+                    // ObjectID or ObjectType, and only on a row it added: an unchanged or
+                    // cancelled property adds none.
+                    if (Property.Rows.Count > rowCount)
                     {
                         Property.Rows[Property.Rows.Count - 1]["ObjectID"] = sObjectID;
                         Property.Rows[Property.Rows.Count - 1]["ObjectType"] = sObjectType;
@@ -500,7 +504,7 @@ namespace LWPlatform
                             Property.Rows[i - 1]["Reason"] = sReason;
                             Property.Rows[i - 1]["Audit Type"] = Localize.GetLocalText(0, "Attended");
                             dt.Rows.Add(Property.Rows[i - 1].ItemArray);
-                            LWAudit objLwAudit = new LWAudit(dt, Property.Rows[Property.Rows.Count - 1]["ObjectType"].ToString(),
+                            LWAudit objLwAudit = new LWAudit(dt, Property.Rows[i - 1]["ObjectType"].ToString(),
                                                              UserIntial, Property.Rows[i - 1]["ObjectID"].ToString(), ConnectionString);
                         }
 
@@ -510,6 +514,18 @@ namespace LWPlatform
                     {
                         bDialogResult = false;
                         AuditTrailSuccess = false;
+                    }
+                }
+                else if (bDialogResult)
+                {
+                    DataTable dt = Property.Clone();
+
+                    for (int i = 1; i <= Property.Rows.Count; i++)
+                    {
+                        dt.Clear();
+                        dt.Rows.Add(Property.Rows[i - 1].ItemArray);
+                        LWAudit objLwAudit = new LWAudit(dt, Property.Rows[i - 1]["ObjectType"].ToString(),
+                                                         UserIntial, Property.Rows[i - 1]["ObjectID"].ToString(), ConnectionString);
                     }
                 }
                 if (bDialogResult)
@@ -1178,8 +1194,9 @@ namespace LWPlatform
         /// NEWVALUENUMBER are blanked when they hold the empty marker for the row's
         /// PROPERTYDATATYPE or one of the texts in CheckMaxvalue; for example, an INT row with
         /// "2147483647" shows as blank. Text and date columns are copied unchanged.
-        /// STRCHANGEDATETIME and CHANGEDATETIME must exist and be non-null, because
-        /// Convert.ToDateTime throws on DBNull. The viewer is cleared before the loop and one try
+        /// CHANGEDATETIME must exist and be non-null, because Convert.ToDateTime throws on DBNull;
+        /// STRCHANGEDATETIME must be non-null when present, and without it the date part of
+        /// CHANGEDATETIME is used. The viewer is cleared before the loop and one try
         /// covers all rows, so a bad row stops the rest and keeps the rows already copied.
         /// </summary>
         private void SetMaxtoNull(DataTable dtAuditInfoold)
@@ -1221,7 +1238,7 @@ namespace LWPlatform
                         dtAuditInfoold.Rows[inti]["OBJECTID"].ToString(),
                         dtAuditInfoold.Rows[inti]["PROPERTYNAME"].ToString(),
                         dtAuditInfoold.Rows[inti]["USERID"].ToString(),
-                        Convert.ToDateTime(dtAuditInfoold.Rows[inti]["STRCHANGEDATETIME"]),
+                        dtAuditInfoold.Columns.Contains("STRCHANGEDATETIME") ? Convert.ToDateTime(dtAuditInfoold.Rows[inti]["STRCHANGEDATETIME"]) : Convert.ToDateTime(dtAuditInfoold.Rows[inti]["CHANGEDATETIME"]).Date,
                         Convert.ToDateTime(dtAuditInfoold.Rows[inti]["CHANGEDATETIME"]),
                         dtAuditInfoold.Rows[inti]["PROPERTYDATATYPE"].ToString(),
                         dtAuditInfoold.Rows[inti]["OLDVALUETEXT"].ToString(),
@@ -1677,9 +1694,9 @@ namespace LWPlatform
                 if (!(sOriginalValue.Equals(sNewValue)))
                 {
                     CheckNull(sOriginalValue, PropertyType);
-                    // Nothing in this class sets IsMultipleNull back to false. Once any null
-                    // original is seen on this instance, the prompt-once dialog in Add depends on
-                    // IsAuditFromNullTransition for the rest of the instance's life.
+                    // The Add overload that calls this resets IsMultipleNull at its start. Once any
+                    // null original is seen in that call, its prompt-once dialog depends on
+                    // IsAuditFromNullTransition.
                     if (IsNull == true)
                     {
                         IsMultipleNull = true;
@@ -1688,8 +1705,7 @@ namespace LWPlatform
                     {
 
                         // The row is added before the dialog is shown. When the user cancels, the
-                        // row stays in Property without a reason or audit type, and bDialogResult
-                        // is false.
+                        // row is removed from Property again, and bDialogResult is false.
                         Property.Rows.Add();
                         Property.Rows[Property.Rows.Count - 1]["Property Name"] = sPropertyName;
                         Property.Rows[Property.Rows.Count - 1]["Property Type"] = sPropertyDataType;
@@ -1714,6 +1730,7 @@ namespace LWPlatform
                             else
                             {
                                 bDialogResult = false;
+                                Property.Rows.RemoveAt(Property.Rows.Count - 1);
                                 return;
                             }
 
@@ -1868,6 +1885,7 @@ namespace LWPlatform
                             else
                             {
                                 bDialogResult = false;
+                                Property.Rows.RemoveAt(Property.Rows.Count - 1);
                                 return;
                             }
 
