@@ -275,7 +275,7 @@ namespace LWPlatform
                     }
 
                     //Read the platform server port from the AppSpec
-                    System.Xml.XmlNode PathTAuthenticationTCP = appSpecDoc.SelectSingleNode("//PLATFORM_SERVER_PORT");
+                    System.Xml.XmlNode PathTAuthenticationTCP = appSpecDoc.SelectSingleNode("//PLATFORM_SERVER_PORT_TCP");
                     if (PathTAuthenticationTCP != null)
                     {
                         strPathTAuthenticationTCP = PathTAuthenticationTCP.Attributes.Item(0).FirstChild.Value;
