@@ -72,11 +72,11 @@ namespace LWPlatform
                     sConnString = dRow["DBIdentification"].ToString();
                     if (sDBType == "Access")
                     {
-                        // Each backslash in the data path is doubled, and a doubled separator is
+                        // The data path is used as stored, and a single separator is
                         // placed before the file name from DBIdentification.
-                        string sAccinus = dataPath.Replace("\\", "\\\\");
+                        string sAccinus = dataPath;
 
-                        sConnString = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + sAccinus + "\\\\" + sConnString;
+                        sConnString = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + sAccinus + "\\" + sConnString;
 
                     }
                     // Placeholders are filled before the Oracle keyword rewrites, so the "UID" and
