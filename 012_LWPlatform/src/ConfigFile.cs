@@ -147,16 +147,15 @@ namespace LWPlatform
                 if (XmlTempFile.SelectSingleNode("/configuration/runtime") == null)
                 {
                     XmlElement newConfigSectionRuntime = XmlTempFile.CreateElement("runtime");
-                    XmlElement newConfigSectionAssemblyBidning = XmlTempFile.CreateElement("assemblyBinding");
+                    XmlElement newConfigSectionAssemblyBidning = XmlTempFile.CreateElement("assemblyBinding", "urn:schemas-microsoft-com:asm.v1");
                     XmlAttribute attrbinding = XmlTempFile.CreateAttribute("xmlns");
                     // The assemblyBinding element is recognised by the runtime only in this
-                    // namespace. Setting xmlns as a plain attribute does not move the element into
-                    // that namespace in memory, but it is written to the file and takes effect
-                    // when the file is next read.
+                    // namespace, so it and its probing child are created in it; the xmlns
+                    // attribute matches that namespace.
                     attrbinding.Value = "urn:schemas-microsoft-com:asm.v1";
                     newConfigSectionAssemblyBidning.SetAttributeNode(attrbinding);
 
-                    XmlElement newConfigSectionProbing = XmlTempFile.CreateElement("probing");
+                    XmlElement newConfigSectionProbing = XmlTempFile.CreateElement("probing", "urn:schemas-microsoft-com:asm.v1");
                     XmlAttribute attrprobing = XmlTempFile.CreateAttribute("privatePath");
                     // Probing paths are relative to the application base and separated by
                     // semicolons. They are read only when the AppDomain starts, so the refresh
@@ -232,10 +231,9 @@ namespace LWPlatform
                     newtype.Value = "Microsoft.Practices.EnterpriseLibrary.Data.Configuration.DatabaseSettings, Microsoft.Practices.EnterpriseLibrary.Data, Version=2.0.0.0, Culture=neutral, PublicKeyToken=null";
                     newSection.SetAttributeNode(newtype);
                     newConfigSections.AppendChild(newSection);
-                    // configSections has to be the first child of configuration. Inserting after
-                    // FirstChild only puts it first when the root has no children, or its first
-                    // child is a comment or whitespace node.
-                    XmlFile.DocumentElement.InsertAfter(newConfigSections, XmlFile.DocumentElement.FirstChild);
+                    // configSections has to be the first child of configuration, so it is
+                    // prepended.
+                    XmlFile.DocumentElement.PrependChild(newConfigSections);
                     XmlFile.Save(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile);
                     ConfigurationManager.RefreshSection("configSections");
 
