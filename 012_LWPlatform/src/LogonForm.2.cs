@@ -546,11 +546,11 @@ namespace LWPlatform
             }
             catch (FaultException<LWError> faultEx)
             {
-                // After a reconnect the whole tick runs again through recursion. If the same fault
-                // repeats and each reconnect succeeds, the recursion continues.
+                // After a reconnect the whole tick runs once more. If the same fault repeats in
+                // that run, it is not run again.
                 if (theConnectPlatformService.ReConnectedSessionServiceIfFaulted(theSessionProxy))
                 {
-                    timer_Tick(sender, e);
+                    RetryTimerTickOnce(sender, e);
                 }
                 else
                 {
@@ -565,7 +565,7 @@ namespace LWPlatform
             {
                 if (theConnectPlatformService.ReConnectedSessionServiceIfFaulted(theSessionProxy))
                 {
-                    timer_Tick(sender, e);
+                    RetryTimerTickOnce(sender, e);
                 }
                 else
                 {
@@ -576,7 +576,7 @@ namespace LWPlatform
             {
                 if (theConnectPlatformService.ReConnectedSessionServiceIfFaulted(theSessionProxy))
                 {
-                    timer_Tick(sender, e);
+                    RetryTimerTickOnce(sender, e);
                 }
                 else
                 {
@@ -587,7 +587,7 @@ namespace LWPlatform
             {
                 if (theConnectPlatformService.ReConnectedSessionServiceIfFaulted(theSessionProxy))
                 {
-                    timer_Tick(sender, e);
+                    RetryTimerTickOnce(sender, e);
                 }
                 else
                 {
@@ -597,6 +597,26 @@ namespace LWPlatform
             catch (Exception ex)
             {
                 LWErrorHandler.LogErrorToDB(ex, Error.SECURITY_LEVEL.HIGH.ToString(), Error.LOG_TYPE.ERROR.ToString());
+            }
+        }
+
+        //run the tick once more after a reconnect, never nested deeper than one run
+        private bool isTimerTickRetrying;
+
+        private void RetryTimerTickOnce(object sender, EventArgs e)
+        {
+            if (isTimerTickRetrying)
+            {
+                return;
+            }
+            isTimerTickRetrying = true;
+            try
+            {
+                timer_Tick(sender, e);
+            }
+            finally
+            {
+                isTimerTickRetrying = false;
             }
         }
 
