@@ -210,7 +210,7 @@ namespace LWPlatform
                     }
                     catch (Exception ex)
                     {
-                        if (ex.Message == "The requested database" + DataBaseListBox.SelectedItem.ToString() + "is not defined in configuration.")
+                        if (ex.Message == "The requested database " + DataBaseListBox.SelectedItem.ToString() + " is not defined in configuration.")
                         {
                             counter = counter + 1;
                             if (counter < 500)
