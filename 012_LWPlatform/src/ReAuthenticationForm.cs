@@ -491,7 +491,8 @@ namespace LWPlatform
         {
             if (strAuthenticationType == "AD")
             {
-                if (IsValidUser(UserTextBox.Text.ToUpperInvariant().Trim(), PasswordTextBox.Text))
+                if (UserTextBox.Text.Trim().Equals((LogonInfo.LDAPUserID ?? string.Empty).Trim(), StringComparison.OrdinalIgnoreCase)
+                    && IsValidUser(UserTextBox.Text.ToUpperInvariant().Trim(), PasswordTextBox.Text))
                 {
                     UpdateSecurityLogTable();
                     DialogResult = DialogResult.OK;
