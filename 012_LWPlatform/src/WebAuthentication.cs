@@ -535,10 +535,10 @@ namespace LWPlatform
                         {
                             if (auth.AuthenticateWorkstationUser(theLWUser.LDAPUserID, theLWUser.Password))
                             {
-                                // The result of this call is not tested. Once the local account
-                                // check passes, the login counts as valid.
-                                theAuthenticationProxy.AuthenticateUserWithoutPassword(ref theLWUser);
-                                boolUserValid = true;
+                                // The login counts as valid only when the user record is also
+                                // found by the service.
+                                if (theAuthenticationProxy.AuthenticateUserWithoutPassword(ref theLWUser))
+                                    boolUserValid = true;
                             }
                         }
                     }
@@ -571,7 +571,7 @@ namespace LWPlatform
             catch (FaultException fe)
             {
                 if (ConnectPlatformService.CreateInstance().ReConnectedAuthenticationServiceIfFaulted(theAuthenticationProxy))
-                    IsUserValid(Username, Password, Databasename);
+                    boolUserValid = IsUserValid(Username, Password, Databasename);
                 else
                 {
                     LWErrorHandler.LogErrorToDB(fe, Error.SECURITY_LEVEL.Critical.ToString(), Error.LOG_TYPE.Log.ToString());
@@ -580,7 +580,7 @@ namespace LWPlatform
             catch (CommunicationObjectFaultedException commoFault)
             {
                 if (ConnectPlatformService.CreateInstance().ReConnectedAuthenticationServiceIfFaulted(theAuthenticationProxy))
-                    IsUserValid(Username, Password, Databasename);
+                    boolUserValid = IsUserValid(Username, Password, Databasename);
                 else
                 {
                     LWErrorHandler.LogErrorToDB(commoFault, Error.SECURITY_LEVEL.Critical.ToString(), Error.LOG_TYPE.Log.ToString());
@@ -589,7 +589,7 @@ namespace LWPlatform
             catch (CommunicationException comFault)
             {
                 if (ConnectPlatformService.CreateInstance().ReConnectedAuthenticationServiceIfFaulted(theAuthenticationProxy))
-                    IsUserValid(Username, Password, Databasename);
+                    boolUserValid = IsUserValid(Username, Password, Databasename);
                 else
                 {
                     LWErrorHandler.LogErrorToDB(comFault, Error.SECURITY_LEVEL.Critical.ToString(), Error.LOG_TYPE.Log.ToString());
