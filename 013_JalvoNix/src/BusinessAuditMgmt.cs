@@ -372,10 +372,9 @@ namespace JalvoNix
                 DataSet theFacilityDataSet = theConnection.ExecuteDataSet(theCommand);
                 if (theFacilityDataSet != null && theFacilityDataSet.Tables[0].Rows.Count > 0)
                 {
-                    // Only exactly 1 counts as true. A DBNull value makes Convert.ToInt32 return
-                    // 0, which is read as false.
-                    blnIsAudit = Convert.ToInt32(theFacilityDataSet.Tables[0].Rows[0]["Is_Audit_Trail_Required"]) == 1 ? true : false;
-                    blnIsTransition = Convert.ToInt32(theFacilityDataSet.Tables[0].Rows[0]["Is_Audit_From_Null_Transaction"]) == 1 ? true : false;
+                    // Only exactly 1 counts as true. A DBNull value is read as false.
+                    blnIsAudit = !(theFacilityDataSet.Tables[0].Rows[0]["Is_Audit_Trail_Required"] is DBNull) && Convert.ToInt32(theFacilityDataSet.Tables[0].Rows[0]["Is_Audit_Trail_Required"]) == 1 ? true : false;
+                    blnIsTransition = !(theFacilityDataSet.Tables[0].Rows[0]["Is_Audit_From_Null_Transaction"] is DBNull) && Convert.ToInt32(theFacilityDataSet.Tables[0].Rows[0]["Is_Audit_From_Null_Transaction"]) == 1 ? true : false;
                 }
                 blnIsAuditTrailRequired = blnIsAudit;
                 blnIsAuditFromNullTransition = blnIsTransition;
