@@ -707,11 +707,11 @@ namespace JalvoNix
             {
                 if (theConnection != null)
                 {
-                    // This is the highest three-digit suffix already present in SAMPLE.LOGBATCH
-                    // for today, or 0 when there is none. Reusing it means the returned name
-                    // matches the last batch already logged today. For example, a max of "...-004"
-                    // returns "...-004" and stores "...-005".
-                    int iRecordCount = GetMaxRecordCountFromSampleTable(theConnection,dateFormat); //Get number for record == start with 0.
+                    // This is one past the highest three-digit suffix already present in
+                    // SAMPLE.LOGBATCH for today, or 0 when there is none, so the returned name is
+                    // not one already logged today. For example, a max of "...-004" returns
+                    // "...-005" and stores "...-006".
+                    int iRecordCount = GetMaxRecordCountFromSampleTable(theConnection,dateFormat) + 1; //Get number for record == start with 0.
                     retval = DateTime.Now.ToString(dateFormat) + "-" + Convert.ToString(iRecordCount).PadLeft(3, '0');//Get maximum number of samples.
                     iRecordCount += 1; // updating to new batch to next number.
                     string strRecordCount = Convert.ToString(iRecordCount).PadLeft(3, '0');
@@ -754,7 +754,8 @@ namespace JalvoNix
         /// <returns></returns>
         private static int GetMaxRecordCountFromSampleTable(Database theConnection,string dateFormat)
         {
-            int retVal = 0;
+            // -1 means no batch dated today was found in SAMPLE.
+            int retVal = -1;
             try
             {
                 if (theConnection != null)
