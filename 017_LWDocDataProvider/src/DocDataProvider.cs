@@ -113,6 +113,7 @@ namespace LWDocDataProvider
             string rtnStr = "";
             
             this.theSIMCXMLStr = "";
+            this.curDataModelName = "";
             this.timeZoneOffset = GetTimeZoneOffset();
             // Create the new XML document.
             theSIMCXMLDoc = new XmlDocument();
@@ -289,18 +290,19 @@ namespace LWDocDataProvider
             }
             if (DataModelName != null)
                 DataModelName = DataModelName.Trim().ToUpperInvariant();
-            // The data model definition is reloaded only when the upper-cased name changes.
-            // Repeated calls with the same name reuse the loaded model and the cached analysis
-            // lists.
+            // The data model definition is reloaded when the upper-cased name changes or after
+            // Initialize. Repeated calls with the same name reuse the loaded model and the cached
+            // analysis lists.
             if (DataModelName != curDataModelName)
             {
-                theDataModel = new ProviderDataModel();
-                if (theDataModel != null)
+                ProviderDataModel newDataModel = new ProviderDataModel();
+                if (newDataModel != null)
                 {
-                    int defResult = theDataModel.LoadDataModelDefinition(DataModelName);
+                    int defResult = newDataModel.LoadDataModelDefinition(DataModelName);
                     switch (defResult)
                     {
                         case 1:
+                            theDataModel = newDataModel;
                             curDataModelName = DataModelName;
                             // The analysis reference and unit lists are built when the model is
                             // loaded, from the analyses loaded at that time. They must exist
@@ -311,9 +313,8 @@ namespace LWDocDataProvider
                             }
                             break;
                             
-                        // When loading fails, curDataModelName keeps the previous name. However,
-                        // theDataModel has already been replaced, so the comparison below skips
-                        // building.
+                        // When loading fails, curDataModelName and theDataModel keep the previous
+                        // model, and the comparison below skips building.
                         case 0:
                             rtn = 0;
                             break;
@@ -334,7 +335,8 @@ namespace LWDocDataProvider
                 // build the schema
                 XElement ele = XElement.Parse(this.docDataXML);
                 XElement resultEle = this.GenerateSchemaDefinition(ele);
-                this.docDataXML = resultEle.ToString();
+                if (resultEle != null)
+                    this.docDataXML = resultEle.ToString();
 
                 if (saveDocDataXMLToFile)
                 {
@@ -538,6 +540,7 @@ namespace LWDocDataProvider
 
                 // Embedded query results are appended directly under the root, after the sample
                 // group, and are not bound to any sample.
+                this.embeddedQueryElements.Clear();
                 if (theDataModel.EmbeddedSQLQueries.Count > 0)
                 {
                     RunEmbeddedQueries(oDMDoc, oDMRoot);
@@ -801,10 +804,10 @@ namespace LWDocDataProvider
                         attribute.SchemaTypeName = new XmlQualifiedName(typeName, "http://www.w3.org/2001/XMLSchema");
                         this.userFieldsSchemaAttributeCollection.Add(attribute);
                     }
+                    // The flag is set only when the dictionary has entries, so a sample without
+                    // user fields leaves the collection to be filled by a later sample.
+                    isUserFieldsSchemaAttributeCollectionGenerated = true;
                 }
-                // The flag is set even when the dictionary is empty. A first sample without user
-                // fields therefore stops the collection from ever being filled for this instance.
-                isUserFieldsSchemaAttributeCollectionGenerated = true;
             }
         }
 
@@ -1468,9 +1471,9 @@ namespace LWDocDataProvider
                     string value = "";
                     // The METHODREFERENCE and DEFAULTUNITS attributes were written as empty
                     // strings in AssAnlHeaders. They are only overwritten when the code was loaded
-                    // into the lists by BuildSIMCAnlEntryList. The lists are built only when the
-                    // data model changes, so they describe the samples that were loaded at that
-                    // moment.
+                    // into the lists by BuildSIMCAnlEntryList. The lists are built when the data
+                    // model is loaded, which Initialize forces again, so they describe the samples
+                    // currently loaded.
                     if (theSIMCAnlEntryList.TryGetValue(anlCode, out value))
                     {
                         analysis.SetAttribute("METHODREFERENCE", value);
@@ -1810,23 +1813,21 @@ namespace LWDocDataProvider
             {
                 // DMDateFormat chooses the output form. "LONG" and "SHORT" use the current
                 // culture, so their text depends on the machine. "UTC" and any unrecognised value
-                // both give an ISO-like UTC stamp followed by the local offset string. For
-                // example, 14:00 local at +02:00 becomes "2020-01-01T12:00:00+02:00".
+                // both give an ISO-like UTC stamp followed by a zero offset. For
+                // example, 14:00 local at +02:00 becomes "2020-01-01T12:00:00+00:00".
                 switch (this.theDataModel.DMDateFormat)
                 {
                     case "UTC":
                         DateTime utcDate = simcDateTime.ToUniversalTime();
-                        // The time is already converted to UTC, yet the local offset is still
-                        // appended. Anything that reads this string sees the offset captured by
-                        // GetTimeZoneOffset when Initialize ran.
-                        return utcDate.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture) + this.timeZoneOffset;
+                        // The time is converted to UTC, so a zero offset is appended.
+                        return utcDate.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture) + "+00:00";
                     case "LONG":
                         return simcDateTime.ToLongDateString() + " " + simcDateTime.ToLongTimeString();
                     case "SHORT":
                         return simcDateTime.ToShortDateString() + " " + simcDateTime.ToShortTimeString();
                 }
                 DateTime utcDateTime = simcDateTime.ToUniversalTime();
-                return utcDateTime.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture) + this.timeZoneOffset;
+                return utcDateTime.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture) + "+00:00";
             }
 
         }
@@ -1860,7 +1861,7 @@ namespace LWDocDataProvider
             // "05:30", then "+05:30". For a negative offset, Hours already carries the minus sign,
             // as in "-08:00", so no "+" is added.
             string rtnStr = baseUtcOffset.Hours.ToString("00", CultureInfo.InvariantCulture) + ":" +
-                                baseUtcOffset.Minutes.ToString("00", CultureInfo.InvariantCulture);
+                                Math.Abs(baseUtcOffset.Minutes).ToString("00", CultureInfo.InvariantCulture);
             if (!rtnStr.StartsWith("-", StringComparison.OrdinalIgnoreCase))
             {
                 rtnStr = "+" + rtnStr;
@@ -2062,9 +2063,8 @@ namespace LWDocDataProvider
                 #endregion
 
                 #region "ADD EMBEDDED QUERIES TO SCHEMA"
-                // embeddedQueryElements is never cleared in the code shown. Elements collected by
-                // earlier GetDocumentData calls on this instance are therefore added again on
-                // every call.
+                // embeddedQueryElements is cleared at the start of each document build, so only
+                // the elements collected for the current call are added.
                 foreach (XmlSchemaElement element in embeddedQueryElements)
                 {
                     sequence.Items.Add(element as XmlSchemaObject);
