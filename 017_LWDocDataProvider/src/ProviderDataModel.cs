@@ -315,6 +315,7 @@ namespace LWDocDataProvider
                     InclAssAnlDocObjects = dataElement.GetAttribute("InclAssAnlDocObjects") == "true";
                     InclComponentAnalytes = dataElement.GetAttribute("InclComponentAnalytes") == "true";
                     InclComponentResults = dataElement.GetAttribute("InclComponentResults") == "true";
+                    InclResultSpecifications = dataElement.GetAttribute("InclResultSpecifications") == "true";
                     InclResultParts = dataElement.GetAttribute("InclResultParts") == "true"; 
                     InclReplicates = dataElement.GetAttribute("InclReplicates") == "true"; 
 
@@ -365,7 +366,7 @@ namespace LWDocDataProvider
             {
                 // Doubles single quotes so the name stays inside the SQL string literal. For
                 // example, a'b becomes a''b. A null name becomes an empty string.
-                string safeName = (DataModelName ?? "").Replace("'", "''");
+                string safeName = (DataModelName ?? "").Replace("'", "''").ToUpperInvariant();
  
                 string strQuery = "SELECT DATA FROM DATASTORE WHERE ((KEY1='DDPC_DATA_MODEL') AND (KEY2='ALL_USERS') AND (UPPER(KEY3) ='" + 
                      safeName + "'))";
