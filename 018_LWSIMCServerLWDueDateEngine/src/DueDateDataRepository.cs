@@ -69,6 +69,7 @@ namespace LWSIMCServer.LWDueDateEngine
             {
                 CommonSIMCFunctions.SetLastSQLCauseException(ref ex, CommonFunctions.GetCommandString(query, uInfo.DatabaseType));
                 CommonFunctions.LogErrorToDB(ex);
+                throw;
             }
         }
         /// <summary>
