@@ -150,9 +150,21 @@ namespace Priletor.Online.Data.Service.Jobs
 
             foreach (var dir in repostDirs)
             {
-                // Matching is exact and case-sensitive on FullName, so a referenced file whose
-                // stored path differs in case or form is deleted.
+                // Matching normalizes the stored path and ignores case when compared with
+                // FullName.
                 RemoveDeprecatedPermanentFiles(dir, docsPath.Where(p => !string.IsNullOrEmpty(p)));
+            }
+        }
+
+        private static string NormalizePath(string path)
+        {
+            try
+            {
+                return Path.GetFullPath(path);
+            }
+            catch (Exception)
+            {
+                return path;
             }
         }
 
@@ -183,7 +195,7 @@ namespace Priletor.Online.Data.Service.Jobs
                 var files = dir.GetFiles();
                 foreach (var file in files)
                 {
-                    if (file.Exists && !pathes.Contains(file.FullName))
+                    if (file.Exists && !pathes.Any(p => string.Equals(NormalizePath(p), file.FullName, StringComparison.OrdinalIgnoreCase)))
                     {
                         File.Delete(file.FullName);
                     }
