@@ -195,7 +195,7 @@ namespace LWPlatform
                         }
 
                         Cursor = Cursors.WaitCursor;
-                        if (GetAuthenticationType().Trim().Equals("AD"))
+                        if ((GetAuthenticationType() ?? string.Empty).Trim().Equals("AD"))
                         {
                             if (txtUser.Text.ToUpper().Trim().CompareTo(LogonInfo.LDAPUserID.ToUpper().Trim()) == 0)
                             {
@@ -504,6 +504,18 @@ namespace LWPlatform
             bool cancel = false;
             try
             {
+                if (Conn == null)
+                {
+                    using (var command = db.GetSqlStringCommand("SELECT UNUMBER FROM USERHEAD WHERE UPPER(INITIALS) = " + db.BuildParameterName("INITIALS")))
+                    {
+                        db.AddInParameter(command, "INITIALS", DbType.String, initials.Trim().ToUpper());
+                        object dbValue = db.ExecuteScalar(command);
+                        if (dbValue != null && dbValue != DBNull.Value)
+                            return int.Parse(dbValue.ToString());
+                    }
+                    return null;
+                }
+
                 if (Conn.State != ConnectionState.Open)
                 {
                     Conn.Open();
@@ -1037,7 +1049,7 @@ namespace LWPlatform
 
                 if (ISWrapperCalling == false)
                 {
-                    var objValues = db.ExecuteScalar(SQLstr);
+                    var objValues = db.ExecuteScalar(CommandType.Text, SQLstr);
                     isValid = objValues != DBNull.Value && objValues != null; 
                 }
                 else
