@@ -319,10 +319,10 @@ namespace LWPlatform
                     tran = cnn.BeginTransaction();
                     strSQLDelete = "Delete from I18NLocalStrings where LangID =" + cmbDefaultLang.SelectedValue.ToString();
                     db.ExecuteNonQuery(tran, CommandType.Text, strSQLDelete);
-                    strSQLDelete = "Delete from I18NLanguages where LangName=?";
+                    strSQLDelete = "Delete from I18NLanguages where LangID=?";
                     DbCommand cmdDelete = db.GetSqlStringCommand(strSQLDelete);
-                    cmdDelete.Parameters.Add(new OleDbParameter("LangName", OleDbType.VarWChar, 50));
-                    cmdDelete.Parameters[0].Value = cmbDefaultLang.Text.Trim();
+                    cmdDelete.Parameters.Add(new OleDbParameter("LangID", OleDbType.Integer));
+                    cmdDelete.Parameters[0].Value = Convert.ToInt32(cmbDefaultLang.SelectedValue);
                     db.ExecuteNonQuery(cmdDelete, tran);
                     tran.Commit();
                     MessageBox.Show(Localize.GetLocalText(0, "Successfully Deleted"), Localize.GetLocalText(0, "I18N"));
@@ -459,6 +459,7 @@ namespace LWPlatform
             string DatabaseType = LogonInfo.DatabaseType.ToString().ToUpper().Trim();
             dsDBInfo = null;
             StringBuilder cmdText = new StringBuilder();
+            bool inputValid = true;
             try
             {
                 switch ((UTILITYMODE)Enum.Parse(typeof(UTILITYMODE), FormMode))
@@ -468,6 +469,7 @@ namespace LWPlatform
                         this.Cursor = Cursors.WaitCursor;
                         if (!ValidateInput())
                         {
+                            inputValid = false;
                             return;
                         }
                         // The language row is written at once and outside any transaction. The
@@ -486,6 +488,7 @@ namespace LWPlatform
                         this.Cursor = Cursors.WaitCursor;
                         if (!ValidateInput())
                         {
+                            inputValid = false;
                             return;
                         }
                         db.ExecuteNonQuery(CreateLanguageInsertCommand(Count, txtLangName.Text.Trim(), txtLangDescription.Text.Trim()));
@@ -601,7 +604,10 @@ namespace LWPlatform
                      (UTILITYMODE)Enum.Parse(typeof(UTILITYMODE), FormMode) == UTILITYMODE.EDITLANGUAGE)
                 {
                     this.Cursor = Cursors.Default;
-                    Hide();
+                    if (inputValid)
+                    {
+                        Hide();
+                    }
                 }
             }
         }
@@ -621,6 +627,15 @@ namespace LWPlatform
                 this.Cursor = Cursors.Default;
                 MessageBox.Show(Localize.GetLocalText(0, "Import Completed"), Localize.GetLocalText(0, "I18N"), MessageBoxButtons.OK, MessageBoxIcon.Information);
                 Hide();
+            }
+            else
+            {
+                this.Cursor = Cursors.Default;
+                if (e.Error != null)
+                {
+                    LWErrorHandler.LogErrorToDB(e.Error, Error.SECURITY_LEVEL.INFORMATION.ToString(), Error.LOG_TYPE.FILE.ToString());
+                }
+                MessageBox.Show(Localize.GetLocalText(0, "Import failed"), Localize.GetLocalText(0, "I18N"), MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
@@ -654,7 +669,7 @@ namespace LWPlatform
                 DbCommand cmd = db.GetSqlStringCommand(cmdText.ToString());
                 cmd.Parameters.Add(new OleDbParameter("StrID", OleDbType.Integer));
                 cmd.Parameters.Add(new OleDbParameter("LangID", OleDbType.Integer));
-                cmd.Parameters.Add(new OleDbParameter("LocalText", OleDbType.LongVarWChar, 50));
+                cmd.Parameters.Add(new OleDbParameter("LocalText", OleDbType.LongVarWChar));
                 cmd.Connection = cnn;
                 cmd.Transaction = tran;
 
@@ -674,7 +689,7 @@ namespace LWPlatform
                 while (((Excel.Range)ExcelSheetData.get_Range("A" + line, "A" + line)).Value2 != null)
                 {
                     v = Convert.ToInt64(((Excel.Range)ExcelSheetData.get_Range("A" + line, "A" + line)).Value2);
-                    st = (((Excel.Range)ExcelSheetData.get_Range("C" + line, "C" + line)).Value2) != null ? (((Excel.Range)ExcelSheetData.get_Range("C" + line, "C" + line)).Value2).ToString().Replace("'", "''") : "";
+                    st = (((Excel.Range)ExcelSheetData.get_Range("C" + line, "C" + line)).Value2) != null ? (((Excel.Range)ExcelSheetData.get_Range("C" + line, "C" + line)).Value2).ToString() : "";
                     // Rows with ID 0 or an empty translation are skipped, not inserted.
                     if (v != 0 && st != "")
                     {
@@ -724,6 +739,15 @@ namespace LWPlatform
                 this.Cursor = Cursors.Default;
                 MessageBox.Show(Localize.GetLocalText(0, "Export Completed"), Localize.GetLocalText(0, "I18N"), MessageBoxButtons.OK, MessageBoxIcon.Information);
                 Hide();
+            }
+            else
+            {
+                this.Cursor = Cursors.Default;
+                if (e.Error != null)
+                {
+                    LWErrorHandler.LogErrorToDB(e.Error, Error.SECURITY_LEVEL.INFORMATION.ToString(), Error.LOG_TYPE.FILE.ToString());
+                }
+                MessageBox.Show(Localize.GetLocalText(0, "Export failed"), Localize.GetLocalText(0, "I18N"), MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
@@ -926,7 +950,7 @@ namespace LWPlatform
 
                 cmd.Parameters.Add(new OleDbParameter("StrID", OleDbType.Integer));
                 cmd.Parameters.Add(new OleDbParameter("LangID", OleDbType.Integer));
-                cmd.Parameters.Add(new OleDbParameter("LocalText", OleDbType.LongVarWChar, 50));
+                cmd.Parameters.Add(new OleDbParameter("LocalText", OleDbType.LongVarWChar));
                 cmdText.Length = 0;
                 cmdText.Append("DELETE FROM I18NLocalStrings WHERE LangID=" + LangID.ToString());
 
