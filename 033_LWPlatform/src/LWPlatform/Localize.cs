@@ -227,9 +227,8 @@ namespace LWPlatform
                 {
                     if (dsLocal != null && dsLocal.Tables.Count > 0)
                     {
-                        // Matches rows of either the edited or the base language. When both exist,
-                        // whichever comes first in table order is used.
-                        arrRow = dsLocal.Tables[0].Select("(LangID=" + (LanguageID + 1000).ToString() + " OR LangID=" + LanguageID.ToString() + ") AND StrID=" + ID.ToString());
+                        // Looks for the edited language row first, then the base language row.
+                        arrRow = dsLocal.Tables[0].Select("LangID=" + (LanguageID + 1000).ToString() + " AND StrID=" + ID.ToString());
                         if (arrRow.Length == 0)
                             arrRow = dsLocal.Tables[0].Select("LangID=" + LanguageID.ToString() + " AND StrID=" + ID.ToString());
                         if (arrRow.Length != 0 && arrRow[0].ItemArray.Length != 0)
@@ -428,7 +427,7 @@ namespace LWPlatform
                     }
                     else
                     {
-                        LWErrorHandler.LogErrorToFile(GetLocalText(0, "LWI18NRES.XML file not exixts"), Error.SECURITY_LEVEL.MediumPriority.ToString(),
+                        LWErrorHandler.LogErrorToFile("LWI18NRES.XML file not exixts", Error.SECURITY_LEVEL.MediumPriority.ToString(),
                                  Error.LOG_TYPE.Warning.ToString(), "LWPlatformService", Assembly.GetExecutingAssembly().FullName, Assembly.GetExecutingAssembly().FullName, "LWSessionManagement.cs", "GetLocalStringID");
                     }
                 }
