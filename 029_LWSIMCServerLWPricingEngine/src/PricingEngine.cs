@@ -6,6 +6,7 @@ using Priletor.Online.SIMC.Models;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data;
 using System.Data.SqlClient;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Threading;
 using System.Security;
@@ -24,6 +25,7 @@ namespace LWSIMCServer.LWPricingEngine
         static PricingDataRepository thePricingDataRepository = null;
         static Object theObject = new Object();
         static System.Object locker = new System.Object();
+        static HashSet<string> loadedLocCodes = new HashSet<string>();
 
         /// <summary>
         /// Constructor
@@ -67,21 +69,31 @@ namespace LWSIMCServer.LWPricingEngine
         {
             try
             {
-                StringBuilder theCommandString = new StringBuilder();
-                // Doubling single quotes keeps a location code containing an apostrophe from
-                // ending the SQL string literal.
-                string safeLocCode = LocCode == null ? null : LocCode.Replace("'", "''");
-
-                //This loads the price list of the assigned location
-                theCommandString.Length = 0;
-                theCommandString.Append("SELECT * FROM SPECIALPRICELIST WHERE PRICELIST_NAME IN (SELECT DISTINCT PRICELIST FROM LOCLIST WHERE LOCCODE = '" + safeLocCode + "')");
-                // GetCommandString receives the database type, so the same query text can be
-                // adapted to each supported back end.
-                using (DataSet theDataSet = theConnection.ExecuteDataSet(CommandType.Text, JalvoNix.CommonFunctions.GetCommandString(theCommandString.ToString(), databaseType)))
+                lock (locker)
                 {
-                    // Every call appends or merges into the shared table, so the repository grows
-                    // with each location loaded and keeps rows from earlier loads.
-                    AddTableToDataSet("SPECIALPRICELIST", theDataSet);
+                    if (loadedLocCodes.Contains(LocCode))
+                    {
+                        return;
+                    }
+
+                    StringBuilder theCommandString = new StringBuilder();
+                    // Doubling single quotes keeps a location code containing an apostrophe from
+                    // ending the SQL string literal.
+                    string safeLocCode = LocCode == null ? null : LocCode.Replace("'", "''");
+
+                    //This loads the price list of the assigned location
+                    theCommandString.Length = 0;
+                    theCommandString.Append("SELECT * FROM SPECIALPRICELIST WHERE PRICELIST_NAME IN (SELECT DISTINCT PRICELIST FROM LOCLIST WHERE LOCCODE = '" + safeLocCode + "')");
+                    // GetCommandString receives the database type, so the same query text can be
+                    // adapted to each supported back end.
+                    using (DataSet theDataSet = theConnection.ExecuteDataSet(CommandType.Text, JalvoNix.CommonFunctions.GetCommandString(theCommandString.ToString(), databaseType)))
+                    {
+                        // Each location is loaded once into the shared table, which keeps rows
+                        // from earlier loads.
+                        AddTableToDataSet("SPECIALPRICELIST", theDataSet);
+                    }
+
+                    loadedLocCodes.Add(LocCode);
                 }
             }
             catch
@@ -275,7 +287,7 @@ namespace LWSIMCServer.LWPricingEngine
                         theLocCode = theSample.LocCode;
 
                         // When the sample price is set, analysis prices are left untouched and add
-                        // nothing, so SamplePrice becomes 0 after the scaling below.
+                        // nothing, and the preset SamplePrice is kept.
                         if (!theSample.SamplePriceIsSet) // Only compute price if P190 option SamplePriceIsSet is set to N
                         {
                             analysisPriceWithBaseRate = GetAnalysisPrice(theACode, theSample);
@@ -295,7 +307,10 @@ namespace LWSIMCServer.LWPricingEngine
                     // include it, so two analyses at 100 and a rate of 125 give 200 * 125 / 100 =
                     // 250; changing either step changes every sample price.
                     samplePrice = samplePrice * sampleBaseRate / 100;
-                    theSample.SamplePrice = samplePrice;
+                    if (!theSample.SamplePriceIsSet)
+                    {
+                        theSample.SamplePrice = samplePrice;
+                    }
                 }
             }
             catch (Exception ex)
