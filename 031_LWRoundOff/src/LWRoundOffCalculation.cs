@@ -759,11 +759,11 @@ namespace LWRoundOff
 
                     #endregion Range
 
-                    // A count of 0 (NO_ROUND, or no matching rule) returns the working value
-                    // without rounding.
+                    // A count of 0 (NO_ROUND, or no matching rule) returns the value, with its
+                    // sign, without rounding.
                     if (analyteSigFig == 0)
                     {
-                        outputDecimal = inputDecimal;
+                        outputDecimal = inputDecimal * DECIMAL_NEG;
                         return Convert.ToString(outputDecimal);
                     }
 
@@ -828,13 +828,15 @@ namespace LWRoundOff
                                 }
                                 else
                                 {
-                                    // When the integer part is longer than the figure count, the
-                                    // fraction is dropped and the integer is rounded to the figure
+                                    // When the integer part is longer than the figure count, a
+                                    // nonzero fraction is kept as one extra digit so it lifts an
+                                    // exact-half tail, and the integer is rounded to the figure
                                     // count.
-                                    inputDecimal = Convert.ToDecimal(strIntegerDecimal[0]);
+                                    inputDecimal = Convert.ToDecimal(strIntegerDecimal[0]) * 10 + (inputDecimal != Math.Truncate(inputDecimal) ? 1 : 0);
                                     inputlength = analyteSigFig;
 
                                     GetFormattedResultForInteger(ref inputlength, inputDecimal, ref outputDecimal);
+                                    outputDecimal /= 10;
                                 }
                             }
                             else
@@ -849,11 +851,13 @@ namespace LWRoundOff
                         if (outputDecimalString.Contains(NumberFormatInfo.CurrentInfo.NumberDecimalSeparator))
                         {
                             string decimalCheckStr = outputDecimalString.Replace(NumberFormatInfo.CurrentInfo.NumberDecimalSeparator, "");
+                            // Leading zeros of a nonzero value are not counted as figures.
+                            int sigLength = outputDecimal == 0 ? decimalCheckStr.Length : decimalCheckStr.TrimStart('0').Length;
                             // decimal keeps trailing zeros after parsing, so padding here shows up
                             // in the output. Example: 1.2 with 3 figures becomes 1.20.
-                            if (decimalCheckStr.Length < analyteSigFig)
+                            if (sigLength < analyteSigFig)
                             {
-                                outputDecimalString = outputDecimalString.PadRight(outputDecimalString.Length + (analyteSigFig - decimalCheckStr.Length), '0');
+                                outputDecimalString = outputDecimalString.PadRight(outputDecimalString.Length + (analyteSigFig - sigLength), '0');
                             }
                             else
                             {
@@ -1025,6 +1029,10 @@ namespace LWRoundOff
                 // A value that cannot be parsed raises FormatException, and the trimmed input is
                 // then returned unchanged.
                 inputDecimal = decimal.Parse(StrinputDecimal, NumberStyles.Float, CultureInfo.CurrentCulture);
+                // The figures are counted on the value without its sign; the sign is put back on
+                // the text at the end.
+                bool isNegative = inputDecimal < 0;
+                inputDecimal = Math.Abs(inputDecimal);
                 outputDecimal = 0;
                 //Decimal check
                 if (inputDecimal.ToString().Contains(NumberFormatInfo.CurrentInfo.NumberDecimalSeparator))
@@ -1159,6 +1167,10 @@ namespace LWRoundOff
 
                     returnVal = outputDecimal.ToString();
                 }
+                if (isNegative)
+                {
+                    returnVal = "-" + returnVal;
+                }
             }
             catch (FormatException)
             {
@@ -1206,11 +1218,12 @@ namespace LWRoundOff
 
                 remLimitDecimal = decimal.Parse(remLimit, CultureInfo.CurrentCulture);
 
-                // An exact half rounds the head to even. Example: 123500 with 3 figures gives
-                // 124000, and 122500 gives 122000. A tail above half always rounds up.
+                // An exact half rounds the head up in style 'S' and to even otherwise. Example:
+                // to even, 123500 with 3 figures gives 124000, and 122500 gives 122000. A tail
+                // above half always rounds up.
                 if (remLimitDecimal == numAfterFtNumber)
                 {
-                    if (numBeforeFtNumber % 2 != 0)
+                    if (numBeforeFtNumber % 2 != 0 || theRoundOffDefaults.DEFAULT_ROUNDING_STYLE == 'S')
                     {
                         numBeforeFtNumber = numBeforeFtNumber + 1;
                     }
