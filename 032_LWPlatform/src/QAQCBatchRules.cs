@@ -258,7 +258,7 @@ namespace LWPlatform
 
                                 // An existing entry may come without AnalysisList, so the list is
                                 // created here before the first code is added.
-                                if (dynamicAnalysis.AnalysisList == null)
+                                if (!((IDictionary<string, object>)result).TryGetValue("AnalysisList", out object existingAnalysisList) || existingAnalysisList == null)
                                 {
                                     dynamicAnalysis.AnalysisList = new List<System.Dynamic.ExpandoObject>();
 
