@@ -89,9 +89,11 @@ namespace LWServiceConnector
             catch (Exception ex)
             {
                 LWErrorHandler.LogErrorToDB("Unable to connect to the email service. " + ex.Message, Error.SECURITY_LEVEL.MEDIUM.ToString(), Error.LOG_TYPE.ERROR.ToString(), Application.ProductName, System.Reflection.Assembly.GetExecutingAssembly().FullName, System.Reflection.Assembly.GetExecutingAssembly().FullName, "ConnectLWDataService", "ConnectEmailService");
+                return false;
             }
 
-            return false;
+            emailServiceProxy = theEmailServiceProxy;
+            return emailServiceProxy != null;
         }
 
         private bool ReConnectEmailService(string serverName, string portNumber, Exception ex)
@@ -103,9 +105,7 @@ namespace LWServiceConnector
             {
                 emailServiceConnectionAttemptCount++;
 
-                ConnectEmailService(serverName, portNumber, out theEmailServiceProxy);
-
-                reconnected = true;
+                reconnected = ConnectEmailService(serverName, portNumber, out theEmailServiceProxy);
             }
             else if (MessageBox.Show(Localize.GetLocalText(0, "Unable to connect to service") +
                         Environment.NewLine + Localize.GetLocalText(0, "Do you want to re-try?"),
@@ -115,8 +115,7 @@ namespace LWServiceConnector
             {
                 emailServiceConnectionAttemptCount = 0;
 
-                ConnectEmailService(serverName, portNumber, out theEmailServiceProxy);
-                reconnected = true;
+                reconnected = ConnectEmailService(serverName, portNumber, out theEmailServiceProxy);
             }
             else
             {
@@ -197,9 +196,11 @@ namespace LWServiceConnector
             catch (Exception ex)
             {
                 LWErrorHandler.LogErrorToDB("Unable to connect to the message service. " + ex.Message, Error.SECURITY_LEVEL.MEDIUM.ToString(), Error.LOG_TYPE.ERROR.ToString(), Application.ProductName, System.Reflection.Assembly.GetExecutingAssembly().FullName, System.Reflection.Assembly.GetExecutingAssembly().FullName, "ConnectLWDataService", "ConnectMessageService");
+                return false;
             }
 
-            return false;
+            messageServiceProxy = theMessageServiceProxy;
+            return messageServiceProxy != null;
         }
 
 
@@ -211,9 +212,7 @@ namespace LWServiceConnector
             {
                 messageServiceConnectionAttemptCount++;
 
-                ConnectMessageService(serverName, portNumber, out theMessageServiceProxy);
-
-                reconnect = true;
+                reconnect = ConnectMessageService(serverName, portNumber, out theMessageServiceProxy);
             }
             else if (MessageBox.Show(Localize.GetLocalText(0, "Unable to connect to service") + Environment.NewLine + 
                                             Localize.GetLocalText(0, "Do you want to re-try?"),
@@ -224,9 +223,7 @@ namespace LWServiceConnector
 
                 messageServiceConnectionAttemptCount = 0;
 
-                ConnectMessageService(serverName, portNumber, out theMessageServiceProxy);
-
-                reconnect = true;
+                reconnect = ConnectMessageService(serverName, portNumber, out theMessageServiceProxy);
             }
             else
             {
