@@ -39,6 +39,7 @@ namespace PRILETOR.LWServiceDataContracts
 		CONTROL = 13,
 		[EnumMember]
 		DMR_SETUP = 14,
+		[EnumMember]
 		SAMPLE_COLLECTION_GROUP = 15,
 		[EnumMember]
 		GROUP = 16,
