@@ -636,10 +636,10 @@ namespace LWPlatform
                             }
                             else if (ObjInstanceRunning.Length == 1 && string.Compare(objCurrentProcess.ProcessName, ObjInstanceRunning[0].ProcessName) == 0)
                             {
-                                DateTime DtStartTime = ObjInstanceRunning[0].StartTime;
+                                DateTime DtStartTime = ConvertLocalDateTimeToUTC(ObjInstanceRunning[0].StartTime);
                                 // Both sides go through string form, so only the precision
-                                // ToString keeps takes part in the comparison. The stored value is
-                                // compared as given, with no UTC conversion.
+                                // ToString keeps takes part in the comparison. The local start
+                                // time is converted to UTC to match the stored value.
                                 if (Convert.ToDateTime(DtStartTime.ToString()) != Convert.ToDateTime(dsConn.Tables[0].Rows[0].ItemArray[2].ToString()))
                                 {
                                     DeleteSession(dsConn.Tables[0].Rows[0].ItemArray[1].ToString(), true);
