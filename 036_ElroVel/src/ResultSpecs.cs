@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
 
@@ -53,6 +54,10 @@ namespace ElroVel
             {
                 if (theConnection != null)
                 {
+                    if (theLocationSpecs == null)
+                        theLocationSpecs = new LocationSpecs(theConnection);
+                    if (theAnalysisSpecs == null)
+                        theAnalysisSpecs = new AnalysisSpecs(theConnection);
                     try
                     {
                         if (ReadRLTSPECS())
@@ -146,9 +151,8 @@ namespace ElroVel
                                             newSpec.SpecName = theRLTSPECS.Tables[0].Columns[i].ColumnName.ToUpper();
                                             // Values that parse as decimals go into NumValue1, and
                                             // anything else is kept as TextValue. Parsing uses the
-                                            // current culture, so under a culture with a comma
-                                            // decimal mark 1.5 can end up as text.
-                                            newSpec.NumValue1 = decimal.Parse(row[i].ToString());
+                                            // invariant culture, so a dot is always the decimal mark.
+                                            newSpec.NumValue1 = decimal.Parse(Convert.ToString(row[i], CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
                                         }
                                         catch (FormatException)
                                         {
@@ -178,7 +182,7 @@ namespace ElroVel
                                         try
                                         {
                                             newSpec.SpecName = theRLTSPECS.Tables[0].Columns[i].ColumnName.ToUpper();
-                                            newSpec.NumValue1 = decimal.Parse(row[i].ToString());
+                                            newSpec.NumValue1 = decimal.Parse(Convert.ToString(row[i], CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
                                         }
                                         catch (FormatException)
                                         {
