@@ -50,7 +50,7 @@ namespace ElroVel
         }
 
         /// <summary>
-        /// Can be called again to refresh; the rows are merged into existing tables, not replacing
+        /// Can be called again to refresh; existing tables are cleared and the new rows merged into
         /// them.
         /// </summary>
         public void LoadSpecificationDataRepository(Database theConnection)
@@ -98,8 +98,9 @@ namespace ElroVel
                 if (TheSpecificationDataRepository.Tables.Contains(tableName))
                 {
                     // Merge with preserveChanges true; without a primary key on the table, the
-                    // merged rows are added rather than matched, so repeated loads can duplicate
-                    // rows.
+                    // merged rows are added rather than matched, so the old rows are cleared
+                    // first.
+                    TheSpecificationDataRepository.Tables[tableName].Clear();
                     TheSpecificationDataRepository.Tables[tableName].Merge(dsTemp.Tables[0], true);
                 }
                 else
