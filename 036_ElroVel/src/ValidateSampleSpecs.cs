@@ -512,6 +512,7 @@ namespace ElroVel
         {
             try
             {
+                ds_SpecName = null;
                 // An in-memory RESULT is checked once. A null RESULT checks every row of
                 // ds_Result, and each row re-queries the specs, so only the last row's specs reach
                 // the priority step.
@@ -636,24 +637,26 @@ namespace ElroVel
                 // evaluated. EnumSeverity is only set when a violating row is chosen.
                 if (ds_SpecName != null && ds_SpecName.Tables[0].Rows.Count != 0)
                 {
-                    // PRIORITY is a string column, so ASC sorts as text. For example, "10" sorts
-                    // before "2", and the first row's priority is the one used.
+                    // PRIORITY is a string column, so the selected rows are then ordered by its
+                    // numeric value, and the first row's priority is the one used.
                     DataRow[] drPriority = ds_SpecName.Tables[0].Select("VIOLTYPE <> '0'", "PRIORITY ASC");
+                    drPriority = drPriority.OrderBy(r => { decimal p; return decimal.TryParse(r["PRIORITY"].ToString(), out p) ? p : decimal.MaxValue; }).ToArray();
                     try
                     {
                         // With two or more violations, keep only those sharing the first priority.
-                        // If that still leaves more than one, keep only the H-severity ones.
+                        // If that still leaves more than one, keep only the H-severity ones, if any.
                         if (drPriority != null && drPriority.Length > 1)
                         {
-                            // The selection below filters the whole table, not just the violating
-                            // rows, so rows with VIOLTYPE "0" at that priority also count.
-                            string priCriteria = "PRIORITY = " + drPriority[0]["PRIORITY"].ToString();
+                            // The selection below keeps only the violating rows at that priority.
+                            string priCriteria = "VIOLTYPE <> '0' AND PRIORITY = " + drPriority[0]["PRIORITY"].ToString();
                             drPriority = ds_SpecName.Tables[0].Select(priCriteria);
                             if (drPriority.Length > 1)
                             {
                                 priCriteria = priCriteria + " AND SEVERITY = 'H'";
-                                drPriority = ds_SpecName.Tables[0].Select(priCriteria);
-                                if (drPriority.Length > 1)
+                                DataRow[] drHigh = ds_SpecName.Tables[0].Select(priCriteria);
+                                if (drHigh.Length != 0)
+                                    drPriority = drHigh;
+                                if (drHigh.Length > 1)
                                 {
                                     // Several H rows at the same priority are settled by where the
                                     // numeric result lies between the LSPEC, LWARN, UWARN and
@@ -991,9 +994,8 @@ namespace ElroVel
                             {
                                 // LTE flags a result at or above the limit. For example, with a
                                 // limit of 10, a result of 10 or 12 is flagged. The result is
-                                // reparsed with the current culture, which can differ from the
-                                // invariant parse above.
-                                if (intNumvalue1 <= decimal.Parse(strResult,NumberStyles.Any))
+                                // reparsed with the invariant culture, as in the parse above.
+                                if (intNumvalue1 <= decimal.Parse(strResult, NumberStyles.Any, CultureInfo.InvariantCulture))
                                 {
                                     TheResultList[iListIndex].VIOLVALUE = intNumvalue1.ToString();
                                     if (strSpecName.CompareTo(SpecName.LSPEC.ToString()) == 0)
@@ -1756,10 +1758,13 @@ namespace ElroVel
                     {
                         if (ds_SpecName != null && ds_SpecName.Tables[0].Rows.Count != 0)
                         {
-                            ds_SpecName.Tables[0].Columns.Add("VIOLVALUE");
-                            ds_SpecName.Tables[0].Columns.Add("VIOLTYPE");
-                            ds_SpecName.Tables[0].Columns.Add("PRIORITY");
-                            ds_SpecName.Tables[0].Columns.Add("SEVERITY");
+                            if (!ds_SpecName.Tables[0].Columns.Contains("VIOLVALUE"))
+                            {
+                                ds_SpecName.Tables[0].Columns.Add("VIOLVALUE");
+                                ds_SpecName.Tables[0].Columns.Add("VIOLTYPE");
+                                ds_SpecName.Tables[0].Columns.Add("PRIORITY");
+                                ds_SpecName.Tables[0].Columns.Add("SEVERITY");
+                            }
                             foreach (DataRow drSpecName in ds_SpecName.Tables[0].Rows)
                             {
                                 TheResultList[iListIndex].VIOLVALUE = null;
@@ -1795,10 +1800,13 @@ namespace ElroVel
                         // can refer to them.
                         TheResultList[iListIndex].VIOLVALUE = "";
                         TheResultList[iListIndex].VIOLTYPE = 0;
-                        ds_SpecName.Tables[0].Columns.Add("VIOLVALUE");
-                        ds_SpecName.Tables[0].Columns.Add("VIOLTYPE");
-                        ds_SpecName.Tables[0].Columns.Add("PRIORITY");
-                        ds_SpecName.Tables[0].Columns.Add("SEVERITY");
+                        if (!ds_SpecName.Tables[0].Columns.Contains("VIOLVALUE"))
+                        {
+                            ds_SpecName.Tables[0].Columns.Add("VIOLVALUE");
+                            ds_SpecName.Tables[0].Columns.Add("VIOLTYPE");
+                            ds_SpecName.Tables[0].Columns.Add("PRIORITY");
+                            ds_SpecName.Tables[0].Columns.Add("SEVERITY");
+                        }
                     }
                 }
                 else
