@@ -141,6 +141,20 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
                 return ExecuteDataSet(command);
         }
 
+        /// <summary>Fills a data set on the transaction's connection, inside the transaction.</summary>
+        public DataSet ExecuteDataSet(DbTransaction transaction, CommandType commandType, string commandText)
+        {
+            var dataSet = new DataSet();
+            dataSet.Locale = System.Globalization.CultureInfo.InvariantCulture;
+            using (DbCommand command = CreateCommand(commandType, commandText))
+            {
+                command.Connection = transaction.Connection;
+                command.Transaction = transaction;
+                Fill(command, dataSet);
+            }
+            return dataSet;
+        }
+
         public object ExecuteScalar(DbCommand command)
         {
             using (DbConnection connection = CreateConnection())

@@ -92,20 +92,25 @@ namespace LWPlatform
             return oDataSet.Tables[0];
         }
         /// <summary>
-        /// To save into Database
+        /// To save into Database. Returns false when the save failed and was rolled back.
         /// </summary>
-        internal void SaveIntoDatabase(DataTable dTable)
+        internal bool SaveIntoDatabase(DataTable dTable)
         {
+            DbConnection oConnection = null;
+            DbTransaction oTransaction = null;
             try
             {
+                oConnection = db.CreateConnection();
+                oConnection.Open();
+                oTransaction = oConnection.BeginTransaction();
                 // Column 9 of the first row holds the object name, so an empty table throws here
                 // and nothing is saved. Single quotes are doubled to keep the literal intact.
                 string sSql = "Delete  from State_Location where Object_Name='" + dTable.Rows[0].ItemArray[9].ToString().Trim().Replace("'", "''") + "' ";
-                db.ExecuteNonQuery(CommandType.Text, sSql);
+                db.ExecuteNonQuery(oTransaction, CommandType.Text, sSql);
                 // Both location tables are cleared for the object and fully rebuilt from dTable,
                 // so any state or transition missing from dTable loses its position.
                 sSql = "Delete  from Transition_Location where Object_Name='" + dTable.Rows[0].ItemArray[9].ToString().Trim().Replace("'", "''") + "' ";
-                db.ExecuteNonQuery(CommandType.Text, sSql);
+                db.ExecuteNonQuery(oTransaction, CommandType.Text, sSql);
 
                 DataTable dtDeleteDataTable = new DataTable();
                 // Transitions the user removed are deleted from StateTransitions before the
@@ -120,7 +125,7 @@ namespace LWPlatform
                                             "' AND StartState='" + dr[0].ToString().Trim().Replace("'", "''") +
                                             "' AND EndState='" + dr[1].ToString().Trim().Replace("'", "''") +
                                             "'";
-                        db.ExecuteNonQuery(CommandType.Text, sSql);
+                        db.ExecuteNonQuery(oTransaction, CommandType.Text, sSql);
                     }
                 }
 
@@ -137,37 +142,37 @@ namespace LWPlatform
                         // A state can appear in many rows; the count check inserts each state's
                         // location once, keeping the first row's coordinates.
                         sSql = "Select Count(State) from State_Location where State='" + sStartState + "' AND Object_Name='" + sObjectName + "' ";
-                        using (dset = db.ExecuteDataSet(CommandType.Text, sSql))
+                        using (dset = db.ExecuteDataSet(oTransaction, CommandType.Text, sSql))
                         {
                             if (dset.Tables[0].Rows[0].ItemArray[0].ToString() == "0")
                             {
                                 // Int32.Parse throws on a non-integer coordinate, which aborts the
-                                // rest of the save after the deletes have already run.
+                                // rest of the save and rolls back the deletes.
                                 sSql = "Insert into State_Location(Object_Name,State,XLocation,YLocation) values ('" + sObjectName + "','" + sStartState + "'," + Int32.Parse(dr[1].ToString()) + "," + Int32.Parse(dr[2].ToString()) + ")";
-                                db.ExecuteNonQuery(CommandType.Text, sSql);
+                                db.ExecuteNonQuery(oTransaction, CommandType.Text, sSql);
                             }
 
                         }
 
                         sSql = "Select Count(State) from State_Location where State='" + sEndState + "' AND Object_Name='" + sObjectName + "' ";
-                        using (dset = db.ExecuteDataSet(CommandType.Text, sSql))
+                        using (dset = db.ExecuteDataSet(oTransaction, CommandType.Text, sSql))
                         {
                             if (dset.Tables[0].Rows[0].ItemArray[0].ToString() == "0")
                             {
                                 sSql = "Insert into State_Location(Object_Name,State,XLocation,YLocation) values ('" + sObjectName + "','" + sEndState + "'," + Int32.Parse(dr[4].ToString()) + "," + Int32.Parse(dr[5].ToString()) + ")";
-                                db.ExecuteNonQuery(CommandType.Text, sSql);
+                                db.ExecuteNonQuery(oTransaction, CommandType.Text, sSql);
                             }
                         }
 
                         // Existing transitions keep their settings; only new ones are added, as
                         // manual mode 'M' with priority 0.
                         sSql = "Select Count(StartState) from StateTransitions where StartState='" + sStartState + "' AND EndState='" + sEndState + "' AND ObjectType='" + sObjectName + "' ";
-                        using (dset = db.ExecuteDataSet(CommandType.Text, sSql))
+                        using (dset = db.ExecuteDataSet(oTransaction, CommandType.Text, sSql))
                         {
                             if (dset.Tables[0].Rows[0].ItemArray[0].ToString() == "0")
                             {
                                 sSql = "Insert into StateTransitions(ObjectType,StartState,EndState,TransMode,AutoPriority) values ('" + sObjectName + "','" + sStartState + "','" + sEndState + "','M',0)";
-                                db.ExecuteNonQuery(CommandType.Text, sSql);
+                                db.ExecuteNonQuery(oTransaction, CommandType.Text, sSql);
                             }
 
                         }
@@ -175,22 +180,35 @@ namespace LWPlatform
                         // Transition_Location was cleared above, so this check only skips
                         // duplicate start/end pairs within dTable itself.
                         sSql = "Select Count(*) from Transition_Location where StartState='" + sStartState + "' AND EndState='" + sEndState + "' AND Object_Name='" + sObjectName + "' ";
-                        using (dset = db.ExecuteDataSet(CommandType.Text, sSql))
+                        using (dset = db.ExecuteDataSet(oTransaction, CommandType.Text, sSql))
                         {
                             if (dset.Tables[0].Rows[0].ItemArray[0].ToString() == "0")
                             {
                                 sSql = "Insert into Transition_Location(Object_Name,StartState,EndState,Transition,XLocation,YLocation) values ('" + sObjectName + "','" + sStartState + "','" + sEndState + "','" + dr[6].ToString().Trim().Replace("'", "''") + "'," + Int32.Parse(dr[7].ToString()) + "," + Int32.Parse(dr[8].ToString()) + ")";
-                                db.ExecuteNonQuery(CommandType.Text, sSql);
+                                db.ExecuteNonQuery(oTransaction, CommandType.Text, sSql);
                             }
                         }
                     }
                 }
+                oTransaction.Commit();
             }
             catch (Exception oException)
             {
+                if (oTransaction != null)
+                {
+                    oTransaction.Rollback();
+                }
                 LWErrorHandler.LogErrorToFile(oException,Error.SECURITY_LEVEL.L.ToString(),Error.LOG_TYPE.F.ToString());  
+                return false;
             }
-           
+            finally
+            {
+                if (oConnection != null)
+                {
+                    oConnection.Close();
+                }
+            }
+            return true;
         }
 
         /// <summary>

@@ -268,7 +268,11 @@ namespace LWPlatform
                 MessageBox.Show(Localize.GetLocalText(0, "No data to save"), MSG_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 return;
             }
-            new CommanClass().SaveIntoDatabase(dTable);
+            if (!new CommanClass().SaveIntoDatabase(dTable))
+            {
+                MessageBox.Show(Localize.GetLocalText(0, "State transitions were not saved"), MSG_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
             deletedTransitions.Rows.Clear();
             MessageBox.Show(Localize.GetLocalText(0, "State transitions saved"), MSG_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
