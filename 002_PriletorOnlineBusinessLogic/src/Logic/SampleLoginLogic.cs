@@ -1322,6 +1322,10 @@ namespace Priletor.Online.BusinessLogic.Logic
             if (model.LogBatchToCreateModel != null)
             {
                 var createdBatch = await _batchLogic.CreateAsync(model.LogBatchToCreateModel);
+                if (createdBatch == null)
+                {
+                    throw new Exceptions.LogicValidationException("Log batch parameters are not valid.");
+                }
                 model.PromptsReduced = createdBatch.PromptsReduced;
                 model.LogBatchToCreateModel.GroupId = createdBatch.GroupId;
 
