@@ -1,14 +1,18 @@
 using System;
+using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Linq;
+using System.Threading.Tasks;
 using Priletor.Online.BusinessLogic.Exceptions;
 using Priletor.Online.BusinessLogic.Logic.Implementation;
 using Priletor.Online.Common.DBConnection;
 using Priletor.Online.Common.Enums;
+using Priletor.Online.DataAccess.Repositories.Abstract;
 using Priletor.Online.DirectQuery.DirectQueries;
 using Priletor.Online.DirectQueryLib.Utils;
 using Priletor.Online.Models;
 using Priletor.Online.Models.CollectionGroups;
+using Enterprise.Tests.LWPlatform033;
 using Xunit;
 
 namespace Enterprise.Tests.BusinessLogic
@@ -61,6 +65,23 @@ namespace Enterprise.Tests.BusinessLogic
 
 			Assert.Throws<ArgumentException>(() => logic.SwitchPrivilegeForUser("NOT_A_PRIVILEGE", 3).GetAwaiter().GetResult());
 			Assert.Throws<SqlException>(() => logic.SwitchPrivilegeForUser(Privilege.PSREORDER.ToString(), 3).GetAwaiter().GetResult());
+		}
+
+		[Fact]
+		public async Task UpdatingTheBuiltInDashboardLeavesTheUsersDefaultAlone()
+		{
+			var calls = new List<string>();
+			var builtIn = new Priletor.Online.DataAccess.Entities.Dashboard { Id = 1, UserId = -1 };
+			var repository = FakeService<IDashboardRepository>.Create((operation, args) =>
+			{
+				calls.Add(operation);
+				return operation == "GetAsync" ? Task.FromResult(builtIn) : Task.CompletedTask;
+			});
+
+			await new DashboardLogic(AuditAndAccessTests.User(), repository, null).Update(new DashboardModel { Id = 1, IsDefault = true });
+
+			Assert.DoesNotContain("ResetDefault", calls);
+			Assert.False(builtIn.IsDefault);
 		}
 
 		[Fact]

@@ -1,14 +1,17 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using DesktopAliasesModel = CalroTec.Models.DesktopAliasesModel;
 using Priletor.Online.BusinessLogic.Logic.Abstract;
 using Priletor.Online.BusinessLogic.Logic.Implementation;
 using Priletor.Online.Common.DBConnection;
 using Priletor.Online.Common.Enums;
 using Priletor.Online.Common.Utils;
+using Priletor.Online.DirectQuery.DirectQueries.Abstract;
 using Priletor.Online.DirectQueryLib.Utils;
 using Priletor.Online.Models;
 using Priletor.Online.Models.PageModels;
+using Enterprise.Tests.LWPlatform033;
 using Xunit;
 
 namespace Enterprise.Tests.BusinessLogic
@@ -169,6 +172,21 @@ namespace Enterprise.Tests.BusinessLogic
 			Assert.True(logic.GetAccessRightsFromPermissions(missing, false).AccessRead);
 
 			Assert.Null(logic.GetAccessRightsFromPermissions(null, true));
+		}
+
+		[Fact]
+		public async Task EachAnalysisCodeTakesTheAccessOfItsTrainingRules()
+		{
+			var rules = FakeService<IAnalysesListQueries>.Create((operation, args) => Task.FromResult<IEnumerable<AnalysisPersonnelTrainingRulesModel>>(new[]
+			{
+				new AnalysisPersonnelTrainingRulesModel { AnalysisCode = "PH", UserIsAnalystByStatus = true }
+			}));
+			IAccessRightLogic logic = new AccessRightLogic(User(), null, null, null, null, null, rules);
+
+			var access = (await logic.GetAnalysesPersonnelTrainingRulesAccessRightsAsync(new[] { "PH" }))["PH"];
+
+			Assert.True(access.AccessRead);
+			Assert.True(access.AccessEdit);
 		}
 	}
 }

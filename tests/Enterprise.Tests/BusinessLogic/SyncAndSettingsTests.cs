@@ -76,6 +76,17 @@ namespace Enterprise.Tests.BusinessLogic
 		}
 
 		[Fact]
+		public void AnEmptyBooleanColumnOfAnAnalysisReadsAsFalse()
+		{
+			var row = ResultRow("S1", "PH", "1", "7", null);
+			row[AnalysisMapping.Map[AnalysisField.Qbatched].QueryAlias] = null;
+
+			var analysis = new IDictionary<string, object>[] { row }.ToAnalysisSyncModel()["S1"].Single();
+
+			Assert.Equal(false, analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.Qbatched][FieldMapType.WebName]]);
+		}
+
+		[Fact]
 		public void SystemManagerOptionsAreTypedAndClampedToTheirBounds()
 		{
 			SysmgrOptModel Option(string type, int number = 0, bool flag = false, string text = null) =>
