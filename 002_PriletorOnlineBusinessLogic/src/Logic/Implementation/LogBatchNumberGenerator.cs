@@ -107,12 +107,12 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
         private string LoginBatchMMDDYYHHNNSS()
         {
-            return Utc().ToString("MMddyyhhmmss", CultureInfo.CurrentCulture);
+            return Utc().ToString("MMddyyHHmmss", CultureInfo.CurrentCulture);
         }
 
         private string LoginBatchMMDDHHNN()
         {
-            return Utc().ToString("MMddhhmm", CultureInfo.CurrentCulture);
+            return Utc().ToString("MMddHHmm", CultureInfo.CurrentCulture);
         }
 
         private string LoginBatchMMDDYY()
@@ -122,7 +122,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
         private string LoginBatchMMDDYY_HHNN()
         {
-            return Utc().ToString("MMddyy_hhmm", CultureInfo.CurrentCulture);
+            return Utc().ToString("MMddyy_HHmm", CultureInfo.CurrentCulture);
         }
 
         private string LoginBatchMMDDYYYY()
