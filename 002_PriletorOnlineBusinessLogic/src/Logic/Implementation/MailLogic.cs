@@ -233,9 +233,9 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
         public async Task MailListChanges(string objectId, string entityType, MailListsDiffModel model, IAuditTrailManager auditTrailManager, AuditTrailReasonModel modelReason)
         {
-            // Removals run before additions so a recipient in both lists ends up present. The diff
-            // parts are passed on as they are; a null Removed or Added list fails in the foreach.
-            await RemoveMailListAsync(model?.Removed, auditTrailManager, entityType, objectId, modelReason);
+            // Removals run before additions so a recipient in both lists ends up present. A null
+            // Removed list counts as empty; a null Added list fails in the foreach.
+            await RemoveMailListAsync(model?.Removed ?? Enumerable.Empty<MailBasicModel>(), auditTrailManager, entityType, objectId, modelReason);
             await SaveMailListAsync(model?.Added, auditTrailManager, entityType, objectId, modelReason);
         }
 
