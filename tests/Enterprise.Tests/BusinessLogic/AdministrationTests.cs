@@ -5,12 +5,14 @@ using System.Linq;
 using System.Threading.Tasks;
 using Priletor.Online.BusinessLogic.Exceptions;
 using Priletor.Online.BusinessLogic.Logic.Implementation;
+using Priletor.Online.BusinessLogic.Logic.Implementation.Validators;
 using Priletor.Online.Common.DBConnection;
 using Priletor.Online.Common.Enums;
 using Priletor.Online.DataAccess.Repositories.Abstract;
 using Priletor.Online.DirectQuery.DirectQueries;
 using Priletor.Online.DirectQueryLib.Utils;
 using Priletor.Online.Models;
+using Priletor.Online.Models.BatchesModels;
 using Priletor.Online.Models.CollectionGroups;
 using Enterprise.Tests.LWPlatform033;
 using Xunit;
@@ -51,6 +53,22 @@ namespace Enterprise.Tests.BusinessLogic
 			Assert.Equal(today + "999", generator.GenerateNewLogBatchNumber("YYYY-MM-DD-XXX", "2020-01-01-999"));
 			Assert.Equal(today + "013", generator.GenerateNewLogBatchNumber("YYYY-MM-DD-XXX", "2020-01-01-012"));
 			Assert.Equal("USR-" + DateTime.UtcNow.AddMinutes(1440).ToString("yyyy-MM-dd"), new LogBatchNumberGenerator(1440).GenerateNewLogBatchNumber("USR-YYYY-MM-DD", null));
+		}
+
+		/// <summary>
+		/// A batch type that allows no ad hoc parameters refuses a parameter it does not name, even
+		/// one of a type it uses, and takes the one it names.
+		/// </summary>
+		[Fact]
+		public async Task LogBatchParametersOutsideTheConfigurationAreRefused()
+		{
+			var validator = new BatchValidator(null);
+			var config = new LogBatchConfigModel { Parameters = new[] { new Parametr { Prompt = "Temperature", Type = "NUMBER", ParameterValidation = new ParameterValidation() } } };
+			LogBatchCreateModel Batch(string name) => new LogBatchCreateModel { Parameters = new[] { new GroupParameter { ParamName = name, ParamType = "NUMBER", ParamValue = "5" } } };
+
+			var error = await Assert.ThrowsAnyAsync<Exception>(() => validator.Validate(config, Batch("Colour")));
+			Assert.Equal("Unspecified parameters are not allowed", error.Message);
+			Assert.True(await validator.Validate(config, Batch("Temperature")));
 		}
 
 		/// <summary>

@@ -67,6 +67,17 @@ namespace Enterprise.Tests.BusinessLogic
 		}
 
 		[Fact]
+		public void ReplicatesWithoutAnAnalyteAreAuditedUnderTheirAnalysis()
+		{
+			var origin = new ReplicateModel { SequenceNumber = "1", Result = "7" };
+			var edited = new ReplicateModel { SequenceNumber = "1", Result = "8" };
+			var configuration = new ReplicateDataModel { SampleId = "S1", AnalysisCode = "PH" };
+
+			var entry = Assert.Single(edited.GetDifference(origin, configuration, "typo", 2));
+			Assert.Equal("S1|PH|1", entry.ObjectId);
+		}
+
+		[Fact]
 		public void AuditValuesRecordTheirTypeAndIgnoreCaseOnlyChanges()
 		{
 			var number = new AuditTrailRawModel().AddNumberValues(1f, 2f, "Price");

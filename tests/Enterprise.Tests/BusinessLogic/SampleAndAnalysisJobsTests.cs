@@ -93,6 +93,45 @@ namespace Enterprise.Tests.BusinessLogic
 		}
 
 		/// <summary>
+		/// Sample login reports a sample field that the template does not offer as read-only, and
+		/// passes over a key that names no sample field.
+		/// </summary>
+		[Fact]
+		public void SampleLoginReportsFieldsTheTemplateLeavesOut()
+		{
+			var sample = NewLoginSample(new SampleLoginConfigurationModel { TableName = "SAMPLE", FieldName = "PROJECT" });
+			sample.SampleFields[Sample(SampleField.Project)] = "P-7";
+			sample.SampleFields[Sample(SampleField.Repname)] = "Lab";
+			sample.SampleFields["notASampleField"] = "x";
+
+			var error = Assert.Single(LoginValidator().DoValidation(sample, false).OfType<SampleFieldValidationModel>());
+			Assert.Equal(SampleField.Repname, error.Field);
+			Assert.Equal("Field is readonly.", error.Message);
+		}
+
+		/// <summary>
+		/// Mobile sync checks no roles; a sample it creates has no stored copy yet and is
+		/// validated like any new sample.
+		/// </summary>
+		[Fact]
+		public void SyncedNewSamplesAreValidatedWithoutAStoredCopy()
+		{
+			var config = new Config();
+			var validator = new SampleValidator<SyncAnalysisModel, SyncResultModel, SyncSpecModel>(new AnalysisValidator<SyncResultModel, SyncSpecModel>(Context, new ResultValidator<SyncSpecModel>(config), config), config);
+			var sample = new SyncSampleModel
+			{
+				SampleId = "S1",
+				IsNew = true,
+				SkipCheckRoles = true,
+				AccessRightsAndPermissions = new[] { Rights(false) },
+				UserFields = new Dictionary<string, object>(),
+				UserFieldDescriptions = new List<Priletor.Online.Models.PageModels.FieldModel>()
+			};
+
+			Assert.Empty(validator.DoValidation(sample, false));
+		}
+
+		/// <summary>
 		/// Result entry: a single analysis whose result is entered becomes "Manually entered", and
 		/// a multi-component analysis missing a specified component goes back to pending; each
 		/// change is queued with its audit entry.
