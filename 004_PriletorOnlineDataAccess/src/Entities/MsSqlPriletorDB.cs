@@ -16,6 +16,7 @@ using System.Linq;
 using System.Reflection;
 using System.Security.Claims;
 using System.Threading;
+using System.Threading.Tasks;
 
 namespace Priletor.Online.DataAccess.Entities
 {
@@ -105,6 +106,8 @@ namespace Priletor.Online.DataAccess.Entities
         public DbSet<WarningType> WarningTypes { get; set; } // Warning_Type
         #endregion
 
+        private readonly List<object> shiftedEntities = new List<object>();
+
         /// <summary>
         /// A null initializer stops Entity Framework from creating, checking or migrating the
         /// database schema. The schema must already exist and match the mappings.
@@ -181,6 +184,37 @@ namespace Priletor.Online.DataAccess.Entities
             // This only forwards to the base Dispose. Any connection passed in with
             // contextOwnsConnection set to true is disposed along with the context.
             base.Dispose(disposing);
+        }
+
+        public override int SaveChanges()
+        {
+            try { return base.SaveChanges(); }
+            finally { RestoreUtcTimes(); }
+        }
+
+        public override async Task<int> SaveChangesAsync(CancellationToken cancellationToken)
+        {
+            try { return await base.SaveChangesAsync(cancellationToken); }
+            finally { RestoreUtcTimes(); }
+        }
+
+        /// <summary>
+        /// Turns the dates shifted for the save back to UTC, so a second save does not add the
+        /// offset again.
+        /// </summary>
+        private void RestoreUtcTimes()
+        {
+            foreach (var entity in shiftedEntities)
+            {
+                var entry = Entry(entity);
+                var state = entry.State;
+                entity.GetType().GetProperties().Where(property => property.PropertyType == typeof(DateTime) || property.PropertyType == typeof(DateTime?))
+                    .ToList()
+                    .ForEach(property => ToUtcTime(property, entity));
+                if (state == EntityState.Unchanged)
+                    entry.State = EntityState.Unchanged;
+            }
+            shiftedEntities.Clear();
         }
 
         /// <summary>
@@ -317,6 +351,7 @@ namespace Priletor.Online.DataAccess.Entities
         {
             // Only Added and Modified entries are converted. Deleted and Unchanged entities are
             // not touched, so they are never shifted twice.
+            shiftedEntities.Clear();
             foreach (var entry in ((ObjectContext)sender).ObjectStateManager
                 .GetObjectStateEntries(EntityState.Added | EntityState.Modified))
             {
@@ -326,6 +361,7 @@ namespace Priletor.Online.DataAccess.Entities
                         property.PropertyType == typeof(DateTime?))
                     .ToList()
                     .ForEach(property => ToDatabaseTime(property, entry.Entity));
+                shiftedEntities.Add(entry.Entity);
             }
         }
 
