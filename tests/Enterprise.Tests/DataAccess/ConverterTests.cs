@@ -2,6 +2,7 @@ using Priletor.Online.DataAccess.Entities;
 using Priletor.Online.DataAccess.Enums;
 using Priletor.Online.DataAccess.SqlConverters;
 using Priletor.Online.DataAccess.SqlConverters.Inventory;
+using Priletor.Online.DataAccess.SqlConverters.Location;
 using Xunit;
 
 namespace Enterprise.Tests.DataAccess
@@ -46,6 +47,22 @@ namespace Enterprise.Tests.DataAccess
 			Assert.Equal("l", model.BaseUnit.Name);
 			Assert.Null(model.BaseUnit.BaseUnit);
 			Assert.Null(millilitre.ToModel(0).BaseUnit);
+		}
+
+		[Fact]
+		public void LocationParentIsFollowedOnlyToTheGivenDepth()
+		{
+			var site = new Location { Id = 1, Name = "Site" };
+			var room = new Location { Id = 2, Name = "Room", ParentId = 1, Parent = site };
+			var shelf = new Location { Id = 3, Name = "Shelf", ParentId = 2, Parent = room };
+			site.Locations.Add(room);
+			room.Locations.Add(shelf);
+
+			var model = shelf.ToModel();
+
+			Assert.Equal("Room", model.ParentLocation.Name);
+			Assert.Null(model.ParentLocation.ParentLocation);
+			Assert.Null(model.ParentLocation.ChildLocations);
 		}
 	}
 }
