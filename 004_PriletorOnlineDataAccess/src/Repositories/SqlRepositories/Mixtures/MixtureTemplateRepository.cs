@@ -407,6 +407,10 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.Mixtures
                                                                         .ToListAsync();
                     
                     Unit componentUnit = units.FirstOrDefault(x => x.Id == modelComponent.Unit.Id);
+                    if (componentUnit == null)
+                    {
+                        throw new DbEntityValidationException($"No Unit was found with the id: {modelComponent.Unit.Id}");
+                    }
                     
                     float componentAmount = modelComponent.Amount;
                     
