@@ -310,10 +310,10 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                                         innerBuilder.GetFilter().AddBetween(newField, range2.From, range2.To);
                                         continue;
                                     case DisplayMode.Lookup:
-                                        if (!(value is IEnumerable<object> values)) continue;
-                                        // An empty list is replaced by the value's own text, so IN
-                                        // never receives an empty list, which would be invalid
-                                        // SQL.
+                                        var values = value as IEnumerable<object>;
+                                        // A single value or an empty list is replaced by the
+                                        // value's own text, so IN never receives an empty list,
+                                        // which would be invalid SQL.
                                         if (values == null || !values.Any())
                                             values = new[] { value.ToString() };
                                         innerBuilder.GetFilter().AddIn(newField, values);
