@@ -254,9 +254,10 @@ WHERE
 
 			// The filter repeats the whole expression instead of the hasViolations alias, because
 			// a WHERE clause cannot see aliases from the same SELECT.
-			if (_filterContext?.Keys.Contains("hasViolations") ?? false)
+			if ((_filterContext?.Keys.Contains("hasViolations") ?? false) && _filterContext["hasViolations"] != null)
 			{
-				var violationParam = innerBuilder.GetFilter().AddParameterValue("violation", _filterContext["hasViolations"].ToString());
+				var violationValue = _filterContext["hasViolations"].ToString();
+				var violationParam = innerBuilder.GetFilter().AddParameterValue("violation", IsOracle ? violationValue.ToLowerInvariant() : violationValue);
 				innerBuilder.GetFilter().AddExpression($"{hasViolations} = {violationParam}");
 			}
 
