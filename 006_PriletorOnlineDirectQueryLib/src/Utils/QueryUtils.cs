@@ -325,7 +325,10 @@ WHEN NOT MATCHED THEN
         {
             long ticks = DateTime.UtcNow.Ticks;
 
-            if (changedFields == null || !changedFields.Any() || unchangedFields == null || !unchangedFields.Any() || filters == null || !filters.Any())
+            // Only equality filters with a value reach the WHERE clause, so without one there is
+            // no script.
+            if (changedFields == null || !changedFields.Any() || unchangedFields == null || !unchangedFields.Any() || filters == null
+                || !filters.Values.Any(f => f.FilterType == FilterType.Equal && f.EqualOrLikeFilterValue != null))
             {
                 return null;
             }
