@@ -476,7 +476,7 @@ WHEN NOT MATCHED THEN
             baseName = CleanParamName(baseName).ToUpper();
             string paramName = baseName;
             int i = 1;
-            var existingNames = dynamicParameters.ParameterNames.ToDictionary(x => x.ToUpper(), x => x);
+            var existingNames = dynamicParameters.ParameterNames.Select(x => new KeyValuePair<string, string>(x.ToUpper(), x)).ToList();
             while (existingNames.Any(pn => pn.Key == paramName && !CanUseTheSameName(value, dynamicParameters.Get<object>(pn.Value))))
             {
                 if (i > 100000)
