@@ -73,5 +73,26 @@ namespace Enterprise.Tests.DirectQuery
 			Assert.Equal("SAMP_RETIRED", parameters.Get<string>("INVALIDSTATE0"));
 			Assert.Equal(0, parameters.Get<int>("DISABLED"));
 		}
+
+		private static string BuildAnalyses(WorkloadQueueAnalysesFilter filter)
+		{
+			var fields = new[] { new FieldModel { TableName = "ANALYSIS", ColumnName = "ACODE", FieldName = "analysisCode", DisplayMode = "lookup" } };
+			var request = new PageRequest<WorkloadQueueAnalysesFilter> { Take = 20, Filter = filter };
+			return Regex.Replace(new WorkloadQueueAnalysesQueryBuilder(new DynamicParameters(), false, fields, request, 5).WrapPaging().ToString(), @"\s+", " ");
+		}
+
+		[Fact]
+		public void AnalysesQueueBuildsForARequestWithoutAFilter()
+		{
+			Assert.Contains("END as dueStatus", BuildAnalyses(null));
+		}
+
+		[Fact]
+		public void ASingleLookupValueFiltersTheAnalysesQueue()
+		{
+			var sql = BuildAnalyses(new WorkloadQueueAnalysesFilter { ContextFilter = new Dictionary<string, object> { { "analysisCode", "CU" } } });
+
+			Assert.Contains("a.ACODE IN @ANALYSISCODE", sql);
+		}
 	}
 }
