@@ -74,6 +74,15 @@ namespace Enterprise.Tests.DirectQuery
 			Assert.Equal(0, parameters.Get<int>("DISABLED"));
 		}
 
+		[Fact]
+		public void PagedQueueSortsByTheStateOrderTheOuterQuerySelects()
+		{
+			var sql = Build(new DynamicParameters(), new Dictionary<string, object>());
+
+			Assert.Contains("stM.SortOrder as stateSortOrder", sql);
+			Assert.Contains("ORDER BY inner1.stateSortOrder ASC", sql);
+		}
+
 		private static string BuildAnalyses(WorkloadQueueAnalysesFilter filter)
 		{
 			var fields = new[] { new FieldModel { TableName = "ANALYSIS", ColumnName = "ACODE", FieldName = "analysisCode", DisplayMode = "lookup" } };
