@@ -64,8 +64,8 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles
             Fields = fields;
 
             // This changes Dapper's global type map, so every DateTime parameter in the process
-            // binds as a date type, not only those of this tile.
-            Dapper.SqlMapper.AddTypeMap(typeof(DateTime), DbType.Date);
+            // binds as DbType.DateTime and keeps its time part, not only those of this tile.
+            Dapper.SqlMapper.AddTypeMap(typeof(DateTime), DbType.DateTime);
         }
 
         protected virtual string GetDatamartSql()
