@@ -33,6 +33,7 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
         private readonly DynamicParameters dynamicParameters;
         private readonly bool isOracle;
         private readonly bool skipOwnerships;
+        private bool isQueryGenerated;
 
         private QSource batHeadSource;
         private QSource collectionGroupSamplesSource;
@@ -76,9 +77,13 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
 
         public override string ToString()
         {
-            // The query is assembled each time ToString is called. Calling it twice would add the
-            // sources and filters again to the same builder.
-            GenerateQuery();
+            // The query is built on the first call only, so later calls do not add the sources
+            // and filters again.
+            if (!isQueryGenerated)
+            {
+                GenerateQuery();
+                isQueryGenerated = true;
+            }
 
             return base.ToString();
         }

@@ -60,6 +60,7 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
         private readonly bool isOracle;
         private readonly string groupBy;
         private readonly string tileQuery;
+        private bool isQueryGenerated;
 
         public DatamartGroupQuery(
             Priletor.Online.Common.Utils.IApplicationContext applicationContext,
@@ -82,13 +83,16 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
         }
 
         /// <summary>
-        /// Each call rebuilds the query through GenerateQuery before the base renders it, so
-        /// calling ToString more than once adds the sources, selects and filters again onto this
-        /// builder.
+        /// The query is built through GenerateQuery on the first call only, so later calls do not
+        /// add the sources, selects and filters again.
         /// </summary>
         public override string ToString()
         {
-            GenerateQuery();
+            if (!isQueryGenerated)
+            {
+                GenerateQuery();
+                isQueryGenerated = true;
+            }
             return base.ToString();
         }
 

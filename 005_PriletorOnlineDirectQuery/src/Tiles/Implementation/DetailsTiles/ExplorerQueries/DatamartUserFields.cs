@@ -47,9 +47,13 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
         /// <inheritdoc />
         public override string ToString()
         {
-            // The query is built on each call, so calling ToString more than once duplicates the
-            // joins.
-            GenerateQuery();
+            // The query is built on the first call only, so later calls do not add the joins
+            // again.
+            if (!isQueryGenerated)
+            {
+                GenerateQuery();
+                isQueryGenerated = true;
+            }
 
             return base.ToString();
         }
@@ -93,6 +97,7 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
         private readonly bool skipOwnerships;
         private readonly DynamicParameters dynamicParameters;
         private readonly bool isOracle;
+        private bool isQueryGenerated;
         #endregion
 
         #endregion
