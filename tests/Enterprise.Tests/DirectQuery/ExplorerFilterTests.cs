@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using Dapper;
 using Newtonsoft.Json.Linq;
@@ -6,6 +7,7 @@ using Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.ExplorerQuer
 using Priletor.Online.DirectQueryLib.Enums;
 using Priletor.Online.DirectQueryLib.QueryBuilder;
 using Priletor.Online.Enums;
+using Priletor.Online.Models.Tiles;
 using Xunit;
 
 namespace Enterprise.Tests.DirectQuery
@@ -48,6 +50,26 @@ namespace Enterprise.Tests.DirectQuery
 			Assert.Equal("(UPPER(s.LOCCODE) LIKE '%' + @LOCCODE + '%' )", Filter(DisplayMode.Plain, ColumnType.Varchar, "L"));
 			Assert.Equal("(s.LOCCODE <> @LOCCODE)", Filter(DisplayMode.Boolean, ColumnType.Smallint, true));
 			Assert.Equal("(s.LOCCODE = @LOCCODE)", Filter(DisplayMode.Plain, ColumnType.Int, 3));
+		}
+
+		[Fact]
+		public void GroupListMatchesItsGroupsOrAnEmptyColumnWhenItHoldsNull()
+		{
+			Assert.Equal("((s.LOCCODE IN (SELECT * FROM dbo.getOwnerGroups(@LOCCODE, @OWNERGROUPSDELIMITER))) OR (s.LOCCODE IS NULL))", Filter(DisplayMode.Group, ColumnType.Varchar, JArray.Parse("[\"G1\", null]")));
+		}
+
+		[Fact]
+		public void BatchFiltersMatchTheAskedBatchesOrNoBatchWhenBothAreAskedFor()
+		{
+			var paramObject = new SamplePageEngine
+			{
+				ContextFilter = new Dictionary<string, object> { { "logBatch", JObject.Parse("{\"Value\": \"B\", \"IsNull\": true}") } },
+				AdditionalFilter = new Dictionary<string, object> { { "logBatch", JArray.Parse("[\"B1\", null]") } }
+			};
+			var parameters = new DynamicParameters();
+
+			Assert.Contains(") OR NOT EXISTS(", new ContextQaqcBatchFilter(paramObject, parameters, false, "s").ToString());
+			Assert.Contains(") OR NOT EXISTS(", new AdditionalQaqcBatchFilter(paramObject, parameters, false, "s").ToString());
 		}
 	}
 }
