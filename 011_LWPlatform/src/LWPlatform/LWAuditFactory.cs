@@ -26,8 +26,8 @@ namespace LWPlatform
         /// <summary>
         /// These flags are instance state shared by every Add overload and are mostly not reset at
         /// the start of a call. bDialogResult in particular carries over to the next call on the
-        /// same instance. IsMultipleNull does too, except in the list Add that takes an ObjectID
-        /// and no default reason, which resets it.
+        /// same instance. IsMultipleNull is reset at the start of each call that can show the
+        /// prompt-once dialog.
         /// </summary>
         private bool IsNull;
         private bool IsAuditTrailRequired;
@@ -260,6 +260,7 @@ namespace LWPlatform
             {
 
                 this.CreatePropertyTable();
+                this.IsMultipleNull = false;
                 this.CheckConfig(propertyList, bPrompted, bPromptOnce, UserIntial);
                 if (((bPromptOnce) && ((IsMultipleNull == false) || (IsAuditFromNullTransition == true))) & (bPrompted) && (Property.Rows.Count != 0))
                 {
@@ -313,6 +314,7 @@ namespace LWPlatform
                 this.sObjectType = ObjectType;
                 this.sObjectID = ObjectID;
                 this.CreatePropertyTable();
+                this.IsMultipleNull = false;
                 this.CheckConfig(propertyList, bPrompted, bPromptOnce, UserIntial);
 
                 if (((bPromptOnce) && ((IsMultipleNull == false) || (IsAuditFromNullTransition == true))) & (bPrompted) && (Property.Rows.Count != 0))
@@ -388,6 +390,7 @@ namespace LWPlatform
                 // reverse of the other overload. Positional copies such as ItemArray therefore
                 // depend on the table having been built by the same overload.
                 this.CreatePropertyTable(ConnectionString);
+                this.IsMultipleNull = false;
                 this.CheckConfig(this.sObjectType, ConnectionString);
                 AddToTable(PropertyName, PropertyType, OriginalValue, NewValue, bPrompted, bPromptOnce, sReason, UserIntial, ConnectionString);
 
@@ -452,6 +455,7 @@ namespace LWPlatform
                 this.sObjectType = ObjectType;
                 this.sObjectID = ObjectID;
                 this.CreatePropertyTable(ConnectionString);
+                this.IsMultipleNull = false;
                 // Each row of Arr holds the property name at index 0, old value at 1, new value at
                 // 2, data type at 3, object id at 5, and an optional object type at 6; index 4 is
                 // not read. ToString on a null cell throws and ends the loop through the outer
