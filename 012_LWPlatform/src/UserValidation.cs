@@ -180,8 +180,10 @@ namespace LWPlatform
 
                         if (userAuthentication.AuthenticateWorkstationUser(theLWUser.LDAPUserID, theLWUser.Password))
                         {
-                            theAuthenticationProxy.AuthenticateUserWithoutPassword(ref theLWUser);
-                            bResult = true;
+                            if (theAuthenticationProxy.AuthenticateUserWithoutPassword(ref theLWUser))
+                            {
+                                bResult = true;
+                            }
                         }
                     }
                 }
