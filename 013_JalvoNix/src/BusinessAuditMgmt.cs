@@ -421,11 +421,11 @@ namespace JalvoNix
                 DataSet theFacilityDataSet = theConnection.ExecuteDataSet(theCommand);
                 if (theFacilityDataSet != null && theFacilityDataSet.Tables[0].Rows.Count > 0)
                 {
-                    blnIsAudit = Convert.ToInt32(theFacilityDataSet.Tables[0].Rows[0]["Is_Audit_Trail_Required"]) == 1 ? true : false;
-                    blnIsTransition = Convert.ToInt32(theFacilityDataSet.Tables[0].Rows[0]["Is_Audit_From_Null_Transaction"]) == 1 ? true : false;
+                    blnIsAudit = !(theFacilityDataSet.Tables[0].Rows[0]["Is_Audit_Trail_Required"] is DBNull) && Convert.ToInt32(theFacilityDataSet.Tables[0].Rows[0]["Is_Audit_Trail_Required"]) == 1 ? true : false;
+                    blnIsTransition = !(theFacilityDataSet.Tables[0].Rows[0]["Is_Audit_From_Null_Transaction"] is DBNull) && Convert.ToInt32(theFacilityDataSet.Tables[0].Rows[0]["Is_Audit_From_Null_Transaction"]) == 1 ? true : false;
                     // The Display_Audit_Reason column must exist in LWObjects, or this query
                     // throws and the exception propagates to the caller.
-                    blnIsAuditReason = Convert.ToInt32(theFacilityDataSet.Tables[0].Rows[0]["Display_Audit_Reason"]) == 1 ? true : false;
+                    blnIsAuditReason = !(theFacilityDataSet.Tables[0].Rows[0]["Display_Audit_Reason"] is DBNull) && Convert.ToInt32(theFacilityDataSet.Tables[0].Rows[0]["Display_Audit_Reason"]) == 1 ? true : false;
                 }
                 blnIsAuditTrailRequired = blnIsAudit;
                 blnIsAuditFromNullTransition = blnIsTransition;
