@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using AlveRo;
 using Enterprise.Tests.LWPlatform033;
@@ -62,6 +63,15 @@ namespace Enterprise.Tests.LWPlatform011
 			Assert.Equal(new object[] { "ANALYSIS", "S42|PH", "Result", "INT32", int.MaxValue.ToString(), "5" },
 				new[] { rows.Rows[1]["ObjectType"], rows.Rows[1]["ObjectId"], rows.Rows[1]["Property Name"], rows.Rows[1]["Property Type"],
 					rows.Rows[1]["Old Value"], rows.Rows[1]["New Value"] });
+		}
+
+		[Fact]
+		public void AOneRowArrayWithoutAnObjectTypeColumnIsAudited()
+		{
+			LogonInfo.ConnectionString = string.Empty;
+			string[,] changes = { { "Description", "old text", "new text", "STRING", "", "S42" } };
+
+			Assert.True(new LWAuditFactory().PerformAuditTrail(changes, false, "SAMPLE", false, "S42", "", "JDO", null, false));
 		}
 
 		[Fact]
@@ -173,6 +183,50 @@ namespace Enterprise.Tests.LWPlatform011
 
 				Assert.Single(boxes);
 				Assert.Null(Find<DataGridView>(form, "auditRecordGridView").DataSource);
+			}
+		}
+
+		[Fact]
+		public void AFailedQueryOfTheChecksumViewerIsReported()
+		{
+			LogonInfo.ConnectionString = string.Empty;
+			string databaseType = LogonInfo.DatabaseType;
+			LogonInfo.DatabaseType = "SQLSERVER";
+			try
+			{
+				using (var form = new AuditChecksumViewer())
+				{
+					form.Show();
+					Application.DoEvents();
+
+					// Without a database the query fails on the fetch thread; the form says so in a
+					// message box, answered here as it shows.
+					int boxes = 0;
+					using (var timer = new Timer { Interval = 100 })
+					{
+						timer.Tick += (sender, e) =>
+						{
+							foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().FullName.Contains("MessageBox")).ToList())
+							{
+								boxes++;
+								box.DialogResult = DialogResult.OK;
+							}
+						};
+						timer.Start();
+						Find<Button>(form, "viewBtn").PerformClick();
+						for (int i = 0; i < 500 && boxes == 0; i++)
+						{
+							Application.DoEvents();
+							System.Threading.Thread.Sleep(20);
+						}
+					}
+
+					Assert.Equal(1, boxes);
+				}
+			}
+			finally
+			{
+				LogonInfo.DatabaseType = databaseType;
 			}
 		}
 	}

@@ -30,6 +30,19 @@ namespace Enterprise.Tests.Logon
 		}
 
 		[Fact]
+		public void TheSpecOfAFolderGivesThePlatformServerPortItHolds()
+		{
+			using (LogonScene scene = new LogonScene())
+			{
+				File.WriteAllText(scene.LicenseFolder + @"\ApplicationSpec.xml",
+					"<APPLICATION_SPEC><LICENSE_SERVER PATH=\"" + scene.LicenseFolder + "\"/><PLATFORM_SERVER_PORT_TCP PORT=\"8991\"/></APPLICATION_SPEC>");
+
+				Assert.True(AppSpec.ReadAppSpec(scene.LicenseFolder));
+				Assert.Equal("8991", LogonInfo.PlatformServerPort);
+			}
+		}
+
+		[Fact]
 		public void ASpecWithoutLicenceFolderOrNoSpecAtAllIsRefusedAndKeepsTheFolder()
 		{
 			using (LogonScene scene = new LogonScene())
