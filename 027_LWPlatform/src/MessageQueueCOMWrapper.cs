@@ -13,7 +13,9 @@ namespace LWPlatform
 {
 	public class MessageQueueCOMWrapper
 	{
+		[ThreadStatic]
 		private static OleDbConnection Conn;
+		[ThreadStatic]
 		private static OleDbCommand Cmd;
 
 		#region Enums
