@@ -1156,7 +1156,7 @@ namespace LWPlatform
 					intMoveToArchive = Convert.ToInt32(dstMessageCol.Tables[0].Rows[0]["SYSMGRBVAL"]);
 				}
 
-				Query.Add("Status", "Serviced");
+				Query.Add("Status", STATUS.SERVICED.ToString());
 				do 
 				{
 					MsgOffset = GetMessageByQuery(MsgOffset, Query, "UNLOCKED", connectionString);
