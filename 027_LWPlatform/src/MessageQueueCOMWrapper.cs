@@ -904,10 +904,10 @@ namespace LWPlatform
 			string stSQL = "";
 			string strConn = "";
 			
-			string DateTimeNow = System.DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture);
+			DateTime DateTimeNow = System.DateTime.Now;
 		
 			stSQL = "UPDATE BMESSAGEQUEUE SET MsgLocked = -1, " +
-				"MsgLockDateTime = '" + DateTimeNow + "' " +
+				"MsgLockDateTime = ? " +
 				"WHERE MsgNumber = ?";
 
 			try
@@ -921,6 +921,7 @@ namespace LWPlatform
 				Conn.Open();                              
 				Cmd = new OleDbCommand(stSQL, Conn);
 				Cmd.CommandType = CommandType.Text;
+				Cmd.Parameters.Add("?", OleDbType.Date).Value = DateTimeNow;
 				Cmd.Parameters.AddWithValue("?", Convert.ToInt32(MsgNumber));
 				Cmd.ExecuteNonQuery();
 			}
