@@ -992,11 +992,11 @@ namespace LWPlatform
 		{
 			DataSet dstMessageCol	 = new DataSet();
 			string stSQL			 = "";
-			string DateTimeNow = DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture);
+			DateTime DateTimeNow = DateTime.Now;
 			string strConn		 = "";
 		
 			stSQL = "UPDATE BMESSAGEQUEUE SET Status = '" + Status.ToString() + 
-				"', StatusUpdateDateTime = '" + DateTimeNow + "'" +
+				"', StatusUpdateDateTime = ?" +
 				"  WHERE MsgNumber = ?";
 
 			try
@@ -1010,6 +1010,7 @@ namespace LWPlatform
 				Conn.Open();                              
 				Cmd = new OleDbCommand(stSQL, Conn);
 				Cmd.CommandType = CommandType.Text;
+				Cmd.Parameters.Add("?", OleDbType.Date).Value = DateTimeNow;
 				Cmd.Parameters.AddWithValue("?", Convert.ToInt32(MsgNumber));
 				if (Cmd.ExecuteNonQuery() > 0)
 				{
