@@ -795,7 +795,7 @@ namespace LWPlatform
                             // stays empty for the translation.
                             cmd.CommandText = "INSERT INTO [Sheet1$] ([String ID], [Export Language]) VALUES(?,?)";
                             cmd.Parameters.Add(new OleDbParameter("StrID", OleDbType.Integer));
-                            cmd.Parameters.Add(new OleDbParameter("LocalText", OleDbType.LongVarWChar, 50));
+                            cmd.Parameters.Add(new OleDbParameter("LocalText", OleDbType.LongVarWChar));
 
                             using (IDataReader reader = db.ExecuteReader(CommandType.Text, strSQLData))
                                 {
