@@ -804,7 +804,7 @@ namespace LWPlatform
                                         ExcelConnection.Open();
                                         while (reader.Read())
                                         {
-                                            memoData = reader["LocalText"].ToString().Replace("'", "''");
+                                            memoData = reader["LocalText"].ToString();
                                             cmd.Parameters[0].Value = reader["StrID"].ToString();
                                             cmd.Parameters[1].Value = memoData;
                                             cmd.ExecuteNonQuery();
