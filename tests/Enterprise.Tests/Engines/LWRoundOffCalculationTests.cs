@@ -37,6 +37,15 @@ namespace Enterprise.Tests.Engines
 		}
 
 		[Fact]
+		public void NegativeResultsKeepTheirSignAndFigures()
+		{
+			var calculation = new LWRoundOffCalculation();
+
+			Assert.Equal("-123000", InUsCulture(() => calculation.GetFormattedResult("-123456", 3)));
+			Assert.Equal("-12.3", InUsCulture(() => calculation.GetFormattedResult("-12.345", 3)));
+		}
+
+		[Fact]
 		public void ResultsBelowTheDetectionLimitTakeTheSystemReplacementTexts()
 		{
 			var sysMgr = new DataTable("SYSMGR");
