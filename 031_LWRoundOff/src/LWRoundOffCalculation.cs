@@ -1079,14 +1079,17 @@ namespace LWRoundOff
                             if (TheRoundOffDefaults.DEFAULT_ROUNDING_METHOD == 'S' && TheRoundOffDefaults.DEFAULT_ROUNDING_SIGFIGS != 0)
                             {
                                 ftNumber = TheRoundOffDefaults.DEFAULT_ROUNDING_SIGFIGS;
-                                if (strIntegerDecimal[0].Length < TheRoundOffDefaults.DEFAULT_ROUNDING_SIGFIGS)
+                                if (strIntegerDecimal[0].Length <= TheRoundOffDefaults.DEFAULT_ROUNDING_SIGFIGS)
                                 {
                                     outputDecimal = Math.Round(inputDecimal, (TheRoundOffDefaults.DEFAULT_ROUNDING_SIGFIGS - strIntegerDecimal[0].Length), MidpointRounding.AwayFromZero);
                                 }
                                 else
                                 {
-                                    inputDecimal = Convert.ToDecimal(strIntegerDecimal[0], CultureInfo.CurrentCulture);
+                                    // A nonzero fraction is kept as one extra digit so it lifts an
+                                    // exact-half tail.
+                                    inputDecimal = Convert.ToDecimal(strIntegerDecimal[0], CultureInfo.CurrentCulture) * 10 + (inputDecimal != Math.Truncate(inputDecimal) ? 1 : 0);
                                     GetFormattedResultForInteger(ref ftNumber, inputDecimal, ref outputDecimal);
+                                    outputDecimal /= 10;
                                 }
                             }
                             else if (TheRoundOffDefaults.DEFAULT_ROUNDING_METHOD == 'D' && TheRoundOffDefaults.DEFAULT_ROUNDING_DECIMALS != 0)
@@ -1094,16 +1097,17 @@ namespace LWRoundOff
                                 ftNumber = TheRoundOffDefaults.DEFAULT_ROUNDING_DECIMALS;
                                 outputDecimal = Math.Round(inputDecimal, TheRoundOffDefaults.DEFAULT_ROUNDING_DECIMALS, MidpointRounding.ToEven);
                             }
-                            else if (strIntegerDecimal[0].Length < ftNumber)
+                            else if (strIntegerDecimal[0].Length <= ftNumber)
                             {
                                 outputDecimal = Math.Round(inputDecimal, (ftNumber - strIntegerDecimal[0].Length), MidpointRounding.ToEven);
                             }
                             else
                             {
-                                // The fraction is removed by half-to-even rounding before the
-                                // integer is cut to ftNumber figures.
-                                inputDecimal = Math.Round(inputDecimal, 0, MidpointRounding.ToEven);
+                                // A nonzero fraction is kept as one extra digit so it lifts an
+                                // exact-half tail, and the integer is cut to ftNumber figures.
+                                inputDecimal = Math.Truncate(inputDecimal) * 10 + (inputDecimal != Math.Truncate(inputDecimal) ? 1 : 0);
                                 GetFormattedResultForInteger(ref ftNumber, inputDecimal, ref outputDecimal);
+                                outputDecimal /= 10;
                             }
                         }
                         else
