@@ -1862,19 +1862,23 @@ namespace ElroVel
                 // EnumSeverity is left unchanged.
                 if (ds_SpecName != null && ds_SpecName.Tables[0].Rows.Count != 0)
                 {
-                    // PRIORITY sorts as text here too. For example, "10" comes before "2".
+                    // PRIORITY is a string column here too, so the rows are ordered by its numeric
+                    // value.
                     DataRow[] drPriority = ds_SpecName.Tables[0].Select("VIOLTYPE <> '0'", "PRIORITY ASC");
+                    drPriority = drPriority.OrderBy(r => { decimal p; return decimal.TryParse(r["PRIORITY"].ToString(), out p) ? p : decimal.MaxValue; }).ToArray();
                     try
                     {
                         if (drPriority != null && drPriority.Length > 1)
                         {
-                            string priCriteria = "PRIORITY = " + drPriority[0]["PRIORITY"].ToString();
+                            string priCriteria = "VIOLTYPE <> '0' AND PRIORITY = " + drPriority[0]["PRIORITY"].ToString();
                             drPriority = ds_SpecName.Tables[0].Select(priCriteria);
                             if (drPriority.Length > 1)
                             {
                                 priCriteria = priCriteria + " AND SEVERITY = 'H'";
-                                drPriority = ds_SpecName.Tables[0].Select(priCriteria);
-                                if (drPriority.Length > 1)
+                                DataRow[] drHigh = ds_SpecName.Tables[0].Select(priCriteria);
+                                if (drHigh.Length != 0)
+                                    drPriority = drHigh;
+                                if (drHigh.Length > 1)
                                 {
                                     GetVoilationType(iListIndex, drPriority, strResult);
                                 }
