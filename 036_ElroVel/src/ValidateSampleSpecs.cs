@@ -1796,17 +1796,11 @@ namespace ElroVel
                     }
                     else
                     {
-                        // A blank result still adds the extra columns so the later Select calls
-                        // can refer to them.
+                        // A blank result is recorded as no violation. The shared spec rows still
+                        // hold the previous entry's outcome, so the priority step is skipped.
                         TheResultList[iListIndex].VIOLVALUE = "";
                         TheResultList[iListIndex].VIOLTYPE = 0;
-                        if (!ds_SpecName.Tables[0].Columns.Contains("VIOLVALUE"))
-                        {
-                            ds_SpecName.Tables[0].Columns.Add("VIOLVALUE");
-                            ds_SpecName.Tables[0].Columns.Add("VIOLTYPE");
-                            ds_SpecName.Tables[0].Columns.Add("PRIORITY");
-                            ds_SpecName.Tables[0].Columns.Add("SEVERITY");
-                        }
+                        return true;
                     }
                 }
                 else
