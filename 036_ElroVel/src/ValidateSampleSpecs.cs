@@ -760,7 +760,7 @@ namespace ElroVel
                 {
                     // Reads the strResult field, not the result parameter. A non-numeric result
                     // drops to the catch below and records no violation.
-                    decimal tempresult = Convert.ToDecimal(strResult, CultureInfo.CurrentCulture);
+                    decimal tempresult = Convert.ToDecimal(strResult, CultureInfo.InvariantCulture);
                     string sPriOne;
                     if (tempresult < lwarn_val && tempresult >= lspec_val && lwarn_val != -1 && lspec_val != -1)
                     {
@@ -1011,7 +1011,7 @@ namespace ElroVel
                             }
                             else if (strSpecName.CompareTo(SpecName.USPEC.ToString()) == 0 || strSpecName.CompareTo(SpecName.UWARN.ToString()) == 0)
                             {
-                                if (intNumvalue1 <= decimal.Parse(strResult,NumberStyles.Any))
+                                if (intNumvalue1 <= decimal.Parse(strResult, NumberStyles.Any, CultureInfo.InvariantCulture))
                                 {
                                     TheResultList[iListIndex].VIOLVALUE = intNumvalue1.ToString();
                                     if (strSpecName.CompareTo(SpecName.USPEC.ToString()) == 0)
@@ -1032,7 +1032,7 @@ namespace ElroVel
                             {
                                 // GTE flags a result at or below the limit, GT flags one strictly
                                 // below it, and LT flags one strictly above it.
-                                if (intNumvalue1 >= decimal.Parse(strResult,NumberStyles.Any))
+                                if (intNumvalue1 >= decimal.Parse(strResult, NumberStyles.Any, CultureInfo.InvariantCulture))
                                 {
                                     TheResultList[iListIndex].VIOLVALUE = intNumvalue1.ToString();
                                     if (strSpecName.CompareTo(SpecName.LSPEC.ToString()) == 0)
@@ -1048,7 +1048,7 @@ namespace ElroVel
                             }
                             else if (strSpecName.CompareTo(SpecName.USPEC.ToString()) == 0 || strSpecName.CompareTo(SpecName.UWARN.ToString()) == 0)
                             {
-                                if (intNumvalue1 >= decimal.Parse(strResult,NumberStyles.Any))
+                                if (intNumvalue1 >= decimal.Parse(strResult, NumberStyles.Any, CultureInfo.InvariantCulture))
                                 {
                                     TheResultList[iListIndex].VIOLVALUE = intNumvalue1.ToString();
                                     if (strSpecName.CompareTo(SpecName.USPEC.ToString()) == 0)
@@ -1067,7 +1067,7 @@ namespace ElroVel
                         case "LT":
                             if (strSpecName.CompareTo(SpecName.LSPEC.ToString()) == 0 || strSpecName.CompareTo(SpecName.LWARN.ToString()) == 0)
                             {
-                                if (intNumvalue1 < decimal.Parse(strResult,NumberStyles.Any))
+                                if (intNumvalue1 < decimal.Parse(strResult, NumberStyles.Any, CultureInfo.InvariantCulture))
                                 {
                                     TheResultList[iListIndex].VIOLVALUE = intNumvalue1.ToString();
                                     if (strSpecName.CompareTo(SpecName.LSPEC.ToString()) == 0)
@@ -1083,7 +1083,7 @@ namespace ElroVel
                             }
                             else if (strSpecName.CompareTo(SpecName.USPEC.ToString()) == 0 || strSpecName.CompareTo(SpecName.UWARN.ToString()) == 0)
                             {
-                                if (intNumvalue1 < decimal.Parse(strResult,NumberStyles.Any))
+                                if (intNumvalue1 < decimal.Parse(strResult, NumberStyles.Any, CultureInfo.InvariantCulture))
                                 {
                                     TheResultList[iListIndex].VIOLVALUE = intNumvalue1.ToString();
                                     if (strSpecName.CompareTo(SpecName.USPEC.ToString()) == 0)
@@ -1102,7 +1102,7 @@ namespace ElroVel
                         case "GT":
                             if (strSpecName.CompareTo(SpecName.LSPEC.ToString()) == 0 || strSpecName.CompareTo(SpecName.LWARN.ToString()) == 0)
                             {
-                                if (intNumvalue1 > decimal.Parse(strResult,NumberStyles.Any))
+                                if (intNumvalue1 > decimal.Parse(strResult, NumberStyles.Any, CultureInfo.InvariantCulture))
                                 {
                                     TheResultList[iListIndex].VIOLVALUE = intNumvalue1.ToString();
                                     if (strSpecName.CompareTo(SpecName.LSPEC.ToString()) == 0)
@@ -1118,7 +1118,7 @@ namespace ElroVel
                             }
                             else if (strSpecName.CompareTo(SpecName.USPEC.ToString()) == 0 || strSpecName.CompareTo(SpecName.UWARN.ToString()) == 0)
                             {
-                                if (intNumvalue1 > decimal.Parse(strResult,NumberStyles.Any))
+                                if (intNumvalue1 > decimal.Parse(strResult, NumberStyles.Any, CultureInfo.InvariantCulture))
                                 {
                                     TheResultList[iListIndex].VIOLVALUE = intNumvalue1.ToString();
                                     if (strSpecName.CompareTo(SpecName.USPEC.ToString()) == 0)
@@ -1268,7 +1268,7 @@ namespace ElroVel
                                 strResultGTLT = strResult.Substring(1, strResult.Length - 1);
                                 if (strSpecName.CompareTo(SpecName.LSPEC.ToString()) == 0 || strSpecName.CompareTo(SpecName.LWARN.ToString()) == 0)
                                 {
-                                    if (intNumvalue1 <= decimal.Parse(strResultGTLT,NumberStyles.Any))
+                                    if (intNumvalue1 <= decimal.Parse(strResultGTLT, NumberStyles.Any, CultureInfo.InvariantCulture))
                                     {
                                         TheResultList[iListIndex].VIOLVALUE = intNumvalue1.ToString();
                                         if (strSpecName.CompareTo(SpecName.LSPEC.ToString()) == 0)
@@ -1284,7 +1284,7 @@ namespace ElroVel
                                 }
                                 else if (strSpecName.CompareTo(SpecName.USPEC.ToString()) == 0 || strSpecName.CompareTo(SpecName.UWARN.ToString()) == 0)
                                 {
-                                    if (intNumvalue1 <= decimal.Parse(strResultGTLT,NumberStyles.Any))
+                                    if (intNumvalue1 <= decimal.Parse(strResultGTLT, NumberStyles.Any, CultureInfo.InvariantCulture))
                                     {
                                         TheResultList[iListIndex].VIOLVALUE = intNumvalue1.ToString();
                                         if (strSpecName.CompareTo(SpecName.USPEC.ToString()) == 0)
@@ -1310,7 +1310,7 @@ namespace ElroVel
                                 strResultGTLT = strResult.Substring(1, strResult.Length - 1);
                                 if (strSpecName.CompareTo(SpecName.LSPEC.ToString()) == 0 || strSpecName.CompareTo(SpecName.LWARN.ToString()) == 0)
                                 {
-                                    if (intNumvalue1 >= decimal.Parse(strResultGTLT,NumberStyles.Any))
+                                    if (intNumvalue1 >= decimal.Parse(strResultGTLT, NumberStyles.Any, CultureInfo.InvariantCulture))
                                     {
                                         TheResultList[iListIndex].VIOLVALUE = intNumvalue1.ToString();
                                         if (strSpecName.CompareTo(SpecName.LSPEC.ToString()) == 0)
@@ -1326,7 +1326,7 @@ namespace ElroVel
                                 }
                                 else if (strSpecName.CompareTo(SpecName.USPEC.ToString()) == 0 || strSpecName.CompareTo(SpecName.UWARN.ToString()) == 0)
                                 {
-                                    if (intNumvalue1 >= decimal.Parse(strResultGTLT,NumberStyles.Any))
+                                    if (intNumvalue1 >= decimal.Parse(strResultGTLT, NumberStyles.Any, CultureInfo.InvariantCulture))
                                     {
                                         TheResultList[iListIndex].VIOLVALUE = intNumvalue1.ToString();
                                         if (strSpecName.CompareTo(SpecName.USPEC.ToString()) == 0)
