@@ -77,5 +77,55 @@ namespace Enterprise.Tests.Engines
 				Assert.Equal(2, Check("3", new object[] { "LSPEC", "2" }, new object[] { "LWARN", "4" }).VIOLTYPE);
 			});
 		}
+
+		[Fact]
+		public void EachResultOfTheListIsCheckedOnItsOwn()
+		{
+			WithSpecMaster(() =>
+			{
+				var specs = new DataTable();
+				foreach (string column in new[] { "SPECNAME", "ANALYSISCODE", "ANALYTENAME", "NUMVALUE1", "NUMVALUE2", "TEXTVALUE" })
+					specs.Columns.Add(column);
+				specs.Rows.Add("USPEC", "ICP", "LEAD", "10", null, null);
+				var high = new Result { SAMPNO = "S1", ACODE = "ICP", ANALYTE = "LEAD", RESULT = "12" };
+				var blank = new Result { SAMPNO = "S2", ACODE = "ICP", ANALYTE = "LEAD", RESULT = "" };
+				var inside = new Result { SAMPNO = "S3", ACODE = "ICP", ANALYTE = "LEAD", RESULT = "5" };
+				var sampleSpecs = new SampleSpecs(new GenericDatabase("Data Source=nowhere", SqlClientFactory.Instance));
+				sampleSpecs.TheResultList.AddRange(new[] { high, blank, inside });
+
+				Assert.True(sampleSpecs.Validate(specs));
+				Assert.Equal(4, high.VIOLTYPE);
+				Assert.Equal(0, blank.VIOLTYPE);
+				Assert.Equal(0, inside.VIOLTYPE);
+			});
+		}
+
+		[Fact]
+		public void TheViolationWithTheLowestPriorityNumberWins()
+		{
+			WithSpecMaster(() =>
+			{
+				DataTable specMaster = SpecificationEngineDataRepository.Instance().TheSpecificationDataRepository.Tables["SPECMASTER"];
+				specMaster.Rows[0]["PRIORITY"] = "10";
+				specMaster.Rows[1]["PRIORITY"] = "2";
+
+				// Below both LSPEC 2 (priority 10) and LWARN 4 (priority 2): LWARN wins.
+				Assert.Equal(2, Check("1", new object[] { "LSPEC", "2" }, new object[] { "LWARN", "4" }).VIOLTYPE);
+			});
+		}
+
+		[Fact]
+		public void TiedViolationsWithoutASevereOneStillGiveAViolation()
+		{
+			WithSpecMaster(() =>
+			{
+				foreach (DataRow spec in SpecificationEngineDataRepository.Instance().TheSpecificationDataRepository.Tables["SPECMASTER"].Rows)
+					spec["SEVERITY"] = "M";
+
+				Result low = Check("1", new object[] { "LSPEC", "2" }, new object[] { "LWARN", "4" });
+				Assert.Contains(low.VIOLTYPE, new[] { 1, 2 });
+				Assert.Equal(ValidateSampleSpecs.Severity.M, low.EnumSeverity);
+			});
+		}
 	}
 }
