@@ -168,7 +168,7 @@ public class frmStringBuilder: Form
 			int RuleCounter = 0;
 			for(int i = 0; i < lstRules.Items.Count; i++)
 			{
-				RuleCounter += SubStringCounter(CurrentRule, lstRules.Items[i].ToString());
+				RuleCounter += TokenCounter(CurrentRule, lstRules.Items[i].ToString());
 			}
 			if(RuleCounter == 0)
 			{
@@ -177,8 +177,8 @@ public class frmStringBuilder: Form
 			else
 			{
 				int ANDCounter = 0;
-				ANDCounter += SubStringCounter(CurrentRule, "AND");
-				ANDCounter += SubStringCounter(CurrentRule, "OR");
+				ANDCounter += TokenCounter(CurrentRule, "AND");
+				ANDCounter += TokenCounter(CurrentRule, "OR");
 				// Every connector joins two rules, e.g. "A AND ( B OR C )" has three rules and two
 				// connectors.
 				if(RuleCounter != ANDCounter + 1)
@@ -195,6 +195,19 @@ public class frmStringBuilder: Form
 			for(int i = 0; i < text.Length; i++)
 			{
 				if(text.Substring(i, 1) == Character)
+				{
+					Occurance++;
+				}
+			}
+			return Occurance;
+		}
+
+		private int TokenCounter(string text, string token)
+		{
+			int Occurance = 0;
+			foreach(string Part in text.Replace("(", " ( ").Replace(")", " ) ").Split((char[])null, StringSplitOptions.RemoveEmptyEntries))
+			{
+				if(Part == token)
 				{
 					Occurance++;
 				}
