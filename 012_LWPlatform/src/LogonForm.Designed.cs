@@ -491,7 +491,7 @@ namespace LWPlatform
                         // For example, "CN=Lab Users,OU=Groups,DC=corp" gives "Lab Users". That
                         // value is compared with the configured group, ignoring case and
                         // surrounding spaces.
-                        if (usergroup.ToString().Split(new char[] { '=' })[1].Split(new char[] { ',' })[0].Trim().Equals(strADHierarchy.Trim().ToString(), StringComparison.OrdinalIgnoreCase))
+                        if (usergroup.ToString().Split(new char[] { '=' })[1].Split(new char[] { ',' })[0].Trim().Equals(strADHierarchy.Trim(), StringComparison.OrdinalIgnoreCase))
                         {
                             myGroup = true;
                             break;
@@ -549,7 +549,7 @@ namespace LWPlatform
                         // The group name is taken from the first RDN of the distinguished name,
                         // the same way as in the parameterless overload, and compared ignoring
                         // case. A group CN that contains an escaped comma is cut at that comma.
-                        if (usergroup.ToString().Split(new char[] { '=' })[1].Split(new char[] { ',' })[0].Trim().Equals(strADHierarchy.Trim().ToString(), StringComparison.OrdinalIgnoreCase))
+                        if (usergroup.ToString().Split(new char[] { '=' })[1].Split(new char[] { ',' })[0].Trim().Equals(strADHierarchy.Trim(), StringComparison.OrdinalIgnoreCase))
                         {
                             myGroup = true;
                             break;

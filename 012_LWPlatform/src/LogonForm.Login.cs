@@ -55,21 +55,21 @@ namespace LWPlatform
                     if (db != null)
                     {
                         SysMgrOpt = "SELECT SYSMGRLVAL FROM SYSMGR WHERE  SYSMGROPT='SYSTEMSHUTDOWN'";
-                        strSQL = (string)SysMgrOpt;
+                        strSQL = SysMgrOpt;
                         ShutDownTime = Convert.ToInt32(db.ExecuteScalar(CommandType.Text, strSQL));           //To Get Timeout to Login the user Again(From Server or Terminal)  
                         //To get the Value in SECONDS
                         ShutDownTime = ShutDownTime * 60;
                         LogonInfo.SystemShutDownTime = ShutDownTime;
 
                         SysMgrOpt = "SELECT SYSMGRLVAL FROM SYSMGR WHERE  SYSMGROPT='SYSTEMTIMEOUT'";
-                        strSQL = (string)SysMgrOpt;
+                        strSQL = SysMgrOpt;
                         LockTime = Convert.ToInt32(db.ExecuteScalar(CommandType.Text, strSQL)); //To Get Systime out of user from current database
                         //To get the Value in SECONDS
                         LockTime = LockTime * 60;
                         LogonInfo.SystemTimeOut = LockTime;
 
                         SysMgrOpt = "SELECT SYSMGRLVAL FROM SYSMGR WHERE  SYSMGROPT='ACTIVITYTIMEOUT'";
-                        strSQL = (string)SysMgrOpt;
+                        strSQL = SysMgrOpt;
                         ActivityTimeOut = Convert.ToInt32(db.ExecuteScalar(CommandType.Text, strSQL));
                         ActivityTimeOut = ActivityTimeOut * 60;
                     }

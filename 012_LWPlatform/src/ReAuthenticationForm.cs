@@ -319,7 +319,7 @@ namespace LWPlatform
                 {
                     foreach (Object obj in memberOfPropertyResult)
                     {
-                        if (obj.ToString().Split(new char[] { '=' })[1].Split(new char[] { ',' })[0].Trim().Equals(ADGroupName.Trim().ToString(), StringComparison.OrdinalIgnoreCase))
+                        if (obj.ToString().Split(new char[] { '=' })[1].Split(new char[] { ',' })[0].Trim().Equals(ADGroupName.Trim(), StringComparison.OrdinalIgnoreCase))
                         {
                             isMatchFound = true;
                             break;
