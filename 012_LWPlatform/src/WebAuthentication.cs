@@ -913,8 +913,7 @@ namespace LWPlatform
                 string strQuery = "SELECT SYSMGRLVAL FROM SYSMGR WHERE  SYSMGROPT='SYSTEMTIMEOUT'";
                 // A missing row makes ExecuteScalar return null, so ToString throws. The catch
                 // below turns that into 0.
-                int timeout = int.Parse(db.ExecuteScalar(CommandType.Text, strQuery).ToString());
-                return timeout;
+                return int.Parse(db.ExecuteScalar(CommandType.Text, strQuery).ToString());
             }
             catch (FaultException<LWError> error)
             {

@@ -55,9 +55,7 @@ namespace LWPlatform
             LWChecksumVersionFactory checksumVersionFactory = LWChecksumVersionFactory.CreateInstance();
             LWChecksumVersion checksumVersionInstance = checksumVersionFactory.GetChecksumVersion(checksumVersionNumber);
 
-            string[] columnsRequiredToComputeChecksum = checksumVersionInstance.GetTableColumnsForChecksum(tableName, checksumVersionNumber);
-
-            return columnsRequiredToComputeChecksum;
+            return checksumVersionInstance.GetTableColumnsForChecksum(tableName, checksumVersionNumber);
         }
 
         /// <summary>
