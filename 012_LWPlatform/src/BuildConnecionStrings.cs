@@ -74,9 +74,7 @@ namespace LWPlatform
                     {
                         // The data path is used as stored, and a single separator is
                         // placed before the file name from DBIdentification.
-                        string sAccinus = dataPath;
-
-                        sConnString = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + sAccinus + "\\" + sConnString;
+                        sConnString = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + dataPath + "\\" + sConnString;
 
                     }
                     // Placeholders are filled before the Oracle keyword rewrites, so the "UID" and
