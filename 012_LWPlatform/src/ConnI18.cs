@@ -19,8 +19,8 @@ namespace LWPlatform
             try
             {
                 string DBPath = "";
-                string Strings1 = (string)ck.GetValue("");
-                string s1 = Strings1;
+                string strLocalServerPath = (string)ck.GetValue("");
+                string s1 = strLocalServerPath;
                 int intLen;
                 for (int Node = 0; Node < 3; Node++)
                 {
@@ -34,7 +34,7 @@ namespace LWPlatform
                 }
                 else
                 {
-                    s1 = Strings1;
+                    s1 = strLocalServerPath;
                     intLen = s1.LastIndexOf(@"\");
                     s1 = s1.Substring(0, intLen);
                     s1 = s1 + @"\LWMainExePath.txt";

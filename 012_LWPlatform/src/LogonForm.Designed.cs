@@ -420,11 +420,11 @@ namespace LWPlatform
                     // registry setting. A value of PRILETOR selects the system's own accounts, and
                     // any other value means AD. The code is compared case-insensitively, and only
                     // the first match is used.
-                    LWWorkstationException tempList = this.theAuthenticationProxy.GetWorkstationExceptionList(machineName, strDatabaseName).Where(we => (we.WSExceptionCode.ToUpper().Equals("AUTHENTICATIONTYPE"))).FirstOrDefault();
+                    LWWorkstationException authenticationTypeException = this.theAuthenticationProxy.GetWorkstationExceptionList(machineName, strDatabaseName).Where(we => (we.WSExceptionCode.ToUpper().Equals("AUTHENTICATIONTYPE"))).FirstOrDefault();
 
-                    if (tempList != null)
+                    if (authenticationTypeException != null)
                     {
-                        if (tempList.WSRegistryValue.ToUpper().Equals("PRILETOR"))
+                        if (authenticationTypeException.WSRegistryValue.ToUpper().Equals("PRILETOR"))
                         {
                             strReturn = "PRILETOR";
                         }
@@ -642,10 +642,10 @@ namespace LWPlatform
             {
                 // A per-user HideLanguage exception for the current Windows user overrides the
                 // registry value. The user ID match is case-sensitive.
-                LWUserException tempList = this.theLWUserExceptionList.FirstOrDefault(u => u.UserID.Equals(Environment.UserName) && u.RegistryException.Equals("HideLanguage"));
-                if (tempList != null)
+                LWUserException hideLanguageException = this.theLWUserExceptionList.FirstOrDefault(u => u.UserID.Equals(Environment.UserName) && u.RegistryException.Equals("HideLanguage"));
+                if (hideLanguageException != null)
                 {
-                    DBValue = tempList.RegistryValue;
+                    DBValue = hideLanguageException.RegistryValue;
                 }
 
                 try
@@ -776,7 +776,7 @@ namespace LWPlatform
         /// <summary>The Get selected language.</summary>
         private void GetLastSelectedLanguage()
         {
-            int langID1 = 0;
+            int langID = 0;
             string LanguageName = string.Empty;
 
             try
@@ -787,11 +787,11 @@ namespace LWPlatform
                 {
                     if (LogonInfo.IsLogonForm)
                     {
-                        LanguageName = this.theAuthenticationProxy.GetLastSelectedLanguage(Environment.UserName, Convert.ToString(this.DataBaseListBox.SelectedItem), ref langID1);
+                        LanguageName = this.theAuthenticationProxy.GetLastSelectedLanguage(Environment.UserName, Convert.ToString(this.DataBaseListBox.SelectedItem), ref langID);
                     }
                     else
                     {
-                        LanguageName = this.theAuthenticationProxy.GetLastSelectedLanguage(Environment.UserName, LogonInfo.DatabaseName, ref langID1);
+                        LanguageName = this.theAuthenticationProxy.GetLastSelectedLanguage(Environment.UserName, LogonInfo.DatabaseName, ref langID);
                     }
 
                     if (LogonInfo.IsLogonForm )
@@ -809,13 +809,13 @@ namespace LWPlatform
                     {
                         // Outside the logon form, the ID from the service is stored minus one,
                         // except 97, which is stored unchanged. For example, 5 is stored as 4.
-                        if (langID1 == 97)
+                        if (langID == 97)
                         {
-                            LogonInfo.SelectedLanguageID = langID1;
+                            LogonInfo.SelectedLanguageID = langID;
                         }
                         else
                         {
-                            LogonInfo.SelectedLanguageID = langID1 - 1;
+                            LogonInfo.SelectedLanguageID = langID - 1;
                         }
                     }
                 }

@@ -558,9 +558,9 @@ namespace LWPlatform
         {
             try
             {
-                TextBox txt0Pass = sender as TextBox;
-                if (txt0Pass != null)
-                    txt0Pass.SelectAll();
+                TextBox textBox = sender as TextBox;
+                if (textBox != null)
+                    textBox.SelectAll();
             }
             catch (Exception ex)
             {
