@@ -349,13 +349,13 @@ namespace JalvoNix
 
             // Object types can arrive as "Type|extra". Only the part before the first '|' is
             // looked up. For example, "Sample|123" is looked up as "Sample".
-            if (strObjectType.ToString().Contains("|"))
+            if (strObjectType.Contains("|"))
             {
-                strObjType = strObjectType.ToString().Split('|')[0];
+                strObjType = strObjectType.Split('|')[0];
             }
             else
             {
-                strObjType = strObjectType.ToString();
+                strObjType = strObjectType;
             }
             strWherClause = strWherClause + " Object_Name={0}";
 
@@ -402,13 +402,13 @@ namespace JalvoNix
             blnIsAuditFromNullTransition = blnIsTransition;
             blnDisplaAuditReason = blnIsAuditReason;
 
-            if (strObjectType.ToString().Contains("|"))
+            if (strObjectType.Contains("|"))
             {
-                strObjType = strObjectType.ToString().Split('|')[0];
+                strObjType = strObjectType.Split('|')[0];
             }
             else
             {
-                strObjType = strObjectType.ToString();
+                strObjType = strObjectType;
             }
             strWherClause = strWherClause + " Object_Name={0}";
 
