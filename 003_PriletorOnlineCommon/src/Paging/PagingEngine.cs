@@ -21,8 +21,7 @@ namespace Priletor.Online.Common.Paging
 
 		public async Task<int> GetTotalCountAsync()
 		{
-			var result = await query.CountAsync();
-			return result;
+			return await query.CountAsync();
 		}
 
 		public async Task<IEnumerable<T>> GetPageItemsAsync()
@@ -38,8 +37,7 @@ namespace Priletor.Online.Common.Paging
 			{
 				pageQuery = pageQuery.Take(take);
 			}
-            var result = await pageQuery.ToListAsync();
-            return result;
+            return await pageQuery.ToListAsync();
 		}
 	}
 }

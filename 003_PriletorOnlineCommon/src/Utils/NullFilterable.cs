@@ -7,8 +7,7 @@ namespace Priletor.Online.Common.Utils
 
 		public static implicit operator NullFilterable<T>(T value)
 		{
-			var instance = new NullFilterable<T>() { Value = value, IsNull = (value == null) };
-			return instance;
+			return new NullFilterable<T>() { Value = value, IsNull = (value == null) };
 		}
 
 		public static implicit operator T(NullFilterable<T> instant)

@@ -88,9 +88,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.PageSettings
                 await ResetFilter(userId, page.Id, dbContext);
             }
 
-            var userFilters = await GetUserFilterAsync(userId, page.Id, dbContext, desktopAliases);
-
-            return userFilters;
+            return await GetUserFilterAsync(userId, page.Id, dbContext, desktopAliases);
         }
 
         public async Task UpdateUserFiltersAsync(int userId, string pageName, PageFilterModel model)
@@ -284,9 +282,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.PageSettings
 
             await ResetFilter(userId, page.Id, dbContext);
 
-            var userFilters = await GetUserFilterAsync(userId, page.Id, dbContext, desktopAliases);
-
-            return userFilters;
+            return await GetUserFilterAsync(userId, page.Id, dbContext, desktopAliases);
         }
 
         /// <summary>
