@@ -111,7 +111,7 @@ namespace Priletor.Online.Common.Utils
 
 			foreach (var obj in list)
 			{
-				(obj as object).NormalizeObject();
+				obj.NormalizeObject();
 			}
 
 			return list;
