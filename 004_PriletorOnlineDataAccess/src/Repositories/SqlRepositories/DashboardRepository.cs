@@ -8,6 +8,7 @@ using Priletor.Online.Common.Utils;
 using Priletor.Online.DataAccess.Entities;
 using Priletor.Online.DataAccess.Filters;
 using Priletor.Online.DataAccess.Repositories.Abstract;
+using Priletor.Online.DataAccess.Utils;
 
 using Priletor.Online.Models;
 
@@ -38,7 +39,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories
             // The out-of-box dashboard is the row with UserId -1; if none exists this returns
             // null.
             return await GetContext(false)
-                .Dashboards.Where(d => d.UserId == -1)
+                .Dashboards.Where(d => d.UserId == Constants.OutOfBoxDashboardUserId)
                 .Select(d => new DashboardModel
                 {
                     Id = d.Id,
@@ -91,7 +92,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories
                 // exists.
                 if (lastViewed.Count() == 0)
                 {
-                    query = query.Where(x => x.UserId == -1);
+                    query = query.Where(x => x.UserId == Constants.OutOfBoxDashboardUserId);
                 }
                 else
                 {
@@ -129,7 +130,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories
                 IsDefault = d.IsDefault,
                 IsShared = d.IsShared,
                 IsPrivate = d.UserId == applicationContext.UserId,
-                IsOutOfBox = d.UserId == -1
+                IsOutOfBox = d.UserId == Constants.OutOfBoxDashboardUserId
             }), skip: 0, take: take);
         }
 
@@ -156,7 +157,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories
                     {
                         // Non-private means shared by someone else or the out-of-box dashboard;
                         // the user's own shared dashboards are excluded here.
-                        query = query.Where(d => d.IsShared && d.UserId != userId || d.UserId == -1);
+                        query = query.Where(d => d.IsShared && d.UserId != userId || d.UserId == Constants.OutOfBoxDashboardUserId);
                     }
                 }
                 else if(filter.IsSharedByMe.HasValue)
@@ -167,12 +168,12 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories
                     }
                     else
                     {
-                        query = query.Where(d => d.UserId == userId || d.IsShared || d.UserId == -1);
+                        query = query.Where(d => d.UserId == userId || d.IsShared || d.UserId == Constants.OutOfBoxDashboardUserId);
                     }
                 }
                 else
                 {
-                    query = query.Where(d => d.UserId == userId || d.IsShared || d.UserId == -1);
+                    query = query.Where(d => d.UserId == userId || d.IsShared || d.UserId == Constants.OutOfBoxDashboardUserId);
                 }
                 if (!string.IsNullOrEmpty(filter.Name))
                 {
@@ -184,7 +185,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories
             {
                 // With no filter, visibility is the user's own dashboards, any shared one, and the
                 // out-of-box one.
-                query = query.Where(d => d.UserId == userId || d.IsShared || d.UserId == -1);
+                query = query.Where(d => d.UserId == userId || d.IsShared || d.UserId == Constants.OutOfBoxDashboardUserId);
             }
 
             return query;
