@@ -48,11 +48,9 @@ namespace Priletor.Online.Common.Utils
 			if (obj == null)
 				return null;
 
-			var attribute = obj.GetType().GetField(obj.ToString())
+			return obj.GetType().GetField(obj.ToString())
 							.GetCustomAttributes(typeof(FieldDescriptorAttribute), false)
 							.Cast<FieldDescriptorAttribute>().FirstOrDefault();
-
-			return attribute;
 		}
 	}
 }

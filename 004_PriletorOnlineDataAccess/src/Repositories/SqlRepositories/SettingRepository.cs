@@ -54,10 +54,8 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories
                 var settingsEntities = await dbContext.Settings
                     .ToListAsync();
 
-                var models = settingsEntities
+                return settingsEntities
                     .Select<SettingEntity, SettingModel>(s => SettingConverter.ToModel(s));
-
-                return models;
             }
         }
 
