@@ -60,7 +60,7 @@ namespace Priletor.Online.SIMCProxy
 			}
 			catch (Exception ex)
 			{
-				Log.Error($"{"SIMC container error: "}{ex.Message}");
+				Log.Error($"SIMC container error: {ex.Message}");
 				Log.Verbose(ex.ToString());
 				// Callers get a generic fault; the details go only to the log.
 				throw new FaultException("SIMC container error");
@@ -75,8 +75,8 @@ namespace Priletor.Online.SIMCProxy
 			var fileInfo = new FileInfo(simcPath);
 			if (!fileInfo.Exists)
 			{
-				Log.Error($"{"SIMC file not found ("}{simcPath}{")"}");
-				throw new FileNotFoundException($"{"SIMC file not found ("}{simcPath}{")"}");
+				Log.Error($"SIMC file not found ({simcPath})");
+				throw new FileNotFoundException($"SIMC file not found ({simcPath})");
 			}
 		}
 	}
