@@ -236,7 +236,7 @@ namespace Priletor.Online.SIMCProxy
 				{
 					// The exception is logged and rethrown unchanged, so callers still see the
 					// original type.
-					Log.Error($"{"Calculations failed: "}{exc.Message}");
+					Log.Error($"Calculations failed: {exc.Message}");
 					Log.Verbose(exc.ToString());
 					throw;
 				}
