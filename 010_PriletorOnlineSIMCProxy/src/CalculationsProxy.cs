@@ -13,7 +13,7 @@ using Priletor.Online.Models.ResultModels;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Serilog;
 using LWErrorHandler = LWPlatform.LWErrorHandler;
-using LwService = PRILETOR.LWServiceDataContracts.LWError;
+using LwServiceError = PRILETOR.LWServiceDataContracts.LWError;
 using ResultSpec = Priletor.Online.SIMC.Models.ResultSpec;
 
 namespace Priletor.Online.SIMCProxy
@@ -261,7 +261,7 @@ namespace Priletor.Online.SIMCProxy
 				// Initialize database object                
 				database = new GenericDatabase(strConnectionString, System.Data.OleDb.OleDbFactory.Instance);
 			}
-			catch (System.ServiceModel.FaultException<LwService> fault)
+			catch (System.ServiceModel.FaultException<LwServiceError> fault)
 			{
 				var err = fault.Detail;
 				if (err != null)
