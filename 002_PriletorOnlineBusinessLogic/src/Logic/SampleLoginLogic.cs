@@ -363,7 +363,7 @@ namespace Priletor.Online.BusinessLogic.Logic
             var resultSpec = new Dictionary<string, Dictionary<string, Dictionary<string, ResultSpecificationModel>>>();
             foreach (var l in model.Samples.SelectMany(s => s.Analyses, (s, a) => new { LocationCode =
             s.SampleFields.ContainsKey(SampleMapping.Map[SampleField.Loccode].QueryAlias) ? (string)s.SampleFields[SampleMapping.Map[SampleField.Loccode].QueryAlias] : "", Analysis = a })
-                .SelectMany(s => anlSpec[((LoginAnalysisModel)s.Analysis).AnalysisCode], (s, sp) => new
+                .SelectMany(s => anlSpec[s.Analysis.AnalysisCode], (s, sp) => new
                 {
                     s.LocationCode,
                     s.Analysis.AnalysisCode,

@@ -46,7 +46,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
             // A null or non-numeric-enum status leaves analysisStatus null, so both transitions
             // below stay possible and the audit "old value" is null.
-            var astatusId = (int?)(analysisOrigin["ASTATUS"] != null ? Convert.ToInt32(analysisOrigin["ASTATUS"]) : (int?)null);
+            var astatusId = analysisOrigin["ASTATUS"] != null ? Convert.ToInt32(analysisOrigin["ASTATUS"]) : (int?)null;
             AnalysisStatus? analysisStatus = null;
 
             if (astatusId != null && Enum.IsDefined(typeof(AnalysisStatus), astatusId))

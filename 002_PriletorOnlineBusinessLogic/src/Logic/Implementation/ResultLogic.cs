@@ -193,7 +193,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                                 [ResultMapping.Map[ResultField.Result].ColumnName] = defaultResultValue,
                                 [ResultMapping.Map[ResultField.ViolationValue].ColumnName] = violationValue,
                                 [ResultMapping.Map[ResultField.ViolationDate].ColumnName] = violationType == ResultViolationType.NoViolation ? (DateTime?)null : DateTime.UtcNow,
-                                [ResultMapping.Map[ResultField.ViolationUser].ColumnName] = violationType == ResultViolationType.NoViolation ? (string?)null : _applicationContext.UserName,
+                                [ResultMapping.Map[ResultField.ViolationUser].ColumnName] = violationType == ResultViolationType.NoViolation ? null : _applicationContext.UserName,
                                 [ResultMapping.Map[ResultField.ViolationType].ColumnName] = violationType,
                                 [ResultMapping.Map[ResultField.ResultModDate].ColumnName] = current,
                                 [ResultMapping.Map[ResultField.ResultModUser].ColumnName] = _applicationContext.UserName,

@@ -398,7 +398,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                 var originalUserFields = model.Origin.UserFields.Join(model.UserFieldDescriptions, uf => uf.Id, ufd => ufd.ColumnName, (uf, ufd) => new
                 {
                     FieldName = ufd.FieldName,
-                    Value = (object)uf.Value
+                    Value = uf.Value
                 }).ToDictionary(x => x.FieldName, x => x.Value);
 
                 foreach (var trail in _auditTrailLogic.GetAuditTrailModels(model.SampleId, AuditTrailType.Modified, changedUserFields, originalUserFields, model.UserFieldDescriptions, AuditTrailNameHelper.GetAuditTrailUserFieldPropertyName, model.DesktopAliases))

@@ -213,7 +213,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
                     // A submitted key with a null value yields a null date. Comparisons with a
                     // null nullable DateTime are false, so no order error is raised when either
                     // side is null.
-                    start = TypeUtils.Cast<DateTime?>(((IDictionary<string, object>)result.ResultFields)[ResultMapping.Map[ResultField.StartDate].QueryAlias]);
+                    start = TypeUtils.Cast<DateTime?>(result.ResultFields[ResultMapping.Map[ResultField.StartDate].QueryAlias]);
                 }
                 else if (result.Origin != null && result.Origin.ResultFields.Keys.Contains(ResultMapping.Map[ResultField.StartDate].QueryAlias))
                 {
@@ -226,7 +226,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
 
                 if (containsEnd)
                 {
-                    end = TypeUtils.Cast<DateTime?>(((IDictionary<string, object>)result.ResultFields)[ResultMapping.Map[ResultField.EndDate].QueryAlias]);
+                    end = TypeUtils.Cast<DateTime?>(result.ResultFields[ResultMapping.Map[ResultField.EndDate].QueryAlias]);
                 }
                 else if (result.Origin != null && result.Origin.ResultFields.Keys.Contains(ResultMapping.Map[ResultField.EndDate].QueryAlias))
                 {
