@@ -183,7 +183,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
                     var comments = new List<string>();
                     // The comment is cut into pieces of 79 characters for the label fields.
-                    comments.AddRange(commentText.SplitBy(79));
+                    comments.AddRange(commentText.SplitBy(ConfigurationConstants.STANDARD_LABELS_COMMENT_LENGTH));
 
                     // Exactly eight fields COM1 to COM8 are always added; missing pieces become
                     // empty strings and any text beyond eight pieces is dropped.

@@ -71,7 +71,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
             var defaultSetting = settings.FirstOrDefault(s => s.Key == System.Enum.GetName(typeof(SettingKeys), SettingKeys.SynchronizationRangeDefault));
             // Falls back to 7 when the setting is missing, empty or not an integer, e.g. "abc"
             // gives 7, "14" gives 14.
-            var syncRangeDefault = 7;
+            var syncRangeDefault = ConfigurationConstants.SYNCHRONIZATION_RANGE_DEFAULT;
             // The cast throws if Value holds a non-string object.
             if (int.TryParse((string)defaultSetting?.Value, out var parsedDefault))
             {
@@ -81,7 +81,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
             var maxSetting = settings.FirstOrDefault(s => s.Key == System.Enum.GetName(typeof(SettingKeys), SettingKeys.SynchronizationRangeMaximum));
             // Falls back to 30 on the same conditions; no check keeps the default at or below the
             // maximum.
-            var syncRangeMaxixum = 30;
+            var syncRangeMaxixum = ConfigurationConstants.SYNCHRONIZATION_RANGE_MAXIMUM;
             if (int.TryParse((string)maxSetting?.Value, out var parsedMaximum))
             {
                 syncRangeMaxixum = parsedMaximum;
