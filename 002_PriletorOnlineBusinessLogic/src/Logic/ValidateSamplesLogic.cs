@@ -87,9 +87,7 @@ namespace Priletor.Online.BusinessLogic.Logic
 
 		public async override Task<ValidateSamplesSaveModel> SaveAsync(ValidateSamplesSaveModel model, bool performStateTransition = true)
 		{
-			var result = await base.SaveAsync(model, performStateTransition);
-
-			return result;
+			return await base.SaveAsync(model, performStateTransition);
 		}
 
 		protected override void ValidateModel(ValidateSamplesSaveModel model)

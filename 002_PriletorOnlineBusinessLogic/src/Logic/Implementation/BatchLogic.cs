@@ -244,9 +244,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
             await UpdateInternal(updateModel);
             // Reloaded after the update so the result holds stored values, including the new
             // ModDate.
-            var logBatch = await GetAsync(updateModel.GroupId);
-
-            return logBatch;
+            return await GetAsync(updateModel.GroupId);
         }
 
         /// <summary>

@@ -63,9 +63,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
         public async Task<IEnumerable<System.DayOfWeek>> GetWeekends()
         {
-            var weekendDays = await _systemManagerQueries.GetWeekends();
-
-            return weekendDays;
+            return await _systemManagerQueries.GetWeekends();
         }
 
         public async Task<ValidationDaysModel> GetValidationDaysAsync()

@@ -45,9 +45,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
         public async Task<CustomViewModel> GetByIdAsync(int id)
         {
-            var customViewModel = await _customViewQueries.GetByIdAsync(_applicationContext.UserId.Value, id);
-
-            return customViewModel;
+            return await _customViewQueries.GetByIdAsync(_applicationContext.UserId.Value, id);
         }
 
         public async Task<CustomViewModel> CreateAsync(CustomViewModel model)

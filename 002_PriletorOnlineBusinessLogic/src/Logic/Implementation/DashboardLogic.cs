@@ -88,8 +88,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
         public async Task<DashboardModel> GetOutOfBox()
         {
-            var entity = await dashboardRepository.GetOutOfBox();
-            return entity;
+            return await dashboardRepository.GetOutOfBox();
         }
 
         public async Task<PageResponse<DashboardModel>> Search(int userId, PageRequest<DashboardFilter> request)

@@ -139,9 +139,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
             {
                 throw new ArgumentException("Reference list cant be empty");
             }
-            var mails = await _mailQueries.GetMailsByRefsAsync(requestModel);
-
-            return mails;
+            return await _mailQueries.GetMailsByRefsAsync(requestModel);
         }
 
         public async Task SaveMailListAsync(IEnumerable<MailModel> mailList, IAuditTrailManager auditTrailManager,

@@ -62,8 +62,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
             // A null filter passes a null name rather than throwing; "PSDEPT" is passed unchanged
             // to the query and the result is returned in the order the query gives, with no
             // sorting here.
-            var departments = await _psScheduleQueries.GetPSScheduleDepartments("PSDEPT", filter?.Name);
-            return departments;
+            return await _psScheduleQueries.GetPSScheduleDepartments("PSDEPT", filter?.Name);
         }
 
         /// <summary>
@@ -72,8 +71,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
         public async Task<IEnumerable<PSPriorityModel>> GetPSPriorities()
         {
             // Priorities are returned unsorted, in the order the query gives.
-            var priorities = await _psScheduleQueries.GetPSPriorities();
-            return priorities;
+            return await _psScheduleQueries.GetPSPriorities();
         }
 
         #endregion Public Methods

@@ -107,8 +107,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Location
                 await CheckStorageRulesAndThrow(locationModel.LocationStorageRules, e);
             }
 
-            var result = locationEntity.ToModel(1);
-            return result;
+            return locationEntity.ToModel(1);
         }
 
         /// <summary>
