@@ -230,8 +230,8 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
                     foreach (var analysisToUpdate in analysesToBulkUpdate)
                     {
-                        var sHem = analysisToUpdate.Key.Item1;
-                        var sAnC = analysisToUpdate.Key.Item2;
+                        var sampNo = analysisToUpdate.Key.Item1;
+                        var aCode = analysisToUpdate.Key.Item2;
                         var analysisSync = analysisToUpdate.Value;
                         switch (operation)
                         {
@@ -239,46 +239,46 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                             // user's reason. The second is an Added entry with a fixed reason.
                             // The boolean flags passed to Add differ between the two.
                             case AnalysisOperations.Validate:
-                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, null, AuditTrailType.Modified, model.Reason?.Reason)
-                                    .AddStringValues(null, _applicationContext.UserName, $"AH_{sHem}_AVUS"), false, true, true);
-                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, null, AuditTrailType.Added, "Analysis validated")
-                                    .AddStringValues(null, _applicationContext.UserName, $"AH_{sHem}_AVUS"), true, false, true);
-                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, null, AuditTrailType.Modified, model.Reason?.Reason)
-                                    .AddDateValues(null, currentDate, $"AH_{sHem}_AVDA"), false, true, true);
-                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, null, AuditTrailType.Added, "Analysis validated")
-                                    .AddDateValues(null, currentDate, $"AH_{sHem}_AVDA"), true, false, true);
+                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sampNo, aCode, null, AuditTrailType.Modified, model.Reason?.Reason)
+                                    .AddStringValues(null, _applicationContext.UserName, $"AH_{sampNo}_AVUS"), false, true, true);
+                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sampNo, aCode, null, AuditTrailType.Added, "Analysis validated")
+                                    .AddStringValues(null, _applicationContext.UserName, $"AH_{sampNo}_AVUS"), true, false, true);
+                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sampNo, aCode, null, AuditTrailType.Modified, model.Reason?.Reason)
+                                    .AddDateValues(null, currentDate, $"AH_{sampNo}_AVDA"), false, true, true);
+                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sampNo, aCode, null, AuditTrailType.Added, "Analysis validated")
+                                    .AddDateValues(null, currentDate, $"AH_{sampNo}_AVDA"), true, false, true);
                                 break;
                             case AnalysisOperations.Invalidate:
                                 // Invalidation records the previous validating user and date from
                                 // the loaded sync model as old values, with null as the new value.
-                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, null, AuditTrailType.Modified, model.Reason?.Reason)
-                                    .AddStringValues(analysisSync.GetValUser(FieldMapType.QueryAlias), null, $"AH_{sHem}_AVUS"), false, true, true);
-                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, null, AuditTrailType.Added, "Analysis invalidated")
-                                    .AddStringValues(analysisSync.GetValUser(FieldMapType.QueryAlias), null, $"AH_{sHem}_AVUS"), true, false, true);
-                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, null, AuditTrailType.Modified, model.Reason?.Reason)
-                                    .AddDateValues(analysisSync.GetValDate(FieldMapType.QueryAlias), null, $"AH_{sHem}_AVDA"), false, true, true);
-                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, null, AuditTrailType.Added, "Analysis invalidated")
-                                    .AddDateValues(analysisSync.GetValDate(FieldMapType.QueryAlias), null, $"AH_{sHem}_AVDA"), true, false, true);
+                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sampNo, aCode, null, AuditTrailType.Modified, model.Reason?.Reason)
+                                    .AddStringValues(analysisSync.GetValUser(FieldMapType.QueryAlias), null, $"AH_{sampNo}_AVUS"), false, true, true);
+                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sampNo, aCode, null, AuditTrailType.Added, "Analysis invalidated")
+                                    .AddStringValues(analysisSync.GetValUser(FieldMapType.QueryAlias), null, $"AH_{sampNo}_AVUS"), true, false, true);
+                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sampNo, aCode, null, AuditTrailType.Modified, model.Reason?.Reason)
+                                    .AddDateValues(analysisSync.GetValDate(FieldMapType.QueryAlias), null, $"AH_{sampNo}_AVDA"), false, true, true);
+                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sampNo, aCode, null, AuditTrailType.Added, "Analysis invalidated")
+                                    .AddDateValues(analysisSync.GetValDate(FieldMapType.QueryAlias), null, $"AH_{sampNo}_AVDA"), true, false, true);
                                 break;
                             case AnalysisOperations.Reorder:
 
                                 // The current status name comes from the state loaded before the
                                 // change, and "Analysis pending" is passed as the new value.
-                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, null, AuditTrailType.Modified, model.Reason?.Reason)
-                                    .AddStringValues(GetAnalysisStatusNameFromValue(analysisSync.GetAStatus(FieldMapType.QueryAlias)), "Analysis pending", $"AH_{sHem}_ASTA"), false, true, true);
-                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, null, AuditTrailType.Added, "Analysis reordered")
-                                        .AddStringValues(GetAnalysisStatusNameFromValue(analysisSync.GetAStatus(FieldMapType.QueryAlias)), "Analysis pending", $"AH_{sHem}_ASTA"),
+                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sampNo, aCode, null, AuditTrailType.Modified, model.Reason?.Reason)
+                                    .AddStringValues(GetAnalysisStatusNameFromValue(analysisSync.GetAStatus(FieldMapType.QueryAlias)), "Analysis pending", $"AH_{sampNo}_ASTA"), false, true, true);
+                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sampNo, aCode, null, AuditTrailType.Added, "Analysis reordered")
+                                        .AddStringValues(GetAnalysisStatusNameFromValue(analysisSync.GetAStatus(FieldMapType.QueryAlias)), "Analysis pending", $"AH_{sampNo}_ASTA"),
                                     true, false, true);
                                 // A narrative analysis gets one text entry if it has any result row.
                                 // Other types are audited per result field below.
-                                if (sAnC.ToAnalysisType() == AnalysisType.Narrative)
+                                if (aCode.ToAnalysisType() == AnalysisType.Narrative)
                                 {
                                     if (analysisSync.Results.FirstOrDefault(r => r.IsResult) != null)
                                     {
-                                        auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, null, AuditTrailType.Modified, model.Reason?.Reason)
-                                            .AddStringValues("Text result entered", null, $"AH_{sHem}"), false, true, true);
-                                        auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, null, AuditTrailType.Added, "Analysis reordered")
-                                                .AddStringValues("Text result entered", null, $"AH_{sHem}"),
+                                        auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sampNo, aCode, null, AuditTrailType.Modified, model.Reason?.Reason)
+                                            .AddStringValues("Text result entered", null, $"AH_{sampNo}"), false, true, true);
+                                        auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sampNo, aCode, null, AuditTrailType.Added, "Analysis reordered")
+                                                .AddStringValues("Text result entered", null, $"AH_{sampNo}"),
                                             true, false, true);
                                     }
                                 }
@@ -293,45 +293,45 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                                         // entry and Added entry.
                                         if (!string.IsNullOrEmpty(r.GetResult(FieldMapType.QueryAlias)))
                                         {
-                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.QueryAlias), AuditTrailType.Modified, model.Reason?.Reason)
+                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sampNo, aCode, r.GetAnalyte(FieldMapType.QueryAlias), AuditTrailType.Modified, model.Reason?.Reason)
                                                 .AddStringValues(r.GetResult(FieldMapType.QueryAlias), null,
-                                                    $"R1_{sHem}_{r.GetAnalyte(FieldMapType.QueryAlias)}"), false, true, true);
-                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.QueryAlias), AuditTrailType.Added, "Analysis reordered")
+                                                    $"R1_{sampNo}_{r.GetAnalyte(FieldMapType.QueryAlias)}"), false, true, true);
+                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sampNo, aCode, r.GetAnalyte(FieldMapType.QueryAlias), AuditTrailType.Added, "Analysis reordered")
                                                     .AddStringValues(r.GetResult(FieldMapType.QueryAlias), null,
-                                                        $"R1_{sHem}_{r.GetAnalyte(FieldMapType.QueryAlias)}"),
+                                                        $"R1_{sampNo}_{r.GetAnalyte(FieldMapType.QueryAlias)}"),
                                                 true, false, true);
                                         }
 
                                         if (!string.IsNullOrEmpty(r.GetSecondaryResult(FieldMapType.QueryAlias)))
                                         {
-                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.QueryAlias), AuditTrailType.Modified, model.Reason?.Reason)
+                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sampNo, aCode, r.GetAnalyte(FieldMapType.QueryAlias), AuditTrailType.Modified, model.Reason?.Reason)
                                                 .AddStringValues(r.GetSecondaryResult(FieldMapType.QueryAlias), null,
-                                                    $"R2_{sHem}_{r.GetAnalyte(FieldMapType.QueryAlias)}"), false, true, true);
-                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.QueryAlias), AuditTrailType.Added, "Analysis reordered")
+                                                    $"R2_{sampNo}_{r.GetAnalyte(FieldMapType.QueryAlias)}"), false, true, true);
+                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sampNo, aCode, r.GetAnalyte(FieldMapType.QueryAlias), AuditTrailType.Added, "Analysis reordered")
                                                     .AddStringValues(r.GetSecondaryResult(FieldMapType.QueryAlias), null,
-                                                        $"R2_{sHem}_{r.GetAnalyte(FieldMapType.QueryAlias)}"),
+                                                        $"R2_{sampNo}_{r.GetAnalyte(FieldMapType.QueryAlias)}"),
                                                 true, false, true);
                                         }
 
                                         if (!string.IsNullOrEmpty(r.GetQualifier(FieldMapType.QueryAlias)))
                                         {
-                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.QueryAlias), AuditTrailType.Modified, model.Reason?.Reason)
+                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sampNo, aCode, r.GetAnalyte(FieldMapType.QueryAlias), AuditTrailType.Modified, model.Reason?.Reason)
                                                 .AddStringValues(r.GetQualifier(FieldMapType.QueryAlias), null,
-                                                    $"RQ_{sHem}_{r.GetAnalyte(FieldMapType.QueryAlias)}"), false, true, true);
-                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.QueryAlias), AuditTrailType.Added, "Analysis reordered")
+                                                    $"RQ_{sampNo}_{r.GetAnalyte(FieldMapType.QueryAlias)}"), false, true, true);
+                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sampNo, aCode, r.GetAnalyte(FieldMapType.QueryAlias), AuditTrailType.Added, "Analysis reordered")
                                                     .AddStringValues(r.GetQualifier(FieldMapType.QueryAlias), null,
-                                                        $"RQ_{sHem}_{r.GetAnalyte(FieldMapType.QueryAlias)}"),
+                                                        $"RQ_{sampNo}_{r.GetAnalyte(FieldMapType.QueryAlias)}"),
                                                 true, false, true);
                                         }
 
                                         // This check awaits one query per result row, so large
                                         // batches issue many round trips here.
-                                        if (await _replicateQueries.IsReplicateConfigExists(sHem, sAnC, r.GetAnalyte(FieldMapType.QueryAlias)))
+                                        if (await _replicateQueries.IsReplicateConfigExists(sampNo, aCode, r.GetAnalyte(FieldMapType.QueryAlias)))
                                         {
                                             var replicateAudit = new AuditTrailRawModel
                                             {
                                                 ObjectType = "SAMPLE|ANALYSIS|REPLICATE",
-                                                ObjectId = $"{sHem}|{sAnC}|{r.GetAnalyte(FieldMapType.QueryAlias)}|General",
+                                                ObjectId = $"{sampNo}|{aCode}|{r.GetAnalyte(FieldMapType.QueryAlias)}|General",
                                                 AuditType = AuditTrailType.Added.ToString("F"),
                                                 Reason = "Replicate configuration was deleted",
                                                 Hsec = _applicationContext.Hsec,
@@ -362,19 +362,19 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
                                 // These status audit ids are built from the analysis code, whereas
                                 // the reorder ids above use the sample id.
-                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, null, AuditTrailType.Modified, model.Reason?.Reason)
-                                    .AddStringValues(GetAnalysisStatusNameFromValue(analysisSync.GetAStatus(FieldMapType.QueryAlias)), "Scratched", $"AH_{sAnC}_ASTA"), false, true, true);
-                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, null, AuditTrailType.Added, "Analysis scratched")
-                                        .AddStringValues(GetAnalysisStatusNameFromValue(analysisSync.GetAStatus(FieldMapType.QueryAlias)), "Scratched", $"AH_{sAnC}_ASTA"),
+                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sampNo, aCode, null, AuditTrailType.Modified, model.Reason?.Reason)
+                                    .AddStringValues(GetAnalysisStatusNameFromValue(analysisSync.GetAStatus(FieldMapType.QueryAlias)), "Scratched", $"AH_{aCode}_ASTA"), false, true, true);
+                                auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sampNo, aCode, null, AuditTrailType.Added, "Analysis scratched")
+                                        .AddStringValues(GetAnalysisStatusNameFromValue(analysisSync.GetAStatus(FieldMapType.QueryAlias)), "Scratched", $"AH_{aCode}_ASTA"),
                                     true, false, true);
-                                if (sAnC.ToAnalysisType() == AnalysisType.Narrative)
+                                if (aCode.ToAnalysisType() == AnalysisType.Narrative)
                                 {
                                     if (analysisSync.Results.FirstOrDefault(r => r.IsResult) != null)
                                     {
-                                        auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, null, AuditTrailType.Modified, model.Reason?.Reason)
-                                            .AddStringValues("Text result entered", null, $"AH_{sAnC}"), false, true, true);
-                                        auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, null, AuditTrailType.Added, "Analysis scratched")
-                                                .AddStringValues("Text result entered", null, $"AH_{sAnC}"),
+                                        auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sampNo, aCode, null, AuditTrailType.Modified, model.Reason?.Reason)
+                                            .AddStringValues("Text result entered", null, $"AH_{aCode}"), false, true, true);
+                                        auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sampNo, aCode, null, AuditTrailType.Added, "Analysis scratched")
+                                                .AddStringValues("Text result entered", null, $"AH_{aCode}"),
                                             true, false, true);
                                     }
                                 }
@@ -384,34 +384,34 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                                     {
                                         if (!string.IsNullOrEmpty(r.GetResult(FieldMapType.QueryAlias)))
                                         {
-                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.QueryAlias), AuditTrailType.Modified, model.Reason?.Reason)
+                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sampNo, aCode, r.GetAnalyte(FieldMapType.QueryAlias), AuditTrailType.Modified, model.Reason?.Reason)
                                                 .AddStringValues(r.GetResult(FieldMapType.QueryAlias), null,
-                                                    $"R1_{sAnC}_{r.GetAnalyte(FieldMapType.QueryAlias)}"), false, true, true);
-                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.QueryAlias), AuditTrailType.Added, "Analysis scratched")
+                                                    $"R1_{aCode}_{r.GetAnalyte(FieldMapType.QueryAlias)}"), false, true, true);
+                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sampNo, aCode, r.GetAnalyte(FieldMapType.QueryAlias), AuditTrailType.Added, "Analysis scratched")
                                                     .AddStringValues(r.GetResult(FieldMapType.QueryAlias), null,
-                                                        $"R1_{sAnC}_{r.GetAnalyte(FieldMapType.QueryAlias)}"),
+                                                        $"R1_{aCode}_{r.GetAnalyte(FieldMapType.QueryAlias)}"),
                                                 true, false, true);
                                         }
 
                                         if (!string.IsNullOrEmpty(r.GetSecondaryResult(FieldMapType.QueryAlias)))
                                         {
-                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.QueryAlias), AuditTrailType.Modified, model.Reason?.Reason)
+                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sampNo, aCode, r.GetAnalyte(FieldMapType.QueryAlias), AuditTrailType.Modified, model.Reason?.Reason)
                                                 .AddStringValues(r.GetSecondaryResult(FieldMapType.QueryAlias), null,
-                                                    $"R2_{sAnC}_{r.GetAnalyte(FieldMapType.QueryAlias)}"), false, true, true);
-                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.QueryAlias), AuditTrailType.Added, "Analysis scratched")
+                                                    $"R2_{aCode}_{r.GetAnalyte(FieldMapType.QueryAlias)}"), false, true, true);
+                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sampNo, aCode, r.GetAnalyte(FieldMapType.QueryAlias), AuditTrailType.Added, "Analysis scratched")
                                                     .AddStringValues(r.GetSecondaryResult(FieldMapType.QueryAlias), null,
-                                                        $"R2_{sAnC}_{r.GetAnalyte(FieldMapType.QueryAlias)}"),
+                                                        $"R2_{aCode}_{r.GetAnalyte(FieldMapType.QueryAlias)}"),
                                                 true, false, true);
                                         }
 
                                         if (!string.IsNullOrEmpty(r.GetQualifier(FieldMapType.QueryAlias)))
                                         {
-                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.QueryAlias), AuditTrailType.Modified, model.Reason?.Reason)
+                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sampNo, aCode, r.GetAnalyte(FieldMapType.QueryAlias), AuditTrailType.Modified, model.Reason?.Reason)
                                                 .AddStringValues(r.GetQualifier(FieldMapType.QueryAlias), null,
-                                                    $"RQ_{sAnC}_{r.GetAnalyte(FieldMapType.QueryAlias)}"), false, true, true);
-                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sHem, sAnC, r.GetAnalyte(FieldMapType.QueryAlias), AuditTrailType.Added, "Analysis scratched")
+                                                    $"RQ_{aCode}_{r.GetAnalyte(FieldMapType.QueryAlias)}"), false, true, true);
+                                            auditLogs.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(sampNo, aCode, r.GetAnalyte(FieldMapType.QueryAlias), AuditTrailType.Added, "Analysis scratched")
                                                     .AddStringValues(r.GetQualifier(FieldMapType.QueryAlias), null,
-                                                        $"RQ_{sAnC}_{r.GetAnalyte(FieldMapType.QueryAlias)}"),
+                                                        $"RQ_{aCode}_{r.GetAnalyte(FieldMapType.QueryAlias)}"),
                                                 true, false, true);
                                         }
                                     }
