@@ -43,7 +43,7 @@ namespace Priletor.Online.BusinessLogic.Logic
 			{
 				if (analysis.SpecialFields.Any(x => x.Key.Equals("SINFOFRM")))
 				{
-					air.ApplyAddAnalysisWithValuesScript(qBulk, qBulk.DynamicParameters, analysis.SampleId, analysis.AnalysisCode, analysis.SpecialFields["SINFOFRM"]);
+					specialFieldsQueries.ApplyAddAnalysisWithValuesScript(qBulk, qBulk.DynamicParameters, analysis.SampleId, analysis.AnalysisCode, analysis.SpecialFields["SINFOFRM"]);
 				}
 			}
 		}

@@ -41,7 +41,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Abstract
         private readonly ISampleQueries _sampleQueries;
         private readonly IAnalysisQueries _analysisQueries;
         private readonly IResultQueries _resultQueries;
-        protected readonly ISpecialFieldsQueries air;
+        protected readonly ISpecialFieldsQueries specialFieldsQueries;
         private readonly IResultSpecificationQueries _resultSpecificationQueries;
         private readonly IPickListQueries _pickListQueries;
         private readonly ICollectionGroupQueries _collectionGroupQueries;
@@ -95,7 +95,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Abstract
             _sampleQueries = sampleQueries;
             _analysisQueries = analysisQueries;
             _resultQueries = resultQueries;
-            air = specialFieldsQueries;
+            this.specialFieldsQueries = specialFieldsQueries;
             _resultSpecificationQueries = resultSpecificationQueries;
             _pickListQueries = pickListQueries;
             _collectionGroupQueries = collectionGroupQueries;
@@ -420,7 +420,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Abstract
                 // returns. Its other special fields are neither written nor audited.
                 if (analysis.SpecialFields.Any(x => x.Key.Equals("SINFOFRM")))
                 {
-                    air.ApplyAddAnalysisDefaultScript(qBulk, qBulk.DynamicParameters, analysis.SampleId, analysis.AnalysisCode, analysis.SpecialFields["SINFOFRM"]);
+                    specialFieldsQueries.ApplyAddAnalysisDefaultScript(qBulk, qBulk.DynamicParameters, analysis.SampleId, analysis.AnalysisCode, analysis.SpecialFields["SINFOFRM"]);
                     return;
                 }
             }
@@ -447,7 +447,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Abstract
                             FieldPrompt = osf.FieldPrompt
                         }).ToList();
 
-                    air.ApplyUpdateScript(qBulk, qBulk.DynamicParameters, allSpecFields);
+                    specialFieldsQueries.ApplyUpdateScript(qBulk, qBulk.DynamicParameters, allSpecFields);
                 }
 
                 foreach (var changedSpecField in analysis.SpecialFields)
