@@ -38,7 +38,7 @@ namespace Priletor.Online.BusinessLogic.Logic
         private readonly IAuditTrailQueries _auditTrailQueries;
         private readonly IReplicateQueries _replicateQueries;
         private readonly IBatchLogic _batchLogic;
-        private readonly ICollectionGroupLogic _сollectionGroupLogic;
+        private readonly ICollectionGroupLogic _collectionGroupLogic;
         private readonly IAccessRightLogic _accessRightLogic;
         private readonly ICalculationLogic _calculationLogic;
         private readonly IUserProfileRepository _userProfileRepository;
@@ -77,7 +77,7 @@ namespace Priletor.Online.BusinessLogic.Logic
             IStatusTransitionsTotalAnalysisManager<EditAnalysisModel, EditResultModel, EditSpecModel>
                 analysisStatusTransitionsManager,
             ISampleValidator<EditAnalysisModel, EditResultModel, EditSpecModel> sampleValidator,
-            IChecksumGenerator checksumGenerator, IFileQueries fileQueries, ICollectionGroupLogic сollectionGroupLogic,
+            IChecksumGenerator checksumGenerator, IFileQueries fileQueries, ICollectionGroupLogic collectionGroupLogic,
             IReplicateQueries replicateQueries, IBatchLogic batchLogic, IUserProfileRepository userProfileRepository,
             IFieldQueries fieldQueries, IPermissionLogic permissionLogic,
             IEnrichSampleEditManager enrichSampleEditManager)
@@ -101,7 +101,7 @@ namespace Priletor.Online.BusinessLogic.Logic
             _sampleLogic = sampleLogic;
             _fileQueries = fileQueries;
             _auditTrailQueries = auditTrailQueries;
-            _сollectionGroupLogic = сollectionGroupLogic;
+            _collectionGroupLogic = collectionGroupLogic;
             _replicateQueries = replicateQueries;
             _auditTrailLogic = auditTrailLogic;
             _resultQueries = resultQueries;

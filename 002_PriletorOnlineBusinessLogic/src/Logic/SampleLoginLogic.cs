@@ -57,7 +57,7 @@ namespace Priletor.Online.BusinessLogic.Logic
         private readonly IFileQueries _fileQueries;
         private readonly IAuditTrailQueries _auditTrailQueries;
         private readonly IReplicateQueries _replicateQueries;
-        private readonly ICollectionGroupLogic _сollectionGroupLogic;
+        private readonly ICollectionGroupLogic _collectionGroupLogic;
         private readonly IAuditTrailLogic _auditTrailLogic;
         private readonly IResultQueries _resultQueries;
         private readonly IPickListQueries _pickListQueries;
@@ -109,7 +109,7 @@ namespace Priletor.Online.BusinessLogic.Logic
             ISampleLoginValidator sampleValidator,
             IChecksumGenerator checksumGenerator,
             IFileQueries fileQueries,
-            ICollectionGroupLogic сollectionGroupLogic,
+            ICollectionGroupLogic collectionGroupLogic,
             IReplicateQueries replicateQueries,
             IBatchLogic batchLogic,
             IUserProfileRepository userProfileRepository,
@@ -140,7 +140,7 @@ namespace Priletor.Online.BusinessLogic.Logic
             _sampleLogic = sampleLogic;
             _fileQueries = fileQueries;
             _auditTrailQueries = auditTrailQueries;
-            _сollectionGroupLogic = сollectionGroupLogic;
+            _collectionGroupLogic = collectionGroupLogic;
             _replicateQueries = replicateQueries;
             _auditTrailLogic = auditTrailLogic;
             _resultQueries = resultQueries;
@@ -1271,7 +1271,7 @@ namespace Priletor.Online.BusinessLogic.Logic
         protected override void ValidateModel(LoginModel model)
         {
             if (model?.CollectionGroup?.Id == null
-                && _сollectionGroupLogic.CheckCollectionNameExists(model?.CollectionGroup?.CollectionGroupName))
+                && _collectionGroupLogic.CheckCollectionNameExists(model?.CollectionGroup?.CollectionGroupName))
             {
                 model.Errors = model.Errors.Append(new FieldValidationModel<CollectionGroupFields>(
                    EntityType.CollectionGroup,
@@ -1293,7 +1293,7 @@ namespace Priletor.Online.BusinessLogic.Logic
             {
                 if (model.CollectionGroup.Id == null)
                 {
-                    var createdColl = await _сollectionGroupLogic.CreateAsync(model.CollectionGroup);
+                    var createdColl = await _collectionGroupLogic.CreateAsync(model.CollectionGroup);
 
                     model.CollectionGroup.Id = createdColl.Id;
                 }
