@@ -20,7 +20,7 @@ namespace Priletor.Online.Data.Service.Services
         /// <summary>
         /// Job ids left out of every page, whatever the filter says.
         /// </summary>
-        private readonly int[] hiddenJobs = { 17, 18 };
+        private readonly int[] hiddenJobs = { (int)JobIdentifier.CleanJob, (int)JobIdentifier.DeleteOldAttachmentFilesJob };
 
         /// <summary>
         /// Maps each status title to its numeric value so a client can build a status picker;
