@@ -116,10 +116,10 @@ namespace Priletor.Online.Data.Service.Jobs
                 {
                     try
                     {
-                        var temp = path.DeserializeToAttachmentQueryModel()?.Reference;
-                        if (temp != null && Path.IsPathRooted(temp))
+                        var reference = path.DeserializeToAttachmentQueryModel()?.Reference;
+                        if (reference != null && Path.IsPathRooted(reference))
                         {
-                            docsPath[i] = temp;
+                            docsPath[i] = reference;
                             continue;
                         }
                     }
