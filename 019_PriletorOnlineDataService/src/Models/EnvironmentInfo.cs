@@ -22,9 +22,9 @@ namespace Priletor.Online.Data.Service.Models
         {
             OSVersion = Environment.OSVersion?.ToString();
             Version = Environment.Version?.ToString();
-            MachineName = Environment.MachineName?.ToString();
-            UserName = Environment.UserName?.ToString();
-            CurrentDirectory = Environment.CurrentDirectory?.ToString();
+            MachineName = Environment.MachineName;
+            UserName = Environment.UserName;
+            CurrentDirectory = Environment.CurrentDirectory;
             DatabaseName = databaseInfo.DatabaseName;
         }
     }
