@@ -50,8 +50,7 @@ namespace Priletor.Online.Data.Service.Services
                     {
                         // Each endpoint gets its own inspector instance. The inspectors share only
                         // the token string, which is immutable.
-                        ExtractHeadersMessageInspector inspector = new ExtractHeadersMessageInspector(secureToken);
-                        ed.DispatchRuntime.MessageInspectors.Add(inspector);
+                        ed.DispatchRuntime.MessageInspectors.Add(new ExtractHeadersMessageInspector(secureToken));
                     }
                 }
             }

@@ -83,14 +83,12 @@ namespace Priletor.Online.Data.Service.Utils
 
         private static bool IsOracleSqlException(Exception ex)
         {
-            var exception = ExtractTypedException<OracleException>(ex);
-            return exception != null;
+            return ExtractTypedException<OracleException>(ex) != null;
         }
 
         private static bool IsSqlServerSqlException(Exception ex)
         {
-            var exception = ExtractTypedException<SqlException>(ex);
-            return exception != null;
+            return ExtractTypedException<SqlException>(ex) != null;
         }
 
         /// <summary>

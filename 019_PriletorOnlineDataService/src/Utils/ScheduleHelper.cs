@@ -19,8 +19,7 @@ namespace Priletor.Online.Data.Service.Utils
         {
             // The identifier's title becomes the job-name part, so names match only while the
             // title stays the same.
-            var jobName = jobIdentifier.GetTitle();
-            return GetScheduleName(jobName, databaseInfo);
+            return GetScheduleName(jobIdentifier.GetTitle(), databaseInfo);
         }
 
         /// <summary>
@@ -31,8 +30,7 @@ namespace Priletor.Online.Data.Service.Utils
         /// <returns></returns>
         public static string GetScheduleName(JobIdentifier jobIdentifier, string databaseName)
         {
-            var jobName = jobIdentifier.GetTitle();
-            return GetScheduleName(jobName, databaseName);
+            return GetScheduleName(jobIdentifier.GetTitle(), databaseName);
         }
 
         /// <summary>
