@@ -69,13 +69,13 @@ namespace Example
 
         private static void Engines(string result, string low, string high, string password, string folder)
         {
-            decimal x = decimal.Parse(result, CultureInfo.InvariantCulture);
+            decimal resultValue = decimal.Parse(result, CultureInfo.InvariantCulture);
             decimal lowValue = decimal.Parse(low, CultureInfo.InvariantCulture);
             decimal highValue = decimal.Parse(high, CultureInfo.InvariantCulture);
             Show("CMath ADD(LOW, HIGH)", () => CMath.ADD(lowValue, highValue));
             Show("CMath DIV(HIGH, LOW)", () => CMath.DIV(highValue, lowValue));
-            Show("CMath SQR(RESULT)", () => CMath.SQR(x));
-            Show("CMath LOG(RESULT)", () => CMath.LOG(x));
+            Show("CMath SQR(RESULT)", () => CMath.SQR(resultValue));
+            Show("CMath LOG(RESULT)", () => CMath.LOG(resultValue));
 
             var crypto = new LWCryptoService();
             string encrypted = crypto.EncryptPassword(password, true);
