@@ -18,7 +18,7 @@ namespace Priletor.Online.DirectQuery.Converters
         /// </summary>
         public static ReplicateDataModel ConvertToModel(this ReplicateDataRawModel raw, int timeZoneInMinutes)
         {
-            var model = new ReplicateDataModel
+            return new ReplicateDataModel
             {
                 AnalysisCode = raw.AnalysisCode,
                 Analyte = raw.Analyte,
@@ -30,8 +30,6 @@ namespace Priletor.Online.DirectQuery.Converters
                 Hsec = raw.Hsec,
                 Configuration = GetReplicateInformationFromXml(raw.Configuration, timeZoneInMinutes)
             };
-
-            return model;
         }
 
         /// <summary>
@@ -176,7 +174,7 @@ namespace Priletor.Online.DirectQuery.Converters
         /// </summary>
         public static ReplicateDataRawModel ConvertToRaw(this ReplicateDataModel model, int timeZoneInMinutes)
         {
-            var rawModel = new ReplicateDataRawModel
+            return new ReplicateDataRawModel
             {
                 SampleId = model.SampleId,
                 AnalysisCode = model.AnalysisCode,
@@ -188,8 +186,6 @@ namespace Priletor.Online.DirectQuery.Converters
                 ModifiedBy = model.ModifiedBy,
                 ModifiedDate = model.ModifiedDate
             };
-
-            return rawModel;
         }
 
         /// <summary>

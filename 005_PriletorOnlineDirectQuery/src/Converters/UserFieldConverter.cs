@@ -29,7 +29,7 @@ namespace Priletor.Online.DirectQuery.Converters
 				EnumUtils.TryGetByTitle(fieldNameSetting.DisplayMode, out displayMode);
 			}
 
-			var returnModel = new SampleUserFieldModel {
+			return new SampleUserFieldModel {
 				Id = fieldNameSetting?.FieldName ?? fieldName,
 				DataLength = fieldNameSetting?.DataLength,
 				Value = CastUserFieldValue(fieldValue),
@@ -37,8 +37,6 @@ namespace Priletor.Online.DirectQuery.Converters
 				IsNullable = fieldNameSetting?.IsNullable ?? false,
 				DisplayMode = displayMode
 			};
-
-			return returnModel;
 		}
 
 		/// <summary>

@@ -263,8 +263,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
 						continue;
 					}
 
-					var convertedValue = field.Value;
-					builder.AddChange(analysisField.GetTitle2(), convertedValue);
+					builder.AddChange(analysisField.GetTitle2(), field.Value);
 				}
 			}
 
@@ -381,12 +380,10 @@ WHERE al.ACODE = @aCode";
 			using (var connection= _connectionFactory.GetConnection(_applicationContext.ConnectionInfo))
 			{
 				// Returns null when the code is not in ANL_LIST.
-				var result = await connection.QueryFirstOrDefaultAsync<bool?>(
+				return await connection.QueryFirstOrDefaultAsync<bool?>(
 					IsOracle ? QueryUtils.ConvertToOracle(isFreeInputAnalysisQuery) : isFreeInputAnalysisQuery,
 					new { aCode }
 				);
-
-				return result;
 			}
 		}
 

@@ -284,15 +284,13 @@ namespace Priletor.Online.DirectQuery.DirectQueries
 
                 // When the page is empty the total is reported as 0, even if skip went past the
                 // last row of a non-empty set.
-                var response = new PageResponse<AnalysisModel>(skip, take, false)
+                return new PageResponse<AnalysisModel>(skip, take, false)
                 {
                     TotalCount = result.Count > 0
                         ? queryResult[0].Total
                         : 0,
                     PageItems = result
                 };
-
-                return response;
             }
         }
 

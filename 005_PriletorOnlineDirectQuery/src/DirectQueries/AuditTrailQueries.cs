@@ -400,9 +400,7 @@ WHERE OBJTYPE = 'SAMPLE' AND SIFLDNAME = @propertyName AND OBJID = @objectId";
 
                 var sql = IsOracle ? QueryUtils.ConvertToOracle(getAuditTrailConfigurationRequest) : getAuditTrailConfigurationRequest;
 
-                var result = await connection.QueryFirstAsync<AuditTrailFullObjectConfigurationModel>(sql, new { entity = entity });
-
-                return result;
+                return await connection.QueryFirstAsync<AuditTrailFullObjectConfigurationModel>(sql, new { entity = entity });
             }
         }
 
@@ -412,9 +410,7 @@ WHERE OBJTYPE = 'SAMPLE' AND SIFLDNAME = @propertyName AND OBJID = @objectId";
             {
                 connection.Open();
 
-                var result = await connection.QueryAsync<AuditTrailReasonModel>(getPreviousReasonsListRequest);
-
-                return result;
+                return await connection.QueryAsync<AuditTrailReasonModel>(getPreviousReasonsListRequest);
             }
         }
 

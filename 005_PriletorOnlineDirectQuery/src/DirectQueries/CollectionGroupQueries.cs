@@ -264,8 +264,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
         {
             var sampNoParameter = QueryUtils.Param(dynamicParameters, "sampNo", sampNo, _applicationContext.ConnectionInfo.IsOracle);
 
-            var sql = $"DELETE FROM CIM_CollectionGroupSamples WHERE SampNo = {sampNoParameter}";
-            return sql;
+            return $"DELETE FROM CIM_CollectionGroupSamples WHERE SampNo = {sampNoParameter}";
         }
 
         /// <summary>
@@ -276,8 +275,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
         {
             var groupIdParameter = QueryUtils.Param(dynamicParameters, "groupId", groupId, _applicationContext.ConnectionInfo.IsOracle);
 
-            var sql = $"DELETE FROM CIM_CollectionGroupSamples WHERE CollectionGroupId = {groupIdParameter}";
-            return sql;
+            return $"DELETE FROM CIM_CollectionGroupSamples WHERE CollectionGroupId = {groupIdParameter}";
         }
 
         /// <summary>

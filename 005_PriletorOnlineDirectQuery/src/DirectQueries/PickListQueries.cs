@@ -355,8 +355,7 @@ WHERE
             using (var connection = connectionFactory.GetConnection(applicationContext.ConnectionInfo)) {
                 connection.Open();
                 var pickListItems = await connection.QueryAsync<PickListModel>(query, parameters);
-                var result = new PageResponse<PickListModel>(skip, take) { TotalCount = pickListItems.Any() ? pickListItems.First().Total : 0, PageItems = pickListItems };
-                return result;
+                return new PageResponse<PickListModel>(skip, take) { TotalCount = pickListItems.Any() ? pickListItems.First().Total : 0, PageItems = pickListItems };
             }
         }
 
@@ -427,8 +426,7 @@ WHERE
             using (var connection = connectionFactory.GetConnection(applicationContext.ConnectionInfo)) {
                 connection.Open();
                 var pickListItems = await connection.QueryAsync<PickListItemModel>(query, parameters);
-                var result = new PageResponse<PickListItemModel>(skip, take) { TotalCount = pickListItems.Any() ? pickListItems.First().Total : 0, PageItems = pickListItems };
-                return result;
+                return new PageResponse<PickListItemModel>(skip, take) { TotalCount = pickListItems.Any() ? pickListItems.First().Total : 0, PageItems = pickListItems };
             }
         }
 
@@ -510,8 +508,7 @@ WHERE
             using (var connection = connectionFactory.GetConnection(applicationContext.ConnectionInfo)) {
                 connection.Open();
                 var pickListItems = await connection.QueryAsync<PickListItemModel>(query, parameters);
-                var result = new PageResponse<PickListItemModel>(skip, take) { TotalCount = pickListItems.Any() ? pickListItems.First().Total : 0, PageItems = pickListItems };
-                return result;
+                return new PageResponse<PickListItemModel>(skip, take) { TotalCount = pickListItems.Any() ? pickListItems.First().Total : 0, PageItems = pickListItems };
             }
         }
 

@@ -359,11 +359,9 @@ ORDER BY PriorNum";
             using (var connection = _connectionFactory.GetConnection(_applicationContext.ConnectionInfo))
             {
                 connection.Open();
-                var result = await connection.QueryFirstOrDefaultAsync<string>(
+                return await connection.QueryFirstOrDefaultAsync<string>(
                     IsOracle ? SELECT_LOCATION_CODE_REQUEST.ConvertToOracle() : SELECT_LOCATION_CODE_REQUEST,
                     new { sampNo = sampleId, aCode = analysisCode, analyte });
-
-                return result;
             }
         }
 
@@ -414,11 +412,9 @@ ORDER BY PriorNum";
                 // conversion.
                 var query = IsOracle ? EXISTS_REPLICATE_DATA_REQUEST.ConvertToOracle() + " FROM DUAL" :
                     EXISTS_REPLICATE_DATA_REQUEST;
-                var result = await connection.QueryFirstOrDefaultAsync<bool>(
+                return await connection.QueryFirstOrDefaultAsync<bool>(
                     query,
                     new { sampNo = sampleId, aCode = analysisCode, analyte });
-
-                return result;
             }
         }
     }

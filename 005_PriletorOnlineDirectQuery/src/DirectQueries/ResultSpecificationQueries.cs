@@ -66,16 +66,14 @@ namespace Priletor.Online.DirectQuery.DirectQueries
             parameters.Add(ResultSpecsFields.SpecName.GetTitle(), "LSPEC");
             if (model.LowerSpecification != null)
             {
-                string q0 = QueryUtils.Insert("RESULTSPECS", parameters, dynamicParameters, applicationContext.ConnectionInfo.IsOracle);
-                result += $"{q0};";
+                result += $"{QueryUtils.Insert("RESULTSPECS", parameters, dynamicParameters, applicationContext.ConnectionInfo.IsOracle)};";
             }
             parameters = GetCommonFields();
             parameters.Add(ResultSpecsFields.NumValue1.GetTitle(), model.LowerWarning);
             parameters.Add(ResultSpecsFields.SpecName.GetTitle(), "LWARN");
             if (model.LowerWarning != null)
             {
-                string q1 = QueryUtils.Insert("RESULTSPECS", parameters, dynamicParameters, applicationContext.ConnectionInfo.IsOracle);
-                result += $"{q1};";
+                result += $"{QueryUtils.Insert("RESULTSPECS", parameters, dynamicParameters, applicationContext.ConnectionInfo.IsOracle)};";
             }
             parameters = GetCommonFields();
             // Target is the only limit stored in TEXTVALUE. The other four are stored in
@@ -84,24 +82,21 @@ namespace Priletor.Online.DirectQuery.DirectQueries
             parameters.Add(ResultSpecsFields.SpecName.GetTitle(), "TARGET");
             if (model.Target != null)
             {
-                string q2 = QueryUtils.Insert("RESULTSPECS", parameters, dynamicParameters, applicationContext.ConnectionInfo.IsOracle);
-                result += $"{q2};";
+                result += $"{QueryUtils.Insert("RESULTSPECS", parameters, dynamicParameters, applicationContext.ConnectionInfo.IsOracle)};";
             }
             parameters = GetCommonFields();
             parameters.Add(ResultSpecsFields.NumValue1.GetTitle(), model.UpperWarning);
             parameters.Add(ResultSpecsFields.SpecName.GetTitle(), "UWARN");
             if (model.UpperWarning != null)
             {
-                string q3 = QueryUtils.Insert("RESULTSPECS", parameters, dynamicParameters, applicationContext.ConnectionInfo.IsOracle);
-                result += $"{q3};";
+                result += $"{QueryUtils.Insert("RESULTSPECS", parameters, dynamicParameters, applicationContext.ConnectionInfo.IsOracle)};";
             }
             parameters = GetCommonFields();
             parameters.Add(ResultSpecsFields.NumValue1.GetTitle(), model.UpperSpecification);
             parameters.Add(ResultSpecsFields.SpecName.GetTitle(), "USPEC");
             if (model.UpperSpecification != null)
             {
-                string q4 = QueryUtils.Insert("RESULTSPECS", parameters, dynamicParameters, applicationContext.ConnectionInfo.IsOracle);
-                result += $"{q4};";
+                result += $"{QueryUtils.Insert("RESULTSPECS", parameters, dynamicParameters, applicationContext.ConnectionInfo.IsOracle)};";
             }
             // Each insert was appended with a trailing ';'. The last one is removed so the joined
             // statements have separators only between them. When no limit is set, the result is
@@ -362,10 +357,9 @@ FROM
                 string query = IsOracle ? QueryUtils.ConvertToOracle(sql) : sql;
                 // Rows are copied into case-insensitive dictionaries, so callers can read columns
                 // whatever case the provider returns them in.
-                var result = (await connection.QueryAsync(query, parameters))?
+                return (await connection.QueryAsync(query, parameters))?
                                                .Cast<IDictionary<string, object>>()
                                                .Select(x => new Dictionary<string, object>(x, StringComparer.InvariantCultureIgnoreCase));
-                return result;
             }
         }
 
@@ -461,12 +455,11 @@ WHERE s.SAMPNO IN @sampleIds";
                     .Replace("@sampleDynamicSpecSql", sqlSpec);
 
                 string query = IsOracle ? QueryUtils.ConvertToOracle(sql) : sql;
-                var result = (await connection.QueryAsync(query, parameters))?
+                return (await connection.QueryAsync(query, parameters))?
                                                .Cast<IDictionary<string, object>>()
                                                .Select(x => new Dictionary<string, object>(x, StringComparer.InvariantCultureIgnoreCase))
                                                .GroupBy(x => x["SampleId"])
                                                .ToDictionary(x => x.Key.ToString(), x => x.ToList());
-                return result;
             }
         }
 
@@ -575,8 +568,7 @@ LEFT JOIN SAMPLE S ON tResultsKeys.SampleId = S.SAMPNO
                 queryDataset.AddSelect("FIRST_VALUE(CASE rs.SPECNAME WHEN 'USPEC' THEN rs.NUMVALUE1 END) OVER(PARTITION BY t.SampleId, rs.ANALYTENAME, rs.ANALYSISCODE ORDER BY CASE rs.SPECNAME WHEN 'USPEC' THEN 1 ELSE 0 END DESC, OBJECTTYPE DESC) AS UpperSpecification");
                 string sql = queryDataset.ToString();
 
-                var result = await connection.QueryAsync<TSpec>(IsOracle ? QueryUtils.ConvertToOracle(sql) : sql, parameters);
-                return result;
+                return await connection.QueryAsync<TSpec>(IsOracle ? QueryUtils.ConvertToOracle(sql) : sql, parameters);
             }
         }
 
@@ -689,9 +681,7 @@ LEFT JOIN
                 var result = await connection.QueryAsync<AnalysisWithResultsModel>(IsOracle ? QueryUtils.ConvertToOracle(sql) : sql, queryParams);
                 // The converter turns the flat analyte rows into models. Only the first model is
                 // returned, which is null when the analysis code matched nothing.
-                var model = AnalysisConverter.ToAnalysisModel(result.ToList()).FirstOrDefault();
-
-                return model;
+                return AnalysisConverter.ToAnalysisModel(result.ToList()).FirstOrDefault();
             }
         }
 
