@@ -428,7 +428,7 @@ WHERE al.ACODE = @aCode";
 			using (var connection = _connectionFactory.GetConnection(_applicationContext.ConnectionInfo))
 			{
 				// HACK around IN because it is limited to 1000 items
-				if (analysisIds.Count() <= 1000)
+				if (analysisIds.Count() <= ConfigurationConstants.MAXIMUM_VALUES_NUMBER_OF_IN_CLAUSE)
 				{
 					// Dapper expands the list into the IN clause. Lists of up to 1000 codes take
 					// this path, and larger lists are split by SplitInExpression.

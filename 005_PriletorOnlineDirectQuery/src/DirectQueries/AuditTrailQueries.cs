@@ -141,16 +141,16 @@ ORDER BY
 ",
             /*   0 */ int.MinValue,
             /*   1 */ int.MaxValue,
-            /*   2 */ QueryUtils.ToString(QueryUtils.ToInt("at.OLDVALUENUMBER"), 255),
-            /*   3 */ IsOracle ? QueryUtils.ToString("at.OLDVALUENUMBER", 255) : "FORMAT(OLDVALUENUMBER, N'0.##########')",
+            /*   2 */ QueryUtils.ToString(QueryUtils.ToInt("at.OLDVALUENUMBER"), QueryUtils.VARCHAR_DEFAULT_SIZE),
+            /*   3 */ IsOracle ? QueryUtils.ToString("at.OLDVALUENUMBER", QueryUtils.VARCHAR_DEFAULT_SIZE) : "FORMAT(OLDVALUENUMBER, N'0.##########')",
             /*   4 */ QueryUtils.FromDate("at.OLDVALUEDATE", this.IsOracle, this.timeZone, this.isMilitaryTime),
-            /*   5 */ QueryUtils.ToString("at.OLDLONGTEXT", 255),
+            /*   5 */ QueryUtils.ToString("at.OLDLONGTEXT", QueryUtils.VARCHAR_DEFAULT_SIZE),
             /*   6 */ int.MinValue,
             /*   7 */ int.MaxValue,
-            /*   8 */ QueryUtils.ToString(QueryUtils.ToInt("at.NEWVALUENUMBER"), 255),
-            /*   9 */ IsOracle ? QueryUtils.ToString("at.NEWVALUENUMBER", 255) : "FORMAT(NEWVALUENUMBER, N'0.##########')",
+            /*   8 */ QueryUtils.ToString(QueryUtils.ToInt("at.NEWVALUENUMBER"), QueryUtils.VARCHAR_DEFAULT_SIZE),
+            /*   9 */ IsOracle ? QueryUtils.ToString("at.NEWVALUENUMBER", QueryUtils.VARCHAR_DEFAULT_SIZE) : "FORMAT(NEWVALUENUMBER, N'0.##########')",
             /*  10 */ QueryUtils.FromDate("at.NEWVALUEDATE", this.IsOracle, this.timeZone, this.isMilitaryTime),
-            /*  11 */ QueryUtils.ToString("at.NEWLONGTEXT", 255),
+            /*  11 */ QueryUtils.ToString("at.NEWLONGTEXT", QueryUtils.VARCHAR_DEFAULT_SIZE),
             /*  12 */ QueryUtils.Concat(this.IsOracle, "us.FIRSTNAME", "' '", "us.LASTNAME"),
             /*  13 */ auditTrailFilter,
             /*  14 */ userFilter,
@@ -656,7 +656,7 @@ WHERE OBJTYPE = 'SAMPLE' AND SIFLDNAME = @propertyName AND OBJID = @objectId";
                     var oldValueFilter = new StringBuilder();
                     oldValueFilter.AppendLine("(PROPERTYDATATYPE = 'STRING' AND " + QueryUtils.Like(container, @params, p => p.OldValue, "OLDVALUETEXT", IsOracle, true) + ")");
                     oldValueFilter.AppendLine("OR (PROPERTYDATATYPE = 'TEXT' AND " + QueryUtils.Like(container, @params, p => p.OldValue, "OLDLONGTEXT", IsOracle, false) + ")");
-                    oldValueFilter.AppendLine("OR (PROPERTYDATATYPE IN ('INT32', 'DOUBLE', 'INT16', 'INT', 'FLOAT') AND " + QueryUtils.Like(container, @params, p => p.OldValue, QueryUtils.ToString("OLDVALUENUMBER", 255), IsOracle, true) + ")");
+                    oldValueFilter.AppendLine("OR (PROPERTYDATATYPE IN ('INT32', 'DOUBLE', 'INT16', 'INT', 'FLOAT') AND " + QueryUtils.Like(container, @params, p => p.OldValue, QueryUtils.ToString("OLDVALUENUMBER", QueryUtils.VARCHAR_DEFAULT_SIZE), IsOracle, true) + ")");
                     oldValueFilter.AppendLine("OR (PROPERTYDATATYPE = 'DATE' AND " + QueryUtils.Like(container, @params, p => p.OldValue, QueryUtils.FromDate("OLDVALUEDATE", IsOracle, this.timeZone, this.isMilitaryTime), IsOracle, true) + ")");
 
                     builder.AppendLine("AND (" + oldValueFilter.ToString() + ")");
@@ -667,7 +667,7 @@ WHERE OBJTYPE = 'SAMPLE' AND SIFLDNAME = @propertyName AND OBJID = @objectId";
                     var newValueFilter = new StringBuilder();
                     newValueFilter.AppendLine("(PROPERTYDATATYPE = 'STRING' AND " + QueryUtils.Like(container, @params, p => p.NewValue, "NEWVALUETEXT", IsOracle, true) + ")");
                     newValueFilter.AppendLine("OR (PROPERTYDATATYPE = 'TEXT' AND " + QueryUtils.Like(container, @params, p => p.NewValue, "NEWLONGTEXT", IsOracle, false) + ")");
-                    newValueFilter.AppendLine("OR (PROPERTYDATATYPE IN ('INT32', 'DOUBLE', 'INT16', 'INT', 'FLOAT') AND " + QueryUtils.Like(container, @params, p => p.NewValue, QueryUtils.ToString("NEWVALUENUMBER", 255), IsOracle, true) + ")");
+                    newValueFilter.AppendLine("OR (PROPERTYDATATYPE IN ('INT32', 'DOUBLE', 'INT16', 'INT', 'FLOAT') AND " + QueryUtils.Like(container, @params, p => p.NewValue, QueryUtils.ToString("NEWVALUENUMBER", QueryUtils.VARCHAR_DEFAULT_SIZE), IsOracle, true) + ")");
                     newValueFilter.AppendLine("OR (PROPERTYDATATYPE = 'DATE' AND " + QueryUtils.Like(container, @params, p => p.NewValue, QueryUtils.FromDate("NEWVALUEDATE", IsOracle, this.timeZone, this.isMilitaryTime), IsOracle, true) + ")");
 
                     builder.AppendLine("AND (" + newValueFilter.ToString() + ")");

@@ -183,7 +183,7 @@ DELETE CIM_Departments WHERE NOT EXISTS (SELECT 1 FROM CIM_DepartmentGroups WHER
 
             var allIds = query.Select(x => x["DepartmentGroupId"].ToString()).Distinct().ToList();
             //Avoid too array too long error
-            var splittedAllIds = allIds.SplitList(1000);
+            var splittedAllIds = allIds.SplitList(ConfigurationConstants.MAXIMUM_VALUES_NUMBER_OF_IN_CLAUSE);
 
             foreach (var ids in splittedAllIds)
             {

@@ -411,14 +411,14 @@ ORDER BY
 
             // Ids are split into chunks of 1000 so that no IN list goes over that size. Example:
             // 2500 group ids give three DELETE statements with 1000, 1000 and 500 ids.
-            foreach (var list in selectedGroups.Select(x => x["GroupId"].ToString()).Distinct().ToList().SplitList(1000))
+            foreach (var list in selectedGroups.Select(x => x["GroupId"].ToString()).Distinct().ToList().SplitList(ConfigurationConstants.MAXIMUM_VALUES_NUMBER_OF_IN_CLAUSE))
             {
                 var argString = list.Count > 0 ? string.Join(", ", list) : "NULL";
                 connection.Execute("DELETE FROM CIM_LocationCodeGroups WHERE Id IN (" + argString + ")");
             }
             // A location code is deleted whenever any one of its group rows was selected for
             // removal, even if other groups of that code still have samples.
-            foreach (var list in selectedGroups.Select(x => x["LocationCodeId"].ToString()).Distinct().ToList().SplitList(1000))
+            foreach (var list in selectedGroups.Select(x => x["LocationCodeId"].ToString()).Distinct().ToList().SplitList(ConfigurationConstants.MAXIMUM_VALUES_NUMBER_OF_IN_CLAUSE))
             {
                 var argString = list.Count > 0 ? string.Join(", ", list) : "NULL";
                 connection.Execute("DELETE FROM CIM_LocationCodes WHERE Id IN (" + argString + ")");

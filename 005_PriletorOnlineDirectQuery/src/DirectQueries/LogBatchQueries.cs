@@ -115,7 +115,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                     // At most 1000 checked names are used, because Oracle rejects IN lists longer
                     // than 1000 items.
                     if (request.Filter.Checked != null && request.Filter.Checked.Any())
-                        qFilter.AddIn(batchName, request.Filter.Checked.Take(1000).ToArray());
+                        qFilter.AddIn(batchName, request.Filter.Checked.Take(ConfigurationConstants.MAXIMUM_VALUES_NUMBER_OF_IN_CLAUSE).ToArray());
                     
                     // For batches taken from GROUPHEADER, the count is the literal 0. A range that
                     // starts above 0 therefore removes every empty batch.
