@@ -512,18 +512,18 @@ WHERE al.ACODE = @aCode";
 			var qb = new QBuilder(qParams, _applicationContext.ConnectionInfo.IsOracle);
 
 			var source = qb.AddSource("CIM_Departments", "d");
-			var aCodeField = source.GetField("Department", "Name", nullIfEmpty: false).Select().Sort(sortOrder.GetTitle());
+			var nameField = source.GetField("Department", "Name", nullIfEmpty: false).Select().Sort(sortOrder.GetTitle());
 
 			// Custom filter
 			if (!string.IsNullOrEmpty(filter?.Name))
 			{
-				qb.GetFilter().AddLike(aCodeField, filter.Name);
+				qb.GetFilter().AddLike(nameField, filter.Name);
 			}
 
 			if (filter?.SelectedNames != null
 				&& filter.SelectedNames.Any())
 			{
-				qb.GetFilter().AddIn(aCodeField, filter.SelectedNames);
+				qb.GetFilter().AddIn(nameField, filter.SelectedNames);
 			}
 
 			// Names are made distinct before counting and paging, so each department appears once.
