@@ -84,7 +84,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                 }
                 else
                 {
-                    // On Oracle the priority column is cast to NUMBER(10,0) so it is read back as
+                    // On Oracle the hold time column is cast to NUMBER(10,0) so it is read back as
                     // an integer.
                     if (IsOracle && f == AnalysesFields.HoldTime)
                     {
@@ -228,7 +228,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                         if (row.ContainsKey(analysisField.GetTitle()))
                         {
                             var value = row[analysisField.GetTitle()].ToString();
-                            // InProcess and HasComment arrive as the 0/1 produced by the CASE
+                            // Invoicable and Reportable arrive as the 0/1 produced by the CASE
                             // expressions and are turned into booleans; any value other than "0"
                             // counts as true.
                             row[analysisField.GetTitle()] = value == null ? (bool?) null : value != @"0";
