@@ -78,7 +78,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
 			sgTestsSource.GetField("SGANUM", null, false, false)
 			   .Sort("ASC");
 
-			var groupBy = (IsOracle ? "GROUPCODE" : "groupCode") ?? "";
+			var groupBy = IsOracle ? "GROUPCODE" : "groupCode";
 
 			using (var connection = _connectionFactory.GetConnection(_applicationContext.ConnectionInfo))
 			{
