@@ -34,8 +34,7 @@ namespace LWPlatform
             this.strConnectionString = strConString;
             // The connection string is also kept so SendMessage can route notifications through
             // the wrapper for this database.
-            GenericDatabase theConnection = new GenericDatabase(strConString, OleDbFactory.Instance);
-            this.theConnection = theConnection;
+            this.theConnection = new GenericDatabase(strConString, OleDbFactory.Instance);
         }
 
         ///<summary>Uses the database of the logged on user</summary>
@@ -285,35 +284,35 @@ namespace LWPlatform
         {
             try
             {
-                Object obj = theConnection.ExecuteScalar(CommandType.Text, "SELECT SYSMGRVAL FROM SYSMGR WHERE SYSMGROPT='EMAIL_SERVER_NAME'");
-                Object obj2 = theConnection.ExecuteScalar(CommandType.Text, "SELECT SYSMGRVAL FROM SYSMGR WHERE SYSMGROPT='EMAIL_SENDER_ADDR'");
-                Object obj3 = theConnection.ExecuteScalar(CommandType.Text, "SELECT SYSMGRVAL FROM SYSMGR WHERE SYSMGROPT='EMAIL_SENDER_PWD'");
-                Object obj4 = theConnection.ExecuteScalar(CommandType.Text, "SELECT SYSMGRLVAL FROM SYSMGR WHERE SYSMGROPT='EMAIL_SERVER_PORT'");
-                Object obj5 = theConnection.ExecuteScalar(CommandType.Text, "SELECT SYSMGRBVAL FROM SYSMGR WHERE SYSMGROPT='EMAIL_USE_SSL'");
+                Object objServerName = theConnection.ExecuteScalar(CommandType.Text, "SELECT SYSMGRVAL FROM SYSMGR WHERE SYSMGROPT='EMAIL_SERVER_NAME'");
+                Object objSenderAddr = theConnection.ExecuteScalar(CommandType.Text, "SELECT SYSMGRVAL FROM SYSMGR WHERE SYSMGROPT='EMAIL_SENDER_ADDR'");
+                Object objSenderPwd = theConnection.ExecuteScalar(CommandType.Text, "SELECT SYSMGRVAL FROM SYSMGR WHERE SYSMGROPT='EMAIL_SENDER_PWD'");
+                Object objServerPort = theConnection.ExecuteScalar(CommandType.Text, "SELECT SYSMGRLVAL FROM SYSMGR WHERE SYSMGROPT='EMAIL_SERVER_PORT'");
+                Object objUseSSL = theConnection.ExecuteScalar(CommandType.Text, "SELECT SYSMGRBVAL FROM SYSMGR WHERE SYSMGROPT='EMAIL_USE_SSL'");
                 // A setting is only overwritten when its row exists. Missing rows leave the
                 // defaults in place: empty strings, port 25 and SSL off.
-                if (obj != null)
+                if (objServerName != null)
                 {
-                    ServerName = Convert.ToString(obj);
+                    ServerName = Convert.ToString(objServerName);
                 }
-                if (obj2 != null)
+                if (objSenderAddr != null)
                 {
-                    SenderAddress = Convert.ToString(obj2);
+                    SenderAddress = Convert.ToString(objSenderAddr);
                 }
-                if (obj3 != null)
+                if (objSenderPwd != null)
                 {
-                    SenderPassword = EncryptPW.DecryptPassword(Convert.ToString(obj3), true);
+                    SenderPassword = EncryptPW.DecryptPassword(Convert.ToString(objSenderPwd), true);
                 }
-                if (obj4 != null)
+                if (objServerPort != null)
                 {
                     // TryParse sets the port to 0 when the stored text does not parse, replacing
                     // the default of 25.
-                    Int32.TryParse(Convert.ToString(obj4), out iServerPort);
+                    Int32.TryParse(Convert.ToString(objServerPort), out iServerPort);
                 }
-                if (obj5 != null)
+                if (objUseSSL != null)
                 {
                     // A NULL column converts to an empty string and so reads as SSL off.
-                    IsUseSSL = Convert.ToString(obj5).Equals("-1") ? true : false;
+                    IsUseSSL = Convert.ToString(objUseSSL).Equals("-1") ? true : false;
                 }
             }
             catch (Exception ex)
@@ -470,13 +469,13 @@ namespace LWPlatform
             }
             catch (FaultException<LWError> custException)
             {
-                LWError loval = custException.Detail;
+                LWError lwError = custException.Detail;
                 // A fault without detail is swallowed here without logging, and the method returns
                 // 0.
-                if (loval != null)
+                if (lwError != null)
                 {
-                    LWErrorHandler.LogErrorToDB(loval.ErrorMessage, Error.SECURITY_LEVEL.Critical.ToString(), Error.LOG_TYPE.Application.ToString(),
-                        loval.ApplicationName, loval.AssemblyName, loval.AssemblyVersion, loval.ClassName, loval.MethodName);
+                    LWErrorHandler.LogErrorToDB(lwError.ErrorMessage, Error.SECURITY_LEVEL.Critical.ToString(), Error.LOG_TYPE.Application.ToString(),
+                        lwError.ApplicationName, lwError.AssemblyName, lwError.AssemblyVersion, lwError.ClassName, lwError.MethodName);
                 }
             }
             catch (FaultException faultException)
