@@ -501,7 +501,7 @@ namespace LWPlatform
         }
         private int? GetUserIdByInitials(string initials)
         {
-            bool cancel = false;
+            bool closeConnection = false;
             try
             {
                 if (Conn == null)
@@ -519,17 +519,17 @@ namespace LWPlatform
                 if (Conn.State != ConnectionState.Open)
                 {
                     Conn.Open();
-                    cancel = true;
+                    closeConnection = true;
                 }
 
                 var defaultQuery = "SELECT UNUMBER FROM USERHEAD WHERE UPPER(INITIALS) = ?";
 
-                using (var thisConnection = new OleDbCommand(defaultQuery, Conn))
+                using (var thisCommand = new OleDbCommand(defaultQuery, Conn))
                 {
-                    thisConnection.CommandType = CommandType.Text;
-                    thisConnection.Parameters.AddWithValue("@INITIALS", initials.Trim().ToUpper());
+                    thisCommand.CommandType = CommandType.Text;
+                    thisCommand.Parameters.AddWithValue("@INITIALS", initials.Trim().ToUpper());
 
-                    object returnValue = thisConnection.ExecuteScalar();
+                    object returnValue = thisCommand.ExecuteScalar();
 
                     if (returnValue != null)
                         return int.Parse(returnValue.ToString());
@@ -543,7 +543,7 @@ namespace LWPlatform
             }
             finally
             {
-                if (cancel) Conn.Close();
+                if (closeConnection) Conn.Close();
             }
 
             return null;
@@ -627,7 +627,7 @@ namespace LWPlatform
                     foreach (object obj in collection)
                     {
                         
-                        if ((obj.ToString().Split('=')[1].Split(',')[0].Trim()).Equals(groupname.Trim().ToString(), StringComparison.OrdinalIgnoreCase))
+                        if ((obj.ToString().Split('=')[1].Split(',')[0].Trim()).Equals(groupname.Trim(), StringComparison.OrdinalIgnoreCase))
                         {
                             inGroup = true;
                             break;
@@ -707,7 +707,7 @@ namespace LWPlatform
             string theDBName = "";
             object returnValue = null;
 
-            DataSet DataSet_Customer = new System.Data.DataSet();
+            DataSet dsWorkstationExceptions = new System.Data.DataSet();
 
             try
             {
@@ -720,9 +720,9 @@ namespace LWPlatform
                 var exceptionAdapter = new OleDbDataAdapter(SQLstr, dbConnection);
                 exceptionAdapter.SelectCommand.Parameters.AddWithValue("@WorkstationID", Environment.MachineName);
                 exceptionAdapter.SelectCommand.Parameters.AddWithValue("@DatabaseName", theDBName ?? string.Empty);
-                exceptionAdapter.Fill(DataSet_Customer);
+                exceptionAdapter.Fill(dsWorkstationExceptions);
 
-                foreach (var theDataRow in DataSet_Customer.Tables[0].Rows)
+                foreach (var theDataRow in dsWorkstationExceptions.Tables[0].Rows)
                     returnValue = ((DataRow)theDataRow)["WSRegistryValue"].ToString();
 
                 if (returnValue != null)
@@ -758,8 +758,8 @@ namespace LWPlatform
             try
             {
                 strQuery = "SELECT REASONID FROM REASONMASTER WHERE REASONDESC = '" + (strComment ?? string.Empty).Replace("'", "''") + "'";
-                object objRowsAffected = theConnection.ExecuteScalar(CommandType.Text, strQuery);
-                if (objRowsAffected != null && objRowsAffected != DBNull.Value)
+                object objReasonID = theConnection.ExecuteScalar(CommandType.Text, strQuery);
+                if (objReasonID != null && objReasonID != DBNull.Value)
                 {
                     return true;
                 }
@@ -784,11 +784,11 @@ namespace LWPlatform
             try
             {
                 strQuery = "SELECT REASONID FROM REASONMASTER WHERE REASONDESC = ?";
-                var thisConnection = new OleDbCommand(strQuery, theConnection) { CommandType = CommandType.Text };
-                thisConnection.Parameters.AddWithValue("@REASONDESC", strComment ?? string.Empty);
+                var thisCommand = new OleDbCommand(strQuery, theConnection) { CommandType = CommandType.Text };
+                thisCommand.Parameters.AddWithValue("@REASONDESC", strComment ?? string.Empty);
 
-                object objRowsAffected = thisConnection.ExecuteScalar();
-                if (objRowsAffected != null && objRowsAffected != DBNull.Value)
+                object objReasonID = thisCommand.ExecuteScalar();
+                if (objReasonID != null && objReasonID != DBNull.Value)
                 {
                     return true;
                 }
@@ -855,14 +855,14 @@ namespace LWPlatform
                 {
                     if (!IsCommentExist(strComment, theConnection))
                     {
-                        var thisConnection = new OleDbCommand("SELECT COUNT(ReasonID) FROM REASONMASTER", theConnection) { CommandType = CommandType.Text };
-                        int iIndex = Convert.ToInt32(thisConnection.ExecuteScalar()) + 1;
+                        var countCommand = new OleDbCommand("SELECT COUNT(ReasonID) FROM REASONMASTER", theConnection) { CommandType = CommandType.Text };
+                        int iIndex = Convert.ToInt32(countCommand.ExecuteScalar()) + 1;
 
                         strQuery = "INSERT INTO REASONMASTER (ReasonDesc,UseTimeStamp,ReasonOrder) VALUES ('"
                                 + cmbComments.Text.Replace("'", "''") + "'," + LWAuthenticateUtility.QueryDateTime(DateTime.Now, LogonInfo.DatabaseType) + "," + iIndex.ToString() + ")";
 
-                        var dbConnection = new OleDbCommand(strQuery, theConnection) { CommandType = CommandType.Text };
-                        dbConnection.ExecuteNonQuery();
+                        var insertCommand = new OleDbCommand(strQuery, theConnection) { CommandType = CommandType.Text };
+                        insertCommand.ExecuteNonQuery();
                     }
                 }
             }
