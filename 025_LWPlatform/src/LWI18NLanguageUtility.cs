@@ -114,7 +114,7 @@ namespace LWPlatform
                         // SQL Server builds the label with + and CONVERT, other databases with
                         // CONCAT and TO_CHAR. A language named Alpha with ID 3 shows as "Alpha(3)"
                         // or "Alpha (3)". Only reference languages below 100 are listed.
-                        if (LogonInfo.DatabaseType.ToString().ToUpper().Trim() == "SQLSERVER")
+                        if (LogonInfo.DatabaseType.ToUpper().Trim() == "SQLSERVER")
                         {
                             strSQL = "SELECT LangID,LangName + '(' + CONVERT(VARCHAR,LangID) + ')' AS LangName FROM I18NLanguages WHERE LangID<100 Order by LangID";
                         }
@@ -144,7 +144,7 @@ namespace LWPlatform
                         txtLangName.Visible = false;
                         btnAdd.Text = Localize.GetLocalText(546, "&Edit");
                         this.Text = Localize.GetLocalText(0, "I18N : Edit Language");
-                        if (LogonInfo.DatabaseType.ToString().ToUpper().Trim() == "SQLSERVER")
+                        if (LogonInfo.DatabaseType.ToUpper().Trim() == "SQLSERVER")
                         {
                             strSQL = "SELECT LangID,LangName + '(' + CONVERT(VARCHAR,LangID) + ')' AS LangName FROM I18NLanguages Order by LangID";
                         }
@@ -190,7 +190,7 @@ namespace LWPlatform
                     #region NEW LANGUAGE
                     case UTILITYMODE.NEWLANGUAGE:
                         this.Text = Localize.GetLocalText(0, "I18N : New Language");
-                        if (LogonInfo.DatabaseType.ToString().ToUpper().Trim() == "SQLSERVER")
+                        if (LogonInfo.DatabaseType.ToUpper().Trim() == "SQLSERVER")
                         {
                             strSQL = "SELECT LangID,LangName + '(' + CONVERT(VARCHAR,LangID) + ')' AS LangName FROM I18NLanguages WHERE LangID<100 Order by LangID";
                         }
@@ -260,10 +260,10 @@ namespace LWPlatform
                     #endregion IMPORT
                 }
             }
-            catch (Exception f)
+            catch (Exception ex)
             {
 
-                LWErrorHandler.LogErrorToDB(f, Error.SECURITY_LEVEL.INFORMATION.ToString(), Error.LOG_TYPE.FILE.ToString());              
+                LWErrorHandler.LogErrorToDB(ex, Error.SECURITY_LEVEL.INFORMATION.ToString(), Error.LOG_TYPE.FILE.ToString());              
             }
             finally
             {
@@ -351,9 +351,9 @@ namespace LWPlatform
                     cmbDefaultLang.Text = "";
                 }
             }
-            catch (Exception g)
+            catch (Exception ex)
             {
-                LWErrorHandler.LogErrorToDB(g, Error.SECURITY_LEVEL.INFORMATION.ToString(), Error.LOG_TYPE.FILE.ToString());
+                LWErrorHandler.LogErrorToDB(ex, Error.SECURITY_LEVEL.INFORMATION.ToString(), Error.LOG_TYPE.FILE.ToString());
             }
         }
         #endregion Delete Button
@@ -384,9 +384,9 @@ namespace LWPlatform
                     btnAdd.Enabled = true;
                 }
             }
-            catch (Exception f)
+            catch (Exception ex)
             {
-                LWErrorHandler.LogErrorToDB(f, Error.SECURITY_LEVEL.INFORMATION.ToString(), Error.LOG_TYPE.FILE.ToString());
+                LWErrorHandler.LogErrorToDB(ex, Error.SECURITY_LEVEL.INFORMATION.ToString(), Error.LOG_TYPE.FILE.ToString());
             }
         }
         #endregion TextBoz LostFocus
@@ -446,9 +446,9 @@ namespace LWPlatform
                         break;
                 }
             }
-            catch (Exception d)
+            catch (Exception ex)
             {
-                LWErrorHandler.LogErrorToDB(d, Error.SECURITY_LEVEL.INFORMATION.ToString(), Error.LOG_TYPE.FILE.ToString());
+                LWErrorHandler.LogErrorToDB(ex, Error.SECURITY_LEVEL.INFORMATION.ToString(), Error.LOG_TYPE.FILE.ToString());
             }
         }
         #endregion ComboBox Language
@@ -456,7 +456,7 @@ namespace LWPlatform
         #region Add/Export/Import/Edit
         private void btnAdd_Click(object sender, System.EventArgs e)
         {
-            string DatabaseType = LogonInfo.DatabaseType.ToString().ToUpper().Trim();
+            string DatabaseType = LogonInfo.DatabaseType.ToUpper().Trim();
             dsDBInfo = null;
             StringBuilder cmdText = new StringBuilder();
             bool inputValid = true;
@@ -586,9 +586,9 @@ namespace LWPlatform
                         #endregion IMPORT
                 }
             }
-            catch (Exception b)
+            catch (Exception ex)
             {
-                LWErrorHandler.LogErrorToDB(b, Error.SECURITY_LEVEL.INFORMATION.ToString(), Error.LOG_TYPE.FILE.ToString());
+                LWErrorHandler.LogErrorToDB(ex, Error.SECURITY_LEVEL.INFORMATION.ToString(), Error.LOG_TYPE.FILE.ToString());
             }
             finally
             {
@@ -643,11 +643,11 @@ namespace LWPlatform
         {
             DbConnection cnn = null;
             DbTransaction tran = null;
-            string[] sDev = e.Argument as string[];
-            int intLangID = Convert.ToInt32(sDev[0]);
-            string strLangName = sDev[1];
-            string strLangDesc = sDev[2];
-            string path = sDev[3];
+            string[] sExcelParams = e.Argument as string[];
+            int intLangID = Convert.ToInt32(sExcelParams[0]);
+            string strLangName = sExcelParams[1];
+            string strLangDesc = sExcelParams[2];
+            string path = sExcelParams[3];
             Excel.Application ExcelAppData;
             Excel.Worksheet ExcelSheetData;
             try
@@ -682,20 +682,20 @@ namespace LWPlatform
                 // holds the string ID and column C the translation; column B, the exported text,
                 // is never read.
                 int line = 11;
-                long v = 0;
-                string st = "";
+                long lngStrID = 0;
+                string strLocalText = "";
                 // Reading stops at the first empty cell in column A, so a blank row inside the
                 // list ends the import there.
                 while (((Excel.Range)ExcelSheetData.get_Range("A" + line, "A" + line)).Value2 != null)
                 {
-                    v = Convert.ToInt64(((Excel.Range)ExcelSheetData.get_Range("A" + line, "A" + line)).Value2);
-                    st = (((Excel.Range)ExcelSheetData.get_Range("C" + line, "C" + line)).Value2) != null ? (((Excel.Range)ExcelSheetData.get_Range("C" + line, "C" + line)).Value2).ToString() : "";
+                    lngStrID = Convert.ToInt64(((Excel.Range)ExcelSheetData.get_Range("A" + line, "A" + line)).Value2);
+                    strLocalText = (((Excel.Range)ExcelSheetData.get_Range("C" + line, "C" + line)).Value2) != null ? (((Excel.Range)ExcelSheetData.get_Range("C" + line, "C" + line)).Value2).ToString() : "";
                     // Rows with ID 0 or an empty translation are skipped, not inserted.
-                    if (v != 0 && st != "")
+                    if (lngStrID != 0 && strLocalText != "")
                     {
-                        cmd.Parameters[0].Value = v;
+                        cmd.Parameters[0].Value = lngStrID;
                         cmd.Parameters[1].Value = intLangID;
-                        cmd.Parameters[2].Value = st;
+                        cmd.Parameters[2].Value = strLocalText;
                         cmd.Prepare();
                         cmd.ExecuteNonQuery();
                     }
@@ -754,9 +754,9 @@ namespace LWPlatform
 
         private void excelExportBackgroundWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            string[] sDev = e.Argument as string[];
-            string path = sDev[0];
-            string langID = sDev[1];
+            string[] sExcelParams = e.Argument as string[];
+            string path = sExcelParams[0];
+            string langID = sExcelParams[1];
             Excel.Worksheet ExcelSheetData;
             try
             {
@@ -1037,13 +1037,13 @@ namespace LWPlatform
                         break;
                 }
             }
-            catch (Exception g)
+            catch (Exception ex)
             {
                 if (tran != null)
                 {
                     tran.Rollback();
                 }
-                LWErrorHandler.LogErrorToDB(g, Error.SECURITY_LEVEL.INFORMATION.ToString(), Error.LOG_TYPE.FILE.ToString());
+                LWErrorHandler.LogErrorToDB(ex, Error.SECURITY_LEVEL.INFORMATION.ToString(), Error.LOG_TYPE.FILE.ToString());
                 // The failure is rolled back, logged, and reported as a cancellation rather than
                 // as a worker error.
                 e.Cancel = true;
@@ -1072,9 +1072,9 @@ namespace LWPlatform
                 lblLangDescription.Text = Localize.GetLocalText(0, "Language Description");
                 lblLangName.Text = Localize.GetLocalText(0, "Language Name");              
             }
-            catch (Exception b)
+            catch (Exception ex)
             {
-                LWErrorHandler.LogErrorToFile(b, Error.SECURITY_LEVEL.WARNING.ToString(), Error.LOG_TYPE.APPLICATION.ToString());
+                LWErrorHandler.LogErrorToFile(ex, Error.SECURITY_LEVEL.WARNING.ToString(), Error.LOG_TYPE.APPLICATION.ToString());
                 
             }
         }
@@ -1084,16 +1084,16 @@ namespace LWPlatform
         /// </summary>
         private DataSet FillDataset(string strSQL)
         {
-            DataSet strData = null;
+            DataSet dsData = null;
             try
             {
-                strData = db.ExecuteDataSet(CommandType.Text, strSQL);
+                dsData = db.ExecuteDataSet(CommandType.Text, strSQL);
             }
             catch
             {
                 throw;
             }
-            return strData;
+            return dsData;
         }
 
         /// <summary>
@@ -1118,9 +1118,9 @@ namespace LWPlatform
                     Count = Count + 1;
                 }
             }
-            catch (Exception ee)
+            catch (Exception ex)
             {
-                LWErrorHandler.LogErrorToDB(ee, Error.SECURITY_LEVEL.INFORMATION.ToString(), Error.LOG_TYPE.FILE.ToString());
+                LWErrorHandler.LogErrorToDB(ex, Error.SECURITY_LEVEL.INFORMATION.ToString(), Error.LOG_TYPE.FILE.ToString());
             }
         }
 
