@@ -339,7 +339,7 @@ namespace LWRoundOff
             // the range rules instead".
             bool formatResult = false;
             decimal tstResult;
-            bool condA = false;
+            bool isNegativeMDL = false;
 
             try
             {
@@ -351,14 +351,14 @@ namespace LWRoundOff
                     // formatted even when no range rules exist.
                     if (tstResult < 0)
                     {
-                        condA = true;
+                        isNegativeMDL = true;
                         processPage2 = true;
                     }
                 }
 
                 // Zero and negative results count as non-detects. The ND replacement wins over the
                 // BDL replacement. If neither is enabled, the result is rounded normally.
-                if (result <= 0 && !condA)
+                if (result <= 0 && !isNegativeMDL)
                 {
                     //Results is ND.
                     if (theRoundOffDefaults.DEFAULT_REPLACE_ND)
@@ -452,15 +452,15 @@ namespace LWRoundOff
         /// </summary>
         /// <param name="aCode"></param>
         /// <param name="analyteName"></param>
-        /// <param name="val"></param>
+        /// <param name="useAnalysisLimits"></param>
         /// <param name="rmdl"></param>
         /// <param name="rpql"></param>
         /// <returns></returns>
-        private AnalyteDetail GetAnalyteDetail(string aCode, string analyteName, bool val, string rmdl, string rpql)
+        private AnalyteDetail GetAnalyteDetail(string aCode, string analyteName, bool useAnalysisLimits, string rmdl, string rpql)
         {
-            // The val flag is passed straight to the cache lookup. Ad hoc and BDL paths pass true,
+            // useAnalysisLimits is passed straight to the cache lookup. Ad hoc and BDL paths pass true,
             // and the ranged path passes false.
-            AnalyteDetail theAnalyteDetail = theRoundingCache.GetAnalyteDetailFromCache(aCode, analyteName, val);
+            AnalyteDetail theAnalyteDetail = theRoundingCache.GetAnalyteDetailFromCache(aCode, analyteName, useAnalysisLimits);
 
             // A caller-supplied RMDL or RPQL overrides the analyte's stored value for this and
             // later calls, until the next lookup.
@@ -905,7 +905,7 @@ namespace LWRoundOff
                             }
 
                             //Results are less than required pad with 0 and send back.
-                            string outputstr = "0000000000000000"; //Max zero pad string
+                            string outputstr = ZERO_PAD; //Max zero pad string
                             //Fix--user zero pad instead of decimal as limit
                             outputstr = "0" + NumberFormatInfo.CurrentInfo.NumberDecimalSeparator + outputstr.Substring(0, inputlength - outputDecimal.ToString().Length);
                             return outputDecimal.ToString(outputstr);
@@ -1124,10 +1124,10 @@ namespace LWRoundOff
                     {
                         // The leading zeros are stripped and rebuilt so that padding counts
                         // significant digits only. Example: 0.05 with 3 figures becomes 0.0500.
-                        if (returnVal.ToString().StartsWith("0" + NumberFormatInfo.CurrentInfo.NumberDecimalSeparator))
+                        if (returnVal.StartsWith("0" + NumberFormatInfo.CurrentInfo.NumberDecimalSeparator))
                         {
                             int zeroCount = 0;
-                            string zeroStr = returnVal.ToString().Substring(2);
+                            string zeroStr = returnVal.Substring(2);
                             for (int i = 0; i < zeroStr.Length; i++)
                             {
                                 if (zeroStr[i].ToString() != "0")
