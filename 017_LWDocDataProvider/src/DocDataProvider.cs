@@ -22,7 +22,7 @@ namespace LWDocDataProvider
     /// </summary>
     public class DocDataProvider
     {
-        const string schemaFilePath = "LWReporting.xsd";
+        const string schemaFileName = "LWReporting.xsd";
 
         private string hostApplicationName;
         private LWSIMCServer.SIMC theSIMC;
@@ -1329,7 +1329,7 @@ namespace LWDocDataProvider
                         #region "ATTRIBUTES"
                         // attributes complex type
                         XmlSchemaComplexType attributeComplex = new XmlSchemaComplexType();
-                        schemaElement.SchemaType = attributeComplex as XmlSchemaType;
+                        schemaElement.SchemaType = attributeComplex;
                         string[] colNames = new string[resultTable.Columns.Count];
                         string[] colTypes = new string[resultTable.Columns.Count];
                         for (int col = 0; col < resultTable.Columns.Count; col++)
@@ -1882,8 +1882,7 @@ namespace LWDocDataProvider
 
         private static string GetDMStringForBoolValue(string strValue)
         {
-            bool boolValue = GetDMBoolValue(strValue);
-            if (boolValue)
+            if (GetDMBoolValue(strValue))
                 return "true";
             else
                 return "false";
@@ -1902,10 +1901,10 @@ namespace LWDocDataProvider
                 // generating the document data should embed this into the SQLServer
                 // XML field and if it contains the encoding syntax it causes a runtime
                 // error!
-                int znPos = strXML.IndexOf("?>", StringComparison.Ordinal);
-                if (znPos > 0)
+                int declEndPos = strXML.IndexOf("?>", StringComparison.Ordinal);
+                if (declEndPos > 0)
                 {
-                    rtn = strXML.Substring(znPos + 2);
+                    rtn = strXML.Substring(declEndPos + 2);
                 }
             }
             return rtn;
@@ -1988,7 +1987,7 @@ namespace LWDocDataProvider
 
             StringBuilder schemaFilePathBuilder = new StringBuilder();
             schemaFilePathBuilder.Append(LWPlatform.LogonInfo.DataPath + @"\" );
-            schemaFilePathBuilder.Append(schemaFilePath);
+            schemaFilePathBuilder.Append(schemaFileName);
             string schemaPath = schemaFilePathBuilder.ToString();
 
             // When the data folder has no LWReporting.xsd, a copy is taken from the executable
@@ -1996,9 +1995,9 @@ namespace LWDocDataProvider
             if (!File.Exists(schemaPath))
             {
                 // If it doesn't exist, copy XSD file path from ExePath
-                if (File.Exists(LWPlatform.LogonInfo.ExePath + @"\LWReporting.xsd"))
+                if (File.Exists(LWPlatform.LogonInfo.ExePath + @"\" + schemaFileName))
                 {
-                    File.Copy(LWPlatform.LogonInfo.ExePath + @"\LWReporting.xsd", LWPlatform.LogonInfo.DataPath + @"\LWReporting.xsd");
+                    File.Copy(LWPlatform.LogonInfo.ExePath + @"\" + schemaFileName, LWPlatform.LogonInfo.DataPath + @"\" + schemaFileName);
                 }
             }
 
@@ -2067,7 +2066,7 @@ namespace LWDocDataProvider
                 // the elements collected for the current call are added.
                 foreach (XmlSchemaElement element in embeddedQueryElements)
                 {
-                    sequence.Items.Add(element as XmlSchemaObject);
+                    sequence.Items.Add(element);
                 }
                 #endregion
                 
