@@ -15,9 +15,7 @@ namespace LWSIMCServer.LWDueDateEngine
 
             // The compatibility flag is never read; every connection string here goes through the
             // OLE DB provider, so it must be an OLE DB-style string.
-            Microsoft.Practices.EnterpriseLibrary.Data.Database db = new Microsoft.Practices.EnterpriseLibrary.Data.GenericDatabase(connString, System.Data.OleDb.OleDbFactory.Instance);
-
-            return db;
+            return new Microsoft.Practices.EnterpriseLibrary.Data.GenericDatabase(connString, System.Data.OleDb.OleDbFactory.Instance);
 
         }
     }

@@ -17,11 +17,9 @@ namespace LWSIMCServer.LWPricingEngine
         /// <returns></returns>
         public static Database GetConnection(string databaseName)
         {
-            Database db;
             // The name must match a connection entry in the application configuration, or the
             // factory throws.
-            db = DatabaseFactory.CreateDatabase(databaseName);
-            return db;
+            return DatabaseFactory.CreateDatabase(databaseName);
         }
 
         /// <summary>
@@ -32,7 +30,6 @@ namespace LWSIMCServer.LWPricingEngine
         /// <returns></returns>
         public static Database GetConnection(string connString, bool compatibility)
         {
-            Database db;
             //Since we dont have Ms access installed on app servers
             //we need to use connection factory to create an unknown db connection type
             //in this case MS Access
@@ -41,9 +38,7 @@ namespace LWSIMCServer.LWPricingEngine
             // The OLE DB provider factory lets Enterprise Library open a database it has no
             // built-in provider for; the compatibility flag is not read, so the only thing
             // choosing this overload is the argument count.
-            db = new GenericDatabase(connString, factory);
-
-            return db;
+            return new GenericDatabase(connString, factory);
         }
     }
 }

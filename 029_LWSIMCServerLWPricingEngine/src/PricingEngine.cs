@@ -683,8 +683,7 @@ namespace LWSIMCServer.LWPricingEngine
                         // group's own price is not counted twice.
                         if (GetStudyGroupPriceIsSetPropertyValue(theAssignedAnalysis.StudyGroupCode, theSample))
                         {
-                            price = 0;
-                            return price;
+                            return 0;
                         }
                     }
 
