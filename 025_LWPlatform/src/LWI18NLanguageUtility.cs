@@ -35,7 +35,7 @@ namespace LWPlatform
         DataSet dsDBInfo = new DataSet();
         string FormMode = "";
 
-        int Count = 0;
+        int targetLangID = 0;
         int percentComplete;
         int highestPercentageReached;
 
@@ -102,7 +102,7 @@ namespace LWPlatform
         private void LWI18NLanguageUtility_Load(object sender, System.EventArgs e)
         {
             RefreshGUI();
-            Count = 0;
+            targetLangID = 0;
             try
             {
                 string strSQL;
@@ -132,8 +132,8 @@ namespace LWPlatform
                             // with the new ID.
                             txtLangId.Text = cmbDefaultLang.SelectedValue.ToString();
 
-                            SetLanguageCount();
-                            txtLangId.Text = Count.ToString();
+                            SetNewLanguageID();
+                            txtLangId.Text = targetLangID.ToString();
                         }
                         break;
                     #endregion NEW/EXISTING Language
@@ -172,11 +172,11 @@ namespace LWPlatform
                             // ID.
                             if (Convert.ToInt32(cmbLang.SelectedValue.ToString()) < 100)
                             {
-                                Count = 1000 + Convert.ToInt32(cmbLang.SelectedValue.ToString());
+                                targetLangID = 1000 + Convert.ToInt32(cmbLang.SelectedValue.ToString());
                             }
                             else
                             {
-                                Count = Convert.ToInt32(cmbLang.SelectedValue.ToString());
+                                targetLangID = Convert.ToInt32(cmbLang.SelectedValue.ToString());
                             }
 
                             txtLangId.Text = cmbLang.SelectedValue.ToString();
@@ -206,8 +206,8 @@ namespace LWPlatform
                             cmbDefaultLang.ValueMember = dsDBInfo.Tables[0].Columns[0].ToString();
                             txtLangId.Text = cmbDefaultLang.SelectedValue.ToString();
 
-                            SetLanguageCount();
-                            txtLangId.Text = Count.ToString();
+                            SetNewLanguageID();
+                            txtLangId.Text = targetLangID.ToString();
                         }
                         break;
                     #endregion NEW LANGUAGE
@@ -253,8 +253,8 @@ namespace LWPlatform
                         btnAdd.Text = Localize.GetLocalText(0, "&Import");
                         btnAdd.Enabled = false;
 
-                        SetLanguageCount();
-                        txtLangId.Text = Count.ToString();
+                        SetNewLanguageID();
+                        txtLangId.Text = targetLangID.ToString();
                         txtLangName.Focus();
                         break;
                     #endregion IMPORT
@@ -282,8 +282,8 @@ namespace LWPlatform
         {
             if (UTILITYMODE.NEWLANGUAGE.ToString() == FormMode || UTILITYMODE.EXISTINGLANGUAGE.ToString() == FormMode)
             {
-                SetLanguageCount();
-                txtLangId.Text = Count.ToString();
+                SetNewLanguageID();
+                txtLangId.Text = targetLangID.ToString();
                 txtLangName.Text = "";
                 txtLangDescription.Text = "";
             }
@@ -418,11 +418,11 @@ namespace LWPlatform
                             // stay as they are.
                             if (Convert.ToInt32(cmbLang.SelectedValue.ToString()) < 100)
                             {
-                                Count = 1000 + Convert.ToInt32(cmbLang.SelectedValue.ToString());
+                                targetLangID = 1000 + Convert.ToInt32(cmbLang.SelectedValue.ToString());
                             }
                             else
                             {
-                                Count = Convert.ToInt32(cmbLang.SelectedValue.ToString());
+                                targetLangID = Convert.ToInt32(cmbLang.SelectedValue.ToString());
                             }
                         }
                         btnAdd.Enabled = true;
@@ -474,7 +474,7 @@ namespace LWPlatform
                         }
                         // The language row is written at once and outside any transaction. The
                         // strings are only selected here.
-                        db.ExecuteNonQuery(CreateLanguageInsertCommand(Count, txtLangName.Text.Trim(), txtLangDescription.Text.Trim()));
+                        db.ExecuteNonQuery(CreateLanguageInsertCommand(targetLangID, txtLangName.Text.Trim(), txtLangDescription.Text.Trim()));
 
                         cmdText.Length = 0;
                         // New language: the edit column starts empty.
@@ -491,7 +491,7 @@ namespace LWPlatform
                             inputValid = false;
                             return;
                         }
-                        db.ExecuteNonQuery(CreateLanguageInsertCommand(Count, txtLangName.Text.Trim(), txtLangDescription.Text.Trim()));
+                        db.ExecuteNonQuery(CreateLanguageInsertCommand(targetLangID, txtLangName.Text.Trim(), txtLangDescription.Text.Trim()));
 
                         cmdText.Length = 0;
                         // Existing language: the edit column starts as a copy of the reference
@@ -506,16 +506,16 @@ namespace LWPlatform
                         this.Cursor = Cursors.WaitCursor;
                         cmdText.Length = 0;
                         // Builds grid rows of StrID, reference text and edit text. The first
-                        // SELECT takes strings already saved under Count, the edit ID. The second
+                        // SELECT takes strings already saved under targetLangID, the edit ID. The second
                         // takes the selected language's own text for every StrID not yet under
-                        // Count. Each StrID therefore appears once, and text saved under the edit
+                        // targetLangID. Each StrID therefore appears once, and text saved under the edit
                         // ID wins over the language's stored text.
                         cmdText.Append("SELECT DEFI18NLOCALSTRINGS.STRID,DEFI18NLOCALSTRINGS.LOCALTEXT ");
                         cmdText.Append(" AS LocalText,EDITI18NLOCALSTRINGS.LOCALTEXT AS EditLocalText FROM I18NLOCALSTRINGS ");
                         cmdText.Append(" DEFI18NLOCALSTRINGS LEFT OUTER JOIN I18NLOCALSTRINGS EDITI18NLOCALSTRINGS ");
                         cmdText.Append(" ON DEFI18NLOCALSTRINGS.STRID = EDITI18NLOCALSTRINGS.STRID ");
                         cmdText.Append(" WHERE DEFI18NLOCALSTRINGS.LANGID= " + cmbDefaultLang.SelectedValue.ToString());
-                        cmdText.Append(" AND EDITI18NLOCALSTRINGS.LANGID= " + Count.ToString());
+                        cmdText.Append(" AND EDITI18NLOCALSTRINGS.LANGID= " + targetLangID.ToString());
                         cmdText.Append(" UNION ");
                         cmdText.Append(" SELECT DEFI18NLOCALSTRINGS.STRID,DEFI18NLOCALSTRINGS.LOCALTEXT ");
                         cmdText.Append(" AS LocalText,EDITI18NLOCALSTRINGS.LOCALTEXT AS EditLocalText FROM I18NLOCALSTRINGS ");
@@ -523,7 +523,7 @@ namespace LWPlatform
                         cmdText.Append(" WHERE DEFI18NLOCALSTRINGS.STRID = EDITI18NLOCALSTRINGS.STRID AND DEFI18NLOCALSTRINGS.LANGID=" + cmbDefaultLang.SelectedValue.ToString());
                         cmdText.Append(" AND EDITI18NLOCALSTRINGS.LANGID= " + cmbLang.SelectedValue.ToString());
                         cmdText.Append(" AND EDITI18NLOCALSTRINGS.STRID NOT IN (SELECT I18NLOCALSTRINGS.STRID FROM I18NLOCALSTRINGS WHERE ");
-                        cmdText.Append(" I18NLOCALSTRINGS.LANGID= " + Count.ToString() + ")");
+                        cmdText.Append(" I18NLOCALSTRINGS.LANGID= " + targetLangID.ToString() + ")");
                         cmdText.Append(" ORDER BY STRID ");
                         SelectRecords(cmdText);
                         break;
@@ -579,7 +579,7 @@ namespace LWPlatform
                             excelImportBackgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(excelImportBackgroundWorker_RunWorkerCompleted);                            
                             // The order must match the reads in the import worker: ID, name,
                             // description, path.
-                            string[] sExcelParams = { Count.ToString(), txtLangName.Text.Trim(), txtLangDescription.Text.Trim(), path };
+                            string[] sExcelParams = { targetLangID.ToString(), txtLangName.Text.Trim(), txtLangDescription.Text.Trim(), path };
                             excelImportBackgroundWorker.RunWorkerAsync(sExcelParams);
                         }
                         break;
@@ -594,7 +594,7 @@ namespace LWPlatform
             {
                 // Published through LangID and LangName for the caller. In edit mode langID holds
                 // the 1000-based edit ID.
-                langID = Count;
+                langID = targetLangID;
                 langName = txtLangName.Text;
 
                 // Export and import hide from their completion handlers instead, because their
@@ -1101,21 +1101,21 @@ namespace LWPlatform
         /// 100. With a highest ID of 57 the result is 100; with 104 it is 105. IDs of 1000 and up
         /// are left out, so edited reference copies do not push new IDs past 999.
         /// </summary>
-        private void SetLanguageCount()
+        private void SetNewLanguageID()
         {
             try
             {
                 string strSQL = "SELECT MAX(LangID) FROM I18NLanguages WHERE LangID<1000";
                 // If no row qualifies, MAX yields a database null and the conversion throws. The
-                // catch below then leaves Count at whatever it held before.
-                Count = Convert.ToInt32(db.ExecuteScalar(CommandType.Text, strSQL));
-                if (Count < 100)
+                // catch below then leaves targetLangID at whatever it held before.
+                targetLangID = Convert.ToInt32(db.ExecuteScalar(CommandType.Text, strSQL));
+                if (targetLangID < 100)
                 {
-                    Count = 100;
+                    targetLangID = 100;
                 }
                 else
                 {
-                    Count = Count + 1;
+                    targetLangID = targetLangID + 1;
                 }
             }
             catch (Exception ex)
