@@ -128,14 +128,14 @@ namespace LWDocDataProvider
 
             // Create schema object
             XmlSchema xmlSchema = null;
-            string dataFolder = Path.Combine(LogonInfo.DataPath, schemaFileName);
-            string exeFolder = Path.Combine(LogonInfo.ExePath, schemaFileName);
-            if (!File.Exists(dataFolder) && File.Exists(exeFolder))
+            string dataSchemaPath = Path.Combine(LogonInfo.DataPath, schemaFileName);
+            string exeSchemaPath = Path.Combine(LogonInfo.ExePath, schemaFileName);
+            if (!File.Exists(dataSchemaPath) && File.Exists(exeSchemaPath))
             {
-                File.Copy(exeFolder, dataFolder);
+                File.Copy(exeSchemaPath, dataSchemaPath);
             }
 
-            if (!File.Exists(dataFolder))
+            if (!File.Exists(dataSchemaPath))
             {
                 //Log exception to Error UI
                 LWPlatform.LWErrorHandler.LogErrorToDB(string.Format("Missing {0} file in DATA root folder!", schemaFileName), Error.SECURITY_LEVEL.ADMIN.ToString(), Error.LOG_TYPE.BOTH.ToString(), AppDomain.CurrentDomain.FriendlyName, DDPCCommonFunctions.GetAssemblyName(System.Reflection.Assembly.GetExecutingAssembly().ToString()), DDPCCommonFunctions.GetAssemblyVersion(System.Reflection.Assembly.GetExecutingAssembly().FullName), this.ToString(), "GenerateSchemaDefinition");
@@ -143,7 +143,7 @@ namespace LWDocDataProvider
             }
             lock (syncLock)
             {
-                using (FileStream xsdFile = new FileStream(dataFolder, FileMode.Open))
+                using (FileStream xsdFile = new FileStream(dataSchemaPath, FileMode.Open))
                 {
                     xmlSchema = XmlSchema.Read(XmlReader.Create(xsdFile), schemaSet_ValidationEventHandler);
                     xsdFile.Close();
