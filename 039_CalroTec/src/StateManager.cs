@@ -107,9 +107,7 @@ namespace CalroTec
             // Names are compared after trimming and upper-casing. The transition methods compare
             // names exactly, so padding or case differences can make them disagree with this
             // method.
-            var stateModel = stateManagerQueries.GetStates(entityType).FirstOrDefault(x => x.StateName.Trim().ToUpper() == stateName.Trim().ToUpper());
-            
-            return stateModel;
+            return stateManagerQueries.GetStates(entityType).FirstOrDefault(x => x.StateName.Trim().ToUpper() == stateName.Trim().ToUpper());
         }
         public static string NeedESignDialog(string connectionString, bool isOracle, string entity, string curStateName, string endStateName, int userNumber)
         {

@@ -48,8 +48,7 @@ namespace CalroTec.DataAccess
                 if (_connectionInfo.IsOracle) query = DatabaseUtils.ConvertToOracle(query);
                 // If several rows share this name, QueryFirstOrDefault returns one of them in no
                 // set order. Returns null when there is none.
-                StateModel result = conn.QueryFirstOrDefault<StateModel>(query, parms);
-                return result;
+                return conn.QueryFirstOrDefault<StateModel>(query, parms);
             }
         }
 
@@ -85,8 +84,7 @@ namespace CalroTec.DataAccess
                 if (_connectionInfo.IsOracle) query = DatabaseUtils.ConvertToOracle(query);
                 // Throws if the keys match more than one row. Returns null when none match or
                 // Current_State is NULL.
-                var result = conn.QuerySingleOrDefault<string>(query, parms);
-                return result;
+                return conn.QuerySingleOrDefault<string>(query, parms);
             }
         }
 

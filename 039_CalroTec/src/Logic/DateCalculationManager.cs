@@ -210,8 +210,7 @@ namespace CalroTec.Logic
             if (baseDate.HasValue)
             {
                 var regulatoryHoldMinutes = option.RegulatoryHoldMinutes ?? 0;
-                var rDueDate = baseDate.Value.AddMinutes(regulatoryHoldMinutes);
-                return rDueDate;
+                return baseDate.Value.AddMinutes(regulatoryHoldMinutes);
             }
             else
                 return null;

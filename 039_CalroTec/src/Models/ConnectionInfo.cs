@@ -41,8 +41,7 @@ namespace CalroTec.Models
         private string GetOracleConnectionString(string input)
         {
             var items = input.Split(';');
-            var result = $"{items[1]};{items[2]};{items[3]};";
-            return result;
+            return $"{items[1]};{items[2]};{items[3]};";
         }
 
         /// <summary>

@@ -192,8 +192,7 @@ namespace CalroTec.Logic.Rules
         private bool SampHasNotValidatedAnalysis(ConnectionInfo connectionInfo, string sampno)
         {
             var anlQuery = new AnalysisQueries(connectionInfo);
-            var hasNotValidatedAnalysis = anlQuery.SampleHasNotValidatedAnalysis(sampno);
-            return hasNotValidatedAnalysis;
+            return anlQuery.SampleHasNotValidatedAnalysis(sampno);
         }
 
         private bool SampReportHasPassed(ConnectionInfo connectionInfo, string sampno)
