@@ -331,7 +331,7 @@ namespace ElroVel
                 // The result must use '.' as its decimal point whatever the machine culture is.
                 // Text that does not parse marks the result as not numeric, and it gets no
                 // violation.
-                sResult = (decimal)Convert.ToDecimal(strResult, CultureInfo.InvariantCulture);
+                sResult = Convert.ToDecimal(strResult, CultureInfo.InvariantCulture);
                 isNumeric = true;
             }
             catch
