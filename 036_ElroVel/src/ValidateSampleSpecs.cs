@@ -1200,17 +1200,17 @@ namespace ElroVel
                             // Splits on single spaces only, so two spaces in a row produce an
                             // empty token. For example, with the list "A B C", a result of "b"
                             // matches and is accepted.
-                            string[] str = strTextvalue.ToUpper().Split(' ');
-                            bool flag = false;
-                            for (int i = 0; i < str.Length; i++)
+                            string[] immList = strTextvalue.ToUpper().Split(' ');
+                            bool inImmList = false;
+                            for (int i = 0; i < immList.Length; i++)
                             {
-                                if (str[i].CompareTo(strResult.Trim().ToUpper()) == 0)
+                                if (immList[i].CompareTo(strResult.Trim().ToUpper()) == 0)
                                 {
-                                    flag = true;
+                                    inImmList = true;
                                     break;
                                 }
                             }
-                            if (flag)
+                            if (inImmList)
                             {
                                 TheResultList[iListIndex].VIOLVALUE = "";
                                 TheResultList[iListIndex].VIOLTYPE = 0;
@@ -1224,17 +1224,17 @@ namespace ElroVel
                             break;
 
                         case "NOTIMMLIST":
-                            string[] str1 = strTextvalue.ToUpper().Split(' ');
-                            bool flag1 = false;
-                            for (int i = 0; i < str1.Length; i++)
+                            string[] notImmList = strTextvalue.ToUpper().Split(' ');
+                            bool inNotImmList = false;
+                            for (int i = 0; i < notImmList.Length; i++)
                             {
-                                if (str1[i].CompareTo(strResult.Trim().ToUpper()) == 0)
+                                if (notImmList[i].CompareTo(strResult.Trim().ToUpper()) == 0)
                                 {
-                                    flag1 = true;
+                                    inNotImmList = true;
                                     break;
                                 }
                             }
-                            if (!flag1)
+                            if (!inNotImmList)
                             {
                                 TheResultList[iListIndex].VIOLVALUE = "";
                                 TheResultList[iListIndex].VIOLTYPE = 0;
@@ -1434,17 +1434,17 @@ namespace ElroVel
                             break;
 
                         case "IMMLIST":
-                            string[] str = strTextvalue.ToUpper().Split(' ');
-                            bool flag = false;
-                            for (int i = 0; i < str.Length; i++)
+                            string[] immList = strTextvalue.ToUpper().Split(' ');
+                            bool inImmList = false;
+                            for (int i = 0; i < immList.Length; i++)
                             {
-                                if (str[i].CompareTo(strResult.Trim().ToUpper()) == 0)
+                                if (immList[i].CompareTo(strResult.Trim().ToUpper()) == 0)
                                 {
-                                    flag = true;
+                                    inImmList = true;
                                     break;
                                 }
                             }
-                            if (flag)
+                            if (inImmList)
                             {
                                 TheResultList[iListIndex].VIOLVALUE = "";
                                 TheResultList[iListIndex].VIOLTYPE = 0;
@@ -1458,17 +1458,17 @@ namespace ElroVel
                             break;
 
                         case "NOTIMMLIST":
-                            string[] str1 = strTextvalue.ToUpper().Split(' ');
-                            bool flag1 = false;
-                            for (int i = 0; i < str1.Length; i++)
+                            string[] notImmList = strTextvalue.ToUpper().Split(' ');
+                            bool inNotImmList = false;
+                            for (int i = 0; i < notImmList.Length; i++)
                             {
-                                if (str1[i].CompareTo(strResult.Trim().ToUpper()) == 0)
+                                if (notImmList[i].CompareTo(strResult.Trim().ToUpper()) == 0)
                                 {
-                                    flag1 = true;
+                                    inNotImmList = true;
                                     break;
                                 }
                             }
-                            if (!flag1)
+                            if (!inNotImmList)
                             {
                                 TheResultList[iListIndex].VIOLVALUE = "";
                                 TheResultList[iListIndex].VIOLTYPE = 0;
