@@ -968,7 +968,7 @@ namespace LWPlatform
         /// <returns>A flag indicating if a re-connect was needed and whether it was successfull.</returns>
         public bool ReConnectedAuthenticationServiceIfFaulted(ILWAuthentication theAuthenticationProxy)
         {
-            if ((theAuthenticationProxy != null) && (((ICommunicationObject)(object)theAuthenticationProxy).State == CommunicationState.Faulted) && this.ConnectAuthenticationService(out theAuthenticationProxy))
+            if ((theAuthenticationProxy != null) && (((ICommunicationObject)theAuthenticationProxy).State == CommunicationState.Faulted) && this.ConnectAuthenticationService(out theAuthenticationProxy))
             {
                 return true;
             }
@@ -984,7 +984,7 @@ namespace LWPlatform
         /// <returns>A flag indicating if a re-connect was needed and whether it was successfull.</returns>
         public bool ReConnectedSessionServiceIfFaulted(ILWSession theSessionProxy)
         {
-            if ((theSessionProxy != null) && (((ICommunicationObject)(object)theSessionProxy).State == CommunicationState.Faulted) && this.ConnectSessionService(out theSessionProxy))
+            if ((theSessionProxy != null) && (((ICommunicationObject)theSessionProxy).State == CommunicationState.Faulted) && this.ConnectSessionService(out theSessionProxy))
             {
                 return true;
             }
