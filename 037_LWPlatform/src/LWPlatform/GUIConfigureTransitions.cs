@@ -159,7 +159,7 @@ namespace LWPlatform
             e.Graphics.SmoothingMode = SmoothingMode.AntiAlias;
             for (int i = 0; i < transitions.Count; i++)
             {
-                StateCollectionItems item = transitions.AddItem(i);
+                StateCollectionItems item = transitions.GetItem(i);
                 Label start, end;
                 // ANY_STATE and states missing from the state master have no box to join.
                 if (!stateLabels.TryGetValue(item.StartState, out start) || !stateLabels.TryGetValue(item.EndState, out end) || start == end)
@@ -214,7 +214,7 @@ namespace LWPlatform
             }
             for (int i = 0; i < transitions.Count; i++)
             {
-                StateCollectionItems item = transitions.AddItem(i);
+                StateCollectionItems item = transitions.GetItem(i);
                 if (string.Equals(item.StartState, startState, StringComparison.OrdinalIgnoreCase) && string.Equals(item.EndState, endState, StringComparison.OrdinalIgnoreCase))
                 {
                     MessageBox.Show(Localize.GetLocalText(0, "State transition already exists."), MSG_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
@@ -235,7 +235,7 @@ namespace LWPlatform
                 MessageBox.Show(Localize.GetLocalText(0, "No row selected"), MSG_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 return;
             }
-            StateCollectionItems item = transitions.AddItem(index);
+            StateCollectionItems item = transitions.GetItem(index);
             deletedTransitions.Rows.Add(item.StartState, item.EndState);
             transitions.RemoveAt(index);
             lstTransitions.Items.RemoveAt(index);
@@ -251,7 +251,7 @@ namespace LWPlatform
             }
             for (int i = 0; i < transitions.Count; i++)
             {
-                StateCollectionItems item = transitions.AddItem(i);
+                StateCollectionItems item = transitions.GetItem(i);
                 Label start, end;
                 if (!stateLabels.TryGetValue(item.StartState, out start) || !stateLabels.TryGetValue(item.EndState, out end))
                 {

@@ -811,7 +811,7 @@ namespace LWPlatform
             List.Add(Coll);
         }
 
-        internal StateCollectionItems AddItem(int index)
+        internal StateCollectionItems GetItem(int index)
         {
             return (StateCollectionItems)List[index];
         }
