@@ -760,21 +760,21 @@ namespace ElroVel
                 {
                     // Reads the strResult field, not the result parameter. A non-numeric result
                     // drops to the catch below and records no violation.
-                    decimal tempresult = Convert.ToDecimal(strResult, CultureInfo.InvariantCulture);
+                    decimal numericResult = Convert.ToDecimal(strResult, CultureInfo.InvariantCulture);
                     string sPriOne;
-                    if (tempresult < lwarn_val && tempresult >= lspec_val && lwarn_val != -1 && lspec_val != -1)
+                    if (numericResult < lwarn_val && numericResult >= lspec_val && lwarn_val != -1 && lspec_val != -1)
                     {
                         sPriOne = "LWARN";
                     }
-                    else if (tempresult < lspec_val && lspec_val != -1)
+                    else if (numericResult < lspec_val && lspec_val != -1)
                     {
                         sPriOne = "LSPEC";
                     }
-                    else if (tempresult > uwarn_val && tempresult <= usepc_val && uwarn_val != -1 && usepc_val != -1)
+                    else if (numericResult > uwarn_val && numericResult <= usepc_val && uwarn_val != -1 && usepc_val != -1)
                     {
                         sPriOne = "UWARN";
                     }
-                    else if (tempresult > usepc_val && usepc_val != -1)
+                    else if (numericResult > usepc_val && usepc_val != -1)
                     {
                         sPriOne = "USPEC";
                     }
