@@ -20,7 +20,7 @@ namespace LWPlatform
         /// <returns>returns true if success, otherwise false</returns>
         private bool ExportStateInformationToXml(string strFileName)
         {
-            XmlNode GOTOobjectNode;
+            XmlNode objectNode;
             XmlNode configStatesNode;
             XmlNode transitionStatesNode;
             string strSQL = string.Empty;
@@ -47,12 +47,12 @@ namespace LWPlatform
                     {
                         XmlDocument xmlDoc = new XmlDocument();
                         xmlDoc.AppendChild(xmlDoc.CreateElement("Objects"));
-                        GOTOobjectNode = xmlDoc.CreateElement("Object");
+                        objectNode = xmlDoc.CreateElement("Object");
                         // The object type goes in an attribute that import reads to pick the
                         // target object. The currently selected object is not used there.
                         XmlAttribute attrToSpecifyAssembly = xmlDoc.CreateAttribute("ObjectType");
                         attrToSpecifyAssembly.Value = strObjectName;
-                        GOTOobjectNode.Attributes.Append(attrToSpecifyAssembly);
+                        objectNode.Attributes.Append(attrToSpecifyAssembly);
                         configStatesNode = xmlDoc.CreateElement("Config_States");
                         for (int i = 0; i < dt.Rows.Count; i++)
                         {
@@ -140,9 +140,9 @@ namespace LWPlatform
                         // The element order under Object is Config_States and then
                         // Transitions_States. The document is built in memory and saved in one go,
                         // so a failure leaves no partial file.
-                        GOTOobjectNode.AppendChild(configStatesNode);
-                        GOTOobjectNode.AppendChild(transitionStatesNode);
-                        xmlDoc.DocumentElement.AppendChild(GOTOobjectNode);
+                        objectNode.AppendChild(configStatesNode);
+                        objectNode.AppendChild(transitionStatesNode);
+                        xmlDoc.DocumentElement.AppendChild(objectNode);
                         xmlDoc.Save(strFileName);
                     }
                 }
