@@ -637,23 +637,23 @@ namespace LWPlatform
         public bool CheckConsistency(string strStateName)
         {
             string sql = "";
-            string strTemp = "";
+            string strFoundStateName = "";
             DataSet dsState = new DataSet();
 
             try
             {
                 sql = "Select StateName from StateMaster Where StateName = '" + strStateName.Replace("'", "''") + "'";
-                strTemp = "";
+                strFoundStateName = "";
 
                 using (dsState = db.ExecuteDataSet(CommandType.Text, sql))
                 {
                     if (dsState.Tables[0].Rows.Count > 0)
                     {
-                        strTemp = dsState.Tables[0].Rows[0]["StateName"].ToString();
+                        strFoundStateName = dsState.Tables[0].Rows[0]["StateName"].ToString();
                     }
                 }
 
-                if (strTemp != "")
+                if (strFoundStateName != "")
                 {
                     return true;
                 }
