@@ -15,7 +15,7 @@ namespace LWPlatform
             string strLine;
 
             int i = 0;
-            ArrayList arr = new ArrayList();
+            ArrayList arryLineNumbers = new ArrayList();
             try
             {
                 ArrayList arryMessages = new ArrayList();
@@ -54,7 +54,7 @@ namespace LWPlatform
                                         {
                                             arryMessages.Add(strMessage);
                                             //to track the line number..
-                                            arr.Add(i);
+                                            arryLineNumbers.Add(i);
                                         }
                                         strLine = strLine.Remove(bQuote, EQuote + 2);
                                     }
@@ -68,7 +68,7 @@ namespace LWPlatform
                     for (int i1 = 0; i1 < arryMessages.Count; i1++)
                     {
                         fs.Write(arryMessages[i1].ToString());
-                        fs.WriteLine(arr[i1].ToString());
+                        fs.WriteLine(arryLineNumbers[i1].ToString());
                     }
                     fs.Close();
                 }
