@@ -379,14 +379,14 @@ namespace PRILETOR.LWServiceDataContracts
 
             try
             {
-                string[] lsListErrorMethodName = ex.StackTrace.ToString().Trim()
+                string[] lsListErrorMethodName = ex.StackTrace.Trim()
                                                     .Split(lsArrMethodNameList, StringSplitOptions.RemoveEmptyEntries);
                 if (lsListErrorMethodName.Length > 0)
                 {
                     for (int i = lsListErrorMethodName.Length - 1; i >= 0; i--)
                     {
                         lsEachErrorMethodName = lsListErrorMethodName[i]
-                            .Substring(0, lsListErrorMethodName[i].ToString().IndexOf(" in ", StringComparison.OrdinalIgnoreCase));
+                            .Substring(0, lsListErrorMethodName[i].IndexOf(" in ", StringComparison.OrdinalIgnoreCase));
 
                         if (i == lsListErrorMethodName.Length - 1)
                             lsErrorMethodName = lsEachErrorMethodName.Trim().Remove(0, lsEachErrorMethodName.LastIndexOf('.') + 1);
