@@ -73,12 +73,12 @@ namespace CalroTec.DataAccess
             {
                 connection.Open();
 
-                var sql2 = sql.ToString();
+                var queryText = sql.ToString();
 
                 if (_connectionInfo.IsOracle)
-                    sql2 = DatabaseUtils.ConvertToOracle(sql2);
+                    queryText = DatabaseUtils.ConvertToOracle(queryText);
 
-                var samples = connection.Query<SampleAnalysisModel>(sql2, parameters);
+                var samples = connection.Query<SampleAnalysisModel>(queryText, parameters);
 
                 if (samples != null)
                     results = samples.ToArray();
