@@ -54,8 +54,8 @@ namespace LWServiceConnector
             {
                 var binding = new NetTcpBinding
                 {
-                    MaxBufferPoolSize = 2147483647,
-                    MaxReceivedMessageSize = 2147483647,
+                    MaxBufferPoolSize = int.MaxValue,
+                    MaxReceivedMessageSize = int.MaxValue,
                     // The longest send time-out a socket takes: Mono hands it on as int milliseconds, which TimeSpan.MaxValue overflows.
                     SendTimeout = TimeSpan.FromMilliseconds(int.MaxValue),
                     ReceiveTimeout = TimeSpan.MaxValue,
@@ -158,8 +158,8 @@ namespace LWServiceConnector
             {
                 var binding = new NetTcpBinding
                 {
-                    MaxBufferPoolSize = 2147483647,
-                    MaxReceivedMessageSize = 2147483647,
+                    MaxBufferPoolSize = int.MaxValue,
+                    MaxReceivedMessageSize = int.MaxValue,
                     SendTimeout = TimeSpan.FromMilliseconds(int.MaxValue),
                     ReceiveTimeout = TimeSpan.MaxValue,
                     Security = { Mode = SecurityMode.None },
