@@ -382,7 +382,7 @@ namespace LWPlatform
                     // exception is logged, and an empty name is returned.
                     if (result != null)
                     {
-                        strLanguageName = Convert.ToString(result.Attributes("NAME").First().Value);
+                        strLanguageName = result.Attributes("NAME").First().Value;
                     }
                 }
                 else
@@ -634,7 +634,7 @@ namespace LWPlatform
                                      select b;
                         if (result != null)
                         {
-                            strTranslatedText = Convert.ToString(result.Attributes("LOCALTEXT").First().Value);
+                            strTranslatedText = result.Attributes("LOCALTEXT").First().Value;
                         }
                     }
                     else
@@ -821,7 +821,7 @@ namespace LWPlatform
                         // Edited rows are stored under the base ID, so lookups for 1000 plus the
                         // ID find nothing in XML mode and fall back to these rows.
                         dr["LANGID"] = Convert.ToInt32(langID);
-                        dr["LOCALTEXT"] = Convert.ToString(element.Attribute("LOCALTEXT").Value);
+                        dr["LOCALTEXT"] = element.Attribute("LOCALTEXT").Value;
                         dt.Rows.Add(dr);
                     }
                 }
