@@ -225,7 +225,7 @@ namespace LWPlatform
                 }
 
                 // Every row in the batch that passes only the code restriction.
-                DataSet criteriaResources = ExecuteBatchQuery(database, analysisSqlCriteria.ToString(), qaqcBatchName);
+                DataSet criteriaResources = ExecuteBatchQuery(database, analysisSqlCriteria, qaqcBatchName);
 
                 using (dataset = ExecuteBatchQuery(database, strSQL.ToString(), qaqcBatchName))
                 {
