@@ -610,14 +610,14 @@ namespace LWPlatform
         /// </summary>
         public bool CheckDefaultStateCount(DataTable states)
         {
-            int tempCount = 0;
+            int emptyRuleCount = 0;
             try
             {
                 for (int i = 0; i < states.Rows.Count; i++)
                 {
                     if (states.Rows[i]["AutoRules"].ToString() == "")
                     {
-                        tempCount = tempCount + 1;
+                        emptyRuleCount = emptyRuleCount + 1;
                     }
                 }
             }
@@ -627,7 +627,7 @@ namespace LWPlatform
                 return false;
             }
 
-            return tempCount == 1;
+            return emptyRuleCount == 1;
         }
 
         /// <summary>
