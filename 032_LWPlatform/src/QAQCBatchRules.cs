@@ -21,74 +21,42 @@ namespace LWPlatform
         /// </summary>
         public string SampleInPendingState()
         {
-            string query = string.Empty;
-
-            query = "SAMPLE.SSTATUS = 'I'";
-
-            return query;
+            return "SAMPLE.SSTATUS = 'I'";
         }
 
         public string SampleNotInPendingState()
         {
-            string query = string.Empty;
-
-            query = "SAMPLE.SSTATUS <> 'I'";
-
-            return query;
+            return "SAMPLE.SSTATUS <> 'I'";
         }
 
         public string SampleInCompletedState()
         {
-            string query = string.Empty;
-
-            query = "SAMPLE.SSTATUS = 'C'";
-
-            return query;
+            return "SAMPLE.SSTATUS = 'C'";
         }
 
         public string SampleNotInCompletedState()
         {
-            string query = string.Empty;
-
-            query = "SAMPLE.SSTATUS <> 'C'";
-
-            return query;
+            return "SAMPLE.SSTATUS <> 'C'";
         }
 
         public string SampleInValidatedState()
         {
-            string query = string.Empty;
-
-            query = "SAMPLE.SSTATUS = 'V'";
-
-            return query;
+            return "SAMPLE.SSTATUS = 'V'";
         }
 
         public string SampleNotInValidatedState()
         {
-            string query = string.Empty;
-
-            query = "SAMPLE.SSTATUS <> 'V'";
-
-            return query;
+            return "SAMPLE.SSTATUS <> 'V'";
         }
 
         public string SampleInReportedState()
         {
-            string query = string.Empty;
-
-            query = "SAMPLE.SSTATUS = 'R'";
-
-            return query;
+            return "SAMPLE.SSTATUS = 'R'";
         }
 
         public string SampleNotInReportedState()
         {
-            string query = string.Empty;
-
-            query = "SAMPLE.SSTATUS <> 'R'";
-
-            return query;
+            return "SAMPLE.SSTATUS <> 'R'";
         }
 
         /// <summary>
@@ -97,38 +65,22 @@ namespace LWPlatform
         /// </summary>
         public string AnalysisInPendingState()
         {
-            string query = string.Empty;
-
-            query = "ANALYSIS.ASTATUS = 0";
-
-            return query;
+            return "ANALYSIS.ASTATUS = 0";
         }
 
         public string AnalysisNotInPendingState()
         {
-            string query = string.Empty;
-
-            query = "ANALYSIS.ASTATUS <> 0";
-
-            return query;
+            return "ANALYSIS.ASTATUS <> 0";
         }
 
         public string AnalysisInCompletedState()
         {
-            string query = string.Empty;
-
-            query = "ANALYSIS.ASTATUS = 1";
-
-            return query;
+            return "ANALYSIS.ASTATUS = 1";
         }
 
         public string AnalysisNotInCompletedState()
         {
-            string query = string.Empty;
-
-            query = "ANALYSIS.ASTATUS <> 1";
-
-            return query;
+            return "ANALYSIS.ASTATUS <> 1";
         }
 
         /// <summary>
