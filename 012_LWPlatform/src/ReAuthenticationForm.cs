@@ -549,7 +549,7 @@ namespace LWPlatform
         {
             if (e.KeyChar == (char)Keys.Return)
             {
-                btnLoginButton_Click(sender, (EventArgs)e);
+                btnLoginButton_Click(sender, e);
                 e.Handled = true;
             }
         }

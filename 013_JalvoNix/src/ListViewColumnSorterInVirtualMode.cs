@@ -29,8 +29,8 @@ namespace JalvoNix
             ListViewItem listViewX;
             ListViewItem listViewY;
 
-            listViewX = (x as ListViewItem);
-            listViewY = (y as ListViewItem);
+            listViewX = x;
+            listViewY = y;
 
             // Column numbers above 0 read subitem column - 1, so SortColumn is offset by one
             // against the subitem index.

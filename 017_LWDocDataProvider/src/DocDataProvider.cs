@@ -777,7 +777,7 @@ namespace LWDocDataProvider
             {
                 if (userFieldsDetailsForSchemaAttributes.Count() > 0)
                 {
-                    IDictionaryEnumerator enumerator = (IDictionaryEnumerator)userFieldsDetailsForSchemaAttributes.GetEnumerator();
+                    IDictionaryEnumerator enumerator = userFieldsDetailsForSchemaAttributes.GetEnumerator();
                     while (enumerator.MoveNext())
                     {
                         XmlSchemaAttribute attribute = new XmlSchemaAttribute();

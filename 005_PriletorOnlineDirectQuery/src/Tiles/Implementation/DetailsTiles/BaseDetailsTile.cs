@@ -111,7 +111,7 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles
                 // case-insensitive because Oracle and SQL Server return column names in different
                 // cases.
                 var dict = result.Select(r =>
-                    ((IDictionary<string, object>)DateTimeExtensions.Normalize((IDictionary<string, object>) r, ApplicationContext.ConnectionInfo.TimeZoneInMinutes))
+                    DateTimeExtensions.Normalize((IDictionary<string, object>) r, ApplicationContext.ConnectionInfo.TimeZoneInMinutes)
                         .ToDictionary(x => x.Key, x => x.Value, StringComparer.InvariantCultureIgnoreCase));
 
                 var dict2 = SampleConverter.ToDatamartOutputModel(dict, Fields, ExcludedProperties, IsOracle).ToList();
