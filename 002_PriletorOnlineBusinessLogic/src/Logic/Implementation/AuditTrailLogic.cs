@@ -932,15 +932,15 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                 return string.Empty;
             }
 
-            var tmp = stringParts.ToList();
+            var parts = stringParts.ToList();
 
             if (toTitleCase)
             {
-                tmp = tmp.Select(part => part.ToLower()).ToList();
-                tmp[0] = tmp[0].Substring(0, 1).ToUpper() + tmp[0].Substring(1);
+                parts = parts.Select(part => part.ToLower()).ToList();
+                parts[0] = parts[0].Substring(0, 1).ToUpper() + parts[0].Substring(1);
             }
 
-            return tmp.Count < 2 ? tmp[0] : tmp.Aggregate((first, second) => $"{first}{symbol}{second}");
+            return parts.Count < 2 ? parts[0] : parts.Aggregate((first, second) => $"{first}{symbol}{second}");
         }
     }
 }
