@@ -807,9 +807,9 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
         /// Builds the insert for a replicate given by sequence number; the number must exist in the
         /// submitted model.
         /// </summary>
-        private ResultUpdateOrInsertModel ToResultInsertModel(ReplicateDataModel model, string x)
+        private ResultUpdateOrInsertModel ToResultInsertModel(ReplicateDataModel model, string sequenceNumber)
         {
-            var replicate = model.Configuration.Replicates[x];
+            var replicate = model.Configuration.Replicates[sequenceNumber];
             return new ResultUpdateOrInsertModel
             {
                 AnalysisCode = model.AnalysisCode,
@@ -819,7 +819,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                 DilutionFactor = new UpdateValueField<float> {Value = replicate.DilutionFactor},
                 Hsec = _applicationContext.Hsec,
                 MDL = new UpdateValueField<string> {Value = replicate.MDL},
-                ReplicateNumber = x,
+                ReplicateNumber = sequenceNumber,
                 Result = new UpdateValueField<string> {Value = replicate.Result},
                 StartDate = new UpdateValueField<DateTime> {Value = DateTime.UtcNow}
             };
