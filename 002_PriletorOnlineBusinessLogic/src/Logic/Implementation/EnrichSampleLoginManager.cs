@@ -298,7 +298,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
             // UserId.Value throws when there is no current user id.
             IEnumerable<PermissionValueModel> values = await _permissionLogic.GetValuesAsync("replicates_edit", _applicationContext.UserId.Value);
 
-            if (!values.Any(x => x.UIItemName == "replicates_add" && x.AccessTypeId == 1))
+            if (!values.Any(x => x.UIItemName == "replicates_add" && x.AccessTypeId == (int)AccessType.Enabled))
             {
                 foreach (LoginSampleModel sample in model.Samples)
                 {

@@ -497,7 +497,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                 // exception aborts the transaction before any write.
                 if (replicateIds.Any())
                 {
-                    if (!privileges.Any(x => x.UIItemName == "replicates_add" && x.AccessTypeId == 1))
+                    if (!privileges.Any(x => x.UIItemName == "replicates_add" && x.AccessTypeId == (int)AccessType.Enabled))
                     {
                         throw new LogicValidationException(
                             $"Your user lacks \"Add replicate\" permission, please, remove replicates ({replicateIds.Aggregate((x, y) => x + ", " + y)}) from replicates list and try again.");
@@ -506,7 +506,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
                 if (deletedReplicateIds.Any())
                 {
-                    if (!privileges.Any(x => x.UIItemName == "replicates_delete" && x.AccessTypeId == 1))
+                    if (!privileges.Any(x => x.UIItemName == "replicates_delete" && x.AccessTypeId == (int)AccessType.Enabled))
                     {
                         throw new LogicValidationException(
                             $"Your user lacks \"Delete replicate\" permission, please, return back replicates ({deletedReplicateIds.Aggregate((x, y) => x + ", " + y)}) to replicates list and try again.");
@@ -535,7 +535,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
                 if (originData != null)
                 {
-                    if (privileges.Any(x => x.UIItemName == "replicates_add" && x.AccessTypeId == 1))
+                    if (privileges.Any(x => x.UIItemName == "replicates_add" && x.AccessTypeId == (int)AccessType.Enabled))
                     {
                         // Stored replicates that still have no result row, such as after an
                         // earlier partial save, get one here. Deleted ids and non-numeric sequence
