@@ -135,13 +135,13 @@ namespace Priletor.Online.BusinessLogic.Logic
                                         sample.Errors.Add(new EntityValidationModel(EntityType.Sample, $"Sample status cannot be changed from \"{oldStatusValue}\" to \"{newStatusValue}\" because it is out of configured sample status workflow.", sample.SampleId));
                                     }
                                 }
-                                catch (Exception arg)
+                                catch (Exception ex)
                                 {
                                     // Any exception from the transition is logged and swallowed,
                                     // and the sample gets no error, so the save still counts as
                                     // successful.
                                     Log.Error("Error while manual transition.");
-                                    Log.Debug(arg.ToString());
+                                    Log.Debug(ex.ToString());
                                 }
                             }
                         }
