@@ -127,10 +127,10 @@ namespace Priletor.Online.BusinessLogic.Logic
                                     // The transition is keyed by sample number alone and runs on
                                     // the raw connection string, outside the bulk script used by
                                     // the base save.
-                                    var ret = StateManager.PerformManualTransition(_applicationContext.ConnectionInfo.RawConnectionString, _applicationContext.ConnectionInfo.IsOracle, "Sample", mapping, null, newStatusValue, _applicationContext.UserId.Value, _applicationContext.Hsec, _applicationContext.ConnectionInfo.ChecksumVersion, _applicationContext.ConnectionInfo.TimeZoneInMinutes, string.Empty);
+                                    var transitioned = StateManager.PerformManualTransition(_applicationContext.ConnectionInfo.RawConnectionString, _applicationContext.ConnectionInfo.IsOracle, "Sample", mapping, null, newStatusValue, _applicationContext.UserId.Value, _applicationContext.Hsec, _applicationContext.ConnectionInfo.ChecksumVersion, _applicationContext.ConnectionInfo.TimeZoneInMinutes, string.Empty);
                                     // A false return means the workflow rejected the change. It is
                                     // reported as a sample error instead of an exception.
-                                    if (ret == false)
+                                    if (transitioned == false)
                                     {
                                         sample.Errors.Add(new EntityValidationModel(EntityType.Sample, $"Sample status cannot be changed from \"{oldStatusValue}\" to \"{newStatusValue}\" because it is out of configured sample status workflow.", sample.SampleId));
                                     }
