@@ -159,8 +159,8 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                             // of text is audited, under the analysis-level key.
                             if (model.AnalysisId.ToAnalysisType() == AnalysisType.Narrative)
                             {
-                                var val = (await _resultQueries.GetNarrativeAsync(model.SampleId, model.AnalysisId)).FirstOrDefault();
-                                if (val != null)
+                                var narrative = (await _resultQueries.GetNarrativeAsync(model.SampleId, model.AnalysisId)).FirstOrDefault();
+                                if (narrative != null)
                                 {
                                     change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, null, AuditTrailType.Modified, model.Reason?.Reason)
                                         .AddStringValues("Text result entered", null, $"AH_{model.AnalysisId}"));
@@ -323,8 +323,8 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
                             if (model.AnalysisId.ToAnalysisType() == AnalysisType.Narrative)
                             {
-                                var val = (await _resultQueries.GetNarrativeAsync(model.SampleId, model.AnalysisId)).FirstOrDefault();
-                                if (val != null)
+                                var narrative = (await _resultQueries.GetNarrativeAsync(model.SampleId, model.AnalysisId)).FirstOrDefault();
+                                if (narrative != null)
                                 {
                                     change.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(model.SampleId, model.AnalysisId, null, AuditTrailType.Modified, model.Reason?.Reason)
                                         .AddStringValues("Text result entered", null, $"AH_{model.AnalysisId}"));
