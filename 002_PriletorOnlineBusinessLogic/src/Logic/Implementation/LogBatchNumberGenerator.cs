@@ -269,7 +269,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
             TimeSpan dtCurrent = new TimeSpan(Date.Ticks - PInput.Ticks);
             // Whole days since 1 January plus one. Example: 3 February is 33 whole days after 1
             // January, so the result is 34.
-            return (Convert.ToInt16(Math.Floor(Convert.ToDouble(dtCurrent.TotalDays)))) + 1;
+            return (Convert.ToInt16(Math.Floor(dtCurrent.TotalDays))) + 1;
         }
 
         private string DecodeDate(string DSTR)
