@@ -93,8 +93,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
         public async Task<PageResponse<DashboardModel>> Search(int userId, PageRequest<DashboardFilter> request)
         {
-            var filter = request.Filter;
-            var pagingEngine = dashboardRepository.GetPagingEngine(userId, request.Take, filter);
+            var pagingEngine = dashboardRepository.GetPagingEngine(userId, request.Take, request.Filter);
             var totalCount = await pagingEngine.GetTotalCountAsync();
             var pageItems = await pagingEngine.GetPageItemsAsync();
             var response = new PageResponse<DashboardModel>(request)
