@@ -47,20 +47,20 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                 var result = analysis.Results.FirstOrDefault();
                 // The first incoming result's value wins; otherwise the first stored result is
                 // used. With neither, the value is null and the analysis is treated as empty.
-                string result1 = result != null && result.ResultFields.ContainsKey(ResultMapping.Map[ResultField.Result].QueryAlias)
+                string enteredResult = result != null && result.ResultFields.ContainsKey(ResultMapping.Map[ResultField.Result].QueryAlias)
                                     ? (string)result.ResultFields[ResultMapping.Map[ResultField.Result].QueryAlias]
                                     : analysis.Origin?.Results.Select(r => (string)r.ResultFields[ResultMapping.Map[ResultField.Result].QueryAlias]).FirstOrDefault();
 
                 // An empty result moves any non-Pending status, including an unknown one, to
                 // Pending.
-                if (currentStatus != AnalysisStatus.AnalysisPending && string.IsNullOrEmpty(result1))
+                if (currentStatus != AnalysisStatus.AnalysisPending && string.IsNullOrEmpty(enteredResult))
                 {
                     analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.Astatus].QueryAlias] = (int)AnalysisStatus.AnalysisPending;
 
                     auditTrailLog.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(analysis.SampleId, analysis.AnalysisCode, null, AuditTrailType.Silent, "Analysis pending")
                                                       .AddStringValues(currentStatus?.GetTitle(), "Analysis pending", $"AH_{analysis.AnalysisCode}_ASTA"), true, false, true);
                 }
-                else if (currentStatus != AnalysisStatus.ManuallyEntered && !string.IsNullOrEmpty(result1)
+                else if (currentStatus != AnalysisStatus.ManuallyEntered && !string.IsNullOrEmpty(enteredResult)
                          && result?.AutomaticallyAddedFromDefault != true)
                 {
                     analysis.AnalysisFields[AnalysisMapping.Map[AnalysisField.Astatus].QueryAlias] = (int)AnalysisStatus.ManuallyEntered;
