@@ -37,9 +37,9 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
             // so either transition can then fire.
             if (analysis.Origin != null && analysis.Origin.AnalysisFields.ContainsKey(AnalysisMapping.Map[AnalysisField.Astatus].QueryAlias))
             {
-                int? newStatus = Convert.ToInt32(analysis.Origin.AnalysisFields[AnalysisMapping.Map[AnalysisField.Astatus].QueryAlias]);
-                if (newStatus != null && Enum.IsDefined(typeof(AnalysisStatus), newStatus))
-                    currentStatus = (AnalysisStatus)newStatus.Value;
+                int? currentStatusInt = Convert.ToInt32(analysis.Origin.AnalysisFields[AnalysisMapping.Map[AnalysisField.Astatus].QueryAlias]);
+                if (currentStatusInt != null && Enum.IsDefined(typeof(AnalysisStatus), currentStatusInt))
+                    currentStatus = (AnalysisStatus)currentStatusInt.Value;
             }
 
             if (analysis.AnalysisType == AnalysisType.Narrative)
