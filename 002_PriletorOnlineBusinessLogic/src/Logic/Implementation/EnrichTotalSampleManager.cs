@@ -586,7 +586,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
             // enough because only whether a match exists is used.
             if ((hasMethodReference || hasAnalyst) && !string.IsNullOrEmpty(analyst))
             {
-                var result1 = await _analystLogic.GetAsync(new PageRequest<PersonnelTrainingRulesAnalystFilter>
+                var analysts = await _analystLogic.GetAsync(new PageRequest<PersonnelTrainingRulesAnalystFilter>
                 {
                     Take = 1,
                     Filter = new PersonnelTrainingRulesAnalystFilter
@@ -603,7 +603,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                         (sample.SampleId, analysis.AnalysisCode)
                     });
 
-                analysis.IsAnalystCorrect = result1.PageItems.Any();
+                analysis.IsAnalystCorrect = analysts.PageItems.Any();
             }
 
             // The instrument check follows the same rule as the analyst check.
