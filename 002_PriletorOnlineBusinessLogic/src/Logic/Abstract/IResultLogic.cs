@@ -1,4 +1,5 @@
 using Priletor.Online.Common.Paging;
+using Priletor.Online.Common.Resources;
 using Priletor.Online.Enums;
 using Priletor.Online.Models;
 using Priletor.Online.Models.Interfaces;
@@ -29,7 +30,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Abstract
         /// The default replicate number is 0 and the default result part is "MEAN_AVG".
         /// </summary>
         Task UpdateChecksumAsync(string sampleId, string analysisCode, string analyte, int replNum = default,
-            string resultPart = "MEAN_AVG");
+            string resultPart = ResultValueParts.MEAN_AVG);
         /// <summary>
         /// Refreshes checksums for the whole analysis rather than one analyte.
         /// </summary>

@@ -6,6 +6,7 @@ using Priletor.Online.Common;
 using Priletor.Online.Common.Constants;
 using Priletor.Online.Common.Enums;
 using Priletor.Online.Common.FieldMaps;
+using Priletor.Online.Common.Resources;
 using Priletor.Online.Common.Utils;
 using Priletor.Online.DirectQuery.DirectQueries;
 using Priletor.Online.DirectQuery.DirectQueries.Abstract;
@@ -740,7 +741,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Abstract
             if (!result.ResultFields.ContainsKey(ResultMapping.Map[ResultField.DilutionFactor].QueryAlias))
                 result.ResultFields[ResultMapping.Map[ResultField.DilutionFactor].QueryAlias] = 1;
             if (!result.ResultFields.ContainsKey(ResultMapping.Map[ResultField.ResultPart].QueryAlias))
-                result.ResultFields[ResultMapping.Map[ResultField.ResultPart].QueryAlias] = "MEAN_AVG";
+                result.ResultFields[ResultMapping.Map[ResultField.ResultPart].QueryAlias] = ResultValueParts.MEAN_AVG;
             if (!result.ResultFields.ContainsKey(ResultMapping.Map[ResultField.ReplNum].QueryAlias))
                 result.ResultFields[ResultMapping.Map[ResultField.ReplNum].QueryAlias] = 0;
 

@@ -256,7 +256,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                                 // back.
                                 var analyte = analytes[model.AnalysisId].Analyte;
 
-                                var resultKeys = new[] { new ResultKeyModel { SampleId = model.SampleId, AnalysisCode = model.AnalysisId, Analyte = analyte, ReplNum = 0, ResultPart = "MEAN_AVG" } };
+                                var resultKeys = new[] { new ResultKeyModel { SampleId = model.SampleId, AnalysisCode = model.AnalysisId, Analyte = analyte, ReplNum = 0, ResultPart = ResultValueParts.MEAN_AVG } };
                                 var specifications = (await _resultSpecificationQueries.GetSpecificationsAsync<TotalSpecModel>(resultKeys)).Where(s => s.ResultPart == ResultValueParts.MEAN_AVG).ToArray();
 
                                 // When no specification matches, an empty one stands in, so its

@@ -9,6 +9,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
     using Dapper;
     using DirectQuery.DirectQueries.Abstract;
     using DirectQueryLib.Utils;
+    using Priletor.Online.Common.Resources;
     using Priletor.Online.Common.Utils;
     using Abstract;
     using Online.Enums;
@@ -107,7 +108,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
         {
             // Loads the currently stored values so fields missing from the update still go into
             // the checksum.
-            var oldData = await _resultQueries.GetResultChecksumData(model.SampleId, model.AnalysisCode, model.Analyte, model.ReplicateNumber, "MEAN_AVG");
+            var oldData = await _resultQueries.GetResultChecksumData(model.SampleId, model.AnalysisCode, model.Analyte, model.ReplicateNumber, ResultValueParts.MEAN_AVG);
             return GenerateChecksum(model, oldData);
         }
 

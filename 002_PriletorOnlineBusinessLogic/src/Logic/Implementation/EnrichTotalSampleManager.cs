@@ -9,6 +9,7 @@ using Priletor.Online.BusinessLogic.Logic.Abstract;
 using Priletor.Online.Common.Enums;
 using Priletor.Online.Common.FieldMaps;
 using Priletor.Online.Common.Paging;
+using Priletor.Online.Common.Resources;
 using Priletor.Online.Common.Utils;
 using Priletor.Online.DirectQuery.Converters;
 using Priletor.Online.DirectQuery.DirectQueries.Abstract;
@@ -244,7 +245,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                                     AnalysisCode = y.AnalysisCode,
                                     Analyte = z.Analyte,
                                     ReplNum = 0,
-                                    ResultPart = "MEAN_AVG"
+                                    ResultPart = ResultValueParts.MEAN_AVG
                                 })))
                     .ToArray();
 

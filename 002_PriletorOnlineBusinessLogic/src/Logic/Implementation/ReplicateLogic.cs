@@ -5,6 +5,7 @@ using Priletor.Online.BusinessLogic.Models;
 using Priletor.Online.Common;
 using Priletor.Online.Common.Enums;
 using Priletor.Online.Common.FieldMaps;
+using Priletor.Online.Common.Resources;
 using Priletor.Online.Common.Utils;
 using Priletor.Online.DirectQuery.DirectQueries.Abstract;
 using Priletor.Online.DirectQueryLib.Utils;
@@ -112,7 +113,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                 // Replicate number "0" with MEAN_AVG reads the analysis-level result, which is
                 // then compared with the replicate output result.
                 var resultRows = await _resultQueries.GetResultChecksumData(sampleId, analysisCode, analyte, "0",
-                    "MEAN_AVG").ConfigureAwait(false);
+                    ResultValueParts.MEAN_AVG).ConfigureAwait(false);
                 // Comparison ignores case; a missing analysis result counts as an empty string,
                 // and a null output result never equals it, so both sides null still reports a
                 // difference.
