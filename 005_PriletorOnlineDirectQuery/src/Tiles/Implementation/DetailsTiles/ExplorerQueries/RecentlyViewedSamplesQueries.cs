@@ -24,7 +24,7 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
             QSource lastViewedSamples = AddSource(lastViewedSamplesUnion, SourceAliase);
             // RN is numbered inside the inner query, so the limit applies after the ownership and
             // user filters.
-            GetFilter().AddExpression($"{SourceAliase}.RN <= {15}");
+            GetFilter().AddExpression($"{SourceAliase}.RN <= {ConfigurationConstants.LastViewedObjectsLimit}");
         }
 
         public class LastViewedSamplesAndPSSchedules : QBuilder
@@ -70,7 +70,7 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
             QSource topViewedSamples = AddSource(topViewedSamplesUnion, SourceAliase);
             // RN ranks by ViewsCount; equal counts get an arbitrary order, so which samples fill
             // the last slots can vary.
-            GetFilter().AddExpression($"{SourceAliase}.RN <= {15}");
+            GetFilter().AddExpression($"{SourceAliase}.RN <= {ConfigurationConstants.TopViewedObjectsLimit}");
         }
 
         private class AllTopViewedSamples : QBuilder
