@@ -785,7 +785,7 @@ WHEN NOT MATCHED THEN
 
             StringBuilder condition = new StringBuilder();
             condition.Append("(");
-            foreach (var parameterSet in parameters.ToList().SplitList(1000))
+            foreach (var parameterSet in parameters.ToList().SplitList(ConfigurationConstants.MAXIMUM_VALUES_NUMBER_OF_IN_CLAUSE))
             {
                 string paramName = dynamicParameters.Param(baseParamName, parameterSet, isOracle);
                 condition.Append(" " + fieldName + " IN " + paramName + " ");
@@ -805,7 +805,7 @@ WHEN NOT MATCHED THEN
 
             StringBuilder condition = new StringBuilder();
             condition.Append("(");
-            foreach (var parameterSet in parameters.ToList().SplitList(1000))
+            foreach (var parameterSet in parameters.ToList().SplitList(ConfigurationConstants.MAXIMUM_VALUES_NUMBER_OF_IN_CLAUSE))
             {
                 string paramName = dynamicParameters.Param(baseParamName, parameterSet, isOracle);
                 condition.Append(" " + fieldName + " IN " + paramName + " ");
