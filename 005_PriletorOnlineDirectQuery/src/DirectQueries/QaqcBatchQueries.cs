@@ -60,7 +60,7 @@ GROUP BY bh.BATNAME";
                 if (request.Filter.LastModifiedDate != null)
                     filter.AddBetween(modifiedDate, request.Filter.LastModifiedDate.From, request.Filter.LastModifiedDate.To);
                 if (request.Filter.Checked != null && request.Filter.Checked.Any())
-                    filter.AddIn(batchName, request.Filter.Checked.Take(1000).ToArray());
+                    filter.AddIn(batchName, request.Filter.Checked.Take(ConfigurationConstants.MAXIMUM_VALUES_NUMBER_OF_IN_CLAUSE).ToArray());
                 if (request.Filter.SamplesCount != null)
                     filter.AddBetween(samplesCount, request.Filter.SamplesCount.From, request.Filter.SamplesCount.To);
             }
