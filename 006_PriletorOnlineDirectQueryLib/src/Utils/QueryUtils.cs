@@ -297,7 +297,7 @@ WHEN NOT MATCHED THEN
 
             bool escapeMade = EscapeSpecialCharacters(ref pValue, isOracle);
 
-            pInfo.SetValue(obj, pValue.ToString());
+            pInfo.SetValue(obj, pValue);
 
             string escapeExpression = escapeMade ? "ESCAPE '!'" : "";
 
