@@ -454,11 +454,11 @@ WHERE
             // Oracle splits the list inline with CONNECT BY, so it needs no CTE; SQL Server needs
             // the recursive CTE in getResultPickListSqlCTEPart, which has to be prepended ahead of
             // the wrapped query at line 454.
-            var tempSql = applicationContext.ConnectionInfo.IsOracle ? getResultPickListOracle : getResultPickListSql;
+            var pickListSql = applicationContext.ConnectionInfo.IsOracle ? getResultPickListOracle : getResultPickListSql;
             var parameters = new DynamicParameters(new { sampNo, aCode, skip, take });
 
             var qBuilder = new QBuilder(parameters, applicationContext.ConnectionInfo.IsOracle);
-            var qSource = qBuilder.AddSource($"({tempSql})", "pls");
+            var qSource = qBuilder.AddSource($"({pickListSql})", "pls");
 
             var pickListType = qSource.GetField(PickListItemField.PickListType.GetTitle()).Select();
             var pickListItem = qSource.GetField(PickListItemField.PickListItem.GetTitle()).Select();
