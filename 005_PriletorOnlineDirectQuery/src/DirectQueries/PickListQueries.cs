@@ -453,7 +453,7 @@ WHERE
 
             // Oracle splits the list inline with CONNECT BY, so it needs no CTE; SQL Server needs
             // the recursive CTE in getResultPickListSqlCTEPart, which has to be prepended ahead of
-            // the wrapped query at line 454.
+            // the wrapped query below.
             var pickListSql = applicationContext.ConnectionInfo.IsOracle ? getResultPickListOracle : getResultPickListSql;
             var parameters = new DynamicParameters(new { sampNo, aCode, skip, take });
 
