@@ -765,18 +765,18 @@ FROM
             var parameters = new DynamicParameters();
             var sampleQueryBuilder = new QBuilder(parameters, applicationContext.ConnectionInfo.IsOracle);
 
-            IEnumerable<FieldModel> tempFields;
+            IEnumerable<FieldModel> flaggedVitalFields;
 
             using (var connection = connectionFactory.GetConnection(applicationContext.ConnectionInfo))
             {
                 connection.Open();
                 // Fields flagged as vital in CIM_FIELDS are added to the fixed list below, so
                 // administrators can extend the synced columns without a code change.
-                tempFields = await connection.QueryAsync<FieldModel>(@"SELECT DISTINCT COLUMNNAME AS COLUMNNAME FROM CIM_FIELDS WHERE ISVITALFIELD = 1 AND TABLENAME = 'SAMPLE'");
+                flaggedVitalFields = await connection.QueryAsync<FieldModel>(@"SELECT DISTINCT COLUMNNAME AS COLUMNNAME FROM CIM_FIELDS WHERE ISVITALFIELD = 1 AND TABLENAME = 'SAMPLE'");
             }
 
             var vitalSampleFields = new[] { SampleField.Sampno, SampleField.Locdescr, SampleField.Loccode, SampleField.LogBatch, SampleField.Collected, SampleField.Moddate, SampleField.Project, SampleField.Owner, SampleField.Sreadowner, SampleField.CurrentState, SampleField.SampleCollector, SampleField.Submitted };
-            var fieldMaps = SampleMapping.Map.Where(pair => vitalSampleFields.Contains(pair.Key) || tempFields.Any(f => string.Equals(f.ColumnName, pair.Value.ColumnName, StringComparison.OrdinalIgnoreCase)));
+            var fieldMaps = SampleMapping.Map.Where(pair => vitalSampleFields.Contains(pair.Key) || flaggedVitalFields.Any(f => string.Equals(f.ColumnName, pair.Value.ColumnName, StringComparison.OrdinalIgnoreCase)));
             var sampleSrc = sampleQueryBuilder.AddSource(ExplorerTable.Sample.GetTitle(), SampleMapping.TablePrefix);
 
             foreach (var fieldMap in fieldMaps)
