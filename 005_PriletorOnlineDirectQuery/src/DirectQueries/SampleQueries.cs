@@ -734,9 +734,9 @@ FROM
             using (var connection = connectionFactory.GetConnection(applicationContext.ConnectionInfo))
             {
                 connection.Open();
-                var pl = await connection.QueryAsync(applicationContext.ConnectionInfo.IsOracle ? query.ConvertToOracle() : query, parameters);
+                var samples = await connection.QueryAsync(applicationContext.ConnectionInfo.IsOracle ? query.ConvertToOracle() : query, parameters);
                 connection.Close();
-                return pl.Cast<IDictionary<string, object>>().Select(x => new Dictionary<string, object>(x.Normalize(applicationContext.ConnectionInfo.TimeZoneInMinutes), StringComparer.InvariantCultureIgnoreCase));
+                return samples.Cast<IDictionary<string, object>>().Select(x => new Dictionary<string, object>(x.Normalize(applicationContext.ConnectionInfo.TimeZoneInMinutes), StringComparer.InvariantCultureIgnoreCase));
             }
         }
 
