@@ -50,24 +50,24 @@ ORDER BY Time DESC";
 
         protected override IEnumerable<object> ExecuteQuery(IDbConnection connection, SamplesWaitingApprovalInputModel param)
         {
-            var tempResult = connection.Query<SampleStateTimeLog>(Sql, new { ApplicationContext.UserId }).ToList();
+            var stateTimeLogs = connection.Query<SampleStateTimeLog>(Sql, new { ApplicationContext.UserId }).ToList();
             // Offset is in minutes and is applied before grouping, so bucket boundaries follow the
             // caller's local time rather than database time.
-            tempResult.ForEach(x => x.Time = x.Time.AddMinutes(param.Offset));
+            stateTimeLogs.ForEach(x => x.Time = x.Time.AddMinutes(param.Offset));
 
             var result = new List<SamplesWaitingApprovalOutputModel>();
-            if (tempResult != null && tempResult.Any())
+            if (stateTimeLogs != null && stateTimeLogs.Any())
             {
                 // Rows arrive ordered by Time descending, so First is the newest and Last the
                 // oldest; delta is never negative.
-                var header = tempResult.First();
-                var footer = tempResult.Last();
+                var header = stateTimeLogs.First();
+                var footer = stateTimeLogs.Last();
                 var delta = header.Time - footer.Time;
                 // Example: newest and oldest three years apart gives yearly buckets; 40 days gives
                 // monthly; 2 days gives daily; 10 hours gives hourly.
                 if (delta.TotalDays > 365 * 2)
                 {
-                    result = tempResult.GroupBy(x => x.Time.Year).Select(x => new SamplesWaitingApprovalOutputModel()
+                    result = stateTimeLogs.GroupBy(x => x.Time.Year).Select(x => new SamplesWaitingApprovalOutputModel()
                     {
                         DateResult = new DateTime(x.Key, 1, 1),
                         CountResult = x.Count()
@@ -75,7 +75,7 @@ ORDER BY Time DESC";
                 }
                 else if (delta.TotalDays > 30)
                 {
-                    result = tempResult.GroupBy(x => new DateTime(x.Time.Year, x.Time.Month, 1)).Select(x => new SamplesWaitingApprovalOutputModel()
+                    result = stateTimeLogs.GroupBy(x => new DateTime(x.Time.Year, x.Time.Month, 1)).Select(x => new SamplesWaitingApprovalOutputModel()
                     {
                         DateResult = x.Key,
                         CountResult = x.Count()
@@ -83,7 +83,7 @@ ORDER BY Time DESC";
                 }
                 else if (delta.TotalHours > 24)
                 {
-                    result = tempResult.GroupBy(x => x.Time.Date).Select(x => new SamplesWaitingApprovalOutputModel()
+                    result = stateTimeLogs.GroupBy(x => x.Time.Date).Select(x => new SamplesWaitingApprovalOutputModel()
                     {
                         DateResult = x.Key,
                         CountResult = x.Count()
@@ -91,7 +91,7 @@ ORDER BY Time DESC";
                 }
                 else
                 {
-                    result = tempResult.GroupBy(x => new DateTime(x.Time.Year, x.Time.Month, x.Time.Day, x.Time.Hour, 0, 0)).Select(x => new SamplesWaitingApprovalOutputModel()
+                    result = stateTimeLogs.GroupBy(x => new DateTime(x.Time.Year, x.Time.Month, x.Time.Day, x.Time.Hour, 0, 0)).Select(x => new SamplesWaitingApprovalOutputModel()
                     {
                         DateResult = x.Key,
                         CountResult = x.Count()
