@@ -150,10 +150,10 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                     .ToDictionary(x => x.Key, x =>
                     {
                         var list = x.ToList();
-                        var j = list.First();
+                        var baseRow = list.First();
                         var specs = new JArray();
                         var isEmpty = true;
-                        foreach (var j1 in list)
+                        foreach (var groupRow in list)
                         {
                             var curSpec = new JObject();
                             // Each row of the group yields one entry in "specifications", keyed by
@@ -161,13 +161,13 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                             // column.
                             foreach (var spec in specifications)
                             {
-                                if (j1[spec.FieldName] != null && !String.IsNullOrEmpty(j1[spec.FieldName].ToString()))
+                                if (groupRow[spec.FieldName] != null && !String.IsNullOrEmpty(groupRow[spec.FieldName].ToString()))
                                 {
                                     isEmpty = false;
                                 }
 
                                 curSpec.Add(new JProperty(spec.UiDescription.FirstLetterToLower(),
-                                    j1[spec.FieldName]));
+                                    groupRow[spec.FieldName]));
                             }
 
                             specs.Add(curSpec);
@@ -178,7 +178,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                         // off.
                         if (!isEmpty)
                         {
-                            j["specifications"] = specs;
+                            baseRow["specifications"] = specs;
                         }
 
                         // The raw specification columns are dropped from the returned object
@@ -186,10 +186,10 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                         // the caller.
                         foreach (var spec in specifications)
                         {
-                            j.Remove(spec.FieldName);
+                            baseRow.Remove(spec.FieldName);
                         }
 
-                        return j;
+                        return baseRow;
                     })
                     .Select(z => z.Value);
 
