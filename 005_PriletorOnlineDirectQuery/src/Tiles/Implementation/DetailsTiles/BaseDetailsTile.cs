@@ -114,17 +114,17 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles
                     DateTimeExtensions.Normalize((IDictionary<string, object>) r, ApplicationContext.ConnectionInfo.TimeZoneInMinutes)
                         .ToDictionary(x => x.Key, x => x.Value, StringComparer.InvariantCultureIgnoreCase));
 
-                var dict2 = SampleConverter.ToDatamartOutputModel(dict, Fields, ExcludedProperties, IsOracle).ToList();
+                var datamartRows = SampleConverter.ToDatamartOutputModel(dict, Fields, ExcludedProperties, IsOracle).ToList();
 
                 // Replace &string back to &
-                foreach (var d in dict2.Where(x => x.ContainsKey("qaqcBatch")))
+                foreach (var d in datamartRows.Where(x => x.ContainsKey("qaqcBatch")))
                 {
                     // A null batch stays null. Only the escaped ampersand with its leading caret
                     // and the lt and gt forms without a semicolon are replaced.
                     d["qaqcBatch"] = d["qaqcBatch"]?.ToString().Replace("^&amp;", "&").Replace("&lt", "<").Replace("&gt", ">");
                 }
 
-                return dict2;
+                return datamartRows;
             }
         }
 
