@@ -137,9 +137,9 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles
                 // This call adds parameters to DynamicParameters, so the SQL must be built before
                 // the command is created.
                 var sql = GetGroupingDatamartSql(groupBy);
-                var sql2 = IsOracle ? QueryUtils.ConvertToOracle(sql) : sql;
+                var commandText = IsOracle ? QueryUtils.ConvertToOracle(sql) : sql;
 
-                return await connection.QueryAsync<SampleGroupModel>(new CommandDefinition(sql2, DynamicParameters,
+                return await connection.QueryAsync<SampleGroupModel>(new CommandDefinition(commandText, DynamicParameters,
                     cancellationToken: cancellationToken));
             }
         }
