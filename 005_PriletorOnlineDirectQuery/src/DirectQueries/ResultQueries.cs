@@ -669,16 +669,16 @@ GROUP BY r2.SAMPNO, r2.ACODE, r2.ANALYTE
 
                 result.Add(remover.ToString());
 
-                var remover2 = new QRemover(dynamicParameters, IsOracle, ExplorerTable.ReplicateGraphConfig.GetTitle());
+                var graphConfigRemover = new QRemover(dynamicParameters, IsOracle, ExplorerTable.ReplicateGraphConfig.GetTitle());
                 
-                remover2.AddKey("SAMPNO", sampleId);
-                remover2.AddKey("ACODE", analysisId);
+                graphConfigRemover.AddKey("SAMPNO", sampleId);
+                graphConfigRemover.AddKey("ACODE", analysisId);
                 if (analytes != null && analytes.Count() > 0)
                 {
-                    remover2.AddIn("ANALYTE", analytes);
+                    graphConfigRemover.AddIn("ANALYTE", analytes);
                 }
 
-                result.Add(remover2.ToString());
+                result.Add(graphConfigRemover.ToString());
             }
             return result;
         }
