@@ -302,12 +302,12 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                                     case DisplayMode.DueDate:
                                         // A value of the wrong shape for a range or multiselect
                                         // field is skipped, so that field adds no condition.
-                                        if (!(value is DateRange range)) continue;
-                                        innerBuilder.GetFilter().AddBetween(newField, range.StartDate, range.EndDate);
+                                        if (!(value is DateRange dateRange)) continue;
+                                        innerBuilder.GetFilter().AddBetween(newField, dateRange.StartDate, dateRange.EndDate);
                                         continue;
                                     case DisplayMode.Range:
-                                        if (!(value is Range<object> range2)) continue;
-                                        innerBuilder.GetFilter().AddBetween(newField, range2.From, range2.To);
+                                        if (!(value is Range<object> range)) continue;
+                                        innerBuilder.GetFilter().AddBetween(newField, range.From, range.To);
                                         continue;
                                     case DisplayMode.Lookup:
                                         var values = value as IEnumerable<object>;
