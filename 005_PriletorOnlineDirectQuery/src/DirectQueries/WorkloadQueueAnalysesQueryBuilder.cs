@@ -426,7 +426,7 @@ WHERE
 					var filteredField = fields.FirstOrDefault(x => x.FieldName.Equals(filterKey));
 					if (filteredField != null)
 					{
-						var f = source.GetField(filteredField.ColumnName, filteredField.FieldName);
+						var field = source.GetField(filteredField.ColumnName, filteredField.FieldName);
 
 						var value = _filterContext[filterKey];
 						if (value != null)
@@ -473,20 +473,20 @@ WHERE
 									// and add no filter.
 									var dateRange = value as DateRange;
 									if (dateRange == null) continue;
-									innerBuilder.GetFilter().AddBetween(f, dateRange.StartDate, dateRange.EndDate);
+									innerBuilder.GetFilter().AddBetween(field, dateRange.StartDate, dateRange.EndDate);
 									continue;
 								case DisplayMode.Range:
 									var range = value as Range<object>;
 									if (range == null) continue;
-									innerBuilder.GetFilter().AddBetween(f, range.From, range.To);
+									innerBuilder.GetFilter().AddBetween(field, range.From, range.To);
 									continue;
 								case DisplayMode.Lookup:
 									var items = value as IEnumerable<object>;
 									if (items == null || !items.Any()) items = new string[] {value.ToString()};
-									innerBuilder.GetFilter().AddIn(f, items);
+									innerBuilder.GetFilter().AddIn(field, items);
 									continue;
 								default:
-									innerBuilder.GetFilter().AddLike(f, value.ToString());
+									innerBuilder.GetFilter().AddLike(field, value.ToString());
 									continue;
 							}
 						}
@@ -525,8 +525,8 @@ WHERE
 				FieldModel departmentField = fields.FirstOrDefault(x => x.ColumnName.Equals(SampleMapping.Map[SampleField.Department].ColumnName));
 				if (departmentField != null)
 				{
-					QField f = source.GetField(departmentField.ColumnName, departmentField.FieldName);
-					innerBuilder.GetFilter().AddEqual(f, _sampleDepartment.Value);
+					QField field = source.GetField(departmentField.ColumnName, departmentField.FieldName);
+					innerBuilder.GetFilter().AddEqual(field, _sampleDepartment.Value);
 				}
 			}
 		}
@@ -581,8 +581,8 @@ WHERE
 				FieldModel analyst = fields.FirstOrDefault(x => x.ColumnName.Equals(AnalysisMapping.Map[AnalysisField.AssignAnl].ColumnName));
 				if (analyst != null)
 				{
-					QField f = source.GetField(analyst.ColumnName, analyst.FieldName);
-					innerBuilder.GetFilter().AddEqual(f, _additionalFilter.AssignedAnalyst.Value);
+					QField field = source.GetField(analyst.ColumnName, analyst.FieldName);
+					innerBuilder.GetFilter().AddEqual(field, _additionalFilter.AssignedAnalyst.Value);
 				}
 			}
 
@@ -591,8 +591,8 @@ WHERE
 				FieldModel acode = fields.FirstOrDefault(x => x.ColumnName.Equals(AnalysisMapping.Map[AnalysisField.Acode].ColumnName));
 				if (acode != null)
 				{
-					QField f = source.GetField(acode.ColumnName, acode.FieldName);
-					innerBuilder.GetFilter().AddIn(f, _additionalFilter.Acode);
+					QField field = source.GetField(acode.ColumnName, acode.FieldName);
+					innerBuilder.GetFilter().AddIn(field, _additionalFilter.Acode);
 				}
 			}
 			if (!string.IsNullOrEmpty(_additionalFilter?.AnalysisDepartment))
@@ -600,8 +600,8 @@ WHERE
 				FieldModel dep = fields.FirstOrDefault(x => x.ColumnName.Equals(AnalysisMapping.Map[AnalysisField.Adept].ColumnName));
 				if (dep != null)
 				{
-					QField f = source.GetField(dep.ColumnName, dep.FieldName);
-					innerBuilder.GetFilter().AddEqual(f, _additionalFilter.AnalysisDepartment.Value);
+					QField field = source.GetField(dep.ColumnName, dep.FieldName);
+					innerBuilder.GetFilter().AddEqual(field, _additionalFilter.AnalysisDepartment.Value);
 				}
 			}
 
@@ -610,8 +610,8 @@ WHERE
 				FieldModel instrument = fields.FirstOrDefault(x => x.ColumnName.Equals(AnalysisMapping.Map[AnalysisField.AssignInst].ColumnName));
 				if (instrument != null)
 				{
-					QField f = source.GetField(instrument.ColumnName, instrument.FieldName);
-					innerBuilder.GetFilter().AddEqual(f, _additionalFilter.AssignedInstrument.Value);
+					QField field = source.GetField(instrument.ColumnName, instrument.FieldName);
+					innerBuilder.GetFilter().AddEqual(field, _additionalFilter.AssignedInstrument.Value);
 				}
 			}
 
