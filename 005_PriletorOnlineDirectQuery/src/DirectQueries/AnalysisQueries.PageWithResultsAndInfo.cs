@@ -313,33 +313,33 @@ namespace Priletor.Online.DirectQuery.DirectQueries
             // используем ее потому, что иначе возникает ошибка от провайдера БД о некорректном значении параметров SP 
             var parameters = new DynamicParameters();
 
-            var b = new QBuilder(parameters, IsOracle);
+            var qBuilder = new QBuilder(parameters, IsOracle);
 
             // The option is returned as 1 when its stored value is -1 and 0 otherwise.
-            b.AddSelect($"(SELECT CASE WHEN SYSMGRBVAL = -1 THEN 1 ELSE 0 END FROM SYSMGR WHERE SYSMGROPT = 'ALLOW_RAW_RESULT_MANUAL_ENTRY') AS AllowRawResultManualEntry");
+            qBuilder.AddSelect($"(SELECT CASE WHEN SYSMGRBVAL = -1 THEN 1 ELSE 0 END FROM SYSMGR WHERE SYSMGROPT = 'ALLOW_RAW_RESULT_MANUAL_ENTRY') AS AllowRawResultManualEntry");
 
-            var analysis = b.AddSource("ANALYSIS", "a");
+            var analysis = qBuilder.AddSource("ANALYSIS", "a");
 
-            var analyslist = b.AddSource(QJoin.Left, "ANL_LIST", "al", "a.ACODE = al.ACODE");
+            var analyslist = qBuilder.AddSource(QJoin.Left, "ANL_LIST", "al", "a.ACODE = al.ACODE");
             analyslist.GetField("REPALL").Select();
 			analyslist.GetField("ADDCOMPS").Select();
 
 
-            var sample = b.AddSource(QJoin.Left, "SAMPLE", "s", "a.SAMPNO = s.SAMPNO");
+            var sample = qBuilder.AddSource(QJoin.Left, "SAMPLE", "s", "a.SAMPNO = s.SAMPNO");
             sample.GetField("LOCCODE").Select();
 
             // если анализ типа "Nontarget analyte"
             if (analysisId.ToAnalysisType() == AnalysisType.Narrative)
             {
-                b.AddSource(QJoin.Left, "(SELECT SAMPNO, ACODE FROM NTRLTS R GROUP BY SAMPNO, ACODE)", "r", "r.SAMPNO = a.SAMPNO AND r.ACODE = a.ACODE");
+                qBuilder.AddSource(QJoin.Left, "(SELECT SAMPNO, ACODE FROM NTRLTS R GROUP BY SAMPNO, ACODE)", "r", "r.SAMPNO = a.SAMPNO AND r.ACODE = a.ACODE");
             }
             else
             {
-                b.AddSource(QJoin.Left, "(SELECT SAMPNO, ACODE FROM RESULT R GROUP BY SAMPNO, ACODE)", "r", "r.SAMPNO = a.SAMPNO AND r.ACODE = a.ACODE");
+                qBuilder.AddSource(QJoin.Left, "(SELECT SAMPNO, ACODE FROM RESULT R GROUP BY SAMPNO, ACODE)", "r", "r.SAMPNO = a.SAMPNO AND r.ACODE = a.ACODE");
             }
 
             // This flag only reports whether any result row exists for the analysis.
-            b.AddSelect("CASE WHEN r.SAMPNO IS NULL THEN 0 ELSE 1 END AS ResultExists");
+            qBuilder.AddSelect("CASE WHEN r.SAMPNO IS NULL THEN 0 ELSE 1 END AS ResultExists");
 
             foreach (var nextAddField in addFields)
             {
@@ -351,7 +351,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                         // The comment is linked by an identifier built from the sample number,
                         // '_|_' and the analysis code; the underscores are escaped so LIKE matches
                         // them literally and not as single-character wildcards.
-                        var userComment = b.AddSource(QJoin.Left, "LABOBJCOMMENTS", "c", "c.OBJTYPE = 'SAMP_ANALYSIS' AND c.OBJID LIKE CONCAT(CONCAT(s.SAMPNO, '\\_|\\_'), a.ACODE) ESCAPE '\\'");
+                        var userComment = qBuilder.AddSource(QJoin.Left, "LABOBJCOMMENTS", "c", "c.OBJTYPE = 'SAMP_ANALYSIS' AND c.OBJID LIKE CONCAT(CONCAT(s.SAMPNO, '\\_|\\_'), a.ACODE) ESCAPE '\\'");
                         // The alias is quoted so that its case is kept in the result on Oracle.
                         userComment.GetField(addField.GetTitle2(), $"\"{addField.GetTitle()}\"").Select();
                     }
@@ -382,15 +382,15 @@ namespace Priletor.Online.DirectQuery.DirectQueries
             analysis.GetField("AVALUSER").Select();
             analysis.GetField("AVALDATE").Select();
 
-            b.GetFilter().AddEqual(analysis.GetField("SAMPNO"), sampleId);
-            b.GetFilter().AddEqual(analysis.GetField("ACODE"), analysisId);
+            qBuilder.GetFilter().AddEqual(analysis.GetField("SAMPNO"), sampleId);
+            qBuilder.GetFilter().AddEqual(analysis.GetField("ACODE"), analysisId);
             // The ownership condition limits the row to analyses the current user may see; a row
             // outside it yields null, just like a missing analysis.
-            b.GetFilter().AddExpression(OwnershipsQGen.GetAnlOwnSql("a", "@UserId"));
+            qBuilder.GetFilter().AddExpression(OwnershipsQGen.GetAnlOwnSql("a", "@UserId"));
 
             parameters.Add("@UserId", _applicationContext.UserId);
 
-            var sql = b.ToString();
+            var sql = qBuilder.ToString();
             sql = IsOracle ? QueryUtils.ConvertToOracle(sql) : sql;
 
             using (var conn = _connectionFactory.GetConnection(_applicationContext.ConnectionInfo))
