@@ -129,7 +129,7 @@ ORDER BY Time DESC";
             foreach (var emptyDep in param.Departments.Except(results.Select(x => x.Department).Distinct()).ToList())
             {
                 var departmentName = departments?.FirstOrDefault(k => k.Equals(emptyDep, StringComparison.InvariantCultureIgnoreCase)) ?? emptyDep;
-                var v = new SamplesWaitingApprovalByDepartmentGroup
+                var departmentGroup = new SamplesWaitingApprovalByDepartmentGroup
                 {
                     Department = departmentName,
                     Values = dates.Select(x => new SamplesWaitingApprovalByDepartmentOutputModel
@@ -139,13 +139,13 @@ ORDER BY Time DESC";
                         Department = departmentName
                     }).OrderBy(x => x.DateResult).ToList()
                 };
-                locations.Add(v);
+                locations.Add(departmentGroup);
             }
 
             foreach (var department in results.Select(x => x.Department).Distinct())
             {
                 var departmentName = departments?.FirstOrDefault(k => k.Equals(department, StringComparison.InvariantCultureIgnoreCase)) ?? department;
-                var v = new SamplesWaitingApprovalByDepartmentGroup
+                var departmentGroup = new SamplesWaitingApprovalByDepartmentGroup
                 {
                     Department = departmentName
                 };
@@ -198,8 +198,8 @@ ORDER BY Time DESC";
                         DateResult = z
                     }));
 
-                v.Values = wads.OrderBy(x => x.DateResult).ToList();
-                locations.Add(v);
+                departmentGroup.Values = wads.OrderBy(x => x.DateResult).ToList();
+                locations.Add(departmentGroup);
             }
 
             return locations;
