@@ -84,7 +84,7 @@ ORDER BY Time DESC";
             // Apply time zones
             results.ForEach(x => x.Time = x.Time.AddMinutes(param.Offset));
 
-            var locations = new List<SamplesWaitingApprovalByDepartmentGroup>();
+            var departmentGroups = new List<SamplesWaitingApprovalByDepartmentGroup>();
 
             var dates = new List<DateTime>();
 
@@ -139,7 +139,7 @@ ORDER BY Time DESC";
                         Department = departmentName
                     }).OrderBy(x => x.DateResult).ToList()
                 };
-                locations.Add(departmentGroup);
+                departmentGroups.Add(departmentGroup);
             }
 
             foreach (var department in results.Select(x => x.Department).Distinct())
@@ -199,10 +199,10 @@ ORDER BY Time DESC";
                     }));
 
                 departmentGroup.Values = wads.OrderBy(x => x.DateResult).ToList();
-                locations.Add(departmentGroup);
+                departmentGroups.Add(departmentGroup);
             }
 
-            return locations;
+            return departmentGroups;
         }
 
         /// <summary>
