@@ -418,9 +418,9 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
                 {
                     // The type of the first non-null entry decides whether the whole list is read
                     // as numbers or as strings, so a mixed list fails on conversion or cast.
-                    var o = paramObject.CheckedGroups.FirstOrDefault(x => x != null);
+                    var firstCheckedGroup = paramObject.CheckedGroups.FirstOrDefault(x => x != null);
 
-                    if (o is int || o is long)
+                    if (firstCheckedGroup is int || firstCheckedGroup is long)
                     {
                         var arrWithNulls =
                             paramObject.CheckedGroups.Select(x => x == null ? (long?)null : Convert.ToInt64(x)).ToArray();
