@@ -35,22 +35,22 @@ namespace Priletor.Online.DirectQueryLib.QueryBuilder
         public override string ToString()
         {
 
-            string f = Environment.NewLine;
+            string newLine = Environment.NewLine;
             string distinct = Distinct ? " DISTINCT" : "";
             // Base statement; WHERE and GROUP BY are appended in this order before any wrapping,
             // so wrappers always see a complete grouped query.
-            string query = $"SELECT{distinct}{f}{Select}{f}FROM{f}{Source}";
+            string query = $"SELECT{distinct}{newLine}{Select}{newLine}FROM{newLine}{Source}";
             string filter = Filter?.ToString();
             if (!string.IsNullOrWhiteSpace(filter))
             {
-                query += $"{f}WHERE{f}{filter}";
+                query += $"{newLine}WHERE{newLine}{filter}";
             }
             if (GroupByFields.Count > 0)
             {
                 // Group-by entries use the field's bare expression; fields are added once per
                 // OnGroup raise, with no de-duplication.
                 string groupBy = string.Join(", ", GroupByFields.Select(gbf => gbf.GetExpression(false, false)));
-                query += $"{f}GROUP BY{f}{groupBy}";
+                query += $"{newLine}GROUP BY{newLine}{groupBy}";
             }
             // The total-only wrap ignores sorting, total and paging: it returns before ORDER BY is
             // added.
@@ -64,7 +64,7 @@ namespace Priletor.Online.DirectQueryLib.QueryBuilder
             // PagingSortFields instead.
             if (Sort.Any && !HasPaging)
             {
-                query = $"{query}{f}ORDER BY{f}{Sort}";
+                query = $"{query}{newLine}ORDER BY{newLine}{Sort}";
             }
 
             // The total wrap goes on before paging, so paging sits outside the total query.
