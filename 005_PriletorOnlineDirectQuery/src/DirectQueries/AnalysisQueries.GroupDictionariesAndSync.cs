@@ -216,9 +216,9 @@ namespace Priletor.Online.DirectQuery.DirectQueries
 			query.GetFilter().AddExpression(sqlBase);
 		}
 
-		private Dictionary<string, object> NormalizeRecord(IDictionary<string, object> x)
+		private Dictionary<string, object> NormalizeRecord(IDictionary<string, object> record)
 		{
-			return new Dictionary<string, object>(x.Normalize(_applicationContext.ConnectionInfo.TimeZoneInMinutes), StringComparer.InvariantCultureIgnoreCase);
+			return new Dictionary<string, object>(record.Normalize(_applicationContext.ConnectionInfo.TimeZoneInMinutes), StringComparer.InvariantCultureIgnoreCase);
 		}
 	}
 }
