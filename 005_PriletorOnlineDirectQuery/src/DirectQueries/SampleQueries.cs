@@ -457,15 +457,15 @@ WHERE
                 {
                     // ToArray materializes the rows before the per-sample awaits reuse the same
                     // connection.
-                    foreach (var rez in data.ToArray())
+                    foreach (var sample in data.ToArray())
                     {
-                        await AppendFields(connection, rez);
+                        await AppendFields(connection, sample);
 
                         // This replaces the MailList set inside AppendFields with the result of
                         // the overload that takes no connection.
-                        rez.MailList = await _mailQueries.GetAsync(rez.SampNo, EntityType.Sample.GetTitle());
+                        sample.MailList = await _mailQueries.GetAsync(sample.SampNo, EntityType.Sample.GetTitle());
 
-                        result.Add(rez);
+                        result.Add(sample);
                     }
                 }
 
