@@ -131,14 +131,14 @@ namespace Priletor.Online.DirectQuery.DirectQueries
 			}
 
 			var sb = new StringBuilder();
-			foreach (var cortege in sampleAnalysisId)
+			foreach (var pair in sampleAnalysisId)
 			{
 				// Two parameters are added per pair, so the parameter count grows with the input.
-				var paramSampleId = QueryUtils.Param(@params, "sampleId", cortege.sampleId, IsOracle);
-				var paramAnalysisId = QueryUtils.Param(@params, "analysisId", cortege.analysisId, IsOracle);
+				var paramSampleId = QueryUtils.Param(@params, "sampleId", pair.sampleId, IsOracle);
+				var paramAnalysisId = QueryUtils.Param(@params, "analysisId", pair.analysisId, IsOracle);
 
 				sb.AppendLine($@"{analysisAlias}SAMPNO = {paramSampleId} AND {analysisAlias}ACODE = {paramAnalysisId}");
-				if (cortege != sampleAnalysisId.Last())
+				if (pair != sampleAnalysisId.Last())
 				{
 					sb.AppendLine("OR");
 				}
