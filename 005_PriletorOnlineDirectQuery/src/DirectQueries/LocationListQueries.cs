@@ -275,7 +275,7 @@ WHERE
                 // and convert cells in place.
                 var result = (await connection.QueryAsync(queryString, parameters)).Select(x => (IDictionary<string, object>)x).ToList();
                 //Oracle response conversions
-                foreach (var result_i in result)
+                foreach (var row in result)
                 {
                     //Column names conversion from UPPER case to PascalCase (default, lower), for Id child parent's cell value link
                     if (_applicationContext.ConnectionInfo.IsOracle)
@@ -286,10 +286,10 @@ WHERE
                         // present in the expected casing is left alone.
                         foreach (var column in columns.Select(x => LocationMapping.Map[x][mapDirection]).Union(userFieldDescriptions.Select(x => x.Item2)))
                         {
-                            if (!result_i.ContainsKey(column) && result_i.ContainsKey(column.ToUpperInvariant()))
+                            if (!row.ContainsKey(column) && row.ContainsKey(column.ToUpperInvariant()))
                             {
-                                result_i.Add(column, result_i[column.ToUpperInvariant()]);
-                                result_i.Remove(column.ToUpperInvariant());
+                                row.Add(column, row[column.ToUpperInvariant()]);
+                                row.Remove(column.ToUpperInvariant());
                             }
                         }
                         if (request != null && request.IncludeTotal)
@@ -299,33 +299,33 @@ WHERE
                             // returns and the sort helper is dropped. This reads TOTAL directly,
                             // so it depends on WrapTotal having been applied whenever IncludeTotal
                             // is set.
-                            result_i.Add("Total", result_i["TOTAL"]);
-                            result_i.Remove("TOTAL");
+                            row.Add("Total", row["TOTAL"]);
+                            row.Remove("TOTAL");
                         }
-                        result_i.Remove("SORTVALUE");
+                        row.Remove("SORTVALUE");
                     }
                     else
                     {
-                        result_i.Remove("sortValue");
+                        row.Remove("sortValue");
                     }
                     //0/1 to bool conversion
                     foreach (var field in new[] { LocationFields.DoInv, LocationFields.DoSpec, LocationFields.DoVal, LocationFields.DCopy })
                     {
-                        if (result_i.ContainsKey(LocationMapping.Map[field][mapDirection]))
+                        if (row.ContainsKey(LocationMapping.Map[field][mapDirection]))
                         {
                             // Stored flags come back as numbers, so any value other than "0"
                             // becomes true. Both "1" and "-1" therefore map to true.
-                            result_i[LocationMapping.Map[field][mapDirection]] = result_i[LocationMapping.Map[field][mapDirection]]?.ToString() is string flagValue ? flagValue != "0" : (bool?)null;
+                            row[LocationMapping.Map[field][mapDirection]] = row[LocationMapping.Map[field][mapDirection]]?.ToString() is string flagValue ? flagValue != "0" : (bool?)null;
                         }
                     }
                     //Timezone conversion
-                    if (result_i[LocationMapping.Map[LocationFields.Moddate][mapDirection]] is DateTime modifiedValue)
+                    if (row[LocationMapping.Map[LocationFields.Moddate][mapDirection]] is DateTime modifiedValue)
                     {
                         // Stored modification times are shifted back by the connection's time-zone
                         // offset and marked UTC. For example, with TimeZoneInMinutes = 120, a
                         // stored 14:00 is returned as 12:00 UTC. Values that are not DateTime,
                         // including nulls, are left unchanged.
-                        result_i[LocationMapping.Map[LocationFields.Moddate][mapDirection]] = DateTime.SpecifyKind(modifiedValue.AddMinutes(-1 * _applicationContext.ConnectionInfo.TimeZoneInMinutes), DateTimeKind.Utc);
+                        row[LocationMapping.Map[LocationFields.Moddate][mapDirection]] = DateTime.SpecifyKind(modifiedValue.AddMinutes(-1 * _applicationContext.ConnectionInfo.TimeZoneInMinutes), DateTimeKind.Utc);
                     }
                 }
                 return result;
