@@ -673,9 +673,9 @@ WHERE
         /// <returns></returns>
         public async Task<IEnumerable<PickListBatchModel>> GetLogBatchPickLists(string plName, string plItem)
         {
-            var unic = new List<PickListBatchModel>();
+            var emptyResult = new List<PickListBatchModel>();
             if (string.IsNullOrEmpty(plName))
-                return unic;
+                return emptyResult;
 
             string sql = sqlLogBatchPickLists;
             if (!string.IsNullOrEmpty(plItem))
