@@ -7,35 +7,35 @@ namespace Priletor.Online.Common.FieldMaps
     /// </summary>
     public class FieldMapRecord
     {
-        public FieldMapRecord(string lwResult, string result,  string lwApponitment, string appointment, string lwSample = null)
+        public FieldMapRecord(string webName, string mobileName,  string queryAlias, string columnName, string relativeCol = null)
         {
             // The four required names must be non-empty so every table lookup on them returns a
             // usable name; RelativeCol alone may be null.
-            if (string.IsNullOrEmpty(lwResult))
+            if (string.IsNullOrEmpty(webName))
             {
-                throw new ArgumentException("lwResult");
+                throw new ArgumentException("webName");
             }
 
-            if (string.IsNullOrEmpty(result))
+            if (string.IsNullOrEmpty(mobileName))
             {
-                throw new ArgumentException("result");
+                throw new ArgumentException("mobileName");
             }
 
-            if (string.IsNullOrEmpty(lwApponitment))
+            if (string.IsNullOrEmpty(queryAlias))
             {
-                throw new ArgumentException("lwApponitment");
+                throw new ArgumentException("queryAlias");
             }
 
-            if (string.IsNullOrEmpty(appointment))
+            if (string.IsNullOrEmpty(columnName))
             {
-                throw new ArgumentException("appointment");
+                throw new ArgumentException("columnName");
             }
 
-            WebName = lwResult;
-            MobileName = result;
-            QueryAlias = lwApponitment;
-            ColumnName = appointment;
-            RelativeCol = lwSample;
+            WebName = webName;
+            MobileName = mobileName;
+            QueryAlias = queryAlias;
+            ColumnName = columnName;
+            RelativeCol = relativeCol;
         }
 
         /// <summary>

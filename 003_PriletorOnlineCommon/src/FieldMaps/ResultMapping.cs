@@ -13,10 +13,10 @@ namespace Priletor.Online.Common.FieldMaps
         /// <summary>
         /// A duplicate key in this initializer throws while the class is first initialised, which
         /// makes every member of ResultMapping unusable, so add each field once. Ntresult and
-        /// Result both use "result" as lwResult, so searching this table by lwResult to find the
+        /// Result both use "result" as webName, so searching this table by webName to find the
         /// field cannot tell those two apart. Hsec maps to "hSec", the only column name here in
         /// mixed case, so keep its casing when copying it. ReplNum breaks the "result_" naming
-        /// pattern for lwApponitment and uses "hasReplicates" instead. Unlike SampleMapping.Map,
+        /// pattern for queryAlias and uses "hasReplicates" instead. Unlike SampleMapping.Map,
         /// this field is not readonly, so any caller can replace the whole table, and both the
         /// field and the dictionary can be changed at run time by shared code.
         /// </summary>
@@ -25,250 +25,250 @@ namespace Priletor.Online.Common.FieldMaps
             {
                 ResultField.Acode, 
                 new FieldMapRecord(
-                    lwResult: "result_acode", 
-                    result: "ACODE", 
-                    lwApponitment: "result_acode",  
-                    appointment: "ACODE")
+                    webName: "result_acode", 
+                    mobileName: "ACODE", 
+                    queryAlias: "result_acode",  
+                    columnName: "ACODE")
             },
             {
                 ResultField.Analyst,
                 new FieldMapRecord(
-                    lwResult: "analystInitials",
-                    result: "ANALYST",
-                    lwApponitment: "result_analyst",
-                    appointment: "ANALYST")
+                    webName: "analystInitials",
+                    mobileName: "ANALYST",
+                    queryAlias: "result_analyst",
+                    columnName: "ANALYST")
             },
             {
                 ResultField.Analyte,
                 new FieldMapRecord(
-                    lwResult: "componentName",
-                    result: "ANALYTE",
-                    lwApponitment: "result_analyte",
-                    appointment: "ANALYTE")
+                    webName: "componentName",
+                    mobileName: "ANALYTE",
+                    queryAlias: "result_analyte",
+                    columnName: "ANALYTE")
             },
             {
                 ResultField.Checksumversion,
                 new FieldMapRecord(
-                    lwResult: "result_checksumversion",
-                    result: "CHECKSUMVERSION",
-                    lwApponitment: "result_checksumversion",
-                    appointment: "CHECKSUMVERSION")
+                    webName: "result_checksumversion",
+                    mobileName: "CHECKSUMVERSION",
+                    queryAlias: "result_checksumversion",
+                    columnName: "CHECKSUMVERSION")
             },
             {
                 ResultField.DilutionFactor,
                 new FieldMapRecord(
-                    lwResult: "dilutionFactor",
-                    result: "DILFACTOR",
-                    lwApponitment: "result_dilfactor",
-                    appointment: "DILFACTOR")
+                    webName: "dilutionFactor",
+                    mobileName: "DILFACTOR",
+                    queryAlias: "result_dilfactor",
+                    columnName: "DILFACTOR")
             },
             {
                 ResultField.EndDate,
                 new FieldMapRecord(
-                    lwResult: "endDate",
-                    result: "ENDDATE",
-                    lwApponitment: "result_enddate",
-                    appointment: "ENDDATE")
+                    webName: "endDate",
+                    mobileName: "ENDDATE",
+                    queryAlias: "result_enddate",
+                    columnName: "ENDDATE")
             },
             {
                 ResultField.Hsec,
                 new FieldMapRecord(
-                    lwResult: "result_hsec",
-                    result: "hSec",
-                    lwApponitment: "result_hsec",
-                    appointment: "hSec")
+                    webName: "result_hsec",
+                    mobileName: "hSec",
+                    queryAlias: "result_hsec",
+                    columnName: "hSec")
             },
             {
                 ResultField.Mdl,
                 new FieldMapRecord(
-                    lwResult: "mdl",
-                    result: "MDL",
-                    lwApponitment: "result_mdl",
-                    appointment: "MDL")
+                    webName: "mdl",
+                    mobileName: "MDL",
+                    queryAlias: "result_mdl",
+                    columnName: "MDL")
             },
             {
                 ResultField.Method,
                 new FieldMapRecord(
-                    lwResult: "method",
-                    result: "AREF",
-                    lwApponitment: "result_aref",
-                    appointment: "AREF")
+                    webName: "method",
+                    mobileName: "AREF",
+                    queryAlias: "result_aref",
+                    columnName: "AREF")
             },
             {
                 ResultField.Ntresult,
                 new FieldMapRecord(
-                    lwResult: "result",
-                    result: "NTRESULT",
-                    lwApponitment: "ntrlts_ntresult",
-                    appointment: "NTRESULT")
+                    webName: "result",
+                    mobileName: "NTRESULT",
+                    queryAlias: "ntrlts_ntresult",
+                    columnName: "NTRESULT")
             },
             {
                 ResultField.Pql,
                 new FieldMapRecord(
-                    lwResult: "pql",
-                    result: "PQL",
-                    lwApponitment: "result_pql",
-                    appointment: "PQL")
+                    webName: "pql",
+                    mobileName: "PQL",
+                    queryAlias: "result_pql",
+                    columnName: "PQL")
             },
             {
                 ResultField.Qualifier,
                 new FieldMapRecord(
-                    lwResult: "qualifier",
-                    result: "QUALIFY",
-                    lwApponitment: "result_qualify",
-                    appointment: "QUALIFY")
+                    webName: "qualifier",
+                    mobileName: "QUALIFY",
+                    queryAlias: "result_qualify",
+                    columnName: "QUALIFY")
             },
             {
                 ResultField.RawMdl,
                 new FieldMapRecord(
-                    lwResult: "rawMdl",
-                    result: "RAWMDL",
-                    lwApponitment: "result_rawmdl",
-                    appointment: "RAWMDL")
+                    webName: "rawMdl",
+                    mobileName: "RAWMDL",
+                    queryAlias: "result_rawmdl",
+                    columnName: "RAWMDL")
             },
             {
                 ResultField.RawPql,
                 new FieldMapRecord(
-                    lwResult: "rawPql",
-                    result: "RAWPQL",
-                    lwApponitment: "result_rawpql",
-                    appointment: "RAWPQL")
+                    webName: "rawPql",
+                    mobileName: "RAWPQL",
+                    queryAlias: "result_rawpql",
+                    columnName: "RAWPQL")
             },
             {
                 ResultField.RawResult,
                 new FieldMapRecord(
-                    lwResult: "rawResult",
-                    result: "RAWRESULT",
-                    lwApponitment: "result_rawresult",
-                    appointment: "RAWRESULT")
+                    webName: "rawResult",
+                    mobileName: "RAWRESULT",
+                    queryAlias: "result_rawresult",
+                    columnName: "RAWRESULT")
             },
             {
                 ResultField.ReplNum,
                 new FieldMapRecord(
-                    lwResult: "replNum",
-                    result: "REPLNUM",
-                    lwApponitment: "hasReplicates",
-                    appointment: "REPLNUM")
+                    webName: "replNum",
+                    mobileName: "REPLNUM",
+                    queryAlias: "hasReplicates",
+                    columnName: "REPLNUM")
             },
             {
                 ResultField.Result,
                 new FieldMapRecord(
-                    lwResult: "result",
-                    result: "RESULT",
-                    lwApponitment: "result_result",
-                    appointment: "RESULT")
+                    webName: "result",
+                    mobileName: "RESULT",
+                    queryAlias: "result_result",
+                    columnName: "RESULT")
             },
             {
                 ResultField.Resultchecksum,
                 new FieldMapRecord(
-                    lwResult: "result_resultchecksum",
-                    result: "RESULTCHECKSUM",
-                    lwApponitment: "result_resultchecksum",
-                    appointment: "RESULTCHECKSUM")
+                    webName: "result_resultchecksum",
+                    mobileName: "RESULTCHECKSUM",
+                    queryAlias: "result_resultchecksum",
+                    columnName: "RESULTCHECKSUM")
             },
             {
                 ResultField.ResultModDate,
                 new FieldMapRecord(
-                    lwResult: "resultModDate",
-                    result: "RMODDATE",
-                    lwApponitment: "result_rmoddate",
-                    appointment: "RMODDATE")
+                    webName: "resultModDate",
+                    mobileName: "RMODDATE",
+                    queryAlias: "result_rmoddate",
+                    columnName: "RMODDATE")
             },
             {
                 ResultField.ResultModUser,
                 new FieldMapRecord(
-                    lwResult: "resultModUser",
-                    result: "RMODUSER",
-                    lwApponitment: "result_rmoduser",
-                    appointment: "RMODUSER")
+                    webName: "resultModUser",
+                    mobileName: "RMODUSER",
+                    queryAlias: "result_rmoduser",
+                    columnName: "RMODUSER")
             },
             {
                 ResultField.ResultPart,
                 new FieldMapRecord(
-                    lwResult: "resultPart",
-                    result: "RESULTPART",
-                    lwApponitment: "result_resultpart",
-                    appointment: "RESULTPART")
+                    webName: "resultPart",
+                    mobileName: "RESULTPART",
+                    queryAlias: "result_resultpart",
+                    columnName: "RESULTPART")
             },
             {
                 ResultField.ResultSource,
                 new FieldMapRecord(
-                    lwResult: "resultSource",
-                    result: "RLTSOURCE",
-                    lwApponitment: "result_rltsource",
-                    appointment: "RLTSOURCE")
+                    webName: "resultSource",
+                    mobileName: "RLTSOURCE",
+                    queryAlias: "result_rltsource",
+                    columnName: "RLTSOURCE")
             },
             {
                 ResultField.RltNum,
                 new FieldMapRecord(
-                    lwResult: "rltNum",
-                    result: "RLTNUM",
-                    lwApponitment: "result_rltnum",
-                    appointment: "RLTNUM")
+                    webName: "rltNum",
+                    mobileName: "RLTNUM",
+                    queryAlias: "result_rltnum",
+                    columnName: "RLTNUM")
             },
             {
                 ResultField.Sampno,
                 new FieldMapRecord(
-                    lwResult: "result_sampno",
-                    result: "SAMPNO",
-                    lwApponitment: "result_sampno",
-                    appointment: "SAMPNO")
+                    webName: "result_sampno",
+                    mobileName: "SAMPNO",
+                    queryAlias: "result_sampno",
+                    columnName: "SAMPNO")
             },
             {
                 ResultField.SecondaryResult,
                 new FieldMapRecord(
-                    lwResult: "secondaryResult",
-                    result: "RESULT2",
-                    lwApponitment: "result_result2",
-                    appointment: "RESULT2")
+                    webName: "secondaryResult",
+                    mobileName: "RESULT2",
+                    queryAlias: "result_result2",
+                    columnName: "RESULT2")
             },
             {
                 ResultField.StartDate,
                 new FieldMapRecord(
-                    lwResult: "startDate",
-                    result: "STARTDATE",
-                    lwApponitment: "result_startdate",
-                    appointment: "STARTDATE")
+                    webName: "startDate",
+                    mobileName: "STARTDATE",
+                    queryAlias: "result_startdate",
+                    columnName: "STARTDATE")
             },
             {
                 ResultField.Unit,
                 new FieldMapRecord(
-                    lwResult: "unit",
-                    result: "RLTUNIT",
-                    lwApponitment: "result_rltunit",
-                    appointment: "RLTUNIT")
+                    webName: "unit",
+                    mobileName: "RLTUNIT",
+                    queryAlias: "result_rltunit",
+                    columnName: "RLTUNIT")
             },
             {
                 ResultField.ViolationDate,
                 new FieldMapRecord(
-                    lwResult: "violationDate",
-                    result: "VIOLDATE",
-                    lwApponitment: "result_violdate",
-                    appointment: "VIOLDATE")
+                    webName: "violationDate",
+                    mobileName: "VIOLDATE",
+                    queryAlias: "result_violdate",
+                    columnName: "VIOLDATE")
             },
             {
                 ResultField.ViolationType,
                 new FieldMapRecord(
-                    lwResult: "violationType",
-                    result: "VIOLTYPE",
-                    lwApponitment: "result_violtype",
-                    appointment: "VIOLTYPE")
+                    webName: "violationType",
+                    mobileName: "VIOLTYPE",
+                    queryAlias: "result_violtype",
+                    columnName: "VIOLTYPE")
             },
             {
                 ResultField.ViolationUser,
                 new FieldMapRecord(
-                    lwResult: "violationUser",
-                    result: "VIOLUSER",
-                    lwApponitment: "result_violuser",
-                    appointment: "VIOLUSER")
+                    webName: "violationUser",
+                    mobileName: "VIOLUSER",
+                    queryAlias: "result_violuser",
+                    columnName: "VIOLUSER")
             },
             {
                 ResultField.ViolationValue,
                 new FieldMapRecord(
-                    lwResult: "violationValue",
-                    result: "VIOLVALUE",
-                    lwApponitment: "result_violvalue",
-                    appointment: "VIOLVALUE")
+                    webName: "violationValue",
+                    mobileName: "VIOLVALUE",
+                    queryAlias: "result_violvalue",
+                    columnName: "VIOLVALUE")
             }
         };
 

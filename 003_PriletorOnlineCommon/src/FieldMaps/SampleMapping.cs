@@ -17,11 +17,11 @@ namespace Priletor.Online.Common.FieldMaps
         /// <summary>
         /// The field is readonly, so the reference cannot be replaced, but entries can still be
         /// added or changed through the dictionary. A repeated SampleField key throws during type
-        /// initialisation, which makes the whole class unusable. Only some entries pass lwSample,
+        /// initialisation, which makes the whole class unusable. Only some entries pass relativeCol,
         /// which leaves that name unset for the rest; code that reads it has to allow for a missing
-        /// value. Locdescr passes "DESCR" as lwSample, unlike its "LOCDESCR" column, so the names
+        /// value. Locdescr passes "DESCR" as relativeCol, unlike its "LOCDESCR" column, so the names
         /// in one record are not always the same word. Collected and Submitted use different
-        /// lwResult and lwApponitment names ("collectedDate" against "collected", "submittedDate"
+        /// webName and queryAlias names ("collectedDate" against "collected", "submittedDate"
         /// against "submitted"). Hsec again uses the mixed-case "hSec". NumberOfLabels and Report
         /// also appear in TempTableMap, and Report uses "sample_report" here but "report" there, so
         /// pick the table that matches the source of the data.
@@ -31,658 +31,658 @@ namespace Priletor.Online.Common.FieldMaps
             {
                 SampleField.Address, 
                 new FieldMapRecord(
-                    lwResult: "sample_address", 
-                    result: "ADDRESS", 
-                    lwApponitment: "sample_address", 
-                    appointment: "ADDRESS", 
-                    lwSample: "ADDRESS")
+                    webName: "sample_address", 
+                    mobileName: "ADDRESS", 
+                    queryAlias: "sample_address", 
+                    columnName: "ADDRESS", 
+                    relativeCol: "ADDRESS")
             },
             {
                 SampleField.Addressreal, 
                 new FieldMapRecord(
-                    lwResult: "sample_addressreal", 
-                    result: "ADDRESSREAL", 
-                    lwApponitment: "sample_addressreal", 
-                    appointment: "ADDRESSREAL")
+                    webName: "sample_addressreal", 
+                    mobileName: "ADDRESSREAL", 
+                    queryAlias: "sample_addressreal", 
+                    columnName: "ADDRESSREAL")
             },
             {
                 SampleField.Billrate, 
                 new FieldMapRecord(
-                    lwResult: "billRate", 
-                    result: "BILLRATE", 
-                    lwApponitment: "billRate", 
-                    appointment: "BILLRATE", 
-                    lwSample: "BILLRATE")
+                    webName: "billRate", 
+                    mobileName: "BILLRATE", 
+                    queryAlias: "billRate", 
+                    columnName: "BILLRATE", 
+                    relativeCol: "BILLRATE")
             },
             {
                 SampleField.ColDueDate, 
                 new FieldMapRecord(
-                    lwResult: "sample_colduedate", 
-                    result: "COLDUEDATE", 
-                    lwApponitment: "sample_colduedate", 
-                    appointment: "COLDUEDATE")
+                    webName: "sample_colduedate", 
+                    mobileName: "COLDUEDATE", 
+                    queryAlias: "sample_colduedate", 
+                    columnName: "COLDUEDATE")
             },
             {
                 SampleField.Collected, 
                 new FieldMapRecord(
-                    lwResult: "collectedDate", 
-                    result: "COLDATE", 
-                    lwApponitment: "collected", 
-                    appointment: "COLDATE")
+                    webName: "collectedDate", 
+                    mobileName: "COLDATE", 
+                    queryAlias: "collected", 
+                    columnName: "COLDATE")
             },
             {
                 SampleField.Comment, 
                 new FieldMapRecord(
-                    lwResult: "comment", 
-                    result: "COMMENTTEXT", 
-                    lwApponitment: "comment", 
-                    appointment: "COMMENTTEXT")
+                    webName: "comment", 
+                    mobileName: "COMMENTTEXT", 
+                    queryAlias: "comment", 
+                    columnName: "COMMENTTEXT")
             },
             {
                 SampleField.Comtmask, 
                 new FieldMapRecord(
-                    lwResult: "sample_comtmask", 
-                    result: "COMTMASK", 
-                    lwApponitment: "sample_comtmask", 
-                    appointment: "COMTMASK")
+                    webName: "sample_comtmask", 
+                    mobileName: "COMTMASK", 
+                    queryAlias: "sample_comtmask", 
+                    columnName: "COMTMASK")
             },
             {
                 SampleField.CurrentState, 
                 new FieldMapRecord(
-                    lwResult: "currentState", 
-                    result: "CURRENT_STATE", 
-                    lwApponitment: "currentState", 
-                    appointment: "CURRENT_STATE")
+                    webName: "currentState", 
+                    mobileName: "CURRENT_STATE", 
+                    queryAlias: "currentState", 
+                    columnName: "CURRENT_STATE")
             },
             {
                 SampleField.DCopy, 
                 new FieldMapRecord(
-                    lwResult: "dCopy", 
-                    result: "DCOPY", 
-                    lwApponitment: "dCopy", 
-                    appointment: "DCOPY", 
-                    lwSample: "DCOPY")
+                    webName: "dCopy", 
+                    mobileName: "DCOPY", 
+                    queryAlias: "dCopy", 
+                    columnName: "DCOPY", 
+                    relativeCol: "DCOPY")
             },
             {
                 SampleField.DoInv, 
                 new FieldMapRecord(
-                    lwResult: "doInv", 
-                    result: "DOINV", 
-                    lwApponitment: "doInv", 
-                    appointment: "DOINV", 
-                    lwSample: "DOINV")
+                    webName: "doInv", 
+                    mobileName: "DOINV", 
+                    queryAlias: "doInv", 
+                    columnName: "DOINV", 
+                    relativeCol: "DOINV")
             },
             {
                 SampleField.Dospec, 
                 new FieldMapRecord(
-                    lwResult: "doSpec", 
-                    result: "DOSPEC", 
-                    lwApponitment: "doSpec", 
-                    appointment: "DOSPEC", 
-                    lwSample: "DOSPEC")
+                    webName: "doSpec", 
+                    mobileName: "DOSPEC", 
+                    queryAlias: "doSpec", 
+                    columnName: "DOSPEC", 
+                    relativeCol: "DOSPEC")
             },
             {
                 SampleField.DoVal, 
                 new FieldMapRecord(
-                    lwResult: "doVal", 
-                    result: "DOVAL", 
-                    lwApponitment: "doval", 
-                    appointment: "DOVAL", 
-                    lwSample: "DOVAL")
+                    webName: "doVal", 
+                    mobileName: "DOVAL", 
+                    queryAlias: "doval", 
+                    columnName: "DOVAL", 
+                    relativeCol: "DOVAL")
             },
             {
                 SampleField.DueDate, 
                 new FieldMapRecord(
-                    lwResult: "dueDate", 
-                    result: "DUEDATE", 
-                    lwApponitment: "duedate", 
-                    appointment: "DUEDATE")
+                    webName: "dueDate", 
+                    mobileName: "DUEDATE", 
+                    queryAlias: "duedate", 
+                    columnName: "DUEDATE")
             },
             {
                 SampleField.Expdate, 
                 new FieldMapRecord(
-                    lwResult: "expdate", 
-                    result: "EXPDATE", 
-                    lwApponitment: "expdate", 
-                    appointment: "EXPDATE")
+                    webName: "expdate", 
+                    mobileName: "EXPDATE", 
+                    queryAlias: "expdate", 
+                    columnName: "EXPDATE")
             },
             {
                 SampleField.Hsec, 
                 new FieldMapRecord(
-                    lwResult: "sample_hsec", 
-                    result: "hSec", 
-                    lwApponitment: "sample_hsec", 
-                    appointment: "hSec")
+                    webName: "sample_hsec", 
+                    mobileName: "hSec", 
+                    queryAlias: "sample_hsec", 
+                    columnName: "hSec")
             },
             {
                 SampleField.Invadd1, 
                 new FieldMapRecord(
-                    lwResult: "sample_invadd1", 
-                    result: "INVADD1", 
-                    lwApponitment: "sample_invadd1", 
-                    appointment: "INVADD1", 
-                    lwSample: "INVADD1")
+                    webName: "sample_invadd1", 
+                    mobileName: "INVADD1", 
+                    queryAlias: "sample_invadd1", 
+                    columnName: "INVADD1", 
+                    relativeCol: "INVADD1")
             },
             {
                 SampleField.Invadd2, 
                 new FieldMapRecord(
-                    lwResult: "sample_invadd2", 
-                    result: "INVADD2", 
-                    lwApponitment: "sample_invadd2", 
-                    appointment: "INVADD2", 
-                    lwSample: "INVADD2")
+                    webName: "sample_invadd2", 
+                    mobileName: "INVADD2", 
+                    queryAlias: "sample_invadd2", 
+                    columnName: "INVADD2", 
+                    relativeCol: "INVADD2")
             },
             {
                 SampleField.Invadd3, 
                 new FieldMapRecord(
-                    lwResult: "sample_invadd3", 
-                    result: "INVADD3", 
-                    lwApponitment: "sample_invadd3", 
-                    appointment: "INVADD3", 
-                    lwSample: "INVADD3")
+                    webName: "sample_invadd3", 
+                    mobileName: "INVADD3", 
+                    queryAlias: "sample_invadd3", 
+                    columnName: "INVADD3", 
+                    relativeCol: "INVADD3")
             },
             {
                 SampleField.Invadd4, 
                 new FieldMapRecord(
-                    lwResult: "sample_invadd4", 
-                    result: "INVADD4", 
-                    lwApponitment: "sample_invadd4", 
-                    appointment: "INVADD4", 
-                    lwSample: "INVADD4")
+                    webName: "sample_invadd4", 
+                    mobileName: "INVADD4", 
+                    queryAlias: "sample_invadd4", 
+                    columnName: "INVADD4", 
+                    relativeCol: "INVADD4")
             },
             {
                 SampleField.Invadd5, 
                 new FieldMapRecord(
-                    lwResult: "sample_invadd5", 
-                    result: "INVADD5", 
-                    lwApponitment: "sample_invadd5", 
-                    appointment: "INVADD5", 
-                    lwSample: "INVADD5")
+                    webName: "sample_invadd5", 
+                    mobileName: "INVADD5", 
+                    queryAlias: "sample_invadd5", 
+                    columnName: "INVADD5", 
+                    relativeCol: "INVADD5")
             },
             {
                 SampleField.Invdate, 
                 new FieldMapRecord(
-                    lwResult: "sample_invdate", 
-                    result: "INVDATE", 
-                    lwApponitment: "sample_invdate", 
-                    appointment: "INVDATE")
+                    webName: "sample_invdate", 
+                    mobileName: "INVDATE", 
+                    queryAlias: "sample_invdate", 
+                    columnName: "INVDATE")
             },
             {
                 SampleField.Invname, 
                 new FieldMapRecord(
-                    lwResult: "sample_invname", 
-                    result: "INVNAME", 
-                    lwApponitment: "sample_invname", 
-                    appointment: "INVNAME", 
-                    lwSample: "INVNAME")
+                    webName: "sample_invname", 
+                    mobileName: "INVNAME", 
+                    queryAlias: "sample_invname", 
+                    columnName: "INVNAME", 
+                    relativeCol: "INVNAME")
             },
             {
                 SampleField.Invno, 
                 new FieldMapRecord(
-                    lwResult: "invNo", 
-                    result: "INVNO", 
-                    lwApponitment: "invNo", 
-                    appointment: "INVNO")
+                    webName: "invNo", 
+                    mobileName: "INVNO", 
+                    queryAlias: "invNo", 
+                    columnName: "INVNO")
             },
             {
                 SampleField.IsReviewed, 
                 new FieldMapRecord(
-                    lwResult: "sample_isreviewed", 
-                    result: "ISREVIEWED", 
-                    lwApponitment: "sample_isreviewed", 
-                    appointment: "ISREVIEWED")
+                    webName: "sample_isreviewed", 
+                    mobileName: "ISREVIEWED", 
+                    queryAlias: "sample_isreviewed", 
+                    columnName: "ISREVIEWED")
             },
             {
                 SampleField.LatitudeExpected, 
                 new FieldMapRecord(
-                    lwResult: "latitudeExpected", 
-                    result: "LATITUDEEXPECTED", 
-                    lwApponitment: "sample_latitudeexpected", 
-                    appointment: "LATITUDEEXPECTED")
+                    webName: "latitudeExpected", 
+                    mobileName: "LATITUDEEXPECTED", 
+                    queryAlias: "sample_latitudeexpected", 
+                    columnName: "LATITUDEEXPECTED")
             },
             {
                 SampleField.LatitudeReal, 
                 new FieldMapRecord(
-                    lwResult: "latitudeReal", 
-                    result: "LATITUDEREAL", 
-                    lwApponitment: "sample_latitudereal", 
-                    appointment: "LATITUDEREAL")
+                    webName: "latitudeReal", 
+                    mobileName: "LATITUDEREAL", 
+                    queryAlias: "sample_latitudereal", 
+                    columnName: "LATITUDEREAL")
             },
             {
                 SampleField.Loccode, 
                 new FieldMapRecord(
-                    lwResult: "locationCode", 
-                    result: "LOCCODE", 
-                    lwApponitment: "locationCode", 
-                    appointment: "LOCCODE", 
-                    lwSample: "LOCCODE")
+                    webName: "locationCode", 
+                    mobileName: "LOCCODE", 
+                    queryAlias: "locationCode", 
+                    columnName: "LOCCODE", 
+                    relativeCol: "LOCCODE")
             },
             {
                 SampleField.Locdescr, 
                 new FieldMapRecord(
-                    lwResult: "sample_locdescr", 
-                    result: "LOCDESCR", 
-                    lwApponitment: "sample_locdescr", 
-                    appointment: "LOCDESCR", 
-                    lwSample: "DESCR")
+                    webName: "sample_locdescr", 
+                    mobileName: "LOCDESCR", 
+                    queryAlias: "sample_locdescr", 
+                    columnName: "LOCDESCR", 
+                    relativeCol: "DESCR")
             },
             {
                 SampleField.LogBatch, 
                 new FieldMapRecord(
-                    lwResult: "logBatch", 
-                    result: "LOGBATCH", 
-                    lwApponitment: "logBatch", 
-                    appointment: "LOGBATCH")
+                    webName: "logBatch", 
+                    mobileName: "LOGBATCH", 
+                    queryAlias: "logBatch", 
+                    columnName: "LOGBATCH")
             },
             {
                 SampleField.LoginUser,
                 new FieldMapRecord(
-                    lwResult: "loginUser", 
-                    result: "LOGUSER", 
-                    lwApponitment: "loginUser", 
-                    appointment: "LOGUSER")
+                    webName: "loginUser", 
+                    mobileName: "LOGUSER", 
+                    queryAlias: "loginUser", 
+                    columnName: "LOGUSER")
             },
             {
                 SampleField.LongitudeExpected, 
                 new FieldMapRecord(
-                    lwResult: "longitudeExpected", 
-                    result: "LONGITUDEEXPECTED", 
-                    lwApponitment: "sample_longitudeexpected", 
-                    appointment: "LONGITUDEEXPECTED")
+                    webName: "longitudeExpected", 
+                    mobileName: "LONGITUDEEXPECTED", 
+                    queryAlias: "sample_longitudeexpected", 
+                    columnName: "LONGITUDEEXPECTED")
             },
             {
                 SampleField.LongitudeReal, 
                 new FieldMapRecord(
-                    lwResult: "longitudeReal", 
-                    result: "LONGITUDEREAL", 
-                    lwApponitment: "sample_longitudereal", 
-                    appointment: "LONGITUDEREAL")
+                    webName: "longitudeReal", 
+                    mobileName: "LONGITUDEREAL", 
+                    queryAlias: "sample_longitudereal", 
+                    columnName: "LONGITUDEREAL")
             },
             {
                 SampleField.Moddate, 
                 new FieldMapRecord(
-                    lwResult: "modified", 
-                    result: "MODDATE", 
-                    lwApponitment: "modified", 
-                    appointment: "MODDATE")
+                    webName: "modified", 
+                    mobileName: "MODDATE", 
+                    queryAlias: "modified", 
+                    columnName: "MODDATE")
             },
             {
                 SampleField.Moduser, 
                 new FieldMapRecord(
-                    lwResult: "modifUser", 
-                    result: "MODUSER", 
-                    lwApponitment: "modifUser", 
-                    appointment: "MODUSER")
+                    webName: "modifUser", 
+                    mobileName: "MODUSER", 
+                    queryAlias: "modifUser", 
+                    columnName: "MODUSER")
             },
             {
                 SampleField.Owner, 
                 new FieldMapRecord(
-                    lwResult: "owner", 
-                    result: "OWNER", 
-                    lwApponitment: "owner", 
-                    appointment: "OWNER", 
-                    lwSample: "OWNER")
+                    webName: "owner", 
+                    mobileName: "OWNER", 
+                    queryAlias: "owner", 
+                    columnName: "OWNER", 
+                    relativeCol: "OWNER")
             },
             {
                 SampleField.PONumber, 
                 new FieldMapRecord(
-                    lwResult: "poNumber", 
-                    result: "PONUMBER", 
-                    lwApponitment: "poNumber", 
-                    appointment: "PONUMBER")
+                    webName: "poNumber", 
+                    mobileName: "PONUMBER", 
+                    queryAlias: "poNumber", 
+                    columnName: "PONUMBER")
             },
             {
                 SampleField.PriceList, 
                 new FieldMapRecord(
-                    lwResult: "sample_pricelist", 
-                    result: "PRICELIST", 
-                    lwApponitment: "sample_pricelist", 
-                    appointment: "PRICELIST", 
-                    lwSample: "PRICELIST")
+                    webName: "sample_pricelist", 
+                    mobileName: "PRICELIST", 
+                    queryAlias: "sample_pricelist", 
+                    columnName: "PRICELIST", 
+                    relativeCol: "PRICELIST")
             },
             {
                 SampleField.Project, 
                 new FieldMapRecord(
-                    lwResult: "project", 
-                    result: "PROJECT", 
-                    lwApponitment: "project", 
-                    appointment: "PROJECT", 
-                    lwSample: "PROJECT")
+                    webName: "project", 
+                    mobileName: "PROJECT", 
+                    queryAlias: "project", 
+                    columnName: "PROJECT", 
+                    relativeCol: "PROJECT")
             },
             {
                 SampleField.Rduedate, 
                 new FieldMapRecord(
-                    lwResult: "sample_rduedate", 
-                    result: "RDUEDATE", 
-                    lwApponitment: "sample_rduedate", 
-                    appointment: "RDUEDATE")
+                    webName: "sample_rduedate", 
+                    mobileName: "RDUEDATE", 
+                    queryAlias: "sample_rduedate", 
+                    columnName: "RDUEDATE")
             },
             {
                 SampleField.Repadd1, 
                 new FieldMapRecord(
-                    lwResult: "sample_repadd1", 
-                    result: "REPADD1", 
-                    lwApponitment: "sample_repadd1", 
-                    appointment: "REPADD1", 
-                    lwSample: "REPADD1")
+                    webName: "sample_repadd1", 
+                    mobileName: "REPADD1", 
+                    queryAlias: "sample_repadd1", 
+                    columnName: "REPADD1", 
+                    relativeCol: "REPADD1")
             },
             {
                 SampleField.Repadd2, 
                 new FieldMapRecord(
-                    lwResult: "sample_repadd2", 
-                    result: "REPADD2", 
-                    lwApponitment: "sample_repadd2", 
-                    appointment: "REPADD2", 
-                    lwSample: "REPADD2")
+                    webName: "sample_repadd2", 
+                    mobileName: "REPADD2", 
+                    queryAlias: "sample_repadd2", 
+                    columnName: "REPADD2", 
+                    relativeCol: "REPADD2")
             },
             {
                 SampleField.Repadd3, 
                 new FieldMapRecord(
-                    lwResult: "sample_repadd3", 
-                    result: "REPADD3", 
-                    lwApponitment: "sample_repadd3", 
-                    appointment: "REPADD3", 
-                    lwSample: "REPADD3")
+                    webName: "sample_repadd3", 
+                    mobileName: "REPADD3", 
+                    queryAlias: "sample_repadd3", 
+                    columnName: "REPADD3", 
+                    relativeCol: "REPADD3")
             },
             {
                 SampleField.Repadd4, 
                 new FieldMapRecord(
-                    lwResult: "sample_repadd4", 
-                    result: "REPADD4", 
-                    lwApponitment: "sample_repadd4", 
-                    appointment: "REPADD4", 
-                    lwSample: "REPADD4")
+                    webName: "sample_repadd4", 
+                    mobileName: "REPADD4", 
+                    queryAlias: "sample_repadd4", 
+                    columnName: "REPADD4", 
+                    relativeCol: "REPADD4")
             },
             {
                 SampleField.Repadd5, 
                 new FieldMapRecord(
-                    lwResult: "sample_repadd5", 
-                    result: "REPADD5", 
-                    lwApponitment: "sample_repadd5", 
-                    appointment: "REPADD5", 
-                    lwSample: "REPADD5")
+                    webName: "sample_repadd5", 
+                    mobileName: "REPADD5", 
+                    queryAlias: "sample_repadd5", 
+                    columnName: "REPADD5", 
+                    relativeCol: "REPADD5")
             },
             {
                 SampleField.Repcopies, 
                 new FieldMapRecord(
-                    lwResult: "repCopies", 
-                    result: "REPCOPIES", 
-                    lwApponitment: "repCopies", 
-                    appointment: "REPCOPIES", 
-                    lwSample: "REPCOPIES")
+                    webName: "repCopies", 
+                    mobileName: "REPCOPIES", 
+                    queryAlias: "repCopies", 
+                    columnName: "REPCOPIES", 
+                    relativeCol: "REPCOPIES")
             },
             {
                 SampleField.Repdate, 
                 new FieldMapRecord(
-                    lwResult: "sample_repdate", 
-                    result: "REPDATE", 
-                    lwApponitment: "sample_repdate", 
-                    appointment: "REPDATE")
+                    webName: "sample_repdate", 
+                    mobileName: "REPDATE", 
+                    queryAlias: "sample_repdate", 
+                    columnName: "REPDATE")
             },
             {
                 SampleField.Repname, 
                 new FieldMapRecord(
-                    lwResult: "sample_repname", 
-                    result: "REPNAME", 
-                    lwApponitment: "sample_repname", 
-                    appointment: "REPNAME", 
-                    lwSample: "REPNAME")
+                    webName: "sample_repname", 
+                    mobileName: "REPNAME", 
+                    queryAlias: "sample_repname", 
+                    columnName: "REPNAME", 
+                    relativeCol: "REPNAME")
             },
             {
                 SampleField.Report, 
                 new FieldMapRecord(
-                    lwResult: "sample_report", 
-                    result: "REPORT", 
-                    lwApponitment: "sample_report", 
-                    appointment: "REPORT")
+                    webName: "sample_report", 
+                    mobileName: "REPORT", 
+                    queryAlias: "sample_report", 
+                    columnName: "REPORT")
             },
             {
                 SampleField.SampleCollector, 
                 new FieldMapRecord(
-                    lwResult: "sampleCollector", 
-                    result: "SAMPCOL", 
-                    lwApponitment: "sampleCollector", 
-                    appointment: "SAMPCOL")
+                    webName: "sampleCollector", 
+                    mobileName: "SAMPCOL", 
+                    queryAlias: "sampleCollector", 
+                    columnName: "SAMPCOL")
             },
             {
                 SampleField.Sampno,
                 new FieldMapRecord(
-                    lwResult: "sampleId",
-                    result: "SAMPNO",
-                    lwApponitment: "sampleId",
-                    appointment: "SAMPNO")
+                    webName: "sampleId",
+                    mobileName: "SAMPNO",
+                    queryAlias: "sampleId",
+                    columnName: "SAMPNO")
             },
             {
                 SampleField.Signdate,
                 new FieldMapRecord(
-                    lwResult: "sample_signdate",
-                    result: "SIGNDATE",
-                    lwApponitment: "sample_signdate",
-                    appointment: "SIGNDATE")
+                    webName: "sample_signdate",
+                    mobileName: "SIGNDATE",
+                    queryAlias: "sample_signdate",
+                    columnName: "SIGNDATE")
             },
             {
                 SampleField.Signreason, 
                 new FieldMapRecord(
-                    lwResult: "sample_signreason", 
-                    result: "SIGNREASON", 
-                    lwApponitment: "sample_signreason", 
-                    appointment: "SIGNREASON")
+                    webName: "sample_signreason", 
+                    mobileName: "SIGNREASON", 
+                    queryAlias: "sample_signreason", 
+                    columnName: "SIGNREASON")
             },
             {
                 SampleField.Signuser, 
                 new FieldMapRecord(
-                    lwResult: "sample_signuser", 
-                    result: "SIGNUSER", 
-                    lwApponitment: "sample_signuser", 
-                    appointment: "SIGNUSER")
+                    webName: "sample_signuser", 
+                    mobileName: "SIGNUSER", 
+                    queryAlias: "sample_signuser", 
+                    columnName: "SIGNUSER")
             },
             {
                 SampleField.Sreadowner, 
                 new FieldMapRecord(
-                    lwResult: "sReadOwner", 
-                    result: "SREADOWNER", 
-                    lwApponitment: "sReadOwner", 
-                    appointment: "SREADOWNER")
+                    webName: "sReadOwner", 
+                    mobileName: "SREADOWNER", 
+                    queryAlias: "sReadOwner", 
+                    columnName: "SREADOWNER")
             },
             {
                 SampleField.Sstatus, 
                 new FieldMapRecord(
-                    lwResult: "status", 
-                    result: "SSTATUS", 
-                    lwApponitment: "status", 
-                    appointment: "SSTATUS")
+                    webName: "status", 
+                    mobileName: "SSTATUS", 
+                    queryAlias: "status", 
+                    columnName: "SSTATUS")
             },
             {
                 SampleField.Submitted, 
                 new FieldMapRecord(
-                    lwResult: "submittedDate", 
-                    result: "SUBDATE", 
-                    lwApponitment: "submitted", 
-                    appointment: "SUBDATE")
+                    webName: "submittedDate", 
+                    mobileName: "SUBDATE", 
+                    queryAlias: "submitted", 
+                    columnName: "SUBDATE")
             },
             {
                 SampleField.Valdate, 
                 new FieldMapRecord(
-                    lwResult: "valdate", 
-                    result: "VALDATE", 
-                    lwApponitment: "valdate", 
-                    appointment: "VALDATE")
+                    webName: "valdate", 
+                    mobileName: "VALDATE", 
+                    queryAlias: "valdate", 
+                    columnName: "VALDATE")
             },
             {
                 SampleField.Valuser, 
                 new FieldMapRecord(
-                    lwResult: "validUser", 
-                    result: "VALUSER", 
-                    lwApponitment: "validUser", 
-                    appointment: "VALUSER")
+                    webName: "validUser", 
+                    mobileName: "VALUSER", 
+                    queryAlias: "validUser", 
+                    columnName: "VALUSER")
             },
             {
                 SampleField.Anldonetime, 
                 new FieldMapRecord(
-                    lwResult: "anlDoneTime", 
-                    result: "ANLDONETIME", 
-                    lwApponitment: "anlDoneTime", 
-                    appointment: "ANLDONETIME")
+                    webName: "anlDoneTime", 
+                    mobileName: "ANLDONETIME", 
+                    queryAlias: "anlDoneTime", 
+                    columnName: "ANLDONETIME")
             },
             {
                 SampleField.Coloktime, 
                 new FieldMapRecord(
-                    lwResult: "colOkTime", 
-                    result: "COLOKTIME", 
-                    lwApponitment: "colOkTime", 
-                    appointment: "COLOKTIME")
+                    webName: "colOkTime", 
+                    mobileName: "COLOKTIME", 
+                    queryAlias: "colOkTime", 
+                    columnName: "COLOKTIME")
             },
             {
                 SampleField.Customer, 
                 new FieldMapRecord(
-                    lwResult: "sample_customer", 
-                    result: "CUSTOMER", 
-                    lwApponitment: "sample_customer", 
-                    appointment: "CUSTOMER")
+                    webName: "sample_customer", 
+                    mobileName: "CUSTOMER", 
+                    queryAlias: "sample_customer", 
+                    columnName: "CUSTOMER")
             },
             {
                 SampleField.Disabled, 
                 new FieldMapRecord(
-                    lwResult: "disabled", 
-                    result: "DISABLED", 
-                    lwApponitment: "disabled", 
-                    appointment: "DISABLED")
+                    webName: "disabled", 
+                    mobileName: "DISABLED", 
+                    queryAlias: "disabled", 
+                    columnName: "DISABLED")
             },
             {
                 SampleField.Labreleasetime, 
                 new FieldMapRecord(
-                    lwResult: "labReleaseTime", 
-                    result: "LABRELEASETIME", 
-                    lwApponitment: "labReleaseTime", 
-                    appointment: "LABRELEASETIME")
+                    webName: "labReleaseTime", 
+                    mobileName: "LABRELEASETIME", 
+                    queryAlias: "labReleaseTime", 
+                    columnName: "LABRELEASETIME")
             },
             {
                 SampleField.Numberoflabels, 
                 new FieldMapRecord(
-                    lwResult: "numberOfLabels", 
-                    result: "NUMBEROFLABELS", 
-                    lwApponitment: "numberOfLabels", 
-                    appointment: "NUMBEROFLABELS")
+                    webName: "numberOfLabels", 
+                    mobileName: "NUMBEROFLABELS", 
+                    queryAlias: "numberOfLabels", 
+                    columnName: "NUMBEROFLABELS")
             },
             {
                 SampleField.Oktocollect, 
                 new FieldMapRecord(
-                    lwResult: "okToCollect", 
-                    result: "OKTOCOLLECT", 
-                    lwApponitment: "okToCollect", 
-                    appointment: "OKTOCOLLECT")
+                    webName: "okToCollect", 
+                    mobileName: "OKTOCOLLECT", 
+                    queryAlias: "okToCollect", 
+                    columnName: "OKTOCOLLECT")
             },
             {
                 SampleField.Originaltime, 
                 new FieldMapRecord(
-                    lwResult: "sample_originaltime", 
-                    result: "ORIGINALTIME", 
-                    lwApponitment: "sample_originaltime", 
-                    appointment: "ORIGINALTIME")
+                    webName: "sample_originaltime", 
+                    mobileName: "ORIGINALTIME", 
+                    queryAlias: "sample_originaltime", 
+                    columnName: "ORIGINALTIME")
             },
             {
                 SampleField.Department, 
                 new FieldMapRecord(
-                    lwResult: "sampleDepartment", 
-                    result: "DEPARTMENT", 
-                    lwApponitment: "sampleDepartment", 
-                    appointment: "DEPARTMENT")
+                    webName: "sampleDepartment", 
+                    mobileName: "DEPARTMENT", 
+                    queryAlias: "sampleDepartment", 
+                    columnName: "DEPARTMENT")
             },
             {
                 SampleField.Parentid, 
                 new FieldMapRecord(
-                    lwResult: "sample_parentid", 
-                    result: "PARENTID", 
-                    lwApponitment: "sample_parentid", 
-                    appointment: "PARENTID")
+                    webName: "sample_parentid", 
+                    mobileName: "PARENTID", 
+                    queryAlias: "sample_parentid", 
+                    columnName: "PARENTID")
             },
             {
                 SampleField.Paused, 
                 new FieldMapRecord(
-                    lwResult: "paused", 
-                    result: "PAUSED", 
-                    lwApponitment: "paused", 
-                    appointment: "PAUSED")
+                    webName: "paused", 
+                    mobileName: "PAUSED", 
+                    queryAlias: "paused", 
+                    columnName: "PAUSED")
             },
             {
                 SampleField.SPriority, 
                 new FieldMapRecord(
-                    lwResult: "spriority", 
-                    result: "SPRIORITY", 
-                    lwApponitment: "spriority", 
-                    appointment: "SPRIORITY")
+                    webName: "spriority", 
+                    mobileName: "SPRIORITY", 
+                    queryAlias: "spriority", 
+                    columnName: "SPRIORITY")
             },
             {
                 SampleField.Productoktime, 
                 new FieldMapRecord(
-                    lwResult: "productOkTime", 
-                    result: "PRODUCTOKTIME", 
-                    lwApponitment: "productOkTime", 
-                    appointment: "PRODUCTOKTIME")
+                    webName: "productOkTime", 
+                    mobileName: "PRODUCTOKTIME", 
+                    queryAlias: "productOkTime", 
+                    columnName: "PRODUCTOKTIME")
             },
             {
                 SampleField.Reqtime, 
                 new FieldMapRecord(
-                    lwResult: "reqTime", 
-                    result: "REQTIME", 
-                    lwApponitment: "reqTime", 
-                    appointment: "REQTIME")
+                    webName: "reqTime", 
+                    mobileName: "REQTIME", 
+                    queryAlias: "reqTime", 
+                    columnName: "REQTIME")
             },
             {
                 SampleField.Shiptime, 
                 new FieldMapRecord(
-                    lwResult: "sample_shiptime", 
-                    result: "SHIPTIME", 
-                    lwApponitment: "sample_shiptime", 
-                    appointment: "SHIPTIME")
+                    webName: "sample_shiptime", 
+                    mobileName: "SHIPTIME", 
+                    queryAlias: "sample_shiptime", 
+                    columnName: "SHIPTIME")
             },
             {
                 SampleField.Sparetime, 
                 new FieldMapRecord(
-                    lwResult: "sample_sparetime", 
-                    result: "SPARETIME", 
-                    lwApponitment: "sample_sparetime", 
-                    appointment: "SPARETIME")
+                    webName: "sample_sparetime", 
+                    mobileName: "SPARETIME", 
+                    queryAlias: "sample_sparetime", 
+                    columnName: "SPARETIME")
             },
             {
                 SampleField.PsStatus, 
                 new FieldMapRecord(
-                    lwResult: "pstatus", 
-                    result: "PSSTATUS", 
-                    lwApponitment: "psstatus", 
-                    appointment: "PSSTATUS")
+                    webName: "pstatus", 
+                    mobileName: "PSSTATUS", 
+                    queryAlias: "psstatus", 
+                    columnName: "PSSTATUS")
             },
             {
                 SampleField.CompleteDate, 
                 new FieldMapRecord(
-                    lwResult: "sample_completedate", 
-                    result: "COMPLETEDATE", 
-                    lwApponitment: "sample_completedate", 
-                    appointment: "COMPLETEDATE")
+                    webName: "sample_completedate", 
+                    mobileName: "COMPLETEDATE", 
+                    queryAlias: "sample_completedate", 
+                    columnName: "COMPLETEDATE")
             },
             {
                 SampleField.CreateDate, 
                 new FieldMapRecord(
-                    lwResult: "sample_createdate", 
-                    result: "CREATEDATE", 
-                    lwApponitment: "sample_createdate", 
-                    appointment: "CREATEDATE")
+                    webName: "sample_createdate", 
+                    mobileName: "CREATEDATE", 
+                    queryAlias: "sample_createdate", 
+                    columnName: "CREATEDATE")
             },
             {
                 SampleField.InitialState, 
                 new FieldMapRecord(
-                    lwResult: "sample_initialstate", 
-                    result: "INITIALSTATE", 
-                    lwApponitment: "sample_initialstate", 
-                    appointment: "INITIALSTATE")
+                    webName: "sample_initialstate", 
+                    mobileName: "INITIALSTATE", 
+                    queryAlias: "sample_initialstate", 
+                    columnName: "INITIALSTATE")
             },
             {
                 SampleField.Siform, 
                 new FieldMapRecord(
-                    lwResult: "sample_siform", 
-                    result: "SIFORM", 
-                    lwApponitment: "sample_siform", 
-                    appointment: "SIFORM")
+                    webName: "sample_siform", 
+                    mobileName: "SIFORM", 
+                    queryAlias: "sample_siform", 
+                    columnName: "SIFORM")
             }
         };
 
@@ -698,8 +698,8 @@ namespace Priletor.Online.Common.FieldMaps
 
         /// <summary>
         /// Matches two sample fields to names in the sample login configuration. Comtmask maps to
-        /// "specFields", the same name TempTableMap uses for SpecFields as lwResult and
-        /// lwApponitment.
+        /// "specFields", the same name TempTableMap uses for SpecFields as webName and
+        /// queryAlias.
         /// </summary>
         public static Dictionary<SampleField, string> SampleLoginConfigurationMap = new Dictionary<SampleField, string>
         {
@@ -710,97 +710,97 @@ namespace Priletor.Online.Common.FieldMaps
         /// <summary>
         /// Columns of the temporary sample table, keyed by SampleTempTableField rather than
         /// SampleField, so these keys cannot be mixed with the ones in Map. Comments uses "comment"
-        /// as lwResult but "comments" as lwApponitment, so the two message names are not the same.
+        /// as webName but "comments" as queryAlias, so the two message names are not the same.
         /// </summary>
         public static Dictionary<SampleTempTableField, FieldMapRecord> TempTableMap = new Dictionary<SampleTempTableField, FieldMapRecord>
         {
             {
                 SampleTempTableField.SubTime,
                 new FieldMapRecord(
-                    lwResult: "submittedTime",
-                    result: "SUBTIME",
-                    lwApponitment: "submittedTime",
-                    appointment: "SUBTIME")
+                    webName: "submittedTime",
+                    mobileName: "SUBTIME",
+                    queryAlias: "submittedTime",
+                    columnName: "SUBTIME")
             },
             {
                 SampleTempTableField.Analyses,
                 new FieldMapRecord(
-                    lwResult: "analyses",
-                    result: "ANALYSES",
-                    lwApponitment: "analyses",
-                    appointment: "ANALYSES")
+                    webName: "analyses",
+                    mobileName: "ANALYSES",
+                    queryAlias: "analyses",
+                    columnName: "ANALYSES")
             },
             {
                 SampleTempTableField.Attachment,
                 new FieldMapRecord(
-                    lwResult: "attachments",
-                    result: "ATTACHMENT",
-                    lwApponitment: "attachments",
-                    appointment: "ATTACHMENT")
+                    webName: "attachments",
+                    mobileName: "ATTACHMENT",
+                    queryAlias: "attachments",
+                    columnName: "ATTACHMENT")
             },
             {
                 SampleTempTableField.ColTime,
                 new FieldMapRecord(
-                    lwResult: "collectedTime",
-                    result: "COLTIME",
-                    lwApponitment: "collectedTime",
-                    appointment: "COLTIME")
+                    webName: "collectedTime",
+                    mobileName: "COLTIME",
+                    queryAlias: "collectedTime",
+                    columnName: "COLTIME")
             },
             {
                 SampleTempTableField.Comments,
                 new FieldMapRecord(
-                    lwResult: "comment",
-                    result: "COMMENTS",
-                    lwApponitment: "comments",
-                    appointment: "COMMENTS")
+                    webName: "comment",
+                    mobileName: "COMMENTS",
+                    queryAlias: "comments",
+                    columnName: "COMMENTS")
             },
             {
                 SampleTempTableField.Coordinates,
                 new FieldMapRecord(
-                    lwResult: "coordinateInfo",
-                    result: "COORDINATES",
-                    lwApponitment: "coordinateInfo",
-                    appointment: "COORDINATES")
+                    webName: "coordinateInfo",
+                    mobileName: "COORDINATES",
+                    queryAlias: "coordinateInfo",
+                    columnName: "COORDINATES")
             },
             {
                 SampleTempTableField.MaillistRef,
                 new FieldMapRecord(
-                    lwResult: "reportRecipients",
-                    result: "MAILLIST_REF",
-                    lwApponitment: "reportRecipients",
-                    appointment: "MAILLIST_REF")
+                    webName: "reportRecipients",
+                    mobileName: "MAILLIST_REF",
+                    queryAlias: "reportRecipients",
+                    columnName: "MAILLIST_REF")
             },
             {
                 SampleTempTableField.NumberOfLabels,
                 new FieldMapRecord(
-                    lwResult: "numberOfLabels",
-                    result: "NUMBEROFLABELS",
-                    lwApponitment: "numberOfLabels",
-                    appointment: "NUMBEROFLABELS")
+                    webName: "numberOfLabels",
+                    mobileName: "NUMBEROFLABELS",
+                    queryAlias: "numberOfLabels",
+                    columnName: "NUMBEROFLABELS")
             },
             {
                 SampleTempTableField.Report,
                 new FieldMapRecord(
-                    lwResult: "report",
-                    result: "REPORT",
-                    lwApponitment: "report",
-                    appointment: "REPORT")
+                    webName: "report",
+                    mobileName: "REPORT",
+                    queryAlias: "report",
+                    columnName: "REPORT")
             },
             {
                 SampleTempTableField.SpecFields,
                 new FieldMapRecord(
-                    lwResult: "specFields",
-                    result: "SPECFIELDS",
-                    lwApponitment: "specFields",
-                    appointment: "SPECFIELDS") 
+                    webName: "specFields",
+                    mobileName: "SPECFIELDS",
+                    queryAlias: "specFields",
+                    columnName: "SPECFIELDS") 
             },
             {
                 SampleTempTableField.ReqDate,
                 new FieldMapRecord(
-                    lwResult: "reqDate",
-                    result: "REQDATE",
-                    lwApponitment: "reqDate",
-                    appointment: "REQDATE")
+                    webName: "reqDate",
+                    mobileName: "REQDATE",
+                    queryAlias: "reqDate",
+                    columnName: "REQDATE")
             }
         };
     }
