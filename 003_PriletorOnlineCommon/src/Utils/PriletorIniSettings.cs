@@ -44,7 +44,7 @@ namespace Priletor.Online.Common.Utils
 			var groupName = settingsListItem.OptionGroup;
 			var defaultValue = (int)settingsListItem.DefaultValue;
 			var maxValue = (int)settingsListItem.MaxValue;
-			var confFilePath = $"{lwExePath}\\Priletor.ini";
+			var confFilePath = $"{lwExePath}\\{PRILETOR_INI_FILE_NAME}";
 
 			var confFile = new FileInfo(confFilePath);
 			if (!confFile.Exists)
