@@ -46,25 +46,25 @@ namespace Priletor.Online.Common.Utils
 
 		private static string GetTitle<TEnum>(TEnum val) where TEnum : struct
 		{
-			var art = val.GetType().GetField(val.ToString())
+			var attribute = val.GetType().GetField(val.ToString())
 				.GetCustomAttributes(typeof(TitleAttribute), false).FirstOrDefault();
 
-			if (art == null)
+			if (attribute == null)
 				return val.ToString();
 
-			return ((TitleAttribute)art).Title;
+			return ((TitleAttribute)attribute).Title;
 		}
 
 		private static string GetTitle2<TEnum>(TEnum val) where TEnum : struct
 		{
-			var art = val.GetType().GetField(val.ToString())
+			var attribute = val.GetType().GetField(val.ToString())
 						.GetCustomAttributes(typeof(TitleAttribute), false)
 						.FirstOrDefault();
 
-			if (art == null)
+			if (attribute == null)
 				return val.ToString();
 
-			return ((TitleAttribute)art).Title2;
+			return ((TitleAttribute)attribute).Title2;
 		}
 	}
 }
