@@ -48,9 +48,9 @@ namespace Priletor.Online.Common.FieldMaps
             _directMapping = map.ToDictionary(x => x.Key, x => x.Value[to]);
             // Overrides in dic replace the source name for the reverse lookup only; keys in dic
             // absent from map are ignored.
-            var z = map.GroupJoin(dic, m => m.Key, d => d.Key,
+            var keyNames = map.GroupJoin(dic, m => m.Key, d => d.Key,
                 (m, d) => new { Key = m.Key, Name = d.Count() > 0 ? d.First().Value : m.Value[from] });
-            _backMapping = z
+            _backMapping = keyNames
                 .Where(x => x.Name != null)
                 .GroupBy(x => x.Name, x => x.Key, comparer)
                 .ToDictionary(g => g.Key, g => g.First(), comparer);
@@ -60,9 +60,9 @@ namespace Priletor.Online.Common.FieldMaps
         {
             // Here the override also feeds the direct lookup, so source and target names are the
             // same.
-            var z = map.GroupJoin(dic, m => m.Key, d => d.Key, (m, d) => new { Key = m.Key, Name = d.Count() > 0 ? d.First().Value : m.Value[from] });
-            _directMapping = z.ToDictionary(x => x.Key, x => x.Name);
-            _backMapping = z
+            var keyNames = map.GroupJoin(dic, m => m.Key, d => d.Key, (m, d) => new { Key = m.Key, Name = d.Count() > 0 ? d.First().Value : m.Value[from] });
+            _directMapping = keyNames.ToDictionary(x => x.Key, x => x.Name);
+            _backMapping = keyNames
                 .Where(x => x.Name != null)
                 .GroupBy(x => x.Name, x => x.Key)
                 .ToDictionary(g => g.Key, g => g.First());
@@ -72,8 +72,8 @@ namespace Priletor.Online.Common.FieldMaps
         {
             // Overrides apply to the target side only; the reverse lookup still uses the source
             // column of map.
-            var z = map.GroupJoin(dic, m => m.Key, d => d.Key, (m, d) => new { Key = m.Key, Name = d.Count() > 0 ? d.First().Value : m.Value[to] });
-            _directMapping = z.ToDictionary(x => x.Key, x => x.Name);
+            var keyNames = map.GroupJoin(dic, m => m.Key, d => d.Key, (m, d) => new { Key = m.Key, Name = d.Count() > 0 ? d.First().Value : m.Value[to] });
+            _directMapping = keyNames.ToDictionary(x => x.Key, x => x.Name);
             _backMapping = map
                 .Where(x => x.Value[from] != null)
                 .GroupBy(x => x.Value[from], x => x.Key)
