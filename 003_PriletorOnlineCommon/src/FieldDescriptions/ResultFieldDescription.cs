@@ -25,7 +25,7 @@ namespace Priletor.Online.Common.FieldDescriptions
             { ResultField.Hsec, new FieldDescriptionRecord(IsNullable: false, Type: FieldType.Int) },
             { ResultField.Mdl, new FieldDescriptionRecord(IsNullable: true, StringMaxLength: 8, IsText: true) },
             { ResultField.Method, new FieldDescriptionRecord(IsNullable: true, StringMaxLength: 50, IsText: true) },
-            { ResultField.Ntresult, new FieldDescriptionRecord(IsNullable: true, StringMaxLength: 2147483647, IsText: false) },
+            { ResultField.Ntresult, new FieldDescriptionRecord(IsNullable: true, StringMaxLength: int.MaxValue, IsText: false) },
             { ResultField.Pql, new FieldDescriptionRecord(IsNullable: true, StringMaxLength: 16, IsText: true) },
             { ResultField.Qualifier, new FieldDescriptionRecord(IsNullable: true, StringMaxLength: 14, IsText: true) },
             { ResultField.RawMdl, new FieldDescriptionRecord(IsNullable: true, StringMaxLength: 16, IsText: true) },

@@ -20,8 +20,8 @@ namespace Priletor.Online.DataAccess.Entities
       Property(x => x.Urvalue).HasColumnName(resolver.ResolveColumnName("URVALUE", "URESOURCE")).IsRequired().HasMaxLength(24).HasDatabaseGeneratedOption(DatabaseGeneratedOption.None);
       Property(x => x.Umoddate).HasColumnName(resolver.ResolveColumnName("UMODDATE", "URESOURCE")).IsOptional();
       Property(x => x.HSec).HasColumnName(resolver.ResolveColumnName("hSec", "URESOURCE")).IsRequired();
-      // 2147483647 is int.MaxValue, giving URDATA the largest length a column can declare.
-      Property(x => x.Urdata).HasColumnName(resolver.ResolveColumnName("URDATA", "URESOURCE")).IsOptional().HasMaxLength(2147483647);
+      // int.MaxValue gives URDATA the largest length a column can declare.
+      Property(x => x.Urdata).HasColumnName(resolver.ResolveColumnName("URDATA", "URESOURCE")).IsOptional().HasMaxLength(int.MaxValue);
     }
   }
 }
