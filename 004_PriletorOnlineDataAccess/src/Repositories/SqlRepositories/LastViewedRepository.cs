@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using Priletor.Online.Common.Utils;
 using Priletor.Online.DataAccess.Entities;
 using Priletor.Online.DataAccess.Repositories.Abstract;
+using Priletor.Online.DataAccess.Utils;
 using Priletor.Online.Models;
 
 namespace Priletor.Online.DataAccess.Repositories.SqlRepositories
@@ -47,7 +48,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories
 
                 // Only one entry is removed per insert, so a user already above 150 stays above
                 // it. With 150 entries, the oldest goes and the new one makes 150 again.
-                if (viewedObjects.Length >= 150)
+                if (viewedObjects.Length >= Constants.LastViewedObjectsLimit)
                 {
                     dbContext.LastViewedObjects.Remove(viewedObjects.First());
                 }
@@ -89,7 +90,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories
                     .Where(l => l.UserId == _applicationContext.UserId && l.ObjectType == objectType)
                     .OrderBy(l => l.ViewedOn).ToArray();
 
-                if (viewedObjects.Length >= 150)
+                if (viewedObjects.Length >= Constants.LastViewedObjectsLimit)
                 {
                     dbContext.LastViewedObjects.Remove(viewedObjects.First());
                 }

@@ -8,6 +8,7 @@ using Priletor.Online.DataAccess.Filters;
 using Priletor.Online.DataAccess.Repositories.Abstract;
 using Priletor.Online.DataAccess.Repositories.Abstract.Inventory;
 using Priletor.Online.DataAccess.SqlConverters.Inventory;
+using Priletor.Online.DataAccess.Utils;
 using Priletor.Online.Models;
 using System;
 using System.Collections.Generic;
@@ -453,7 +454,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.Inventory
             return dbContext.TopViewedObjects
                 .Where(t => t.ObjectType == objectType)
                 .OrderByDescending(t => t.ViewsCount)
-                .Take(150)
+                .Take(Constants.TopViewedObjectsLimit)
                 .Select(t => t.ObjectId.Value)
                 .ToArray();
         }
@@ -470,7 +471,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.Inventory
             if (lastViewedInventory == null)
             {
                 var lastViewedObjects = dbContext.LastViewedObjects.Where(l => l.UserId == _applicationContext.UserId && l.ObjectType == objectType).OrderBy(l => l.ViewedOn).ToArray();
-                if (lastViewedObjects.Length >= 150)
+                if (lastViewedObjects.Length >= Constants.LastViewedObjectsLimit)
                 {
                     dbContext.LastViewedObjects.Remove(lastViewedObjects.First());
                 }

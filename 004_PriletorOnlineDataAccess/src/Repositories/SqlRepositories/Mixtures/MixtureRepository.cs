@@ -13,6 +13,7 @@ using Priletor.Online.DataAccess.Entities.Helpers;
 using Priletor.Online.DataAccess.Repositories.Abstract;
 using Priletor.Online.DataAccess.Repositories.Abstract.Mixtures;
 using Priletor.Online.DataAccess.SqlConverters.Mixtures;
+using Priletor.Online.DataAccess.Utils;
 using Priletor.Online.Models;
 
 namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.Mixtures
@@ -294,7 +295,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.Mixtures
 
                 // Each user keeps at most 150 recently viewed mixtures. Adding a new one past the
                 // limit removes the oldest by ViewedOn.
-                if (lastViewedItems.Length >= 150)
+                if (lastViewedItems.Length >= Constants.LastViewedObjectsLimit)
                 {
                     dbContext.LastViewedObjects.Remove(lastViewedItems.First());
                 }
