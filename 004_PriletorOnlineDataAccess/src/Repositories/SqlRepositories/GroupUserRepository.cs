@@ -8,6 +8,7 @@ using Priletor.Online.Common.Utils;
 using Priletor.Online.DataAccess.Entities;
 using Priletor.Online.DataAccess.Repositories.Abstract;
 using Priletor.Online.DataAccess.SqlConverters;
+using Priletor.Online.DataAccess.Utils;
 using Priletor.Online.Models;
 
 namespace Priletor.Online.DataAccess.Repositories.SqlRepositories
@@ -45,7 +46,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories
                         up => up.Unumber,
                         res => res.Unumber,
                         (up, res) => new { UserProfile = up, UserExtension = up.UserExtension, UserResource = res })
-                    .Where(x => x.UserResource.Urtype == "OGRPMEMB");
+                    .Where(x => x.UserResource.Urtype == Constants.UserResourceType_UserGroup);
 
                 // GroupJoin keeps a group with no members, giving an empty list. Null is returned
                 // only when no group has this name.

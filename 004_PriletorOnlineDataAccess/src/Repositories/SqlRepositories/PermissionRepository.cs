@@ -10,6 +10,7 @@ using Priletor.Online.DataAccess.SqlConverters;
 using Priletor.Online.Models;
 using Priletor.Online.DataAccess.Entities;
 using Priletor.Online.DataAccess.Enums;
+using Priletor.Online.DataAccess.Utils;
 using Priletor.Online.Common.Enums;
 using Priletor.Online.Common.Utils;
 using Oracle.ManagedDataAccess.Client;
@@ -333,7 +334,7 @@ SELECT T1.UIIName FROM T1
             // Only active roles count.
             var allUserRoles = dbContext.Roles.Where(r => r.UserRoles.Any(ur => ur.UserId == userId)
                                 || dbContext.GroupRoles.Any(gr => gr.RoleId == r.Id
-                                && dbContext.Uresources.Any(res => res.Urtype == "OGRPMEMB"
+                                && dbContext.Uresources.Any(res => res.Urtype == Constants.UserResourceType_UserGroup
                                 && res.Unumber == userId
                                 && res.Urvalue == gr.GroupName)))
                                               .Where(x => x.IsActive == true);

@@ -1,6 +1,7 @@
 using Priletor.Online.DataAccess.Entities;
 using Priletor.Online.DataAccess.Repositories.Abstract;
 using Priletor.Online.DataAccess.SqlConverters;
+using Priletor.Online.DataAccess.Utils;
 using Priletor.Online.Models;
 using System.Collections.Generic;
 using System.Data.Entity;
@@ -52,7 +53,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories
                     .GroupJoin(dbContext.Ogroups
                             .Join(dbContext.Uresources, g => g.Groupname, res => res.Urvalue,
                                 (g, res) => new { g, res })
-                            .Where(x => x.res.Urtype == "OGRPMEMB"),
+                            .Where(x => x.res.Urtype == Constants.UserResourceType_UserGroup),
                         up => up.Unumber, ug => ug.res.Unumber,
                         (up, ug) => new { UserProfile = up, UserGroups = ug })
                     .Where(x => x.UserProfile.Unumber == userId)

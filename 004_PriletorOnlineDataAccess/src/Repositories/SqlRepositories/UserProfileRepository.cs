@@ -8,6 +8,7 @@ using Priletor.Online.DataAccess.Enums;
 using Priletor.Online.DataAccess.Filters;
 using Priletor.Online.DataAccess.Repositories.Abstract;
 using Priletor.Online.DataAccess.SqlConverters;
+using Priletor.Online.DataAccess.Utils;
 using Priletor.Online.Models;
 using System.Collections.Generic;
 using System.Data.Entity;
@@ -218,7 +219,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories
                                   join g in dbContext.Ogroups on gr.GroupName equals g.Groupname
                                   join ur in dbContext.Uresources on g.Groupname equals ur.Urvalue
                                   join up in dbContext.Userheads on ur.Unumber equals up.Unumber
-                                  where ur.Urtype == "OGRPMEMB" && up.Unumber == id
+                                  where ur.Urtype == Constants.UserResourceType_UserGroup && up.Unumber == id
                                   select r);
                 // Distinct removes a role the user holds both directly and through a group.
                 var roles = userRoles.Concat(groupRoles).Distinct().ToList();
