@@ -31,13 +31,12 @@ namespace Priletor.Online.DataAccess.SqlConverters
             if (entity == null)
                 return null;
 
-            GroupRepoModel model = new GroupRepoModel
+            return new GroupRepoModel
             {
                 Name = entity.Groupname,
                 Description = entity.Groupdescr,
                 Roles = roles.Select(r => r.ToModel()).ToList()
             };
-            return model;
 
         }
     }

@@ -14,7 +14,7 @@ namespace Priletor.Online.DataAccess.SqlConverters
             if (entity == null)
                 return null;
 
-            GroupRoleModel model = new GroupRoleModel
+            return new GroupRoleModel
             {
                 Id = entity.Id,
                 GroupName = entity.GroupName,
@@ -26,8 +26,6 @@ namespace Priletor.Online.DataAccess.SqlConverters
                 UpdatedBy = entity.UpdatedBy,
                 UpdatedOn = entity.UpdatedOn
             };
-
-            return model;
         }
 
 

@@ -15,13 +15,11 @@ namespace Priletor.Online.DataAccess.SqlConverters
             if (group == null)
                 return null;
 
-            GroupUserModel model = new GroupUserModel
+            return new GroupUserModel
             {
                 Group = group.ToModel(),
                 UserProfiles = users.Select(u => u.ToModel()).ToList()
             };
-
-            return model;
         }
     }
 }

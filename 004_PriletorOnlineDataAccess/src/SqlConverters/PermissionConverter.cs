@@ -15,7 +15,7 @@ namespace Priletor.Online.DataAccess.SqlConverters
             if (entity == null)
                 return null;
 
-            var model = new PermissionModel
+            return new PermissionModel
             {
                 Id = entity.Id,
                 Role = entity.Role.ToModel(),
@@ -28,8 +28,6 @@ namespace Priletor.Online.DataAccess.SqlConverters
                 UpdatedOn = entity.UpdatedOn,
                 UpdatedBy = entity.UpdatedBy
             };
-
-            return model;
         }
 
         /// <summary>

@@ -14,7 +14,7 @@ namespace Priletor.Online.DataAccess.SqlConverters
             if (entity == null)
                 return null;
 
-            var model = new PermissionValueModel
+            return new PermissionValueModel
             {
                 UIItemId = entity.UserInterfaceItem.Id,
                 UIItemName = entity.UserInterfaceItem.Name,
@@ -26,8 +26,6 @@ namespace Priletor.Online.DataAccess.SqlConverters
                 AccessTypeId = entity.Permission?.AccessTypeId ?? 0,
                 Tooltip = entity.Tooltip
             };
-
-            return model;
         }
     }
 }

@@ -14,7 +14,7 @@ namespace Priletor.Online.DataAccess.SqlConverters
         {
             if (entity == null)
                 return null;
-            var model = new RoleModel
+            return new RoleModel
             {
                 Id = entity.Id,
                 Name = entity.Name,
@@ -29,8 +29,6 @@ namespace Priletor.Online.DataAccess.SqlConverters
                 UpdatedOn = entity.UpdatedOn,
                 UpdatedBy = entity.UpdatedBy
             };
-
-            return model;
         }
 
         /// <summary>

@@ -10,13 +10,11 @@ namespace Priletor.Online.DataAccess.SqlConverters
             if (entity == null)
                 return null;
 
-            SARecordModel model = new SARecordModel
+            return new SARecordModel
             {
                 Id = entity.Id,
                 Value = entity.Value
             };
-
-            return model;
         }
 
         /// <summary>

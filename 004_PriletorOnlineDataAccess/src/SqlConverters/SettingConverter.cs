@@ -13,7 +13,7 @@ namespace Priletor.Online.DataAccess.SqlConverters
             if (entity == null)
                 return null;
 
-            SettingModel model = new SettingModel
+            return new SettingModel
             {
                 Key = entity.Key,
                 Value = entity.Value,
@@ -22,8 +22,6 @@ namespace Priletor.Online.DataAccess.SqlConverters
                 UpdatedOn= entity.UpdatedOn,
                 UpdatedBy = entity.UpdatedBy
             };
-
-            return model;
         }
 
         /// <summary>

@@ -14,7 +14,7 @@ namespace Priletor.Online.DataAccess.SqlConverters
             if (entity == null)
                 return null;
 
-            UploadTypeModel model = new UploadTypeModel
+            return new UploadTypeModel
             {
                 Id = entity.Id,
                 Name = entity.Name,
@@ -24,8 +24,6 @@ namespace Priletor.Online.DataAccess.SqlConverters
                 UpdatedOn = entity.UpdatedOn,
                 UpdatedBy = entity.UpdatedBy
             };
-
-            return model;
         }
     }
 }

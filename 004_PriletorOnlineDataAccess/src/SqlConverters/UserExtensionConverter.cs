@@ -14,7 +14,7 @@ namespace Priletor.Online.DataAccess.SqlConverters
             if (entity == null)
                 return null;
 
-            UserExtensionModel model = new UserExtensionModel
+            return new UserExtensionModel
             {
                 Id = entity.Id,
                 DefaultPhoto = entity.DefaultPhoto,
@@ -25,8 +25,6 @@ namespace Priletor.Online.DataAccess.SqlConverters
                 UpdatedOn = entity.UpdatedOn,
                 UpdatedBy = entity.UpdatedBy
             };
-
-            return model;
         }
 
         /// <summary>

@@ -16,13 +16,11 @@ namespace Priletor.Online.DataAccess.SqlConverters
             if (userProfile == null)
                 return null;
 
-            UserGroupModel model = new UserGroupModel
+            return new UserGroupModel
             {
                 UserProfile = userProfile.ToModel(),
                 Groups = groups?.Select(g => g.ToModel())
             };
-
-            return model;
         }
     }
 }

@@ -13,7 +13,7 @@ namespace Priletor.Online.DataAccess.SqlConverters
             if (entity == null)
                 return null;
 
-            var model = new UserInterfaceItemModel
+            return new UserInterfaceItemModel
             {
                 Id = entity.Id,
                 Name = entity.Name,
@@ -26,8 +26,6 @@ namespace Priletor.Online.DataAccess.SqlConverters
                 UpdatedOn = entity.UpdatedOn,
                 UpdatedBy = entity.UpdatedBy
             };
-
-            return model;
         }
     }
 }

@@ -21,7 +21,7 @@ namespace Priletor.Online.DataAccess.SqlConverters
             string name = $"{entity.Firstname} {entity.Lastname}".Trim();
             string fullName = $"{name} - {entity.Initials}";
 
-            UserProfileModel model = new UserProfileModel
+            return new UserProfileModel
             {
                 Id = entity.Unumber,
                 FirstName = entity.Firstname,
@@ -37,8 +37,6 @@ namespace Priletor.Online.DataAccess.SqlConverters
                 UserExtension = entity.UserExtension.ToModel(),
                 UpdatedOn = entity.Moddate
             };
-
-            return model;
         }
 
         /// <summary>
@@ -53,7 +51,7 @@ namespace Priletor.Online.DataAccess.SqlConverters
             string name = $"{entity.Firstname} {entity.Lastname}".Trim();
             string fullName = $"{name} - {entity.Initials}";
 
-            UserProfileModel model = new UserProfileModel
+            return new UserProfileModel
             {
                 Id = entity.Unumber,
                 FirstName = entity.Firstname,
@@ -66,8 +64,6 @@ namespace Priletor.Online.DataAccess.SqlConverters
                 UserExtension = entity.UserExtension.ToModel(),
                 Roles = userRoles?.Select(ur => ur.ToModel()).ToList()
             };
-
-            return model;
         }
 
         /// <summary>

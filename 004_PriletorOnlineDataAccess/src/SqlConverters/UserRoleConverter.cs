@@ -14,7 +14,7 @@ namespace Priletor.Online.DataAccess.SqlConverters
             if (entity == null)
                 return null;
 
-            UserRoleModel model = new UserRoleModel
+            return new UserRoleModel
             {
                 Id = entity.Id,
                 UserId = entity.UserId,
@@ -26,8 +26,6 @@ namespace Priletor.Online.DataAccess.SqlConverters
                 UpdatedBy = entity.UpdatedBy,
                 UpdatedOn = entity.UpdatedOn
             };
-
-            return model;
         }
 
 

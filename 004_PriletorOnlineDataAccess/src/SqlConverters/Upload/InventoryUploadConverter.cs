@@ -14,7 +14,7 @@ namespace Priletor.Online.DataAccess.SqlConverters.Upload
         {
             if (entity == null) return null;
 
-            var model = new InventoryUploadModel
+            return new InventoryUploadModel
             {
                 Id = entity.Id,
                 DocumentTypeId = entity.DocumentTypeId,
@@ -28,8 +28,6 @@ namespace Priletor.Online.DataAccess.SqlConverters.Upload
                 UpdatedOn = entity.UpdatedOn,
                 UpdatedBy = entity.UpdatedBy
             };
-
-            return model;
         }
     }
 }

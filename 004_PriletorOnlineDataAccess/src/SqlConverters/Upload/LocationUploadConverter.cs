@@ -13,7 +13,7 @@ namespace Priletor.Online.DataAccess.SqlConverters.Upload
         {
             if (entity == null) return null;
 
-            var model = new LocationUploadModel
+            return new LocationUploadModel
             {
                 Id = entity.Id,
                 DocumentTypeId = entity.DocumentTypeId,
@@ -27,8 +27,6 @@ namespace Priletor.Online.DataAccess.SqlConverters.Upload
                 UpdatedOn = entity.UpdatedOn,
                 UpdatedBy = entity.UpdatedBy
             };
-
-            return model;
         }
     }
 }

@@ -15,7 +15,7 @@ namespace Priletor.Online.DataAccess.SqlConverters.Upload
             if (entity == null)
                 return null;
 
-            UploadModel model = new UploadModel
+            return new UploadModel
             {
                 Id = entity.Id,
                 Name = entity.Name,
@@ -30,8 +30,6 @@ namespace Priletor.Online.DataAccess.SqlConverters.Upload
                 UpdatedBy = entity.UpdatedBy,
                 DocumentType = docType.ToModel()
             };
-
-            return model;
         }
 
 
