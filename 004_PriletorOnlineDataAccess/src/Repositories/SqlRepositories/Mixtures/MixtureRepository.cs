@@ -100,14 +100,12 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.Mixtures
                 .Where(x => x.InventoryMixtureId == id)
                 .ToListAsync();
 
-            var result = inventory;
-
             // Both view updates only stage changes. SaveChangesAsync below commits them together.
             await LastViewedMixturesUpdate(dbContext, id, objectType);
             await TopViewedMixturesUpdate(dbContext, id, objectType);
 
             await dbContext.SaveChangesAsync();
-            return result;
+            return inventory;
         }
 
         public IEntityUpload CreateUpload()
