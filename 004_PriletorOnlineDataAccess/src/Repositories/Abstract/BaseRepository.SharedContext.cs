@@ -79,10 +79,10 @@ namespace Priletor.Online.DataAccess.Repositories.Abstract
             // when SaveAsync saves that same context.
             var dbContext = this.GetContext();
 
-            var t = dbContext.Set<TEntity>().Create();
-            dbContext.Set<TEntity>().Add(t);
+            var entity = dbContext.Set<TEntity>().Create();
+            dbContext.Set<TEntity>().Add(entity);
 
-            return t;
+            return entity;
         }
 
         /// <summary>
@@ -113,10 +113,10 @@ namespace Priletor.Online.DataAccess.Repositories.Abstract
             // context.
             var dbContext = this.GetContext();
 
-            var t = await dbContext.Set<TEntity>().FindAsync(id);
-            if (t != null)
+            var entity = await dbContext.Set<TEntity>().FindAsync(id);
+            if (entity != null)
             {
-                dbContext.Set<TEntity>().Remove(t);
+                dbContext.Set<TEntity>().Remove(entity);
                 if (save)
                 {
                     await dbContext.SaveChangesAsync();
