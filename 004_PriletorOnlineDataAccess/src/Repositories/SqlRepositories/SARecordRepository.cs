@@ -45,10 +45,10 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories
 		{
 			using (var dbContext = ContextFactory.GetContext(ApplicationContext.ConnectionInfo))
 			{
-				var roleEntities = await dbContext.SaRecords.ToListAsync();
+				var saRecords = await dbContext.SaRecords.ToListAsync();
 				// Select is lazy: conversion runs when the caller enumerates the result, after the
 				// context is disposed.
-				return roleEntities.Select(g => SARecordConverter.ToModel(g));
+				return saRecords.Select(g => SARecordConverter.ToModel(g));
 			}
 		}
 
