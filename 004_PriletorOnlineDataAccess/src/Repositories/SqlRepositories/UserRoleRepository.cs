@@ -53,10 +53,10 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories
             {
                 // Removes every row matching the user and role pair, so duplicates go together;
                 // nothing is saved when none match.
-                var entity = await dbContext.UserRoles.Where(x => x.UserId == model.UserId && x.RoleId == model.RoleId).ToListAsync();
-                if (entity.Any())
+                var entities = await dbContext.UserRoles.Where(x => x.UserId == model.UserId && x.RoleId == model.RoleId).ToListAsync();
+                if (entities.Any())
                 {
-                    dbContext.UserRoles.RemoveRange(entity);
+                    dbContext.UserRoles.RemoveRange(entities);
                     await dbContext.SaveChangesAsync();
                 }
             }
