@@ -42,10 +42,10 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.Upload
             {
                 // Only the first profile linked to this id is unlinked. Its UploadId is cleared
                 // rather than the profile being removed.
-                var userExtensions = await dbContext.UserExtensions.FirstOrDefaultAsync(ex => ex.UploadId == id);
-                if(userExtensions  != null)
+                var userExtension = await dbContext.UserExtensions.FirstOrDefaultAsync(ex => ex.UploadId == id);
+                if(userExtension  != null)
                 {
-                    userExtensions.UploadId = null;
+                    userExtension.UploadId = null;
                 }
 
                 var sampleImage = await dbContext.SampleImages.FirstOrDefaultAsync(i => i.UploadId == id);
