@@ -193,8 +193,8 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.Inventory
             // amount follows the sort order; the unit grouping is always ascending.
             if (sortField.Equals(DataAccess.Enums.InventorySortFields.TotalAmount.GetTitle(), StringComparison.InvariantCultureIgnoreCase))
             {
-                var unOrdered = query.OrderBy(i => (i.StorageUnit.BaseUnitId ?? i.StorageUnitId));
-                return sortOrder == SortOrder.Desc ? unOrdered.ThenByDescending(i => (i.TotalAmount * i.StorageUnit.ConversionFactor)).ThenBy(i => i.Id) : unOrdered.ThenBy(i => (i.TotalAmount * i.StorageUnit.ConversionFactor)).ThenBy(i => i.Id);
+                var orderedByBaseUnit = query.OrderBy(i => (i.StorageUnit.BaseUnitId ?? i.StorageUnitId));
+                return sortOrder == SortOrder.Desc ? orderedByBaseUnit.ThenByDescending(i => (i.TotalAmount * i.StorageUnit.ConversionFactor)).ThenBy(i => i.Id) : orderedByBaseUnit.ThenBy(i => (i.TotalAmount * i.StorageUnit.ConversionFactor)).ThenBy(i => i.Id);
             }
 
             if (sortField.Equals(DataAccess.Enums.InventorySortFields.ShelfLife.GetTitle(), StringComparison.InvariantCultureIgnoreCase))
