@@ -17,7 +17,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.PageSettings
     /// </summary>
     public class UserPageFieldRepository : BaseRepository<UserPageField>, IUserPageFieldRepository
     {
-        // WQM-8429 order sample/sample task fields in configure headers
+        // Order sample/sample task fields in configure headers
         private readonly Dictionary<string, int> wqmanagerSampleFields = new Dictionary<string, int>
         {
             { "sampleId", 1 },
@@ -30,7 +30,7 @@ namespace Priletor.Online.DataAccess.Repositories.SqlRepositories.PageSettings
             { "modified", 8 }
         };
 
-        // WQM-11087 order analysis/analysis task fields in configure headers
+        // Order analysis/analysis task fields in configure headers
         private readonly Dictionary<string, int> wqmanagerAnalysisFields = new Dictionary<string, int>
         {
             { "sampleId", 1 },
