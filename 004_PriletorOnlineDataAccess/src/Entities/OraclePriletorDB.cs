@@ -335,14 +335,14 @@ namespace Priletor.Online.DataAccess.Entities
             }
             else if (property.PropertyType == typeof(DateTime?))
             {
-                var val = (DateTime?) propertyValue;
+                var date = (DateTime?) propertyValue;
                 // Null nullable dates are left as null and not written back.
-                if (val == null)
+                if (date == null)
                     return;
                 
-                if (val > ConfigurationConstants.MinValidDate &&
-                    val < ConfigurationConstants.MaxValidDate)
-                    propertyValue = DateTime.SpecifyKind(val.Value, DateTimeKind.Utc).AddMinutes(-1 * TimeZoneInfoStore.Instance.Databases[databaseName]);
+                if (date > ConfigurationConstants.MinValidDate &&
+                    date < ConfigurationConstants.MaxValidDate)
+                    propertyValue = DateTime.SpecifyKind(date.Value, DateTimeKind.Utc).AddMinutes(-1 * TimeZoneInfoStore.Instance.Databases[databaseName]);
             }
             else return;
 
@@ -375,13 +375,13 @@ namespace Priletor.Online.DataAccess.Entities
             }
             else if (property.PropertyType == typeof(DateTime?))
             {
-                var val = (DateTime?) propertyValue;
-                if (val == null)
+                var date = (DateTime?) propertyValue;
+                if (date == null)
                     return;
                 
-                if (val > ConfigurationConstants.MinValidDate &&
-                    val < ConfigurationConstants.MaxValidDate)
-                    propertyValue = val.Value.AddMinutes(TimeZoneInfoStore.Instance.Databases[databaseName]);
+                if (date > ConfigurationConstants.MinValidDate &&
+                    date < ConfigurationConstants.MaxValidDate)
+                    propertyValue = date.Value.AddMinutes(TimeZoneInfoStore.Instance.Databases[databaseName]);
             }
             else return;
 
