@@ -35,11 +35,11 @@ namespace Priletor.Online.Models.Filters
         /// </summary>
         public IEnumerable<(InstrumentFields field, FilterEntry operatorValue)> GetFilters()
         {
-            List<(InstrumentFields field, FilterEntry operatorValue)> f = new List<(InstrumentFields field, FilterEntry operatorValue)>();
+            List<(InstrumentFields field, FilterEntry operatorValue)> filters = new List<(InstrumentFields field, FilterEntry operatorValue)>();
 
             if (Code != null)
             {
-                f.Add((InstrumentFields.Code, new FilterEntry()
+                filters.Add((InstrumentFields.Code, new FilterEntry()
                 {
                     EqualOrLikeFilterValue = Code,
                     FilterType = FilterType.Like
@@ -48,7 +48,7 @@ namespace Priletor.Online.Models.Filters
 
             if (Name != null)
             {
-                f.Add((InstrumentFields.Name, new FilterEntry()
+                filters.Add((InstrumentFields.Name, new FilterEntry()
                 {
                     EqualOrLikeFilterValue = Name,
                     FilterType = FilterType.Like
@@ -57,7 +57,7 @@ namespace Priletor.Online.Models.Filters
 
             if (Location != null)
             {
-                f.Add((InstrumentFields.Location, new FilterEntry()
+                filters.Add((InstrumentFields.Location, new FilterEntry()
                 {
                     EqualOrLikeFilterValue = Location,
                     FilterType = FilterType.Like
@@ -68,14 +68,14 @@ namespace Priletor.Online.Models.Filters
             // set, Code gets both Like and In entries.
             if (IncludeCodes != null && IncludeCodes.Any())
             {
-                f.Add((InstrumentFields.Code, new FilterEntry()
+                filters.Add((InstrumentFields.Code, new FilterEntry()
                 {
                     InOrNotInFilterValue = IncludeCodes,
                     FilterType = FilterType.In
                 }));
             }
 
-            return f;
+            return filters;
         }
     }
 }

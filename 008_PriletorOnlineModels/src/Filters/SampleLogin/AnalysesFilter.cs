@@ -60,73 +60,73 @@ namespace Priletor.Online.Models.Filters.SampleLogin
         /// </summary>
         private IEnumerable<(AnalysesFields field, FilterEntry filterValue)> GetFilters()
         {
-            var f = new List<(AnalysesFields, FilterEntry)>();
+            var filters = new List<(AnalysesFields, FilterEntry)>();
             if (!string.IsNullOrEmpty(Code))
             {
-                f.Add((AnalysesFields.Code, new FilterEntry { EqualOrLikeFilterValue = Code, FilterType = FilterType.Like }));
+                filters.Add((AnalysesFields.Code, new FilterEntry { EqualOrLikeFilterValue = Code, FilterType = FilterType.Like }));
             }
             if (!string.IsNullOrEmpty(Description))
             {
-                f.Add((AnalysesFields.Description, new FilterEntry { EqualOrLikeFilterValue = Description, FilterType = FilterType.Like }));
+                filters.Add((AnalysesFields.Description, new FilterEntry { EqualOrLikeFilterValue = Description, FilterType = FilterType.Like }));
             }
             if (!string.IsNullOrEmpty(Department))
             {
-                f.Add((AnalysesFields.Department, new FilterEntry { EqualOrLikeFilterValue = Department, FilterType = FilterType.Like }));
+                filters.Add((AnalysesFields.Department, new FilterEntry { EqualOrLikeFilterValue = Department, FilterType = FilterType.Like }));
             }
             if (HoldTime != null)
             {
                 // The typed bounds are boxed into a Range of object, because FilterEntry carries
                 // every range as objects.
-                f.Add((AnalysesFields.HoldTime, new FilterEntry { RangeFilterValue = new Range<object>() { From = HoldTime.From, To = HoldTime.To }, FilterType = FilterType.Range }));
+                filters.Add((AnalysesFields.HoldTime, new FilterEntry { RangeFilterValue = new Range<object>() { From = HoldTime.From, To = HoldTime.To }, FilterType = FilterType.Range }));
             }
             if (WorkUnit != null)
             {
-                f.Add((AnalysesFields.WorkUnit, new FilterEntry { RangeFilterValue = new Range<object>() { From = WorkUnit.From, To = WorkUnit.To }, FilterType = FilterType.Range }));
+                filters.Add((AnalysesFields.WorkUnit, new FilterEntry { RangeFilterValue = new Range<object>() { From = WorkUnit.From, To = WorkUnit.To }, FilterType = FilterType.Range }));
             }
             if (Price != null)
             {
-                f.Add((AnalysesFields.Price, new FilterEntry { RangeFilterValue = new Range<object>() { From = Price.From, To = Price.To }, FilterType = FilterType.Range }));
+                filters.Add((AnalysesFields.Price, new FilterEntry { RangeFilterValue = new Range<object>() { From = Price.From, To = Price.To }, FilterType = FilterType.Range }));
             }
             if (Invoicable.HasValue)
             {
                 // The flag is sent as 1 or 0 for an equality match, not as a boolean.
-                f.Add((AnalysesFields.Invoicable, new FilterEntry { EqualOrLikeFilterValue = Invoicable.Value ? 1 : 0, FilterType = FilterType.Equal }));
+                filters.Add((AnalysesFields.Invoicable, new FilterEntry { EqualOrLikeFilterValue = Invoicable.Value ? 1 : 0, FilterType = FilterType.Equal }));
             }
             if (Reportable.HasValue)
             {
-                f.Add((AnalysesFields.Reportable, new FilterEntry { EqualOrLikeFilterValue = Reportable.Value ? 1 : 0, FilterType = FilterType.Equal }));
+                filters.Add((AnalysesFields.Reportable, new FilterEntry { EqualOrLikeFilterValue = Reportable.Value ? 1 : 0, FilterType = FilterType.Equal }));
             }
             if (!string.IsNullOrEmpty(MethodReference))
             {
-                f.Add((AnalysesFields.MethodReference, new FilterEntry { EqualOrLikeFilterValue = MethodReference, FilterType = FilterType.Like }));
+                filters.Add((AnalysesFields.MethodReference, new FilterEntry { EqualOrLikeFilterValue = MethodReference, FilterType = FilterType.Like }));
             }
             if (!string.IsNullOrEmpty(ReportingUnit))
             {
-                f.Add((AnalysesFields.ReportingUnit, new FilterEntry { EqualOrLikeFilterValue = ReportingUnit, FilterType = FilterType.Like }));
+                filters.Add((AnalysesFields.ReportingUnit, new FilterEntry { EqualOrLikeFilterValue = ReportingUnit, FilterType = FilterType.Like }));
             }
             if (!string.IsNullOrEmpty(SpecialInformationForm))
             {
-                f.Add((AnalysesFields.SpecialInformationForm, new FilterEntry { EqualOrLikeFilterValue = SpecialInformationForm, FilterType = FilterType.Like }));
+                filters.Add((AnalysesFields.SpecialInformationForm, new FilterEntry { EqualOrLikeFilterValue = SpecialInformationForm, FilterType = FilterType.Like }));
             }
             // Any() enumerates the sequence, and the filter entry keeps the same sequence, so a
             // lazy source is enumerated again later.
             if (IncludeCodes != null && IncludeCodes.Any())
             {
-                f.Add((AnalysesFields.Code, new FilterEntry { FilterType = FilterType.In, InOrNotInFilterValue = IncludeCodes }));
+                filters.Add((AnalysesFields.Code, new FilterEntry { FilterType = FilterType.In, InOrNotInFilterValue = IncludeCodes }));
             }
             if (ExcludeCodes != null && ExcludeCodes.Any())
             {
                 // This adds a second entry on the Code field next to the Like and In entries, so
                 // all three can apply together.
-                f.Add((AnalysesFields.Code, new FilterEntry { FilterType = FilterType.NotIn, InOrNotInFilterValue = ExcludeCodes }));
+                filters.Add((AnalysesFields.Code, new FilterEntry { FilterType = FilterType.NotIn, InOrNotInFilterValue = ExcludeCodes }));
             }
             if (ModDate.HasValue)
             {
                 // A modification date becomes a DateLessThen entry, not an equality match.
-                f.Add((AnalysesFields.ModDate, new FilterEntry { FilterType = FilterType.DateLessThen, EqualOrLikeFilterValue = ModDate.Value }));
+                filters.Add((AnalysesFields.ModDate, new FilterEntry { FilterType = FilterType.DateLessThen, EqualOrLikeFilterValue = ModDate.Value }));
             }
 
-            return f;
+            return filters;
         }
     }
 }

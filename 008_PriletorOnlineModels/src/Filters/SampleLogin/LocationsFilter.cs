@@ -47,52 +47,52 @@ namespace Priletor.Online.Models.Filters.SampleLogin
         /// </summary>
         private IEnumerable<(LocationFields field, FilterEntry filterValue)> GetFilters()
         {
-            var f = new List<(LocationFields, FilterEntry)>();
+            var filters = new List<(LocationFields, FilterEntry)>();
             if (!string.IsNullOrEmpty(Code))
             {
                 // Code is matched against the location code (LOCCODE).
-                f.Add((LocationFields.Code, new FilterEntry { EqualOrLikeFilterValue = Code, FilterType = FilterType.Like }));
+                filters.Add((LocationFields.Code, new FilterEntry { EqualOrLikeFilterValue = Code, FilterType = FilterType.Like }));
             }
             if (!string.IsNullOrEmpty(Description))
             {
-                f.Add((LocationFields.Description, new FilterEntry { EqualOrLikeFilterValue = Description, FilterType = FilterType.Like }));
+                filters.Add((LocationFields.Description, new FilterEntry { EqualOrLikeFilterValue = Description, FilterType = FilterType.Like }));
             }
             if (!string.IsNullOrEmpty(Owner))
             {
-                f.Add((LocationFields.Owner, new FilterEntry { EqualOrLikeFilterValue = Owner, FilterType = FilterType.Like }));
+                filters.Add((LocationFields.Owner, new FilterEntry { EqualOrLikeFilterValue = Owner, FilterType = FilterType.Like }));
             }
             if (!string.IsNullOrEmpty(Project))
             {
-                f.Add((LocationFields.Project, new FilterEntry { EqualOrLikeFilterValue = Project, FilterType = FilterType.Like }));
+                filters.Add((LocationFields.Project, new FilterEntry { EqualOrLikeFilterValue = Project, FilterType = FilterType.Like }));
             }
             if (!string.IsNullOrEmpty(InvoiceName))
             {
-                f.Add((LocationFields.Invname, new FilterEntry { EqualOrLikeFilterValue = InvoiceName, FilterType = FilterType.Like }));
+                filters.Add((LocationFields.Invname, new FilterEntry { EqualOrLikeFilterValue = InvoiceName, FilterType = FilterType.Like }));
             }
             if (!string.IsNullOrEmpty(ReportName))
             {
-                f.Add((LocationFields.Repname, new FilterEntry { EqualOrLikeFilterValue = ReportName, FilterType = FilterType.Like }));
+                filters.Add((LocationFields.Repname, new FilterEntry { EqualOrLikeFilterValue = ReportName, FilterType = FilterType.Like }));
             }
             if (!string.IsNullOrEmpty(InvoicingAddress1))
             {
-                f.Add((LocationFields.Invadd1, new FilterEntry { EqualOrLikeFilterValue = InvoicingAddress1, FilterType = FilterType.Like }));
+                filters.Add((LocationFields.Invadd1, new FilterEntry { EqualOrLikeFilterValue = InvoicingAddress1, FilterType = FilterType.Like }));
             }
             if (!string.IsNullOrEmpty(ReportingAddress1))
             {
-                f.Add((LocationFields.Repadd1, new FilterEntry { EqualOrLikeFilterValue = ReportingAddress1, FilterType = FilterType.Like }));
+                filters.Add((LocationFields.Repadd1, new FilterEntry { EqualOrLikeFilterValue = ReportingAddress1, FilterType = FilterType.Like }));
             }
             if (IncludeCodes != null && IncludeCodes.Any())
             {
                 // IncludeCodes also targets Code, so it adds a second entry for that field next to
                 // any Like match on Code.
-                f.Add((LocationFields.Code, new FilterEntry { InOrNotInFilterValue = IncludeCodes, FilterType = FilterType.In }));
+                filters.Add((LocationFields.Code, new FilterEntry { InOrNotInFilterValue = IncludeCodes, FilterType = FilterType.In }));
             }
             if (ModDate.HasValue)
             {
                 // ModDate is compared against Moddate as a DateLessThen filter.
-                f.Add((LocationFields.Moddate, new FilterEntry { FilterType = FilterType.DateLessThen, EqualOrLikeFilterValue = ModDate.Value }));
+                filters.Add((LocationFields.Moddate, new FilterEntry { FilterType = FilterType.DateLessThen, EqualOrLikeFilterValue = ModDate.Value }));
             }
-            return f;
+            return filters;
         }
     }
 }
