@@ -75,9 +75,9 @@ namespace Priletor.Online.Models
         /// </summary>
         public object Clone()
         {
-            var x = MemberwiseClone() as ResultEntryHeaderItem;
-            x.Name = new AliasItemNameModel(Name.FieldName, Name.DisplayName);
-            return x;
+            var copy = MemberwiseClone() as ResultEntryHeaderItem;
+            copy.Name = new AliasItemNameModel(Name.FieldName, Name.DisplayName);
+            return copy;
         }
     }
 
