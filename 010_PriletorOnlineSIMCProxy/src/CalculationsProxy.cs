@@ -8,6 +8,7 @@ using LWCalculationEngine;
 using LWPlatform;
 using LWSIMCServer;
 using ElroVel;
+using Priletor.Online.Common.Constants;
 using Priletor.Online.Common.DBConnection;
 using Priletor.Online.Models.ResultModels;
 using Microsoft.Practices.EnterpriseLibrary.Data;
@@ -408,7 +409,7 @@ namespace Priletor.Online.SIMCProxy
 		/// </summary>
 		private DataTable GenerateSampleSpecDataTable(SIMC theSIMC, int sampleIndex, int analysisIndex, int analyteIndex, string strAnalysisCode, string strAnlName)
 		{
-			List<string> specNames = new List<string> { "LSPEC", "USPEC", "TARGET", "UWARN", "LWARN" };
+			List<string> specNames = new List<string> { ResultSpecName.LowerSpecification, ResultSpecName.UpperSpecification, ResultSpecName.Target, ResultSpecName.UpperWarning, ResultSpecName.LowerWarning };
 			DataTable dataTable = new DataTable("SAMPLESPECS");
 			try
 			{
