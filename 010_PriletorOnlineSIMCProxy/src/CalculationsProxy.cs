@@ -317,12 +317,12 @@ namespace Priletor.Online.SIMCProxy
 							// here.
 							string strResult = theSIMC.SampGroup.Samps[i].Analyses[j].Analytes[k].Results[0].Result;
 
-							Result result1;
-							int result1ViolType;
-							string result1ViolValue = string.Empty;
+							Result specResult;
+							int violationType;
+							string violationValue = string.Empty;
 
 							// Calculate the ResultViolationType property based on the result value
-							result1 = new Result();
+							specResult = new Result();
 
 							// create the project specification engine
 							SampleSpecs sampleSpecs = new SampleSpecs(database);
@@ -330,19 +330,19 @@ namespace Priletor.Online.SIMCProxy
 							// reads the same result tables.
 							sampleSpecs.Use_62_Platform = SIMC.use_62_platform;
 
-							result1.ACODE = strACode;
-							result1.ANALYTE = strAnlName;
-							result1.SAMPNO = strLocCode;
+							specResult.ACODE = strACode;
+							specResult.ANALYTE = strAnlName;
+							specResult.SAMPNO = strLocCode;
 							if (theSIMC.SampGroup.Samps[i].Analyses[j].Analytes[k].Results.Count > 0)
 							{
-								result1.RESULT = strResult;
+								specResult.RESULT = strResult;
 							}
 
 							// add the result to Spec Engine
-							sampleSpecs.TheResultList.Add(result1);
+							sampleSpecs.TheResultList.Add(specResult);
 
 							// execute the specification engine
-							result1ViolType = (int)SpecCheckType.NONE;
+							violationType = (int)SpecCheckType.NONE;
 
 							// A fresh single-result spec engine and spec table is built for each
 							// analyte.
@@ -352,20 +352,20 @@ namespace Priletor.Online.SIMCProxy
 							if (sampleSpecs.Validate(dataTable))
 							{
 								//imperatively set viol type for sample result
-								result1ViolValue = sampleSpecs.TheResultList[0].VIOLVALUE;
+								violationValue = sampleSpecs.TheResultList[0].VIOLVALUE;
 								// If validation fails, the type stays NONE and the value stays
 								// empty, which clears any earlier violation.
-								result1ViolType = sampleSpecs.TheResultList[0].VIOLTYPE;
+								violationType = sampleSpecs.TheResultList[0].VIOLTYPE;
 							}
 
 							if (theSIMC.SampGroup.Samps[i].Analyses[j].Analytes[k].Results.Count > 0)
 							{
-								theSIMC.SampGroup.Samps[i].Analyses[j].Analytes[k].Results[0].VIOLType = result1ViolType;
-								theSIMC.SampGroup.Samps[i].Analyses[j].Analytes[k].Results[0].VIOLValue = result1ViolValue;
+								theSIMC.SampGroup.Samps[i].Analyses[j].Analytes[k].Results[0].VIOLType = violationType;
+								theSIMC.SampGroup.Samps[i].Analyses[j].Analytes[k].Results[0].VIOLValue = violationValue;
 
 								// A positive violation type stamps the user and the client-local
 								// time: UTC plus the offset, e.g. 10:00 UTC with 120 gives 12:00.
-								if (result1ViolType > 0)
+								if (violationType > 0)
 								{
 									theSIMC.SampGroup.Samps[i].Analyses[j].Analytes[k].Results[0].VIOLDate = DateTime.UtcNow.AddMinutes(timeZoneInMinutes);
 									theSIMC.SampGroup.Samps[i].Analyses[j].Analytes[k].Results[0].VIOLUser = _connectionInfo.UserName;
@@ -383,10 +383,10 @@ namespace Priletor.Online.SIMCProxy
 								// Analytes with no results are skipped at the top of the loop,
 								// so this branch is not reached.
 								theSIMC.SampGroup.Samps[i].Analyses[j].Analytes[k].Results[0].RModDate = SIMC.minDate;
-								theSIMC.SampGroup.Samps[i].Analyses[j].Analytes[k].Results[0].VIOLType = result1ViolType;
-								theSIMC.SampGroup.Samps[i].Analyses[j].Analytes[k].Results[0].VIOLValue = result1ViolValue;
+								theSIMC.SampGroup.Samps[i].Analyses[j].Analytes[k].Results[0].VIOLType = violationType;
+								theSIMC.SampGroup.Samps[i].Analyses[j].Analytes[k].Results[0].VIOLValue = violationValue;
 
-								if (result1ViolType > 0)
+								if (violationType > 0)
 								{
 									theSIMC.SampGroup.Samps[i].Analyses[j].Analytes[k].Results[0].VIOLDate = DateTime.UtcNow.AddMinutes(timeZoneInMinutes);
 									theSIMC.SampGroup.Samps[i].Analyses[j].Analytes[k].Results[0].VIOLUser = _connectionInfo.UserName;
