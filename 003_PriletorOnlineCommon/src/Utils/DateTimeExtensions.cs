@@ -109,9 +109,9 @@ namespace Priletor.Online.Common.Utils
 			if (list == null || !list.Any())
 				return list;
 
-			foreach (var obj in list)
+			foreach (var item in list)
 			{
-				obj.NormalizeObject();
+				item.NormalizeObject();
 			}
 
 			return list;
