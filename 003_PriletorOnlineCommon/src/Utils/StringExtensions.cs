@@ -23,9 +23,7 @@ namespace Priletor.Online.Common.Utils
 			var iso = Encoding.GetEncoding("ISO-8859-1");
 
 			var isoBytes = iso.GetBytes(input);
-			var result = iso.GetString(isoBytes);
-
-			return string.Equals(input, result);
+			return string.Equals(input, iso.GetString(isoBytes));
 		}
 
 		public static AnalysisType ToAnalysisType(this string analysisCode)
