@@ -1,4 +1,5 @@
 using System.ComponentModel.DataAnnotations;
+using Priletor.Online.Common.Utils;
 
 namespace Priletor.Online.Models.Tiles
 {
@@ -9,6 +10,6 @@ namespace Priletor.Online.Models.Tiles
         /// <summary>
         /// Defaults to fifteen samples when the caller does not supply a limit.
         /// </summary>
-        public int MaxSamples { get; set; } = 15;
+        public int MaxSamples { get; set; } = ConfigurationConstants.LastViewedObjectsLimit;
     }
 }

@@ -1,3 +1,4 @@
+using Priletor.Online.Common.Utils;
 using Priletor.Online.Models.Tiles;
 using Priletor.Online.Models.Interfaces;
 
@@ -16,6 +17,6 @@ namespace Priletor.Online.Models.Tiles
         /// <summary>
         /// Defaults to 15, matching the "Top 15" tile.
         /// </summary>
-        public int MaxSamples { get; set; } = 15;
+        public int MaxSamples { get; set; } = ConfigurationConstants.TopViewedObjectsLimit;
     }
 }
