@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Priletor.Online.Common.Enums;
+using Priletor.Online.Common.Utils;
 
 namespace Priletor.Online.Models.PickListModels
 {
@@ -78,7 +79,7 @@ namespace Priletor.Online.Models.PickListModels
         /// Only the list named "SAMPNOTCOLREASONS" counts as default; the match is exact and
         /// case-sensitive.
         /// </summary>
-        public bool IsDefault => PlName == "SAMPNOTCOLREASONS";
+        public bool IsDefault => PlName == ConfigurationConstants.DEAFULT_PICKLIST_NAME;
 
         /// <summary>
         /// Total is the row count for paging.
