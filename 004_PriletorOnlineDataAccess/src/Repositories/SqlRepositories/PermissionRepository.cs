@@ -394,11 +394,11 @@ SELECT T1.UIIName FROM T1
                 // inactive.
                 if (activeSampleOwnership == null || activeSampleOwnership.Sysmgrbval == 0)
                 {
-                    samplePermission.Tooltip = "Sample ownership rules are inactive.";
+                    samplePermission.Tooltip = Common.I18n.Constants.OWNERSHIP_SAMPLE_INACTIVE;
                 }
                 else
                 {
-                    samplePermission.Tooltip = "Sample ownership rules are active.";
+                    samplePermission.Tooltip = Common.I18n.Constants.OWNERSHIP_SAMPLE_ACTIVE;
                 }
             }
 
@@ -412,11 +412,11 @@ SELECT T1.UIIName FROM T1
                 // analysis ownership is reported as inactive.
                 if (activeAnalysisOwnership == null || activeAnalysisOwnership.Sysmgrbval == 0)
                 {
-                    analysisPermission.Tooltip = "Analysis ownership rules are inactive.";
+                    analysisPermission.Tooltip = Common.I18n.Constants.OWNERSHIP_ANALYSIS_INACTIVE;
                 }
                 else
                 {
-                    analysisPermission.Tooltip = "Analysis ownership rules are active.";
+                    analysisPermission.Tooltip = Common.I18n.Constants.OWNERSHIP_ANALYSIS_ACTIVE;
                 }
             }
 
