@@ -1,3 +1,5 @@
+using Priletor.Online.Common.Resources;
+
 namespace Priletor.Online.Models.ResultModels
 {
     /// <summary>
@@ -23,7 +25,7 @@ namespace Priletor.Online.Models.ResultModels
         public ResultKeyModel()
         {
             ReplNum = 0;
-            ResultPart = "MEAN_AVG";
+            ResultPart = ResultValueParts.MEAN_AVG;
         }
 
         /// <summary>
