@@ -22,29 +22,29 @@ namespace LWPlatform
             try
             {
                 string strSYSCFGPath = "";
-                string str = (string)key.GetValue("");
-                string str1 = str;
-                int num = 0;
+                string serverPath = (string)key.GetValue("");
+                string candidatePath = serverPath;
+                int lastBackslash = 0;
                 for (int i = 0; i < 2; i++)
                 {
-                    num = str1.LastIndexOf("\\");
-                    str1 = str1.Substring(0, num);
+                    lastBackslash = candidatePath.LastIndexOf("\\");
+                    candidatePath = candidatePath.Substring(0, lastBackslash);
                 }
-                str1 += @"\SYSCFG\SYSCFG.DAT";
+                candidatePath += @"\SYSCFG\SYSCFG.DAT";
 
-                if (File.Exists(str1))
+                if (File.Exists(candidatePath))
                 {
-                    strSYSCFGPath = str1;
+                    strSYSCFGPath = candidatePath;
                 }
                 else
                 {
-                    str1 = str;
-                    num = str1.LastIndexOf("\\");
-                    str1 = str1.Substring(0, num);
-                    str1 += @"\LWMainExePath.txt";
-                    if (File.Exists(str1))
+                    candidatePath = serverPath;
+                    lastBackslash = candidatePath.LastIndexOf("\\");
+                    candidatePath = candidatePath.Substring(0, lastBackslash);
+                    candidatePath += @"\LWMainExePath.txt";
+                    if (File.Exists(candidatePath))
                     {
-                        System.IO.StreamReader file = File.OpenText(str1);
+                        System.IO.StreamReader file = File.OpenText(candidatePath);
                         while (!file.EndOfStream)
                         {
                             if (file.ReadLine().Equals("User Rights: Admin"))
