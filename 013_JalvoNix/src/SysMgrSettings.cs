@@ -764,13 +764,13 @@ namespace JalvoNix
                     // rely on LOGBATCH beginning with today's date in dateFormat.
                     string queryStr = "SELECT MAX(LOGBATCH) FROM SAMPLE WHERE LOGBATCH LIKE ('" + EscapeSqlValue(DateTime.Now.ToString(dateFormat)) + "%')"; //Get the earlier sample value based on it will update the LOGINBATCHNAME in sysmgr.
                     object result = theConnection.ExecuteScalar(CommandType.Text, queryStr);
-                    int temp;
+                    int batchNumber;
                     // MAX over strings compares text, so the three-digit zero padding is what
                     // keeps "...-010" sorting after "...-009".
                     if (result != null && result != DBNull.Value && result.ToString().Trim() != string.Empty && result.ToString().Length >= 14 
-                        && Int32.TryParse(result.ToString().Substring(result.ToString().Length - 3), out temp))
+                        && Int32.TryParse(result.ToString().Substring(result.ToString().Length - 3), out batchNumber))
                     {
-                        retVal = temp;
+                        retVal = batchNumber;
                     }
                 }
             }
