@@ -644,7 +644,7 @@ namespace JalvoNix
                             if (date.Date == DateTime.Now.Date)
                             {
                                 retVal = batchname;
-                                String tempStr = result.ToString();
+                                String storedBatchName = result.ToString();
 
                                 int valueTobeUpdate;
                                 // The stored value is the next name to hand out, so it is returned
@@ -652,19 +652,19 @@ namespace JalvoNix
                                 // "...-007" is returned and "...-008" is written back. If the last
                                 // three characters are not digits, the name is still returned but
                                 // SYSMGR is not advanced, so the next call returns the same name.
-                                if (Int32.TryParse(tempStr.Substring(tempStr.Length - 3), out valueTobeUpdate))
+                                if (Int32.TryParse(storedBatchName.Substring(storedBatchName.Length - 3), out valueTobeUpdate))
                                 {
                                     valueTobeUpdate += 1;
 
                                     // PadLeft only pads and never truncates, so going past 999
                                     // gives "1000" and the name grows by one character. The later
                                     // "last three characters" parse would then read "000".
-                                    string strtempStr = Convert.ToString(valueTobeUpdate).PadLeft(3, '0');
+                                    string nextNumberText = Convert.ToString(valueTobeUpdate).PadLeft(3, '0');
 
                                     // The read here and this update are separate statements, so
                                     // two callers that read the same row can both receive the same
                                     // batch name.
-                                    UpdateLoginBatchNameInSysMgr(theConnection, DateTime.Now.ToString(dateFormat) + "-" + strtempStr);
+                                    UpdateLoginBatchNameInSysMgr(theConnection, DateTime.Now.ToString(dateFormat) + "-" + nextNumberText);
                                 }
                             }
                             else
