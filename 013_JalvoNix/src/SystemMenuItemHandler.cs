@@ -143,53 +143,53 @@ namespace JalvoNix
             switch (menuItemName)
             {
                 case SystemMenuItems.Workflow_Architect:
-                    ConfigureTransitions w = new ConfigureTransitions();
-                    w.ShowDialog();
+                    ConfigureTransitions configureTransitions = new ConfigureTransitions();
+                    configureTransitions.ShowDialog();
                     break;
                 case SystemMenuItems.Audit_Trail_Config:
-                    LWAuditConfig c = new LWAuditConfig();
-                    c.ShowDialog();
+                    LWAuditConfig auditConfig = new LWAuditConfig();
+                    auditConfig.ShowDialog();
                     break;
                 case SystemMenuItems.Message_Queue_Config:
-                    MessageConfig m = new MessageConfig();
-                    m.ShowDialog();
+                    MessageConfig messageConfig = new MessageConfig();
+                    messageConfig.ShowDialog();
                     break;
                 case SystemMenuItems.Audit_Trail:
-                    AuditTrailViewer a = new AuditTrailViewer();
-                    a.ShowDialog();
+                    AuditTrailViewer auditTrailViewer = new AuditTrailViewer();
+                    auditTrailViewer.ShowDialog();
                     break;
                 case SystemMenuItems.Error_Log:
-                    ErrorViewer v = new ErrorViewer();
-                    v.ShowDialog();
+                    ErrorViewer errorViewer = new ErrorViewer();
+                    errorViewer.ShowDialog();
                     break;
                 case SystemMenuItems.Help:
                     // Help opens with no owner window and always at the same map entry.
                     LWHelpIntegrator.ShowHelp(IntPtr.Zero, LWHelpMapEnumerator.LWDesktop_Priletor_Dektop6_0);
                     break;
                 case SystemMenuItems.About_PRILETOR:
-                    AboutBoxForm aa = new AboutBoxForm(AppVersion, TheConnection);
-                    aa.ShowDialog();
+                    AboutBoxForm aboutBox = new AboutBoxForm(AppVersion, TheConnection);
+                    aboutBox.ShowDialog();
                     break;
                 case SystemMenuItems.Configure_EmailServer:
-                    frmEmailServerConfig e = new frmEmailServerConfig();
-                    e.ShowDialog();
+                    frmEmailServerConfig emailServerConfig = new frmEmailServerConfig();
+                    emailServerConfig.ShowDialog();
                     break;
                 case SystemMenuItems.Send_Email:
-                    frmSendMail f = new frmSendMail();
-                    f.ShowDialog();
+                    frmSendMail sendMail = new frmSendMail();
+                    sendMail.ShowDialog();
                     break;
                 case SystemMenuItems.Change_Password:
                     // The password form is bound to the current logon, so LogonInfo must already
                     // hold the user and database.
-                    ChangePasswordForm cp = new ChangePasswordForm(LogonInfo.UserInitials, LogonInfo.DatabaseName);
-                    cp.ShowDialog();
+                    ChangePasswordForm changePasswordForm = new ChangePasswordForm(LogonInfo.UserInitials, LogonInfo.DatabaseName);
+                    changePasswordForm.ShowDialog();
                     break;
                 case SystemMenuItems.Configure_License:
                     MessageBox.Show("Test");
                     break;
                 case SystemMenuItems.Audit_Trail_ChecksumViewer:
-                    AuditChecksumViewer a2 = new AuditChecksumViewer();
-                    a2.ShowDialog();
+                    AuditChecksumViewer checksumViewer = new AuditChecksumViewer();
+                    checksumViewer.ShowDialog();
                     break;
             }
         }
