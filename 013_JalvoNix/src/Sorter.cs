@@ -167,18 +167,18 @@ namespace JalvoNix
     {
         public int Compare(string x, string y)
         {
-            int i=-1;
+            int result=-1;
             try 
             {
                 DateTime d1 = DateTime.Parse(x);
                 DateTime d2 = DateTime.Parse(y);
-                i = d1.CompareTo(d2);
+                result = d1.CompareTo(d2);
             }
             catch
             {
-                i = -1;
+                result = -1;
             }
-            return i;
+            return result;
         }
     }
     class StringComparer : IComparer<string>
@@ -193,36 +193,36 @@ namespace JalvoNix
     {
         public int Compare(string x, string y)
         {
-            int i=-1;
+            int result=-1;
             try 
             {
                 int d1 = int.Parse(x);
                 int d2 = int.Parse(y);
-                i = d1.CompareTo(d2);
+                result = d1.CompareTo(d2);
             }
             catch
             {
-                i = -1;
+                result = -1;
             }
-            return i;
+            return result;
         }
     }
     class DecimalComparer : IComparer<string>
     {
         public int Compare(string x, string y)
         {
-            int i=-1;
+            int result=-1;
             try 
             {
                 decimal d1 = decimal.Parse(x);
                 decimal d2 = decimal.Parse(y);
-                i = d1.CompareTo(d2);
+                result = d1.CompareTo(d2);
             }
             catch
             {
-                i = -1;
+                result = -1;
             }
-            return i;
+            return result;
         }
     }
 }
