@@ -75,14 +75,14 @@ namespace JalvoNix
             }
             else if (x.GetType() == typeof(Int32))
             {
-                Int32 i = (Int32)x;
-                Int32 j = (Int32)y;
+                Int32 xValue = (Int32)x;
+                Int32 yValue = (Int32)y;
 
-                if (i == j)
+                if (xValue == yValue)
                 {
                     returnVal = 0;
                 }
-                else if (i < j)
+                else if (xValue < yValue)
                 {
                     returnVal = -1;
                 }
@@ -93,14 +93,14 @@ namespace JalvoNix
             }
             else if (x.GetType() == typeof(float))
             {
-                float i = (float)x;
-                float j = (float)y;
+                float xValue = (float)x;
+                float yValue = (float)y;
 
-                if (i == j)
+                if (xValue == yValue)
                 {
                     returnVal = 0;
                 }
-                else if (i < j)
+                else if (xValue < yValue)
                 {
                     returnVal = -1;
                 }
@@ -111,14 +111,14 @@ namespace JalvoNix
             }
             else if (x.GetType() == typeof(decimal))
             {
-                decimal i = (decimal)x;
-                decimal j = (decimal)y;
+                decimal xValue = (decimal)x;
+                decimal yValue = (decimal)y;
 
-                if (i == j)
+                if (xValue == yValue)
                 {
                     returnVal = 0;
                 }
-                else if (i < j)
+                else if (xValue < yValue)
                 {
                     returnVal = -1;
                 }
@@ -129,14 +129,14 @@ namespace JalvoNix
             }
             else if (x.GetType() == typeof(Int16))
             {
-                Int16 i = (Int16)x;
-                Int16 j = (Int16)y;
+                Int16 xValue = (Int16)x;
+                Int16 yValue = (Int16)y;
 
-                if (i == j)
+                if (xValue == yValue)
                 {
                     returnVal = 0;
                 }
-                else if (i < j)
+                else if (xValue < yValue)
                 {
                     returnVal = -1;
                 }
@@ -147,14 +147,14 @@ namespace JalvoNix
             }
             else if(x.GetType() == typeof(DateTime))
             {
-                DateTime i = (DateTime)x;
-                DateTime j = (DateTime)y;
+                DateTime xValue = (DateTime)x;
+                DateTime yValue = (DateTime)y;
 
-                if (i == j)
+                if (xValue == yValue)
                 {
                     returnVal = 0;
                 }
-                else if (i < j)
+                else if (xValue < yValue)
                 {
                     returnVal = -1;
                 }
