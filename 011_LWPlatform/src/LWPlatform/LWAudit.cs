@@ -594,10 +594,10 @@ namespace LWPlatform
             if (character.Length > 0)
             {
                 byte[] encodedBytes = new byte[character.Length];
-                System.Text.ASCIIEncoding c;
+                System.Text.ASCIIEncoding asciiEncoding;
 
-                c = new System.Text.ASCIIEncoding();
-                c.GetBytes(character, 0, 1, encodedBytes, 0);
+                asciiEncoding = new System.Text.ASCIIEncoding();
+                asciiEncoding.GetBytes(character, 0, 1, encodedBytes, 0);
                 return encodedBytes[0];
             }
             else

@@ -871,8 +871,8 @@ namespace LWPlatform
         /// </summary>
         private void dgvReasonMaster_DataBindingComplete(object sender, DataGridViewBindingCompleteEventArgs e)
         {
-            DataGridView g = (DataGridView)sender;
-            foreach (DataGridViewColumn c in g.Columns)
+            DataGridView grid = (DataGridView)sender;
+            foreach (DataGridViewColumn c in grid.Columns)
                 c.SortMode = DataGridViewColumnSortMode.Programmatic;
         }
 

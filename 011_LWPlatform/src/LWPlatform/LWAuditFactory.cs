@@ -793,7 +793,7 @@ namespace LWPlatform
         /// </summary>
         public bool IsAuditInfoAvailiable(string strObjectType, string strObjectID)
         {
-            object obj;
+            object matchingObjectID;
             try
             {
                 StringBuilder sbSQL = new StringBuilder();
@@ -822,8 +822,8 @@ namespace LWPlatform
                     }
                 }
 
-                obj = db.ExecuteScalar(CommandType.Text, sbSQL.ToString());
-                if (!(obj == null))
+                matchingObjectID = db.ExecuteScalar(CommandType.Text, sbSQL.ToString());
+                if (!(matchingObjectID == null))
                 {
                     return true;
                 }

@@ -114,8 +114,8 @@ namespace LWPlatform
             {
                 // The text must match the stored description exactly, with no trimming.
                 strSQL = "SELECT REASONID FROM REASONMASTER WHERE REASONDESC = '" + strReason.Replace("'","''") + "'";
-                object obj = theConnection.ExecuteScalar(CommandType.Text, strSQL);
-                if (obj != null && obj != System.DBNull.Value)
+                object reasonID = theConnection.ExecuteScalar(CommandType.Text, strSQL);
+                if (reasonID != null && reasonID != System.DBNull.Value)
                 {
                     return true;
                 }
