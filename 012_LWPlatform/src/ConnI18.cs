@@ -20,27 +20,27 @@ namespace LWPlatform
             {
                 string DBPath = "";
                 string strLocalServerPath = (string)ck.GetValue("");
-                string s1 = strLocalServerPath;
+                string candidatePath = strLocalServerPath;
                 int intLen;
                 for (int Node = 0; Node < 3; Node++)
                 {
-                    intLen = s1.LastIndexOf(@"\");
-                    s1 = s1.Substring(0, intLen);
+                    intLen = candidatePath.LastIndexOf(@"\");
+                    candidatePath = candidatePath.Substring(0, intLen);
                 }
-                s1 = s1 + @"\LWI18NRES.mdb";
-                if (System.IO.File.Exists(s1))
+                candidatePath = candidatePath + @"\LWI18NRES.mdb";
+                if (System.IO.File.Exists(candidatePath))
                 {
-                    DBPath = s1;
+                    DBPath = candidatePath;
                 }
                 else
                 {
-                    s1 = strLocalServerPath;
-                    intLen = s1.LastIndexOf(@"\");
-                    s1 = s1.Substring(0, intLen);
-                    s1 = s1 + @"\LWMainExePath.txt";
-                    if (System.IO.File.Exists(s1))
+                    candidatePath = strLocalServerPath;
+                    intLen = candidatePath.LastIndexOf(@"\");
+                    candidatePath = candidatePath.Substring(0, intLen);
+                    candidatePath = candidatePath + @"\LWMainExePath.txt";
+                    if (System.IO.File.Exists(candidatePath))
                     {
-                        StreamReader SRI18N = System.IO.File.OpenText(s1);
+                        StreamReader SRI18N = System.IO.File.OpenText(candidatePath);
                         while (!SRI18N.EndOfStream)
                         {
                             string readLine = SRI18N.ReadLine();

@@ -448,8 +448,8 @@ namespace LWPlatform
                 // The config file is rewritten only when LogonInfo asks for a refresh.
                 if (LogonInfo.IsConfigFileRefresh)
                 {
-                    ConfigFile c = new ConfigFile();
-                    c.SetValue();
+                    ConfigFile configFile = new ConfigFile();
+                    configFile.SetValue();
                 }
             }
             catch
