@@ -372,8 +372,8 @@ namespace LWPlatform
                 DbCommand cmdName = db.GetSqlStringCommand(strName);
                 cmdName.Parameters.Add(new OleDbParameter("LangName", OleDbType.VarWChar, 50));
                 cmdName.Parameters[0].Value = txtLangName.Text.Trim();
-                object obj = db.ExecuteScalar(cmdName);
-                if (obj != null && !string.IsNullOrEmpty(Convert.ToString(obj)))
+                object existingLangName = db.ExecuteScalar(cmdName);
+                if (existingLangName != null && !string.IsNullOrEmpty(Convert.ToString(existingLangName)))
                 {
                     MessageBox.Show(Localize.GetLocalText(0, "This language name is currently in use. Please rename."), Localize.GetLocalText(0, "I18N"));
                     btnAdd.Enabled = false;
