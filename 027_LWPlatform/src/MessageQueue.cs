@@ -1053,11 +1053,11 @@ namespace LWPlatform
 
                 strSQL = "SELECT SYSMGRLVAL FROM SYSMGR WHERE  SYSMGROPT = 'RESERVICEINTERVAL'";
 
-                Object obj = db.ExecuteScalar(CommandType.Text, strSQL);
+                Object storedInterval = db.ExecuteScalar(CommandType.Text, strSQL);
 
-                if (obj != null)
+                if (storedInterval != null)
                 {
-                    intServiceInterval = Convert.ToInt32(obj.ToString());
+                    intServiceInterval = Convert.ToInt32(storedInterval.ToString());
                 }
 
                 return intServiceInterval;
