@@ -1449,18 +1449,18 @@ namespace LWRoundOff
         private string TrimLeadingZeros(string str)
         {
             // A string of only zeros becomes "". A null string throws.
-            int j = 0;
+            int leadingZeroCount = 0;
             for (int i = 0; i < str.Length; i++)
             {
                 if (str[i] != '0')
                 {
                     break;
                 }
-                j++;
+                leadingZeroCount++;
             }
-            if (j > 0)
+            if (leadingZeroCount > 0)
             {
-                str = str.Substring(j);
+                str = str.Substring(leadingZeroCount);
             }
             return str;
         }
