@@ -395,13 +395,13 @@ namespace LWPlatform
 
             try
             {
-                int tempMsgNumber = -1;
+                int messageNumber = -1;
 
-                if(int.TryParse(MsgNumber, out tempMsgNumber))
+                if(int.TryParse(MsgNumber, out messageNumber))
                 {
                     ConnectToMessagingService();
 
-                    if (proxyMessagingService.DeleteMessage(tempMsgNumber))
+                    if (proxyMessagingService.DeleteMessage(messageNumber))
                     {
                         result = 1;
                     }
@@ -671,13 +671,13 @@ namespace LWPlatform
             {
                 ConnectToMessagingService();
 
-                int tempMsgNumber = 0;
+                int messageNumber = 0;
 
-                if (int.TryParse(MsgNumber, out tempMsgNumber))
+                if (int.TryParse(MsgNumber, out messageNumber))
                 {
                     try
                     {
-                        proxyMessagingService.LockMessage(tempMsgNumber);
+                        proxyMessagingService.LockMessage(messageNumber);
                     }
                     catch (FaultException ex)
                     {
@@ -691,7 +691,7 @@ namespace LWPlatform
                     {
                         if (ConnectToMessagingService())
                         {
-                            proxyMessagingService.LockMessage(tempMsgNumber);
+                            proxyMessagingService.LockMessage(messageNumber);
                         }
                         else
                         {
@@ -716,15 +716,15 @@ namespace LWPlatform
         /// <param name="MsgNumber">Message Number.</param>
         public static void UnlockMessage(string MsgNumber)
         {
-            int tempMsgNumber = 0;
+            int messageNumber = 0;
 
-            if (int.TryParse(MsgNumber, out tempMsgNumber))
+            if (int.TryParse(MsgNumber, out messageNumber))
             {
                 try
                 {
                     ConnectToMessagingService();
 
-                    proxyMessagingService.UnlockMessage(tempMsgNumber);
+                    proxyMessagingService.UnlockMessage(messageNumber);
                 }
                 catch (Exception ex)
                 {
@@ -748,11 +748,11 @@ namespace LWPlatform
         {
             int result = 0;
 
-            LWServiceDataContracts.MessageStatus tempStatus = LWServiceDataContracts.MessageStatus.UNSERVICED;
+            LWServiceDataContracts.MessageStatus serviceStatus = LWServiceDataContracts.MessageStatus.UNSERVICED;
 
-            int tempMsgNumber = -1;
+            int messageNumber = -1;
 
-            if(int.TryParse(MsgNumber, out tempMsgNumber))
+            if(int.TryParse(MsgNumber, out messageNumber))
             {
 
                 try
@@ -762,17 +762,17 @@ namespace LWPlatform
                     switch (Status)
                     {
                         case MessageQueue.STATUS.PARTIAL:
-                            tempStatus = LWServiceDataContracts.MessageStatus.PARTIAL;
+                            serviceStatus = LWServiceDataContracts.MessageStatus.PARTIAL;
                             break;
                         case MessageQueue.STATUS.SERVICED:
-                            tempStatus = LWServiceDataContracts.MessageStatus.SERVICED;
+                            serviceStatus = LWServiceDataContracts.MessageStatus.SERVICED;
                             break;
                         case MessageQueue.STATUS.UNSERVICED:
-                            tempStatus = LWServiceDataContracts.MessageStatus.UNSERVICED;
+                            serviceStatus = LWServiceDataContracts.MessageStatus.UNSERVICED;
                             break;
                     }
 
-                    if (proxyMessagingService.UpdateMessageStatus(tempMsgNumber, tempStatus))
+                    if (proxyMessagingService.UpdateMessageStatus(messageNumber, serviceStatus))
                     {
                         result = 1;
                     }
@@ -791,7 +791,7 @@ namespace LWPlatform
                 {
                     if (ConnectToMessagingService())
                     {
-                        proxyMessagingService.UpdateMessageStatus(tempMsgNumber, tempStatus);
+                        proxyMessagingService.UpdateMessageStatus(messageNumber, serviceStatus);
                     }
                     else
                     {
