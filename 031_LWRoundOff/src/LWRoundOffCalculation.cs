@@ -1237,18 +1237,18 @@ namespace LWRoundOff
                     numBeforeFtNumber = numBeforeFtNumber + 1;
                 }
 
-                string tempString = numBeforeFtNumber.ToString();
+                string roundedText = numBeforeFtNumber.ToString();
                 if (dotLoop >= 0)
                 {
                     // The removed digits are replaced with zeros so the magnitude is kept.
                     // Example: 124 followed by 3 zeros gives 124000.
                     for (int i = 0; i < dotLoop + 1; i++)
                     {
-                        tempString += "0";
+                        roundedText += "0";
                     }
                 }
 
-                outputDecimal = decimal.Parse(tempString, CultureInfo.CurrentCulture);
+                outputDecimal = decimal.Parse(roundedText, CultureInfo.CurrentCulture);
 
                 return;
             }
