@@ -825,11 +825,11 @@ namespace LWDocDataProvider
                     string columnValue = string.Empty;
 
                     #region GenerateUserFieldsSchemaAttributeCollection
-                    foreach (XmlElement tempUserField in userFields)
+                    foreach (XmlElement userField in userFields)
                     {
-                        columnName = tempUserField.GetAttribute("NAME");
-                        columnType = tempUserField.GetAttribute("DATATYPE").ToUpperInvariant();
-                        columnValue = GetDMUDFValue(tempUserField.GetAttribute("CURRENTVALUE"), columnType);
+                        columnName = userField.GetAttribute("NAME");
+                        columnType = userField.GetAttribute("DATATYPE").ToUpperInvariant();
+                        columnValue = GetDMUDFValue(userField.GetAttribute("CURRENTVALUE"), columnType);
 
                         // Dictionary.Add throws on a repeated user-field name within one sample,
                         // so names must be unique for each sample.
