@@ -228,7 +228,6 @@ namespace LWDocDataProvider
 
         public int GetDocumentData(string DataModelName, string[] dataFilters, bool saveDocDataXMLToFile)
         {
-            int rtn = 0;
             docDataXML = "";
 
             // go thru the array of filters
@@ -272,8 +271,7 @@ namespace LWDocDataProvider
 
             // Filters stay in effect for just this call. The overload below clears them on every
             // exit path, including the uninitialized one.
-            rtn = this.GetDocumentData(DataModelName, saveDocDataXMLToFile);
-            return rtn;
+            return this.GetDocumentData(DataModelName, saveDocDataXMLToFile);
         }
 
         public int GetDocumentData(string DataModelName, bool saveDocDataXMLToFile)
