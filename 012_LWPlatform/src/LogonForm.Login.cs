@@ -434,7 +434,7 @@ namespace LWPlatform
             }
             else
             {
-                Path = Path.Replace("%COMPUTERNAME%", System.Environment.MachineName.ToString());
+                Path = Path.Replace("%COMPUTERNAME%", System.Environment.MachineName);
                 Path = Path.Replace("%INITIALS%", LogonInfo.UserInitials);
                 switch (UniquePathByID)
                 {
@@ -443,13 +443,13 @@ namespace LWPlatform
                         return Path;
                     // For value 1 set C:\Windows\Temp\<Specified_Directory>\<LoggedIn_user>
                     case 1:
-                        return Path + @"\" + System.Environment.UserName.ToString();
+                        return Path + @"\" + System.Environment.UserName;
                     //For value 2 set C:\Windows\Temp\<Specified_Directory>\<Initials>            
                     case 2:
                         return Path + @"\" + @LogonInfo.UserInitials;
                     // For value 3 set C:\Windows\Temp\<Specified_Directory>\<Computername>
                     case 3:
-                        Path = Path + @"\" + System.Environment.MachineName.ToString();
+                        Path = Path + @"\" + System.Environment.MachineName;
                         return Path;
                     //In case of default the path is returned as for value 0
                     default:
@@ -652,7 +652,7 @@ namespace LWPlatform
         {
             try
             {
-                theAuthenticationProxy.SetSelectedDatabaseAndLanguage(Environment.UserName.ToString(),
+                theAuthenticationProxy.SetSelectedDatabaseAndLanguage(Environment.UserName,
                         LogonInfo.DatabaseName, LogonInfo.SelectedLanguageID);
             }
             catch (FaultException<LWError> efe)

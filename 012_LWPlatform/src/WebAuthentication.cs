@@ -1434,7 +1434,7 @@ namespace LWPlatform
             }
             // These two tokens are replaced with a case-sensitive match, so "%computername%" is
             // left untouched.
-            Path = Path.Replace("%COMPUTERNAME%", Environment.MachineName.ToString());
+            Path = Path.Replace("%COMPUTERNAME%", Environment.MachineName);
 
             // This reads LogonInfo.UserInitials, so SetLogonInfoPropertyValues must set the
             // initials before any path is built. Moving the path calls earlier would insert a
@@ -1449,11 +1449,11 @@ namespace LWPlatform
                 // Only one universal path for all the users
                 case 0: return Path;
                 // One path for each Pc
-                case 1: return Path + "\\" + Environment.UserName.ToString();
+                case 1: return Path + "\\" + Environment.UserName;
                 // One path for each user
                 case 2: return Path + "\\" + LogonInfo.UserInitials;
                 //One path for each computer
-                case 3: return Path + "\\" + Environment.MachineName.ToString();
+                case 3: return Path + "\\" + Environment.MachineName;
                 default: return Path;
 
             }
