@@ -424,13 +424,11 @@ namespace LWPlatform
         {
             if (Path.ToUpperInvariant().Equals("%TEMP%"))
             {
-                Path = System.IO.Path.GetTempPath() + @"PRILETOR\";
-                return Path;
+                return System.IO.Path.GetTempPath() + @"PRILETOR\";
             }
             else if (Path.ToUpperInvariant().Equals("%APPDATA%"))
             {
-                Path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\PRILETOR\";
-                return Path;
+                return Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\PRILETOR\";
             }
             else
             {
@@ -449,8 +447,7 @@ namespace LWPlatform
                         return Path + @"\" + @LogonInfo.UserInitials;
                     // For value 3 set C:\Windows\Temp\<Specified_Directory>\<Computername>
                     case 3:
-                        Path = Path + @"\" + System.Environment.MachineName;
-                        return Path;
+                        return Path + @"\" + System.Environment.MachineName;
                     //In case of default the path is returned as for value 0
                     default:
                         return Path;
