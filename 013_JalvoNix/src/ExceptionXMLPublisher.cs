@@ -73,7 +73,7 @@ namespace JalvoNix
                 // the result is always ApplicationName.
                 string appName = (this.ApplicationName == exceptionInfo.ChildNodes[0].ChildNodes[1].Attributes["Source"].Value) ? exceptionInfo.ChildNodes[0].ChildNodes[1].Attributes["Source"].Value : this.ApplicationName;
                 // OleDb errors are logged under the stored application name.
-                if (exceptionInfo.SelectSingleNode("ExceptionInformation/Exception").Attributes["ExceptionType"].Value.ToString() == "System.Data.OleDb.OleDbException")
+                if (exceptionInfo.SelectSingleNode("ExceptionInformation/Exception").Attributes["ExceptionType"].Value == "System.Data.OleDb.OleDbException")
                 {
                     appName = strApplicationName;
                 }
@@ -108,7 +108,7 @@ namespace JalvoNix
                 // "fileName" must be set when no connection is given.
                 using (StreamWriter sw = File.AppendText(strPath))
                 {
-                    sw.WriteLine(exceptionInfo.OuterXml.ToString());
+                    sw.WriteLine(exceptionInfo.OuterXml);
                 }
                 #endregion
             }

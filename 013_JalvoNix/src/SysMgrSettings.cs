@@ -292,9 +292,9 @@ namespace JalvoNix
                                         XmlNode curNode = mainNode.ChildNodes[i];
                                         // An entry with fewer than two attributes throws, and is
                                         // skipped by the inner catch.
-                                        if (curNode.Attributes[0].Value.ToString().ToUpper() == appName.ToUpper())
+                                        if (curNode.Attributes[0].Value.ToUpper() == appName.ToUpper())
                                         {
-                                            userPrivilige = curNode.Attributes[1].Value.ToString();
+                                            userPrivilige = curNode.Attributes[1].Value;
                                             break;
                                         }
                                     }
