@@ -483,8 +483,8 @@ namespace LWPlatform
                 // limit.
                 if (ShutDownTime != 0)
                 {
-                    tick = theSessionProxy.GetActivityIdleTime(WorkStationName, LogonInfo.DatabaseName);
-                    if (tick > ShutDownTime && ShutDownTime != 0 && theReAuthenticationForm != null)
+                    activityIdleTime = theSessionProxy.GetActivityIdleTime(WorkStationName, LogonInfo.DatabaseName);
+                    if (activityIdleTime > ShutDownTime && ShutDownTime != 0 && theReAuthenticationForm != null)
                     {
                         theReAuthenticationForm.Close();
                         theReAuthenticationForm = null;
@@ -493,7 +493,7 @@ namespace LWPlatform
                 }
                 else if (LockTime != 0)
                 {
-                    tick = theSessionProxy.GetActivityIdleTime(WorkStationName, LogonInfo.DatabaseName);
+                    activityIdleTime = theSessionProxy.GetActivityIdleTime(WorkStationName, LogonInfo.DatabaseName);
                 }
 
                 // Without a raised time-out the tick ends here, whatever the idle time is.
@@ -509,7 +509,7 @@ namespace LWPlatform
                         RaiseSystemTimeOutForClient(true);
                     }
                 }
-                else if (!this.Visible && tick > LockTime && LockTime != 0 && !IsTimeOut)
+                else if (!this.Visible && activityIdleTime > LockTime && LockTime != 0 && !IsTimeOut)
                 {
                     theSessionProxy.UpdateSystemTimeOut(WorkStationName, LogonInfo.DatabaseName, true);
                     LogonInfo.CreateDatabase();

@@ -22,7 +22,7 @@ namespace LWPlatform
 
         private LWSessionManagement Session;
         private System.Windows.Forms.Timer timer;
-        private int tick;
+        private int activityIdleTime;
         private ILWAuthentication theAuthenticationProxy;
         private ILWSession theSessionProxy;
         private ILWLicense theLicenseProxy;
