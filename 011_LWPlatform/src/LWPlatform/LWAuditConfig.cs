@@ -126,18 +126,18 @@ namespace LWPlatform
         /// </summary>
         private void MoveRow(int intPrevRowIndex, int intNextRowIndex)
         {
-            object tmpPrevVal, tmpNextVal;
+            object prevValue, nextValue;
 
-            DataGridViewRow myRowList1 = dgvReasonMaster.Rows[intPrevRowIndex];
-            DataGridViewRow myRowList2 = dgvReasonMaster.Rows[intNextRowIndex];
+            DataGridViewRow prevRow = dgvReasonMaster.Rows[intPrevRowIndex];
+            DataGridViewRow nextRow = dgvReasonMaster.Rows[intNextRowIndex];
 
-            for (int i = 0; i < myRowList1.Cells.Count; i++)
+            for (int i = 0; i < prevRow.Cells.Count; i++)
             {
-                tmpPrevVal = myRowList1.Cells[i].Value;
-                tmpNextVal = myRowList2.Cells[i].Value;
+                prevValue = prevRow.Cells[i].Value;
+                nextValue = nextRow.Cells[i].Value;
 
-                dgvReasonMaster.Rows[intPrevRowIndex].Cells[i].Value = tmpNextVal;
-                dgvReasonMaster.Rows[intNextRowIndex].Cells[i].Value = tmpPrevVal;
+                dgvReasonMaster.Rows[intPrevRowIndex].Cells[i].Value = nextValue;
+                dgvReasonMaster.Rows[intNextRowIndex].Cells[i].Value = prevValue;
             }
         }
 
