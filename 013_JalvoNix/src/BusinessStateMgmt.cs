@@ -373,7 +373,7 @@ namespace JalvoNix
         public static string GetActiveStateQuery(string strObjectType, Database theConnection)
         {
             string strQuery = string.Empty;
-            string strQuery1 = string.Empty;
+            string strActiveStateFilter = string.Empty;
 
             //Get ACtive state qury from state Mamgt
             strQuery = "SELECT StateName FROM StateMaster WHERE ObjectType = {0} AND Active = -1";
@@ -390,21 +390,21 @@ namespace JalvoNix
                         {
                             // State names are put directly inside single quotes in the fragment,
                             // trimmed but not escaped.
-                            strQuery1 = strQuery1 + "'" + dsState.Tables[0].Rows[i]["StateName"].ToString().Trim() + "',";
+                            strActiveStateFilter = strActiveStateFilter + "'" + dsState.Tables[0].Rows[i]["StateName"].ToString().Trim() + "',";
                             if (i == dsState.Tables[0].Rows.Count - 1)
                             {
                                 // On the last row, the trailing comma is removed and the list is
                                 // wrapped. For example, "'A','B'," becomes " CURRENT_STATE IN (
                                 // 'A','B' )".
-                                strQuery1 = strQuery1.Substring(0, strQuery1.Length - 1);
-                                strQuery1 = " CURRENT_STATE IN ( " + strQuery1 + " )";
+                                strActiveStateFilter = strActiveStateFilter.Substring(0, strActiveStateFilter.Length - 1);
+                                strActiveStateFilter = " CURRENT_STATE IN ( " + strActiveStateFilter + " )";
                             }
                         }
                     }
                 }
             }
 
-            return strQuery1;
+            return strActiveStateFilter;
         }
 
         #endregion
