@@ -10,7 +10,7 @@ namespace LWSIMCServer.LWDueDateEngine
     public class DueDateDataRepository
     {
         private static DueDateDataRepository theDueDateDataRepository = null;
-        private static Object theObject = new Object();
+        private static Object instanceLock = new Object();
         private static Object locker = new Object();
         public DataSet TheDueDateDataStore { get; private set; }
         private DueDateDataRepository()
@@ -20,7 +20,7 @@ namespace LWSIMCServer.LWDueDateEngine
         public static DueDateDataRepository Instance()
         {
             if (theDueDateDataRepository == null)
-                lock (theObject)
+                lock (instanceLock)
                     if (theDueDateDataRepository == null)
                         theDueDateDataRepository = new DueDateDataRepository();
             return theDueDateDataRepository;

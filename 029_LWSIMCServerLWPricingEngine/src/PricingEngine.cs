@@ -23,7 +23,7 @@ namespace LWSIMCServer.LWPricingEngine
 
         #region Singleton related code
         static PricingDataRepository thePricingDataRepository = null;
-        static Object theObject = new Object();
+        static Object instanceLock = new Object();
         static System.Object locker = new System.Object();
         static HashSet<string> loadedLocCodes = new HashSet<string>();
 
@@ -46,7 +46,7 @@ namespace LWSIMCServer.LWPricingEngine
             // stops two threads that both saw null from each building an instance.
             if (thePricingDataRepository == null)
             {
-                lock (theObject)
+                lock (instanceLock)
                 {
                     if (thePricingDataRepository == null)
                     {

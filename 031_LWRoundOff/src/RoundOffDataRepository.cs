@@ -9,7 +9,7 @@ namespace LWRoundOff
     public class RoundOffDataRepository
     {
         static RoundOffDataRepository theRoundOffDataRepository = null;
-        static object theObject = new object();
+        static object instanceLock = new object();
 
         private RoundOffDataRepository()
         {
@@ -26,7 +26,7 @@ namespace LWRoundOff
         {
             if (theRoundOffDataRepository == null)
             {
-                lock (theObject)
+                lock (instanceLock)
                 {
                     if (theRoundOffDataRepository == null)
                     {
