@@ -13,16 +13,16 @@ namespace LWPlatform
             {
                 // GetMethods returns only public methods, inherited ones included, so any new
                 // public method on this class is reported as a rule.
-                System.Reflection.MethodInfo[] strMethodsArray = this.GetType().GetMethods(); //Get Methods
-                foreach (System.Reflection.MethodInfo strMethodsArrayTemp in strMethodsArray)
+                System.Reflection.MethodInfo[] methods = this.GetType().GetMethods(); //Get Methods
+                foreach (System.Reflection.MethodInfo method in methods)
                 {
                     // Excludes the two interface methods and the public object members; everything
                     // else counts as a rule name.
-                    if (strMethodsArrayTemp.Name != "GetRules" && strMethodsArrayTemp.Name != "CheckRule" &&
-                        strMethodsArrayTemp.Name != "ToString" && strMethodsArrayTemp.Name != "GetHashCode" &&
-                        strMethodsArrayTemp.Name != "GetType" && strMethodsArrayTemp.Name != "Equals")
+                    if (method.Name != "GetRules" && method.Name != "CheckRule" &&
+                        method.Name != "ToString" && method.Name != "GetHashCode" &&
+                        method.Name != "GetType" && method.Name != "Equals")
                     {
-                        rList.Add(strMethodsArrayTemp.Name);
+                        rList.Add(method.Name);
                     }
                 }
 
