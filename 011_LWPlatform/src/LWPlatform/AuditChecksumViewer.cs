@@ -568,7 +568,7 @@ namespace LWPlatform
             object newValue = null;
             string dataType = string.Empty;
             string propertyName = Convert.ToString(dt.Rows[i]["PROPERTYNAME"]);
-            propertyName = propertyName.ToString().Replace("'", "''");
+            propertyName = propertyName.Replace("'", "''");
             string reason = Convert.ToString(dt.Rows[i]["REASON"]);
             reason = reason.Replace("'", "''");
             dataType = Convert.ToString(dt.Rows[i]["PROPERTYDATATYPE"]);
@@ -612,7 +612,7 @@ namespace LWPlatform
             if (dt.Rows[i]["ADDITIONALINFORMATION"] != DBNull.Value)
             {
                 additionalInformation = Convert.ToString(dt.Rows[i]["ADDITIONALINFORMATION"]);
-                additionalInformation = additionalInformation.ToString().Replace("'", "''");
+                additionalInformation = additionalInformation.Replace("'", "''");
                 // The length test uses the trimmed text but the cut keeps the untrimmed start. A
                 // 60-character value becomes its first 50 characters. A 52-character value whose
                 // last 2 characters are spaces trims to 50, is not over 50, and stays at 52.
