@@ -768,13 +768,13 @@ namespace LWPlatform
         private bool StartEndStatesAreSame(string startState, string endState)
         {
             // The comparison ignores case, so "Open" and "OPEN" count as the same state.
-            var flag = string.Equals(startState, endState, StringComparison.OrdinalIgnoreCase);
-            if (flag)
+            var areSame = string.Equals(startState, endState, StringComparison.OrdinalIgnoreCase);
+            if (areSame)
             {
                 MessageBox.Show(Localize.GetLocalText((int)Error.LANG.MESSAGE, "Start State and End State can not have the same values."),
                     MSG_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
             }
-            return flag;
+            return areSame;
         }
 
         private void btnSaveState_Click(object sender, EventArgs e)
