@@ -657,11 +657,11 @@ namespace LWPlatform
             {
                 if (!string.IsNullOrEmpty(strConnectionString.Trim()))
                 {
-                    database = new GenericDatabase(strConnectionString, OleDbFactory.Instance as DbProviderFactory);
+                    database = new GenericDatabase(strConnectionString, OleDbFactory.Instance);
                 }
                 else if (TheSessionProxy != null && !string.IsNullOrEmpty(DatabaseName))
                 {
-                    database = new GenericDatabase(TheSessionProxy.GetConnectionString(DatabaseName), OleDbFactory.Instance as DbProviderFactory);
+                    database = new GenericDatabase(TheSessionProxy.GetConnectionString(DatabaseName), OleDbFactory.Instance);
                 }
             }
             catch (Exception exp)
@@ -681,11 +681,11 @@ namespace LWPlatform
             {
                 if (!string.IsNullOrEmpty(ConnectionString))
                 {
-                    database = new GenericDatabase(strConnectionString, OleDbFactory.Instance as DbProviderFactory);
+                    database = new GenericDatabase(strConnectionString, OleDbFactory.Instance);
                 }
                 else if (TheSessionProxy != null && !string.IsNullOrEmpty(DatabaseName))
                 {
-                    database = new GenericDatabase(TheSessionProxy.GetConnectionString(DatabaseName), OleDbFactory.Instance as DbProviderFactory);
+                    database = new GenericDatabase(TheSessionProxy.GetConnectionString(DatabaseName), OleDbFactory.Instance);
                 }
             }
             catch (Exception exp)
