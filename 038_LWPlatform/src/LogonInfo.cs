@@ -555,9 +555,7 @@ namespace LWPlatform
         {
             if (DatabaseType.ToUpperInvariant() == "ORACLE")
             {
-                string functionReturnValue = null;
-                functionReturnValue = Replace(Replace(Replace(Replace(Replace(str, "[", "\""), "]", "\""), "ISNULL", "NVL"), "STR(", "TO_CHAR("), "SUBSTRING", "SUBSTR");
-                return functionReturnValue;
+                return Replace(Replace(Replace(Replace(Replace(str, "[", "\""), "]", "\""), "ISNULL", "NVL"), "STR(", "TO_CHAR("), "SUBSTRING", "SUBSTR");
             }
             return str;
         }
