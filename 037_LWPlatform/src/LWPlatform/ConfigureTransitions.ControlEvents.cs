@@ -18,7 +18,6 @@ namespace LWPlatform
 
             DataTable dt = new DataTable();
             int index = 0;
-            DataTable dt1 = new DataTable();
 
             // These shared properties are filled from the edit controls even though validation
             // reads the grid rows; the object name is upper-cased here, unlike in
