@@ -1,3 +1,4 @@
+using CalroTec.Constants;
 using CalroTec.DataAccess;
 using CalroTec.Exceptions;
 using CalroTec.Logic;
@@ -285,11 +286,11 @@ namespace CalroTec
         {
             switch (stateName)
             {
-                case "SAMP_RECEIVED":
+                case WorkflowSampleStates.SAMP_RECEIVED:
                     return "Sample received";
-                case "SAMP_VALIDATED":
+                case WorkflowSampleStates.SAMP_VALIDATED:
                     return "Sample validated";
-                case "SAMP_DELETED":
+                case WorkflowSampleStates.SAMP_DELETED:
                     return "Sample deleted";
                 default:
                     return "Status changed manually";
@@ -326,26 +327,26 @@ namespace CalroTec
                     // A transition into "NULL" only stamps the creation date with the database's
                     // current time. The modification columns, status columns and sample log below
                     // are skipped for it.
-                    case "NULL":
+                    case WorkflowSampleStates.NULL:
                         result.Pairs.Add(WFEntityMappings.MapSampleFields[SampleFields.CreateDate], SqlExpressionValue.GetNow(connectionInfo.IsOracle));
                         break;
-                    case "SAMP_NOT_READY":
+                    case WorkflowSampleStates.SAMP_NOT_READY:
                         result.Pairs.Add(WFEntityMappings.MapSampleFields[SampleFields.ColOkTime], null);
                         auditTrailLog.AddBoth(AuditTrailProperties.SamplePropertyNames[SampleFields.ColOkTime], sampleModel.ColOkTime, null);
                         result.Pairs.Add(WFEntityMappings.MapSampleFields[SampleFields.OkToCollect], 0);
                         auditTrailLog.AddBoth(AuditTrailProperties.SamplePropertyNames[SampleFields.OkToCollect], sampleModel.OkToCollect.ToYesNo(), "No");
                         break;
-                    case "SAMP_READY_TO_COLLECT":
+                    case WorkflowSampleStates.SAMP_READY_TO_COLLECT:
                         result.Pairs.Add(WFEntityMappings.MapSampleFields[SampleFields.ColOkTime], serverTime);
                         auditTrailLog.AddBoth(AuditTrailProperties.SamplePropertyNames[SampleFields.ColOkTime], sampleModel.ColOkTime, serverTime);
                         result.Pairs.Add(WFEntityMappings.MapSampleFields[SampleFields.OkToCollect], 1);
                         auditTrailLog.AddBoth(AuditTrailProperties.SamplePropertyNames[SampleFields.OkToCollect], sampleModel.OkToCollect.ToYesNo(), "Yes");
                         break;
-                    case "SAMP_COLLECTED":
+                    case WorkflowSampleStates.SAMP_COLLECTED:
                         sampleModel.RecalculateDueDates = true;
                         // The collection-ok time is set only when the sample comes straight from
                         // "NULL", so it was never passed through SAMP_READY_TO_COLLECT.
-                        if (currentState != null && currentState.StateName == "NULL")
+                        if (currentState != null && currentState.StateName == WorkflowSampleStates.NULL)
                         {
                             result.Pairs.Add(WFEntityMappings.MapSampleFields[SampleFields.ColOkTime], serverTime);
                             auditTrailLog.AddBoth(AuditTrailProperties.SamplePropertyNames[SampleFields.ColOkTime], sampleModel.ColOkTime, serverTime);
@@ -361,12 +362,12 @@ namespace CalroTec
                             auditTrailLog.AddBoth(AuditTrailUtils.GetPropertyName(SampleFields.SampCol, desktopAliases), sampleModel.SampCol, userName);
                         }
                         break;
-                    case "SAMP_NOT_COLLECTED":
+                    case WorkflowSampleStates.SAMP_NOT_COLLECTED:
                         result.Pairs.Add(WFEntityMappings.MapSampleFields[SampleFields.SampCol], userName);
                         auditTrailLog.AddBoth(AuditTrailUtils.GetPropertyName(SampleFields.SampCol, desktopAliases), sampleModel.SampCol, userName);
                         break;
-                    case "SAMP_IN_TRANSIT":
-                        if (currentState != null && currentState.StateName == "NULL")
+                    case WorkflowSampleStates.SAMP_IN_TRANSIT:
+                        if (currentState != null && currentState.StateName == WorkflowSampleStates.NULL)
                         {
                             result.Pairs.Add(WFEntityMappings.MapSampleFields[SampleFields.ColOkTime], serverTime);
                             auditTrailLog.AddBoth(AuditTrailProperties.SamplePropertyNames[SampleFields.ColOkTime], sampleModel.ColOkTime, serverTime);
@@ -374,13 +375,13 @@ namespace CalroTec
                         result.Pairs.Add(WFEntityMappings.MapSampleFields[SampleFields.ShipTime], serverTime);
                         auditTrailLog.AddBoth(AuditTrailProperties.SamplePropertyNames[SampleFields.ShipTime], sampleModel.ShipTime, serverTime);
                         break;
-                    case "SAMP_RECEIVED":
+                    case WorkflowSampleStates.SAMP_RECEIVED:
                         AddRecieveChanges(result.Pairs, auditTrailLog, sampleModel, serverTime, userName, desktopAliases);
                         // Receiving a sample that was marked not collected deletes all of its
                         // analyses. Each deletion is recorded in the analysis audit trail under
                         // "sampno|acode". The list is read before the delete so the entries can
                         // still name the codes.
-                        if (currentState != null && currentState.StateName == "SAMP_NOT_COLLECTED")
+                        if (currentState != null && currentState.StateName == WorkflowSampleStates.SAMP_NOT_COLLECTED)
                         {
                             var analysisQueries = new AnalysisQueries(connectionInfo);
                             var analysesForSamp = analysisQueries.GetAnalysesBySampno(sampNo);
@@ -392,10 +393,10 @@ namespace CalroTec
                             }
                         }
                         break;
-                    case "SAMP_ANALYSIS_PENDING":
+                    case WorkflowSampleStates.SAMP_ANALYSIS_PENDING:
                         result.Pairs.Add(WFEntityMappings.MapSampleFields[SampleFields.CompleteDate], null);
                         auditTrailLog.AddBoth(AuditTrailProperties.SamplePropertyNames[SampleFields.CompleteDate], sampleModel.CompleteDate, null);
-                        if (currentState != null && currentState.StateName == "NULL")
+                        if (currentState != null && currentState.StateName == WorkflowSampleStates.NULL)
                         {
                             result.Pairs.Add(WFEntityMappings.MapSampleFields[SampleFields.ColOkTime], serverTime);
                             auditTrailLog.AddBoth(AuditTrailProperties.SamplePropertyNames[SampleFields.ColOkTime], sampleModel.ColOkTime, serverTime);
@@ -405,7 +406,7 @@ namespace CalroTec
                         // date alone.
                         if (!sampleModel.IsReviewed) AddRecieveChanges(result.Pairs, auditTrailLog, sampleModel, serverTime, userName, desktopAliases);
                         break;
-                    case "SAMP_ANALYSIS_COMPLETE":
+                    case WorkflowSampleStates.SAMP_ANALYSIS_COMPLETE:
                         result.Pairs.Add(WFEntityMappings.MapSampleFields[SampleFields.CompleteDate], null);
                         auditTrailLog.AddBoth(AuditTrailProperties.SamplePropertyNames[SampleFields.CompleteDate], sampleModel.CompleteDate, null);
                         if (!sampleModel.IsReviewed) AddRecieveChanges(result.Pairs, auditTrailLog, sampleModel, serverTime, userName, desktopAliases);
@@ -413,7 +414,7 @@ namespace CalroTec
                     // Going back to the validation queue clears the report, invoice, validation
                     // and completion dates and users, so the sample must go through those steps
                     // again.
-                    case "SAMP_VALIDATE_QUEUE":
+                    case WorkflowSampleStates.SAMP_VALIDATE_QUEUE:
                         result.Pairs.Add(WFEntityMappings.MapSampleFields[SampleFields.RepDate], null);
                         auditTrailLog.AddBoth(AuditTrailProperties.SamplePropertyNames[SampleFields.RepDate], sampleModel.RepDate, null);
                         result.Pairs.Add(WFEntityMappings.MapSampleFields[SampleFields.RepName], null);
@@ -429,7 +430,7 @@ namespace CalroTec
                         result.Pairs.Add(WFEntityMappings.MapSampleFields[SampleFields.CompleteDate], null);
                         auditTrailLog.AddBoth(AuditTrailProperties.SamplePropertyNames[SampleFields.CompleteDate], sampleModel.CompleteDate, null);
                         break;
-                    case "SAMP_VALIDATED":
+                    case WorkflowSampleStates.SAMP_VALIDATED:
                         result.Pairs.Add(WFEntityMappings.MapSampleFields[SampleFields.ValDate], serverTime);
                         auditTrailLog.AddBoth(AuditTrailProperties.SamplePropertyNames[SampleFields.ValDate], sampleModel.ValDate, serverTime);
                         result.Pairs.Add(WFEntityMappings.MapSampleFields[SampleFields.ValUser], userName);
@@ -438,15 +439,15 @@ namespace CalroTec
                         auditTrailLog.AddBoth(AuditTrailProperties.SamplePropertyNames[SampleFields.LabReleaseTime], sampleModel.LabReleaseTime, serverTime);
                         AutoValidateAnalyses(connectionInfo, auditTrailLog, sampleModel, serverTime, userName);
                         break;
-                    case "SAMP_REPORT_QUEUE":
+                    case WorkflowSampleStates.SAMP_REPORT_QUEUE:
                         // currentState is read without a null check in this branch and the two
                         // that follow.
-                        if (currentState.StateName == "SAMP_ANALYSIS_COMPLETE")
+                        if (currentState.StateName == WorkflowSampleStates.SAMP_ANALYSIS_COMPLETE)
                             AddAutoValidateChanges(connectionInfo, result.Pairs, auditTrailLog, sampleModel, serverTime, userName);
                         result.Pairs.Add(WFEntityMappings.MapSampleFields[SampleFields.CompleteDate], null);
                         auditTrailLog.AddBoth(AuditTrailProperties.SamplePropertyNames[SampleFields.CompleteDate], sampleModel.CompleteDate, null);
                         break;
-                    case "SAMP_REPORTED":
+                    case WorkflowSampleStates.SAMP_REPORTED:
                         result.Pairs.Add(WFEntityMappings.MapSampleFields[SampleFields.RepDate], serverTime);
                         auditTrailLog.AddBoth(AuditTrailProperties.SamplePropertyNames[SampleFields.RepDate], sampleModel.RepDate, serverTime);
                         result.Pairs.Add(WFEntityMappings.MapSampleFields[SampleFields.LabReleaseTime], serverTime);
@@ -456,17 +457,17 @@ namespace CalroTec
                         result.Pairs.Add(WFEntityMappings.MapSampleFields[SampleFields.RepName], "FORCED");
                         auditTrailLog.AddBoth(AuditTrailProperties.SamplePropertyNames[SampleFields.RepName], sampleModel.RepName, "FORCED");
                         break;
-                    case "SAMP_REPORT_REJECTED":
+                    case WorkflowSampleStates.SAMP_REPORT_REJECTED:
                         result.Pairs.Add(WFEntityMappings.MapSampleFields[SampleFields.LabReleaseTime], serverTime);
                         auditTrailLog.AddBoth(AuditTrailProperties.SamplePropertyNames[SampleFields.LabReleaseTime], sampleModel.LabReleaseTime, serverTime);
                         break;
-                    case "SAMP_INVOICE_QUEUE":
-                        if (currentState.StateName == "SAMP_ANALYSIS_COMPLETE")
+                    case WorkflowSampleStates.SAMP_INVOICE_QUEUE:
+                        if (currentState.StateName == WorkflowSampleStates.SAMP_ANALYSIS_COMPLETE)
                             AddAutoValidateChanges(connectionInfo, result.Pairs, auditTrailLog, sampleModel, serverTime, userName);
                         result.Pairs.Add(WFEntityMappings.MapSampleFields[SampleFields.CompleteDate], null);
                         auditTrailLog.AddBoth(AuditTrailProperties.SamplePropertyNames[SampleFields.CompleteDate], sampleModel.CompleteDate, null);
                         break;
-                    case "SAMP_INVOICED":
+                    case WorkflowSampleStates.SAMP_INVOICED:
                         result.Pairs.Add(WFEntityMappings.MapSampleFields[SampleFields.ProductOkTime], serverTime);
                         auditTrailLog.AddBoth(AuditTrailProperties.SamplePropertyNames[SampleFields.ProductOkTime], sampleModel.ProductOkTime, serverTime);
                         result.Pairs.Add(WFEntityMappings.MapSampleFields[SampleFields.InvDate], serverTime);
@@ -481,12 +482,12 @@ namespace CalroTec
                             auditTrailLog.AddBoth(AuditTrailProperties.SamplePropertyNames[SampleFields.LabReleaseTime], sampleModel.LabReleaseTime, serverTime);
                         }
                         break;
-                    case "SAMP_INVOICE_REJECTED":
+                    case WorkflowSampleStates.SAMP_INVOICE_REJECTED:
                         result.Pairs.Add(WFEntityMappings.MapSampleFields[SampleFields.ProductOkTime], serverTime);
                         auditTrailLog.AddBoth(AuditTrailProperties.SamplePropertyNames[SampleFields.ProductOkTime], sampleModel.ProductOkTime, serverTime);
                         break;
-                    case "SAMP_COMPLETED":
-                        if (currentState.StateName == "SAMP_ANALYSIS_COMPLETE")
+                    case WorkflowSampleStates.SAMP_COMPLETED:
+                        if (currentState.StateName == WorkflowSampleStates.SAMP_ANALYSIS_COMPLETE)
                             AddAutoValidateChanges(connectionInfo, result.Pairs, auditTrailLog, sampleModel, serverTime, userName);
                         result.Pairs.Add(WFEntityMappings.MapSampleFields[SampleFields.CompleteDate], serverTime);
                         auditTrailLog.AddBoth(AuditTrailProperties.SamplePropertyNames[SampleFields.CompleteDate], sampleModel.CompleteDate, serverTime);
@@ -497,7 +498,7 @@ namespace CalroTec
 
                 // Modification stamps, status codes and a sample log entry are written for every
                 // real state. SStatus and PSStatus change only when the target state defines them.
-                if (newState.StateName != "NULL")
+                if (newState.StateName != WorkflowSampleStates.NULL)
                 {
                     result.Pairs.Add(WFEntityMappings.MapSampleFields[SampleFields.ModDate], serverTime);
                     result.Pairs.Add(WFEntityMappings.MapSampleFields[SampleFields.ModUser], userName);

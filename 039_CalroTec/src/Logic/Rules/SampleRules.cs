@@ -1,3 +1,4 @@
+using CalroTec.Constants;
 using CalroTec.DataAccess;
 using CalroTec.Models;
 
@@ -63,7 +64,7 @@ namespace CalroTec.Logic.Rules
 
             // Compares the sample's initial state, not its current one.
             var state = sampQuery.GetInitialStateBySampno(sampno);
-            if (state == "SAMP_READY_TO_COLLECT")
+            if (state == WorkflowSampleStates.SAMP_READY_TO_COLLECT)
                 return true;
             else
                 return false;
@@ -74,7 +75,7 @@ namespace CalroTec.Logic.Rules
             var sampQuery = new SampleQueries(connectionInfo);
 
             var state = sampQuery.GetInitialStateBySampno(sampno);
-            if (state == "SAMP_COLLECTED")
+            if (state == WorkflowSampleStates.SAMP_COLLECTED)
                 return true;
             else
                 return false;
@@ -85,7 +86,7 @@ namespace CalroTec.Logic.Rules
             var sampQuery = new SampleQueries(connectionInfo);
 
             var state = sampQuery.GetInitialStateBySampno(sampno);
-            if (state == "SAMP_IN_TRANSIT")
+            if (state == WorkflowSampleStates.SAMP_IN_TRANSIT)
                 return true;
             else
                 return false;
@@ -96,7 +97,7 @@ namespace CalroTec.Logic.Rules
             var sampQuery = new SampleQueries(connectionInfo);
 
             var state = sampQuery.GetInitialStateBySampno(sampno);
-            if (state == "SAMP_ANALYSIS_PENDING")
+            if (state == WorkflowSampleStates.SAMP_ANALYSIS_PENDING)
                 return true;
             else
                 return false;
