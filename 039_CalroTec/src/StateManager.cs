@@ -334,13 +334,13 @@ namespace CalroTec
                         result.Pairs.Add(WFEntityMappings.MapSampleFields[SampleFields.ColOkTime], null);
                         auditTrailLog.AddBoth(AuditTrailProperties.SamplePropertyNames[SampleFields.ColOkTime], sampleModel.ColOkTime, null);
                         result.Pairs.Add(WFEntityMappings.MapSampleFields[SampleFields.OkToCollect], 0);
-                        auditTrailLog.AddBoth(AuditTrailProperties.SamplePropertyNames[SampleFields.OkToCollect], sampleModel.OkToCollect.ToYesNo(), "No");
+                        auditTrailLog.AddBoth(AuditTrailProperties.SamplePropertyNames[SampleFields.OkToCollect], sampleModel.OkToCollect.ToYesNo(), WorkflowStrings.NO);
                         break;
                     case WorkflowSampleStates.SAMP_READY_TO_COLLECT:
                         result.Pairs.Add(WFEntityMappings.MapSampleFields[SampleFields.ColOkTime], serverTime);
                         auditTrailLog.AddBoth(AuditTrailProperties.SamplePropertyNames[SampleFields.ColOkTime], sampleModel.ColOkTime, serverTime);
                         result.Pairs.Add(WFEntityMappings.MapSampleFields[SampleFields.OkToCollect], 1);
-                        auditTrailLog.AddBoth(AuditTrailProperties.SamplePropertyNames[SampleFields.OkToCollect], sampleModel.OkToCollect.ToYesNo(), "Yes");
+                        auditTrailLog.AddBoth(AuditTrailProperties.SamplePropertyNames[SampleFields.OkToCollect], sampleModel.OkToCollect.ToYesNo(), WorkflowStrings.YES);
                         break;
                     case WorkflowSampleStates.SAMP_COLLECTED:
                         sampleModel.RecalculateDueDates = true;
@@ -454,8 +454,8 @@ namespace CalroTec
                         auditTrailLog.AddBoth(AuditTrailProperties.SamplePropertyNames[SampleFields.LabReleaseTime], sampleModel.LabReleaseTime, serverTime);
                         // Report and invoice names are set to the literal "FORCED" when these
                         // states are entered by transition.
-                        result.Pairs.Add(WFEntityMappings.MapSampleFields[SampleFields.RepName], "FORCED");
-                        auditTrailLog.AddBoth(AuditTrailProperties.SamplePropertyNames[SampleFields.RepName], sampleModel.RepName, "FORCED");
+                        result.Pairs.Add(WFEntityMappings.MapSampleFields[SampleFields.RepName], WorkflowStrings.FORCED);
+                        auditTrailLog.AddBoth(AuditTrailProperties.SamplePropertyNames[SampleFields.RepName], sampleModel.RepName, WorkflowStrings.FORCED);
                         break;
                     case WorkflowSampleStates.SAMP_REPORT_REJECTED:
                         result.Pairs.Add(WFEntityMappings.MapSampleFields[SampleFields.LabReleaseTime], serverTime);
@@ -472,8 +472,8 @@ namespace CalroTec
                         auditTrailLog.AddBoth(AuditTrailProperties.SamplePropertyNames[SampleFields.ProductOkTime], sampleModel.ProductOkTime, serverTime);
                         result.Pairs.Add(WFEntityMappings.MapSampleFields[SampleFields.InvDate], serverTime);
                         auditTrailLog.AddBoth(AuditTrailProperties.SamplePropertyNames[SampleFields.InvDate], sampleModel.InvDate, serverTime);
-                        result.Pairs.Add(WFEntityMappings.MapSampleFields[SampleFields.InvName], "FORCED");
-                        auditTrailLog.AddBoth(AuditTrailProperties.SamplePropertyNames[SampleFields.InvName], sampleModel.InvName, "FORCED");
+                        result.Pairs.Add(WFEntityMappings.MapSampleFields[SampleFields.InvName], WorkflowStrings.FORCED);
+                        auditTrailLog.AddBoth(AuditTrailProperties.SamplePropertyNames[SampleFields.InvName], sampleModel.InvName, WorkflowStrings.FORCED);
                         // The lab release time is set on invoicing only if reporting did not
                         // already set it.
                         if (sampleModel.LabReleaseTime == null)
