@@ -311,9 +311,9 @@ namespace LWStateManagement
                     // holds the values just entered. It is passed on even when
                     // ShowSignDialogEveryTime is false and SetSilentSign filled it beforehand.
                     signFields = signDialogManager.SignFields;
-                    if (signFields != null && signFields.ContainsKey("SIGNREASON"))
+                    if (signFields != null && signFields.ContainsKey(SignDialogManager.SignReasonField))
                     {
-                        signReason = signFields["SIGNREASON"]?.ToString();
+                        signReason = signFields[SignDialogManager.SignReasonField]?.ToString();
                     }
                 }
                 // Cancelling the sign dialog ends the call with false. No transition is attempted
