@@ -205,14 +205,14 @@ namespace LWPlatform
                 xmlDoc.Load(strFileName);
                 // Only the first child of the root is imported. An export writes exactly one
                 // Object element, so a file holding more objects has the rest ignored.
-                XmlNode obj = xmlDoc.DocumentElement.ChildNodes[0];
+                XmlNode objectNode = xmlDoc.DocumentElement.ChildNodes[0];
 
-                if (obj != null)
+                if (objectNode != null)
                 {
                     // The object type is trimmed and upper-cased, so it must match
                     // LWObjects.Object_Name in upper case. An ObjectType attribute that is missing
                     // throws, and the catch handles it.
-                    string strObjName = obj.Attributes["ObjectType"].Value.Trim().ToUpper();
+                    string strObjName = objectNode.Attributes["ObjectType"].Value.Trim().ToUpper();
                     if (strObjName == null || strObjName.Length == 0)
                     {
                         return 0;
@@ -233,9 +233,9 @@ namespace LWPlatform
                             Application.ProductName, Assembly.GetExecutingAssembly().FullName, strAssemblyVersion, this.ToString(), "ImportStateInformationToXml");
                         return 0;
                     }
-                    // The leading "//" searches the whole document, not just obj. State elements
-                    // under any Config_States in the file are therefore collected.
-                    XmlNodeList stateNodes = obj.SelectNodes("//Config_States//State");
+                    // The leading "//" searches the whole document, not just objectNode. State
+                    // elements under any Config_States in the file are therefore collected.
+                    XmlNodeList stateNodes = objectNode.SelectNodes("//Config_States//State");
                     if (stateNodes.Count == 0)
                     {
                         LWErrorHandler.LogErrorToDB("Invalid xml, State does not exist", Error.SECURITY_LEVEL.PUBLIC.ToString(), Error.LOG_TYPE.ERR.ToString(),
@@ -372,7 +372,7 @@ namespace LWPlatform
                         // As with states, the "//" path searches the whole document. The existing
                         // transitions are deleted even when the file has none, so an import with
                         // no Transition elements leaves the object with no transitions.
-                        XmlNodeList transitionNodes = obj.SelectNodes("//Transitions_States//Transition");
+                        XmlNodeList transitionNodes = objectNode.SelectNodes("//Transitions_States//Transition");
                         strSQL = "DELETE FROM StateTransitions WHERE ObjectType=@ObjectType";
                         DbCommand cmdDeleteTransitions = db.GetSqlStringCommand(strSQL);
                         db.AddInParameter(cmdDeleteTransitions, "ObjectType", DbType.String, strObjName);
