@@ -155,32 +155,32 @@ namespace ElroVel
                             //this list will be processed when validate is called.
                             foreach (DataRow row in specDT.Rows)
                             {
-                                Spec tempSpec = new Spec();
+                                Spec aSpec = new Spec();
                                 try
                                 {
-                                    tempSpec.ResultPart = row["RESULTPART"].ToString();
+                                    aSpec.ResultPart = row["RESULTPART"].ToString();
                                     // Reading uses the current culture, but AddSpecs writes with
                                     // the invariant culture, so on a locale with a comma decimal
                                     // mark the values may read back differently.
-                                    tempSpec.NumValue1 = Convert.ToDecimal(row["NUMVALUE1"].ToString(), CultureInfo.CurrentCulture);
+                                    aSpec.NumValue1 = Convert.ToDecimal(row["NUMVALUE1"].ToString(), CultureInfo.CurrentCulture);
                                     try
                                     {
                                         // An empty or non-numeric NUMVALUE2 becomes 0 instead of
                                         // failing the load. NUMVALUE1 gets no such fallback.
-                                        tempSpec.NumValue2 = Convert.ToDecimal(row["NUMVALUE2"].ToString(), CultureInfo.CurrentCulture);
+                                        aSpec.NumValue2 = Convert.ToDecimal(row["NUMVALUE2"].ToString(), CultureInfo.CurrentCulture);
                                     }
                                     catch (FormatException)
                                     {
-                                        tempSpec.NumValue2 = 0.0M;
+                                        aSpec.NumValue2 = 0.0M;
                                     }
-                                    tempSpec.TextValue = row["TEXTVALUE"].ToString();
+                                    aSpec.TextValue = row["TEXTVALUE"].ToString();
                                     // HSEC must hold an integer, or the whole load stops.
-                                    tempSpec.HSec = Convert.ToInt32(row["HSEC"].ToString(), CultureInfo.CurrentCulture);
-                                    tempSpec.SpecDataType = null;
-                                    tempSpec.ObjectID = row["OBJECTID"].ToString();
-                                    tempSpec.SpecName = row["SPECNAME"].ToString();
-                                    tempSpec.Acode = row["ANALYSISCODE"].ToString();
-                                    tempSpec.AnlName = row["ANALYTENAME"].ToString();
+                                    aSpec.HSec = Convert.ToInt32(row["HSEC"].ToString(), CultureInfo.CurrentCulture);
+                                    aSpec.SpecDataType = null;
+                                    aSpec.ObjectID = row["OBJECTID"].ToString();
+                                    aSpec.SpecName = row["SPECNAME"].ToString();
+                                    aSpec.Acode = row["ANALYSISCODE"].ToString();
+                                    aSpec.AnlName = row["ANALYTENAME"].ToString();
                                 }
                                 catch(Exception e1)
                                 {
@@ -198,11 +198,11 @@ namespace ElroVel
                                         // UIDesc, Priority and Severity keep their defaults.
                                         if (theSpecTypeTable.Rows.Count > 0)
                                         {
-                                            tempSpec.SpecType = theSpecTypeTable.Rows[0]["SPECTYPE"].ToString();
-                                            tempSpec.UIDesc = theSpecTypeTable.Rows[0]["UIDESCRIPTION"].ToString();
+                                            aSpec.SpecType = theSpecTypeTable.Rows[0]["SPECTYPE"].ToString();
+                                            aSpec.UIDesc = theSpecTypeTable.Rows[0]["UIDESCRIPTION"].ToString();
                                             // A DBNull PRIORITY throws here and stops the load.
-                                            tempSpec.Priority = Convert.ToInt32(theSpecTypeTable.Rows[0]["PRIORITY"], CultureInfo.CurrentCulture);
-                                            tempSpec.Severity = theSpecTypeTable.Rows[0]["SEVERITY"].ToString();
+                                            aSpec.Priority = Convert.ToInt32(theSpecTypeTable.Rows[0]["PRIORITY"], CultureInfo.CurrentCulture);
+                                            aSpec.Severity = theSpecTypeTable.Rows[0]["SEVERITY"].ToString();
                                         }
                                     }
                                 }
@@ -217,7 +217,7 @@ namespace ElroVel
                                     }
                                     throw e2;
                                 }
-                                TheSpecs.TheSpecList.Add(tempSpec);
+                                TheSpecs.TheSpecList.Add(aSpec);
                             }
                         }
                     }

@@ -140,32 +140,32 @@ namespace ElroVel
                         {
                             //store results in list.
                             //this list will be processed when validate is called.
-                            Spec tempSpec = new Spec();
+                            Spec aSpec = new Spec();
                             try
                             {
-                                tempSpec.ResultPart = row["RESULTPART"].ToString();
+                                aSpec.ResultPart = row["RESULTPART"].ToString();
                                 // This parses with the current culture, while the insert used the
                                 // invariant one. The two agree only where '.' is the decimal mark.
-                                tempSpec.NumValue1 = Convert.ToDecimal(row["NUMVALUE1"].ToString(), CultureInfo.CurrentCulture);
+                                aSpec.NumValue1 = Convert.ToDecimal(row["NUMVALUE1"].ToString(), CultureInfo.CurrentCulture);
                                 try
                                 {
                                     // A NUMVALUE2 that cannot be parsed is loaded as 0, so rows
                                     // that hold only text still load.
-                                    tempSpec.NumValue2 = Convert.ToDecimal(row["NUMVALUE2"].ToString(), CultureInfo.CurrentCulture);
+                                    aSpec.NumValue2 = Convert.ToDecimal(row["NUMVALUE2"].ToString(), CultureInfo.CurrentCulture);
                                 }
                                 catch (FormatException)
                                 {
-                                    tempSpec.NumValue2 = 0.0M;
+                                    aSpec.NumValue2 = 0.0M;
                                 }
-                                tempSpec.TextValue = row["TEXTVALUE"].ToString();
+                                aSpec.TextValue = row["TEXTVALUE"].ToString();
                                 // A HSEC that is not an integer fails the whole load, with this
                                 // SELECT recorded as LASTSQL.
-                                tempSpec.HSec = Convert.ToInt32(row["HSEC"].ToString(), CultureInfo.CurrentCulture);
-                                tempSpec.SpecDataType = null;
-                                tempSpec.ObjectID = row["OBJECTID"].ToString();
-                                tempSpec.SpecName = row["SPECNAME"].ToString();
-                                tempSpec.Acode = row["ANALYSISCODE"].ToString();
-                                tempSpec.AnlName = row["ANALYTENAME"].ToString();
+                                aSpec.HSec = Convert.ToInt32(row["HSEC"].ToString(), CultureInfo.CurrentCulture);
+                                aSpec.SpecDataType = null;
+                                aSpec.ObjectID = row["OBJECTID"].ToString();
+                                aSpec.SpecName = row["SPECNAME"].ToString();
+                                aSpec.Acode = row["ANALYSISCODE"].ToString();
+                                aSpec.AnlName = row["ANALYTENAME"].ToString();
                             }
                             catch(Exception e1)
                             {
@@ -190,10 +190,10 @@ namespace ElroVel
                                     // and severity fields stay at their defaults.
                                     if (theSpecTypeTable.Rows.Count > 0)
                                     {
-                                        tempSpec.SpecType = theSpecTypeTable.Rows[0]["SPECTYPE"].ToString();
-                                        tempSpec.UIDesc = theSpecTypeTable.Rows[0]["UIDESCRIPTION"].ToString();
-                                        tempSpec.Priority = Convert.ToInt32(theSpecTypeTable.Rows[0]["PRIORITY"], CultureInfo.CurrentCulture);
-                                        tempSpec.Severity = theSpecTypeTable.Rows[0]["SEVERITY"].ToString();
+                                        aSpec.SpecType = theSpecTypeTable.Rows[0]["SPECTYPE"].ToString();
+                                        aSpec.UIDesc = theSpecTypeTable.Rows[0]["UIDESCRIPTION"].ToString();
+                                        aSpec.Priority = Convert.ToInt32(theSpecTypeTable.Rows[0]["PRIORITY"], CultureInfo.CurrentCulture);
+                                        aSpec.Severity = theSpecTypeTable.Rows[0]["SEVERITY"].ToString();
                                     }
                                 }
                             }
@@ -208,7 +208,7 @@ namespace ElroVel
                                 }
                                 throw e2;
                             }
-                            TheSpecs.TheSpecList.Add(tempSpec);
+                            TheSpecs.TheSpecList.Add(aSpec);
                         }
                     }
                     catch (Exception e)
