@@ -25,12 +25,12 @@ namespace ElroVel
         /// </summary>
         public static string RemoveSingleQuotesReplace4SQL(string string2RemoveQuotes)
         {
-            string tempString = string.Empty;
+            string theRestoredString = string.Empty;
             if (!String.IsNullOrEmpty(string2RemoveQuotes))
             {
-                tempString = string2RemoveQuotes.Replace("''", "'");
+                theRestoredString = string2RemoveQuotes.Replace("''", "'");
             }
-            return tempString;
+            return theRestoredString;
         }
     }
 }
