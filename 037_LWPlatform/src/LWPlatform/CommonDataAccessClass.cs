@@ -168,59 +168,59 @@ namespace LWPlatform
         /// </summary>
         private static DataTable createStateTransSchema()
         {
-            DataTable tempTable = new DataTable("StateTransitions");
+            DataTable stateTransTable = new DataTable("StateTransitions");
             DataColumn[] PKColumn = new DataColumn[5];
-            DataColumn tempColumn = new DataColumn("ObjectType", System.Type.GetType("System.String"));
-            PKColumn[0] = tempColumn;
-            tempTable.Columns.Add(tempColumn);
+            DataColumn column = new DataColumn("ObjectType", System.Type.GetType("System.String"));
+            PKColumn[0] = column;
+            stateTransTable.Columns.Add(column);
 
-            tempColumn = new DataColumn("StartState", System.Type.GetType("System.String"));
-            PKColumn[1] = tempColumn;
-            tempTable.Columns.Add(tempColumn);
+            column = new DataColumn("StartState", System.Type.GetType("System.String"));
+            PKColumn[1] = column;
+            stateTransTable.Columns.Add(column);
 
-            tempColumn = new DataColumn("EndState", System.Type.GetType("System.String"));
-            PKColumn[2] = tempColumn;
-            tempTable.Columns.Add(tempColumn);
+            column = new DataColumn("EndState", System.Type.GetType("System.String"));
+            PKColumn[2] = column;
+            stateTransTable.Columns.Add(column);
 
-            tempColumn = new DataColumn("TransMode", System.Type.GetType("System.String"));
-            PKColumn[3] = tempColumn;
-            tempTable.Columns.Add(tempColumn);
+            column = new DataColumn("TransMode", System.Type.GetType("System.String"));
+            PKColumn[3] = column;
+            stateTransTable.Columns.Add(column);
 
             // AutoPriority is Int32, but callers assign the priority as a string. DataRow converts
             // it, so "10" becomes 10, and a non-numeric text throws when it is assigned.
-            tempColumn = new DataColumn("AutoPriority", System.Type.GetType("System.Int32"));
-            PKColumn[4] = tempColumn;
-            tempTable.Columns.Add(tempColumn);
+            column = new DataColumn("AutoPriority", System.Type.GetType("System.Int32"));
+            PKColumn[4] = column;
+            stateTransTable.Columns.Add(column);
 
-            tempColumn = new DataColumn("AutoRules", System.Type.GetType("System.String"));
-            tempTable.Columns.Add(tempColumn);
+            column = new DataColumn("AutoRules", System.Type.GetType("System.String"));
+            stateTransTable.Columns.Add(column);
 
-            tempColumn = new DataColumn("ManualPrivs", System.Type.GetType("System.String"));
-            tempTable.Columns.Add(tempColumn);
+            column = new DataColumn("ManualPrivs", System.Type.GetType("System.String"));
+            stateTransTable.Columns.Add(column);
 
-            tempColumn = new DataColumn("ManualESignDialog", System.Type.GetType("System.String"));
-            tempTable.Columns.Add(tempColumn);
+            column = new DataColumn("ManualESignDialog", System.Type.GetType("System.String"));
+            stateTransTable.Columns.Add(column);
 
-            tempColumn = new DataColumn("NotifyType", System.Type.GetType("System.String"));
-            tempTable.Columns.Add(tempColumn);
+            column = new DataColumn("NotifyType", System.Type.GetType("System.String"));
+            stateTransTable.Columns.Add(column);
 
-            tempColumn = new DataColumn("NotifyTarget", System.Type.GetType("System.String"));
-            tempTable.Columns.Add(tempColumn);
+            column = new DataColumn("NotifyTarget", System.Type.GetType("System.String"));
+            stateTransTable.Columns.Add(column);
 
-            tempColumn = new DataColumn("Comments", System.Type.GetType("System.String"));
-            tempTable.Columns.Add(tempColumn);
+            column = new DataColumn("Comments", System.Type.GetType("System.String"));
+            stateTransTable.Columns.Add(column);
 
-            tempColumn = new DataColumn("ActionCode", System.Type.GetType("System.String"));
-            tempTable.Columns.Add(tempColumn);
+            column = new DataColumn("ActionCode", System.Type.GetType("System.String"));
+            stateTransTable.Columns.Add(column);
 
             // TempRowOrder only orders rows for display and load. It is not part of the key. New
             // rows get max + 1 from GetMaxStateTransRowOrder.
-            tempColumn = new DataColumn("TempRowOrder", System.Type.GetType("System.Int32"));
-            tempTable.Columns.Add(tempColumn);
+            column = new DataColumn("TempRowOrder", System.Type.GetType("System.Int32"));
+            stateTransTable.Columns.Add(column);
 
-            tempTable.PrimaryKey = PKColumn;
+            stateTransTable.PrimaryKey = PKColumn;
 
-            return tempTable;
+            return stateTransTable;
         }
 
         /// <summary>
