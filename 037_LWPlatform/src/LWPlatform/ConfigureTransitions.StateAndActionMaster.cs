@@ -573,14 +573,12 @@ namespace LWPlatform
 
         private string GetTableNameForLWObject(string strLWObject)
         {
-            string strTableName = "";
             string strQry = "";
 
             try
             {
                 strQry = "Select ObjectTableName from LWObjects Where  Object_Name = '" + strLWObject + "'";
-                strTableName = (string)db.ExecuteScalar(CommandType.Text, strQry);
-                return strTableName;
+                return (string)db.ExecuteScalar(CommandType.Text, strQry);
 
             }
             catch (Exception ex)
