@@ -33,8 +33,8 @@ namespace CalroTec.Logic.Rules
                     return qaQcbatchRules.CheckRule(connectionInfo, rule, batchName);
             }
 
-            var goCustomLogic = new CustomRules();
-            return goCustomLogic.CheckRule(connectionInfo, rule, keys);
+            var customRules = new CustomRules();
+            return customRules.CheckRule(connectionInfo, rule, keys);
         }
     }
 }
