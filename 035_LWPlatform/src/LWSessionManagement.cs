@@ -1510,15 +1510,15 @@ namespace LWPlatform
         /// </summary>
         private int GetHSecValue(string userName)
         {
-            string strSQL2 = null;
+            string strSQL = null;
             int iHSec = 0;
             
 
             try
             {
                 Database db = LogonInfo.CreateDatabase();
-                strSQL2 = "SELECT MAX(HSECLOG) FROM SECURITYLOG WHERE USERID='" + userName.Replace("'", "''") + "'";
-                object objHSec = db.ExecuteScalar(System.Data.CommandType.Text, strSQL2);
+                strSQL = "SELECT MAX(HSECLOG) FROM SECURITYLOG WHERE USERID='" + userName.Replace("'", "''") + "'";
+                object objHSec = db.ExecuteScalar(System.Data.CommandType.Text, strSQL);
 
                 if (objHSec != DBNull.Value && objHSec != null)
                 {
