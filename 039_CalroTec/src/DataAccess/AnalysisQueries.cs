@@ -121,10 +121,10 @@ namespace CalroTec.DataAccess
                     connection.Execute(query, parameters);
                 }
 
-                var tables2 = new[] { "LABOBJCOMMENTS", "LABOBJMAILLIST", "LABOBJOBJECTS", "LABOBJSPECINFO" };
-                foreach (var table2 in tables2)
+                var labObjectTables = new[] { "LABOBJCOMMENTS", "LABOBJMAILLIST", "LABOBJOBJECTS", "LABOBJSPECINFO" };
+                foreach (var labObjectTable in labObjectTables)
                 {
-                    var query = "DELETE FROM " + table2 + " WHERE OBJID LIKE CONCAT(@extSampno,'%') AND OBJTYPE IN ('SAMP_ANALYSIS','SAMP_ANALYSIS_REPL')";
+                    var query = "DELETE FROM " + labObjectTable + " WHERE OBJID LIKE CONCAT(@extSampno,'%') AND OBJTYPE IN ('SAMP_ANALYSIS','SAMP_ANALYSIS_REPL')";
 
                     if (_connectionInfo.IsOracle)
                         query = DatabaseUtils.ConvertToOracle(query);
