@@ -732,24 +732,24 @@ namespace ElroVel
                 decimal lspec_val = -1, lwarn_val = -1, usepc_val = -1, uwarn_val = -1;
                 string PriOne;
                 decimal value;
-                for (int count = 0; count < drPriority.Length; count++)
+                for (int i = 0; i < drPriority.Length; i++)
                 {
-                    switch (drPriority[count]["SPECNAME"].ToString())
+                    switch (drPriority[i]["SPECNAME"].ToString())
                     {
                         case "LSPEC":
-                            lspec_val = decimal.TryParse(Convert.ToString(drPriority[count]["NUMVALUE1"]), out value) ? Convert.ToDecimal(drPriority[count]["NUMVALUE1"], CultureInfo.CurrentCulture) : decimal.Zero;
+                            lspec_val = decimal.TryParse(Convert.ToString(drPriority[i]["NUMVALUE1"]), out value) ? Convert.ToDecimal(drPriority[i]["NUMVALUE1"], CultureInfo.CurrentCulture) : decimal.Zero;
                             break;
                         case "LWARN":
-                            lwarn_val = decimal.TryParse(Convert.ToString(drPriority[count]["NUMVALUE1"]), out value) ? Convert.ToDecimal(drPriority[count]["NUMVALUE1"].ToString(), CultureInfo.CurrentCulture) : decimal.Zero;
+                            lwarn_val = decimal.TryParse(Convert.ToString(drPriority[i]["NUMVALUE1"]), out value) ? Convert.ToDecimal(drPriority[i]["NUMVALUE1"].ToString(), CultureInfo.CurrentCulture) : decimal.Zero;
                             break;
                         case "TARGET":
-                            PriOne = drPriority[count]["TEXTVALUE"].ToString();
+                            PriOne = drPriority[i]["TEXTVALUE"].ToString();
                             break;
                         case "UWARN":
-                            uwarn_val = decimal.TryParse(Convert.ToString(drPriority[count]["NUMVALUE1"]), out value) ? Convert.ToDecimal(drPriority[count]["NUMVALUE1"].ToString(), CultureInfo.CurrentCulture) : decimal.Zero;
+                            uwarn_val = decimal.TryParse(Convert.ToString(drPriority[i]["NUMVALUE1"]), out value) ? Convert.ToDecimal(drPriority[i]["NUMVALUE1"].ToString(), CultureInfo.CurrentCulture) : decimal.Zero;
                             break;
                         case "USPEC":
-                            usepc_val = decimal.TryParse(Convert.ToString(drPriority[count]["NUMVALUE1"]), out value) ? Convert.ToDecimal(drPriority[count]["NUMVALUE1"].ToString(), CultureInfo.CurrentCulture) : decimal.Zero;
+                            usepc_val = decimal.TryParse(Convert.ToString(drPriority[i]["NUMVALUE1"]), out value) ? Convert.ToDecimal(drPriority[i]["NUMVALUE1"].ToString(), CultureInfo.CurrentCulture) : decimal.Zero;
                             break;
                         default:
                             break;
