@@ -72,9 +72,9 @@ namespace LWPlatform
                         {
                             // Reads both the base and the edited language from the file. All rows
                             // come back with LANGID set to the base ID.
-                            DataTable dtTemp = GetLocalStringsFromLangID(Convert.ToString(LanguageID));
+                            DataTable dtLocalStrings = GetLocalStringsFromLangID(Convert.ToString(LanguageID));
                             DataRow drNew = null;
-                            foreach (DataRow dr in dtTemp.Rows)
+                            foreach (DataRow dr in dtLocalStrings.Rows)
                             {
                                 drNew = dsLocal.Tables["I18NStrings"].NewRow();
                                 drNew[0] = dr[0];
