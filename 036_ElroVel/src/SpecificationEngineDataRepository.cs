@@ -26,7 +26,7 @@ namespace ElroVel
         }
 
         static SpecificationEngineDataRepository theSpecificationEngineDataRepository = null;
-        static object theObject = new object();
+        static object instanceLock = new object();
         static object locker = new object();
 
         /// <summary>
@@ -37,7 +37,7 @@ namespace ElroVel
         {
             if (theSpecificationEngineDataRepository == null)
             {
-                lock (theObject)
+                lock (instanceLock)
                 {
                     if (theSpecificationEngineDataRepository == null)
                     {
