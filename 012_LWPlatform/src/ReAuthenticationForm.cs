@@ -506,7 +506,7 @@ namespace LWPlatform
             else if (bPROMPT_PW_USERID)
             {
                 if (LogonInfo.UserInitials.ToUpperInvariant().Equals(UserTextBox.Text.ToUpperInvariant())
-                    && LogonInfo.Password.ToUpperInvariant().Equals(PasswordTextBox.Text.ToUpperInvariant()))
+                    && LogonInfo.Password.Equals(PasswordTextBox.Text))
                 {
                     UpdateSecurityLogTable();
                     DialogResult = DialogResult.OK;
@@ -519,7 +519,7 @@ namespace LWPlatform
             }
             else if (bPROMPT_PW)
             {
-                if (LogonInfo.Password.ToUpperInvariant().Equals(PasswordTextBox.Text.ToUpperInvariant()))
+                if (LogonInfo.Password.Equals(PasswordTextBox.Text))
                 {
                     UpdateSecurityLogTable();
                     DialogResult = DialogResult.OK;
