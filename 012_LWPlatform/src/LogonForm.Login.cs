@@ -576,7 +576,7 @@ namespace LWPlatform
             try
             {
 
-                strSQL = "SELECT UNUMBER FROM USERHEAD WHERE UPPER(INITIALS)= ? AND UPPER(PASSWORD) = ? AND CURRENT_STATE='ACTIVE'";
+                strSQL = "SELECT UNUMBER FROM USERHEAD WHERE UPPER(INITIALS)= ? AND PASSWORD = ? AND CURRENT_STATE='ACTIVE'";
 
                 db = LogonInfo.CreateDatabase(LogonInfo.ConnectionString);
                 System.Data.Common.DbCommand cmd = db.DbProviderFactory.CreateCommand();
@@ -589,7 +589,7 @@ namespace LWPlatform
                 cmd.Parameters.Add(oParameter);
                 System.Data.Common.DbParameter oParameter1 = cmd.CreateParameter();
                 oParameter1.ParameterName = "";
-                oParameter1.Value = LogonPassword.ToUpper();
+                oParameter1.Value = LogonPassword;
                 cmd.Parameters.Add(oParameter1);
 
                 object result = db.ExecuteScalar(cmd);
