@@ -121,9 +121,10 @@ namespace LWPlatform
                 if (theConnectPlatformService.ReConnectedAuthenticationServiceIfFaulted(theAuthenticationProxy))
                 {
                     // The retry is a recursive call. It sets the cursor and the single sign-on
-                    // state again and runs the second try block by itself, and this frame then
-                    // goes on to run its own second try block as well.
+                    // state again and runs the second try block by itself, so this frame returns
+                    // without running its own second try block.
                     AthenticateWithoutLogonform(LogonUserName, LogonPassword, LogonDatabaseName, LogonLangID);
+                    return;
                 }
                 else
                 {
@@ -141,6 +142,7 @@ namespace LWPlatform
                 if (theConnectPlatformService.ReConnectedAuthenticationServiceIfFaulted(theAuthenticationProxy))
                 {
                     AthenticateWithoutLogonform(LogonUserName, LogonPassword, LogonDatabaseName, LogonLangID);
+                    return;
                 }
                 else
                 {
@@ -152,6 +154,7 @@ namespace LWPlatform
                 if (theConnectPlatformService.ReConnectedAuthenticationServiceIfFaulted(theAuthenticationProxy))
                 {
                     AthenticateWithoutLogonform(LogonUserName, LogonPassword, LogonDatabaseName, LogonLangID);
+                    return;
                 }
                 else
                 {
@@ -163,6 +166,7 @@ namespace LWPlatform
                 if (theConnectPlatformService.ReConnectedAuthenticationServiceIfFaulted(theAuthenticationProxy))
                 {
                     AthenticateWithoutLogonform(LogonUserName, LogonPassword, LogonDatabaseName, LogonLangID);
+                    return;
                 }
                 else
                 {
