@@ -313,6 +313,9 @@ namespace LWPlatform
         {
             try
             {
+                // Callers read LogonInfo.IsUserValidated as the result of this attempt, so a value
+                // left by an earlier session must not stand when this one fails.
+                LogonInfo.IsUserValidated = false;
                 UserValidation userValidation = new UserValidation()
                 {
                     IsTimeOut = IsTimeOut,
