@@ -43,7 +43,7 @@ namespace Priletor.Online.DirectQuery.Utils
                 queryAnalysis.AddChange("AMODUSER", userName);
                 // Both branches differ only in the Oracle flag passed to the date helper, giving a
                 // dialect-specific current-date expression shifted by the time zone.
-                queryAnalysis.AddChange("AMODDATE", isOracle
+                queryAnalysis.AddExpression("AMODDATE", isOracle
                     ? QueryUtils.GetCurrentDateInTimezone(timeZoneInMinutes, true)
                     : QueryUtils.GetCurrentDateInTimezone(timeZoneInMinutes, false));
                 queryAnalysis.AddChange("HSEC", hsec);

@@ -62,6 +62,19 @@ namespace Enterprise.Tests.DirectQuery
 		}
 
 		[Fact]
+		public void AnalysisInsertSetsTheModificationDateByTheServerClockNotAsAValue()
+		{
+			var parameters = new DynamicParameters();
+			var sql = OneLine(AnalysesQueryGenerator.GenerateInsertScript(parameters, new Dictionary<string, object> { { "price", 12.5 } }, 7, "ANNA", false, 60));
+
+			Assert.StartsWith("INSERT INTO ANALYSIS", sql);
+			Assert.Contains("DATEADD(MINUTE,60,GETUTCDATE())", sql);
+			Assert.DoesNotContain("AMODDATE", parameters.ParameterNames);
+			Assert.Equal(12.5, parameters.Get<double>("APRICE"));
+			Assert.Equal("ANNA", parameters.Get<string>("AMODUSER"));
+		}
+
+		[Fact]
 		public void UserFieldsAreMergedOnTheSampleOrOnlyInserted()
 		{
 			var parameters = new DynamicParameters();
