@@ -9,6 +9,9 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Runtime.Serialization;
+using System.Security.Claims;
+using System.Threading;
+using Priletor.Online.Common.DBConnection;
 using Priletor.Online.DataAccess.Entities;
 using Xunit;
 
@@ -22,13 +25,17 @@ namespace Enterprise.Tests.DataAccess
 		/// </summary>
 		private static MetadataWorkspace BuildModel(Type contextType)
 		{
+			return Compile(contextType).CreateObjectContext<ObjectContext>(new SqlConnection()).MetadataWorkspace;
+		}
+
+		private static DbCompiledModel Compile(Type contextType)
+		{
 			// The context's static constructor loads the assembly's DbConfiguration first, as in the program.
 			RuntimeHelpers.RunClassConstructor(contextType.TypeHandle);
 			var context = FormatterServices.GetUninitializedObject(contextType);
 			var builder = new DbModelBuilder();
 			contextType.GetMethod("OnModelCreating", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(context, new object[] { builder });
-			var model = builder.Build(new DbProviderInfo("System.Data.SqlClient", "2008")).Compile();
-			return model.CreateObjectContext<ObjectContext>(new SqlConnection()).MetadataWorkspace;
+			return builder.Build(new DbProviderInfo("System.Data.SqlClient", "2008")).Compile();
 		}
 
 		private static EntitySet Table(MetadataWorkspace workspace, string entityName)
@@ -68,6 +75,32 @@ namespace Enterprise.Tests.DataAccess
 			Assert.Equal("", inventories.Schema);
 			Assert.Contains("ITEMCODE", inventories.ElementType.Properties.Select(p => p.Name));
 			Assert.Equal("CIM_COLLECTIONGROUPS", Table(workspace, nameof(CollectionGroup)).Table);
+		}
+
+		[Fact]
+		public void ASaveRetriedAfterAFailedSaveWritesTheSameDatabaseTime()
+		{
+			TimeZoneInfoStore.Instance.Databases["ENTITY_MODEL_TEST"] = 60;
+			var principal = Thread.CurrentPrincipal;
+			Thread.CurrentPrincipal = new ClaimsPrincipal(new ClaimsIdentity(new[] { new Claim("database", "ENTITY_MODEL_TEST") }));
+			try
+			{
+				// A connection without a connection string fails on open, after the dates were shifted for the save.
+				using (var db = new MsSqlPriletorDB(new SqlConnection(), Compile(typeof(MsSqlPriletorDB)), true))
+				{
+					var user = new Userhead { Lastname = "L", Initials = "AB", Password = "P", Moddate = new DateTime(2020, 1, 1, 12, 0, 0) };
+					db.Userheads.Attach(user);
+					db.Entry(user).State = EntityState.Modified;
+
+					Assert.ThrowsAny<Exception>(() => db.SaveChanges());
+					Assert.ThrowsAny<Exception>(() => db.SaveChanges());
+					Assert.Equal(new DateTime(2020, 1, 1, 12, 0, 0), user.Moddate);
+				}
+			}
+			finally
+			{
+				Thread.CurrentPrincipal = principal;
+			}
 		}
 	}
 }
