@@ -212,7 +212,7 @@ SELECT * FROM
             )
             {this.filterOfQuery}
         ) res0
-    ORDER BY {this.sortOfQuery} ASC NULLS FIRST) res1
+    ORDER BY {this.sortOfQuery} NULLS FIRST) res1
 WHERE res1.RN > :Offset AND res1.RN <= (:Offset + :Limit)
 "
             :
@@ -341,8 +341,10 @@ ORDER BY
 
         public IEnumerable<LocationCodeModel> GetPagingEngine(int skip, int take, string sortField, SortOrder sortOrder, LocListFilter filter)
         {
-            // The filter and sort are held in fields and carry over into later calls on the same
-            // instance.
+            // The filter and sort are held in fields, so each call first sets them back to no
+            // filter and an ascending sort on the code; nothing carries over from an earlier call.
+            this.filterOfQuery = "";
+            this.sortOfQuery = "LocationCode";
             if (filter != null && !string.IsNullOrEmpty(filter.LocCode))
                 this.filterOfQuery =
                     "AND "
@@ -354,8 +356,7 @@ ORDER BY
                         true
                     );
 
-            // Only a descending sort on the code field adds anything. Every call with that sort
-            // appends another " DESC" to the stored sort text.
+            // Only a descending sort on the code field adds anything: " DESC" after the code.
             if (string.Equals(sortField, LocationSortFields.Name.GetTitle(), StringComparison.InvariantCultureIgnoreCase) && sortOrder == SortOrder.Desc)
                 this.sortOfQuery += " DESC";
 
