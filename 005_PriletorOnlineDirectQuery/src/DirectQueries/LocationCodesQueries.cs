@@ -211,8 +211,8 @@ SELECT * FROM
 {OwnershipsQGen.GetLocCodeOwnSql("g", ":UserId")}
             )
             {this.filterOfQuery}
-        ) res0
-    ORDER BY {this.sortOfQuery} NULLS FIRST) res1
+        ORDER BY {this.sortOfQuery} NULLS FIRST) res0
+    ) res1
 WHERE res1.RN > :Offset AND res1.RN <= (:Offset + :Limit)
 "
             :
@@ -229,6 +229,7 @@ WHERE res1.RN > :Offset AND res1.RN <= (:Offset + :Limit)
 {OwnershipsQGen.GetLocCodeOwnSql("g", "@UserId")}
         )
     {this.filterOfQuery}
+  GROUP BY l.LocationCode, l.Description
   ORDER BY {this.sortOfQuery}
   OFFSET @Offset ROWS FETCH NEXT @Limit ROWS ONLY
 ";
