@@ -78,7 +78,7 @@ LEFT JOIN CIM_LocationCodes lc ON lc.LocationCode = lcs.LOCCODE
  SELECT lc.Id, lcs.SOWNER
  FROM CIM_LocationCodeStaging lcs
  JOIN CIM_LocationCodes lc ON lc.LocationCode = lcs.LOCCODE
- LEFT JOIN CIM_LocationCodeGroups lcg ON lcs.SOWNER = lcg.GroupName AND lcs.LOCCODE = lc.LocationCode
+ LEFT JOIN CIM_LocationCodeGroups lcg ON lcs.SOWNER = lcg.GroupName AND lcg.LocationCodeId = lc.Id
  WHERE NULLIF(RTRIM(lcs.SOWNER), '') IS NOT NULL
  AND lcg.Id IS NULL
 
@@ -87,7 +87,7 @@ LEFT JOIN CIM_LocationCodes lc ON lc.LocationCode = lcs.LOCCODE
  SELECT lc.Id, lcs.SREADOWNER
  FROM CIM_LocationCodeStaging lcs
  JOIN CIM_LocationCodes lc ON lc.LocationCode = lcs.LOCCODE
- LEFT JOIN CIM_LocationCodeGroups lcg ON lcs.SREADOWNER = lcg.GroupName AND lcs.LOCCODE = lc.LocationCode
+ LEFT JOIN CIM_LocationCodeGroups lcg ON lcs.SREADOWNER = lcg.GroupName AND lcg.LocationCodeId = lc.Id
  WHERE NULLIF(RTRIM(lcs.SREADOWNER), '') IS NOT NULL
  AND lcg.Id IS NULL
 
