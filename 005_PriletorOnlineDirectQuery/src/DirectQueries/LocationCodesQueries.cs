@@ -418,12 +418,12 @@ ORDER BY
                 var argString = list.Count > 0 ? string.Join(", ", list) : "NULL";
                 connection.Execute("DELETE FROM CIM_LocationCodeGroups WHERE Id IN (" + argString + ")");
             }
-            // A location code is deleted whenever any one of its group rows was selected for
-            // removal, even if other groups of that code still have samples.
+            // A location code whose group rows were selected for removal is deleted only once it
+            // has no group rows left; a code whose other groups still have samples stays.
             foreach (var list in selectedGroups.Select(x => x["LocationCodeId"].ToString()).Distinct().ToList().SplitList(ConfigurationConstants.MAXIMUM_VALUES_NUMBER_OF_IN_CLAUSE))
             {
                 var argString = list.Count > 0 ? string.Join(", ", list) : "NULL";
-                connection.Execute("DELETE FROM CIM_LocationCodes WHERE Id IN (" + argString + ")");
+                connection.Execute("DELETE FROM CIM_LocationCodes WHERE Id IN (" + argString + ") AND NOT EXISTS (SELECT 1 FROM CIM_LocationCodeGroups g WHERE g.LocationCodeId = CIM_LocationCodes.Id)");
             }
         }
     }
