@@ -3,6 +3,7 @@ using System.Text.RegularExpressions;
 using Dapper;
 using Newtonsoft.Json.Linq;
 using Priletor.Online.Common.Enums;
+using Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.ExplorerQueries;
 using Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.ExplorerQueries.ExplorerFilters;
 using Priletor.Online.DirectQueryLib.Enums;
 using Priletor.Online.DirectQueryLib.QueryBuilder;
@@ -70,6 +71,16 @@ namespace Enterprise.Tests.DirectQuery
 
 			Assert.Contains(") OR NOT EXISTS(", new ContextQaqcBatchFilter(paramObject, parameters, false, "s").ToString());
 			Assert.Contains(") OR NOT EXISTS(", new AdditionalQaqcBatchFilter(paramObject, parameters, false, "s").ToString());
+		}
+
+		[Fact]
+		public void ThePageKeepsSamplesInNoQaqcBatch()
+		{
+			var builder = new QBuilder(new DynamicParameters(), false);
+			builder.AddSource("SAMPLE", "page");
+			builder.AddQaQcBatchExtension("page", "SAMPNO");
+
+			Assert.Contains("LEFT OUTER JOIN (SELECT bs.BSAMPNO, COUNT(bs.BATNAME) AS QaQcBatch", Regex.Replace(builder.ToString(), @"\s+", " "));
 		}
 	}
 }

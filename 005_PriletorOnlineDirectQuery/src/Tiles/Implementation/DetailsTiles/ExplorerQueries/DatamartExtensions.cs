@@ -64,9 +64,9 @@ FROM
         public static void AddQaQcBatchExtension(this QBuilder builder, string joinAliase, string sampleField)
         {
             // Counts the batch rows of each sample that also have a BATHEAD row, giving one row
-            // per sample number.
+            // per sample number; a sample in no batch is kept with no count.
             string query = "(SELECT bs.BSAMPNO, COUNT(bs.BATNAME) AS QaQcBatch FROM BATSAMPS bs INNER JOIN BATHEAD bh ON bs.BATNAME = bh.BATNAME GROUP BY bs.BSAMPNO)";
-            QSource qaqcSource = builder.AddSource(QJoin.Inner, query, "qaqcBatches", joinAliase + "." + sampleField + " = qaqcBatches.BSAMPNO");
+            QSource qaqcSource = builder.AddSource(QJoin.Left, query, "qaqcBatches", joinAliase + "." + sampleField + " = qaqcBatches.BSAMPNO");
 
             qaqcSource.GetField("QaQcBatch").Select();
         }

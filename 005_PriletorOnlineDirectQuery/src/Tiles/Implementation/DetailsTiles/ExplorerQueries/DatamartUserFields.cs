@@ -83,7 +83,7 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
                 this.AddUserExtension("page", ExplorerCustomField.LoginUser.GetTitle(), "logus", "logex", "logup");
                 this.AddUserExtension("page", ExplorerCustomField.ModUser.GetTitle(), "modus", "modex", "modup");
                 this.AddUserExtension("page", ExplorerCustomField.ValUser.GetTitle(), "valus", "valex", "valup");
-                // This is also an inner join, so samples in no QA/QC batch drop out of the page.
+                // A sample in no QA/QC batch stays on the page with no batch count.
                 this.AddQaQcBatchExtension("page", "SAMPNO");
             }
         }
