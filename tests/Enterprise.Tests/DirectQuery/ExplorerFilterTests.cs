@@ -74,13 +74,18 @@ namespace Enterprise.Tests.DirectQuery
 		}
 
 		[Fact]
-		public void ThePageKeepsSamplesInNoQaqcBatch()
+		public void ThePageKeepsSamplesInNoQaqcBatchAndThoseWithoutAValidatorOrAUserPhoto()
 		{
 			var builder = new QBuilder(new DynamicParameters(), false);
 			builder.AddSource("SAMPLE", "page");
+			builder.AddUserExtension("page", "valUser", "valus", "valex", "valup");
 			builder.AddQaQcBatchExtension("page", "SAMPNO");
+			var sql = Regex.Replace(builder.ToString(), @"\s+", " ");
 
-			Assert.Contains("LEFT OUTER JOIN (SELECT bs.BSAMPNO, COUNT(bs.BATNAME) AS QaQcBatch", Regex.Replace(builder.ToString(), @"\s+", " "));
+			Assert.Contains(") valus ON page.valUser = valus.INITIALS", sql);
+			Assert.Contains("LEFT OUTER JOIN CIM_UserExtensions valex ON valus.UNUMBER = valex.ID LEFT OUTER JOIN CIM_Uploads valup", sql);
+			Assert.Contains("LEFT OUTER JOIN (SELECT bs.BSAMPNO, COUNT(bs.BATNAME) AS QaQcBatch", sql);
+			Assert.DoesNotContain("INNER JOIN (", sql);
 		}
 	}
 }

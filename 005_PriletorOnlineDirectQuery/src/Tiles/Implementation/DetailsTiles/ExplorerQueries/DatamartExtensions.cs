@@ -26,9 +26,9 @@ FROM
         /// </summary>
         public static void AddUserExtension(this QBuilder builder, string joinAliase, string userField, string userheadAliase, string extensionAliase, string uploadAliase, string userIdentifier = "INITIALS")
         {
-            QSource userheadSource = builder.AddSource(QJoin.Inner, "(" + UsersQueryWithUniqueInitials + ")", userheadAliase, joinAliase + "." + userField + " = " + userheadAliase + "." + userIdentifier);
-            QSource userExtensionSource = builder.AddSource(QJoin.Inner, "CIM_UserExtensions", extensionAliase, userheadAliase + ".UNUMBER = " + extensionAliase + ".ID");
-            QSource uploadSource = builder.AddSource(QJoin.Inner, "CIM_Uploads", uploadAliase, extensionAliase + ".UploadId = " + uploadAliase + ".ID");
+            QSource userheadSource = builder.AddSource(QJoin.Left, "(" + UsersQueryWithUniqueInitials + ")", userheadAliase, joinAliase + "." + userField + " = " + userheadAliase + "." + userIdentifier);
+            QSource userExtensionSource = builder.AddSource(QJoin.Left, "CIM_UserExtensions", extensionAliase, userheadAliase + ".UNUMBER = " + extensionAliase + ".ID");
+            QSource uploadSource = builder.AddSource(QJoin.Left, "CIM_Uploads", uploadAliase, extensionAliase + ".UploadId = " + uploadAliase + ".ID");
 
             userheadSource.GetField("CURRENT_STATE", userField + "CurrentState").Select();
             userExtensionSource.GetField("DefaultPhoto", userField + "Photo").Select();
@@ -41,9 +41,9 @@ FROM
         /// </summary>
         public static QSource AddWithInitialsUserExtension(this QBuilder builder, string joinAlias, string userField, string userheadAlias, string extensionAlias, string uploadAlias, string userIdentifier, bool group)
         {
-            QSource userheadSource = builder.AddSource(QJoin.Inner, "(" + UsersQueryWithUniqueInitials + ")", userheadAlias, joinAlias + "." + userField + " = " + userheadAlias + "." + userIdentifier);
-            QSource userExtensionSource = builder.AddSource(QJoin.Inner, "CIM_UserExtensions", extensionAlias, userheadAlias + ".UNUMBER = " + extensionAlias + ".ID");
-            QSource uploadSource = builder.AddSource(QJoin.Inner, "CIM_Uploads", uploadAlias, extensionAlias + ".UploadId = " + uploadAlias + ".ID");
+            QSource userheadSource = builder.AddSource(QJoin.Left, "(" + UsersQueryWithUniqueInitials + ")", userheadAlias, joinAlias + "." + userField + " = " + userheadAlias + "." + userIdentifier);
+            QSource userExtensionSource = builder.AddSource(QJoin.Left, "CIM_UserExtensions", extensionAlias, userheadAlias + ".UNUMBER = " + extensionAlias + ".ID");
+            QSource uploadSource = builder.AddSource(QJoin.Left, "CIM_Uploads", uploadAlias, extensionAlias + ".UploadId = " + uploadAlias + ".ID");
 
             QField currentState = userheadSource.GetField("CURRENT_STATE", userField + "CurrentState").Select();
             QField photoPath = userExtensionSource.GetField("DefaultPhoto", userField + "Photo").Select();

@@ -78,8 +78,8 @@ namespace Priletor.Online.DirectQuery.Tiles.Implementation.DetailsTiles.Explorer
             {
                 // Sorting on sortValue restores the page order, which the outer joins do not keep.
                 mainSource.GetField("sortValue").Sort("ASC");
-                // Each extension is an inner join, so a row whose login, modifier or validator
-                // user has no extension or upload is dropped.
+                // Each extension is a left join, so a row whose login, modifier or validator user
+                // is empty or has no extension or upload stays, with that user's columns empty.
                 this.AddUserExtension("page", ExplorerCustomField.LoginUser.GetTitle(), "logus", "logex", "logup");
                 this.AddUserExtension("page", ExplorerCustomField.ModUser.GetTitle(), "modus", "modex", "modup");
                 this.AddUserExtension("page", ExplorerCustomField.ValUser.GetTitle(), "valus", "valex", "valup");
