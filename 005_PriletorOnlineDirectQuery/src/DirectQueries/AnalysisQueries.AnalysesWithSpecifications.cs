@@ -128,12 +128,19 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                 sortingField.Sort(SortOrder.Desc.GetTitle());
             }
 
-            if (request.IncludeTotal)
+            // With the specification joins an analysis spans one row per specification result, so
+            // the total and the page are then taken over the grouped analyses below, not rows.
+            var pageRows = request.Filter?.UseSpecifications != true || specifications?.Any() != true;
+
+            if (request.IncludeTotal && pageRows)
             {
                 qBuilder.WrapTotal();
             }
 
-            qBuilder.WrapPaging();
+            if (pageRows)
+            {
+                qBuilder.WrapPaging();
+            }
 
             using (var connection = _connectionFactory.GetConnection(_applicationContext.ConnectionInfo))
             {
@@ -191,7 +198,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
 
                         return baseRow;
                     })
-                    .Select(z => z.Value);
+                    .Select(z => z.Value).ToList();
 
                 // Oracle returns unquoted aliases in upper case, so each expected title is moved
                 // back from its upper-case key to the mixed-case key used on SQL Server.
@@ -216,6 +223,16 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                             row.Remove("TOTAL");
                         }
                     }
+                }
+
+                if (!pageRows)
+                {
+                    if (request.IncludeTotal)
+                    {
+                        rows.ForEach(row => row["Total"] = rows.Count);
+                    }
+
+                    rows = rows.Skip(request.Skip).Take(request.Take).ToList();
                 }
 
                 foreach (var row in rows)
