@@ -12,6 +12,7 @@ using Priletor.Online.Common.Utils;
 using Priletor.Online.DirectQuery.DirectQueries.Abstract;
 using Priletor.Online.DirectQueryLib.Enums;
 using Priletor.Online.DirectQueryLib.QueryBuilder;
+using Priletor.Online.DirectQueryLib.Utils;
 using Priletor.Online.Models.Filters.SampleLogin;
 using Priletor.Online.Models.PageModels;
 using Priletor.Online.Models.ResultModels;
@@ -50,6 +51,8 @@ namespace Priletor.Online.DirectQuery.DirectQueries
 
                     var spedDynExpression =
                         SqlSampleDynamicSpecificationResult(specifications, true) + WhereClauseDynamicSpecification;
+                    // The specification text binds @locCode, which Oracle reads as :locCode.
+                    spedDynExpression = IsOracle ? QueryUtils.ConvertToOracle(spedDynExpression) : spedDynExpression;
 
                     qBuilder.AddSource(QJoin.Inner, "ANALYTES", "antsT",
                         "a.ACODE = antsT.ACODE AND a.ANAME = antsT.ANLNAME");
