@@ -168,16 +168,16 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                             var curSpec = new JObject();
                             // Each row of the group yields one entry in "specifications", keyed by
                             // the camel-cased UiDescription and valued by that row's specification
-                            // column.
+                            // column, found in any case since Oracle returns it upper-cased.
                             foreach (var spec in specifications)
                             {
-                                if (groupRow[spec.FieldName] != null && !String.IsNullOrEmpty(groupRow[spec.FieldName].ToString()))
+                                if (groupRow.GetValue(spec.FieldName, StringComparison.OrdinalIgnoreCase) != null && !String.IsNullOrEmpty(groupRow.GetValue(spec.FieldName, StringComparison.OrdinalIgnoreCase).ToString()))
                                 {
                                     isEmpty = false;
                                 }
 
                                 curSpec.Add(new JProperty(spec.UiDescription.FirstLetterToLower(),
-                                    groupRow[spec.FieldName]));
+                                    groupRow.GetValue(spec.FieldName, StringComparison.OrdinalIgnoreCase)));
                             }
 
                             specs.Add(curSpec);
@@ -196,7 +196,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                         // the caller.
                         foreach (var spec in specifications)
                         {
-                            baseRow.Remove(spec.FieldName);
+                            baseRow.Property(spec.FieldName, StringComparison.OrdinalIgnoreCase)?.Remove();
                         }
 
                         return baseRow;
