@@ -601,12 +601,19 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
 
         public async Task<IEnumerable<string>> ReserveSampleNumber(int count = 1)
         {
-            // The stored counter is read and then written back as a separate step. The numbers
-            // returned are the old value through old value + count - 1. A count of 0 returns an
-            // empty list and leaves the counter unchanged.
-            var sysMgrValue = await sampleQueries.GetSampleNumber();
+            // The stored counter is read and written back in one transaction, joining the
+            // caller's if there is one; the read locks the row on SQL Server and Oracle's
+            // serializable write fails on a concurrent change, so no number is handed out twice.
+            // The numbers returned are the old value through old value + count - 1. A count of 0
+            // returns an empty list and leaves the counter unchanged.
+            long sysMgrValue;
+            using (var scope = new System.Transactions.TransactionScope(System.Transactions.TransactionScopeOption.Required, new System.Transactions.TransactionOptions { IsolationLevel = applicationContext.ConnectionInfo.IsOracle ? System.Transactions.IsolationLevel.Serializable : System.Transactions.IsolationLevel.ReadCommitted }, System.Transactions.TransactionScopeAsyncFlowOption.Enabled))
+            {
+                sysMgrValue = await sampleQueries.GetSampleNumber();
 
-            await sampleQueries.UpdateSampleNumber(sysMgrValue + count);
+                await sampleQueries.UpdateSampleNumber(sysMgrValue + count);
+                scope.Complete();
+            }
             var result = new List<string>();
             // The loop covers the half-open range [sysMgrValue, sysMgrValue + count), which
             // matches the amount the counter was advanced by just above.
