@@ -54,10 +54,10 @@ namespace Priletor.Online.BusinessLogic.Converters
                     analysesDataGropedBySampleId.FirstOrDefault(ag => (string) ag.Key == (string) sample.Key)
                         ?.GroupBy(x => x[AnalysisMapping.Map[AnalysisField.Acode].QueryAlias]);
 
-                // Access right 2 with an analysis group present but holding no analyses drops the
-                // sample; with no group at all the sample is kept.
+                // A sample with access right 2 is kept only for the analyses it brings; with no
+                // analysis group of its own it is dropped.
                 if (TypeUtils.Cast<int>(sampleData["AccessRight"]) == 2
-                    && analysisData != null && !analysisData.Any())
+                    && (analysisData == null || !analysisData.Any()))
                 {
                     continue;
                 }

@@ -42,15 +42,16 @@ namespace Enterprise.Tests.BusinessLogic
 		[Fact]
 		public void QueryRowsBecomeSyncModelsThatReadBackByWebName()
 		{
-			var samples = new[] { SampleRow("S1", 1), SampleRow("S2", 2) };
+			var samples = new[] { SampleRow("S1", 1), SampleRow("S2", 2), SampleRow("S3", 0) };
 			var analyses = new[] { ResultRow("S1", "PH", "1", "7.1", "7.0"), ResultRow("S1", "PH", "2", "6.9", null), ResultRow("S2", "PH", "1", "5", null) }
 				.Select(r => (IDictionary<string, object>)r).ToList();
-			// S2 has access right 2 and no analysis group of its own: it stays, without analyses.
+			// S2 has access right 2 and no analysis group of its own: it is left out. S3 may be
+			// edited, so it stays without analyses.
 			analyses.RemoveAll(r => (string)r["analysis_sampno"] == "S2");
 
 			var models = samples.ToSampleSyncModel(analyses, Enumerable.Empty<FieldModel>()).ToList();
 
-			Assert.Equal(new[] { "S1", "S2" }, models.Select(m => m.GetSampleId()));
+			Assert.Equal(new[] { "S1", "S3" }, models.Select(m => m.GetSampleId()));
 			var s1 = models[0];
 			Assert.Equal(true, s1.SampleFields["doInv"]);
 			Assert.False(s1.IsReadonly);
