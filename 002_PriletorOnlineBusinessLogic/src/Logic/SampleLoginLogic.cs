@@ -255,7 +255,10 @@ namespace Priletor.Online.BusinessLogic.Logic
                                 var containerAnalyses = containers.Items != null ? containers.Items.ToList() : (new Container[] { }).ToList();
 
                                 availableContainers = availableContainers.Where(x => !containerAnalyses.Any(y => y.ContainerCode == x.ContainerCode));
+                                containers.Items = containerAnalyses.Concat(availableContainers).ToArray();
                             }
+
+                            sample.Analyses = sampleAnalyses.ToArray();
                         }
                     }
 

@@ -1,13 +1,20 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
+using System.Xml.Serialization;
 using Priletor.Online.BusinessLogic.Exceptions;
+using Priletor.Online.BusinessLogic.Logic;
+using Priletor.Online.BusinessLogic.Logic.Abstract;
 using Priletor.Online.BusinessLogic.Logic.Implementation;
 using Priletor.Online.BusinessLogic.Logic.Implementation.Validators;
 using Priletor.Online.Common.Enums;
 using Priletor.Online.Common.FieldMaps;
 using Priletor.Online.Common.Utils;
+using Priletor.Online.DataAccess.Repositories.Abstract;
 using Priletor.Online.DirectQuery.DirectQueries;
+using Priletor.Online.DirectQuery.DirectQueries.Abstract;
 using Priletor.Online.DirectQueryLib.Utils;
 using Priletor.Online.Enums;
 using Priletor.Online.Models;
@@ -15,6 +22,9 @@ using Priletor.Online.Models.AnalysisModels;
 using Priletor.Online.Models.ResultEntry;
 using Priletor.Online.Models.ResultModels;
 using Priletor.Online.Models.SampleLoginModels;
+using Priletor.Online.SIMC.Models;
+using Newtonsoft.Json.Linq;
+using Enterprise.Tests.LWPlatform033;
 using Xunit;
 
 namespace Enterprise.Tests.BusinessLogic
@@ -255,6 +265,44 @@ namespace Enterprise.Tests.BusinessLogic
 			Assert.Contains("COLDATE", sql);
 			Assert.Contains("PROJECT", sql);
 			Assert.Contains(collected, Values(bulk));
+		}
+
+		/// <summary>
+		/// A pre-login group code brings its member containers onto the sample: as a new container
+		/// list, or next to the containers the sample already lists.
+		/// </summary>
+		[Fact]
+		public void PreLoginGroupCodesBringTheirContainers()
+		{
+			JObject Member(string code) => new JObject
+			{
+				["code"] = code, ["description"] = code, ["department"] = "LAB", ["replicatesNumber"] = 0, ["price"] = 2.5, ["replicatesMethod"] = "",
+				["methodAppliedOnReplicates"] = "", ["specialInformationForm"] = "", ["invoicable"] = true, ["reportable"] = true
+			};
+			var samples = new[]
+			{
+				new Priletor.Online.SIMC.Models.Sample { SampNo = "S1", SampleUserFields = new UserField[0], Analyses = new object[] { new AssignedAnalysis { AnalysisCode = "#KIT" } } },
+				new Priletor.Online.SIMC.Models.Sample { SampNo = "S2", SampleUserFields = new UserField[0], Analyses = new object[] { new AssignedAnalysis { AnalysisCode = "#KIT" }, new Containers { Items = new[] { new Container { ContainerCode = "@JAR" } } } } }
+			};
+			var xml = new StringWriter();
+			new XmlSerializer(typeof(SIMC)).Serialize(xml, new SIMC { SampleGroup = new SampleGroup { Samples = samples } });
+			var answers = new Dictionary<string, object>
+			{
+				["GetPreLoginGroupConfiguration"] = Task.FromResult(xml.ToString()),
+				["GetAvailableGroupAnalysesList"] = Task.FromResult<IEnumerable<JObject>>(new[] { Member("PH"), Member("@JAR"), Member("@VIAL") }),
+				["GetCalculationsByAnalysisCodesAsync"] = Task.FromResult(Enumerable.Empty<Priletor.Online.Models.CalculationModels.CalculationModel>()),
+				["GetBasicAttachments"] = Task.FromResult(Enumerable.Empty<AttachmentQueryModel>()),
+				["GetCurrentUserFieldDescriptions"] = Task.FromResult(Enumerable.Empty<Priletor.Online.Models.PageModels.FieldModel>()),
+				["GetAllAsync"] = Task.FromResult(Enumerable.Empty<UserProfileModel>())
+			};
+			T Fake<T>() => FakeService<T>.Create((operation, args) => answers[operation]);
+			var logic = new SampleLoginLogic(Fake<ISampleLoginQueries>(), Fake<IAnalysisQueries>(), null, Fake<IAttachmentQueries>(), Context, null, null, null, null, null, null, Fake<ICalculationLogic>(),
+				null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, Fake<IUserProfileRepository>(), Fake<IFieldQueries>(), null, null, null, null, null);
+
+			var containers = logic.GetPreLoginGroupConfiguration("KITS").Result.Select(s => s.Analyses.OfType<Containers>().Single().Items.Select(c => c.ContainerCode)).ToList();
+
+			Assert.Equal(new[] { "@JAR", "@VIAL" }, containers[0]);
+			Assert.Equal(new[] { "@JAR", "@VIAL" }, containers[1]);
 		}
 
 		/// <summary>
