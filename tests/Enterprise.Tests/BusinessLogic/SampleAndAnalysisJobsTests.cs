@@ -11,6 +11,7 @@ using Priletor.Online.BusinessLogic.Logic.Implementation;
 using Priletor.Online.BusinessLogic.Logic.Implementation.Validators;
 using Priletor.Online.Common.Enums;
 using Priletor.Online.Common.FieldMaps;
+using Priletor.Online.Common.Paging;
 using Priletor.Online.Common.Utils;
 using Priletor.Online.DataAccess.Repositories.Abstract;
 using Priletor.Online.DirectQuery.DirectQueries;
@@ -22,6 +23,7 @@ using Priletor.Online.Models.AnalysisModels;
 using Priletor.Online.Models.ResultEntry;
 using Priletor.Online.Models.ResultModels;
 using Priletor.Online.Models.SampleLoginModels;
+using Priletor.Online.Models.SampleModels;
 using Priletor.Online.SIMC.Models;
 using Newtonsoft.Json.Linq;
 using Enterprise.Tests.LWPlatform033;
@@ -241,6 +243,22 @@ namespace Enterprise.Tests.BusinessLogic
 
 			Assert.Throws<LogicValidationException>(() => logic.ReorderOperation(new string[0], "SAMP_NOT_READY", 1).GetAwaiter().GetResult());
 			Assert.Throws<LogicValidationException>(() => logic.ReorderOperation(new[] { "S1" }, "SAMP_NOT_READY", 0).GetAwaiter().GetResult());
+		}
+
+		/// <summary>
+		/// Workload queue sample page: the values of a field report the total over all pages, so a
+		/// client asking two of five values knows more follow.
+		/// </summary>
+		[Fact]
+		public void FieldValuesOfTheSamplePageCountAllPages()
+		{
+			var values = FakeService<IFieldValueQueries>.Create((operation, args) =>
+				Task.FromResult<IEnumerable<IdValueModel>>(new[] { new IdValueModel { Id = "A", Total = 5 }, new IdValueModel { Id = "B", Total = 5 } }));
+			var logic = new WorkloadQueueLogic(Context, null, values, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null);
+
+			var page = logic.GetFieldValues("sampleId", new PageRequest<FieldValuesFilter> { Take = 2, Filter = new FieldValuesFilter() }).Result;
+
+			Assert.Equal(5, page.TotalCount);
 		}
 
 		/// <summary>

@@ -108,9 +108,8 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
         }
 
         /// <summary>
-        /// Overload chosen by the filter type: intersection values for the sample page. TotalCount
-        /// is only the size of the returned page, so it cannot exceed Take and does not report the
-        /// total across pages.
+        /// Overload chosen by the filter type: intersection values for the sample page. The total
+        /// is taken from the Total column of the first row, as above; an empty page yields 0.
         /// </summary>
         public async Task<PageResponse<IdValueModel>> GetFieldValues(string field, PageRequest<FieldValuesFilter> request)
         {
@@ -119,7 +118,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
             return new PageResponse<IdValueModel>(request)
             {
                 PageItems = items,
-                TotalCount = items.Count()
+                TotalCount = items.Any() ? items.First().Total : 0
             };
         }
 
