@@ -121,9 +121,10 @@ namespace Priletor.Online.BusinessLogic.Logic
                                 try
                                 {
                                     var newStatusValue = sample.SampleFields[SampleMapping.Map[SampleField.CurrentState].QueryAlias].ToString();
-                                    // The old value is used only in the error text. This line
-                                    // assumes Origin is present for every verified sample.
-                                    var oldStatusValue = sample.Origin.SampleFields[SampleMapping.Map[SampleField.CurrentState].QueryAlias].ToString();
+                                    // The old value is used only in the error text. A new sample
+                                    // has no Origin, so it is null there and the transition still
+                                    // runs.
+                                    var oldStatusValue = sample.Origin?.SampleFields[SampleMapping.Map[SampleField.CurrentState].QueryAlias].ToString();
                                     // The transition is keyed by sample number alone and runs on
                                     // the raw connection string, outside the bulk script used by
                                     // the base save.
