@@ -44,6 +44,15 @@ namespace Enterprise.Tests.BusinessLogic
 
 		private static readonly AuditAndAccessTests.Context Context = AuditAndAccessTests.User();
 
+		/// <summary>The shared save pipeline with its script steps open to the tests.</summary>
+		private class Saver : TotalSaveLogic<SampleDetailsModel, SampleDetailsSampleModel, SampleDetailsAnalysisModel, SampleDetailsResultModel, SampleDetailsSpecModel>
+		{
+			public Saver() : base(Context, null, null, null, null, null, new AuditTrailLogic(Context, null), null, null, null, new ResultQueries(Context, null),
+				null, null, null, null, null, null, null, null, null, null, null, null, null) { }
+
+			public void RemoveAnalysis(QBulk bulk, string sampleId, string analysisCode, IAuditTrailLog log) => AddRemoveAnalysisScript(bulk, sampleId, new[] { analysisCode }, log, null);
+		}
+
 		private static string Sample(SampleField field) => SampleMapping.Map[field].QueryAlias;
 
 		private static string Analysis(AnalysisField field) => AnalysisMapping.Map[field].QueryAlias;
@@ -321,6 +330,20 @@ namespace Enterprise.Tests.BusinessLogic
 
 			Assert.Equal(new[] { "@JAR", "@VIAL" }, containers[0]);
 			Assert.Equal(new[] { "@JAR", "@VIAL" }, containers[1]);
+		}
+
+		/// <summary>
+		/// Removing an analysis from a sample unlinks it only from that sample's containers.
+		/// </summary>
+		[Fact]
+		public void RemovedAnalysesAndComponentsStayWithinTheirSample()
+		{
+			var factory = AuditFactory();
+			var log = factory.Get().Add(new AuditTrailFullObjectConfigurationModel { RequiredGlobal = true });
+			var removal = new QBulk(false);
+			new Saver().RemoveAnalysis(removal, "S1", "PH", log);
+
+			Assert.Contains("DELETE FROM CONTAINER_ANALYSIS WHERE ACODE = @ACODE AND CONT_NO IN (SELECT CONT_NO FROM CONTAINER_HEADER WHERE OBJID = @SAMPNO)", removal.ToString());
 		}
 
 		/// <summary>

@@ -344,9 +344,9 @@ namespace Priletor.Online.BusinessLogic.Logic.Abstract
                     qBulk.Add(strDeleteStatement);
                 }
 
-                // This delete filters on the analysis code only, not on the sample, so it removes
-                // container-analysis rows for that code under every sample.
-                var contAnalSIQS = $@"DELETE FROM CONTAINER_ANALYSIS WHERE ACODE = {qACode}";
+                // Container-analysis rows are keyed by container, so only the containers whose
+                // header belongs to this sample lose the code.
+                var contAnalSIQS = $@"DELETE FROM CONTAINER_ANALYSIS WHERE ACODE = {qACode} AND CONT_NO IN (SELECT CONT_NO FROM CONTAINER_HEADER WHERE OBJID = {qSampNo})";
                 var delCompStdFromSample = $@"DELETE FROM RESULTSPECS WHERE OBJECTID = {qSampNo} AND ANALYSISCODE = {qACode} ";
 
                 qBulk.Add(contAnalSIQS);
