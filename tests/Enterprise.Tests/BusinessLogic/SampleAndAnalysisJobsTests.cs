@@ -51,6 +51,8 @@ namespace Enterprise.Tests.BusinessLogic
 				null, null, null, null, null, null, null, null, null, null, null, null, null) { }
 
 			public void RemoveAnalysis(QBulk bulk, string sampleId, string analysisCode, IAuditTrailLog log) => AddRemoveAnalysisScript(bulk, sampleId, new[] { analysisCode }, log, null);
+
+			public void DeleteResults(QBulk bulk, SampleDetailsAnalysisModel analysis, IAuditTrailLog log) => AddDeleteAnalysisResultsScript(bulk, analysis, log);
 		}
 
 		private static string Sample(SampleField field) => SampleMapping.Map[field].QueryAlias;
@@ -333,7 +335,8 @@ namespace Enterprise.Tests.BusinessLogic
 		}
 
 		/// <summary>
-		/// Removing an analysis from a sample unlinks it only from that sample's containers.
+		/// Removing an analysis from a sample unlinks it only from that sample's containers, and
+		/// deleting a stored component of it is audited.
 		/// </summary>
 		[Fact]
 		public void RemovedAnalysesAndComponentsStayWithinTheirSample()
@@ -344,6 +347,14 @@ namespace Enterprise.Tests.BusinessLogic
 			new Saver().RemoveAnalysis(removal, "S1", "PH", log);
 
 			Assert.Contains("DELETE FROM CONTAINER_ANALYSIS WHERE ACODE = @ACODE AND CONT_NO IN (SELECT CONT_NO FROM CONTAINER_HEADER WHERE OBJID = @SAMPNO)", removal.ToString());
+
+			var stored = new AnalysisSyncModel { Results = new[] { new ResultSyncModel { ResultFields = new Dictionary<string, object> { [Result(ResultField.Analyte)] = "Cu" } } } };
+			var analysis = new SampleDetailsAnalysisModel { SampleId = "S1", AnalysisCode = "$METALS", Origin = stored, DeletedResults = new[] { "cu" } };
+			var deletion = new QBulk(false);
+			new Saver().DeleteResults(deletion, analysis, log);
+			factory.Save(deletion, false, 0);
+
+			Assert.Contains("Component deleted", Values(deletion));
 		}
 
 		/// <summary>

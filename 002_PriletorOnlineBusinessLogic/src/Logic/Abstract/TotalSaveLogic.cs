@@ -503,10 +503,9 @@ namespace Priletor.Online.BusinessLogic.Logic.Abstract
 
                 foreach (var analyte in analysis.DeletedResults)
                 {
-                    // Audit entries are written only when Origin lacks that analyte. Deleting an
-                    // analyte that Origin still holds removes the rows with no audit. The
-                    // comparison ignores case.
-                    if (analysis.Origin != null && !analysis.Origin.Results.Any(x => ((string)x.ResultFields[ResultMapping.Map[ResultField.Analyte].QueryAlias])?.ToLower() == analyte?.ToLower()))
+                    // Audit entries are written for an analyte that Origin holds, that is one
+                    // actually stored and now deleted. The comparison ignores case.
+                    if (analysis.Origin != null && analysis.Origin.Results.Any(x => ((string)x.ResultFields[ResultMapping.Map[ResultField.Analyte].QueryAlias])?.ToLower() == analyte?.ToLower()))
                     {
                         atLogAnalysis.Add(_auditTrailLogic.GetBasicAuditTrailAnalysis(analysis.SampleId, analysis.AnalysisCode, analyte, AuditTrailType.Added, "Component deleted")
                             .AddStringValues(analyte, null, $@"AH__{analysis.AnalysisCode}_{analyte}"));
