@@ -32,7 +32,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
 
             if (!string.IsNullOrEmpty(filter.Analyst))
             {
-                builder.AppendLine("AND " + @params.Like(filter, f => f.Analyst, "t1.analystName", IsOracle));
+                builder.AppendLine("AND " + @params.Like(filter, f => f.Analyst, "t1.analyst", IsOracle));
             }
 
             // From and To are tested separately, so an open range keeps a single bound. Both

@@ -4,6 +4,8 @@ using Dapper;
 using Priletor.Online.Common.DBConnection;
 using Priletor.Online.Common.Utils;
 using Priletor.Online.DirectQuery.DirectQueries;
+using Priletor.Online.DirectQuery.Filters;
+using Enterprise.Tests.BusinessLogic;
 using Priletor.Online.Models.ResultModels;
 using Xunit;
 
@@ -78,6 +80,16 @@ namespace Enterprise.Tests.DirectQuery
 			Assert.Contains("CASE WHEN RS.SPECNAME = 'LOW' THEN FIRST_VALUE(RS.NUMVALUE1)", sql);
 			Assert.Contains("CASE WHEN RS.SPECNAME = 'O''K' THEN FIRST_VALUE(RS.TEXTVALUE)", sql);
 			Assert.DoesNotContain("ANALYSISCODE as AnalysisCode", sql);
+		}
+
+		[Fact]
+		public void ResultHistoryFiltersByTheAnalystColumnOfTheHistoryQuery()
+		{
+			var recorder = new ResultEntryJobTests.Recorder();
+			new AnalysisQueries(recorder, new Context(), null).GetResulHistory("L1", "PH", null, new ResultHistoryFilter { Analyst = "AB" }, 10).Wait();
+
+			Assert.Contains("r.ANALYST AS analyst", recorder.Commands[0].Sql);
+			Assert.Matches(@"AND \S*t1\.analyst\b", recorder.Commands[0].Sql);
 		}
 	}
 }
