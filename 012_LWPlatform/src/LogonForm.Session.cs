@@ -460,9 +460,8 @@ namespace LWPlatform
             {
                 if (theConnectPlatformService.ReConnectedSessionServiceIfFaulted(theSessionProxy))
                 {
-                    // The recursive retry ignores its own result, so this path falls through to
-                    // the final return false even when the retry succeeds.
-                    ISUserLoggedOn();
+                    // The recursive retry's result is this call's result.
+                    return ISUserLoggedOn();
                 }
                 else
                 {
@@ -473,7 +472,7 @@ namespace LWPlatform
             {
                 if (theConnectPlatformService.ReConnectedSessionServiceIfFaulted(theSessionProxy))
                 {
-                    ISUserLoggedOn();
+                    return ISUserLoggedOn();
                 }
                 else
                 {
@@ -484,7 +483,7 @@ namespace LWPlatform
             {
                 if (theConnectPlatformService.ReConnectedSessionServiceIfFaulted(theSessionProxy))
                 {
-                    ISUserLoggedOn();
+                    return ISUserLoggedOn();
                 }
                 else
                 {
