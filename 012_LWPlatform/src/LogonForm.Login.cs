@@ -337,7 +337,7 @@ namespace LWPlatform
             {
                 if (theConnectPlatformService.ReConnectedAuthenticationServiceIfFaulted(theAuthenticationProxy))
                 {
-                    AuthenticateUser(ref theLWUser, strAuthenticationType);
+                    return AuthenticateUser(ref theLWUser, strAuthenticationType);
                 }
                 else
                 {
@@ -352,14 +352,14 @@ namespace LWPlatform
             {
                 if (theConnectPlatformService.ReConnectedAuthenticationServiceIfFaulted(theAuthenticationProxy))
                 {
-                    AuthenticateUser(ref theLWUser, strAuthenticationType);
+                    return AuthenticateUser(ref theLWUser, strAuthenticationType);
                 }
             }
             catch (CommunicationObjectFaultedException comFe)
             {
                 if (theConnectPlatformService.ReConnectedAuthenticationServiceIfFaulted(theAuthenticationProxy))
                 {
-                    AuthenticateUser(ref theLWUser, strAuthenticationType);
+                    return AuthenticateUser(ref theLWUser, strAuthenticationType);
                 }
                 else
                 {
@@ -370,7 +370,7 @@ namespace LWPlatform
             {
                 if (theConnectPlatformService.ReConnectedAuthenticationServiceIfFaulted(theAuthenticationProxy))
                 {
-                    AuthenticateUser(ref theLWUser, strAuthenticationType);
+                    return AuthenticateUser(ref theLWUser, strAuthenticationType);
                 }
                 else
                 {

@@ -659,7 +659,7 @@ namespace LWPlatform
             catch (FaultException fe)
             {
                 if (ConnectPlatformService.CreateInstance().ReConnectedAuthenticationServiceIfFaulted(theAuthenticationProxy))
-                    GetDatabaseList();
+                    return GetDatabaseList();
                 else
                 {
                     LWErrorHandler.LogErrorToDB(fe, Error.SECURITY_LEVEL.Critical.ToString(), Error.LOG_TYPE.Log.ToString());
@@ -668,7 +668,7 @@ namespace LWPlatform
             catch (CommunicationObjectFaultedException commoFault)
             {
                 if (ConnectPlatformService.CreateInstance().ReConnectedAuthenticationServiceIfFaulted(theAuthenticationProxy))
-                    GetDatabaseList();
+                    return GetDatabaseList();
                 else
                 {
                     LWErrorHandler.LogErrorToDB(commoFault, Error.SECURITY_LEVEL.Critical.ToString(), Error.LOG_TYPE.Log.ToString());
@@ -677,7 +677,7 @@ namespace LWPlatform
             catch (CommunicationException comFault)
             {
                 if (ConnectPlatformService.CreateInstance().ReConnectedAuthenticationServiceIfFaulted(theAuthenticationProxy))
-                    GetDatabaseList();
+                    return GetDatabaseList();
                 else
                 {
                     LWErrorHandler.LogErrorToDB(comFault, Error.SECURITY_LEVEL.Critical.ToString(), Error.LOG_TYPE.Log.ToString());
@@ -730,7 +730,7 @@ namespace LWPlatform
             catch (FaultException fe)
             {
                 if (ConnectPlatformService.CreateInstance().ReConnectedAuthenticationServiceIfFaulted(theAuthenticationProxy))
-                    GetLanguageList();
+                    return GetLanguageList();
                 else
                 {
                     LWErrorHandler.LogErrorToDB(fe, Error.SECURITY_LEVEL.Critical.ToString(), Error.LOG_TYPE.Log.ToString());
@@ -739,7 +739,7 @@ namespace LWPlatform
             catch (CommunicationObjectFaultedException commoFault)
             {
                 if (ConnectPlatformService.CreateInstance().ReConnectedAuthenticationServiceIfFaulted(theAuthenticationProxy))
-                    GetLanguageList();
+                    return GetLanguageList();
                 else
                 {
                     LWErrorHandler.LogErrorToDB(commoFault, Error.SECURITY_LEVEL.Critical.ToString(), Error.LOG_TYPE.Log.ToString());
@@ -748,7 +748,7 @@ namespace LWPlatform
             catch (CommunicationException comFault)
             {
                 if (ConnectPlatformService.CreateInstance().ReConnectedAuthenticationServiceIfFaulted(theAuthenticationProxy))
-                    GetLanguageList();
+                    return GetLanguageList();
                 else
                 {
                     LWErrorHandler.LogErrorToDB(comFault, Error.SECURITY_LEVEL.Critical.ToString(), Error.LOG_TYPE.Log.ToString());
@@ -927,7 +927,7 @@ namespace LWPlatform
             catch (FaultException fe)
             {
                 if (ConnectPlatformService.CreateInstance().ReConnectedSessionServiceIfFaulted(theSessionProxy))
-                    GetSessionTimeoutTime(Database);
+                    return GetSessionTimeoutTime(Database);
                 else
                 {
                     LWErrorHandler.LogErrorToDB(fe, Error.SECURITY_LEVEL.Critical.ToString(), Error.LOG_TYPE.Log.ToString());
@@ -936,7 +936,7 @@ namespace LWPlatform
             catch (CommunicationObjectFaultedException commoFault)
             {
                 if (ConnectPlatformService.CreateInstance().ReConnectedSessionServiceIfFaulted(theSessionProxy))
-                    GetSessionTimeoutTime(Database);
+                    return GetSessionTimeoutTime(Database);
                 else
                 {
                     LWErrorHandler.LogErrorToDB(commoFault, Error.SECURITY_LEVEL.Critical.ToString(), Error.LOG_TYPE.Log.ToString());
@@ -945,7 +945,7 @@ namespace LWPlatform
             catch (CommunicationException comFault)
             {
                 if (ConnectPlatformService.CreateInstance().ReConnectedSessionServiceIfFaulted(theSessionProxy))
-                    GetSessionTimeoutTime(Database);
+                    return GetSessionTimeoutTime(Database);
                 else
                 {
                     LWErrorHandler.LogErrorToDB(comFault, Error.SECURITY_LEVEL.Critical.ToString(), Error.LOG_TYPE.Log.ToString());
@@ -1054,7 +1054,7 @@ namespace LWPlatform
             catch (FaultException fe)
             {
                 if (ConnectPlatformService.CreateInstance().ReConnectedSessionServiceIfFaulted(theSessionProxy))
-                    CreateDatabase(strConnectionString);
+                    return CreateDatabase(strConnectionString);
                 else
                 {
                     LWErrorHandler.LogErrorToDB(fe, Error.SECURITY_LEVEL.Critical.ToString(), Error.LOG_TYPE.Log.ToString());
@@ -1063,7 +1063,7 @@ namespace LWPlatform
             catch (CommunicationObjectFaultedException commoFault)
             {
                 if (ConnectPlatformService.CreateInstance().ReConnectedSessionServiceIfFaulted(theSessionProxy))
-                    CreateDatabase(strConnectionString);
+                    return CreateDatabase(strConnectionString);
                 else
                 {
                     LWErrorHandler.LogErrorToDB(commoFault, Error.SECURITY_LEVEL.Critical.ToString(), Error.LOG_TYPE.Log.ToString());
@@ -1072,7 +1072,7 @@ namespace LWPlatform
             catch (CommunicationException comFault)
             {
                 if (ConnectPlatformService.CreateInstance().ReConnectedSessionServiceIfFaulted(theSessionProxy))
-                    CreateDatabase(strConnectionString);
+                    return CreateDatabase(strConnectionString);
                 else
                 {
                     LWErrorHandler.LogErrorToDB(comFault, Error.SECURITY_LEVEL.Critical.ToString(), Error.LOG_TYPE.Log.ToString());
@@ -1119,7 +1119,7 @@ namespace LWPlatform
             catch (FaultException fe)
             {
                 if (ConnectPlatformService.CreateInstance().ReConnectedSessionServiceIfFaulted(theSessionProxy))
-                    CreateDatabase();
+                    return CreateDatabase();
                 else
                 {
                     LWErrorHandler.LogErrorToDB(fe, Error.SECURITY_LEVEL.Critical.ToString(), Error.LOG_TYPE.Log.ToString());
@@ -1128,7 +1128,7 @@ namespace LWPlatform
             catch (CommunicationObjectFaultedException commoFault)
             {
                 if (ConnectPlatformService.CreateInstance().ReConnectedSessionServiceIfFaulted(theSessionProxy))
-                    CreateDatabase();
+                    return CreateDatabase();
                 else
                 {
                     LWErrorHandler.LogErrorToDB(commoFault, Error.SECURITY_LEVEL.Critical.ToString(), Error.LOG_TYPE.Log.ToString());
@@ -1137,7 +1137,7 @@ namespace LWPlatform
             catch (CommunicationException comFault)
             {
                 if (ConnectPlatformService.CreateInstance().ReConnectedSessionServiceIfFaulted(theSessionProxy))
-                    CreateDatabase();
+                    return CreateDatabase();
                 else
                 {
                     LWErrorHandler.LogErrorToDB(comFault, Error.SECURITY_LEVEL.Critical.ToString(), Error.LOG_TYPE.Log.ToString());
@@ -1178,7 +1178,7 @@ namespace LWPlatform
             catch (FaultException fe)
             {
                 if (ConnectPlatformService.CreateInstance().ReConnectedSessionServiceIfFaulted(theSessionProxy))
-                    GetConnectionString(strDatabaseName);
+                    return GetConnectionString(strDatabaseName);
                 else
                 {
                     LWErrorHandler.LogErrorToDB(fe, Error.SECURITY_LEVEL.Critical.ToString(), Error.LOG_TYPE.Log.ToString());
@@ -1187,7 +1187,7 @@ namespace LWPlatform
             catch (CommunicationObjectFaultedException commoFault)
             {
                 if (ConnectPlatformService.CreateInstance().ReConnectedSessionServiceIfFaulted(theSessionProxy))
-                    GetConnectionString(strDatabaseName);
+                    return GetConnectionString(strDatabaseName);
                 else
                 {
                     LWErrorHandler.LogErrorToDB(commoFault, Error.SECURITY_LEVEL.Critical.ToString(), Error.LOG_TYPE.Log.ToString());
@@ -1196,7 +1196,7 @@ namespace LWPlatform
             catch (CommunicationException comFault)
             {
                 if (ConnectPlatformService.CreateInstance().ReConnectedSessionServiceIfFaulted(theSessionProxy))
-                    GetConnectionString(strDatabaseName);
+                    return GetConnectionString(strDatabaseName);
                 else
                 {
                     LWErrorHandler.LogErrorToDB(comFault, Error.SECURITY_LEVEL.Critical.ToString(), Error.LOG_TYPE.Log.ToString());
@@ -1380,7 +1380,7 @@ namespace LWPlatform
             catch (FaultException fe)
             {
                 if (ConnectPlatformService.CreateInstance().ReConnectedSessionServiceIfFaulted(theSessionProxy))
-                    IsSessionReleased(DatabaseName);
+                    return IsSessionReleased(DatabaseName);
                 else
                 {
                     LWErrorHandler.LogErrorToDB(fe, Error.SECURITY_LEVEL.Critical.ToString(), Error.LOG_TYPE.Log.ToString());
@@ -1389,7 +1389,7 @@ namespace LWPlatform
             catch (CommunicationObjectFaultedException commoFault)
             {
                 if (ConnectPlatformService.CreateInstance().ReConnectedSessionServiceIfFaulted(theSessionProxy))
-                    IsSessionReleased(DatabaseName);
+                    return IsSessionReleased(DatabaseName);
                 else
                 {
                     LWErrorHandler.LogErrorToDB(commoFault, Error.SECURITY_LEVEL.Critical.ToString(), Error.LOG_TYPE.Log.ToString());
@@ -1398,7 +1398,7 @@ namespace LWPlatform
             catch (CommunicationException comFault)
             {
                 if (ConnectPlatformService.CreateInstance().ReConnectedSessionServiceIfFaulted(theSessionProxy))
-                    IsSessionReleased(DatabaseName);
+                    return IsSessionReleased(DatabaseName);
                 else
                 {
                     LWErrorHandler.LogErrorToDB(comFault, Error.SECURITY_LEVEL.Critical.ToString(), Error.LOG_TYPE.Log.ToString());
