@@ -93,7 +93,6 @@ namespace LWPlatform
                     }
                     catch (Exception ex)
                     {
-                        MessageBox.Show(Localize.GetLocalText(0, "In Exception"));
                         // This match compares the exact exception text, so changing the database
                         // names in configuration or the wording of the library message stops the
                         // retries.
@@ -105,6 +104,7 @@ namespace LWPlatform
                                 continue;
                             }
                         }
+                        MessageBox.Show(Localize.GetLocalText(0, "In Exception"));
                         break;
                     }
                 }
