@@ -99,11 +99,11 @@ namespace LWPlatform
                         if (ival >= 0)
                         {
                             string sProvider = "";
-                            // The provider value must be followed by a semicolon; without one,
-                            // Substring gets -1 and throws, which the general catch logs to file.
+                            // The provider value ends at the next semicolon, or at the end of
+                            // the string when it is the last key.
                             string sProvidersubstr = sConnString.Substring(ival + "Provider=".Length, sConnString.Length - (ival + "Provider=".Length));
                             int isemicol = sProvidersubstr.IndexOf(";");
-                            sProvider = sProvidersubstr.Substring(0, isemicol).Trim();
+                            sProvider = (isemicol < 0 ? sProvidersubstr : sProvidersubstr.Substring(0, isemicol)).Trim();
                             if (sProvider.ToUpper().Contains("MICROSOFT"))
                             {
                                 // Replace swaps every occurrence of the provider text in the
