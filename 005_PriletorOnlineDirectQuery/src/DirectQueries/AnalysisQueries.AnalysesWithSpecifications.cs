@@ -256,7 +256,7 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                     }
 
                     var createdDate = row[AnalysesFields.ModDate.GetTitle()];
-                    if (!(createdDate is null))
+                    if (!(createdDate is null) && createdDate.Type != JTokenType.Null)
                     {
                         // The stored date is shifted by the connection's time-zone offset and
                         // marked UTC; with an offset of 120 minutes, 10:00 becomes 08:00 UTC.
