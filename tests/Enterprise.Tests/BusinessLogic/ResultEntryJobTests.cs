@@ -26,6 +26,7 @@ namespace Enterprise.Tests.BusinessLogic
 		internal class Recorder : IConnectionFactory
 		{
 			public readonly List<(string Sql, Dictionary<string, object> Values)> Commands = new List<(string, Dictionary<string, object>)>();
+			public System.Func<string, DataTable> Answer = sql => null;
 
 			public IDbConnection GetConnection(Priletor.Online.Common.DBConnection.ConnectionInfo connectionInfo) => new Connection(this);
 
@@ -64,7 +65,7 @@ namespace Enterprise.Tests.BusinessLogic
 				protected override DbParameter CreateDbParameter() => new SqlParameter();
 				public override int ExecuteNonQuery() => Record(0);
 				public override object ExecuteScalar() => Record<object>(null);
-				protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior) => Record(new DataTable().CreateDataReader());
+				protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior) => Record((_recorder.Answer(CommandText) ?? new DataTable()).CreateDataReader());
 
 				private T Record<T>(T result)
 				{

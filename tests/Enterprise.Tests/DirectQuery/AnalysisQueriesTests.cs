@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.Common;
-using System.Data.SqlClient;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Dapper;
@@ -10,7 +8,6 @@ using Priletor.Online.Common.DBConnection;
 using Priletor.Online.Common.Paging;
 using Priletor.Online.Common.Utils;
 using Priletor.Online.DirectQuery.DirectQueries;
-using Priletor.Online.DirectQuery.DirectQueries.Abstract;
 using Priletor.Online.DirectQuery.Filters;
 using Priletor.Online.Models.Filters.SampleLogin;
 using Enterprise.Tests.BusinessLogic;
@@ -32,46 +29,6 @@ namespace Enterprise.Tests.DirectQuery
 			public long Hsec { get; set; } = 9;
 			public bool IsMobile { get; set; }
 			public string AppDataPath { get; set; }
-		}
-
-		/// <summary>
-		/// Answers every query but the specification list with the rows of its table.
-		/// </summary>
-		private class Rows : DbConnection, IConnectionFactory
-		{
-			private readonly DataTable _table;
-			public Rows(DataTable table) => _table = table;
-			public IDbConnection GetConnection(ConnectionInfo connectionInfo) => this;
-			public override string ConnectionString { get; set; }
-			public override string Database => "";
-			public override string DataSource => "";
-			public override string ServerVersion => "";
-			public override ConnectionState State => ConnectionState.Open;
-			public override void ChangeDatabase(string databaseName) { }
-			public override void Open() { }
-			public override void Close() { }
-			protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel) => throw new NotSupportedException();
-			protected override DbCommand CreateDbCommand() => new Command { Table = _table };
-
-			private class Command : DbCommand
-			{
-				private readonly SqlCommand _parameters = new SqlCommand();
-				public DataTable Table;
-				public override string CommandText { get; set; }
-				public override int CommandTimeout { get; set; }
-				public override CommandType CommandType { get; set; }
-				public override UpdateRowSource UpdatedRowSource { get; set; }
-				protected override DbConnection DbConnection { get; set; }
-				protected override DbParameterCollection DbParameterCollection => _parameters.Parameters;
-				protected override DbTransaction DbTransaction { get; set; }
-				public override bool DesignTimeVisible { get; set; }
-				public override void Cancel() { }
-				public override void Prepare() { }
-				protected override DbParameter CreateDbParameter() => new SqlParameter();
-				public override int ExecuteNonQuery() => 0;
-				public override object ExecuteScalar() => null;
-				protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior) => (CommandText.Contains("SPECMASTER") ? new DataTable() : Table).CreateDataReader();
-			}
 		}
 
 		private static AnalysisQueries Queries()
@@ -139,7 +96,8 @@ namespace Enterprise.Tests.DirectQuery
 			table.Rows.Add("PH", DBNull.Value);
 			table.Rows.Add("CU", new DateTime(2026, 1, 2, 10, 0, 0));
 
-			var rows = new AnalysisQueries(new Rows(table), new Context(), null).GetAnalysesTask(new PageRequest<AnalysesFilter> { Take = 10 }).Result.ToList();
+			var recorder = new ResultEntryJobTests.Recorder { Answer = sql => sql.Contains("SPECMASTER") ? null : table };
+			var rows = new AnalysisQueries(recorder, new Context(), null).GetAnalysesTask(new PageRequest<AnalysesFilter> { Take = 10 }).Result.ToList();
 
 			Assert.Equal(Newtonsoft.Json.Linq.JTokenType.Null, rows[0]["modified"].Type);
 			Assert.Equal(new DateTime(2026, 1, 2, 10, 0, 0), rows[1]["modified"].ToObject<DateTime>());
