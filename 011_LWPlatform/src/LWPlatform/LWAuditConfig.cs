@@ -634,8 +634,8 @@ namespace LWPlatform
                 btnSave.Enabled = true;
                 DataGridViewRow selectedRow = dgvReasonMaster.SelectedRows[0];
                 int CurIndex = dgvReasonMaster.Rows.IndexOf(selectedRow);
-                // The first row cannot move up.
-                if (CurIndex > 0)
+                // The first row cannot move up, nor the sentinel, which stays last.
+                if (CurIndex > 0 && CurIndex < dgvReasonMaster.Rows.Count - 1)
                 {
                     MoveRow(CurIndex, CurIndex - 1);
                     dgvReasonMaster.Rows[CurIndex].Selected = false;

@@ -167,6 +167,33 @@ namespace Enterprise.Tests.LWPlatform011
 		}
 
 		[Fact]
+		public void TheAddNewRowDoesNotMoveUpAmongTheReasons()
+		{
+			LogonInfo.ConnectionString = string.Empty;
+			using (var form = new LWAuditConfig())
+			{
+				form.Show();
+				Application.DoEvents();
+				Find<TabControl>(form, "tabAuditConfig").SelectedTab = Find<TabPage>(form, "tabPageReasonMaster");
+				// Without a database the grid is empty; REASONMASTER and the form would give these rows.
+				var reasons = new DataTable();
+				reasons.Columns.Add("ReasonID", typeof(int));
+				reasons.Columns.Add("Reason");
+				reasons.Rows.Add(1, "Typing error");
+				reasons.Rows.Add(System.DBNull.Value, "(Add New)");
+				var grid = Find<DataGridView>(form, "dgvReasonMaster");
+				grid.DataSource = reasons;
+				Application.DoEvents();
+				grid.Rows[1].Selected = true;
+
+				Find<Button>(form, "btnUpArrow").PerformClick();
+
+				Assert.Equal("Typing error", grid.Rows[0].Cells["Reason"].Value);
+				Assert.Equal("(Add New)", grid.Rows[1].Cells["Reason"].Value);
+			}
+		}
+
+		[Fact]
 		public void TheChecksumViewerOpensAndRefusesAStartAfterTheEnd()
 		{
 			LogonInfo.ConnectionString = string.Empty;
