@@ -894,8 +894,8 @@ namespace LWPlatform
         }
 
         /// <summary>
-        /// During Selecting, SelectedTab is still the tab being left, so its unsaved changes are
-        /// the ones checked.
+        /// During Selecting, SelectedTab is already the tab being entered (e.TabPage), so DirtyCheck
+        /// reloads the other one, the tab being left.
         /// </summary>
         private void tabAuditConfig_Selecting(object sender, TabControlCancelEventArgs e)
         {
