@@ -46,8 +46,8 @@ namespace JalvoNix.App_Forms
             insertStatements.Add(stmt);
         }
         /// <summary>
-        /// The transaction argument is not passed to either call, so each statement runs on its
-        /// own. A failed insert can leave the rows deleted with only part of the new set written.
+        /// The delete and every insert run in the caller's transaction, so its commit or rollback
+        /// covers them all.
         /// </summary>
         public bool ExecuteAllStatements(DbTransaction theTrans, string acode)
         {
@@ -58,13 +58,13 @@ namespace JalvoNix.App_Forms
                 {
                     // First delete existing entries.
                     string commandString = "DELETE FROM SIADEFLT WHERE ACODE = '" + CommonFunctions.FixSingleQuotes4SQL(acode.ToUpper()) + "'";
-                    theConnection.ExecuteNonQuery(CommandType.Text, CommonFunctions.GetCommandString(commandString));
+                    theConnection.ExecuteNonQuery(theTrans, CommandType.Text, CommonFunctions.GetCommandString(commandString));
                     // Inserts run in the order they were queued. Duplicate statements are all
                     // executed.
                     for (int i = 0; i < insertStatements.Count; ++i)
                     {
                         commandString = insertStatements[i].ToString(); ;
-                        theConnection.ExecuteNonQuery(CommandType.Text, CommonFunctions.GetCommandString(commandString));
+                        theConnection.ExecuteNonQuery(theTrans, CommandType.Text, CommonFunctions.GetCommandString(commandString));
                     }
                 }
                 return true;
