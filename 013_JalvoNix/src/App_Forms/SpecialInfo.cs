@@ -24,9 +24,9 @@ namespace JalvoNix.App_Forms
         {
             set
             {
-                // Values set here have single quotes escaped before they are queued, while
-                // AddStatement queues its text unchanged.
-                insertStatements.Add(CommonFunctions.FixSingleQuotes4SQL(value));
+                // A whole statement is queued unchanged, as AddStatement does; its literals are
+                // escaped when it is built.
+                insertStatements.Add(value);
             }
         }
 
