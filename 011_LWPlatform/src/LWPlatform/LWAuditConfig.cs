@@ -924,11 +924,11 @@ namespace LWPlatform
                 else
                 {
                     returnval = true;
-                    if (currentTab.Equals("Audit Configuration"))
+                    if (currentTab.Equals(tabPageAuditConfig.Text))
                     {
                         FillReasonMaster();
                     }
-                    else if (currentTab.Equals("Reason Master"))
+                    else if (currentTab.Equals(tabPageReasonMaster.Text))
                     {
                         LoadAuditConfig();
                     }
