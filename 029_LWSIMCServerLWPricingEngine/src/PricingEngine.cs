@@ -302,11 +302,8 @@ namespace LWSIMCServer.LWPricingEngine
                         }
                     }
 
-                    sampleBaseRate = theSample.BillRate;
-                    // The bill rate is applied again to the sum of analysis prices that already
-                    // include it, so two analyses at 100 and a rate of 125 give 200 * 125 / 100 =
-                    // 250; changing either step changes every sample price.
-                    samplePrice = samplePrice * sampleBaseRate / 100;
+                    // The sample price is the sum of its analysis prices, which already include
+                    // the bill rate.
                     if (!theSample.SamplePriceIsSet)
                     {
                         theSample.SamplePrice = samplePrice;
@@ -374,8 +371,6 @@ namespace LWSIMCServer.LWPricingEngine
                     samplePrice += analysisPriceWithBaseRate;
                 }
 
-                sampleBaseRate = theSample.BillRate;
-                samplePrice = samplePrice * sampleBaseRate / 100;
                 theSample.SamplePrice = samplePrice;
             }
             catch (Exception ex)
