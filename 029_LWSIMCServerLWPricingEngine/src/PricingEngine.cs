@@ -270,7 +270,6 @@ namespace LWSIMCServer.LWPricingEngine
             string theLocCode = string.Empty;
             double samplePrice = 0;
 
-            double sampleBaseRate = 0;
             double analysisPriceWithBaseRate = 0;
 
             try
@@ -291,11 +290,6 @@ namespace LWSIMCServer.LWPricingEngine
                         if (!theSample.SamplePriceIsSet) // Only compute price if P190 option SamplePriceIsSet is set to N
                         {
                             analysisPriceWithBaseRate = GetAnalysisPrice(theACode, theSample);
-
-                            sampleBaseRate = theSample.BillRate;
-                            // Bill rate is a percentage: a list price of 80 at a bill rate of 125
-                            // gives 80 * 125 / 100 = 100 for this analysis.
-                            analysisPriceWithBaseRate = analysisPriceWithBaseRate * sampleBaseRate / 100;
                             theAnalysis.Price = analysisPriceWithBaseRate;
 
                             samplePrice += analysisPriceWithBaseRate;
@@ -351,7 +345,6 @@ namespace LWSIMCServer.LWPricingEngine
             string theLocCode = string.Empty;
             double samplePrice = 0;
 
-            double sampleBaseRate = 0;
             double analysisPriceWithBaseRate = 0;
             try
             {
@@ -363,9 +356,6 @@ namespace LWSIMCServer.LWPricingEngine
                     theACode = analysis.AnalysisCode;
                     theLocCode = theSample.LocCode;
                     analysisPriceWithBaseRate = GetAnalysisPrice(theACode, theSample);
-
-                    sampleBaseRate = theSample.BillRate;
-                    analysisPriceWithBaseRate = analysisPriceWithBaseRate * sampleBaseRate / 100;
                     analysis.Price = analysisPriceWithBaseRate;
 
                     samplePrice += analysisPriceWithBaseRate;
@@ -391,7 +381,6 @@ namespace LWSIMCServer.LWPricingEngine
         public SampleGroup ComputePricesForAnalysis(SampleGroup theSampleGroup, string sampleID, string ACODE)
         {
             string theLocCode = string.Empty;
-            double baseRate = 0;
             double analysisPrice = 0;
 
             try
@@ -404,8 +393,6 @@ namespace LWSIMCServer.LWPricingEngine
                 {
                     PricingDataRepository.Instance().LoadPricingDataRepository(db, DatabaseType, theLocCode);
                     analysisPrice = GetAnalysisPrice(ACODE, theSample);
-                    baseRate = theSample.BillRate;
-                    analysisPrice = analysisPrice * baseRate / 100;
                     theAnalysis.Price = analysisPrice;
 
                     // Dont need to re compute the sample level price when analysis is changed.
@@ -428,7 +415,6 @@ namespace LWSIMCServer.LWPricingEngine
         public SampleGroup ReComputePricesForAnalysis(SampleGroup theSampleGroup, string sampleID, string ACODE)
         {
             string theLocCode = string.Empty;
-            double baseRate = 0;
             double analysisPrice = 0;
             try
             {
@@ -439,8 +425,6 @@ namespace LWSIMCServer.LWPricingEngine
                     theLocCode = theSample.LocCode;
                     PricingDataRepository.Instance().LoadPricingDataRepository(db, DatabaseType, theLocCode);
                     analysisPrice = GetAnalysisPrice(ACODE, theSample);
-                    baseRate = theSample.BillRate;
-                    analysisPrice = analysisPrice * baseRate / 100;
                     theAnalysis.Price = analysisPrice;
                 }
             }
@@ -659,7 +643,7 @@ namespace LWSIMCServer.LWPricingEngine
         }
 
         /// <summary>
-        /// Gets the price of an analysis, from the special pricelist if it has one there
+        /// Gets the price of an analysis, from the special pricelist at the sample's bill rate if it has one there
         /// </summary>
         /// <param name="ACODE"></param>
         /// <param name="theSample"></param>
@@ -684,10 +668,16 @@ namespace LWSIMCServer.LWPricingEngine
 
                     price = GetAPriceFromSpecialPriceList(ACODE, theSample.PriceList);
                     // A zero from the special price list, either no matching row or a stored 0,
-                    // falls back to the price already on the analysis.
+                    // falls back to the price already on the analysis, which is kept as it is.
                     if (price == 0)
                     {
                         price = theAssignedAnalysis.Price;
+                    }
+                    else
+                    {
+                        // Bill rate is a percentage: a list price of 80 at a bill rate of 125
+                        // gives 80 * 125 / 100 = 100 for this analysis.
+                        price = price * theSample.BillRate / 100;
                     }
                 }
             }

@@ -76,5 +76,15 @@ namespace Enterprise.Tests.Engines
 			Assert.Equal(100, sample.SamplePrice);
 		}
 
+		[Fact]
+		public void RepricingKeepsThePriceOfAnAnalysisMissingFromThePriceList()
+		{
+			SampleGroup group = Priced("<ASSIGNEDANALYSIS ANALYSISCODE=\"TOC\" PRICE=\"40\" />");
+			PriceListEngine().RecomputePricesForSampleGroup(group);
+			PriceListEngine().ReComputePricesForAnalysis(group, "S1", "TOC");
+
+			Assert.Equal(40, group.Samps.Single().Analyses.Single().Price);
+			Assert.Equal(40, group.Samps.Single().SamplePrice);
+		}
 	}
 }
