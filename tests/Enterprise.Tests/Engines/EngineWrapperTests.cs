@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;
+using Priletor.Online.Common.Exceptions;
 using Priletor.Online.Reporting.Service.Infrastructure.Bartender;
 using Xunit;
 
@@ -54,6 +55,17 @@ namespace Enterprise.Tests.Engines
 			{
 				Assert.Throws<FileNotFoundException>(() =>
 					wrapper.GenerateLabels(Path.Combine(folder, "missing.btw"), Path.Combine(folder, "sample.txt"), folder, "label.pdf"));
+			}
+		}
+
+		[Fact]
+		public void FailedDirectPrintingReachesTheCaller()
+		{
+			using (var wrapper = new EngineWrapper(true))
+			{
+				var error = Assert.Throws<ThirdPartyIssueException>(() =>
+					wrapper.GenerateLabels(Path.Combine(folder, "sample.btw"), Path.Combine(folder, "sample.txt"), folder, "label.pdf"));
+				Assert.StartsWith("Report printing failed: No printer", error.Message);
 			}
 		}
 	}

@@ -78,12 +78,10 @@ namespace Priletor.Online.Reporting.Service.Infrastructure.Bartender
             {
                 Log.Information($"Report to printers started. DataPath: {dataPath}, fileName: {fileName}, labelFormatDocumentPath: {labelFormatDocumentPath}.");
                 
-                // Printing runs on a worker thread, so this method returns before the print job
-                // finishes.
-                var worker = new BackgroundWorker();
+                // Printing waits for the print job, so a failure reaches the caller as the
+                // preview's does.
                 var argument = new PrintArgs(fileName, labelFormatDocumentPath, dataPath);
-                worker.DoWork += PrintWork;
-                worker.RunWorkerAsync(argument);
+                PrintWork(this, new DoWorkEventArgs(argument));
             }
             else
             {
