@@ -6,6 +6,7 @@ using Priletor.Online.BusinessLogic.Logic.Abstract;
 using Priletor.Online.BusinessLogic.Logic.Implementation;
 using Priletor.Online.Common.DBConnection;
 using Priletor.Online.Common.Enums;
+using Priletor.Online.Common.FieldMaps;
 using Priletor.Online.Common.Utils;
 using Priletor.Online.DirectQuery.DirectQueries.Abstract;
 using Priletor.Online.DirectQueryLib.Utils;
@@ -110,6 +111,25 @@ namespace Enterprise.Tests.BusinessLogic
 			Assert.Equal("SH_DVAL_Do validation", AuditTrailNameHelper.GetAuditTrailSampleFieldPropertyName(new FieldModel { FieldName = "doVal" }, aliases));
 			Assert.Null(AuditTrailNameHelper.GetAuditTrailSampleFieldPropertyName(new FieldModel { FieldName = "unknown" }, aliases));
 			Assert.Equal("US_US4_COLOR", AuditTrailNameHelper.GetAuditTrailUserFieldPropertyName(new FieldModel { ColumnId = 4, ColumnName = "COLOR" }, aliases));
+		}
+
+		/// <summary>
+		/// An update of a stored analysis records, as reverted, the user who validated it and the
+		/// validation date.
+		/// </summary>
+		[Fact]
+		public void AnAnalysisUpdateRevertsItsValidatingUser()
+		{
+			var origin = new Dictionary<string, object>
+			{
+				[AnalysisMapping.Map[AnalysisField.Astatus].QueryAlias] = "6",
+				[AnalysisMapping.Map[AnalysisField.Avaluser].QueryAlias] = "JD",
+				[AnalysisMapping.Map[AnalysisField.Avaldate].QueryAlias] = new System.DateTime(2021, 1, 2)
+			};
+
+			var trails = new AuditTrailLogic(User(), null).GetAnalysisAuditTrails("S1", "PH", origin, new Dictionary<string, object>());
+
+			Assert.Equal("JD", trails.Single(t => t.ChangedItem == "AH_PH_AVUS").OldValueText);
 		}
 
 		private static AnalysisPermissionsModel Permissions() => new AnalysisPermissionsModel

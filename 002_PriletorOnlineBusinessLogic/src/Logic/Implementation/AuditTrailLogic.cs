@@ -658,7 +658,7 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                 // The status-reversion entries are added on every non-new update, even when no
                 // status field changed. Both record the old value with a null new value.
                 trails.Add(GetBasicAuditTrailAnalysis(sampleId, analysisCode, null, AuditTrailType.Added, "Analysis status reversion")
-                    .AddStringValues(origin == null ? null : origin[AnalysisMapping.Map[AnalysisField.Astatus].QueryAlias]?.ToString(), null,
+                    .AddStringValues(origin == null ? null : origin[AnalysisMapping.Map[AnalysisField.Avaluser].QueryAlias]?.ToString(), null,
                         $"AH_{analysisCode}_AVUS"));
                 // Dates below the configured minimum are treated as empty, so placeholder dates
                 // are logged as null.
