@@ -1379,10 +1379,10 @@ namespace Priletor.Online.BusinessLogic.Logic
                 var atLogSample = auditTrailLogBox.Add(Converters.AuditTrailConverter.ToFullAnalysisConfiguration(sample.AuditTrailConfigurationModel), true);
 
                 // The analysis sample id must be set before SetAnalysisStatus runs, because the
-                // status scripts are keyed on the new sample number.
+                // status scripts are keyed on it: the reserved number of a new sample, else its own.
                 foreach (var analysis in sample.Analyses)
                 {
-                    analysis.SampleId = sample.NewSampleId;
+                    analysis.SampleId = sample.IsNew ? sample.NewSampleId : sample.SampleId;
                     _analysisStatusTransitionsManager.SetAnalysisStatus(qBulkSample, analysis, atLogSample);
                 }
 
