@@ -72,6 +72,22 @@ namespace Enterprise.Tests.BusinessLogic
 		}
 
 		/// <summary>
+		/// A validated date parameter passes inside its range and is refused, not thrown on, when
+		/// left empty.
+		/// </summary>
+		[Fact]
+		public async Task LogBatchDatesOutsideTheirRuleAreRefused()
+		{
+			var validator = new BatchValidator(null);
+			var range = new DateParams { MinDate = new DateTime(2020, 1, 1), MaxDate = new DateTime(2030, 1, 1) };
+			var config = new LogBatchConfigModel { Parameters = new[] { new Parametr { Prompt = "Sampled", Type = "DATE", ParameterValidation = new ParameterValidation { validate = true, DateParams = range } } } };
+			LogBatchCreateModel Batch(string value) => new LogBatchCreateModel { Parameters = new[] { new GroupParameter { ParamName = "Sampled", ParamType = "DATE", ParamValue = value } } };
+
+			Assert.True(await validator.Validate(config, Batch("2024-05-06T00:00:00")));
+			Assert.False(await validator.Validate(config, Batch("")));
+		}
+
+		/// <summary>
 		/// A privilege is switched only when the application knows its name; a known one is
 		/// written to the user's resources in the database.
 		/// </summary>

@@ -124,10 +124,10 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
                         }
                         case LogBatchParameterTypeEnum.Date:
                         {
-                            // Parsing uses the current culture, so "03/04/2020" can be read as
-                            // March or April; unparseable text throws.
-                            var parsedValue = DateTime.Parse(modelParam.ParamValue);
-                            if (!((parsedValue <=
+                            // Parsing uses the current culture, as BatchLogic does for date
+                            // parameters; empty or unparseable text returns false.
+                            if (!(DateTime.TryParse(modelParam.ParamValue, out var parsedValue)
+                                   && (parsedValue <=
                                    modelHasSameName.ParameterValidation.DateParams.MaxDate)
                                    &&
                                    (parsedValue >= modelHasSameName.ParameterValidation.DateParams.MinDate)))
