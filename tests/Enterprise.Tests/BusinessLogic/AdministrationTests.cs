@@ -72,8 +72,8 @@ namespace Enterprise.Tests.BusinessLogic
 		}
 
 		/// <summary>
-		/// A validated date parameter passes inside its range and is refused, not thrown on, when
-		/// left empty.
+		/// A validated date parameter passes inside its range, also when one bound is left empty,
+		/// and is refused, not thrown on, when left empty itself.
 		/// </summary>
 		[Fact]
 		public async Task LogBatchDatesOutsideTheirRuleAreRefused()
@@ -85,6 +85,8 @@ namespace Enterprise.Tests.BusinessLogic
 
 			Assert.True(await validator.Validate(config, Batch("2024-05-06T00:00:00")));
 			Assert.False(await validator.Validate(config, Batch("")));
+			range.MaxDate = null;
+			Assert.True(await validator.Validate(config, Batch("2024-05-06T00:00:00")));
 		}
 
 		/// <summary>

@@ -125,12 +125,13 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation.Validators
                         case LogBatchParameterTypeEnum.Date:
                         {
                             // Parsing uses the current culture, as BatchLogic does for date
-                            // parameters; empty or unparseable text returns false.
+                            // parameters; empty or unparseable text returns false. A bound left
+                            // empty (null) limits nothing.
                             if (!(DateTime.TryParse(modelParam.ParamValue, out var parsedValue)
                                    && (parsedValue <=
-                                   modelHasSameName.ParameterValidation.DateParams.MaxDate)
+                                   (modelHasSameName.ParameterValidation.DateParams.MaxDate ?? DateTime.MaxValue))
                                    &&
-                                   (parsedValue >= modelHasSameName.ParameterValidation.DateParams.MinDate)))
+                                   (parsedValue >= (modelHasSameName.ParameterValidation.DateParams.MinDate ?? DateTime.MinValue))))
                                 return false;
                             break;
                         }
