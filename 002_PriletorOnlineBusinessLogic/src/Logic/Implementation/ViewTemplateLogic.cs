@@ -904,6 +904,13 @@ namespace Priletor.Online.BusinessLogic.Logic.Implementation
                     .Select(x => new Tuple<string, string>($"picklist|sampleTabletHeaderFields_{x.FieldName}", "Please use any value from the list.")));
             }
 
+            if (model.SampleLoginFields?.Any(x => !string.IsNullOrEmpty(x.Picklist) && pickListModels.All(y => y.PlName != x.Picklist)) == true)
+            {
+                errors.AddRange(model.SampleLoginFields
+                    .Where(x => !string.IsNullOrEmpty(x.Picklist) && pickListModels.All(y => y.PlName != x.Picklist))
+                    .Select(x => new Tuple<string, string>($"picklist|sampleLoginFields_{x.FieldName}", "Please use any value from the list.")));
+            }
+
             // When new samples must be limited to locations but no location codes are chosen, at
             // least one chosen owner has to own a location code; otherwise no location would be
             // allowed.
