@@ -1,7 +1,8 @@
 using System;
-using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
+using System.Linq;
+using Enterprise.Tests.BusinessLogic;
 using JalvoNix;
 using LWPlatform;
 using Microsoft.Practices.EnterpriseLibrary.Data;
@@ -11,34 +12,16 @@ namespace Enterprise.Tests.JalvoNix
 {
 	/// <summary>
 	/// The special-information defaults of an analysis, written through a provider that records each
-	/// command and whether it ran in the caller's transaction.
+	/// command and has no connection but the caller's transaction.
 	/// </summary>
 	[Collection(Enterprise.Tests.LWPlatform033.DialogsCollection.Name)]
 	public class SpecialInfoTests
 	{
+		/// <summary>Hands out the commands of the shared recorder, with no connection of its own.</summary>
 		private class Recorder : DbProviderFactory
 		{
-			public readonly List<string> Commands = new List<string>();
-			public override DbCommand CreateCommand() => new Command { Recorder = this };
-		}
-
-		private class Command : DbCommand
-		{
-			public Recorder Recorder;
-			public override string CommandText { get; set; }
-			public override int CommandTimeout { get; set; }
-			public override CommandType CommandType { get; set; }
-			public override bool DesignTimeVisible { get; set; }
-			public override UpdateRowSource UpdatedRowSource { get; set; }
-			protected override DbConnection DbConnection { get; set; }
-			protected override DbParameterCollection DbParameterCollection => null;
-			protected override DbTransaction DbTransaction { get; set; }
-			public override void Cancel() { }
-			public override int ExecuteNonQuery() { Recorder.Commands.Add((Transaction is Transaction ? "in transaction: " : "") + CommandText); return 1; }
-			public override object ExecuteScalar() => null;
-			public override void Prepare() { }
-			protected override DbParameter CreateDbParameter() => null;
-			protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior) => null;
+			public readonly ResultEntryJobTests.Recorder Commands = new ResultEntryJobTests.Recorder();
+			public override DbCommand CreateCommand() => (DbCommand)Commands.GetConnection(null).CreateCommand();
 		}
 
 		private class Transaction : DbTransaction
@@ -65,7 +48,7 @@ namespace Enterprise.Tests.JalvoNix
 
 				Assert.True((bool)specialInfo.GetMethod("ExecuteAllStatements").Invoke(defaults, new object[] { new Transaction(), "ph" }));
 
-				Assert.Equal(new[] { "in transaction: DELETE FROM SIADEFLT WHERE ACODE = 'PH'", "in transaction: " + insert }, recorder.Commands);
+				Assert.Equal(new[] { "DELETE FROM SIADEFLT WHERE ACODE = 'PH'", insert }, recorder.Commands.Commands.Select(c => c.Sql));
 			}
 			finally
 			{
