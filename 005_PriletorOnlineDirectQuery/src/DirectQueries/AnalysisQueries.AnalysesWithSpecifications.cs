@@ -168,7 +168,8 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                             var curSpec = new JObject();
                             // Each row of the group yields one entry in "specifications", keyed by
                             // the camel-cased UiDescription and valued by that row's specification
-                            // column, found in any case since Oracle returns it upper-cased.
+                            // column, found in any case since Oracle returns it upper-cased; of
+                            // specifications sharing a description, the later one's value stands.
                             foreach (var spec in specifications)
                             {
                                 if (groupRow.GetValue(spec.FieldName, StringComparison.OrdinalIgnoreCase) != null && !String.IsNullOrEmpty(groupRow.GetValue(spec.FieldName, StringComparison.OrdinalIgnoreCase).ToString()))
@@ -176,8 +177,8 @@ namespace Priletor.Online.DirectQuery.DirectQueries
                                     isEmpty = false;
                                 }
 
-                                curSpec.Add(new JProperty(spec.UiDescription.FirstLetterToLower(),
-                                    groupRow.GetValue(spec.FieldName, StringComparison.OrdinalIgnoreCase)));
+                                curSpec[spec.UiDescription.FirstLetterToLower()] =
+                                    groupRow.GetValue(spec.FieldName, StringComparison.OrdinalIgnoreCase);
                             }
 
                             specs.Add(curSpec);
@@ -287,9 +288,9 @@ namespace Priletor.Online.DirectQuery.DirectQueries
 
             foreach (var itm in response)
             {
-                itm.UiDescription = string.Concat(itm.UiDescription?.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)
+                itm.UiDescription = string.Concat((itm.UiDescription ?? "").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)
                     .Select(s => s.FirstLetterToUpper())).FirstLetterToLower();
-                itm.SpecName = string.Concat(itm.SpecName?.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)
+                itm.SpecName = string.Concat((itm.SpecName ?? "").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)
                     .Select(s => s.ToLower().FirstLetterToUpper())).FirstLetterToLower();
                 // FieldName joins the camel-cased SpecName, the UiDescription and the ViolType
                 // text; for SpecName "LOW LIMIT", UiDescription "min value" and ViolType 1 it

@@ -104,6 +104,30 @@ namespace Enterprise.Tests.DirectQuery
 		}
 
 		[Fact]
+		public void AnalysesWithSpecificationsTakeSpecificationsWithoutADescription()
+		{
+			var specs = new DataTable();
+			specs.Columns.Add("SPECNAME", typeof(string));
+			specs.Columns.Add("UIDESCRIPTION", typeof(string));
+			specs.Columns.Add("VIOLTYPE", typeof(int));
+			specs.Rows.Add("LSPEC", DBNull.Value, 1);
+			specs.Rows.Add("USPEC", "", 2);
+			var table = new DataTable();
+			table.Columns.Add("code", typeof(string));
+			table.Columns.Add("lspec1", typeof(string));
+			table.Columns.Add("uspec2", typeof(string));
+			table.Rows.Add("PH", "2", "10");
+
+			var recorder = new ResultEntryJobTests.Recorder { Answer = sql => sql.Contains("SPECMASTER") ? specs : table };
+			var queries = new AnalysisQueries(recorder, new Context(), null);
+			var rows = queries.GetAnalysesTask(new PageRequest<AnalysesFilter> { Take = 10, Filter = new AnalysesFilter { UseSpecifications = true } }).Result.ToList();
+
+			Assert.Equal(new[] { "lspec1", "uspec2" }, queries.GetSpecTask().Result.Select(s => s.FieldName));
+			Assert.Equal("PH", rows.Single()["code"].ToString());
+			Assert.Single(rows[0]["specifications"]);
+		}
+
+		[Fact]
 		public void ResultHistoryFiltersByTheAnalystColumnOfTheHistoryQuery()
 		{
 			var recorder = new ResultEntryJobTests.Recorder();
