@@ -64,9 +64,9 @@ namespace Priletor.Online.DirectQuery.DirectQueries
             colOkToCollect = SampleMapping.Map[SampleField.Oktocollect];
             violation = ResultMapping.Map[ResultField.ViolationType];
             comment = SampleMapping.Map[SampleField.Comment];
-            // The overall due date is the earlier of the sample and analysis due dates, and is
-            // NULL if either is missing.
-            _overAllDueDateSQL = "CASE WHEN s.DUEDATE IS NULL OR a.ADUEDATE IS NULL THEN NULL ELSE CASE WHEN s.DUEDATE < a.ADUEDATE THEN s.DUEDATE ELSE a.ADUEDATE END END";
+            // The overall due date is the earliest, over the sample's analyses, of the sample and
+            // analysis due dates; an analysis adds none if either date is missing.
+            _overAllDueDateSQL = "(SELECT MIN(CASE WHEN s.DUEDATE IS NULL OR a.ADUEDATE IS NULL THEN NULL ELSE CASE WHEN s.DUEDATE < a.ADUEDATE THEN s.DUEDATE ELSE a.ADUEDATE END END) FROM ANALYSIS a WHERE a.SAMPNO = s.SAMPNO)";
 
             _fields = fields;
             _sortField = request.SortField;

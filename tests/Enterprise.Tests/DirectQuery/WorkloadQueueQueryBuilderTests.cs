@@ -29,7 +29,8 @@ namespace Enterprise.Tests.DirectQuery
 				Field("COLDATE", "collected", "date"),
 				Field("LOCCODE", "locationCode", "lookup"),
 				Field("PROJECT", "project", "plain"),
-				Field("PONUMBER", "poNumber", "bool")
+				Field("PONUMBER", "poNumber", "bool"),
+				Field("DUEDATE", "overAllDueDate", "duedate")
 			};
 			var request = new PageRequest<WorkloadQueueSamplesFilter>
 			{
@@ -72,6 +73,16 @@ namespace Enterprise.Tests.DirectQuery
 			Assert.Equal(new object[] { "S1", "S2" }, parameters.Get<IEnumerable<object>>("SAMPNO"));
 			Assert.Equal("SAMP_RETIRED", parameters.Get<string>("INVALIDSTATE0"));
 			Assert.Equal(0, parameters.Get<int>("DISABLED"));
+		}
+
+		[Fact]
+		public void OverallDueDateFilterReadsTheDueDatesOfTheSampleAnalyses()
+		{
+			var parameters = new DynamicParameters();
+			var sql = Build(parameters, new Dictionary<string, object> { { "overAllDueDate", "2024-03-01" } });
+
+			Assert.Contains("THEN s.DUEDATE ELSE a.ADUEDATE END END) FROM ANALYSIS a WHERE a.SAMPNO = s.SAMPNO) = @OVERALLDUEDATE", sql);
+			Assert.Equal("2024-03-01", parameters.Get<string>("OVERALLDUEDATE"));
 		}
 
 		[Fact]
