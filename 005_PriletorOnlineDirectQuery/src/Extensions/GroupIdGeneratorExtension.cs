@@ -48,6 +48,14 @@ select max(GRPID) as maksimumGH from GROUPMEMBERS where TRY_PARSE(GRPID AS decim
         {
             StringBuilder nextGroupID = new StringBuilder();
 
+            // Touching the counter row first holds its lock in the caller's transaction until it
+            // commits, so a second request for the same group type waits here and then reads the
+            // saved counter instead of the same one.
+            using (var connection = this._connectionFactory.GetConnection(this._applicationContext.ConnectionInfo))
+            {
+                var lockSql = "UPDATE SYSMGR SET SYSMGRVAL = SYSMGRVAL WHERE SYSMGROPT = @groupType";
+                await connection.ExecuteAsync(IsOracle ? lockSql.ConvertToOracle() : lockSql, new { groupType });
+            }
             var sysMgrOptModel = await _systemManagerQueries.GetOptionValueAsync(groupType);
 
             // The default is an insert for a group type with no counter row; a stored row turns it
