@@ -1170,8 +1170,8 @@ namespace ElroVel
                         case "PICKLIST":
                             // CheckInPickList returns true when the result is found in a pick
                             // list, and also when ANL_LIST has no row for the code. So under
-                            // PICKLIST, a code with no list configured counts as a violation.
-                            if (CheckInPickList(iListIndex))
+                            // PICKLIST, a code with no list configured passes.
+                            if (!CheckInPickList(iListIndex))
                             {
                                 TheResultList[iListIndex].VIOLVALUE = strResult;
                                 TheResultList[iListIndex].VIOLTYPE = GetVoilationTypeFromSpecMaster(strSpecName.Trim());
@@ -1184,7 +1184,7 @@ namespace ElroVel
                             break;
 
                         case "NOTPICKLIST":
-                            if (!CheckInPickList(iListIndex))
+                            if (CheckInPickList(iListIndex))
                             {
                                 TheResultList[iListIndex].VIOLVALUE = strResult;
                                 TheResultList[iListIndex].VIOLTYPE = GetVoilationTypeFromSpecMaster(strSpecName.Trim());
@@ -1408,7 +1408,7 @@ namespace ElroVel
                             break;
 
                         case "PICKLIST":
-                            if (CheckInPickList(iListIndex))
+                            if (!CheckInPickList(iListIndex))
                             {
                                 TheResultList[iListIndex].VIOLVALUE = strResult;
                                 TheResultList[iListIndex].VIOLTYPE = GetVoilationTypeFromSpecMaster(strSpecName.Trim());
@@ -1421,7 +1421,7 @@ namespace ElroVel
                             break;
 
                         case "NOTPICKLIST":
-                            if (!CheckInPickList(iListIndex))
+                            if (CheckInPickList(iListIndex))
                             {
                                 TheResultList[iListIndex].VIOLVALUE = strResult;
                                 TheResultList[iListIndex].VIOLTYPE = GetVoilationTypeFromSpecMaster(strSpecName.Trim());

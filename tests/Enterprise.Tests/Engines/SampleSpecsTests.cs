@@ -1,6 +1,8 @@
 using System.Data;
+using System.Data.Common;
 using System.Data.SqlClient;
 using ElroVel;
+using Enterprise.Tests.BusinessLogic;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Xunit;
 
@@ -111,6 +113,53 @@ namespace Enterprise.Tests.Engines
 
 				// Below both LSPEC 2 (priority 10) and LWARN 4 (priority 2): LWARN wins.
 				Assert.Equal(2, Check("1", new object[] { "LSPEC", "2" }, new object[] { "LWARN", "4" }).VIOLTYPE);
+			});
+		}
+
+		/// <summary>A database whose ANL_LIST gives ICP the result pick list COLOURS, which holds no item asked for.</summary>
+		private class PickListFactory : DbProviderFactory
+		{
+			public readonly ResultEntryJobTests.Recorder Commands = new ResultEntryJobTests.Recorder();
+			public PickListFactory()
+			{
+				var anlList = new DataTable();
+				foreach (string column in new[] { "RLT_TYPE", "RLT2_TYPE", "QUAL_TYPE" })
+					anlList.Columns.Add(column);
+				anlList.Rows.Add("PICKLIST-EXC:COLOURS", "", "");
+				Commands.Answer = sql => sql.Contains("FROM ANL_LIST") ? anlList : null;
+			}
+			public override DbConnection CreateConnection() => (DbConnection)Commands.GetConnection(null);
+			public override DbCommand CreateCommand() => (DbCommand)Commands.GetConnection(null).CreateCommand();
+			public override DbDataAdapter CreateDataAdapter() => new Adapter();
+			private class Adapter : DbDataAdapter { }
+		}
+
+		[Fact]
+		public void AResultMissingFromThePickListViolatesPickListButNotNotPickList()
+		{
+			WithSpecMaster(() =>
+			{
+				DataTable specMaster = SpecificationEngineDataRepository.Instance().TheSpecificationDataRepository.Tables["SPECMASTER"];
+				specMaster.Rows[0]["SPECTYPE"] = "PICKLIST";
+				specMaster.Rows[1]["SPECTYPE"] = "NOTPICKLIST";
+				foreach (string result in new[] { "GREEN", "7" })
+				{
+					foreach (string specName in new[] { "LSPEC", "LWARN" })
+					{
+						var specs = new DataTable();
+						foreach (string column in new[] { "SPECNAME", "ANALYSISCODE", "ANALYTENAME", "NUMVALUE1", "NUMVALUE2", "TEXTVALUE" })
+							specs.Columns.Add(column);
+						specs.Rows.Add(specName, "ICP", "LEAD", null, null, null);
+						var factory = new PickListFactory();
+						var checkedResult = new Result { SAMPNO = "S1", ACODE = "ICP", ANALYTE = "LEAD", RESULT = result };
+						var sampleSpecs = new SampleSpecs(new GenericDatabase("Data Source=nowhere", factory));
+						sampleSpecs.TheResultList.Add(checkedResult);
+
+						Assert.True(sampleSpecs.Validate(specs));
+						Assert.Contains(factory.Commands.Commands, c => c.Sql == "SELECT PLITEM,PLNAME FROM PICKLISTS WHERE PLNAME ='COLOURS' AND PLITEM = '" + result + "'");
+						Assert.Equal(specName == "LSPEC" ? 1 : 0, checkedResult.VIOLTYPE);
+					}
+				}
 			});
 		}
 
