@@ -507,13 +507,13 @@ namespace LWPlatform
         }
 
         /// <summary>
-        /// Rows are added here on the UI thread because dtInvalidChecksum is bound to the grid. A
-        /// null UserState is only a progress tick.
+        /// Rows are created and added here on the UI thread because dtInvalidChecksum is bound to
+        /// the grid. A null UserState is only a progress tick.
         /// </summary>
         private void bg_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
             progressBar1.Value = e.ProgressPercentage;
-            var row = e.UserState as DataRow;
+            var row = e.UserState as object[];
             if (row != null)
             {
                 auditRecordGridView.SuspendLayout();
@@ -538,10 +538,10 @@ namespace LWPlatform
                 // unless the generator also returns an empty string.
                 string checksum = Convert.ToString(dtOriginal.Rows[i]["AUDITCHECKSUM"]);
                 string generatedChecksum = GenerateChecksum(dtOriginal, i, currentChecksumVersion, true);
-                DataRow invalidRow = null;
+                object[] invalidRow = null;
                 if (!checksum.Equals(generatedChecksum, StringComparison.OrdinalIgnoreCase))
                 {
-                    invalidRow = dtInvalidChecksum.NewRow();
+                    invalidRow = new object[dtOriginal.Columns.Count];
                     // Copies by column position. This works only because the SELECT in
                     // viewBtn_Click lists the columns in the same order as
                     // PrepareDataTableStructure.
